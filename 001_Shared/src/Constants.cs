@@ -1,0 +1,14 @@
+namespace Shared {
+  /// <summary>
+  /// String keys used to look up bar dates, strike prices and saved Heikinashi trade state; their
+  /// text is the lookup key itself.
+  /// </summary>
+  public class Constants {
+    public const string BarDates = "BarDates";
+    public const string StrikePrices = "StrikePrices";
+    public const string HeikinashiLastTradeLevelKey = "HeikinashiLastTradeLevelKey";
+    public const string HeikinashiLastStopLossKey = "HeikinashiLastStopLossKey";
+    public const string HeikinashiLastTradeBullishKey = "HeikinashiLastTradeBullishKey";
+    public const string HeikinashiNumberOfLookforwardPeriods = "HeikinashiNumberOfLookforwardPeriods";
+  }
+}

@@ -1,0 +1,33 @@
+using Shared;
+
+namespace DataModel
+{
+    /// <summary>
+    /// A PBar implementation with IsLookForward == true
+    /// </summary>
+    public class LookForwardBar : PBar
+    {
+        public LookForwardBar()
+        {
+        }
+
+        public LookForwardBar(PBar bar)
+            : base(bar)
+        {
+        }
+
+        /// <summary>
+        /// New must return the same subtype, so that bars created from this one are also
+        /// look-forward bars.
+        /// </summary>
+        public override IBar New()
+        {
+            return new LookForwardBar();
+        }
+
+        public override bool IsLookForward
+        {
+            get { return true; }
+        }
+    }
+}

@@ -1,0 +1,37 @@
+namespace DataModel
+{
+    /// <summary>
+    /// Represents a user's data.
+    /// </summary>
+    public enum UserDataType
+    {
+        Undefined = 0,
+        Portfolio = 1,
+        Intelliscan = 2,
+        IntelliscanAlert = 3,
+        IntelliscanAlertResult = 4,
+        IntelliscanSubscription = 5,
+        IntelliscanSubscriptionResult = 6
+    };
+
+    /// <summary>
+    /// Names give rows then columns, so TwoRowsThreeCols holds six tiles.
+    /// </summary>
+    public enum TilesLayout
+    {
+        None = 0,
+        TwoRowsTwoCols = 1,
+        ThreeRowsTwoCols = 2,
+        TwoRowsThreeCols = 3,
+        ThreeRowsThreeCols = 4
+    };
+
+    /// <summary>
+    /// Zero is OneLine, so an unset value renders the summary on one line.
+    /// </summary>
+    public enum ProfitCalcSummaryFormatting
+    {
+        OneLine = 0,
+        TwoLines = 1
+    };
+}

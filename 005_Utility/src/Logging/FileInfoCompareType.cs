@@ -1,0 +1,12 @@
+namespace Utility.Logging
+{
+    public enum FileInfoCompareType
+    {
+        LastAccessDateTime,
+        LastWriteDateTime,
+        CreationDateTime,
+        Name,
+        NameNumeric,
+        Extension
+    }
+}

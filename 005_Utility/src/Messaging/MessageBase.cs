@@ -1,0 +1,9 @@
+namespace Utility.Messaging
+{
+  /// <summary>
+  /// Base type for every message; Send and Register accept only subclasses of it.
+  /// </summary>
+  public class MessageBase
+  {
+  }
+}

@@ -1,0 +1,334 @@
+using DataModel;
+using Shared;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using ModelView.Models;
+using System.Windows.Media;
+using System.Xml.Linq;
+using ModelView.ViewModels;
+using Utility.Helpers;
+
+namespace MarketView
+{
+	sealed partial class ChartDisplayState : BusyTracker
+	{
+		/// <summary>
+		/// Loads settings from a, which may be a chart, scan grid, history grid, single indicator
+		/// or template; any other type returns without touching IsDirty or raising change
+		/// notifications. b is passed through to every BuildGroups call.
+		/// </summary>
+		private void ApplySource(object a, bool b)
+		{
+			DetachGroupHandlers();
+			ChartViewModel2 chartViewModel = a as ChartViewModel2;
+			IntelliScanViewModel intelliScanViewModel = a as IntelliScanViewModel;
+			GridViewModel gridViewModel = a as GridViewModel;
+			TreeViewIndicator treeViewIndicator = a as TreeViewIndicator;
+			DataModel.Template template = a as DataModel.Template;
+			if (chartViewModel != null)
+			{
+				this.BuildGroups<ViewIndicator>(chartViewModel.Indicators, DelegateCache.Instance.CloneIndicator, new Func<ViewIndicatorItem, bool>(HasChartSeries), b);
+				this.DetachLineHandlers();
+				this.LoadCustomLines(chartViewModel);
+				IsChart = true;
+				barRange = chartViewModel.Range;
+				barDuration = chartViewModel.Duration;
+				pageStart = chartViewModel.PageStart;
+				pageEnd = chartViewModel.PageEnd;
+				lookForward = chartViewModel.LookForward;
+				maxRows = ChartModelIdConverter.Invoke(chartViewModel.ChartModelView);
+				layout = chartViewModel.Layout;
+				this.ApplyViewFont(chartViewModel.ChartModelView);
+			}
+			else if (intelliScanViewModel != null)
+			{
+				this.EnsureFontFamilies();
+				// The named-indicator list is captured only on the first load, so reloading from
+				// the same or another grid keeps the first snapshot.
+				if (cachedIndicators == null)
+				{
+					cachedIndicators = intelliScanViewModel.Indicators.Where(new Func<ViewIndicator, bool>(MatchesNamedIndicator)).ToList<ViewIndicator>();
+				}
+				this.BuildGroups<ViewIndicator>(intelliScanViewModel.Indicators.Where(new Func<ViewIndicator, bool>(MatchesUnnamedIndicator)), DelegateCache.Instance.CloneIndicatorForGrid, new Func<ViewIndicatorItem, bool>(IsIntelliscanItem), b);
+				gridFilter = this.BuildGridFilter(SingletonHolder773.Invoke(intelliScanViewModel.RecordFilter), FormFilterFormatter.Invoke(intelliScanViewModel.FormFilter, false), intelliScanViewModel.UseFormFilter);
+				isSynced = intelliScanViewModel.ShowFilter;
+				IsGrid = true;
+				IsIntelliscan = true;
+				this.ApplyViewFont(intelliScanViewModel.Model.View as DataModel.View);
+				this.ApplyGridFont(intelliScanViewModel.Model.View as IGridView);
+			}
+			else if (gridViewModel != null)
+			{
+				this.EnsureFontFamilies();
+				if (cachedIndicators == null)
+				{
+					cachedIndicators = gridViewModel.Indicators.Where(new Func<ViewIndicator, bool>(HasNamedIndicator)).ToList<ViewIndicator>();
+				}
+				this.BuildGroups<ViewIndicator>(gridViewModel.Indicators.Where(new Func<ViewIndicator, bool>(HasUnnamedIndicator)), DelegateCache.Instance.CloneIndicatorForIntelliScan, new Func<ViewIndicatorItem, bool>(IsHistoryItem), b);
+				IsGrid = true;
+				barRange = gridViewModel.DurationRange.Range;
+				barDuration = gridViewModel.DurationRange.Duration;
+				pageStart = gridViewModel.RangeStart;
+				pageEnd = gridViewModel.RangeEnd;
+				lookForward = gridViewModel.LookForwardPeriods;
+				// maxRows is only derived when the grid's view is a TimeSeriesView; otherwise it
+				// is cleared to null instead of keeping a previous value.
+				this.maxRows = ((gridViewModel.Model.View as TimeSeriesView != null) ? ChartModelIdConverter.Invoke(gridViewModel.Model.View as TimeSeriesView) : (int?)null);
+				this.ApplyViewFont(gridViewModel.Model.View as DataModel.View);
+				this.ApplyGridFont(gridViewModel.Model.View as IGridView);
+			}
+			else if (treeViewIndicator != null)
+			{
+				this.BuildGroups<TreeViewIndicator>(new TreeViewIndicator[]
+				{
+					treeViewIndicator
+				}, DelegateCache.Instance.CloneTreeIndicator, new Func<ViewIndicatorItem, bool>(IsVisibleItem), b);
+				IsChart = true;
+				IsGrid = true;
+				IsIntelliscan = true;
+			}
+			else if (template != null)
+			{
+				// A template is read according to the kind of view this.source holds, so the same
+				// template yields chart, scan or grid settings depending on the current source. If
+				// the source matches none of these, list stays null and no groups are built.
+				List<ViewIndicator> list = null;
+				ChartViewModel2 sourceChart = this.source as ChartViewModel2;
+				if (sourceChart != null)
+				{
+					DataModel.Chart chart = (DataModel.Chart)ViewCreator.Invoke(template, ViewType.liveview);
+					list = SingletonHolder1346.Invoke(chart).Select((DataModel.Indicator ii) => new ViewIndicator(ii)).ToList<ViewIndicator>();
+					this.AssignLines(list, chart, InstanceHolder116.Invoke(template));
+					barRange = InstanceHolder0332.Invoke(chart);
+					barDuration = SingletonHolder1332.Invoke(chart);
+					// Industry-range bars read their page bounds through different accessors than
+					// the other ranges, for both start and end.
+					if (barRange == BarRange.IndustryRange)
+					{
+						pageStart = SingletonHolder35.Invoke(chart);
+					}
+					else
+					{
+						pageStart = PrismHolder.Invoke(chart);
+					}
+					if (barRange == BarRange.IndustryRange)
+					{
+						pageEnd = Holder1363.Invoke(chart);
+					}
+					else
+					{
+						pageEnd = InstanceHolder0412.Invoke(chart);
+					}
+					// A chart template with no stored look-forward value falls back to 1, whereas
+					// the history-grid branch below falls back to 0 through GetValueOrDefault.
+					this.lookForward = ChartModelIdConverter.Invoke(chart) ?? 1;
+					this.layout = SingletonHolder0794.Invoke(chart);
+					this.ApplyViewFont(chart);
+				}
+				else
+				{
+					IntelliScanViewModel intelliScanViewModel2 = this.source as IntelliScanViewModel;
+					if (intelliScanViewModel2 != null)
+					{
+						IntelliScanGrid gv = (IntelliScanGrid)ViewCreator.Invoke(template, ViewType.table);
+						// Indicators hidden in the current scan view are kept in the list but
+						// marked unavailable rather than dropped.
+						list = SingletonHolder108.Invoke(gv).Select((DataModel.Indicator ii) => new ViewIndicator(ii)
+						{
+							Available = !intelliScanViewModel2.HiddenIndicators.Contains(ii.Code)
+						}).ToList<ViewIndicator>();
+						this.ApplyIntelliScanColumns(list, gv);
+						List<GridFilterItem> gridFilterItems = GridColumnSource.Invoke(gv).Select(DelegateCache.Instance.CreateGridFilter).WhereAssigned<GridFilterItem>().ToList<GridFilterItem>();
+						// The form filter is enabled exactly when the template's filter text is
+						// not empty by SingletonHolder432's test.
+						gridFilter = this.BuildGridFilter(gridFilterItems, GridFilterSource.Invoke(gv), !SingletonHolder432.Invoke(GridFilterSource.Invoke(gv)));
+						isSynced = SingletonHolder0723.Invoke(gv);
+						this.ApplyViewFont(gv);
+						this.ApplyGridFont(gv);
+					}
+					else
+					{
+						GridViewModel gridViewModel2 = this.source as GridViewModel;
+						if (gridViewModel2 != null)
+						{
+							HistoryGrid gv2 = (HistoryGrid)ViewCreator.Invoke(template, ViewType.grid);
+							list = SingletonHolder1346.Invoke(gv2).Select((DataModel.Indicator ii) => new ViewIndicator(ii)
+							{
+								Available = !gridViewModel2.HiddenIndicators.Contains(ii.Code)
+							}).ToList<ViewIndicator>();
+							this.ApplyHistoryColumns(list, gv2);
+							barRange = InstanceHolder0332.Invoke(gv2);
+							barDuration = SingletonHolder1332.Invoke(gv2);
+							if (barRange == BarRange.IndustryRange)
+							{
+								pageStart = SingletonHolder35.Invoke(gv2);
+							}
+							else
+							{
+								pageStart = PrismHolder.Invoke(gv2);
+							}
+							if (barRange == BarRange.IndustryRange)
+							{
+								pageEnd = Holder1363.Invoke(gv2);
+							}
+							else
+							{
+								pageEnd = InstanceHolder0412.Invoke(gv2);
+							}
+							this.lookForward = ChartModelIdConverter.Invoke(gv2).GetValueOrDefault();
+							this.ApplyViewFont(gv2);
+							this.ApplyGridFont(gv2);
+						}
+						else
+						{
+							TreeViewIndicator sourceIndicator = this.source as TreeViewIndicator;
+							if (sourceIndicator != null)
+							{
+								List<ViewIndicator> list2 = new List<ViewIndicator>();
+								list2.Add(new ViewIndicator(sourceIndicator.Indicator));
+								list = list2;
+							}
+						}
+					}
+				}
+				if (list != null)
+				{
+					IEnumerable<ViewIndicator> indicators = list.Where(new Func<ViewIndicator, bool>(HasUnnamedIndicatorNonNull));
+					this.BuildGroups<ViewIndicator>(indicators, DelegateCache.Instance.CloneIndicatorForForm, new Func<ViewIndicatorItem, bool>(IsItemVisibleForViewModel), b);
+				}
+			}
+			else
+			{
+				return;
+			}
+			// Everything assigned above counts as the baseline, so the settings are marked
+			// unchanged only after all fields are set.
+			IsDirty = false;
+			OnPropertyChangedEx(new string[]
+			{
+				"Indicators",
+				"GridFilter",
+				"IsDirty"
+			});
+		}
+		/// <summary>
+		/// Builds the font list once. The flag from FontKeyBuilder selects families whose source
+		/// names contain a comma or those that do not, and each kept name is cut at its first
+		/// comma.
+		/// </summary>
+		private void EnsureFontFamilies()
+		{
+			if (FontFamilies == null)
+			{
+				bool language = FontKeyBuilder.Invoke(FontFamilyNameResolver.Invoke(FontFamilyCollection.Invoke()));
+				FontFamilies = Fonts.SystemFontFamilies
+					.Where(f => language ? f.Source.Contains(",") : !f.Source.Contains(","))
+					.Select(f => f.Source.Split(new char[]
+					{
+						','
+					})[0]).ToArray<string>();
+			}
+		}
+		/// <summary>
+		/// Reads one font descriptor string and splits it into family, size, bold, italic and
+		/// colour, then raises notifications for every font-related property together.
+		/// </summary>
+		private void ApplyGridFont(IGridView a)
+		{
+			this.fontDescriptorText = SingletonHolder962.Invoke(a);
+			// The descriptor text is read a second time for parsing rather than reusing
+			// fontDescriptorText.
+			FontDescriptor fontDescriptor = FontDescriptor.Parse(SingletonHolder962.Invoke(a), false);
+			fontFamilyName = fontDescriptor.Family;
+			fontSize = fontDescriptor.Size;
+			fontBoldValue = Davit.Invoke(fontDescriptor.Weight, "Bold");
+			fontItalicValue = Davit.Invoke(fontDescriptor.Style, "Italic");
+			fontColor = this.ParseColor(fontDescriptor.Color);
+			OnPropertyChangedEx(new string[]
+			{
+				"LockColor",
+				"FontFamily",
+				"FontSize",
+				"FontIsBold",
+				"FontIsItalic",
+				"FontColor",
+				"UseFreezeAfter"
+			});
+		}
+		private void ApplyViewFont(DataModel.View a)
+		{
+			backgroundColorText = SingletonHolder313.Invoke(a);
+			bgColorValue = this.ParseColor(SingletonHolder313.Invoke(a));
+			OnPropertyChanged("Layout");
+		}
+		/// <summary>
+		/// Passing null makes ParseColor take its fallback branch, so the colour returns to the
+		/// application background brush's colour.
+		/// </summary>
+		public void ResetBackgroundColor()
+		{
+			BackgroundColor = this.ParseColor(null);
+		}
+		/// <summary>
+		/// When SingletonHolder853 accepts the text, the application's AppBackBrush colour is used;
+		/// if that resource is not a SolidColorBrush the result is null. Any other text goes to
+		/// ColorConverter, which throws on text it cannot convert.
+		/// </summary>
+		private Color? ParseColor(string a)
+		{
+			if (SingletonHolder853.Invoke(a))
+			{
+				SolidColorBrush solidColorBrush = (SharedHolder065.Invoke(InstanceHolder0572.Invoke(), "AppBackBrush") as SolidColorBrush);
+				if (solidColorBrush == null)
+				{
+					return null;
+				}
+				return new Color?(solidColorBrush.Color);
+			}
+			else
+			{
+				return new Color?((Color)ColorConverter.ConvertFromString(a));
+			}
+		}
+		private GridFilterData BuildGridFilter(List<GridFilterItem> a, string b, bool c)
+		{
+			GridFilterData gridFilterData = new GridFilterData();
+			IEnumerable<GridFilterItem> items = a.Select(DelegateCache.Instance.CreateGridFilterItem);
+			Shared.FormFilter formFilter = FormFilterParser.Invoke(b);
+			GridFilterBuilder.Invoke(gridFilterData, items, formFilter, c);
+			return gridFilterData;
+		}
+		/// <summary>
+		/// Takes the first descendant element named Condition anywhere in the XML in b. Returns
+		/// null when b is empty by SingletonHolder432's test or no Condition exists.
+		/// </summary>
+		internal static GridFilterItem ParseFilterItem(string a, string b)
+		{
+			if (!SingletonHolder432.Invoke(b))
+			{
+				XElement xElement = XElement.Parse(b, LoadOptions.None).Descendants().FirstOrDefault((XElement c) => c.Name.LocalName == "Condition");
+				if (xElement == null)
+				{
+					return null;
+				}
+				// Enum.Parse throws when the Operator attribute is absent or names no
+				// GridFilterOperator member.
+				GridFilterOperator gridFilterOperator = (GridFilterOperator)Enum.Parse(typeof(GridFilterOperator), xElement.Attribute("Operator").Value);
+				// The value is taken from Value, then TimeValue, then BooleanValue, whichever is
+				// found first; it stays null if none exists.
+				string c = (string)xElement.Attribute("Value");
+				if (c == null)
+				{
+					c = (string)xElement.Attribute("TimeValue");
+				}
+				if (c == null)
+				{
+					c = (string)xElement.Attribute("BooleanValue");
+				}
+				return SingletonHolder141.Invoke(a, gridFilterOperator, c);
+			}
+			return null;
+		}
+	}
+}

@@ -1,0 +1,343 @@
+#nullable disable
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using Utility.Helpers;
+using ModelView.Models;
+using Shared;
+using DataModel = global::DataModel;
+using ModelView;
+using Utility;
+using DataProvider;
+using ModelView.Properties;
+
+namespace MarketView {
+	internal sealed partial class ChartViewModel2 : BusyTracker, IChartTab, IBarPageSelection, IDisposable, ModelView.ViewModels.ISetDurationRangeAsync, ModelView.ICanStale, ILabelSource {
+
+		private float GetIndicatorValue(ViewIndicatorItem item, DateTime? date) {
+			DateTime? date2 = date;
+			long num = item.AbbreviationHash;
+			if (columnValues.ContainsKey(num)) {
+				ValueSeries cd = columnValues[num];
+				// With a date this takes the first value at or after it. With no date it takes the
+				// latest value. A missing series, a missing holder or a non-numeric holder all
+				// give NaN.
+				ComputedValueHolder computedValueHolder = date2.HasValue ? cd.FirstOrDefault((ComputedValueHolder h) => h.TimeStamp >= date2) : cd.LastOrDefault();
+				if (computedValueHolder != null && computedValueHolder.IsNumber) {
+					return computedValueHolder.NumericValue;
+				}
+			}
+
+			return float.NaN;
+		}
+
+
+		private void BuildIndexSeries(int cnt, ViewIndicator ind) {
+			List<ViewIndicatorItem> list = ind.IndicatorItems.ToList();
+			ViewIndicatorItem item = list.Where(DelegateCache.Instance.IsNameMatchFirst).FirstOrDefault();
+			ValueSeries computedIndicatorData = columnValues[item.AbbreviationHash];
+			ViewIndicatorItem item2 = list.Where(DelegateCache.Instance.IsNameMatchSecond).FirstOrDefault();
+			ValueSeries computedIndicatorData2 = columnValues[item2.AbbreviationHash];
+			RangeSeries indicatorItemPriceBarData = new RangeSeries(cnt);
+			// This reads index b of both series, so both must hold at least cnt entries. The
+			// second item's series is indexed by the first item's positions, and the timestamps
+			// come from the first series only.
+			for (int b = 0; b < cnt; b++) {
+				DateTime timeStamp = computedIndicatorData[b].TimeStamp;
+				PriceBar item3 = new PriceBar {
+					TimeStamp = timeStamp,
+					PMax = new ComputedValueHolder(timeStamp, computedIndicatorData[b].Value),
+					PMin = new ComputedValueHolder(timeStamp, float.NaN),
+					AMax = new ComputedValueHolder(timeStamp, computedIndicatorData2[b].Value),
+					AMin = new ComputedValueHolder(timeStamp, float.NaN)
+				};
+				indicatorItemPriceBarData.Add(item3);
+			}
+
+			indicatorValues[ind.AbbreviationHash] = indicatorItemPriceBarData;
+		}
+
+
+		private void BuildDifferenceSeries(int cnt, ViewIndicator ind) {
+			List<ViewIndicatorItem> list = ind.IndicatorItems.ToList();
+			ViewIndicatorItem item = list.FirstOrDefault(DelegateCache.Instance.HasAbbreviationN);
+			ValueSeries computedIndicatorData = columnValues[item.AbbreviationHash];
+			ViewIndicatorItem item2 = list.FirstOrDefault(DelegateCache.Instance.HasAbbreviationO);
+			ValueSeries computedIndicatorData2 = columnValues[item2.AbbreviationHash];
+			RangeSeries indicatorItemPriceBarData = new RangeSeries(cnt);
+			for (int b = 0; b < cnt; b++) {
+				DateTime timeStamp = computedIndicatorData[b].TimeStamp;
+				PriceBar item3 = new PriceBar {
+					TimeStamp = timeStamp,
+					PMax = new ComputedValueHolder(timeStamp, float.NaN),
+					PMin = new ComputedValueHolder(timeStamp, float.NaN),
+					AMax = new ComputedValueHolder(timeStamp, computedIndicatorData2[b].NumericValue - computedIndicatorData[b].NumericValue),
+					AMin = new ComputedValueHolder(timeStamp, computedIndicatorData[b].Value)
+				};
+				indicatorItemPriceBarData.Add(item3);
+			}
+
+			indicatorValues[ind.AbbreviationHash] = indicatorItemPriceBarData;
+		}
+
+
+		private void AddIndicatorSeries(int cnt, float[] values, long abbreviationHash, ViewIndicatorItem item, IList<DateTime> xvalues, float[] compareData, object ooo, bool negative) {
+			// A zero count leaves any existing series for this hash in place.
+			if (cnt != 0) {
+				ValueSeries computedIndicatorData = new ValueSeries(cnt);
+				computedIndicatorData.IndicatorSpecificData = ooo;
+				List<int> list = Utility.Helpers.ListHelper.Create<int>();
+				DateTime date = DateTime.MinValue;
+				float f = float.NaN;
+				for (int i = 0; i < cnt; i++) {
+					float num = item.ConstantValue;
+					if (values != null) {
+						num = compareData[i];
+					}
+
+					// Negative values are stored as their magnitude, and their indices are
+					// recorded so the series can highlight them.
+					if (num < 0f && negative) {
+						num = 0f - num;
+						list.Add(i);
+					}
+
+					ComputedValueHolder computedValueHolder = new ComputedValueHolder(xvalues[i], num);
+					if (item.BaseAbbreviation == ResourceStrings.Lookup(166081)) {
+						// For this abbreviation, each holder carries the timestamp at which the
+						// current value first appeared. That date is reset only when the value
+						// changes.
+						if (f != num) {
+							f = num;
+							date = xvalues[i];
+						}
+
+						computedValueHolder[ResourceStrings.Lookup(165411)] = date;
+					}
+
+					computedIndicatorData.Add(computedValueHolder);
+				}
+
+				computedIndicatorData.HighlightedIndices = ListHelper.ToList(list);
+				columnValues[abbreviationHash] = computedIndicatorData;
+			}
+		}
+
+
+		private void SetIndicatorValue(ViewIndicator indOneBarPast, DateTime timestamp, float value) {
+			if (!Duration.IsNotNull() || !ViewIndicator.IsIndicatorLicensed(indOneBarPast.Indicator)) {
+				return;
+			}
+
+			ViewIndicatorItem viewIndicatorItem = IndicatorHelpers.GetIndicatorItem(IndicatorHelpers.GetItemTitle(indOneBarPast, abbreviationLookup.Get(indOneBarPast.Abbreviation)));
+			if (viewIndicatorItem != null) {
+				long abbreviationHash = viewIndicatorItem.AbbreviationHash;
+				// The series must already exist under this hash, because the indexer throws on a
+				// missing key.
+				ValueSeries series = columnValues[abbreviationHash];
+				ComputedValueHolder item = new ComputedValueHolder(timestamp, value);
+				series.Add(item);
+			}
+		}
+
+
+		public bool HasAddableIndicator(IEnumerable<ViewIndicator> indicators) {
+			return indicators.IsAny<ViewIndicator>(CanAddIndicator);
+		}
+
+
+		public bool CanAddIndicator(ViewIndicator viewIndicator) {
+			DataModel.Indicator indicator = viewIndicator?.Indicator;
+			if (indicator == null) {
+				return false;
+			}
+
+			// Only one index-compare abbreviation may be on the chart at a time. Adding the same
+			// one again is allowed.
+			if (viewIndicator.IsIndexCompare) {
+				ViewIndicator viewIndicator2 = Indicators.FirstOrDefault(i => i.IsIndexCompare);
+				if (viewIndicator2 != null && viewIndicator.Abbreviation != viewIndicator2.Abbreviation) {
+					return false;
+				}
+			}
+
+			if (viewIndicator.GetIsValidForView(this)) {
+				// The indicator also needs at least one item with flag B to count as addable.
+				return indicator.IndicatorItems().IsAny<DataModel.IndicatorItem>(DelegateCache.Instance.IsIndicatorItemFlagB);
+			}
+
+			return false;
+		}
+
+
+		public void SetVisible(bool receive) {
+			IsVisible = receive;
+		}
+
+
+		private List<(string, int)> GetDashboardOrders() {
+			List<(string, int)> list = Indicators.Where(DelegateCache.Instance.HasGaugeIndicator).Select(DelegateCache.Instance.CreateAbbreviationOrderPair).ToList();
+			return list;
+		}
+
+
+		private void AssignDashboardOrder(List<(string, int)> dashboardOrderList, IEnumerable<ViewIndicator> viewIndicators) {
+			if (dashboardOrderList.IsNone()) {
+				return;
+			}
+
+			int max = dashboardOrderList.MaxOrDefault((i) => i.Item2);
+			foreach (ViewIndicator viewIndicator in viewIndicators.Where(DelegateCache.Instance.HasGaugeIndicatorCopy)) {
+				(string, int) tuple = dashboardOrderList.FirstOrDefault((t) => t.Item1 == viewIndicator.Abbreviation);
+				(string, int) tuple2 = tuple;
+				// A default tuple (null, 0) means no saved order was found. Any other tuple reuses
+				// its stored position.
+				if (tuple2.Item1 != null || tuple2.Item2 != 0) {
+					viewIndicator.DashboardOrder = tuple.Item2;
+				} else {
+					// An indicator with no saved order goes after the current maximum. Each such
+					// indicator gets its own increasing slot, in enumeration order.
+					viewIndicator.DashboardOrder = ++max;
+				}
+			}
+		}
+
+
+		private bool TryShiftPageRange(IEnumerable<ViewIndicator> newIndicators, bool force) {
+			// The chart's own look-forward, when present, wins only if it is larger than the
+			// indicators' maximum. The settings default is used only when neither value exists.
+			int? lookForward = ChartModelView.LookForward;
+			bool valueOrDefault = lookForward.HasValue;
+			IEnumerable<ViewIndicator> enumerable = Indicators.Union(newIndicators);
+			int num = Settings.Default.ChartLookForwardPeriods;
+			int? num2 = GetMaxBarCount(enumerable);
+			if (num2.HasValue & valueOrDefault) {
+				int lhs = num2.GetValueOrDefault();
+				lookForward = ChartModelView.LookForward;
+				num = Math.Max(lhs, lookForward.GetValueOrDefault());
+			} else if (num2.HasValue) {
+				num = num2.GetValueOrDefault();
+			} else if (valueOrDefault) {
+				lookForward = ChartModelView.LookForward;
+				num = lookForward.GetValueOrDefault();
+			}
+
+			// Returning false when nothing changed lets the caller skip a redraw.
+			if (num == LookForward) {
+				return false;
+			}
+
+			// A page still holding its sentinel bounds has no real dates to shift, so the new
+			// look-forward is not recorded and a later call can try again.
+			if (PageEnd == DateTime.MinValue || PageStart == DateTime.MaxValue) {
+				return false;
+			}
+
+			// Without force only LookForward is updated and the page stays put. With force the
+			// page moves one bar per unit of difference: going from 3 to 5 advances it twice,
+			// going from 5 to 3 pulls it back twice.
+			if (force) {
+				int i = num - LookForward;
+				int num3 = Math.Abs(i);
+				while (num3-- > 0) {
+					if (i > 0) {
+						// PageEnd steps one bar period and then snaps to a trading day, while
+						// PageStart only snaps to the next or previous trading day.
+						PageEnd = Duration.AddBarPeriods(PageEnd);
+						PageEnd = NextTradingDay(PageEnd);
+						PageStart = NextTradingDay(PageStart);
+					} else {
+						PageEnd = Duration.SubtractBarPeriods(PageEnd);
+						PageEnd = PreviousTradingDay(PageEnd);
+						PageStart = PreviousTradingDay(PageStart);
+					}
+				}
+			}
+
+			LookForward = num;
+			return true;
+		}
+
+
+		private int? GetMaxBarCount(IEnumerable<ViewIndicator> indicators) {
+			int? num = indicators.Where(DelegateCache.Instance.HasRecommendedLookForward).MaxOrNull<ViewIndicator, int>(DelegateCache.Instance.GetRecommendedLookForward);
+			if (Duration.IsNotNull()) {
+				if (indicators.IsAny<ViewIndicator>(DelegateCache.Instance.IsPredictedTrueRange)) {
+					int num2;
+					switch (Range) {
+						case Shared.BarRange.Five:
+							num2 = 2;
+							break;
+						case Shared.BarRange.Ten:
+							num2 = 2;
+							break;
+						case Shared.BarRange.Fifteen:
+							num2 = 3;
+							break;
+						case Shared.BarRange.Thirty:
+							num2 = 3;
+							break;
+						case Shared.BarRange.Sixty:
+							num2 = 4;
+							break;
+						case Shared.BarRange.OneHundredTwenty:
+							num2 = 6;
+							break;
+						case Shared.BarRange.Quarter:
+							num2 = 8;
+							break;
+						case Shared.BarRange.Year:
+							num2 = 14;
+							break;
+						case Shared.BarRange.YearAndHalf:
+							num2 = 23;
+							break;
+						case Shared.BarRange.TwoYears:
+							num2 = 26;
+							break;
+						default:
+							num2 = 0;
+							break;
+					}
+
+					int num3 = num2;
+					// When a predicted true range indicator is present, the per-range minimum
+					// overrides a smaller recommended look-forward and never lowers a larger one.
+					// For example, BarRange.Year turns a recommendation of 10 into 14. An unlisted
+					// range adds 0, which still turns a null result into 0.
+					if (!num.HasValue || num.GetValueOrDefault() < num3) {
+						num = num3;
+					}
+				}
+			}
+
+			return num;
+		}
+
+
+		public int CountBarsInPage() {
+			List<IBar> list = GetBarsData(Duration)?.SourceBars;
+			if (Utility.Helpers.LinqHelper.IsAny<IBar>(list)) {
+				// These sentinel checks are the reverse of the ones in TryShiftPageRange, so a
+				// page that has only one bound set can still count here.
+				if (PageStart != DateTime.MinValue && PageEnd != DateTime.MaxValue) {
+					int indexOf = Utility.Helpers.LinqHelper.IndexOf<IBar>(list, (IBar b) => b.TimeStamp >= PageStart);
+					if (indexOf > -1) {
+						int num = Utility.Helpers.LinqHelper.IndexOf<IBar>(list, (IBar b) => b.TimeStamp >= PageEnd);
+						if (num == -1) {
+							num = list.Count - 1;
+						}
+
+						// The result is an index difference: with PageStart at index 2 and PageEnd
+						// at index 7 it returns 5, so the end bar is not counted. When no bar
+						// reaches PageEnd, the last bar's index stands in for it.
+						return num - indexOf;
+					}
+				}
+			}
+
+			return 0;
+		}
+	}
+}

@@ -1,0 +1,413 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using BusinessServer;
+using DataModel;
+using DataModel.Extension;
+using ModelView.Extensions;
+using ModelView.Features.ChartSimple;
+using ModelView.Models;
+using ModelView.ViewModels;
+using MarketView.Extensions;
+using MarketView.Utility.Extensions;
+using Shared;
+using Utility.Event;
+using Utility.EventBrokerPattern;
+using Utility.Helpers;
+
+namespace MarketView
+{
+    internal sealed partial class ChartViewModel2 : BusyTracker, IChartTab, IBarPageSelection, IDisposable, ISetDurationRangeAsync, ModelView.ICanStale, ILabelSource
+    {
+        #region Public Properties
+
+        public bool HasCalculatedValues => LinqHelper.IsAny(indicatorValues.Keys);
+        private void BuildMenuIndicators()
+        {
+            var indicators = ChartModel?.Indicators?.OrderBy(i => i.Label)?.ToArray() ?? [];
+
+            // The list is rebuilt from scratch on every call, sorted by label; a null chart model
+            // or indicator list yields an empty menu.
+            MenuIndicators = [];
+            foreach (var associatedIndicator in indicators)
+            {
+                var menuIndicator = new MenuIndicator()
+                {
+                    Name = associatedIndicator.Label,
+                    Indicator = associatedIndicator
+                };
+
+                // A submenu is attached only when more than one visible item exists; a single item
+                // is reached through the parent entry.
+                List<MenuIndicator> indicatorItems = associatedIndicator.IndicatorItems.Where(x => x.IsVisible).Select(x => new MenuIndicator(x)).ToList();
+                if (indicatorItems.Count > 1)
+                    menuIndicator.MenuIndicatorItems = indicatorItems;
+                MenuIndicators.Add(menuIndicator);
+
+            }
+            OnPropertyChanged(nameof(Menu));
+
+        }
+
+        private void LoadBarRanges()
+        {
+            var barRanges = Shared.BarRanges.BarRangeForBarDuration(BarDuration.Daily).Select(x => x.Text());
+            BarRanges = [.. barRanges];
+
+            // A saved range text not offered for daily bars falls back to the second entry; this
+            // needs at least two ranges in the list.
+            if (Array.IndexOf(BarRanges, barRangeText) < 0)
+                barRangeText = BarRanges[1];
+        }
+
+        public async Task ReplaceSymbol(ViewSymbol symbol)
+        {
+            var priorSymbol = ChartModelView.Symbol;
+
+            // The returned flag is treated as "same symbol"; when it is true nothing is replaced
+            // or recalculated.
+            bool areSame = await SymbolIsChanged(priorSymbol, symbol);
+            if (areSame)
+                return;
+
+            await ReplaceSymbolCommon(symbol, clearPreExisting: false);
+
+            // Both calculations are started without awaiting so the symbol swap returns before
+            // they finish.
+            _ = CalculatePredictedTrueRangeTwoMonthsDataPoints();
+            _ = GetStrikePricesDeltaInformation();
+
+            IndicatorConverter.Update(symbol, ChartModel);
+
+            Sub<CloseSymbols>(o => DoReplaceSymbolTemplate(symbol.SymbolId));
+        }
+        public void Refresh()
+        {
+            SymbolChangedInPortfolio();
+        }
+
+        public BrushHolder Series => brushHolder;
+        #endregion
+
+        #region Dependency Properties
+        public string TemplateName
+        {
+            get => marketStatusText;
+            set => SetProperty(ref marketStatusText, value);
+        }
+
+        public bool IsLinkedView
+        {
+            get => isChartInitialized;
+            set => isChartInitialized = value;
+        }
+
+        public DisplayFactor StrikePricesDeltaFormat => displayFactor;
+
+        public bool IsStrikePricesDeltaLicensed => hasEarningsIndicator;
+
+        public void MarkPortfolioDirty()
+        {
+            PortfolioViewModel.MarkAsDirty();
+        }
+
+        public void UpdateVisibility()
+        {
+            if (IsVisible)
+            {
+                ApplyTemplate2();
+            }
+            else
+            {
+                // While hidden, the template comparison is skipped and updates are requested only
+                // when some indicator item carries an entity.
+                NeedUpdates = HasRiskManagementEntities();
+            }
+        }
+
+        void IChartTab.Reset() => UpdateVisibility();
+
+        /// <summary>
+        /// This flag indicates that charts are visible on screen and need to be rendered.
+        /// </summary>
+        public bool IsVisible
+        {
+            get => isStatisticsReady;
+            private set => isStatisticsReady = value;
+        }
+
+        /// <summary>
+        /// This flag indicates that charts are in the processing of initializing.
+        /// </summary>
+        public bool Loading
+        {
+            get => isLoading;
+            private set => isLoading = value;
+        }
+
+        private bool HasRiskManagementEntities()
+        {
+            var attributes = Indicators
+                .SelectMany(e => e.IndicatorItems)
+                .Select(i => i.Entity);
+
+            return attributes.IsAny(a => a.IsNotNull());
+        }
+
+        private void ApplyTemplate2(bool changeIndicator = false)
+        {
+            var chart = ChartModelView;
+            if (chart == null)
+            {
+                return;
+            }
+
+            var template = Portfolio.Templates.GetTemplate(ChartModelView.TemplateId);
+            if (template == null)
+            {
+                return;
+            }
+
+            var templateModel = template.GetTemplateView<DataModel.Chart>();
+
+            if (templateModel == null)
+            {
+                return;
+            }
+
+            // Both sides are cloned and normalised the same way (unset range becomes one year,
+            // unset duration becomes daily, dates cleared unless custom) so that defaults and
+            // stale dates do not make an unchanged chart look modified.
+            var m_fromTemplate = CloneChart(templateModel);
+            var m_current = CloneChart(chart);
+            bool trigger;
+
+            // The bars string is overwritten with the template's only when the current chart has
+            // one, so bar styling differences alone never count as a modification; a chart with no
+            // bars text keeps it empty and still compares against the template's.
+            if (!string.IsNullOrEmpty(m_current.bars)) m_current.bars = m_fromTemplate.bars;
+
+            // Any line on the chart that the template lacks, matched by parameter hash, marks the
+            // chart modified at once and skips the full comparison and the tiled-tab layout
+            // message.
+            foreach (var l in m_current.lines)
+            {
+                var line = m_fromTemplate.LineByHash(l.ParameterHash);
+
+                if (line == null)
+                {
+                    NotifyChartChanged(true);
+                    return;
+                }
+                else
+                {
+                    // As with bars, a non-empty calculate value is replaced by the template's so
+                    // only the line's parameters decide the match.
+                    if (!string.IsNullOrEmpty(l.calculate)) l.calculate = line.calculate;
+                }
+            }
+
+            // With changeIndicator set, non-outdated lines are stripped from the template copy
+            // before the equality test.
+            if (changeIndicator)
+                RemoveLines(m_fromTemplate);
+
+            trigger = m_current != m_fromTemplate;
+
+            // The change is published only when the flag actually flips, so repeated visibility
+            // updates do not resend notifications or layout messages.
+            if (trigger != ChartModelView.IsModified)
+            {
+                NotifyChartChanged(trigger);
+                if (IsPartOfTiledTab)
+                {
+                    EventAggregator.Default.Send(new LayoutMessage(this));
+                }
+            }
+
+        }
+
+        private void NotifyChartChanged(bool trigger)
+        {
+            ChartModelView.IsModified = trigger;
+            Notify(ModificationPropResponse);
+            ParentTileVM?.Notify(ModificationPropResponse);
+        }
+
+        private DataModel.Chart CloneChart(DataModel.Chart chart)
+        {
+            var m_new = new DataModel.Chart();
+
+            m_new.TemplateId = chart.TemplateId;
+
+            chart.CopyTo(m_new);
+
+            var obj = m_new;
+
+            // Only characters from Char.MinValue up to '~' are kept, dropping anything above the
+            // printable ASCII range before comparison.
+            obj.bars = new string(chart.bars.Where(c => c.IsInRange(Char.MinValue, '~')).ToArray());
+
+            if (m_new.Range == Shared.BarRange.Unset)
+                m_new.Range = Shared.BarRange.OneYear;
+
+            if (m_new.Duration == BarDuration.Unset)
+                m_new.Duration = BarDuration.Daily;
+
+            if (m_new.Range != Shared.BarRange.Custom)
+            {
+                m_new.StartDate = DateTime.MinValue;
+                m_new.EndDate = DateTime.MinValue;
+            }
+
+            return m_new;
+        }
+        private void RemoveLines(DataModel.Chart fromTemplate)
+        {
+            var lines = fromTemplate.lines;
+            // Removing from the same collection being iterated; the Where is lazy over
+            // fromTemplate.lines, so this relies on Remove not invalidating that enumeration.
+            foreach (var l in lines.Where(line => !line.IsOutdated))
+            {
+                _ = fromTemplate.Remove(l);
+            }
+        }
+
+        public string GetTitle() => $"{Symbol.Symbol} {Symbol.Name}";
+
+        string ILabelSource.GetLabel() => GetTitle();
+
+        public void RaiseModelChanged()
+        {
+            ChartRefreshed?.Invoke(this, EventArgs.Empty);
+        }
+
+        public void UpdateRiskManagement(DataModel.RiskManagement riskManagement)
+        {
+            ChartModelView.UpdateRiskManagement(riskManagement);
+            ChartRefreshed?.Invoke(this, EventArgs.Empty);
+        }
+
+        internal void ClearRiskManagements()
+        {
+            ChartModelView.RiskManagements = Enumerable.Empty<DataModel.RiskManagement>();
+            ChartRefreshed?.Invoke(this, EventArgs.Empty);
+        }
+
+        public bool IsRiskManagementEnabled => Duration.IsMinuteType();
+
+        #endregion
+
+        #region Methods
+        public void CreateDefaultRiskManagement()
+        {
+            var allBars = AllBars;
+            var currentBars = allBars
+                .OrderBy(b => b.Date)
+                .Where(b => b.Valid)
+                .ToList();
+
+            // With no valid bars there is no close price or true range to build from, so nothing
+            // is created.
+            if (currentBars.LastOrDefault() is not IBar bar)
+            {
+                return;
+            }
+
+            // Compute default values
+            var atr = currentBars.CalculateTrueRange(14).Last();
+            var decimals = ModelView.Controls.RiskManagementToolSeries.GetDecimalPoints(MarketFromSymbol(Symbol), bar.Close);
+
+            // Create new instance of risk management settings
+            var riskManagement = CreateRiskManagement(Symbol.Symbol.Id, bar.Date, bar.Close, atr, decimals);
+
+            // Check that is not part of the saved ones.
+            if (ChartModelView.RiskManagements.IsAny(rm => rm.Date == riskManagement.Date))
+            {
+                return;
+            }
+
+            // Add and publish the new instance.
+            ChartModelView.AddRiskManagement(riskManagement);
+            RiskChanged?.Invoke(this, riskManagement);
+        }
+
+        /// <summary>
+        /// Instantiate and return a new risk management structure.
+        /// </summary>
+        public static DataModel.RiskManagement CreateRiskManagement(long symbolId, DateTime date, float lastClosePrice, float atr, int decimalPlace)
+        {
+            var defaultValues = RiskDefaultsCache.GetDefaults(symbolId);
+            var riskManagement = new DataModel.RiskManagement();
+            riskManagement.Date = date;
+            riskManagement.DateTimeGuid = 0;
+            riskManagement.Version = 1;
+            // Reward sits above the close by atr times the numerator and risk below it by atr
+            // times the denominator, rounded to the symbol's decimals; for example close 100, atr
+            // 2, numerator 3, denominator 1 and 2 decimals give reward 106.00 and risk 98.00.
+            riskManagement.Reward = (float)Math.Round(lastClosePrice + (atr * defaultValues.Numerator), decimalPlace);
+            riskManagement.Entry = lastClosePrice;
+            riskManagement.Risk = (float)Math.Round(lastClosePrice - (atr * defaultValues.Denominator), decimalPlace);
+            riskManagement.IsShortPosition = defaultValues.IsShortPosition;
+            riskManagement.Numerator = defaultValues.Numerator;
+            riskManagement.Denominator = defaultValues.Denominator;
+
+            riskManagement.Extended = true;
+            riskManagement.RewardColor = DataModel.RiskManagement.DefaultRewardColor;
+            riskManagement.RiskColor = DataModel.RiskManagement.DefaultRiskColor;
+
+            return riskManagement;
+        }
+
+        /// <summary>
+        /// Given an indicator, this method returns the table of prediction.
+        /// </summary>
+        public PredictedTrueRangeTwoMonthsResult GetPredictedTrueRange(ViewIndicator indicator)
+        {
+            if (!indicator.IsPredictedTrueRange())
+            {
+                return null;
+            }
+
+            // Only the first indicator item's abbreviation hash is used to look up the result.
+            var abbreviationHash = indicator.IndicatorItems.First().AbbreviationHash;
+            // The indexer lookup assumes the hash is present in columnValues; a stored null entry
+            // returns null.
+            var value = columnValues[abbreviationHash];
+            if (value == null)
+                return null;
+            
+            // Returns null when the stored data is some other type.
+            return value.IndicatorSpecificData as PredictedTrueRangeTwoMonthsResult;
+
+        }
+
+        #endregion
+
+        #region Delegates, Event Handlers and callbacks
+        /// <summary>
+        /// The bool command parameter picks the direction: true moves to the next page, false to
+        /// the previous one.
+        /// </summary>
+        private void SetPrimaryMode(object obj)
+            => HandleChartChanged((bool)obj ? ChartChangedArgs.NextPage : ChartChangedArgs.PreviousPage);
+        private bool IsPrimaryModeSet(object obj)
+            => CanNavigate((bool)obj ? ChartChangedArgs.NextPage : ChartChangedArgs.PreviousPage);
+        /// <summary>
+        /// Here true jumps to the last page and false to the first.
+        /// </summary>
+        private void SetSecondaryMode(object obj)
+            => HandleChartChanged((bool)obj ? ChartChangedArgs.LastPage : ChartChangedArgs.FirstPage);
+        private bool IsSecondaryModeSet(object obj)
+            => CanNavigate((bool)obj ? ChartChangedArgs.LastPage : ChartChangedArgs.FirstPage);
+        /// <summary>
+        /// Takes no direction; the parameter is ignored.
+        /// </summary>
+        private void SetDefaultMode(object obj)
+            => HandleChartChanged(ChartChangedArgs.December);
+        private bool IsDefaultModeSet(object obj)
+            => CanNavigate(ChartChangedArgs.December);
+        #endregion
+    }
+}

@@ -1,0 +1,105 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using ModelView.Models;
+using ModelView.ViewModels;
+using Shared;
+
+namespace MarketView
+{
+    internal sealed partial class ChartViewModel2 : BusyTracker, IChartTab, IBarPageSelection, System.IDisposable, ISetDurationRangeAsync, ModelView.ICanStale, ILabelSource
+    {
+        private async Task ActivateIndicatorAsync(ViewIndicator indicator)
+        {
+            // A null IsActiveEx counts as inactive.
+            if (!indicator.IsActiveEx.GetValueOrDefault())
+            {
+                return;
+            }
+
+            await ApplyIndicatorsAsync(new[] { indicator }, Mode03.Low);
+        }
+
+        private async Task RefreshCustomLinesAsync(List<ViewIndicator> indicators, List<CustomLine2> customLines)
+        {
+            var checker = new RegionIndicatorChecker { Indicators = indicators };
+            // Only custom lines the checker accepts for these indicators are kept. The indicators
+            // refreshed next come from the checker, not the argument.
+            var availableLines = customLines.Where(checker.IsCustomLineAvailable).ToList();
+            SyncCustomLines(availableLines);
+            await RefreshIndicatorsAsync(checker.Indicators);
+        }
+
+        private async Task RefreshIndicatorsAsync(List<ViewIndicator> indicators)
+        {
+            // Sort before clearing the chart so the new list is ready, then re-add indicators in
+            // order of GetIndicatorOrder.
+            var ordered = indicators.OrderBy(GetIndicatorOrder).ToList();
+
+            // Snapshot with ToList so removing from the chart does not modify the collection being
+            // enumerated.
+            foreach (var indicator in Indicators.ToList())
+            {
+                RemoveFromChart(indicator);
+            }
+
+            SlotKeplerGate.Invoke(ChartModelView);
+            await ApplyIndicatorsAsync(ordered, Mode03.Low);
+        }
+
+        private async Task ApplySymbolAsync(ViewSymbol symbol)
+        {
+            var chart = ChartModel?.View as DataModel.Chart;
+            if (chart == null)
+            {
+                return;
+            }
+
+            Contract = new ViewContract(symbol);
+            // Uses the Symbol property, not the symbol argument, so it relies on setting Contract
+            // first.
+            exchange = ExchangeResolver.Invoke(SingletonHolder63.Get(), DataModes.Invoke(MarketFromSymbol(Symbol)));
+
+            // Copy the matching lines first, because removing from CustomLines while enumerating
+            // it would throw.
+            foreach (var line in ChartModel.CustomLines.Where(DelegateCache.Instance.IsCustomLineKindZero).ToList())
+            {
+                ChartModel.CustomLines.Remove(line);
+            }
+
+            RaiseStateChanged();
+            ClearRiskManagements();
+            FathomHolder.Invoke(chart, symbol.Symbol);
+            ClearBarCache();
+
+            // Reinitialize after the bar cache is cleared so data loads for the new symbol, then
+            // apply the template.
+            await InitializeAsync();
+
+            ApplyTemplate2(false);
+            OnPropertyChangedEx(new[] { ResourceStrings.Lookup(96562), ResourceStrings.Lookup(105671) });
+        }
+
+        private async Task ReloadTemplateAsync()
+        {
+            TemplateViewLoader.Invoke(SingletonMarker048.Get(), SingletonHolder503.Get(), new ViewType[1]);
+            IndicatorTreeBuilder.LoadTemplateIndicators(SingletonHolder503.Get(), new ViewType[1]);
+
+            await ApplyTemplateAsync2(SingletonHolder503.Get());
+
+            SharedHolder0312.Get().Send(new TemplateChangedMessage(SingletonHolder503.Get()));
+        }
+
+        private async Task GoOnlineAsync()
+        {
+            // Going online happens once. The flag is cleared so a later call only reinitializes.
+            if (isLookForwardEnabled)
+            {
+                MainViewModel.Instance.IsOnline = true;
+                isLookForwardEnabled = false;
+            }
+
+            await InitializeAsync();
+        }
+    }
+}

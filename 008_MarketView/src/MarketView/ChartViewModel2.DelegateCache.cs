@@ -1,0 +1,435 @@
+using System;
+using System.Collections.Generic;
+using BusinessServer;
+using ModelView;
+using ModelView.Models;
+using ModelView.ViewModels;
+using Shared;
+using Utility.Helpers;
+
+namespace MarketView
+{
+    internal sealed partial class ChartViewModel2 : BusyTracker, IChartTab, IBarPageSelection, IDisposable, ISetDurationRangeAsync, ICanStale, ILabelSource
+    {
+        private sealed partial class DelegateCache
+        {
+            /// <summary>
+            /// This builds an informational notice titled with the indicator's display name; the
+            /// message text comes from the string table.
+            /// </summary>
+            internal NotificationRequest CreateNotification(DataModel.Indicator indicator)
+            {
+                return new NotificationRequest
+                {
+                    Kind = NotificationType.Information,
+                    Title = ChartViewModel2.GetIndicatorName(indicator),
+                    Message = StringTable.Lookup(209078)
+                };
+            }
+
+            internal bool IsStrikePriceIndicator(ViewIndicator indicator) => indicator.IsStrikePrice();
+
+            /// <summary>
+            /// Only the float in Item2 is used; the long in Item1 is ignored.
+            /// </summary>
+            internal float GetTupleValue(ValueTuple<long, float> pair) => pair.Item2;
+
+            /// <summary>
+            /// The value is always formatted as a percent, whatever the indicator.
+            /// </summary>
+            internal string FormatTupleValue(ValueTuple<long, float> pair) => ValueFormatter.Invoke(pair.Item2, DisplayFactor.Percent);
+
+            internal bool IsAggregationEligible(ChartViewModel2 viewModel) => viewModel.IsEligibleForAggregation;
+
+            internal bool IsAbbreviationMatchFirst(ViewIndicator indicator) =>
+                StringEquality.Invoke(indicator.Abbreviation, StringTable.Lookup(195779));
+
+            internal DateTime GetBarTime(IBar bar) => BarTimeHelper.Get(bar);
+
+            internal bool IsAbbreviationMatchSecond(ViewIndicator indicator) =>
+                StringEquality.Invoke(indicator.Abbreviation, StringTable.Lookup(195779));
+
+            internal IntPairSpan<int, int> CreateIntPair(int first, int second) => new IntPairSpan<int, int>(first, second);
+
+            internal IntPairSpan<int, int> CreateIntSpan(int first, int second) => new IntPairSpan<int, int>(first, second);
+
+            /// <summary>
+            /// Gauge items are rejected even when they are chart items and active.
+            /// </summary>
+            internal bool IsActiveChartItem(ViewIndicatorItem item) => item.IsChart && !item.IsGaugeItem && item.IsActive;
+
+            /// <summary>
+            /// This differs from IsAvailableInRegion only in the negated region test. Both require
+            /// an available indicator with a region gauge, so an indicator failing either of those
+            /// matches neither predicate.
+            /// </summary>
+            internal bool IsAvailableOutsideRegion(ViewIndicator indicator) =>
+                !indicator.IsUnavailable && ChartViewModel2.HasRegionGauge(indicator) && !RegionHelper.Invoke(indicator.Region);
+
+            internal Region GetIndicatorRegion(ViewIndicator indicator) => indicator.Region;
+
+            /// <summary>
+            /// This is the region-positive counterpart of IsAvailableOutsideRegion.
+            /// </summary>
+            internal bool IsAvailableInRegion(ViewIndicator indicator) =>
+                !indicator.IsUnavailable && ChartViewModel2.HasRegionGauge(indicator) && RegionHelper.Invoke(indicator.Region);
+
+            internal Region GetIndicatorRegionCopy(ViewIndicator indicator) => indicator.Region;
+
+            internal bool IsFlaggedIndicator(ViewIndicator indicator) => IndicatorFlagHelper.IsBaseCodeSix(indicator);
+
+            internal bool IsFlaggedIndicatorCopy(ViewIndicator indicator) => IndicatorFlagHelper.IsBaseCodeSix(indicator);
+
+            /// <summary>
+            /// This maps look-forward bars to null instead of filtering them out, so the output
+            /// keeps one entry per input bar, with nulls in place of projected ones.
+            /// </summary>
+            internal IBar ExcludeLookForwardBar(IBar bar) => bar is DataModel.LookForwardBar ? null : bar;
+
+            /// <summary>
+            /// This is the inverse projection: real bars become null and only projected bars
+            /// survive, still in their original positions.
+            /// </summary>
+            internal IBar SelectLookForwardBar(IBar bar) => bar is DataModel.LookForwardBar ? bar : null;
+
+            /// <summary>
+            /// This is a filter predicate and the exact complement of IsNotLookForwardBar.
+            /// </summary>
+            internal bool IsLookForwardBar(IBar bar) => bar is DataModel.LookForwardBar;
+
+            internal bool IsNotLookForwardBar(IBar bar) => !(bar is DataModel.LookForwardBar);
+
+            internal bool IsLicensedAndRelevantTree(TreeViewIndicator indicator) =>
+                ViewIndicator.IsIndicatorLicensed(indicator) && ViewIndicator.IsIndicatorRelevant(indicator.Indicator);
+
+            /// <summary>
+            /// This is true when the indicator has no chart hot key at all.
+            /// </summary>
+            internal bool HasNoHotKey(ViewIndicator indicator) =>
+                ViewIndicator.GetHotKey(indicator.Abbreviation, ViewKind.Chart) == null;
+
+            internal IEnumerable<ViewIndicatorItem> GetIndicatorItems(ViewIndicator indicator) => indicator.IndicatorItems;
+
+            internal bool HasBaseAbbreviationLookup(ViewIndicatorItem item) =>
+                BaseAbbreviationHelper.Invoke(item.BaseAbbreviation, StringTable.Lookup(106650));
+
+            internal bool GetShowProfitCalc(CustomLine2 line) => line.ShowProfitCalc;
+
+            internal void ToggleShowProfitCalc(CustomLine2 line)
+            {
+                line.ShowProfitCalc = !line.ShowProfitCalc;
+                line.ShowProfitCalc = !line.ShowProfitCalc;
+            }
+
+            internal bool IsRelevantDataIndicator(DataModel.Indicator indicator) => ViewIndicator.IsIndicatorRelevant(indicator);
+
+            internal bool IsLicensedAndRelevantData(DataModel.Indicator indicator) =>
+                ViewIndicator.IsIndicatorLicensed(indicator) && ViewIndicator.IsIndicatorRelevant(indicator);
+
+            internal DateTime GetBarDate(IBar bar) => BarTimeHelper.Get(bar);
+
+            internal bool HasBaseAbbreviationB(ViewIndicator indicator) =>
+                BaseAbbreviationHelper.Invoke(indicator.BaseAbbreviation, StringTable.Lookup(109092));
+
+            internal bool HasBaseAbbreviationC(ViewIndicator indicator) =>
+                BaseAbbreviationHelper.Invoke(indicator.BaseAbbreviation, StringTable.Lookup(97829));
+
+            /// <summary>
+            /// Only option contracts match.
+            /// </summary>
+            internal bool IsContractTypeFive(DataModel.Symbol symbol) => SymbolHelper.Get(symbol) == ContractType.Option;
+
+            internal bool HasBaseAbbreviationD(ViewIndicatorItem item) =>
+                BaseAbbreviationHelper.Invoke(item.BaseAbbreviation, StringTable.Lookup(106650));
+
+            internal bool IsIndicatorItemFlag(DataModel.IndicatorItem item) => IndicatorItemHelper.Get(item);
+
+            internal DataModel.Entity GetViewModelObject(ViewIndicatorItem item) => item.ViewModelObject;
+
+            internal bool IsChartItem(ViewIndicatorItem item) => item.IsChart;
+
+            internal bool HasParameterAbbreviation(DataModel.IndicatorParameter parameter) =>
+                StringEquality.Invoke(ParameterHelper.Get(parameter), StringTable.Lookup(214525));
+
+            internal bool IsAISentiment(ViewIndicator indicator) => indicator.IsAISentiment;
+
+            internal ValueTuple<string, int> CreateNameCountPair(string name, int count) => new ValueTuple<string, int>(name, count);
+
+            /// <summary>
+            /// The order of checks decides the result. An empty name is always excluded, and the
+            /// two specific names are tested before the general excluded-name helper. Only a name
+            /// that passes all of those falls through to the tree lookup. The count in Item2 is
+            /// never read.
+            /// </summary>
+            internal bool IsExcludedNameCount(ValueTuple<string, int> pair)
+            {
+                string name = pair.Item1;
+                if (EmptyStringHelper.Invoke(name))
+                    return true;
+                if (StringEquality.Invoke(name, StringTable.Lookup(214560)))
+                    return false;
+                // For this name the outcome depends only on the two prefix checks, not on the name
+                // itself. It is excluded only when neither prefix helper reports a match.
+                if (StringEquality.Invoke(name, StringTable.Lookup(214577)))
+                    return !PrefixHelper.Invoke(StringTable.Lookup(214608)) && !PrefixHelper.Invoke(StringTable.Lookup(214655));
+                if (ExcludedNameHelper.Invoke(name))
+                    return false;
+                // Any remaining name is excluded exactly when no tree indicator exists for it.
+                return IndicatorFlagHelper.GetTreeIndicator(name) == null;
+            }
+
+            internal ValueTuple<string, int> CopyNameCountPair(ValueTuple<string, int> pair) => new ValueTuple<string, int>(pair.Item1, pair.Item2);
+
+            internal string GetPairName(ValueTuple<string, int> pair) => pair.Item1;
+
+            internal int GetPairCount(ValueTuple<string, int> pair) => pair.Item2;
+
+            internal bool HasBaseAbbreviationE(ViewIndicatorItem item) =>
+                StringEquality.Invoke(item.BaseAbbreviation, StringTable.Lookup(213766));
+
+            internal bool HasBaseAbbreviationF(ViewIndicatorItem item) =>
+                StringEquality.Invoke(item.BaseAbbreviation, StringTable.Lookup(213737));
+
+            internal float GetStrikePriceValue(DataModel.OptionStrikePrice strikePrice) => StrikePriceHelper.Get(strikePrice);
+
+            internal float GetStrikePriceValueCopy(DataModel.OptionStrikePrice strikePrice) => StrikePriceHelper.Get(strikePrice);
+
+            internal bool HasAbbreviationG(ViewIndicatorItem item) =>
+                StringEquality.Invoke(item.BaseAbbreviation, StringTable.Lookup(136845));
+
+            internal bool HasAbbreviationH(ViewIndicatorItem item) =>
+                StringEquality.Invoke(item.BaseAbbreviation, StringTable.Lookup(136870));
+
+            /// <summary>
+            /// Both conditions must hold: the indicator sits in the primary region and its
+            /// abbreviation matches. An indicator with a matching abbreviation in another region
+            /// does not qualify.
+            /// </summary>
+            internal bool IsRegionOneAbbreviationA(ViewIndicator indicator) =>
+                indicator.Region == Region.Primary && BaseAbbreviationHelper.Invoke(indicator.Abbreviation, StringTable.Lookup(136644));
+
+            internal bool IsRegionOneAbbreviationB(ViewIndicator indicator) =>
+                indicator.Region == Region.Primary && BaseAbbreviationHelper.Invoke(indicator.Abbreviation, StringTable.Lookup(136661));
+
+            /// <summary>
+            /// NaN stands in for non-numeric values, so they still occupy a slot but compare false
+            /// against every number. The copies below follow the same rule.
+            /// </summary>
+            internal float GetNumericOrNaN(ComputedValueHolder holder) => holder.IsNumber ? holder.NumericValue : float.NaN;
+
+            internal float GetNumericOrNaNCopy(ComputedValueHolder holder) => holder.IsNumber ? holder.NumericValue : float.NaN;
+
+            internal bool IsRegionOneAbbreviationC(ViewIndicator indicator) =>
+                indicator.Region == Region.Primary && BaseAbbreviationHelper.Invoke(indicator.Abbreviation, StringTable.Lookup(136629));
+
+            internal float GetNumericOrNaNSecond(ComputedValueHolder holder) => holder.IsNumber ? holder.NumericValue : float.NaN;
+
+            internal float GetNumericOrNaNThird(ComputedValueHolder holder) => holder.IsNumber ? holder.NumericValue : float.NaN;
+
+            internal bool HasAbbreviationI(ViewIndicatorItem item) =>
+                StringEquality.Invoke(item.Abbreviation, StringTable.Lookup(214708));
+
+            internal bool HasAbbreviationJ(ViewIndicatorItem item) =>
+                StringEquality.Invoke(item.Abbreviation, StringTable.Lookup(214731));
+
+            internal bool HasTripleCrossPlaceholder(ViewIndicatorItem item) =>
+                TripleCrossHelper.Invoke(item.Abbreviation, CalculateIndicator.TripleCrossPlaceHolderAbbreviation);
+
+            /// <summary>
+            /// This counts items sharing the abbreviation in the static per-period table, which
+            /// every view model instance shares.
+            /// </summary>
+            internal int GetTripleCrossCount(ViewIndicatorItem item) =>
+                CountByAbbreviationHelper.Get(ChartViewModel2._tripliCrossItemsByPeriods, item.Abbreviation);
+
+            internal bool IsNotBaseAbbreviationK(ViewIndicatorItem item) =>
+                !AbbreviationHelper.Get(item.Abbreviation, StringTable.Lookup(212401));
+
+            internal bool IsStrategyStepEnabled(StrategyStep step) => StrategyStepHelper.Invoke(StrategyStepLookup.Get(step));
+
+            internal bool IsValueFlag(ValueHolder2 holder) => SingletonHolder10.Invoke(holder.Value);
+
+            internal bool HasAbbreviationL(ViewIndicatorItem item) =>
+                BaseAbbreviationHelper.Invoke(item.Abbreviation, StringTable.Lookup(132627));
+
+            internal bool HasAbbreviationM(ViewIndicatorItem item) =>
+                BaseAbbreviationHelper.Invoke(item.Abbreviation, StringTable.Lookup(132517));
+
+            internal bool IsNameMatchFirst(ViewIndicatorItem item) =>
+                NameHelper.Get(item.Abbreviation, StringTable.Lookup(214756));
+
+            internal bool IsNameMatchSecond(ViewIndicatorItem item) =>
+                NameHelper.Get(item.Abbreviation, StringTable.Lookup(212401));
+
+            internal bool HasAbbreviationN(ViewIndicatorItem item) =>
+                BaseAbbreviationHelper.Invoke(item.Abbreviation, StringTable.Lookup(155869));
+
+            internal bool HasAbbreviationO(ViewIndicatorItem item) =>
+                BaseAbbreviationHelper.Invoke(item.Abbreviation, StringTable.Lookup(155920));
+
+            internal bool GetIsIndexCompare(ViewIndicator indicator) => indicator.IsIndexCompare;
+
+            internal bool IsIndicatorItemFlagB(DataModel.IndicatorItem item) => IndicatorItemHelper.Get(item);
+
+            internal long GetIndicatorId(ViewIndicator indicator) => indicator.IndicatorId;
+
+            internal bool HasGaugeIndicator(ViewIndicator indicator) => indicator.HasGauge();
+
+            /// <summary>
+            /// This pairs the abbreviation with DashboardOrder, so GetPairOrder can sort the pairs
+            /// without going back to the indicator.
+            /// </summary>
+            internal ValueTuple<string, int> CreateAbbreviationOrderPair(ViewIndicator indicator) =>
+                new ValueTuple<string, int>(indicator.Abbreviation, indicator.DashboardOrder);
+
+            internal int GetPairOrder(ValueTuple<string, int> pair) => pair.Item2;
+
+            internal bool HasGaugeIndicatorCopy(ViewIndicator indicator) => indicator.HasGauge();
+
+            /// <summary>
+            /// Call this before GetRecommendedLookForward. RecommendedLookForwardPeriods is
+            /// nullable, and the value is read only after this check.
+            /// </summary>
+            internal bool HasRecommendedLookForward(ViewIndicator indicator)
+            {
+                int? periods = indicator.RecommendedLookForwardPeriods;
+                return NullableIntHasValueHelper.Invoke(ref periods);
+            }
+
+            /// <summary>
+            /// This reads the value of a nullable field, so callers are expected to have checked
+            /// HasRecommendedLookForward first.
+            /// </summary>
+            internal int GetRecommendedLookForward(ViewIndicator indicator)
+            {
+                int? periods = indicator.RecommendedLookForwardPeriods;
+                return NullableIntValueHelper.Invoke(ref periods);
+            }
+
+            internal bool IsPredictedTrueRange(ViewIndicator indicator) => indicator.IsPredictedTrueRange();
+
+            internal IEnumerable<ViewIndicatorItem> GetIndicatorItemsCopy(ViewIndicator indicator) => indicator.IndicatorItems;
+
+            /// <summary>
+            /// Only IsGaugeItem is tested here, so unlike IsActiveChartItem this also passes
+            /// inactive and non-chart items.
+            /// </summary>
+            internal bool IsNotGaugeItem(ViewIndicatorItem item) => !item.IsGaugeItem;
+
+            internal bool HasBaseAbbreviationG(ViewIndicator indicator) =>
+                BaseAbbreviationHelper.Invoke(indicator.BaseAbbreviation, StringTable.Lookup(97829));
+
+            internal bool IsCompareItem(ViewIndicatorItem item) => ChartViewModel2.IsCompareItem(item);
+
+            internal bool IsIndexCompareCopy(ViewIndicator indicator) => indicator.IsIndexCompare;
+
+            internal bool IsCandlestickPatterns(ViewIndicator indicator) => indicator.IsCandlestickPatterns;
+
+            internal string GetLabel(ViewIndicator indicator) => indicator.Label;
+
+            /// <summary>
+            /// The checks run cheapest first. The null and abbreviation guards must stay ahead of
+            /// the later steps, because those steps pass item.Abbreviation to helpers.
+            /// </summary>
+            internal bool IsIncludedChartItem(ViewIndicatorItem item)
+            {
+                if (item == null || item.Abbreviation == null || !item.IsValidFor(ViewKind.Chart) || !item.Include)
+                    return false;
+                // Items that match the first lookup are dropped, except the one abbreviation
+                // compared for exact equality, which goes on to the later checks.
+                if (IncludedItemHelper.Get(item.Abbreviation, StringTable.Lookup(73103)) &&
+                    !StringEquality.Invoke(item.Abbreviation, StringTable.Lookup(160613)))
+                    return false;
+                // A negative SeriesIndex is accepted only for the two listed abbreviations. Any
+                // other item without a series index is rejected.
+                if (item.SeriesIndex < 0 &&
+                    !ValueHelper.In(item.Abbreviation, new[] { StringTable.Lookup(130762), StringTable.Lookup(130797) }))
+                    return false;
+                // Reaching here means every earlier filter passed. The final say is the
+                // primary-or-secondary item check, inverted.
+                return !IndicatorFlagHelper.IsItemPrimaryOrSecondary(item);
+            }
+
+            internal MenuEntry CreateMenuEntry(ViewIndicatorItem item) =>
+                new MenuEntry { Name = item.IndicatorMenuLabel, Indicator = item };
+
+            internal string GetBarRangeName(BarRange range) => EnumNameHelper.Invoke(range);
+
+            internal bool IsCustomLineKindZero(CustomLine2 line) => line.Kind == CustomLineKind.Horizontal;
+
+            internal IEnumerable<ViewIndicatorItem> GetIndicatorItemsAlt(ViewIndicator indicator) => indicator.IndicatorItems;
+
+            internal DataModel.Entity GetViewModelObjectCopy(ViewIndicatorItem item) => item.ViewModelObject;
+
+            /// <summary>
+            /// Any entity that is not a line passes. A line fails only when the first helper
+            /// rejects it and the line has no style-key prefix.
+            /// </summary>
+            internal bool IsLineEntityCheck(DataModel.Entity entity)
+            {
+                if (entity is DataModel.Line line && !LineEntityHelper.Invoke(LineHelper.Get(line)))
+                    return LineStatusHelper.HasStyleKeyPrefix(LineHelper.Get(line));
+                return true;
+            }
+
+            internal bool IsNotSeparatorChar(char character) => !SeparatorHelper.Invoke(character);
+
+            /// <summary>
+            /// The result stays null when the lookup finds no source, or when the source's
+            /// indicator item is null. The null case is then decided entirely by the final
+            /// nullable-bool helper.
+            /// </summary>
+            internal bool IsLineNotOutdated(DataModel.Line line)
+            {
+                ValueTuple<DataModel.Indicator, DataModel.IndicatorItem>? source =
+                    LookupHelper.Get(IndicatorSourceHelper.Invoke(), LineItemHelper.Get(line));
+                bool? result = null;
+                if (NullableHelper.Invoke(ref source))
+                {
+                    DataModel.IndicatorItem item = NullableTupleHelper.Invoke(ref source).Item2;
+                    if (item != null)
+                        result = !IndicatorItemHelper.Invoke(item);
+                }
+                return NullableBoolHelper.Invoke(ref result);
+            }
+
+            internal DateTime GetBarDateCopy(IBar bar) => BarTimeHelper.Get(bar);
+
+            internal bool IsNotLookForwardBarCopy(IBar bar) => !(bar is DataModel.LookForwardBar);
+        }
+
+        /// <summary>
+        /// CenterDays is a public field set before either predicate runs. Both predicates read it
+        /// on every call, so changing it between calls shifts the window.
+        /// </summary>
+        private sealed class DaysRangeFilter
+        {
+            public int CenterDays;
+
+            /// <summary>
+            /// The window is exclusive of CenterDays ± 1. With CenterDays = 10, spans of 9, 10 and
+            /// 11 days fail both this test and IsAfterCenterWindow. Spans of 8 days or fewer count
+            /// as before, and 12 or more as after.
+            /// </summary>
+            internal bool IsBeforeCenterWindow(IntPairSpan<int, int> span) => span.Days < CenterDays - 1;
+
+            /// <summary>
+            /// This mirrors IsBeforeCenterWindow, so the two predicates never both hold for the
+            /// same span.
+            /// </summary>
+            internal bool IsAfterCenterWindow(IntPairSpan<int, int> span) => span.Days > CenterDays + 1;
+        }
+
+        /// <summary>
+        /// HotKey is set before filtering starts. An indicator matches when its chart hot key
+        /// agrees with HotKey under the helper's comparison.
+        /// </summary>
+        private sealed class HotKeyFilter
+        {
+            public string HotKey;
+
+            internal bool MatchesHotKey(TreeViewIndicator indicator) =>
+                BaseAbbreviationHelper.Invoke(ViewIndicator.GetHotKey(indicator.Abbreviation, ViewKind.Chart), HotKey);
+        }
+    }
+}

@@ -1,0 +1,23 @@
+using Slps = ModelView.SharedLocalization.ProgramStrings;
+using ServerReference2 = ModelView.ServerReference2;
+using System.Windows;
+using Microsoft.VisualBasic;
+using System.Xml.Serialization;
+using Widget = ModelView.Features.ScreenAnalysisDataWidget;
+using Utility.PopupWindow;
+using ModelView.Features.MessageWindow;
+
+
+namespace MarketView
+{
+    /// <summary>
+    /// Shows plain text to the user at three severities: message, warning and error, chosen by
+    /// which method is called.
+    /// </summary>
+    internal interface IMessageService
+    {
+        void ShowMessage(string message);
+        void ShowWarning(string message);
+        void ShowError(string message);
+    }
+}

@@ -1,0 +1,463 @@
+using System;
+using System.Collections.Generic;
+using System.Text;
+using DataModel;
+using Shared;
+using Utility.Logging;
+using ModelView.Annotations;
+using System.ComponentModel;
+using ModelView.Commands;
+using ModelView.Models;
+using BusinessException;
+using Utility.Wpf;
+using ModelView.ModelViewChart;
+using Utility.Helpers;
+using System.Linq;
+
+namespace MarketView
+{
+    internal abstract partial class IndicatorViewBase : ViewModelBase, IChartTab, IBarPageSelection, IDisposable, ModelView.ICanStale
+    {
+        public ViewCommand RecoveryCommand
+        {
+            get => _recoveryCommand;
+            private set => SetProperty(ref _recoveryCommand, value, nameof(RecoveryCommand));
+        }
+
+        public IEnumerable<ViewIndicator> Indicators
+        {
+            get { return ActiveModel?.Indicators; }
+        }
+
+        public bool IsFirstPage
+        {
+            get => isLoaded;
+            protected set => SetProperty(ref isLoaded, value, nameof(IsFirstPage));
+        }
+
+        public bool IsLastPage
+        {
+            get => ReachedEnd;
+            protected set => SetProperty(ref ReachedEnd, value, nameof(IsLastPage));
+        }
+
+        public bool IsVolumeSupported
+        {
+            get
+            {
+                // With no symbol the volume option stays available; the market's tick sources
+                // decide only once a symbol is set.
+                if (Symbol == null)
+                    return true;
+                return TickSourceHelper.IsVolumeSupported(MarketHelper.GetMarketTickSources(), Symbol.Symbol, Symbol.Market);
+            }
+        }
+
+        public virtual bool HasPredictions
+        {
+            get
+            {
+                if (ComplexMarket != null)
+                    return MarketHelper.HasPrediction(ComplexMarket);
+                else
+                    return false;
+            }
+        }
+
+        public bool IsPrimaryDuration
+        {
+            get => isIntradayDuration;
+            private set => SetProperty(ref isIntradayDuration, value, nameof(IsPrimaryDuration));
+        }
+
+        public bool HasViewBars
+        {
+            get { return ViewBars.IsAny(); }
+        }
+
+        /// <summary>
+        /// True only while a load is running and nothing has been shown yet; once bars exist the
+        /// empty-state display is hidden even if loading continues.
+        /// </summary>
+        public bool NoViewBarsLoaded
+        {
+            get { return isLoading && !HasViewBars; }
+        }
+
+        public string MarketName
+        {
+            get => templateName;
+            set => SetProperty(ref templateName, value, "MarketName");
+        }
+
+        public ModelView.Models.BaseModel Model
+        {
+            get => ActiveModel;
+            set
+            {
+                // Applies the template only when the model reference actually changes, so setting
+                // the same model again does not reapply it.
+                if (SetProperty(ref ActiveModel, value, nameof(Model)))
+                    ApplyTemplateById(ActiveModel.View.TemplateId);
+            }
+        }
+
+        #region DateRange Properties
+
+        public DateTime Newest
+        {
+            get => RequestedEnd;
+            private set => SetProperty(ref RequestedEnd, value, "Newest");
+        }
+
+        public DateTime Oldest
+        {
+            get => RequestedStart;
+            private set
+            {
+                // OldestChanged fires only when the value really changes, never on a repeated set
+                // of the same date.
+                bool changed = SetProperty(ref RequestedStart, value, "Oldest");
+
+                if (changed)
+                    OldestChanged?.Invoke(this, EventArgs.Empty);
+            }
+        }
+
+        public event EventHandler OldestChanged;
+
+        public DateTime RangeEnd
+        {
+            get => lastUpdated;
+            protected set
+            {
+                // RangeEndText is listed as a dependent here and then also set below, whose own
+                // setter refreshes the scroll bar text when the string differs.
+                if (SetPropertyWithDependents(ref lastUpdated, value, new[] { nameof(RangeEnd), "RangeEndText" }))
+                {
+                    DateTime temp = RangeEnd;
+                    RangeEndText = temp.ToString(DateFormat);
+                    temp = RangeEnd;
+                    RangeEndDayOfWeekText = temp.ToString("ddd");
+                }
+            }
+        }
+
+        public string Title
+        {
+            get => marketName;
+            private set => SetProperty(ref marketName, value, "Title");
+        }
+
+        /// <summary>
+        /// Falls back to RangeEnd when no bars are loaded; otherwise the last bar's date, which may
+        /// lie past RangeEnd when look-forward bars are present.
+        /// </summary>
+        public DateTime FullRangeEnd
+        {
+            get
+            {
+                if (LookForwardBars.IsNone())
+                {
+                    return RangeEnd;
+                }
+                else
+                {
+                    return LookForwardBars.Last().Date;
+                }
+            }
+        }
+
+        public string RangeStartText
+        {
+            get => instrumentKey;
+            private set
+            {
+                if (SetProperty(ref instrumentKey, value, nameof(RangeStartText)))
+                    UpdateScrollBarText();
+            }
+        }
+
+        public string RangeEndText
+        {
+            get => timeframeLabel;
+            private set
+            {
+                if (SetProperty(ref timeframeLabel, value, nameof(RangeEndText)))
+                    UpdateScrollBarText();
+            }
+        }
+        protected void UpdateScrollBarText()
+        {
+            UpdateScrollBarText(RangeStartText, RangeEndText);
+        }
+
+        protected void UpdateScrollBarText(string rangeStartText, string rangeEndText)
+        {
+            string durationText = durationRange.Range.ToString();
+            // The scroll bar shows the range name on the first line and the dates below, for
+            // example "range\nstart - end".
+            ScrollBarText = String.Concat(durationText, "\n", rangeStartText, " - ", rangeEndText);
+        }
+
+        public string RangeEndDayOfWeekText
+        {
+            get => customRangeText;
+            set => SetProperty(ref customRangeText, value, nameof(RangeEndDayOfWeekText));
+        }
+
+        public string ScrollBarText
+        {
+            get => DisplayText;
+            private set => SetProperty(ref DisplayText, value, nameof(ScrollBarText));
+        }
+
+        public DateTime RangeStart
+        {
+            get => lastRefreshed;
+            protected set
+            {
+                if (SetPropertyWithDependents(ref lastRefreshed, value, new[] { nameof(RangeStart), "RangeStartText" }))
+                {
+                    DateTime temp = RangeStart;
+                    RangeStartText = temp.ToString(DateFormat);
+                }
+            }
+        }
+        #endregion DateRange Properties
+
+        public List<IBar> ViewBars
+        {
+            get
+            {
+                // A closed tab reports no bars, so bindings see null instead of stale data.
+                if (IsClosed)
+                    return null;
+                return LookForwardBars;
+            }
+            private set
+            {
+                if (SetPropertyWithDependents(ref LookForwardBars, value, new[] { nameof(ViewBars),
+                    nameof(HistoryViewBarsBindingPath), nameof(FutureViewBarsBindingPath), nameof(HasViewBars), nameof(NoViewBarsLoaded) }))
+                {
+                    BuildTitle();
+                }
+            }
+        }
+
+        private void BuildTitle()
+        {
+            var sb = new StringBuilder();
+            _ = sb.AppendFormat("{0} {1}", MarketName, Description);
+            // The date span is appended only when both ends are set; otherwise the title is just
+            // the market name and description.
+            if (RangeStart.HasValue())
+                if (RangeEnd.HasValue())
+                    _ = sb.AppendFormat(" {0}-{1}", RangeStartText, RangeEndText);
+            Title = sb.ToString();
+        }
+
+        public List<IBar> HistoryViewBars
+        {
+            get
+            {
+                if (IsClosed)
+                    return null;
+                // Each bar is cloned so the history series never shares bar instances with
+                // ViewBars or the future series.
+                return LookForwardBars?.Select(i => (IBar)i.Clone()).ToList();
+            }
+        }
+
+        public List<IBar> FutureViewBars
+        {
+            get
+            {
+                if (IsClosed)
+                    return null;
+                // Same shape as HistoryViewBars but built from FutureClone, giving the chart a
+                // separate series for look-forward periods.
+                return LookForwardBars?.Select(i => (IBar)i.FutureClone()).ToList();
+            }
+        }
+
+        public static string HistoryViewBarsBindingPath
+        {
+            get { return nameof(HistoryViewBars); }
+        }
+
+        public static string FutureViewBarsBindingPath
+        {
+            get { return nameof(FutureViewBars); }
+        }
+
+        public static string ViewBarsBindingPath
+        {
+            get { return nameof(ViewBars); }
+        }
+
+        public Template Template
+        {
+            get => template2;
+        }
+
+        public event EventHandler ViewTemplateChanged;
+
+        protected virtual void OnViewTemplateChanged()
+        {
+            ViewTemplateChanged?.Invoke(this, EventArgs.Empty);
+
+            // Listeners hear of the template change before the info bar is refreshed.
+            SetInfoBar();
+        }
+
+        public int LookForwardPeriods
+        {
+            get => barStartIndex;
+            set
+            {
+                if (SetProperty(ref barStartIndex, value, nameof(LookForwardPeriods)))
+                    UpdateLookForwardPeriods();
+            }
+        }
+
+        protected virtual void UpdateLookForwardPeriods()
+        {
+            // DurationRange is rebuilt, not changed in place, so its setter runs; every field
+            // except the look-forward count is copied over unchanged.
+            DurationRange = new ModelView.Models.DurationRange(DurationRange.Duration, DurationRange.Range,
+                DurationRange.CustomDateFrom, DurationRange.CustomDateTo, LookForwardPeriods, DurationRange.IsCustomDateToNow);
+            // With no bars loaded yet there is nothing to re-request, and the new period count
+            // takes effect on the first load.
+            if (Bars == null)
+                return;
+            RequestBarsFromStart();
+        }
+
+        public int SortIndex
+        {
+            get => activeIndex;
+            set => SetProperty(ref activeIndex, value, nameof(SortIndex));
+        }
+
+        public virtual string TabDisplayName
+        {
+            get
+            {
+                string displayName = "";
+
+                // Empty name when no contract or symbol is set; the full-name setting adds the
+                // market name in front of the symbol.
+                if (contract?.Symbol != null)
+                {
+                    if (contract.Symbol.Symbol != null)
+                    {
+                        if (ModelView.Properties.Settings.Default.ShowFullNameInTabs)
+                            displayName = $"{Contract.Symbol.MarketName}-{Contract.Symbol.Symbol.Symbol()}";
+                        else
+                            displayName = contract.Symbol.Symbol.Symbol();
+                    }
+                }
+
+                return displayName;
+            }
+        }
+
+        protected virtual bool IsPortfolioView => true;
+        public event EventHandler CalculationsComplete;
+
+        /// <summary>
+        /// Each indicator is copied, parented to this tab, added to the chart and model, then
+        /// calculated against the current bars before the batch callback and a single view refresh.
+        /// </summary>
+        private void AddIndicators2(IEnumerable<ViewIndicator> vms)
+        {
+            var result = new List<ViewIndicator>();
+            foreach (var viewIndicator in vms)
+            {
+                var newIndicatorVM = new ViewIndicator(viewIndicator);
+                newIndicatorVM.SetParent(this);
+                AddIndicatorToChart(newIndicatorVM);
+                // -1 is passed as the position for every added indicator.
+                ActiveModel.AddIndicator(newIndicatorVM, -1);
+                IList<IBar> viewBars = GetLookForwardBars();
+                IList<DateTime> dateTimes = GetBarDates();
+                ProcessIndicator(newIndicatorVM, Bars, viewBars, dateTimes, BarStartIndex);
+                result.Add(newIndicatorVM);
+            }
+
+            AfterIndicatorsAdded(result);
+            RefreshView();
+        }
+
+        public virtual void AddSymbol(ViewSymbol symbol)
+        {
+            Contract = new ModelView.Models.ViewContract(symbol);
+        }
+
+        public virtual bool HasAddableIndicators(IEnumerable<ViewIndicator> vms)
+        {
+            return FilterAddableIndicators(vms).IsAny();
+        }
+
+        public virtual IEnumerable<ViewIndicator> FilterAddableIndicators(IEnumerable<ViewIndicator> vms)
+        {
+            // Null input gives null, not an empty sequence; HasAddableIndicators depends on IsAny
+            // handling that.
+            if (vms == null)
+                return null;
+            return vms.Where(CanAddIndicator);
+        }
+
+        #region SetContext
+        public void SetContext(ModelView.Models.ViewContext vm)
+        {
+            contract = new ModelView.Models.ViewContract(vm.Contract.Symbol);
+            Description = contract.Symbol.Description;
+            MarketName = contract.Market.ToString();
+            Model = vm.Model;
+            var view = Model.View as TimeSeriesView;
+
+            // Saved view values win; the context only fills in fields still at their default or
+            // DateTime.MinValue.
+            view.Duration = view.Duration != default(BarDuration) ? view.Duration : vm.Duration;
+            view.Range = view.Range != default(BarRange) ? view.Range : vm.Range;
+            view.DateFrom = view.DateFrom.Equals(DateTime.MinValue) ? vm.DateFrom : view.DateFrom;
+            view.DateTo = view.DateTo.Equals(DateTime.MinValue) ? vm.DateTo : view.DateTo;
+            view.CustomDateFrom = view.CustomDateFrom.Equals(DateTime.MinValue) ? vm.CustomDateFrom : view.CustomDateFrom;
+            view.CustomDateTo = view.CustomDateTo.Equals(DateTime.MinValue) ? vm.CustomDateTo : view.CustomDateTo;
+            if (vm.LookForwardPeriods != null)
+                view.ForwardPeriods = vm.LookForwardPeriods;
+            UpdateLookForwardPeriods2(null);
+            // Unlike the view above, the tab's duration prefers the context value and falls back
+            // to the current DurationRange only when the context leaves it at its default.
+            var duration = vm.Duration != default(BarDuration) ? vm.Duration : durationRange.Duration;
+            var range = vm.Range != default(BarRange) ? vm.Range : durationRange.Range;
+            DurationRange = new ModelView.Models.DurationRange(duration, range, 
+                vm.CustomDateFrom, vm.CustomDateTo, LookForwardPeriods, vm.IsCustomDateToNow);
+            isIntradayDuration = DurationHelper.IsPrimaryDuration(DurationRange.Duration);
+            // A null template id is passed when the context holds no template.
+            template2 = BusinessServer.TemplateManager.Instance().GetTemplate(vm.Template == null ? (Guid?)null : vm.Template.Id);
+            // Only a range whose ends both differ from BaseStartDate is applied to RangeStart and
+            // RangeEnd; otherwise the current range is kept.
+            if (DataModel.Entity.BaseStartDate != view.DateFrom)
+                if (DataModel.Entity.BaseStartDate != view.DateTo)
+                {
+                    RangeStart = view.DateFrom;
+                    RangeEnd = view.DateTo;
+                }
+            // Called again here because the ViewBars setter only rebuilds the title when the bars
+            // change, and the description, name and range set above feed into it.
+            BuildTitle();
+        }
+
+        public void InitializeTiled(ModelView.Models.ViewContext vm)
+        {
+            // The context is applied before the tab is marked as tiled.
+            SetContext(vm);
+
+            IsPartOfTiledTab = true;
+        }
+        #endregion SetContext
+    }
+}

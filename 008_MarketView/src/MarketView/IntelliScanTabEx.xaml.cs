@@ -1,0 +1,471 @@
+using Infragistics.Windows.Controls;
+using System.Linq;
+using System.Windows;
+using System;
+using System.Collections.Generic;
+using System.Windows.Controls;
+using Infragistics.Windows.DataPresenter;
+using ModelView;
+using ModelView.Common.DataBinding;
+using ModelView.Common.Helper;
+using ModelView.Commands;
+using ModelView.ViewModels;
+using ModelView.Views;
+using System.Windows.Input;
+using ModelView.Models;
+using Infragistics.Windows.DataPresenter.Events;
+using System.Windows.Data;
+using System.ComponentModel;
+using System.Diagnostics;
+using Utility.Helpers;
+using DataModel;
+
+namespace MarketView
+{
+	internal sealed partial class IntelliScanGridView : UserControl, ModelView.Services.IExportableGrid, IContentView, IDisposable
+	{
+		private void IntelliScanDataPresenter_MouseRightButtonDown(object sender, MouseButtonEventArgs e)
+		{
+			// This is a hack to workaround a problem wherein the grid does not select
+			// the record being clicked with the right button.
+			lock (dataContext)
+			{
+				if (e.OriginalSource == null) return;
+
+				var elem = e.OriginalSource as FrameworkElement;
+				if (elem == null) return;
+
+				var dr = elem.DataContext as DataRecord;
+				if (dr == null) return;
+
+				// Only rows whose item is a CalculatedRow are selected this way; other records
+				// keep the grid's default right-click behaviour.
+				if (!(dr.DataItem is CalculatedRow)) return;
+
+				var dp = e.Source as XamDataPresenter;
+				if (dp == null) return;
+
+				// A record that is already selected is left alone, so right-clicking inside a
+				// multi-selection keeps the whole selection for the context menu.
+				if (dp.SelectedItems.Records.Contains(dr)) return;
+
+				// isLoaded stays true only while the selection is cleared, so handlers that check
+				// it can tell this programmatic clear from a user action; the finally resets it
+				// even if Clear throws.
+				isLoaded = true;
+				dp.ActiveRecord = dr;
+				try
+				{
+					dp.SelectedItems.Records.Clear();
+				}
+				finally
+				{
+					isLoaded = false;
+				}
+
+				// The clicked record is added after the clear and outside the isLoaded window, so
+				// the selection change for the new record is handled normally.
+				dp.SelectedItems.Records.Add(dr);
+			}
+		}
+		/// <summary>
+		/// Occurs when node properties are modified
+		/// </summary>
+		private void Ivm_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
+		{
+			var propertyName = e.PropertyName;
+			if (propertyName == ModelView.ViewModels.ViewModelBase.GetPropertyName(() => viewModel.DisplayFormula))
+			{
+				ApplyIndicator(sender as ModelView.Models.ViewIndicator);
+			}
+			else if (propertyName == ModelView.ViewModels.ViewModelBase.GetPropertyName(() => viewModel.FormulaFilter))
+			{
+				// Column filters are dropped only when neither the form filter nor the filter row
+				// is in use, so the view model and the grid stay in step.
+				if (!viewModel.UseFormFilter && !viewModel.ShowFilter)
+				{
+					viewModel.ClearColumnFilters();
+					DataPresenter.DefaultFieldLayout.RecordFilters.Clear();
+				}
+			}
+			else if (propertyName == ModelView.ViewModels.ViewModelBase.GetPropertyName(() => viewModel.ShowDuration))
+			{
+				// Queued on the dispatcher so the record selector moves after the layout has
+				// reacted to the duration change.
+				Dispatcher.BeginInvoke(new Action(ApplyRecordSelectorLocation), System.Windows.Threading.DispatcherPriority.Normal);
+			}
+		}
+		/// <summary>
+		/// Handles begin adding indicators event by resetting the data presenter.
+		/// </summary>
+		/// <param name="sender">Event's sender.</param>
+		/// <param name="e">Event arguments.</param>
+		private void Helper_BeginAddIndicators(object sender, EventArgs e)
+		{
+			ResetDataPresenter();
+		}
+		/// <summary>
+		/// Handles new tab from selected markets execute event.
+		/// </summary>
+		/// <param name="sender">Event's sender.</param>
+		/// <param name="e">Event arguments.</param>
+		private void NewTabFromSelectedMarketsCommand_Executed(object sender, ExecutedRoutedEventArgs e)
+		{
+			List<ViewSymbol> symbolsFromSelection =
+			DataPresenter.SelectedItems.Records.OfType<DataRecord>().
+				Select(dataRecord => (ViewSymbol)dataRecord.DataItem).
+				ToList();
+
+			ViewCommands.AddNewIntelliScan.Execute(
+				symbolsFromSelection, Application.Current.MainWindow);
+		}
+		/// <summary>
+		/// Handles new tab command execution.
+		/// </summary>
+		/// <param name="sender">Event's sender.</param>
+		/// <param name="e">Event arguments.</param>
+		private void NewTabCommand_Executed(object sender, ExecutedRoutedEventArgs e)
+		{
+			ViewCommands.AddNewIntelliScan.Execute(
+				null, Application.Current.MainWindow);
+		}
+		/// <summary>
+		/// Handles object data provider data changed event.
+		/// </summary>
+		/// <param name="sender">Event's sender.</param>
+		/// <param name="e">Event arguments.</param>
+		private void ObjectDataProvider_DataChanged(object sender, EventArgs e)
+		{
+			IntelliScanGridView.Logger(Utility.Logging.Log.Level.DEBUG, GetMethodName());
+
+			InitializeViewModel();
+
+			IntelliScanGridView.Logger(Utility.Logging.Log.Level.DEBUG, GetMethodName());
+		}
+		private void InitializeViewModel()
+		{
+			if (modelSource != null)
+			{
+				// Setting DataContext can raise the data-changed event again and re-enter this
+				// method; the flag makes that nested call return at once instead of recursing.
+				if (isLoadingModel) return;
+				isLoadingModel = true;
+				try
+				{
+					DataContext = modelSource;
+				}
+				finally
+				{
+					isLoadingModel = false;
+				}
+				// The DataContext may be the view model itself or an ObjectDataProvider that
+				// carries it as a parameter, so both forms are tried.
+				viewModel = (DataContext as IntelliScanViewModel) ?? GetParameterViewModel(DataContext as ObjectDataProvider) as IntelliScanViewModel;
+			}
+			else
+			{
+				var ivm = ModelLocator.GetModel<IntelliScanViewModel>(this);
+				if (ivm == null) return;
+				viewModel = ivm;
+			}
+
+			BindDescriptionAndHeader(viewModel);
+
+			if (viewModel.Model == null)
+			{
+				viewModel.Model = DataContext as IntelliScanViewModel2;
+			}
+
+			// Without a model the handlers below are never attached, so this view stays unbound
+			// until a later data change supplies one.
+			if (viewModel.Model == null) return;
+			var model = DataContext as IntelliScanViewModel2;
+
+			// Handlers are attached each time this runs and none are removed here, so a second run
+			// on the same view model would attach each handler twice.
+			viewModel.ColumnsCreated += ColumnsCreated;
+			viewModel.ColumnFilterRemoved += ColumnFilterRemoved;
+			viewModel.Model.SubscribeIndicatorsChanged(Indicators_CollectionChanged);
+			viewModel.PropertyChanged += Ivm_PropertyChanged;
+
+			indicatorsHelper = new ModelLocator(this);
+			viewModel.BeginApplyViewTemplate += ViewModel_BeginApplyViewTemplate;
+			viewModel.EndApplyViewTemplate += ViewModel_EndApplyViewTemplate;
+			viewModel.ColumnsPositionChanged += HandleColumnPositionChanged;
+			viewModel.GridRefreshNeeded += HandleGridRefreshNeeded;
+
+			viewModel.Initialize(model);
+			if (modelSource == null)
+			{
+				// A view with no indicator items is treated differently by the template, so IsNone
+				// is passed through.
+				viewModel.ApplyViewTemplate(viewModel.Model.IndicatorItems.IsNone());
+			}
+			else
+			{
+				// isApplyingTemplate marks the template run started here so template handlers can
+				// tell it apart; it is not reset if ApplyViewTemplate throws.
+				isApplyingTemplate = true;
+				viewModel.ApplyViewTemplate(false);
+				isApplyingTemplate = false;
+				// The template may add or move fields, so field order is assigned again once it
+				// has run.
+				ViewFieldBuilder.AssignFieldOrder(DataPresenter.DefaultFieldLayout.Fields);
+			}
+			// This is attached last, after the template has been applied, so the template run does
+			// not trigger a reset.
+			indicatorsHelper.BeginAddIndicators += new EventHandler(Helper_BeginAddIndicators);
+		}
+		private void HandleGridRefreshNeeded(object sender, EventArgs e)
+		{
+			ViewFieldBuilder.ReorderRecords(DataPresenter);
+		}
+
+		/// <summary>
+		/// Handles open selected chart execute event.
+		/// </summary>
+		/// <param name="sender">Event's sender.</param>
+		/// <param name="e">Event arguments.</param>
+		private async void OpenChartCommand_Executed(object sender, ExecutedRoutedEventArgs e)
+		{
+			try
+			{
+				if (DataPresenter.ActiveRecord == null) return;
+
+				var view = new GraphicalView(await IntelliScanViewModel.CreateIntelliScanChartAsync(DataPresenter.ActiveRecord));
+
+				// The record's view index gives the dock key, zero-padded to eight digits, e.g.
+				// index 42 becomes "00000042".
+				ApplicationServices.Instance.AddViewToDockManager(view, DataPresenter.ActiveRecord.IndexInView.ToString("00000000"), null);
+			}
+			catch (Exception ex)
+			{
+				// This is an async void handler, so an exception not caught here would reach the
+				// dispatcher and could end the application.
+				SystemHelper.EatException(ex);
+			}
+		}
+		/// <summary>
+		/// Handles open grid command execution.
+		/// </summary>
+		/// <param name="sender">Event's sender.</param>
+		/// <param name="e">Event arguments.</param>
+		private async void OpenGridCommand_Executed(object sender, ExecutedRoutedEventArgs e)
+		{
+			try
+			{
+				if (!(await IntelliScanViewModel.CanCreateIntelliScanChartFromActiveRecordAsync(DataPresenter.ActiveRecord))) return;
+
+				var co = await viewModel.CreateIntelliScanChartObject(DataPresenter.ActiveRecord);
+
+				var view = new DataRecordView(viewModel, null, co);
+
+				ApplicationServices.Instance.AddViewToDockManager(view, DataPresenter.ActiveRecord.IndexInView.ToString("00000000"), null);
+			}
+			catch (Exception ex)
+			{
+				SystemHelper.EatException(ex);
+			}
+
+		}
+
+		internal IEnumerable<IndicatorRow> GetSelectedRows()
+		{
+			return DataPresenter.
+				SelectedItems.Records.OfType<DataRecord>().
+				Select(d => d.DataItem).
+				OfType<IndicatorRow>();
+		}
+		/// <summary>
+		/// Handles market details command execution.
+		/// </summary>
+		/// <param name="sender">Event's sender.</param>
+		/// <param name="e">Event arguments.</param>
+		private void MarketDetailsCommand_Executed(object sender, ExecutedRoutedEventArgs e)
+		{
+			var selectedCharts = GetSelectedRows();
+			var selectedChartObject = selectedCharts.FirstOrDefault();
+			var selectedSymbol = selectedChartObject == null ?
+				null :
+				selectedChartObject.Symbol;
+
+			var marketProperties = ModelView.Views.MarketPropertiesView.GetMarketPropertiesDuplicate(selectedSymbol, null, null);
+		}
+		/// <summary>
+		/// Handles web search command execution.
+		/// </summary>
+		/// <param name="sender">Event's sender.</param>
+		/// <param name="e">Event arguments.</param>
+		private void WebSearchCommand_Executed(object sender, ExecutedRoutedEventArgs e)
+		{
+			var selectedCharts = GetSelectedRows();
+			var selectedChartObject = selectedCharts.FirstOrDefault();
+			var selectedSymbol = selectedChartObject == null ?
+				null :
+				selectedChartObject.Symbol;
+
+			if (selectedSymbol != null)
+			{
+				var _url = e.Parameter?.ToString();
+				ApplicationServices.Instance.SearchWebForSymbol(selectedSymbol, _url);
+			}
+		}
+		/// <summary>
+		/// Handles locate in market tree command execution.
+		/// </summary>
+		/// <param name="sender">Event's sender.</param>
+		/// <param name="e">Event arguments.</param>
+		private void LocateInMarketTreeExecute(object sender, ExecutedRoutedEventArgs e)
+		{
+			Debug.WriteLine("intelliscan Locate()");
+			var selectedCharts = GetSelectedRows();
+			var selectedChartObject = selectedCharts.FirstOrDefault();
+
+			ApplicationServices.
+				Instance.
+				MainView?.
+				ProcessViewSymbol(selectedChartObject?.Symbol);
+		}
+
+		/// <summary>
+		/// Handles open all selected charts execute event.
+		/// </summary>
+		/// <param name="sender">Event's sender.</param>
+		/// <param name="e">Event arguments.</param>
+		private async void OpenAllCommand_Executed(object sender, ExecutedRoutedEventArgs e)
+		{
+			try
+			{
+				if (!(await IntelliScanViewModel.CanCreateIntelliScanChartsFromActiveRecordsAsync(DataPresenter.SelectedItems.Records))) return;
+
+				// Charts are created one after another; if one fails the rest are skipped and the
+				// views already opened stay.
+				foreach (DataRecord activeRecord in DataPresenter.SelectedItems.Records)
+				{
+					var view = new GraphicalView(await IntelliScanViewModel.CreateIntelliScanChartAsync(activeRecord));
+
+					ApplicationServices.Instance.AddViewToDockManager(view, activeRecord.IndexInView.ToString("00000000"), null);
+				}
+			}
+			catch (Exception ex)
+			{
+				SystemHelper.EatException(ex);
+			}
+
+		}
+
+
+		private void ParentControl_Drop(object sender, DragEventArgs e)
+		{
+			if (e.Data.GetDataPresent(typeof(List<object>)))
+			{
+				List<object> data = (List<object>)e.Data.GetData(typeof(List<object>));
+
+				if (data == null) return;
+
+				var treeNodes = data.OfType<ITreeNode>().ToList();
+
+				// Every ITreeNode is scheduled, whatever its kind; items of other types in the
+				// list are ignored.
+				ScheduleTreeNodeUpdate(treeNodes);
+
+				// A drop led by an indicator node is left unhandled so it can go on to other
+				// handlers; other dropped tree nodes are handled here.
+				if (!(treeNodes.Count > 0 && treeNodes[0] is TreeViewIndicator))
+				{
+					e.Handled = true;
+				}
+			}
+		}
+
+		private void RecordFilterChanging(object sender, RecordFilterChangingEventArgs e)
+		{
+			// Only one column may hold a range filter at a time.
+			if (!HasFilterConditions(e.NewRecordFilter)) return;
+
+			var rf = GetActiveRecordFilter();
+			if (rf == null) return;
+
+			// A new range condition on the column that already holds one replaces it; only a
+			// second column is refused.
+			if (rf.FieldName != e.NewRecordFilter.FieldName)
+			{
+				new ModelView.Services.MessageService().ShowWarning("Only one column can have a range filter at a time.");
+				e.Cancel = true;
+			}
+		}
+		private bool HasFilterConditions(RecordFilter recordFilter)
+		{
+			if (recordFilter == null) return false;
+			return recordFilter.Conditions.OfType<ComparisonCondition>().Any(IsComparisonConditionAllowed);
+		}
+		private bool IsSupportedOperator(ComparisonOperator comparisonOperator)
+		{
+			return comparisonOperator.In(comparisonOperators);
+		}
+		private RecordFilter GetActiveRecordFilter()
+		{
+			return DataPresenter.DefaultFieldLayout.RecordFilters.FirstOrDefault(HasFilterConditions);
+		}
+		private void RecordFilterChanged(object sender, RecordFilterChangedEventArgs e)
+		{
+			ViewFieldBuilder.AttachFieldsToConditions(DataPresenter, e.RecordFilter);
+			ApplyColumnFilter(e.RecordFilter);
+			ModelView.ViewModels.IntelliScanCollectionViewModel.Instance.IsDirty = true;
+		}
+		private void ApplyColumnFilter(RecordFilter recordFilter)
+		{
+			GridFilterData gdata = BuildFilterData();
+			viewModel.SetGridFilterData(gdata);
+			viewModel.UpdateColumnFilter(recordFilter.FieldName, ViewFieldBuilder.SerializeRecordFilter(recordFilter));
+		}
+		private GridFilterItem BuildGridFilterItem(RecordFilter recordFilter)
+		{
+			var cnd = recordFilter.Conditions.OfType<ComparisonCondition>().FirstOrDefault();
+			// A missing condition or value yields an Undefined item, so the column still has an
+			// entry with no effect.
+			if (cnd == null || cnd.Value == null) return recordFilter.FieldName.CreateDtIntelliScanGridFilterItem(GridFilterOperator.Undefined);
+
+			cnd = NormalizeCondition(cnd);
+
+			Type targetType;
+
+			if (IsSupportedOperator(cnd.ComparisonOperator))
+			{
+				// For supported operators an empty string means no value was entered; it becomes
+				// Undefined rather than failing conversion to int.
+				if (cnd.Value as string == "") return recordFilter.FieldName.CreateDtIntelliScanGridFilterItem(GridFilterOperator.Undefined);
+				// Values for supported operators are always converted to int, whatever the field's
+				// own data type.
+				targetType = typeof(int);
+			}
+			else
+			{
+				targetType = recordFilter.Field.DataType;
+			}
+
+			try
+			{
+				GridFilterOperator gridFilterOperator = ConvertComparisonOperator(cnd);
+				// Values that are not IConvertible become null; a value that cannot be converted
+				// throws and falls back to Undefined below.
+				object value = cnd.Value is IConvertible ? Convert.ChangeType(cnd.Value, targetType) : null;
+				return recordFilter.FieldName.CreateDtIntelliScanGridFilterItem(gridFilterOperator, value);
+			}
+			catch
+			{
+				return recordFilter.FieldName.CreateDtIntelliScanGridFilterItem(GridFilterOperator.Undefined);
+			}
+		}
+		private ComparisonCondition NormalizeCondition(ComparisonCondition condition)
+		{
+			if (condition == null || condition.Value == null) return condition;
+
+			var newCondition = CreateComparisonCondition(condition.Value);
+
+			// If no replacement condition can be made from the value, the original condition is
+			// used unchanged.
+			return newCondition ?? condition;
+		}
+	}
+}

@@ -1,0 +1,101 @@
+using System.Collections.Generic;
+
+using System.Linq;
+using ModelView.Models;
+using Utility.Helpers;
+
+namespace MarketView
+{
+    internal static class MarketCatalog
+    {
+        private static List<DataModel.Theme> themes;
+        private static Dictionary<short, List<DataModel.ComplexMarket>> complexMarkets;
+        internal static int DefaultGroupId = -2;
+        internal static string PrimaryGroupName = ResourceStrings.Lookup(121591);
+        internal static string SecondaryGroupName = ResourceStrings.Lookup(121604);
+
+        /// <summary>
+        /// Returns a new group on every read; changes made to one instance never reach later reads
+        /// or IsDefaultGroup.
+        /// </summary>
+        internal static DataModel.Group BasicGroup
+        {
+            get
+            {
+                DataModel.Group basicGroup = GroupFactory.Create();
+                SingletonHolder78.Invoke(basicGroup, DefaultGroupId);
+                SingletonHolder050.Invoke(basicGroup, PrimaryGroupName);
+                Holder82.Invoke(basicGroup, SecondaryGroupName);
+                GroupTypeSetter.Invoke(basicGroup, Shared.GroupType.Generic);
+                return basicGroup;
+            }
+        }
+
+        internal static List<DataModel.Theme> Themes
+        {
+            get
+            {
+                // Lazy load with no lock; concurrent first reads may each build the list, and the
+                // last assignment wins.
+                if (themes == null)
+                {
+                    themes = ThemeListBuilder.Invoke(SingletonHolder63.Create());
+                }
+                return themes;
+            }
+        }
+        internal static List<DataModel.ComplexMarket> GetMarketsByKey(short key)
+        {
+            EnsureMarketsLoaded();
+            // A missing key yields an empty list rather than null, so callers can enumerate
+            // without checking.
+            if (!MarketCacheLookup.Invoke(complexMarkets, key))
+            {
+                return EmptyMarketListFactory.Create();
+            }
+            else
+            {
+                // Returns a new sorted list each call, leaving the cached list in its stored
+                // order.
+                return Enumerable.ToList(
+                    Enumerable.OrderBy(
+                    InstanceHolder952.Invoke(complexMarkets, key), new System.Func<DataModel.ComplexMarket, string>(
+                        (market) => SingletonHolder080.Invoke(market)
+                    )
+                    )
+                );
+            }
+        }
+        private static void EnsureMarketsLoaded()
+        {
+            // Loaded once per process; later changes to the source are not seen until restart.
+            if (complexMarkets == null)
+            {
+                complexMarkets = MarketCacheBuilder.Invoke(SingletonHolder63.Create());
+            }
+        }
+
+        public static bool HasMarketForGroup(long groupId)
+        {
+            EnsureMarketsLoaded();
+            // True if any market under any key matches groupId; false when the cache is empty.
+            return Enumerable.Any<short>(PrinterSpooler.Invoke(complexMarkets), new System.Func<short, bool>((key) => {
+                    List<DataModel.ComplexMarket> markets = InstanceHolder952.Invoke(complexMarkets, key);
+                    return Utility.Helpers.LinqHelper.IsAny<DataModel.ComplexMarket>(markets,
+                        (market) => SingletonMarker126.Invoke(market) == groupId);
+                })) ;
+        }
+
+        internal static bool AreThemesEnabled()
+        {
+            return ModelView.Models.ApplicationContext.Instance.EnableThemes;
+        }
+
+        internal static bool IsDefaultGroup(long id)
+        {
+            // Builds a fresh BasicGroup on each call, so this compares against DefaultGroupId as
+            // set there rather than a cached group.
+            return InstanceHolder0193.Invoke(BasicGroup) == id;
+        }
+    }
+}

@@ -1,0 +1,52 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using ModelView.Models;
+using Utility.Helpers;
+
+namespace MarketView
+{
+    internal static class MarketSymbolExtensions
+    {
+        public static IEnumerable<ViewSymbol> SelectCurrentSymbols(this IEnumerable<ViewSymbol> rows)
+        {
+            try
+            {
+                // Memoize is lazy, so the inner ToList forces it inside the try; without it an
+                // InvalidOperationException from SingleOrDefault would escape to the caller.
+                return rows.ToList().Memoize().ToList();
+            }
+            catch (InvalidOperationException)
+            {
+                CommonData.Logger.AddLogMessage("FixExpirationValueDate: InvalidOperationException while fixing Expiration/ValueDate pairs.");
+                return Enumerable.Empty<ViewSymbol>();
+            }
+            catch
+            {
+                throw;
+            }
+        }
+
+        private static IEnumerable<ViewSymbol> Memoize(this IEnumerable<ViewSymbol> a)
+        {
+            // Materialised once so the per-market filter below re-reads this array instead of
+            // re-enumerating the source.
+            ViewSymbol[] o = a.WhereAssigned().Where(x => Enums.GetContractType(x.Symbol) == Shared.ContractType.CASH).ToArray();
+            if (o.IsNone()) yield break;
+
+            List<ViewMarket> markets = SymbolGrouping.GroupByMarket(o).Select(x => x.Key).WhereAssigned().ToList();
+
+            foreach (ViewMarket market in markets)
+            {
+                // Find the market's current symbol
+                ViewSymbol forwardSymbol = market.Symbols.SingleOrDefault(x => x.IsCurrent);
+                // Stops the whole sequence, not just this market: later markets yield nothing once
+                // one market has no current symbol.
+                if (forwardSymbol == null) yield break;
+
+                foreach(ViewSymbol cashSymbol in o.Where(x => x.Market.MarketId == market.MarketId && Enums.GetContractType(x.Symbol) == Shared.ContractType.CASH && x.Symbol.Tenor().Equals(forwardSymbol.Symbol.Tenor()))) yield return cashSymbol;
+            }
+        }
+
+    }
+}

@@ -1,0 +1,72 @@
+using System.Windows;
+using Infragistics.Controls.Editors;
+
+namespace MarketView
+{
+	/// <summary>
+	/// An attached property that, when set true on a XamColorPicker, replaces its first palette
+	/// with a fixed set of colours.
+	/// </summary>
+	internal sealed class StandardColorPickerBehavior
+	{
+		public static readonly DependencyProperty IsStandardProperty = DependencyProperty.RegisterAttached(ResourceStrings.Lookup(170897), typeof(bool), typeof(StandardColorPickerBehavior), new UIPropertyMetadata(false, new PropertyChangedCallback(StandardColorPickerBehavior.IsStandardPropertyChanged)));
+		public StandardColorPickerBehavior()
+		{
+		}
+		public static bool GetIsStandard(DependencyObject obj)
+		{
+			return (bool)obj.GetValue(StandardColorPickerBehavior.IsStandardProperty);
+		}
+		public static void SetIsStandard(DependencyObject obj, bool value)
+		{
+			obj.SetValue(StandardColorPickerBehavior.IsStandardProperty, value);
+		}
+		private static void IsStandardPropertyChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
+		{
+			XamColorPicker xamColorPicker = sender as XamColorPicker;
+			// Only a change to true on a XamColorPicker has an effect; setting false later does
+			// not restore the palette.
+			if (xamColorPicker != null && e.NewValue is bool && (bool)e.NewValue)
+			{
+				// The palette is applied on Loaded, presumably because ColorPalettes may not be
+				// ready earlier.
+				xamColorPicker.Loaded += StandardColorPickerBehavior.onEditorLoaded;
+			}
+		}
+		private static void onEditorLoaded(object sender, RoutedEventArgs e)
+		{
+			XamColorPicker xamColorPicker = sender as XamColorPicker;
+			if (xamColorPicker != null)
+			{
+				// Unhooks first so that the palette is applied once per subscription, even if the
+				// picker loads again.
+				xamColorPicker.Loaded -= StandardColorPickerBehavior.onEditorLoaded;
+				StandardColorPickerBehavior.applyStandardPalette(xamColorPicker);
+			}
+		}
+		private static void applyStandardPalette(XamColorPicker editor)
+		{
+			// Needs at least one palette in ColorPalettes; index 0 is cleared and refilled in this
+			// fixed order.
+			editor.ColorPalettes[0].Colors.Clear();
+			editor.ColorPalettes[0].Colors.Add(SharedHolder1362.Get());
+			editor.ColorPalettes[0].Colors.Add(SingletonHolder107.Get());
+			editor.ColorPalettes[0].Colors.Add(SingletonHolder733.Get());
+			editor.ColorPalettes[0].Colors.Add(Holder0502.Get());
+			editor.ColorPalettes[0].Colors.Add(PaletteColor5.Get());
+			editor.ColorPalettes[0].Colors.Add(PositiveBrushSource.Get());
+			editor.ColorPalettes[0].Colors.Add(PaletteColor7.Get());
+			editor.ColorPalettes[0].Colors.Add(PaletteColor8.Get());
+			editor.ColorPalettes[0].Colors.Add(PaletteColor9.Get());
+			editor.ColorPalettes[0].Colors.Add(PaletteColor10.Get());
+			// An existing current palette is kept; only a missing one is set to the refilled
+			// palette.
+			if (editor.CurrentPalette == null)
+			{
+				editor.CurrentPalette = editor.ColorPalettes[0];
+			}
+			ColorPickerOptionSetter.Set(editor, true);
+			SingletonHolder1024.Set(editor, 3);
+		}
+	}
+}

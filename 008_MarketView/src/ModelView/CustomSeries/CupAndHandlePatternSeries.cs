@@ -1,0 +1,124 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics.CodeAnalysis;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media;
+using System.Windows.Shapes;
+
+using Infragistics.Controls.Charts;
+
+using Utility.Helpers;
+using Utility.Wpf.Modules.Charts;
+
+using TaldaDex.Code.ChartPatterns;
+
+using Utility.Wpf.Helpers;
+
+using MarketView;
+
+using ModelView.Models;
+
+namespace ModelView.CustomSeries
+{
+    public class CupAndHandlePatternSeries : CustomHorizontalAnchoredCategorySeriesBase
+    {
+        public CupAndHandlePatternSeries()
+        {
+
+        }
+
+        protected override IEnumerable<UIElement> CreateUIElements()
+        {
+            var chart = this;
+            var data = chart.ItemsSource as IEnumerable<ComputedValueHolder>;
+            if (data.IsNone()) yield break;
+
+            var yAxis = chart.YAxis;
+            // A missing, NaN or zero y-axis maximum means the axis has no usable range yet, so
+            // nothing is drawn.
+            if (yAxis == null || double.IsNaN(yAxis.ActualMaximumValue) || yAxis.ActualMaximumValue == 0)
+                yield break;
+
+            // Pattern results are read only from the last holder; earlier holders are not checked
+            // for the keys.
+            var holder = data.Last();
+            if (!holder.HasExtraValue(ModelExtraData.KEY_CUP_AND_HANDLE) || !holder.HasExtraValue(ModelExtraData.KEY_PATTERN_SUBJECT))
+                yield break;
+
+            var dataDict = holder[ModelExtraData.KEY_CUP_AND_HANDLE] as IDictionary<DateTime, CupAndHandle>;
+            if (dataDict.IsNone()) yield break;
+            // Only bars whose timestamp is a key in the pattern dictionary are kept, sorted by bar
+            // index, so each pattern is drawn at the bar it is keyed to.
+            var indexedData = data.Select ((d, index) => new IndexedHolder<int, ComputedValueHolder>(index, d)).Where (draw => dataDict.ContainsKey(draw.Data.TimeStamp)).OrderBy (draw => draw.Index).Select (draw => new TimedIndex<int, DateTime>(draw.Index, draw.Data.TimeStamp)).ToList();
+
+            var viewer = chart.SeriesViewer;
+            var xScaler = new ScalerParams(viewer.WindowRect, chart.Viewport, chart.XAxis.IsInverted);
+            var yScaler = new ScalerParams(viewer.WindowRect, chart.Viewport, chart.YAxis.IsInverted);
+
+            foreach (var item in indexedData)
+            {
+                var pattern = dataDict[item.Date];
+
+                var ps = chart.createUIElement(pattern, item.Index, xScaler, yScaler);
+
+                foreach (var p in ps)
+                    yield return p;
+            }
+
+        }
+
+        IList<UIElement> createUIElement(CupAndHandle pattern, int offsetX, ScalerParams xScaler, ScalerParams yScaler)
+        {
+            var viewer = this;
+
+            List<UIElement> items = new List<UIElement>(30);
+
+            // An empty list here draws nothing for this pattern and leaves the others unaffected.
+            if (pattern.Bars().IsNone() && pattern.BreakoutIndex >= pattern.BreakupIndex)
+                return items;
+
+            // Pattern indices are relative to the keyed bar, so offsetX is added; the extra 0.5
+            // puts the edge at the centre of the bar slot.
+            var y1 = viewer.XAxis.GetScaledValue(pattern.EntryIndex + offsetX + 0.5, xScaler);
+
+            // The rim value sets the rectangle's top, so the rectangle is drawn downward from the
+            // left rim toward the bottom value.
+            var y2 = Math.Abs(viewer.YAxis.GetScaledValue(pattern.LeftRimValue, yScaler));
+
+            var y3 = viewer.XAxis.GetScaledValue(pattern.RightRimIndex + 0.5 + offsetX, xScaler);
+
+            var height = Math.Abs(viewer.YAxis.GetScaledValue(pattern.BottomValue, yScaler) - y2);
+
+            var yDiff = Math.Abs(y3 - y1);
+
+            var r = new Rectangle();
+            r.Width = yDiff;
+            r.Height = height;
+            r.Stroke = viewer.Brush;
+            r.StrokeThickness = viewer.Thickness;
+            r.Opacity = viewer.Opacity;
+            Canvas.SetLeft(r, y1);
+            Canvas.SetTop(r, y2);
+
+            // The target line spans three bars past the right rim, for example from rim index 10
+            // (10.5) to 13.5.
+            var y4 = viewer.XAxis.GetScaledValue(pattern.RightRimIndex + 0.5 + offsetX + 3, xScaler);
+            var y5 = viewer.YAxis.GetScaledValue(pattern.TargetValue, yScaler);
+
+            var line = new System.Windows.Shapes.Line();
+            line.X1 = y3;
+            line.Y1 = y2;
+            line.X2 = y4;
+            line.Y2 = y5;
+            line.Stroke = viewer.Brush;
+            line.StrokeThickness = viewer.Thickness;
+            line.Opacity = viewer.Opacity;
+
+            items.Add(r);
+            items.Add(line);
+            return items;
+        }
+    }
+}

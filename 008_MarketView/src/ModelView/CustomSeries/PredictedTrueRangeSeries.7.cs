@@ -1,0 +1,239 @@
+namespace ModelView.CustomSeries
+{
+	using Infragistics.Controls.Charts;
+	using MarketView;
+	using Shared;
+	using System;
+	using System.Collections;
+	using System.Collections.Generic;
+	using System.Linq;
+	using System.Windows;
+	using System.Windows.Media;
+	using System.Windows.Shapes;
+	using Utility.Helpers;
+
+	public partial class PredictedTrueRangeSeries : CustomHorizontalAnchoredCategorySeriesBase
+	{
+		private sealed partial class FrameworkElementIterator : IEnumerable<FrameworkElement>, IEnumerable, IEnumerator<FrameworkElement>, IDisposable, IEnumerator
+		{
+			/// <summary>
+			/// Hand-written iterator state machine: each state yields one element and records the
+			/// next state; -1 while a step runs, so a throw or re-entry ends the sequence and never
+			/// repeats a step.
+			/// </summary>
+			bool IEnumerator.MoveNext()
+			{
+				PredictedTrueRangeSeries series = Owner;
+				switch (state)
+				{
+					case 0:
+					{
+						// Reset the series' range fields first, so a request with no matching
+						// result leaves zeros and periodLength -1 rather than values from an
+						// earlier draw.
+						state = -1;
+						series.maximumValue = 0d;
+						series.averageValue = 0d;
+						series.minimumValue = 0d;
+						series.periodLength = -1;
+						// History and future bars are joined with Union, so a bar present in both
+						// lists appears once.
+						bars = LinqHelper.WhereAssigned<IBar>(request.HistoryViewBars).Union(LinqHelper.WhereAssigned<IBar>(request.FutureViewBars)).ToList();
+						int startIndex, length, period;
+						// No result range in the bars means nothing is drawn and the sequence is
+						// empty.
+						if (!series.TryFindResultRange(bars, result, out startIndex, out length, out period))
+							return false;
+						series.periodLength = period;
+						// Two scaler sets: xParams uses one axis for the horizontal edges,
+						// scalerParams uses yAxis and is kept for every level mapped in later
+						// states.
+						ScalerParams xParams = SingletonHolder06.c70d591113923c0909dd60fc40278639d(SingletonHolder1412.cf74c20d2d15aa6583d86c62ec355a958(Holder04.c70d591113923c0909dd60fc40278639d(series)), SeriesBoundsProvider.c70d591113923c0909dd60fc40278639d(series), SingletonHolder913.cf74c20d2d15aa6583d86c62ec355a958(SharedHolder066.c70d591113923c0909dd60fc40278639d(series)));
+						scalerParams = SingletonHolder06.c70d591113923c0909dd60fc40278639d(SingletonHolder1412.cf74c20d2d15aa6583d86c62ec355a958(Holder04.c70d591113923c0909dd60fc40278639d(series)), SeriesBoundsProvider.c70d591113923c0909dd60fc40278639d(series), SingletonHolder913.cf74c20d2d15aa6583d86c62ec355a958(series.yAxis));
+						leftEdge = series.minimumValue = ValueMapper.cf74c20d2d15aa6583d86c62ec355a958(SharedHolder066.c70d591113923c0909dd60fc40278639d(series), startIndex, xParams);
+						// The right edge is the position just past the last bar, less one unit so
+						// it stays inside the range.
+						rightEdge = series.averageValue = ValueMapper.cf74c20d2d15aa6583d86c62ec355a958(SharedHolder066.c70d591113923c0909dd60fc40278639d(series), startIndex + length, xParams) - 1d;
+						entryX = ValueMapper.cf74c20d2d15aa6583d86c62ec355a958(series.yAxis, cf1ef4d5484a4d04d4cd4c2f20a11d444.cf74c20d2d15aa6583d86c62ec355a958(result), scalerParams);
+						series.maximumValue = entryX;
+						currentElement = series.CreateIndicatorMarker(request, leftEdge, rightEdge, entryX, ResourceStrings.Lookup(154976));
+						state = 1;
+						return true;
+					}
+					case 1:
+						state = -1;
+						exitX = ValueMapper.cf74c20d2d15aa6583d86c62ec355a958(series.yAxis, c96356852f1ef07fcfbb78c74fdbbd279.cf74c20d2d15aa6583d86c62ec355a958(result), scalerParams);
+						currentElement = series.CreateIndicatorMarker(request, leftEdge, rightEdge, exitX, ResourceStrings.Lookup(155004));
+						state = 2;
+						return true;
+					case 2:
+						state = -1;
+						// Midpoint of the two entry levels in mapped coordinates, e.g. 100 and 140
+						// give 120.
+						midX = (entryX + exitX) / 2d;
+						currentElement = series.CreateIndicatorMarker(request, leftEdge, rightEdge, midX, ResourceStrings.Lookup(155032));
+						state = 3;
+						return true;
+					case 3:
+						state = -1;
+						highY = ValueMapper.cf74c20d2d15aa6583d86c62ec355a958(series.yAxis, c9b0e5b0eb480f0900bb2b2f0746390c1.cf74c20d2d15aa6583d86c62ec355a958(result), scalerParams);
+						currentElement = series.CreateIndicatorMarker(request, leftEdge, rightEdge, highY, ResourceStrings.Lookup(155019));
+						state = 4;
+						return true;
+					case 4:
+						state = -1;
+						lowY = ValueMapper.cf74c20d2d15aa6583d86c62ec355a958(series.yAxis, SingletonHolder0934.cf74c20d2d15aa6583d86c62ec355a958(result), scalerParams);
+						currentElement = series.CreateIndicatorMarker(request, leftEdge, rightEdge, lowY, ResourceStrings.Lookup(154991));
+						state = 5;
+						return true;
+					case 5:
+						state = -1;
+						// Midpoint of the two extreme levels, computed the same way from highY and
+						// lowY.
+						closeMidY = (lowY + highY) / 2d;
+						currentElement = series.CreateIndicatorMarker(request, leftEdge, rightEdge, closeMidY, ResourceStrings.Lookup(155047));
+						state = 6;
+						return true;
+					case 6:
+					{
+						state = -1;
+						// Labels and leader lines are produced only when isAscending is set;
+						// otherwise the sequence ends after the six markers.
+						if (!isAscending)
+							return false;
+						// Label width is half the gap between high and exit levels less 6, clamped
+						// to 6..12; for a gap of 30 this gives (30 - 6) / 2 = 12.
+						double labelWidth = Math.Max(6d, Math.Min(12d, SharedHolder0592.c70d591113923c0909dd60fc40278639d((highY - exitX - 6d) / 2d)));
+
+						FrameworkElement entryLabel = series.CreateLegendItem(string.Format(ResourceStrings.Lookup(216674), c5a2ee0d6389a75221a6bdc83dcdadc87.cf74c20d2d15aa6583d86c62ec355a958(result), FormatValue(series.yAxis, request, cf1ef4d5484a4d04d4cd4c2f20a11d444.cf74c20d2d15aa6583d86c62ec355a958(result))), labelWidth, true);
+						entryLabel.SetBinding(UIElement.VisibilityProperty, series.CreateItemBinding(c3e761d3e148e15527068272970d91989.cf74c20d2d15aa6583d86c62ec355a958(series.indicatorItems, ResourceStrings.Lookup(154976))));
+						AnnotatedBarSlot entrySlot = series.CreateAnnotation(entryLabel, leftEdge, rightEdge, entryX, false);
+
+						FrameworkElement exitLabel = series.CreateLegendItem(string.Format(ResourceStrings.Lookup(216715), c35f2f8790d9596ca58d3d5e81b204d65.cf74c20d2d15aa6583d86c62ec355a958(result), FormatValue(series.yAxis, request, c96356852f1ef07fcfbb78c74fdbbd279.cf74c20d2d15aa6583d86c62ec355a958(result))), labelWidth, true);
+						exitLabel.SetBinding(UIElement.VisibilityProperty, series.CreateItemBinding(c3e761d3e148e15527068272970d91989.cf74c20d2d15aa6583d86c62ec355a958(series.indicatorItems, ResourceStrings.Lookup(155004))));
+						AnnotatedBarSlot exitSlot = series.CreateAnnotation(exitLabel, leftEdge, rightEdge, exitX, false);
+
+						FrameworkElement midLabel = series.CreateLegendItem(string.Format(ResourceStrings.Lookup(216756), ChartFormats.cf74c20d2d15aa6583d86c62ec355a958(result), FormatValue(series.yAxis, request, c3ba671f1aaaf1c30056218bbf7b07f3d.cf74c20d2d15aa6583d86c62ec355a958(result))), labelWidth, false);
+						midLabel.SetBinding(UIElement.VisibilityProperty, series.CreateItemBinding(c3e761d3e148e15527068272970d91989.cf74c20d2d15aa6583d86c62ec355a958(series.indicatorItems, ResourceStrings.Lookup(155032))));
+						AnnotatedBarSlot midSlot = series.CreateAnnotation(midLabel, leftEdge, rightEdge, midX, false);
+
+						FrameworkElement highLabel = series.CreateLegendItem(string.Format(ResourceStrings.Lookup(216797), ce9fddc6eb3a34ef8687c7911bb2ca757.cf74c20d2d15aa6583d86c62ec355a958(result), FormatValue(series.yAxis, request, c9b0e5b0eb480f0900bb2b2f0746390c1.cf74c20d2d15aa6583d86c62ec355a958(result))), labelWidth, true);
+						highLabel.SetBinding(UIElement.VisibilityProperty, series.CreateItemBinding(c3e761d3e148e15527068272970d91989.cf74c20d2d15aa6583d86c62ec355a958(series.indicatorItems, ResourceStrings.Lookup(155019))));
+						// The extreme-level annotations pass true and the entry-level ones false
+						// as the last argument, so the two groups are treated differently by
+						// CreateAnnotation.
+						AnnotatedBarSlot highSlot = series.CreateAnnotation(highLabel, leftEdge, rightEdge, highY, true);
+
+						FrameworkElement lowLabel = series.CreateLegendItem(string.Format(ResourceStrings.Lookup(216838), InstanceHolder1213.cf74c20d2d15aa6583d86c62ec355a958(result), FormatValue(series.yAxis, request, SingletonHolder0934.cf74c20d2d15aa6583d86c62ec355a958(result))), labelWidth, true);
+						lowLabel.SetBinding(UIElement.VisibilityProperty, series.CreateItemBinding(c3e761d3e148e15527068272970d91989.cf74c20d2d15aa6583d86c62ec355a958(series.indicatorItems, ResourceStrings.Lookup(154991))));
+						AnnotatedBarSlot lowSlot = series.CreateAnnotation(lowLabel, leftEdge, rightEdge, lowY, true);
+
+						FrameworkElement closeMidLabel = series.CreateLegendItem(string.Format(ResourceStrings.Lookup(216879), c876445431ae328b1af771ee58e334ac2.cf74c20d2d15aa6583d86c62ec355a958(result), FormatValue(series.yAxis, request, SharedHolder0362.cf74c20d2d15aa6583d86c62ec355a958(result))), labelWidth, false);
+						closeMidLabel.SetBinding(UIElement.VisibilityProperty, series.CreateItemBinding(c3e761d3e148e15527068272970d91989.cf74c20d2d15aa6583d86c62ec355a958(series.indicatorItems, ResourceStrings.Lookup(155047))));
+						AnnotatedBarSlot closeMidSlot = series.CreateAnnotation(closeMidLabel, leftEdge, rightEdge, closeMidY, true);
+
+						// One brush and thickness are kept for all leader lines yielded in state
+						// 7.
+						lineBrush = BorderStyle.c70d591113923c0909dd60fc40278639d(ResourceLookup.GetBorderBrush(), 0.25);
+						lineThickness = 0.5;
+						// Labels must be created and bound before ArrangeLabels runs, because it
+						// lays out all six slots together; the order passed here differs from the
+						// yield order below.
+						series.ArrangeLabels(rightEdge, bars, entrySlot, midSlot, exitSlot, highSlot, closeMidSlot, lowSlot);
+						Rect entryPlacement = entrySlot.Placement;
+						// maximumValue is overwritten here from the entry slot's arranged
+						// placement, replacing the entry level stored when the first marker was
+						// made.
+						series.maximumValue = cf75d6e19278c7f0e7f196ff577a9ffe6.c70d591113923c0909dd60fc40278639d(ref entryPlacement);
+						placements = new AnnotatedBarSlot[] { entrySlot, exitSlot, highSlot, lowSlot, midSlot, closeMidSlot };
+						placementIndex = 0;
+						break;
+					}
+					case 7:
+					{
+						state = -1;
+						Rect placement = currentPlacement.Placement;
+						// A leader line is drawn only when the label was pushed left of the
+						// range's left edge; labels that stay inside the range need no link back
+						// to their level.
+						if (SingletonHolder493.c70d591113923c0909dd60fc40278639d(ref placement) < leftEdge)
+						{
+							Polyline leader = cc17a06cea7d59fca3ace1ce546384f4b.c70d591113923c0909dd60fc40278639d();
+							PointCollection points = SingletonHolder1395.c70d591113923c0909dd60fc40278639d();
+							c4111df98946e9142ec5dfc93df0d16f9.cf74c20d2d15aa6583d86c62ec355a958(points, new Point(SingletonHolder233.c70d591113923c0909dd60fc40278639d(ref placement), cf75d6e19278c7f0e7f196ff577a9ffe6.c70d591113923c0909dd60fc40278639d(ref placement) + SingletonMarker060.c70d591113923c0909dd60fc40278639d(ref placement)));
+							c4111df98946e9142ec5dfc93df0d16f9.cf74c20d2d15aa6583d86c62ec355a958(points, new Point(SingletonHolder233.c70d591113923c0909dd60fc40278639d(ref placement) + SlotCedarOrbit.c70d591113923c0909dd60fc40278639d(ref placement), cf75d6e19278c7f0e7f196ff577a9ffe6.c70d591113923c0909dd60fc40278639d(ref placement) + SingletonMarker060.c70d591113923c0909dd60fc40278639d(ref placement)));
+							Point value = currentPlacement.Value;
+							c4111df98946e9142ec5dfc93df0d16f9.cf74c20d2d15aa6583d86c62ec355a958(points, new Point(FernHolder.c70d591113923c0909dd60fc40278639d(ref value), value.Y));
+							c2fd826a2eb12e8579a98b6c377abcc80.cf74c20d2d15aa6583d86c62ec355a958(leader, points);
+							FormulaBar.cf74c20d2d15aa6583d86c62ec355a958(leader, lineBrush);
+							leader.StrokeThickness = lineThickness;
+							currentElement = leader;
+							state = 8;
+							return true;
+						}
+						// No leader is needed, so move straight to the next placement instead of
+						// yielding.
+						currentPlacement = null;
+						placementIndex++;
+						break;
+					}
+					case 8:
+						state = -1;
+						// Reached after a leader was yielded; advance past the label it belongs
+						// to.
+						currentPlacement = null;
+						placementIndex++;
+						break;
+					default:
+						return false;
+				}
+
+				// Only placements with an element are yielded; a slot whose Element is null is
+				// skipped without a leader line, and the array is cleared once all have been
+				// walked.
+				while (placementIndex < placements.Length)
+				{
+					currentPlacement = placements[placementIndex];
+					if (currentPlacement.Element != null)
+					{
+						Rect placement = currentPlacement.Placement;
+						// minimumValue tracks the smallest arranged coordinate over all yielded
+						// labels, starting from the left edge set earlier.
+						series.minimumValue = Math.Min(SingletonHolder233.c70d591113923c0909dd60fc40278639d(ref placement), series.minimumValue);
+						CanvasTopSetter.c70d591113923c0909dd60fc40278639d(currentPlacement.Element, SingletonHolder233.c70d591113923c0909dd60fc40278639d(ref placement));
+						CanvasLeftSetter.c70d591113923c0909dd60fc40278639d(currentPlacement.Element, cf75d6e19278c7f0e7f196ff577a9ffe6.c70d591113923c0909dd60fc40278639d(ref placement));
+						currentElement = currentPlacement.Element;
+						state = 7;
+						return true;
+					}
+					placementIndex++;
+				}
+				placements = null;
+				return false;
+			}
+
+			FrameworkElement IEnumerator<FrameworkElement>.Current
+			{
+				get
+				{
+					return currentElement;
+				}
+			}
+
+			void IEnumerator.Reset()
+			{
+				// The sequence rebuilds its state from the request on first call and cannot be
+				// rewound.
+				throw new NotSupportedException();
+			}
+
+			object IEnumerator.Current
+			{
+				get
+				{
+					return currentElement;
+				}
+			}
+		}
+	}
+}

@@ -1,0 +1,6 @@
+namespace ModelView.CustomSeries
+{
+    public partial class PredictedTrueRangeSeries : CustomHorizontalAnchoredCategorySeriesBase
+    {
+    }
+}

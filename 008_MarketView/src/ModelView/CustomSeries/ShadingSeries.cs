@@ -1,0 +1,318 @@
+using DALLAVAN.Helpers;
+using Infragistics.Controls.Charts;
+using MarketView;
+using ModelView;
+using ModelView.Models;
+using ModelView.Models.General;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media;
+using System.Windows.Shapes;
+using Utility.Helpers;
+using TaldaDex;
+using TaldaDex.Primitive;
+
+namespace ModelView.CustomSeries
+{
+    /// <summary>
+    /// Shades the band between predicted and actual maximum per time step, colouring it by
+    /// whichever value is higher and splitting intervals where the two lines cross.
+    /// </summary>
+    public class ShadingSeries : CustomHorizontalAnchoredCategorySeriesBase
+    {
+        #region Dependency Properties
+
+        public static readonly DependencyProperty PredictiveShadeBrushProperty = DependencyProperty.Register(nameof(PredictiveShadeBrush),
+                                                                                                typeof(Brush),
+                                                                                                typeof(ShadingSeries),
+                                                                                                new PropertyMetadata(Brushes.CornflowerBlue,
+                                                                                                (dependencyObject, e) => { ((ShadingSeries)dependencyObject).PropertyUpdated(nameof(PredictiveShadeBrush), e.OldValue, e.NewValue); }));
+
+        public static readonly DependencyProperty IsPredictiveShadeVisibleProperty = DependencyProperty.Register(nameof(IsPredictiveShadeVisible),
+                                                                                                typeof(bool),
+                                                                                                typeof(ShadingSeries),
+                                                                                                new PropertyMetadata(true,
+                                                                                                (dependencyObject, e) => { ((ShadingSeries)dependencyObject).PropertyUpdated(nameof(IsPredictiveShadeVisible), e.OldValue, e.NewValue); }));
+
+        public static readonly DependencyProperty ActualShadeBrushProperty = DependencyProperty.Register(nameof(ActuaShadeBrush),
+                                                                                                typeof(Brush),
+                                                                                                typeof(ShadingSeries),
+                                                                                                new PropertyMetadata(Brushes.LightGreen,
+                                                                                                (dependencyObject, e) => { ((ShadingSeries)dependencyObject).PropertyUpdated(nameof(ActuaShadeBrush), e.OldValue, e.NewValue); }));
+
+        public static readonly DependencyProperty IsActualShadeVisibleProperty = DependencyProperty.Register(nameof(IsActualShadeVisible),
+                                                                                                typeof(bool),
+                                                                                                typeof(ShadingSeries),
+                                                                                                new PropertyMetadata(true,
+                                                                                                (dependencyObject, e) => { ((ShadingSeries)dependencyObject).PropertyUpdated(nameof(IsActualShadeVisible), e.OldValue, e.NewValue); }));
+
+        #endregion Dependency Properties
+
+        #region Properties
+
+        public Brush PredictiveShadeBrush
+        {
+            get { return (Brush)GetValue(PredictiveShadeBrushProperty); }
+            set { SetValue(PredictiveShadeBrushProperty, value); }
+        }
+
+        public bool IsPredictiveShadeVisible
+        {
+            get { return (bool)GetValue(IsPredictiveShadeVisibleProperty); }
+            set { SetValue(IsPredictiveShadeVisibleProperty, value); }
+        }
+
+        public Brush ActuaShadeBrush
+        {
+            get { return (Brush)GetValue(ActualShadeBrushProperty); }
+            set { SetValue(ActualShadeBrushProperty, value); }
+        }
+
+        public bool IsActualShadeVisible
+        {
+            get { return (bool)GetValue(IsActualShadeVisibleProperty); }
+            set { SetValue(IsActualShadeVisibleProperty, value); }
+        }
+
+        #endregion Properties
+
+        public override void OnApplyTemplate()
+        {
+            base.OnApplyTemplate();
+            // Clips shading to the plot area and draws edges aliased.
+            ClipPanel.SetClipToBounds(this, true);
+            RenderOptions.SetEdgeMode(this, EdgeMode.Aliased);
+        }
+
+        protected override IEnumerable<UIElement> CreateUIElements()
+        {
+            // Any source that is not a sequence of PriceBar produces no elements.
+            if (!(ItemsSource is IEnumerable<PriceBar> measuredDataRows)) yield break;
+
+            // Both scalers use the viewer viewport and the series viewport, each with its own axis
+            // inversion flag.
+            var yAxisRect = Viewer.ViewportRect;
+            var canvasRect = ViewportRect;
+            CategoryAxisBase xAxis = XAxis;
+            bool invertCoordinatesX = xAxis.InvertCoordinates();
+            var xParams = yAxisRect.MakeParams(canvasRect, invertCoordinatesX);
+            ScalerParams xRoundingParams = xParams;
+
+            yAxisRect = Viewer.ViewportRect;
+            canvasRect = ViewportRect;
+            NumericYAxis yAxis = YAxis;
+            bool invertCoordinatesY = yAxis.InvertCoordinates();
+            var yParams = yAxisRect.MakeParams(canvasRect, invertCoordinatesY);
+            ScalerParams yRoundingParams = yParams;
+
+            // Rows are sorted by time because the category index used for x comes from list
+            // position. With fewer than two rows the loop never runs and no shapes are produced.
+            var orderedMeasuredDataRows = measuredDataRows.OrderBy(m => m.TimeStamp).ToList();
+            var polygons = new List<ShadeSegment>();
+            for (int i = 1; i <orderedMeasuredDataRows.Count; i++)
+            {
+                var lastDataModel = orderedMeasuredDataRows[i - 1];
+                var currentDataModel = orderedMeasuredDataRows[i];
+
+                var (lastDataModelStatus, lastPMaxTranslated, lastAMaxTranslated) = GetDataModelStatus(lastDataModel);
+                var (currentDataModelStatus, currentPMaxTranslated, currentAMaxTranslated) = GetDataModelStatus(currentDataModel);
+
+                // Each pair of neighbouring rows is shaded over one category unit centred between
+                // them, e.g. i = 1 spans 0.5 to 1.5 in category coordinates, so positions follow
+                // the sorted list index, not the time stamps.
+                var x = i - 0.5;
+                var lastPMax = lastDataModel.PMax.NumericValue;
+                var lastAMax = lastDataModel.AMax.NumericValue;
+
+                Point? intersection = null;
+
+                var t1 = new Point(x, lastPMax);
+
+                var t2 = new Point();
+                t2.Y = lastAMax;
+                t2.X = x;
+                var nextPMax = currentDataModel.PMax.NumericValue;
+                var nextAMax = currentDataModel.AMax.NumericValue;
+
+                var t3 = new Point();
+                t3.Y = nextAMax;
+                t3.X = x + 1;
+
+                var t4 = new Point();
+                t4.Y = nextPMax;
+                t4.X = x + 1;
+
+                // Tests whether the predicted line (t1 to t4) crosses the actual line (t2 to t3)
+                // inside the interval. For example, with x = 0.5, last P = 10, A = 6 and next P =
+                // 4, A = 8, the lines meet where 10 - 6t = 6 + 2t, so t = 0.5, giving the point
+                // (1.0, 7).
+                var intersects = GeometryHelper.LineIntersectsLine(t1, t4, t2, t3, out intersection);
+
+                if (intersects)
+                {
+                    // At a crossing the interval is split. The left part takes the kind of the
+                    // earlier row and narrows to the crossing point, and the right part widens
+                    // from there with the kind of the current row.
+                    AddPolygon(polygons, lastDataModelStatus, x, intersection.Value.X, lastPMaxTranslated, lastAMaxTranslated, intersection.Value.Y, intersection.Value.Y, xRoundingParams, yRoundingParams);
+                    AddPolygon(polygons, currentDataModelStatus, intersection.Value.X, x + 1, intersection.Value.Y, intersection.Value.Y, currentPMaxTranslated, currentAMaxTranslated, xRoundingParams, yRoundingParams);
+                }
+                else
+                {
+                    // Without a crossing the whole interval is drawn with the current row's kind.
+                    // If both values are equal at that row, the kind is None and nothing is drawn.
+                    AddPolygon(polygons, currentDataModelStatus, x, x + 1, lastPMaxTranslated, lastAMaxTranslated, currentPMaxTranslated, currentAMaxTranslated, xRoundingParams, yRoundingParams);
+                }
+            }
+
+            foreach (var segment in polygons) yield return CreatePolygonUiElement(segment);
+        }
+
+        private Polygon CreatePolygonUiElement(ShadeSegment a)
+        {
+            var polygon = new Polygon();
+            var points = new PointCollection();
+            // The points go top-left, top-right, bottom-right, bottom-left so that the outline of
+            // the quadrilateral never crosses itself.
+            points.Add(new Point(a.LeftX, a.LeftTopY));
+            points.Add(new Point(a.RightX, a.RightTopY));
+            points.Add(new Point(a.RightX, a.RightBottomY));
+            points.Add(new Point(a.LeftX, a.LeftBottomY));
+            polygon.Points = points;
+            polygon.Stroke = ActuaShadeBrush;
+            polygon.Fill = ActuaShadeBrush;
+            polygon.StrokeThickness = 0;
+            // The fill and stroke always use the actual brush. The opacity mask, picked by kind,
+            // decides which colour shows, and a transparent mask hides the shape.
+            polygon.OpacityMask = GetOpacity(a.Kind);
+            // The polygon takes the series' own z-index so the shading stacks with the series.
+            Canvas.SetZIndex(polygon, Canvas.GetZIndex(this));
+            return polygon;
+        }
+
+        private void AddPolygon(List<ShadeSegment> polygons, ShadeKind p1Status, double x1, double x2, double y11, double y12, double y21, double y22, ScalerParams xRoundingParams, ScalerParams yRoundingParams)
+        {
+            // Intervals where neither value is higher add no polygon.
+            if (p1Status == ShadeKind.None)
+                return;
+
+            // The left edge is moved 0.05 left so neighbouring polygons overlap slightly instead
+            // of meeting edge to edge under aliased rendering.
+            var realx1 = GetRoundingValue(XAxis, x1, xRoundingParams) - 0.05;
+            var realx2 = GetRoundingValue(XAxis, x2, xRoundingParams);
+            var realy12 = GetRoundingValue(YAxis, y12, yRoundingParams);
+            var realy22 = GetRoundingValue(YAxis, y22, yRoundingParams);
+            var realy11 = GetRoundingValue(YAxis, y11, yRoundingParams);
+            var realy21 = GetRoundingValue(YAxis, y21, yRoundingParams);
+
+            // A segment is kept or dropped for the whole interval based on all six scaled
+            // coordinates together.
+            if (new[] { realx1, realx2, realy12, realy22, realy11, realy21 }.IsAny(y => !y.IsNaNOrZero()))
+                return;
+
+            polygons.Add(new ShadeSegment
+            {
+                Kind = p1Status,
+                LeftX = realx1,
+                RightX = realx2,
+                LeftTopY = realy12,
+                RightTopY = realy22,
+                LeftBottomY = realy11,
+                RightBottomY = realy21
+            });
+        }
+
+        private (ShadeKind p1Status, double p1MaxActual, double p1MaxPredictive) GetDataModelStatus(PriceBar model)
+        {
+            var p1Max = model.PMax.NumericValue;
+            var p1MaxActual = model.AMax.NumericValue;
+            return GetDataModelStatus(p1Max, p1MaxActual);
+        }
+
+        /// <summary>
+        /// Returns the status together with the lower and the higher of the two values, in that
+        /// order. Equal values, and any comparison involving NaN, give None.
+        /// </summary>
+        private (ShadeKind p1Status, double p1MaxActual, double p1MaxPredictive) GetDataModelStatus(double p1Max, double p1MaxActual)
+        {
+            double p1MaxPredictive = MinMax.Max(p1Max, p1MaxActual);
+            double p1MaxActualMinMax = MinMax.Min(p1Max, p1MaxActual);
+
+            ShadeKind p1Status = ShadeKind.None;
+
+            if (p1Max > p1MaxActual)
+                p1Status = ShadeKind.Predictive;
+            else if (p1MaxActual > p1Max)
+                p1Status = ShadeKind.Actual;
+
+             return  (p1Status, p1MaxActualMinMax, p1MaxPredictive);
+    }
+
+
+    /// <summary>
+    /// The shaded band exposes no item for hit-testing.
+    /// </summary>
+    public override object GetItem(Point worldPoint)
+        {
+            return null;
+        }
+
+        /// <summary>
+        /// Changes to a colour or visibility trigger a redraw, because both are baked into the
+        /// polygons when they are built.
+        /// </summary>
+        protected override void PropertyUpdatedOverride(object sender, string propertyName, object oldValue, object newValue)
+        {
+            base.PropertyUpdatedOverride(sender, propertyName, oldValue, newValue);
+            if (propertyName == nameof(PredictiveShadeBrush) ||
+                propertyName == nameof(IsPredictiveShadeVisible) ||
+                propertyName == nameof(ActuaShadeBrush) ||
+                propertyName == nameof(IsActualShadeVisible))
+            {
+                UpdateUI(false);
+            }
+        }
+
+        SolidColorBrush GetOpacity(ShadeKind dataModelStatus)
+        {
+            if (dataModelStatus == ShadeKind.Actual)
+                if (IsActualShadeVisible)
+                    return (SolidColorBrush)ActuaShadeBrush;        
+            
+            if (dataModelStatus == ShadeKind.Predictive)
+                if (IsPredictiveShadeVisible)
+                    return (SolidColorBrush)PredictiveShadeBrush;
+
+            // A kind that is hidden, or a None kind, gets a transparent mask so its polygon does
+            // not show.
+            return Brushes.Transparent;
+        }
+
+        /// <summary>
+        /// One quadrilateral in screen coordinates, with vertical left and right edges and
+        /// independent top and bottom heights at each edge.
+        /// </summary>
+        private sealed class ShadeSegment
+        {
+            public ShadeKind Kind;
+            public double LeftX;
+            public double RightX;
+            public double LeftTopY;
+            public double RightTopY;
+            public double LeftBottomY;
+            public double RightBottomY;
+        }
+
+        /// <summary>
+        /// None means both values are equal at a row, and such intervals are not shaded.
+        /// </summary>
+        enum ShadeKind
+        {
+            None,
+            Predictive,
+            Actual
+        }
+    }
+}

@@ -1,0 +1,63 @@
+using Infragistics.Collections;
+using ModelView;
+using ModelView.Models;
+using MarketView;
+using System;
+using System.Linq;
+using System.Linq.Expressions;
+using Utility.Helpers;
+
+namespace ModelView.Models
+{
+    /// <summary>
+    /// One symbol row; any change inside its values is raised as a change of the Values property so
+    /// bound cells refresh.
+    /// </summary>
+    class CalculatedRow : ObservableViewModel
+    {
+        private ViewSymbol symbol;
+        ComputedValue values = new ComputedValue();
+        internal CalculatedRow()
+        {
+            // The handler is attached only to the map created here.
+            values.ComputedValueChanged += OnValuesChanged;
+        }
+
+        internal CalculatedRow(ViewSymbol symbol)
+            : this()
+        {
+            this.symbol = symbol;
+        }
+
+        public ViewSymbol Symbol
+        {
+            get
+            {
+                return symbol;
+            }
+            set
+            {
+                SetProperty<ViewSymbol>(ref symbol, value, ResourceStrings.Lookup(96562));
+            }
+        }
+
+        public ComputedValue Values
+        {
+            get
+            {
+                return values;
+            }
+            // A map assigned here is not subscribed, and the old one keeps its handler, so its
+            // change notices still reach this row while the new map's do not.
+            set
+            {
+                SetProperty<ComputedValue>(ref values, value, ResourceStrings.Lookup(128405));
+            }
+        }
+
+        void OnValuesChanged(object sender, EventArgs e)
+        {
+            OnPropertyChangedExpression<ComputedValue>(() => Values);
+        }
+    }
+}

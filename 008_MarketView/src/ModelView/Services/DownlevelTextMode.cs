@@ -1,0 +1,20 @@
+using System.ServiceModel;
+using System.Windows;
+using Services.View;
+using Infragistics.Windows.Controls;
+using Infragistics.Windows.DataPresenter;
+using BusinessServer;
+using Services;
+
+namespace ModelView.Services
+{
+    /// <summary>
+    /// Which parts of the message are shown in the simpler text layout.
+    /// </summary>
+    public enum DownlevelTextMode
+    {
+        MainInstructionAndContent,
+        MainInstructionOnly,
+        ContentOnly
+    }
+}

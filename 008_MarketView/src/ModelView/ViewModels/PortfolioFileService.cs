@@ -1,0 +1,81 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows;
+
+using DataModel;
+using DataModel.Services;
+
+using MarketView;
+
+using ModelView.Services;
+
+namespace ModelView.ViewModels
+{
+    /// <summary>
+    /// Wraps file dialogs and other centralized logic for portfolio file publishing and importing.
+    /// </summary>
+    internal static class PortfolioFileService
+    {
+        #region Internal Methods
+
+        /// <summary>
+        /// Prompts the user to confirm reopening an existing portfolio file.
+        /// Returns true when the file is clean or the user answers yes; otherwise false.
+        /// </summary>
+        internal static Boolean? CanReopenFile(String name, Boolean isDirty)
+        {
+            // The active window is looked up even when the file is clean, but it is only used when
+            // a prompt is needed.
+            var window = Application.Current?.GetActiveWindow();
+            // A clean file returns true with no prompt. Only a Yes answer allows reopening, so No
+            // or a dismissed box gives false. The name fills both placeholders of the prompt text.
+            return isDirty
+                ? window.ShouldProceed(string.Format(UiStrings.ReopenPortfolioPrompt, name, name),
+                               name,
+                               MessageBoxButton.YesNo,
+                               MessageBoxImage.Exclamation) == MessageBoxResult.Yes
+                : true;
+        }
+
+        /// <summary>
+        /// Shows the portfolio file open dialog with saved directory and custom places.
+        /// </summary>
+        internal static FileDialogResult ShowFileOpenDialog()
+        {
+            // The open filter pattern joins the saved publish location, a looked-up resource
+            // string and the portfolio extension. A null part adds nothing to the joined string.
+            var portfolioFilter = new FileFilter(UiStrings.PortfolioFiles,
+                                                 DataAccess.ConnectionSetting.PortfolioPublishSaveLocation
+                                                 + ResourceStrings.Lookup(9344)
+                                                 + DataAccess.ConnectionSetting.PortfolioFileExtension);
+            var allFilter = new FileFilter(UiStrings.AllFiles, ResourceStrings.Lookup(95925));
+            // The portfolio filter comes first and is also passed as the default, so it is the one
+            // preselected.
+            var filters = new List<FileFilter> { portfolioFilter, allFilter };
+            // Adds the configured custom directory as an extra place in the dialog.
+            var place = FileDialogHelper.GetCustomPlace(DataAccess.ConnectionSetting.CustomDirectory);
+            var presenter = new FileDialogPresenter();
+            return presenter.GetFileOpen(filters, portfolioFilter, null, place);
+        }
+
+        /// <summary>
+        /// Shows the portfolio file save dialog with saved directory and custom places.
+        /// </summary>
+        internal static FileDialogResult ShowFileSaveDialog(String name)
+        {
+            // The save filter uses the publish location alone. A null location becomes empty, so
+            // the filter never receives a null pattern.
+            var portfolioFilter = new FileFilter(UiStrings.PortfolioFiles,
+                                                 DataAccess.ConnectionSetting.PortfolioPublishSaveLocation ?? string.Empty);
+            var allFilter = new FileFilter(UiStrings.AllFiles, ResourceStrings.Lookup(95925));
+            var filters = new List<FileFilter> { portfolioFilter, allFilter };
+            var place = FileDialogHelper.GetCustomPlace(DataAccess.ConnectionSetting.CustomDirectory);
+            var presenter = new FileDialogPresenter();
+            // The name given is offered as the suggested file name.
+            return presenter.GetFileSave(filters, portfolioFilter, name, place);
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,398 @@
+using System;
+using System.Globalization;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using System.Windows.Input;
+using System.Windows.Threading;
+using Infragistics.Windows.DockManager;
+using MarketView;
+using ModelView.Commands;
+using ModelView.Models;
+using ModelView.ViewModels;
+using Utility.Helpers;
+using Utility.Wpf.Helpers;
+
+namespace ModelView.Views
+{
+    public partial class MainView : Window
+    {
+        private void SaveApplicationState()
+        {
+            ApplicationContext.Instance.MarketPanelIsPinned = this.LeftContentPane.IsPinned;
+            ApplicationContext.Instance.MarketPanelVisibility = LeftSplitPane.Visibility;
+            ApplicationContext.Instance.IndicatorsPanelIsPinned = this.CenterContentPane.IsPinned;
+            ApplicationContext.Instance.IndicatorsPanelVisibility = RightSplitPane.Visibility;
+
+            // While minimized, Left, Top and ActualWidth do not describe the visible window, so
+            // RestoreBounds and the state before minimizing are saved instead.
+            if (this.WindowState == WindowState.Minimized)
+            {
+                // Invariant culture keeps the stored text parseable by RestoreWindowPlacement,
+                // which reads it back with the same culture, whatever the user's decimal
+                // separator.
+                ApplicationContext.Instance.MainWindowLocation = new Point(this.RestoreBounds.Left, this.RestoreBounds.Top).ToString(CultureInfo.InvariantCulture);
+                ApplicationContext.Instance.MainWindowSize = new Size(this.RestoreBounds.Width, this.RestoreBounds.Height).ToString(CultureInfo.InvariantCulture);
+                ApplicationContext.Instance.MainWindowState = this.previousWindowState.ToString();
+                // The early return keeps the minimized branch from falling into the normal-size
+                // save below.
+                return;
+            }
+            else if (this.ActualWidth > 0 && this.ActualHeight > 0)
+            {
+                ApplicationContext.Instance.MainWindowLocation = new Point(this.Left, this.Top).ToString(CultureInfo.InvariantCulture);
+                ApplicationContext.Instance.MainWindowSize = new Size(this.ActualWidth, this.ActualHeight).ToString(CultureInfo.InvariantCulture);
+                ApplicationContext.Instance.MainWindowState = this.WindowState.ToString();
+            }
+        }
+
+        private static bool IsOfflineModeEnabled()
+        {
+            var res = OfflineSettingsModel.Instance.IsValidUnconversionBatchRegistrationPeriod();
+            return res;
+        }
+
+        private static bool ConfirmPortfolioSave()
+        {
+            var result = true;
+            // With no unsaved changes this returns true without prompting.
+            if (PortfolioViewModel.Instance.IsDirty)
+            {
+                var message = string.Format(UiStrings.SavePortfolioPrompt, PortfolioViewModel.Instance.Name);
+                var promptResult = MessageBox.Show(Application.Current?.MainWindow, message, PortfolioViewModel.Instance.Name, MessageBoxButton.YesNoCancel, MessageBoxImage.Exclamation);
+                // Cancel aborts the caller's action. No saves nothing and still returns true.
+                if (promptResult == MessageBoxResult.Cancel)
+                {
+                    result = false;
+                }
+                else if (promptResult == MessageBoxResult.Yes)
+                {
+                    PortfolioViewModel.Instance.Save();
+                    // If the save leaves the portfolio dirty, for example when it fails or is
+                    // cancelled, false is returned so unsaved work is not discarded.
+                    result = !PortfolioViewModel.Instance.IsDirty;
+                }
+            }
+            return result;
+        }
+
+        private void ShowLicenseStatus(LicenseStatusCode licenseStatus, bool autoHide)
+        {
+            // With autoHide the update is queued without waiting. Otherwise the caller blocks
+            // until the dispatcher runs it at ApplicationIdle priority.
+            if (autoHide)
+                Dispatcher.BeginInvoke(new Action(() => UpdateLicenseStatus(licenseStatus)));
+            else
+                Dispatcher.Invoke(new Action(() => UpdateLicenseStatus(licenseStatus)), DispatcherPriority.ApplicationIdle);
+        }
+
+        private void UpdateLicenseStatus(LicenseStatusCode licenseStatus)
+        {
+            ModelLocator.GetModel<MainViewModel>(this).SetLicenseStatus(licenseStatus);
+            var popup = ActivationPopup;
+            // The popup lookup can yield null, in which case only the view model status is
+            // updated.
+            if (popup == null)
+                return;
+            popup.PlacementTarget = ActivationElement;
+            popup.Placement = PlacementMode.Bottom;
+            isClosing = licenseStatus != 0 || FeatureSwitches.IsEnabled(ResourceStrings.Lookup(186065));
+            UpdateMarketDataPopupContent(popup, isClosing);
+            // StaysOpen follows the current open state, so a popup that is already open stays open
+            // while a closed one will close on an outside click.
+            popup.StaysOpen = popup.IsOpen;
+        }
+
+        private FrameworkElement ActivationElement
+        {
+            get
+            {
+                return activationStatusItem;
+            }
+        }
+
+        private Popup ActivationPopup
+        {
+            get
+            {
+                // The popup is looked up once and cached in activationPopup.
+                return activationPopup ?? (activationPopup = ResourceLookup.GetLicenseStatusPopup(this));
+            }
+        }
+
+        internal void UpdateIntelliScanMenuVisibility()
+        {
+            helpMenuItem.Visibility = LinqHelper.IsAny<IChartTab>(ViewManager2.EnumerateDockedViews()) ? Visibility.Visible : Visibility.Collapsed;
+        }
+
+        private void appMainWindow_Loaded(object sender, RoutedEventArgs e)
+        {
+            // Panel pin and visibility are restored before the handlers below are attached, so the
+            // restore does not trigger them.
+            RestorePanelState();
+
+            LeftContentPane.IsVisibleChanged += new DependencyPropertyChangedEventHandler(leftEdgeDock_IsVisibleChanged);
+            CenterContentPane.IsVisibleChanged += new DependencyPropertyChangedEventHandler(rightEdgeDock_IsVisibleChanged);
+            // Applying the saved layout can change the right pane's visibility, so the value is
+            // captured first and put back afterwards.
+            var leftStatus = RightContentPane.Visibility;
+            if (!string.IsNullOrWhiteSpace(Properties.Settings.Default.ApplicationLayout))
+            {
+                ViewManager2.ApplyLayout(Properties.Settings.Default.ApplicationLayout);
+            }
+            RightContentPane.Visibility = leftStatus;
+        }
+
+        internal void ShowDockPanels()
+        {
+            LeftContentPane.IsPinned = true;
+            LeftSplitPane.Visibility = Visibility.Visible;
+            CenterContentPane.IsPinned = false;
+            RightSplitPane.Visibility = Visibility.Visible;
+            isPopupOpen = true;
+            Activate();
+        }
+
+        private void leftEdgeDock_IsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
+        {
+            // A pinned pane keeps its split pane visible when the pane's own visibility changes.
+            if (this.LeftContentPane.IsPinned)
+            {
+                this.LeftSplitPane.Visibility = Visibility.Visible;
+            }
+        }
+
+        private void rightEdgeDock_IsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
+        {
+            if (this.CenterContentPane.IsPinned)
+            {
+                this.RightSplitPane.Visibility = Visibility.Visible;
+            }
+        }
+
+        private void RestorePanelState()
+        {
+            this.LeftContentPane.IsPinned = ApplicationContext.Instance.MarketPanelIsPinned;
+            this.LeftSplitPane.Visibility = ApplicationContext.Instance.MarketPanelVisibility;
+            this.CenterContentPane.IsPinned = ApplicationContext.Instance.IndicatorsPanelIsPinned;
+            this.RightSplitPane.Visibility = ApplicationContext.Instance.IndicatorsPanelVisibility;
+        }
+
+        private void RestoreWindowPlacement()
+        {
+            WindowState windowState;
+            // An empty, missing or unparsable saved state falls back to Maximized, so a first run
+            // opens maximized.
+            if (!Enum.TryParse<WindowState>(ApplicationContext.Instance.MainWindowState, out windowState))
+            {
+                windowState = WindowState.Maximized;
+            }
+            var windowLocation = StringHelper.ParseAs<Point?>(ApplicationContext.Instance.MainWindowLocation, null, CultureInfo.InvariantCulture);
+            Size? windowSize = StringHelper.ParseAs<Size?>(ApplicationContext.Instance.MainWindowSize, null, CultureInfo.InvariantCulture);
+            bool isOffScreen = false;
+            // Only the first non-primary screen is checked; with a single monitor foundScreen is
+            // null and the window is never treated as off the primary screen.
+            var foundScreen = System.Windows.Forms.Screen.AllScreens.Where((screen) => !screen.Primary).FirstOrDefault();
+            if (foundScreen != null && windowLocation.HasValue)
+            {
+                // A saved X to the right of that screen's left edge marks the window as living on
+                // the secondary monitor. Example: secondary at X=1920, saved X=2000 gives
+                // isOffScreen = true.
+                if (foundScreen.Bounds.X < windowLocation.Value.X)
+                    isOffScreen = true;
+            }
+            // Left and Top are set even while maximized so the window maximizes on the monitor it
+            // was saved on rather than the primary one. windowLocation is known to have a value
+            // here because isOffScreen is only set when it does.
+            if (WindowState.Maximized == windowState && isOffScreen)
+            {
+                this.WindowState = WindowState.Maximized;
+                this.Left = windowLocation.Value.X;
+                this.Top = windowLocation.Value.Y;
+                if (windowSize.HasValue)
+                {
+                    this.Width = windowSize.Value.Width;
+                    this.Height = windowSize.Value.Height;
+                }
+            }
+            else
+            {
+                // A saved Minimized state is never restored, so the window does not start hidden
+                // in the taskbar.
+                if (WindowState.Minimized != windowState)
+                {
+                    this.WindowState = windowState;
+                }
+                if (windowLocation.HasValue)
+                {
+                    // Manual startup location is required, otherwise WPF ignores Left and Top and
+                    // centres the window.
+                    this.WindowStartupLocation = WindowStartupLocation.Manual;
+                    this.Left = windowLocation.Value.X;
+                    this.Top = windowLocation.Value.Y;
+                }
+                if (windowSize.HasValue)
+                {
+                    this.Width = windowSize.Value.Width;
+                    this.Height = windowSize.Value.Height;
+                }
+            }
+            this.Activate();
+        }
+
+        private void activationStatusLabel_ToolTipOpening(object sender, ToolTipEventArgs e)
+        {
+            // The tooltip is always suppressed. The activation popup is shown in its place unless
+            // the registration period message applies.
+            e.Handled = true;
+            if (CanShowRegistrationPeriodMessage)
+                return;
+            ActivationPopup.IsOpen = true;
+        }
+
+        private void rightEdgeDock_PreviewGotKeyboardFocus(object sender, KeyboardFocusChangedEventArgs e)
+        {
+            var sp = e.NewFocus as DependencyObject;
+            var spInstance = DependencyObjectHelper.FindParent<SplitPane>(sp);
+            // Keyboard focus is kept out of the left split pane while it is hidden.
+            if (spInstance == LeftSplitPane)
+            {
+                if (!LeftSplitPane.IsVisible)
+                {
+                    e.Handled = true;
+                }
+            }
+        }
+
+        #region Offline Mode
+
+        private void OfflineModeStatus_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
+        {
+            // Shift plus click toggles offline mode here. A double-click toggles it in the
+            // MouseDown handler, so the gestures are separate.
+            if(Keyboard.IsKeyDown(Key.LeftShift) || Keyboard.IsKeyDown(Key.RightShift))
+            {
+                ToggleOfflineMode();
+            }
+        }
+
+        private void OfflineModeStatus_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        {
+            if (e.ClickCount == 2)
+            {
+                ToggleOfflineMode();
+            }
+        }
+
+        private void ToggleOfflineMode()
+        {
+            var viewModel = ModelLocator.GetModel<MainViewModel>(this);
+            // The view model may not be attached yet, and then nothing is toggled.
+            if (viewModel == null)
+                return;
+
+            viewModel.SwitchOfflineMode();
+        }
+
+        #endregion
+
+        #region ToDs
+
+        private void CanExecuteUploadIntelliscanToTODSCommand(object sender, CanExecuteRoutedEventArgs e)
+        {
+            // Uploads need an active scan. Visibility is set separately through the ViewCommand
+            // parameter.
+            e.CanExecute = IntelliScanCollectionViewModel.Instance.ActiveIntelliScan != null;
+
+            if (e.Parameter is ViewCommand viewCommand)
+            {
+                viewCommand.Visible = MobileFeaturesEnabled;
+            }
+        }
+
+        private void CanExecuteUploadIASToTODSCommand(object sender, CanExecuteRoutedEventArgs e)
+        {
+            e.CanExecute = IntelliScanCollectionViewModel.Instance.ActiveIntelliScan != null;
+
+            if (e.Parameter is ViewCommand viewCommand)
+            {
+                viewCommand.Visible = IsInIntelliScanPrivateBeta();
+            }
+        }
+
+        private void CanExecuteUploadIASForSubscriptionCommand(object sender, CanExecuteRoutedEventArgs e)
+        {
+            e.CanExecute = IntelliScanCollectionViewModel.Instance.ActiveIntelliScan != null;
+
+            if (e.Parameter is ViewCommand viewCommand)
+            {
+                viewCommand.Visible = IsInIntelliScanPrivateBeta();
+            }
+        }
+
+        private async void UploadIntelliscanToTODSCommand_Executed(object sender, ExecutedRoutedEventArgs e)
+        {
+            await UploadIntellisToTODS();
+        }
+
+        private async void UploadIASToTODSCommand_Executed(object sender, ExecutedRoutedEventArgs e)
+        {
+            await UploadIASToTODS();
+        }
+
+        private async void UploadIASForSubscriptionCommand_Executed(object sender, ExecutedRoutedEventArgs e)
+        {
+            await UploadIASForSubscription();
+        }
+
+        private void CanExecuteListOfMobileIntelliscansInTODSCommand(object sender, CanExecuteRoutedEventArgs e)
+        {
+            // Listing is always enabled. Only its visibility depends on mobile features or the
+            // private beta.
+            e.CanExecute = true;
+
+            if (e.Parameter is ViewCommand viewCommand)
+            {
+                viewCommand.Visible = MobileFeaturesEnabled
+                    || IsInIntelliScanPrivateBeta();
+
+                string text;
+                // Text and Tooltip both take the same lookup, and Description reuses it via text,
+                // so the three stay in sync.
+                viewCommand.Text = text = viewCommand.Tooltip = IsInIntelliScanPrivateBeta()
+                    ? ResourceStrings.Lookup(186100)
+                    : ResourceStrings.Lookup(8782);
+
+                viewCommand.Description = text;
+
+                // A menu item's header is set directly so it shows the text chosen above.
+                if (e.OriginalSource is MenuItem menuItem)
+                {
+                    menuItem.Header = viewCommand.Text;
+                }
+            }
+        }
+
+        private void ListOfMobileIntelliscansInTODSCommand_Executed(object sender, ExecutedRoutedEventArgs e)
+        {
+            IntelliScanCollectionViewModel.Instance.ShowMobileIntelliScanDialog();
+        }
+
+        #endregion
+
+        #region IntelliScan
+
+        private void CanExecuteAddAllToIntelliScanCommand(object sender, CanExecuteRoutedEventArgs e)
+        {
+            PortfolioViewModel.Instance.CanExecuteAddAllToIntelliScanCommand(sender, e);
+        }
+
+        private void AddAllToIntelliScanCommand_Executed(object sender, ExecutedRoutedEventArgs e)
+        {
+            PortfolioViewModel.Instance.AddAllToIntelliScanCommand_Executed(sender, e);
+        }
+
+        #endregion
+    }
+}

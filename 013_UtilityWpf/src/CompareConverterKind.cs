@@ -1,0 +1,11 @@
+namespace Utility.Wpf;
+
+/// <summary>
+/// Comparison a converter applies.
+/// </summary>
+public enum CompareConverterKind
+{
+    Equal,
+    LessThan,
+    GreaterThan,
+}

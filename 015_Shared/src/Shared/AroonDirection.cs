@@ -1,0 +1,8 @@
+namespace Shared
+{
+    public enum AroonDirection
+    {
+        Down,
+        Up,
+    }
+}

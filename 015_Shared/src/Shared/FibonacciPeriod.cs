@@ -1,0 +1,10 @@
+namespace Shared
+{
+    public enum FibonacciPeriod
+    {
+        Week,
+        Month,
+        Quarter,
+        Auto,
+    }
+}

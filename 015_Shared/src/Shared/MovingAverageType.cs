@@ -1,0 +1,13 @@
+namespace Shared
+{
+    public enum MovingAverageType
+    {
+        None,
+
+        DoubleExponential,
+
+        Exponential,
+
+        Simple,
+    }
+}

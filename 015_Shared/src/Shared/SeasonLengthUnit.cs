@@ -1,0 +1,15 @@
+namespace Shared
+{
+    public enum SeasonLengthUnit
+    {
+        Years,
+
+        Quarters,
+
+        Months,
+
+        Weeks,
+
+        Days,
+    }
+}

@@ -1,0 +1,13 @@
+namespace Shared
+{
+    public enum StartsAt
+    {
+        Year,
+
+        Quarter,
+
+        Month,
+
+        Week,
+    }
+}

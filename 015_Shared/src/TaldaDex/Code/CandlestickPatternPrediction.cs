@@ -1,0 +1,10 @@
+namespace TaldaDex.Code
+{
+    public enum CandlestickPatternPrediction
+    {
+        None,
+        Bullish,
+        Bearish,
+        BullishAndBearish,
+    }
+}

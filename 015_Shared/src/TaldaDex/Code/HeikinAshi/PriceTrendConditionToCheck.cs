@@ -1,0 +1,9 @@
+namespace TaldaDex.Code.HeikinAshi
+{
+	public enum PriceTrendConditionToCheck
+	{
+		Up,
+
+		Down
+	}
+}

@@ -1,0 +1,9 @@
+namespace TaldaDex.Code
+{
+	public enum TradeStatus
+	{
+		NotInTrade,
+		InLongTrade,
+		InShortTrade
+	}
+}
