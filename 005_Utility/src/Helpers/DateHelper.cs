@@ -102,6 +102,13 @@ namespace Utility.Helpers
             return ConvertDateToFloat(date.Value);
         }
 
+        /// <summary>
+        /// Cuts off the seconds, so the time falls on the start of its minute.
+        /// </summary>
+        public static DateTime RoundToMinute(this DateTime dateTime) => new DateTime(dateTime.Ticks - dateTime.Ticks % TimeSpan.TicksPerMinute, dateTime.Kind);
+
+        public static DateTime RoundToHour(this DateTime dateTime) => new DateTime(dateTime.Ticks - dateTime.Ticks % TimeSpan.TicksPerHour, dateTime.Kind);
+
         public static DateTime AddWeeks(this DateTime dateTime, int numberOfWeeks)
         {
             return dateTime.AddDays(numberOfWeeks * 7);

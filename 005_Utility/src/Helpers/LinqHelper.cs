@@ -63,7 +63,7 @@ namespace Utility.Helpers {
 		public static double? MaxOrNull(this IEnumerable<double> source) => source.IsNone() ? (double?)null : source.Max();
 
 		public static TResult MinOrDefault<TSource, TResult>(this IEnumerable<TSource> source, Func<TSource,TResult> selector, TResult defaultValue) => source.IsNone() ? defaultValue : source.Min(selector);
-		public static (T Min, T Max)? MinMax<T>(this IEnumerable<T> source) where T: IComparable<T> {
+		public static (T min, T max)? MinMax<T>(this IEnumerable<T> source) where T: IComparable<T> {
 			if (source.IsNone()) return null;
 
 			// The first item seeds both ends so no sentinel value is needed for T.
@@ -72,7 +72,7 @@ namespace Utility.Helpers {
 				if (min.CompareTo(s) > 0) min = s;
 				if (max.CompareTo(s) < 0) max = s;
 			}
-			return (Min: min, Max: max);
+			return (min: min, max: max);
 		}
 		public static (TVal Min, TVal Max)? MinMax<T, TVal>(this IEnumerable<T> source, Func<T, TVal> minFunc, Func<T, TVal> maxFunc) where TVal : IComparable<TVal> {
 			if (source.IsNone()) return null;
