@@ -107,6 +107,11 @@ namespace Utility.Helpers
         /// </summary>
         public static DateTime RoundToMinute(this DateTime dateTime) => new DateTime(dateTime.Ticks - dateTime.Ticks % TimeSpan.TicksPerMinute, dateTime.Kind);
 
+        /// <summary>
+        /// False for default(DateTime), which is DateTime.MinValue.
+        /// </summary>
+        public static bool HasValue(this DateTime date) => date != default;
+
         public static DateTime RoundToHour(this DateTime dateTime) => new DateTime(dateTime.Ticks - dateTime.Ticks % TimeSpan.TicksPerHour, dateTime.Kind);
 
         public static DateTime AddWeeks(this DateTime dateTime, int numberOfWeeks)

@@ -46,7 +46,7 @@ namespace Shared
             var pdb = new PasswordDeriveBytes(cryptBytes, salt);
             var tripleDES = new TripleDESCryptoServiceProvider();
             tripleDES.IV = new byte[] { 251, 87, 16, 105, 24, 96, 17, 3 };
-            tripleDES.Key = pdb.CryptDeriveKey("TripleDES", "SHA1", 192, tripleDES.IV);
+            tripleDES.Key = DeriveKey(pdb, cryptBytes, tripleDES.IV);
             des = tripleDES;
             m3des = new MACTripleDES(des.Key);
             if (!string.IsNullOrEmpty(publicPrivateKey))
@@ -313,6 +313,27 @@ namespace Shared
             }
         }
 
+        /// <summary>
+        /// Mono has no CryptoAPI and so no CryptDeriveKey; there the same key is made the way
+        /// CryptDeriveKey documents it for 3DES from a SHA1 hash of the password.
+        /// </summary>
+        static byte[] DeriveKey(PasswordDeriveBytes pdb, byte[] password, byte[] iv)
+        {
+            try
+            {
+                return pdb.CryptDeriveKey("TripleDES", "SHA1", 192, iv);
+            }
+            catch (NotSupportedException)
+            {
+                using (var sha1 = SHA1.Create())
+                {
+                    var hash = sha1.ComputeHash(password);
+                    byte[] Pad(byte constant) => sha1.ComputeHash(Enumerable.Range(0, 64).Select(i => (byte)(constant ^ (i < hash.Length ? hash[i] : 0))).ToArray());
+                    return Pad(0x36).Concat(Pad(0x5C)).Take(24).ToArray();
+                }
+            }
+        }
+
         [SuppressMessage("Microsoft.Reliability", "CA2000:DisposeObjectsBeforeLosingScope", Justification = "Reviewed. Suppression is OK here.")]
         static void CreateNewDes()
         {
@@ -326,7 +347,7 @@ namespace Shared
             var tripleDES = new TripleDESCryptoServiceProvider();
             tripleDES.IV = new byte[] { 251, 87, 16, 105, 24, 96, 17, 3 };
             des = tripleDES;
-            des.Key = pdb.CryptDeriveKey("TripleDES", "SHA1", 192, des.IV);
+            des.Key = DeriveKey(pdb, key, des.IV);
         }
     }
 
