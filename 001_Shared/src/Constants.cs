@@ -4,6 +4,7 @@ namespace Shared {
   /// text is the lookup key itself.
   /// </summary>
   public class Constants {
+    public const float NAN_float = float.NaN;
     public const string BarDates = "BarDates";
     public const string StrikePrices = "StrikePrices";
     public const string HeikinashiLastTradeLevelKey = "HeikinashiLastTradeLevelKey";

@@ -1,6 +1,33 @@
 using System.Collections.Generic;
 
 namespace Shared {
+  /// <summary>
+  /// Indicator groups, as stored in the product database (GroupType column). Values from 10000 up
+  /// are specialized groups.
+  /// </summary>
+  public enum IndicatorGroupType {
+    None = 0,
+    Price,
+    Predictive,
+    IntelliScan,
+    Other,
+    Pivots,
+    Other2,
+    Williams,
+    Schwager,
+    Vince,
+    Person,
+    TraderGPS,
+    Seasonal,
+    Oscillators,
+    Fundamental,
+    Calculated,
+    Undefined,
+    Gauges,
+    AICore = 10000,
+    FxRates,
+  }
+
   public static class IndicatorGroupTypeExt {
     /// <summary>
     /// Gauges, and any value of 10000 or more, are treated as specialized groups.

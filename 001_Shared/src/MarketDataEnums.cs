@@ -481,4 +481,205 @@ namespace Shared {
     [Description("AMC")]
     AMC = 2
   }
+  public enum FormFilterOperator {
+    StringInListIsEqual,
+    StringInListIsNotEqual,
+    NumberIsLessOrEqual,
+    NumberIsGreaterOrEqual,
+    SingleValueInRange,
+    NumberIsNotInRange,
+  }
+
+  public enum FormFilterValueType {
+    StringList,
+    NumberList,
+    DoubleStrings,
+  }
+
+  /// <summary>
+  /// Market groups, as stored in the product database (GroupType column).
+  /// </summary>
+  public enum GroupType {
+    Unknown,
+    Future,
+    Forex,
+    USStock,
+    InternationalStock,
+    MutualFund,
+    Funds,
+    NotMappedCommodity,
+    Crypto,
+    Indices,
+    Food,
+    CanadaStocks,
+    Generic,
+    Group,
+    Sector,
+    Sector1,
+    Sector2,
+    Sector3,
+    Sector4,
+    Sector5,
+    Enumeration,
+    Portfolio,
+    AllWeekDates,
+    Cancelled,
+  }
+
+  /// <summary>
+  /// Stored as an int in the product database (IntermarketType column).
+  /// </summary>
+  public enum IntermarketType {
+  }
+
+  /// <summary>
+  /// Names of indicators whose calculation is chosen by name.
+  /// </summary>
+  public enum IndicatorId {
+    SectorFlowRS,
+    SectorFlowMom,
+  }
+
+  /// <summary>
+  /// Bit flags of a market (ComplexMarket.Flags, CategoryMarketFlags).
+  /// </summary>
+  [Flags]
+  public enum MarketFlags {
+    None = 0x0000,
+    Cancelled = 0x0001,
+    EODOnly = 0x0002,
+    Intermarket = 0x0004,
+    Optional = 0x0008,
+    WithPredictions = 0x0010,
+    EverydayTrading = 0x0020,
+  }
+
+  public enum MarketType {
+    None,
+    Stock,
+    Future,
+    Option,
+    Index,
+    Currency,
+    ETF,
+    SearchOnly,
+    FuturesOnly,
+    IntradayOnly,
+    BondsOnly,
+    ExchangeRatesOnly,
+    Cancelled,
+  }
+
+  public enum PivotRange {
+    Daily,
+    Monthly,
+    Quarterly,
+    Annually,
+  }
+
+  public enum PivotType {
+    Pivot,
+    Fibonacci,
+    Demark,
+  }
+
+  /// <summary>
+  /// Where an indicator's gauge is placed on a chart; Undefined is the default (not set).
+  /// </summary>
+  public enum PositionCriteria {
+    Undefined,
+    LeftTop,
+    RightTop,
+    LeftBottom,
+    RightBottom,
+    Custom,
+  }
+
+  /// <summary>
+  /// Ids of the neural predictions, as stored in the NeuralData table (PredictionId column).
+  /// </summary>
+  public enum PredictionType {
+  }
+
+  /// <summary>
+  /// Chart regions an indicator is drawn in. Values 16 to 25 are the right-hand regions
+  /// (RegionExtension.IsRightRegion).
+  /// </summary>
+  public enum Region {
+    None = 0,
+    Main,
+    Primary,
+    Price,
+    ExtraPrice,
+    Volume,
+    ChartPriceVolume,
+    Chart,
+    Middle,
+    Lower,
+    Legend,
+    PerformanceIndicator,
+    Y,
+    US,
+    USGC,
+    S2 = 16,
+  }
+
+  public enum ResultLimitation {
+    None,
+    All,
+    Top,
+    FirstNRows,
+    LastNRows,
+  }
+
+  public enum SearchFor {
+    Market,
+    Symbols,
+  }
+
+  /// <summary>
+  /// Size of an indicator's gauge; Default is the default (not set).
+  /// </summary>
+  public enum SizeCriteria {
+    Default,
+    Small,
+    Medium,
+  }
+
+  /// <summary>
+  /// The action type of TradingStrategy and TradeStatusStateMachine.
+  /// </summary>
+  public enum TradeAction {
+    None,
+    Buy,
+    Sell,
+    Short,
+    CoverShort,
+  }
+
+  /// <summary>
+  /// Stored as an int in indicator values; Fresh marks the bar on which a trend starts.
+  /// </summary>
+  public enum TrendDirection {
+    None = 0,
+    Up,
+    Down,
+    FreshUp,
+    FreshDown,
+  }
+
+  public enum TrendLength {
+    Short,
+    Long,
+  }
+
+  /// <summary>
+  /// The views a template holds.
+  /// </summary>
+  public enum ViewType {
+    None,
+    Chart,
+    HistoryGrid,
+    IntelliScanGrid,
+  }
 }
