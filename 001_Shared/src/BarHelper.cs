@@ -908,8 +908,33 @@ namespace Shared
                     return bar.HighPrice - bar.LowPrice;
                 case BarField.Change:
                     return bar.ClosePrice - bar.OpenPrice;
+                case BarField.PMedian:
+                    return (bar.PHigh.GetValueOrDefault() + bar.PLow.GetValueOrDefault()) / 2;
             }
             throw new ArgumentException(barField.ToString());
+        }
+
+        /// <summary>
+        /// The predicted counterpart of a field (High gives PHigh, ...); a field without one gives
+        /// its actual value.
+        /// </summary>
+        public static float GetPredictedValue(this IBar bar, BarField barField)
+        {
+            switch (barField)
+            {
+                case BarField.High:
+                    return bar.GetValue(BarField.PHigh);
+                case BarField.Low:
+                    return bar.GetValue(BarField.PLow);
+                case BarField.Close:
+                    return bar.GetValue(BarField.PClose);
+                case BarField.Typical:
+                    return bar.GetValue(BarField.PTypical);
+                case BarField.MidPoint:
+                    return bar.GetValue(BarField.PMedian);
+                default:
+                    return bar.GetValue(barField);
+            }
         }
 
         public static void ClearPrediction<TBar>(this TBar bar)

@@ -70,6 +70,9 @@ namespace Shared {
     Change,
     PClose,  // previous day's close
     PRelativeStrength,
+    PMedian,            // midpoint of PHigh and PLow
+    Price,
+    Pdo,
   }
 
   /// <summary>

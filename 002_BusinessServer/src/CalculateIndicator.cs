@@ -230,7 +230,7 @@ namespace BusinessServer
                     values = BusinessMgr.Instance
                         .GetCOTData(symbol, pbars, columnNumber);
 
-                    float[] prices = FastMathPredictive.BarFieldToArray(pbars, BarField.ClosePrice);
+                    float[] prices = FastMathPredictive.BarFieldToArray(pbars, BarField.Close);
                     // COT data is widened to four series so the close prices can be carried in
                     // slot 3, alongside the series returned for the requested column.
                     Array.Resize(ref values, 4);
@@ -792,8 +792,8 @@ namespace BusinessServer
                 float[] sign = values.Select(v => v.IsNumber() ? Math.Sign(v) : 0f).ToArray();
                 return sign;
             }
-            float[] obvSign = Person.OBVCrossover(pbars, 5, 14).obv;
-            float[] mfiSign = Industry.MoneyFlowIndex(pbars, 14, 180).mfi;
+            float[] obvSign = Person.OBVCrossover(pbars, 5, 14).OBV;
+            float[] mfiSign = Industry.MoneyFlowIndex(pbars, 14, 180, null).mfi;
             // Centres MFI on 50 so its sign indicates which side of the midpoint it is on.
             mfiSign = mfiSign?.Select(v => v - 50).ToArray();
             
@@ -1536,19 +1536,19 @@ namespace BusinessServer
                         market.EverydayTrading),
                     Duration = lastBar.Duration
                 };
-                bar.SetBarFloatField(BarField.Open, lastBar[BarField.ClosePrice]);
-                bar.SetBarFloatField(BarField.Close, lastBar[BarField.OpenPrice]);
+                bar.SetBarFloatField(BarField.Open, lastBar[BarField.Close]);
+                bar.SetBarFloatField(BarField.Close, lastBar[BarField.Open]);
                 // When the typical price is at or below the low, the low is taken from the open
                 // and the high from the close; otherwise the reverse.
-                if (lastBar[BarField.Typical] <= lastBar[BarField.LowPrice])
+                if (lastBar[BarField.Typical] <= lastBar[BarField.Low])
                 {
-                    bar.SetBarFloatField(BarField.LowPrice, lastBar[BarField.OpenPrice]);
-                    bar.SetBarFloatField(BarField.HighPrice, lastBar[BarField.ClosePrice]);
+                    bar.SetBarFloatField(BarField.Low, lastBar[BarField.Open]);
+                    bar.SetBarFloatField(BarField.High, lastBar[BarField.Close]);
                 }
                 else
                 {
-                    bar.SetBarFloatField(BarField.LowPrice, lastBar[BarField.ClosePrice]);
-                    bar.SetBarFloatField(BarField.HighPrice, lastBar[BarField.OpenPrice]);
+                    bar.SetBarFloatField(BarField.Low, lastBar[BarField.Close]);
+                    bar.SetBarFloatField(BarField.High, lastBar[BarField.Open]);
                 }
                 yield return bar;
                 lastBar = bar;
@@ -1640,8 +1640,8 @@ namespace BusinessServer
                 return;
             var pmaAmaUpDown = FastMathCompound.CrossingUpDown(mDiff, lDiff, 0f);
 
-            var mDiffResult = TradeShark.NeuralIndex(bars).mDiff;
-            float[] neuralX = mDiffResult.neuralX;
+            var mDiffResult = TradeShark.NeuralIndex(bars).strength;
+            float[] neuralX = mDiffResult.strength;
             var potentialConfirmationsUp =
                 CalculatePotentialConfirmations(bars, pmaAmaUpDown, true, threshold, neuralX);
             var potentialConfirmationsDown =
@@ -1669,7 +1669,7 @@ namespace BusinessServer
                         tripleCrossCriteria, daysInTrend, tcrossShort, tcrossMedium);
                 upMachine.Transition(result, startInConfirmation);
                 PopulateResults(i, upMachine.State, upDetection, true,
-                    result.Contains(ConfirmationStateMachine.Events.EndingCondition), pma, ama);
+                    result.Contains(ConfirmationStateMachine.Events.EndDetected), pma, ama);
                 result =
                     GetPossibleEvents(i, downMachine.State, pmaAmaUpDown,
                         potentialConfirmationsDown,
@@ -1680,7 +1680,7 @@ namespace BusinessServer
                         tripleCrossCriteria, daysInTrend, tcrossShort, tcrossMedium);
                 downMachine.Transition(result, startInConfirmation);
                 PopulateResults(i, downMachine.State, downDetection, false,
-                    result.Contains(ConfirmationStateMachine.Events.EndingCondition), pma, ama);
+                    result.Contains(ConfirmationStateMachine.Events.EndDetected), pma, ama);
             }
         }
 
@@ -1810,7 +1810,7 @@ namespace BusinessServer
         private static void PopulateResults(int index, ConfirmationStateMachine.States state,
             float[] detectionArray, bool up, bool isBreak, float[] pma, float[] ama)
         {
-            if (state == ConfirmationStateMachine.States.Detection)
+            if (state == ConfirmationStateMachine.States.EarlyDetection)
             {
                 detectionArray[index] = up ? 1 : -1;
             }
@@ -1821,7 +1821,7 @@ namespace BusinessServer
 
             if (isBreak)
             {
-                if (state == ConfirmationStateMachine.States.None)
+                if (state == ConfirmationStateMachine.States.Neutral)
                 {
                     if (index > 1)
                     {
@@ -1889,21 +1889,21 @@ namespace BusinessServer
             {
                 if ((confirmationEnds[index] == -1 && up) || (confirmationEnds[index] == 1 && !up))
                 {
-                    result.Add(ConfirmationStateMachine.Events.EndingCondition);
+                    result.Add(ConfirmationStateMachine.Events.EndDetected);
                 }
                 if (potentialEarlyDetections[index] == 1)
                 {
                     result.Add(up
-                        ? ConfirmationStateMachine.Events.BullishPotentialEarlyDetection
-                        : ConfirmationStateMachine.Events.BearishPotentialEarlyDetection);
+                        ? ConfirmationStateMachine.Events.Detected
+                        : ConfirmationStateMachine.Events.Detected);
                 }
                 else if (potentialEarlyDetections[index] == -1)
                 {
                     // A crossing in the other direction is still reported, using the opposite
                     // event, so each machine sees crosses both ways.
                     result.Add(!up
-                        ? ConfirmationStateMachine.Events.BullishPotentialEarlyDetection
-                        : ConfirmationStateMachine.Events.BearishPotentialEarlyDetection);
+                        ? ConfirmationStateMachine.Events.Detected
+                        : ConfirmationStateMachine.Events.Detected);
                 }
                 // Break conditions are only raised when breakDetectionDays is greater than 1.
                 if (breakDetectionDays > 1)
@@ -1911,7 +1911,7 @@ namespace BusinessServer
                     if ((up && confirmationEndCondition[index] < 0) || 
                         (!up && confirmationEndCondition[index] > 0))
                     {
-                        result.Add(ConfirmationStateMachine.Events.BreakCondition);
+                        result.Add(ConfirmationStateMachine.Events.Break);
                     }
                 }
                 CheckConfirmation(index, currentState, potentialConfirmations, up, rsiCriteria, rsiLevel, rsi,
@@ -1956,9 +1956,9 @@ namespace BusinessServer
 
             if (!tripleCrossCriteria)
                 return;
-            if (result.Contains(ConfirmationStateMachine.Events.EndingCondition))
+            if (result.Contains(ConfirmationStateMachine.Events.EndDetected))
                 return;
-            if (currentState != ConfirmationStateMachine.States.Confirmation && !result.Contains(ConfirmationStateMachine.Events.Confirmation))
+            if (currentState != ConfirmationStateMachine.States.Confirmation && !result.Contains(ConfirmationStateMachine.Events.Confirmed))
                 return;
             if (index > 0 && Math.Abs(oppositeTrendDetection[index - 1]) != 2)
                 return;
@@ -1968,7 +1968,7 @@ namespace BusinessServer
                 return;
             if (!IsTripleCrossOK(index))
             {
-                result.Add(ConfirmationStateMachine.Events.EndingCondition);
+                result.Add(ConfirmationStateMachine.Events.EndDetected);
                 return;
             }
         }
@@ -2014,7 +2014,7 @@ namespace BusinessServer
 
             if (currentState != ConfirmationStateMachine.States.Confirmation)
                 return;
-            if (result.Contains(ConfirmationStateMachine.Events.EndingCondition))
+            if (result.Contains(ConfirmationStateMachine.Events.EndDetected))
                 return;
             if (!BothTrendsInConfirmation(index,
                     trendDetection,
@@ -2032,7 +2032,7 @@ namespace BusinessServer
                 if (IsTrendOk(i))
                     return;
             }
-            result.Add(ConfirmationStateMachine.Events.EndingCondition);
+            result.Add(ConfirmationStateMachine.Events.EndDetected);
         }
         /// <summary>
         /// Scans back from index-2 over bars where both directions are confirmed (|2*2| = 4), then
@@ -2110,27 +2110,27 @@ namespace BusinessServer
                 return;
             if (IsNeuralIndexOk(index) && IsRSIOKorNotSelected(index))
             {
-                result.Add(ConfirmationStateMachine.Events.Confirmation);
+                result.Add(ConfirmationStateMachine.Events.Confirmed);
                 // The bullish early-detection event is added for either direction when the medium
                 // diff leads the long diff, because each machine reads it as its own detection.
-                if (!result.Contains(ConfirmationStateMachine.Events.BullishPotentialEarlyDetection) &&
+                if (!result.Contains(ConfirmationStateMachine.Events.Detected) &&
                     ((mDiff[index] > lDiff[index] && up) ||
                     (mDiff[index] < lDiff[index] && !up)))
                 {
-                    result.Add(ConfirmationStateMachine.Events.BullishPotentialEarlyDetection);
+                    result.Add(ConfirmationStateMachine.Events.Detected);
                 }
             }
             else if (rsiCriteria && weakConfirmCriteria)
             {
                 if (IsNeuralIndexOk(index))
                 {
-                    result.Add(ConfirmationStateMachine.Events.WeakNeuralCheck);
+                    result.Add(ConfirmationStateMachine.Events.NeuralIndexConfirm);
                 }
                 else
                 {
                     if (IsRSIOKorNotSelected(index))
                     {
-                        result.Add(ConfirmationStateMachine.Events.WeakRSICheck);
+                        result.Add(ConfirmationStateMachine.Events.RSIConfirm);
                     }
                 }
             }

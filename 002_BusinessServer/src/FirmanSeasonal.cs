@@ -24,7 +24,7 @@ namespace BusinessServer
 
             // Monthly bars are built from the daily series; bars of any other IBar type are
             // dropped by OfType.
-            var aggregatedBars = BarHelper.Aggregate<PBar>(dailyBars.OfType<PBar>(), BarDuration.Monthly);
+            var aggregatedBars = BarHelper.Aggregate<PBar>(dailyBars.OfType<PBar>(), BarDuration.Month);
             if (LinqHelper.IsNone(aggregatedBars))
             {
                 return result;

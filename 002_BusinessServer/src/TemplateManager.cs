@@ -375,10 +375,10 @@ namespace BusinessServer
         void RestoreSystemTemplateDefaults(string templateName, params ViewType[] applyTo)
         {
             bool success;
-            // No view types, or all of Chart, Table and Power, copies the whole factory file. Any
+            // No view types, or all of Chart, HistoryGrid and IntelliScanGrid, copies the whole factory file. Any
             // other set merges only those views into the existing public file.
             if (applyTo.IsNone() ||
-                (applyTo.Contains(ViewType.Chart) && applyTo.Contains(ViewType.Table) && applyTo.Contains(ViewType.Power)))
+                (applyTo.Contains(ViewType.Chart) && applyTo.Contains(ViewType.HistoryGrid) && applyTo.Contains(ViewType.IntelliScanGrid)))
             {
                 success = ReplaceTemplateWithDefault(templateName);
             }

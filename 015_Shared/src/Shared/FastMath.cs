@@ -199,7 +199,7 @@ namespace Shared
             var offset = Convert.ToInt32(p[0]);
 
             // if its just a bar offset (-5:O) you need the number times for all of them
-            if (BarHelper.GetBarField(function) != BarField.Invalid)
+            if (BarHelper.GetBarField(function) != BarField.None)
             {
                 // A negative offset is returned with its sign, so the caller can tell direction
                 // when combining two parts. Offset 4 needs 5 bars, counting the current one.
@@ -266,7 +266,7 @@ namespace Shared
 
             // if its just a bar, just get the value from the bar instead of a calc
             var barField = BarHelper.GetBarField(function);
-            if (barField != BarField.Invalid)
+            if (barField != BarField.None)
             {
                 values[0] = BarFieldToArray(bars, barField);
                 FastMathHelper.ShiftByOffset(offset, values[0]);

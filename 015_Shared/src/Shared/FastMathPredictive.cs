@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using Utility.Helpers;
-using Utility.Interfaces;
 
 namespace Shared
 {

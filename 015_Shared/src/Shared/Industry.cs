@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Utility.Helpers;
-using NTMatrix;
 using TaldaDex.Code;
 using Shared.Code;
 using Vector = TaldaDex.Code.Vector;
@@ -38,7 +37,7 @@ namespace Shared
 
 	internal static void BollingerBands(IList<IBar> bars, int periods, float stdDeviationMultiple, out float[] upperBand, out float[] lowerBand, out float[] middle, out float[] belowDays, out float[] aboveDays, out float[] betweenDays)
 	{
-	    float[] a = FastMathPredictive.BarFieldToArray(bars, BarField.Median); // Actual
+	    float[] a = FastMathPredictive.BarFieldToArray(bars, BarField.MidPoint); // Actual
 	    float[] p = FastMathPredictive.BarFieldToArray(bars, BarField.PMedian); // Predicted
 
 	    float[] aSMA = FastMathHelper.SimpleMovingAverage(a, periods); // Actual moving average

@@ -52,7 +52,7 @@ namespace Shared
 
             // Both a missing boundary and non-daily bars blank every output instead of drawing
             // partial lines.
-            if (start < 0 || bars[0].Duration != BarDuration.Daily)
+            if (start < 0 || bars[0].Duration != BarDuration.Day)
             {
                 // too much data to calculate
                 for (var i = 0; i < totalCount; i++)
@@ -150,12 +150,10 @@ namespace Shared
                 }
 
                 currentPeriod.Add(bar);
-                // Output slots are shifted relative to their names: r3 receives P, r2 R1, r1 R2
-                // and midpoint R3, while the supports map directly.
-                r3[i] = localP;
-                r2[i] = localR1;
-                r1[i] = localR2;
-                midpoint[i] = localR3;
+                r3[i] = localR3;
+                r2[i] = localR2;
+                r1[i] = localR1;
+                midpoint[i] = localP;
                 s1[i] = localS1;
                 s2[i] = localS2;
                 s3[i] = localS3;
@@ -514,7 +512,7 @@ namespace Shared
             // Uses daily boundaries only to decide whether to blank the high and low lines; the
             // retracement and trend arrays are returned as computed either way.
             var start = GetStart(bars, futureBars, PivotRange.Daily, showHistory, everydayTrading);
-            if (start < 0|| bars[0].Duration != BarDuration.Daily)
+            if (start < 0|| bars[0].Duration != BarDuration.Day)
             {
                 // too much data to calculate
                 for (var i = 0; i < numberValues; i++)

@@ -214,7 +214,7 @@ namespace Shared
         internal static void TWLTDiff(IList<IBar> bars, int thresholdTW, bool longOnly, bool earlyReversal, bool earlyExit, bool dualCondition, out float[] values, out float[] upper, out float[] lower)
         {
             var tl = TradeShark.PTrendLongVP(bars, CalcOptions.Default);
-            var ltMa15 = FastMathPredictive.MovingAverage(bars, BarField.LowPrice, 15, MovingAverageType.Simple);
+            var ltMa15 = FastMathPredictive.MovingAverage(bars, BarField.Low, 15, MovingAverageType.Simple);
             var minusTwLt = new float[bars.Count];
             for (int i = 0; i < bars.Count; i++)
             {

@@ -44,24 +44,24 @@ namespace Shared
 			var totalBars = historyBars.Count();
 			// Two years of bars are needed so that the centred average leaves at least one year of
 			// ratios; a shorter series yields an empty array rather than null.
-			if ((duration == BarDuration.Monthly && totalBars < 2 * 12) ||
-				(duration == BarDuration.Weekly && totalBars < 2 * 52) ||
-				(duration == BarDuration.Daily && totalBars < 2 * 252))
+			if ((duration == BarDuration.Month && totalBars < 2 * 12) ||
+				(duration == BarDuration.Week && totalBars < 2 * 52) ||
+				(duration == BarDuration.Day && totalBars < 2 * 252))
 			{
 				return new float[0];
 			}
 
 			var numberYears = lastYear - firstYear + 1;
 			var indexCount = 0;
-			if (duration == BarDuration.Monthly)
+			if (duration == BarDuration.Month)
 			{
 				indexCount = 12;
 			}
-			else if (duration == BarDuration.Weekly)
+			else if (duration == BarDuration.Week)
 			{
 				indexCount = 52;
 			}
-			else if (duration == BarDuration.Daily)
+			else if (duration == BarDuration.Day)
 			{
 				// Daily series use the smallest full-year bar count as the index length, because
 				// the number of trading days varies from year to year.
@@ -77,7 +77,7 @@ namespace Shared
 			// it, for example 12 months gives an offset of 6.
 			var offset = indexCount / 2;
 			List<List<DateTime>> datesByYear = null;
-			if (duration == BarDuration.Daily)
+			if (duration == BarDuration.Day)
 			{
 				datesByYear = new List<List<DateTime>>();
 				for (var iYear = 0; iYear < numberYears; ++iYear)
@@ -126,7 +126,7 @@ namespace Shared
 
 		private static bool ValidDuration(BarDuration duration)
 		{
-			return duration == BarDuration.Daily || duration == BarDuration.Weekly || duration == BarDuration.Monthly;
+			return duration == BarDuration.Day || duration == BarDuration.Week || duration == BarDuration.Month;
 		}
 
 		/// <summary>
@@ -177,7 +177,7 @@ namespace Shared
 				var index = 0;
 				switch (duration)
 				{
-					case BarDuration.Daily:
+					case BarDuration.Day:
 						// For daily bars the position is the bar's rank within its year, and days
 						// beyond the index length are dropped.
 						index = datesByYear[iYear].IndexOf(date);
@@ -187,7 +187,7 @@ namespace Shared
 						}
 
 						break;
-					case BarDuration.Weekly:
+					case BarDuration.Week:
 						index = GetIndexOfWeek(date);
 						// Some years have a 53rd week; it is dropped here, whereas mapping clamps
 						// it to week 51.
@@ -197,7 +197,7 @@ namespace Shared
 						}
 
 						break;
-					case BarDuration.Monthly:
+					case BarDuration.Month:
 						close[iYear][date.Month - 1] = bars[iBar].ClosePrice / divisor;
 						break;
 				}
@@ -350,15 +350,15 @@ namespace Shared
 			var index = 0;
 			switch (bars[iBar].Duration)
 			{
-				case BarDuration.Daily:
+				case BarDuration.Day:
 					index = GetiIndexOfDay(bars, iBar, yearStarts, baseIndex);
 					break;
 
-				case BarDuration.Weekly:
+				case BarDuration.Week:
 					index = Math.Min(GetIndexOfWeek(bars[iBar].StartTime), 51);
 					break;
 
-				case BarDuration.Monthly:
+				case BarDuration.Month:
 					index = bars[iBar].StartTime.Month - 1;
 					break;
 			}
@@ -443,13 +443,13 @@ namespace Shared
 
 			switch (bars[0].Duration)
 			{
-				case BarDuration.Monthly:
+				case BarDuration.Month:
 					return indexes.Length == 12;
 
-				case BarDuration.Weekly:
+				case BarDuration.Week:
 					return indexes.Length == 52;
 
-				case BarDuration.Daily:
+				case BarDuration.Day:
 					// Daily index lengths come from trading-day counts, so only plausible sizes
 					// between 101 and 365 are accepted.
 					return indexes.Length > 100 && indexes.Length < 366;

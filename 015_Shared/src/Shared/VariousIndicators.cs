@@ -21,10 +21,10 @@ namespace Shared
       BarDuration currentDuration = bars?.FirstOrDefault()?.Duration ?? default;
 
       // If current timeframe is daily, we directly use the daily open price
-      if (currentDuration == BarDuration.Daily) dailyBars = bars;
+      if (currentDuration == BarDuration.Day) dailyBars = bars;
 
       // Return NaN if current timeframe is longer than selected period
-      BarDuration selectedDuration = (startsAt == StartsAt.Month || startsAt == StartsAt.Year || startsAt == StartsAt.Quarter) ? BarDuration.Monthly : startsAt == StartsAt.Week ? BarDuration.Weekly : BarDuration.Daily;
+      BarDuration selectedDuration = (startsAt == StartsAt.Month || startsAt == StartsAt.Year || startsAt == StartsAt.Quarter) ? BarDuration.Month : startsAt == StartsAt.Week ? BarDuration.Week : BarDuration.Day;
       // Daily charts use Daily; longer charts only support week or longer periods.
       if (currentDuration > selectedDuration) return;
 

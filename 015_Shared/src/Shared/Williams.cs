@@ -1427,8 +1427,8 @@ namespace Shared
                 return;
             }
 
-            float[] shortMA = FastMath.MovingAverage(bars, BarField.ClosePrice, shortMATerm, MovingAverageType.Simple);
-            float[] longMA = FastMath.MovingAverage(bars, BarField.ClosePrice, longMATerm, MovingAverageType.Simple);
+            float[] shortMA = FastMath.MovingAverage(bars, BarField.Close, shortMATerm, MovingAverageType.Simple);
+            float[] longMA = FastMath.MovingAverage(bars, BarField.Close, longMATerm, MovingAverageType.Simple);
             float[] oscillator = new float[bars.Count];
 
             for (int i = 0; i < bars.Count; i++)
@@ -1595,7 +1595,7 @@ namespace Shared
         /// </summary>
         static bool ValidSeasonalDuration(BarDuration duration)
         {
-            return duration == BarDuration.Minute5 || duration == BarDuration.Minute15 || duration == BarDuration.Hour1;
+            return duration == BarDuration.Minute5 || duration == BarDuration.Minute15 || duration == BarDuration.Hour;
         }
 
         static void Displace(float[] values)

@@ -3,7 +3,6 @@ namespace Shared
     using System;
     using System.Collections.Generic;
     using System.Linq;
-    using Interfaces;
     using Utility.Logging;
 
     /// <summary>

@@ -36,7 +36,7 @@ namespace TaldaDex.Code
 
         public IEnumerable<IBar> Bars => this.bars;
 
-        private Vector this[BarField field] => new Vector(this.bars.Select(b => b.GetValue(field)));
+        public Vector this[BarField field] => new Vector(this.bars.Select(b => b.GetValue(field)));
 
         public bool IsFutureBar(int index)
         {
@@ -59,16 +59,16 @@ namespace TaldaDex.Code
                 switch (field)
                 {
                     case BarField.Low:
-                        return this[BarField.ModelLow];
+                        return this[BarField.PLow];
                     case BarField.High:
-                        return this[BarField.ModelHigh];
-                    case BarField.Trend:
-                        return this[BarField.ModelTrend];
+                        return this[BarField.PHigh];
+                    case BarField.Typical:
+                        return this[BarField.PTypical];
                     case BarField.Close:
                         // The predicted close is derived from the model trend taken as the mean of
                         // high, low and close: close = 3·trend − low − high. For example, trend
                         // 10, low 8 and high 13 give a close of 9.
-                        return (3 * this[BarField.ModelTrend]) - (this[BarField.ModelLow] + this[BarField.ModelHigh]);
+                        return (3 * this[BarField.PTypical]) - (this[BarField.PLow] + this[BarField.PHigh]);
                 }
                 return this[field];
             }

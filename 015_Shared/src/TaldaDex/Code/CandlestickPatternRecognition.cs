@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using TaldaDex.Code.Extensions;
-using TaldaDex.Code.Shared;
+using Shared;
 
 namespace TaldaDex.Code
 {

@@ -75,25 +75,25 @@ namespace TaldaDex.Code
                 return Shared.CandlestickPatternConfidenceLevel.None;
 
             if (accuracy < 0.6)
-                return Shared.CandlestickPatternConfidenceLevel.K;
+                return Shared.CandlestickPatternConfidenceLevel.Low;
 
             if (accuracy < 0.65)
-                return Shared.CandlestickPatternConfidenceLevel.I;
+                return Shared.CandlestickPatternConfidenceLevel.Neutral;
 
             // In [0.65, 0.7) the level rises to B only with at least 5 samples. A null totalCount
             // compares false, so it gives I.
             if (accuracy < 0.7)
                 return totalCount >= 5
-                    ? Shared.CandlestickPatternConfidenceLevel.B
-                    : Shared.CandlestickPatternConfidenceLevel.I;
+                    ? Shared.CandlestickPatternConfidenceLevel.High
+                    : Shared.CandlestickPatternConfidenceLevel.Neutral;
 
             // At 0.7 or above, 10 or more samples give A, 5 to 9 give B, and fewer or null give I;
             // e.g. accuracy 0.8 with 7 samples gives B.
             return totalCount >= 10
-                ? Shared.CandlestickPatternConfidenceLevel.A
+                ? Shared.CandlestickPatternConfidenceLevel.Excellent
                 : totalCount >= 5
-                    ? Shared.CandlestickPatternConfidenceLevel.B
-                    : Shared.CandlestickPatternConfidenceLevel.I;
+                    ? Shared.CandlestickPatternConfidenceLevel.High
+                    : Shared.CandlestickPatternConfidenceLevel.Neutral;
         }
 
         /// <summary>
@@ -354,14 +354,14 @@ It typically signals continuation of the current bearish trend.";
 
             // Rolling highest high and lowest low over the last 2 to 5 bars, indexed like the
             // bars, so they can be stored with each bar that has a pattern.
-            var (highestHigh2, lowestLow2) = Vector.HighestLowest(periods: 2, v1: highV, v2: lowV);
-            var (highestHigh3, lowestLow3) = Vector.HighestLowest(periods: 3, v1: highV, v2: lowV);
-            var (highestHigh4, lowestLow4) = Vector.HighestLowest(periods: 4, v1: highV, v2: lowV);
-            var (highestHigh5, lowestLow5) = Vector.HighestLowest(periods: 5, v1: highV, v2: lowV);
+            var (highestHigh2, lowestLow2) = Vector.HighestLowest(periods: 2, high: highV, low: lowV);
+            var (highestHigh3, lowestLow3) = Vector.HighestLowest(periods: 3, high: highV, low: lowV);
+            var (highestHigh4, lowestLow4) = Vector.HighestLowest(periods: 4, high: highV, low: lowV);
+            var (highestHigh5, lowestLow5) = Vector.HighestLowest(periods: 5, high: highV, low: lowV);
 
             // The trend, body and shadow objects are built here, although only patternCriterias
             // and the rolling highs and lows are read below.
-            var trend = new CandlestickPriceTrend(v: close, periods: parameters.Periods);
+            var trend = new CandlestickPriceTrend(close: close, periods: parameters.Periods);
             var body = new CandlestickBody(open: open, close: close, high, low);
             var shadow = new CandlestickShadow(high: high, low: low, body);
 

@@ -34,7 +34,7 @@ namespace TaldaDex.Code
         {
             if (parameters?.UseShortPMA == true)
             {
-                fastMovingAverage = TradeShark.PTrendShortVP(bars);
+                fastMovingAverage = TradeShark.PTrendShortVP(bars, CalcOptions.Default);
                 slowMovingAverage = FastMathPredictive.MovingAverage(bars, BarField.Close, 5, MovingAverageType.Simple);
             }
             else if (parameters?.UseNeuralIndex == true)
@@ -47,7 +47,7 @@ namespace TaldaDex.Code
             }
             else
             {
-                fastMovingAverage = TradeShark.PTrendMediumVP(bars);
+                fastMovingAverage = TradeShark.PTrendMediumVP(bars, CalcOptions.Default);
                 slowMovingAverage = FastMathPredictive.MovingAverage(bars, BarField.Close, 10, MovingAverageType.Simple);
             }
         }

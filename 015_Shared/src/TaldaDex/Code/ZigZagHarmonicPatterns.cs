@@ -706,7 +706,7 @@ namespace TaldaDex.Code
             var patterns = new List<HarmonicPattern>();
             var pivots = new ZigZagPivotList();
 
-            var (pdir, phigh, plow) = Pivots(bars[Shared.BarField.high], bars[Shared.BarField.low], length);
+            var (pdir, phigh, plow) = Pivots(bars[Shared.BarField.High], bars[Shared.BarField.Low], length);
 
             var dirchanged = pdir.Change();
             HarmonicPattern previousBarPattern = null;

@@ -8,7 +8,7 @@ namespace TaldaDex.Code.HeikinAshi.Conditions
     /// </summary>
     public class TrendStateMachine : StateMachine<TrendState, SwingAction>
     {
-        public TrendStateMachine() : base(TrendState.NoTrend, transitions)
+        public TrendStateMachine() : base(TrendState.NoTrend, transitions, false)
         {
         }
 
