@@ -1,0 +1,124 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Shared;
+using TaldaDex.Code;
+using Xunit;
+using static Tests.SharedTests;
+
+namespace Tests
+{
+    public class TaldaDexTests
+    {
+        private static readonly DateTime Start = new DateTime(2025, 1, 6);
+
+        private static float[][] Compute(IList<IBar> bars, string formula) =>
+            FastMathPredictive.ComputeFormulaValues(false, bars, new List<IBar>(), formula, null, new CalcOptions());
+
+        [Fact]
+        public void Moving_average_formula_blends_the_predicted_close()
+        {
+            var bars = Enumerable.Range(0, 4).Select(i => (IBar)Bar(Start.AddDays(i), 10 + i, 10 + i, 10 + i, 10 + i)).ToList();
+            for (var i = 0; i < 4; i++)
+                bars[i].PClose = 14 + i;
+
+            var values = Compute(bars, "MovAvg(Close,3,Simple)")[0];
+
+            // (two actual closes + the bar's predicted close) / 3
+            Assert.Equal(new[] { 10f, 12f, 13f, 14f }, values);
+        }
+
+        [Fact]
+        public void Unknown_function_throws_UnknownFormulaException()
+        {
+            var bars = new List<IBar> { Bar(Start, 1, 1, 1, 1) };
+            Assert.Throws<UnknownFormulaException>(() => Compute(bars, "NoSuchFunction(1)"));
+        }
+
+        [Fact]
+        public void Compound_cross_reports_direction_age_and_value()
+        {
+            var (outputs, _) = FastMathPredictive.ComputeCompoundFormulaValues(new List<IBar>(), new string[0], "X", "Cross",
+                new[] { new[] { 1f, 2f, 3f, 4f, 5f }, new[] { 3f, 3f, 3f, 3f, 3f } }, null, new CalcOptions());
+
+            Assert.Equal((float)TrendDirection.Up, outputs[0][0]);
+            Assert.Equal(2f, outputs[1][0]);
+            Assert.Equal(4f, outputs[2][0]);
+        }
+
+        [Fact]
+        public void Classic_pivots_come_from_the_previous_month()
+        {
+            var bars = new List<IBar> {
+                Bar(new DateTime(2024, 12, 30), 100, 101, 99, 100),
+                Bar(new DateTime(2025, 1, 2), 95, 110, 95, 105),
+                Bar(new DateTime(2025, 1, 3), 105, 106, 90, 100),
+                Bar(new DateTime(2025, 2, 3), 100, 101, 99, 100),
+            };
+
+            var v = Compute(bars, "Pivots(Monthly,Pivot,true)").Take(7).Select(series => series[3]).ToArray();
+
+            // R3, R2, R1, P, S1, S2, S3 from January's high 110, low 90 and close 100
+            Assert.Equal(new[] { 130f, 120f, 110f, 100f, 90f, 80f, 70f }, v);
+        }
+
+        [Fact]
+        public void Swing_highs_and_lows()
+        {
+            var highs = new[] { 1f, 2f, 5f, 2f, 1f, 3f, 4f, 6f, 2f };
+            var bars = highs.Select((h, i) => (IBar)Bar(Start.AddDays(i), h, h, 7 - h, h)).ToList();
+
+            var swingHighs = Compute(bars, "SwingHighs()");
+            var swingLows = Compute(bars, "SwingLows()");
+
+            Assert.Equal(5f, swingHighs[0][2]);
+            Assert.Equal(5f, swingHighs[2][2]); // the next higher high is 5 bars later
+            Assert.Single(swingHighs[0], v => !float.IsNaN(v));
+            Assert.Equal(2f, swingLows[0][2]);
+        }
+
+        [Fact]
+        public void Seasonal_index_of_a_december_spike()
+        {
+            var bars = Enumerable.Range(0, 36).Select(m =>
+            {
+                var close = m % 12 == 11 ? 112f : 100f;
+                var bar = Bar(new DateTime(2020, 1, 1).AddMonths(m), close, close, close, close);
+                bar.Duration = BarDuration.Month;
+                return (IBar)bar;
+            }).ToList();
+
+            var index = Seasonal.SeasonalIndex(bars);
+
+            Assert.Equal(12, index.Length);
+            Assert.Equal(1200f / 1212f, index[0], 4);
+            Assert.Equal(1344f / 1212f, index[11], 4);
+        }
+
+        [Fact]
+        public void Heikin_ashi_bars()
+        {
+            var ha = Heikinashi.TransformIntoHABars(new List<IBar> {
+                Bar(Start, 10, 14, 8, 12),
+                Bar(Start.AddDays(1), 12, 15, 11, 14),
+            });
+
+            Assert.Equal((10f, 11f), (ha[0].Open, ha[0].Close));
+            Assert.Equal((10.5f, 15f, 10.5f, 13f), (ha[1].Open, ha[1].High, ha[1].Low, ha[1].Close));
+        }
+
+        [Fact]
+        public void Candlestick_patterns_find_a_bullish_engulfing()
+        {
+            var bars = Enumerable.Range(0, 10).Select(i => (IBar)Bar(Start.AddDays(i), 101 - 2 * i, 102 - 2 * i, 99 - 2 * i, 100 - 2 * i)).ToList();
+            bars.Add(Bar(Start.AddDays(10), 80.5f, 81, 79.8f, 80));
+            bars.Add(Bar(Start.AddDays(11), 79.5f, 82, 79, 81.5f));
+
+            var found = CandlestickPatterns.FindPatterns(bars, new CandlestickPatterns.Parameters {
+                Periods = 5, SelectionCriteria = type => true, ConfidenceLevelCriteria = pattern => true });
+
+            var patterns = found[bars[11].StartTime].PatternList;
+            Assert.Contains(patterns, p => p.PatternType == CandlestickPatternType.Engulfing && p.Bullish == true);
+        }
+    }
+}
