@@ -127,7 +127,7 @@ namespace Shared
         /// </summary>
         private static int? GetMaxParameter(Dictionary<string, string> parameterValues, params string[] paramNames)
         {
-            var nDays = parameterValues.Where(param => param.Key.IsSame(paramNames)).Select(param => Convert.ToInt32(param.Value)).MaxOrDefault(int.MinValue);
+            var nDays = parameterValues.Where(param => param.Key.IsSame(paramNames)).Select(param => Convert.ToInt32(param.Value)).MaxOrDefault(n => n, int.MinValue);
             return nDays != int.MinValue ? nDays : (int?)null;
         }
 
