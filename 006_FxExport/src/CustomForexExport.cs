@@ -6,7 +6,6 @@ using System.IO;
 using System.Linq;
 using Utility.Helpers;
 using Utility.Logging;
-using Utility.Extensions;
 
 namespace FxExport
 {
