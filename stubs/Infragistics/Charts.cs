@@ -179,9 +179,19 @@ namespace Infragistics.Controls.Charts
         public Series this[string name] => this.FirstOrDefault(s => s.Name == name);
     }
 
+    public class XamDataChart : SeriesViewer
+    {
+        public ObservableCollection<Axis> Axes { get; } = new ObservableCollection<Axis>();
+    }
+
+    public class ItemLegend : ContentControl { }
+}
+
+namespace Infragistics.Controls
+{
     public class SeriesViewer : Control
     {
-        public SeriesCollection Series { get; } = new SeriesCollection();
+        public Charts.SeriesCollection Series { get; } = new Charts.SeriesCollection();
         public Rect WindowRect { get; set; } = new Rect(0, 0, 1, 1);
         public Rect ActualWindowRect => WindowRect;
         public Rect ViewportRect { get; set; }
@@ -189,11 +199,4 @@ namespace Infragistics.Controls.Charts
         public Brush PlotAreaBackground { get; set; }
         public event EventHandler RefreshCompleted;
     }
-
-    public class XamDataChart : SeriesViewer
-    {
-        public ObservableCollection<Axis> Axes { get; } = new ObservableCollection<Axis>();
-    }
-
-    public class ItemLegend : ContentControl { }
 }

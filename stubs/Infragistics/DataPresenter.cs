@@ -132,7 +132,7 @@ namespace Infragistics.Windows.DataPresenter
         public void Clear() => Conditions.Clear();
     }
 
-    public class Record { public bool IsSpecialRecord { get; set; } public bool IsExpanded { get; set; } public RecordCollectionBase ChildRecords { get; } public int IndexInView { get; set; } public void RefreshSortPosition() { } }
+    public class Record : Infragistics.Windows.Selection.ISelectableItem { public bool IsSpecialRecord { get; set; } public bool IsExpanded { get; set; } public RecordCollectionBase ChildRecords { get; } public int IndexInView { get; set; } public void RefreshSortPosition() { } }
     public class DataRecord : Record { public object DataItem { get; set; } public XamDataPresenter DataPresenter { get; set; } public IEnumerable<Cell> Cells { get; } = new List<Cell>(); }
     public class GroupByRecord : Record { }
     public class ExpandableFieldRecord : Record { }
@@ -140,6 +140,7 @@ namespace Infragistics.Windows.DataPresenter
     public class Cell { public object Value { get; set; } public Field Field { get; set; } public DataRecord Record { get; set; } }
     public class FilterCell : Cell { public bool EndEditMode() => true; }
     public class CellValuePresenter : ContentControl { public Field Field { get; set; } }
+    public class FilterCellValuePresenter : CellValuePresenter { }
     public class LabelPresenter : ContentControl { public Field Field { get; set; } public FieldItem FieldItem => Field; }
     public class FieldGroupLabelPresenter : ContentControl { public FieldGroup FieldGroup { get; set; } public FieldItem FieldItem => FieldGroup; }
     public class TabularReportView { public bool ExcludeExpandedState { get; set; } public string Theme { get; set; } }
@@ -189,6 +190,11 @@ namespace Infragistics.Windows.DataPresenter
         public event EventHandler<ClipboardCopyingEventArgs> ClipboardCopying;
         public event EventHandler<InitializeRecordEventArgs> InitializeRecord;
     }
+}
+
+namespace Infragistics.Windows.Selection
+{
+    public interface ISelectableItem { }
 }
 
 namespace Infragistics.Windows.DataPresenter.Events

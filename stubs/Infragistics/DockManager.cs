@@ -9,6 +9,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using System.Windows.Markup;
 using Infragistics.Windows.DockManager.Dragging;
 using Infragistics.Windows.DockManager.Events;
 
@@ -51,6 +52,7 @@ namespace Infragistics.Windows.DockManager
         public bool ExecuteCommand(RoutedCommand command) { if (!command.CanExecute(null, this)) return false; command.Execute(null, this); return true; }
     }
 
+    [ContentProperty("Panes")]
     public class SplitPane : FrameworkElement { public ObservableCollection<FrameworkElement> Panes { get; } = new ObservableCollection<FrameworkElement>(); }
 
     public class TabGroupPane : TabControl
@@ -58,7 +60,8 @@ namespace Infragistics.Windows.DockManager
         public static readonly RoutedEvent FilesMenuOpeningEvent = EventManager.RegisterRoutedEvent("FilesMenuOpening", RoutingStrategy.Bubble, typeof(EventHandler<FilesMenuOpeningEventArgs>), typeof(TabGroupPane));
     }
 
-    public class DocumentContentHost : ContentControl
+    [ContentProperty("Panes")]
+    public class DocumentContentHost : FrameworkElement
     {
         public ObservableCollection<FrameworkElement> Panes { get; } = new ObservableCollection<FrameworkElement>();
         public ContentPane ActiveDocument { get; set; }

@@ -12,7 +12,7 @@ namespace Infragistics.Windows.Controls
     public enum SortStatus { NotSorted, Ascending, Descending }
     public class SortIndicator : Control { public SortStatus SortStatus { get; set; } }
 
-    public enum ComparisonOperator { Equals, NotEquals, LessThan, LessThanOrEqualTo, GreaterThan, GreaterThanOrEqualTo, Contains, StartsWith, EndsWith, In, Top, Bottom, TopPercentile, BottomPercentile }
+    public enum ComparisonOperator { Equals, NotEquals, LessThan, LessThanOrEqualTo, GreaterThan, GreaterThanOrEqualTo, Contains, StartsWith, EndsWith, Top, Bottom, TopPercentile, BottomPercentile }
 
     [Flags]
     public enum ComparisonOperatorFlags { None = 0, Equals = 1, NotEquals = 2, LessThan = 4, LessThanOrEqualsTo = 8, GreaterThan = 16, GreaterThanOrEqualsTo = 32, Contains = 64, StartsWith = 128, EndsWith = 256, In = 512, Top = 1024, Bottom = 2048, TopPercentile = 4096, BottomPercentile = 8192 }
