@@ -102,6 +102,18 @@ namespace Utility.Helpers
             return ConvertDateToFloat(date.Value);
         }
 
+        /// <summary>
+        /// Cuts off the seconds, so the time falls on the start of its minute.
+        /// </summary>
+        public static DateTime RoundToMinute(this DateTime dateTime) => new DateTime(dateTime.Ticks - dateTime.Ticks % TimeSpan.TicksPerMinute, dateTime.Kind);
+
+        /// <summary>
+        /// False for default(DateTime), which is DateTime.MinValue.
+        /// </summary>
+        public static bool HasValue(this DateTime date) => date != default;
+
+        public static DateTime RoundToHour(this DateTime dateTime) => new DateTime(dateTime.Ticks - dateTime.Ticks % TimeSpan.TicksPerHour, dateTime.Kind);
+
         public static DateTime AddWeeks(this DateTime dateTime, int numberOfWeeks)
         {
             return dateTime.AddDays(numberOfWeeks * 7);
