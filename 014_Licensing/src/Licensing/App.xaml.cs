@@ -3,6 +3,7 @@ using System.Windows;
 using System.Windows.Interop;
 using ModelView;
 using ModelView.Properties;
+using Utility;
 using Utility.Logging;
 
 namespace Licensing

@@ -3,6 +3,8 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using ModelView;
+using Utility;
+using Utility.Logging;
 
 namespace VPApp
 {

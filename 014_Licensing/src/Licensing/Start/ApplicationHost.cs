@@ -1,0 +1,72 @@
+using System;
+using System.Windows;
+// using BusinessServer; joined when BusinessServer lands
+using ModelView.Properties;
+// using Slps; joined when the licensing parts land
+using Utility.Logging;
+using VPApp;
+
+namespace Licensing
+{
+    /// <summary>
+    /// Runs the application: the splash, the licence, the data layer and the application context,
+    /// then the application's message loop.
+    /// </summary>
+    internal sealed class ApplicationHost
+    {
+        private ApplicationHost()
+        {
+        }
+
+        public static ApplicationHost Instance { get; } = new ApplicationHost();
+
+        /// <summary>
+        /// True once the application context has started; only then is it shut down at exit.
+        /// </summary>
+        public bool IsStarted { get; private set; }
+
+        public void Main(string[] args)
+        {
+            Log.ApplicationStarted();
+            var application = new VantageApplication();
+            application.InitializeComponent();
+
+            var splash = new SplashWindow();
+            splash.ShowSplash();
+
+            splash.SetProgressText("Checking the license...");
+            if (!SetupLicense())
+            {
+                splash.HideSplash();
+                MessageBox.Show("The license does not cover this version of ZalveFen.");
+                return;
+            }
+
+            splash.SetProgressText("Loading data...");
+            // PathManager.SetProductAssembly(), DataMgr.Instance and BusinessMgr.Instance: joined when BusinessServer lands
+
+            splash.SetProgressText("Starting...");
+            _ = ModelView.Models.ApplicationContext.Instance;
+            IsStarted = true;
+
+            // The main window, ModelView.Views.MainView, is created and shown here once the UI
+            // parts compile; it does not yet, so the start stops short of it. Until then the
+            // splash closes when the message loop starts, and with no window left the application
+            // exits through its exit handlers.
+            application.Dispatcher.BeginInvoke(new Action(splash.Close));
+            application.Run();
+        }
+
+        public void OnApplicationExit() => Log.ApplicationEnded();
+
+        /// <summary>
+        /// Reads the licence, renews it when due and stores its edition for the next splash; false
+        /// when there is a licence and it does not cover this version.
+        /// </summary>
+        private static bool SetupLicense()
+        {
+            // joined when the licensing parts land
+            return false;
+        }
+    }
+}
