@@ -1,6 +1,5 @@
 namespace DataAccess
 {
-    using Base;
     using System.Data.SQLite;
 
     /// <summary>
