@@ -396,23 +396,23 @@ namespace DataModel
     }
 
     /// <summary>
-    /// Market types not listed here, including Cancelled, give ContractType.Unknown.
+    /// Market types not listed here, including Cancelled, give ContractType.None.
     /// </summary>
     public ContractType GetContractType()
     {
-      var contractType = ContractType.Unknown;
+      var contractType = ContractType.None;
       switch (MarketType)
       {
         case MarketType.Future:
-          contractType = ContractType.Future;
+          contractType = ContractType.FutureContract;
           break;
         case MarketType.Option:
-          contractType = ContractType.OptionGroup;
+          contractType = ContractType.None;
           break;
         case MarketType.Stock:
         case MarketType.Index:
         case MarketType.Currency:
-          contractType = ContractType.Spot;
+          contractType = ContractType.FutureCash;
           break;
       }
       return contractType;

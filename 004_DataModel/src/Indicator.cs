@@ -381,7 +381,7 @@ namespace DataModel
 			current.Abbreviation = string.Empty;
 			current.Description = string.Empty;
 			current.Formula = string.Empty;
-			current.Duration = BarDuration.Daily;
+			current.Duration = BarDuration.Day;
 			current.GroupOrdinal = 0;
 			current.Flags = 0;
 			current.LookbackPeriods = 0;
@@ -1451,8 +1451,8 @@ namespace DataModel
 				case "WilCOTIndex":
 					return new List<BarDuration>
 						   {
-							   BarDuration.Daily,
-							   BarDuration.Weekly
+							   BarDuration.Day,
+							   BarDuration.Week
 						   };
 				case "Mariner":
 				case "IVTrend":
@@ -1461,7 +1461,7 @@ namespace DataModel
 				case "Lighthouse":
 					return new List<BarDuration>
 						   {
-							   BarDuration.Daily
+							   BarDuration.Day
 						   };
 				default:
 					return null;

@@ -4,7 +4,6 @@ namespace DataModel
     using System.Xml.Linq;
     using Utility.Helpers;
     using System.Xml;
-    using FormLayout;
 
     /// <summary>
     /// Transactional object to store, retrieve and manipulate the details view settings of a market.

@@ -95,7 +95,7 @@ namespace DataModel
 			current.MarketId = 0;
 			current.Name = string.Empty;
 			current.ContractExpiration = DateTime.MinValue;
-			current.ContractType = ContractType.NotSet;
+			current.ContractType = ContractType.None;
 			current.ContinuousId = 0;
 			current.GMTOffset = 0;
 			current.IsIntradayOnly = false;
@@ -250,19 +250,19 @@ namespace DataModel
 		/// </summary>
 		public bool HasOpenInterest => ContractType switch
 		{
-			ContractType.Future or ContractType.Continuous => true,
+			ContractType.FutureContract or ContractType.FutureContinuous => true,
 			_ => false,
 		};
 
 		/// <summary>
 		/// Indicates whether symbol is future contract
 		/// </summary>
-		public bool IsFuture => ContractType is ContractType.Future or ContractType.Continuous or ContractType.Spot;
+		public bool IsFuture => ContractType is ContractType.FutureContract or ContractType.FutureContinuous or ContractType.FutureCash;
 
 		/// <summary>
 		/// Check if symbol is expired or not
 		/// </summary>
-		public bool IsExpired => ContractType == ContractType.Future && ContractExpiration.Date < DateTime.Now.Date;
+		public bool IsExpired => ContractType == ContractType.FutureContract && ContractExpiration.Date < DateTime.Now.Date;
 
 		/// <summary>
 		/// Gets or sets the Description.
@@ -317,7 +317,7 @@ namespace DataModel
 												ContinuousContractTransitionDateData[] serverContinuesExpirationCache)
 		{
 			// A NotSet default gives null even when symbols exist.
-			if (symbols.IsNone() || globalDefault == ContractType.NotSet)
+			if (symbols.IsNone() || globalDefault == ContractType.None)
 			{
 				// No symbols
 				return null;
@@ -345,9 +345,9 @@ namespace DataModel
 			// Spot gives cash, then current, then continuous.
 			return globalDefault switch
 			{
-				ContractType.Spot => cash ?? current ?? continuous,
-				ContractType.Future => current ?? continuous ?? cash,
-				ContractType.Continuous => continuous ?? current ?? cash,
+				ContractType.FutureCash => cash ?? current ?? continuous,
+				ContractType.FutureContract => current ?? continuous ?? cash,
+				ContractType.FutureContinuous => continuous ?? current ?? cash,
 				_ => point
 			};
 		}
@@ -391,7 +391,7 @@ namespace DataModel
 				var marketId = parameter.MarketId;
 				var categoryId = parameter.CategoryId;
 
-				if (symbol.ContractType == ContractType.Future)
+				if (symbol.ContractType == ContractType.FutureContract)
 				{
 					var compareTime = settings != null
 						                  ? GetContractExpiration(symbol, marketId, categoryId, defaultDaysBeforeExpiration, settings)
@@ -409,11 +409,11 @@ namespace DataModel
 						}
 					}
 				}
-				else if (symbol.ContractType == ContractType.Continuous)
+				else if (symbol.ContractType == ContractType.FutureContinuous)
 				{
 					continuousSymbol = symbol;
 				}
-				else if (symbol.ContractType == ContractType.Spot)
+				else if (symbol.ContractType == ContractType.FutureCash)
 				{
 					cashSymbol = symbol;
 				}

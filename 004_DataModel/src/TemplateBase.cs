@@ -4,7 +4,6 @@ namespace DataModel
     using Utility.Helpers;
     using System.Xml;
     using System.Xml.Linq;
-    using FormLayout;
 
     /// <summary>
     /// Transactional object to store, retrieve and manipulate a template description.

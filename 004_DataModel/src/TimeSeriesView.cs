@@ -20,7 +20,7 @@ namespace DataModel
 
         /// <summary>
         /// Reads the base view first, then this view's fields. A missing or unparsed Range gives
-        /// the enum default, which is replaced with Longterm so a loaded view always has a concrete
+        /// the enum default, which is replaced with the longest range, Year10, so a loaded view always has a concrete
         /// range.
         /// </summary>
         protected override void DoReadXml(XElement element)
@@ -36,7 +36,7 @@ namespace DataModel
             current.IsCustomDateToNow = element.GetBoolValue("IsCustomDateToNow");
             current.Range = element.GetStringValue("Range").ParseEnum<BarRange>();
             if (current.Range == default(BarRange))
-                current.Range = BarRange.Longterm;
+                current.Range = BarRange.Year10;
 
             // Each Indicator element becomes a new Indicator that is appended to whatever list is
             // already held. The list is not cleared first.

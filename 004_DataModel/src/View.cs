@@ -25,7 +25,7 @@ namespace DataModel
             if (this.current.Duration == BarDuration.None)
             {
                 // Backwards compatible default for a missing duration
-                this.current.Duration = BarDuration.Daily;
+                this.current.Duration = BarDuration.Day;
             }
             this.current.Periods = Utility.Helpers.XmlHelper.GetIntValue(element, "Periods", 0);
             this.current.SerializationId = Utility.Helpers.XmlHelper.GetStringValue(element, "SerializationId");
