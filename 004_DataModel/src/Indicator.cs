@@ -162,9 +162,8 @@ namespace DataModel
 			// The fallback is true, but the getter falls back to false when the field is null; an
 			// absent element and an explicit false both end up null and read back as false.
 			current.AllowOverlap = XmlHelper.GetBoolValue(element, "AllowOverlap", true).NullIfDefault();
-			// This one is read from an attribute, not a child element, although DoWriteXml writes
-			// it as an element; a written value therefore does not come back through this call.
-			current.DetectionThreshold = XmlHelper.GetIntAttributeValue(element, "DetectionThreshold", 15).NullIfDefault();
+			// Read from the child element that DoWriteXml writes.
+			current.DetectionThreshold = XmlHelper.GetIntValue(element, "DetectionThreshold", 15).NullIfDefault();
 			current.StartInConfirmation = XmlHelper.GetBoolValue(element, "StartInConfirmation", true).NullIfDefault();
 			current.RSICriteria = XmlHelper.GetBoolValue(element, "RSICriteria", true).NullIfDefault();
 			current.RSILevel = XmlHelper.GetIntValue(element, "RSILevel", 16).NullIfDefault();

@@ -38,7 +38,7 @@ namespace Shared
         public string DatabaseDirectory { get { return this.databaseDirectory; } }
         public string PublicTemplatesDirectory { get { return this.publicTemplatesDirectory; } }
         public string UserTemplatesDirectory { get { return this.userTemplatesDirectory; } }
-        public string RegistrationDirectory { get { return AppDomain.CurrentDomain.BaseDirectory + "\\Registration"; } }
+        public string RegistrationDirectory { get { return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Registration"); } }
         public string UserAltTemplatesDirectory { get; private set; }
         public string CurrencyExchangeFilePath { get { return this.currencyExchangeFilePath; } }
 
@@ -61,7 +61,7 @@ namespace Shared
         public string IntelliscansDefaultDirectory { get { return this.intelliscansDirectory; } }
         public string NonVolatileDatabasePath { get { return this.databasePath; } }
         public string BarsDatabasePath { get { return this.barsDatabasePath; } }
-        public string HelpHtmlFilesDirectory { get { return Path.Combine(this.appDirectory, @"Help\Html\"); } }
+        public string HelpHtmlFilesDirectory { get { return Path.Combine(this.appDirectory, "Help", "Html") + Path.DirectorySeparatorChar; } }
         public string HelpFilesDirectory { get { return this.helpFilesDirectory; } }
 
         public string DefaultProviderFilePath { get { return this.defaultProviderFilePath; } }
@@ -78,7 +78,7 @@ namespace Shared
 
             // Common documents get a company subfolder, while user documents and local app data
             // get only "Product Major", e.g. "Product 3".
-            this.commonDocumentsDirectory = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonDocuments), GetCommonDocumentsDir());
+            this.commonDocumentsDirectory = Path.Combine(GetCommonDocumentsFolder(), GetCommonDocumentsDir());
             this.userDocumentsDirectory = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), GetUserDocumentsDir());
             this.appDataDirectory = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), GetUserDocumentsDir());
 
@@ -106,7 +106,7 @@ namespace Shared
 
             databasePath = Path.Combine(databaseDirectory, GetDatabaseFileName());
             barsDatabasePath = Path.Combine(userDatabaseDirectory, "Bars.s3db");
-            helpFilesDirectory = Path.Combine(appDataDirectory, @"Help\");
+            helpFilesDirectory = Path.Combine(appDataDirectory, "Help") + Path.DirectorySeparatorChar;
             currencyExchangeFilePath = Path.Combine(userDatabaseDirectory, "currencyexchange.xml");
             // The Old* paths point at user documents, and the current ones point at local app
             // data.
@@ -116,7 +116,17 @@ namespace Shared
             IndicatorCopiesFilePath = Path.Combine(appDataDirectory, "indicator_copies.xml");
             GlobalSettingsFilePath = Path.Combine(userDocumentsDirectory, "tssettings.xml");
             this.userSettingsFilePath = Path.Combine(userDocumentsDirectory, "settings.xml");
-            this.defaultProviderFilePath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonDocuments), "Zalvefen ai");
+            this.defaultProviderFilePath = Path.Combine(GetCommonDocumentsFolder(), "Zalvefen ai");
+        }
+
+        /// <summary>
+        /// Mono on Linux has no common documents folder and gives an empty path; the user's local
+        /// application data folder stands in for it there.
+        /// </summary>
+        private static string GetCommonDocumentsFolder()
+        {
+            var folder = Environment.GetFolderPath(Environment.SpecialFolder.CommonDocuments);
+            return StringHelper.IsBlank(folder) ? Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) : folder;
         }
 
         private string GetDatabaseFileName()
