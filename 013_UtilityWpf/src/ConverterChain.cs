@@ -6,9 +6,6 @@ namespace Utility.Wpf
     using System.Windows.Data;
     using System.Windows.Markup;
 
-    using Utility.Helpers.NonNullable;
-    using Utility.Reflection;
-
     /// <summary>
     /// Lets converters be listed as child elements in XAML.
     /// </summary>

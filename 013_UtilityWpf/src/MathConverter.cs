@@ -3,7 +3,6 @@ namespace Utility.Wpf
     using System;
     using System.Globalization;
     using System.Windows.Data;
-    using Utility.Helpers.NonNullable;
 
     /// <summary>
     /// The parameter is a formula of '|'-separated steps, each an operator (+, *, -, : for divide)

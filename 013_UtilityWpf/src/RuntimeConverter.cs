@@ -7,9 +7,6 @@ namespace Utility.Wpf
     using System.Windows.Data;
     using System.Windows.Markup;
     using Utility.Helpers;
-    using Utility.Helpers.Drawing;
-    using Utility.Helpers.NonNullable;
-    using Utility.Observables;
 
     /// <summary>
     /// Wraps delegates. targetType and parameter are never passed to them.

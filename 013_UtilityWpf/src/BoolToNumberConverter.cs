@@ -1,0 +1,30 @@
+namespace Utility.Wpf
+{
+    using System;
+    using System.Globalization;
+    using System.Windows.Data;
+
+    /// <summary>
+    /// The parameter holds the two numbers as "true number|false number" in invariant format, e.g.
+    /// "1|0.5" for an opacity; without a parameter true gives 1 and false 0. The number is given in
+    /// the target type when that is numeric.
+    /// </summary>
+    public class BoolToNumberConverter : IValueConverter
+    {
+        public object? Convert(object? value, Type targetType, object? parameter, CultureInfo culture)
+        {
+            var text = BoolToStringConverter.Choose(value, parameter ?? "1|0");
+            if (text == null || !double.TryParse(text, NumberStyles.Any, CultureInfo.InvariantCulture, out var number))
+                return Binding.DoNothing;
+            var type = Nullable.GetUnderlyingType(targetType) ?? targetType;
+            if (type == null || type == typeof(object) || type == typeof(double))
+                return number;
+            return System.Convert.ChangeType(number, type, CultureInfo.InvariantCulture);
+        }
+
+        public object? ConvertBack(object? value, Type targetType, object? parameter, CultureInfo culture)
+        {
+            return Binding.DoNothing;
+        }
+    }
+}
