@@ -1,4 +1,5 @@
 using System;
+using Norrovo.Engine.Execution.Internal;
 using System.Collections.ObjectModel;
 using System.Reflection;
 using Slps.Engine.Execution.Internal;

@@ -1,4 +1,5 @@
 using System;
+using Norrovo.Engine.Internal;
 
 namespace Slps.Engine.Internal
 {
@@ -26,7 +27,7 @@ namespace Slps.Engine.Internal
         {
             // The rule is stored as the enum name string, so readers compare text rather than enum
             // values.
-            m_codeRuleType = Slps.Engine.Internal.CodeRuleType.Include.ToString();
+            m_codeRuleType = Norrovo.Engine.Internal.CodeRuleType.Include.ToString();
             this.m_featureName = featureName;
         }
 

@@ -1,4 +1,5 @@
 using System;
+using Norrovo.Engine.Execution.Internal;
 using System.Collections.Concurrent;
 using System.Reflection;
 using System.Runtime.CompilerServices;

@@ -1,4 +1,5 @@
 using System;
+using Norrovo.Engine.Execution.Internal;
 
 namespace Slps.Engine.Execution.Internal
 {
