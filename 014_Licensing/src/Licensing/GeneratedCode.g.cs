@@ -60,9 +60,9 @@ namespace Licensing
         private static void ConfigureAgent( IAgentContext agentContext )
         {
             agentContext.Configure( x => x
-                .WithDistributors( DistributorsConfiguration() )
-                .WithEmbeddedLicenses( EmbeddedLicensesConfiguration )
-                .WithCompleted( CompletionConfiguration ) );
+                .WithStorageConfiguration( DistributorsConfiguration() )
+                .WithDistributorConfiguration( EmbeddedLicensesConfiguration )
+                .WithEmbeddedLicensesConfiguration( CompletionConfiguration ) );
         }
 
         private static Func<IAgentCommenceConfigurationPhase, IAgentDistributorsConfigurationPhase> DistributorsConfiguration()
@@ -149,7 +149,7 @@ namespace Licensing
 
         private static void ConfigureStorageBasePath( Action<string> setBasePath )
         {
-            string basePath = ApplicationDataFolderProvider.FolderPath;
+            string basePath = SingleUserStorageStrategy.LocalApplicationDataFolderPath;
             setBasePath( basePath );
         }
 
@@ -210,7 +210,7 @@ namespace Licensing
 
         private static IProductContext CreateProductContext()
         {
-            return AgentContextExtensions.ToProductContext( ProductAgent );
+            return ProductAgent.CreateZalvefen_10ProductContext();
         }
 
         private static IAgentContext ProductAgent
@@ -233,7 +233,7 @@ namespace Licensing
 
         private static void ConfigureDeviceLabel( IActivationDeviceLabelContext context )
         {
-            context.DeviceLabel = Environment.MachineName;
+            context.SetDeviceLabel( Environment.MachineName );
         }
 
         public static class StepLogger

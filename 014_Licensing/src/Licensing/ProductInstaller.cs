@@ -10,7 +10,7 @@ namespace Licensing
         /// Every caller gets its context from this one product name and version pair, so change it
         /// here rather than at call sites.
         /// </summary>
-        public static IProductContext ToProductContext(this IAgentContext context) => context.Product("ZalveFen", "10");
+        public static IProductContext ToProductContext(this IAgentContext context) => context.ProductContextFor("ZalveFen", "10");
     }
 
     internal static class AgentConfigurationPhaseExtensions
