@@ -363,17 +363,11 @@ namespace DataAccess
         {
             switch (duration)
             {
-                case BarDuration.OneMinute:
+                case BarDuration.Minute:
                     return DateTime.Now.AddDays(-14);
-                case BarDuration.TwoMinute:
-                    return DateTime.Now.AddDays(-14);
-                case BarDuration.ThreeMinute:
-                    return DateTime.Now.AddDays(-14);
-                case BarDuration.FiveMinute:
+                case BarDuration.Minute5:
                     return DateTime.Now.AddMonths(-1);
-                case BarDuration.TenMinute:
-                    return DateTime.Now.AddMonths(-1);
-                case BarDuration.ThirtyMinute:
+                case BarDuration.Minute30:
                     return DateTime.Now.AddMonths(-4);
                 case BarDuration.Day:
                     return DateTime.Now.AddYears(-5);

@@ -353,10 +353,10 @@ namespace DataAccess
 
 				// Symbols keep the Description order within each block, and the blocks go futures
 				// first, then continuous futures, then indexes, then every other contract type.
-				ordered.AddRange( symbols.Where( x => x.ContractType == ContractType.Future ) );
-				ordered.AddRange( symbols.Where( x => x.ContractType == ContractType.ContinuousFuture ) );
-				ordered.AddRange( symbols.Where( x => x.ContractType == ContractType.Index ) );
-				ordered.AddRange( symbols.Where( x => x.ContractType != ContractType.Future && x.ContractType != ContractType.ContinuousFuture && x.ContractType != ContractType.Index ) );
+				ordered.AddRange( symbols.Where( x => x.ContractType == ContractType.FutureContract ) );
+				ordered.AddRange( symbols.Where( x => x.ContractType == ContractType.FutureContinuous ) );
+				ordered.AddRange( symbols.Where( x => x.ContractType == ContractType.FutureCash ) );
+				ordered.AddRange( symbols.Where( x => x.ContractType != ContractType.FutureContract && x.ContractType != ContractType.FutureContinuous && x.ContractType != ContractType.FutureCash ) );
 
 				return ordered;
 			}
@@ -462,7 +462,7 @@ namespace DataAccess
 				marketId.SearchObjectType = SearchFor.Market;
 
 				// filter out "cancelled" markets
-				if ( !( ( (uint) (int) row["Flags"] ).GetFlag( 0x0001 ) ) )
+				if ( !Shared.Flags.GetFlag( (uint) (int) row["Flags"], 0x0001 ) )
 					marketIds.Add( marketId );
 			}
 
@@ -476,7 +476,7 @@ namespace DataAccess
 			foreach ( DataRow row in this["ComplexMarket"].Select( s1, "GroupOrdinal, CategoryName, MarketName" ) )
 			{
 				// filter out "cancelled" markets
-				if ( !( ( (uint) (int) row["Flags"] ).GetFlag( 0x0001 ) ) )
+				if ( !Shared.Flags.GetFlag( (uint) (int) row["Flags"], 0x0001 ) )
 				{
 					res = MarketIdsFromRow( row );
 					res.ExtraCategories = GetMarketExtraCategories( res.MarketId ).ToArray();
