@@ -789,13 +789,13 @@ namespace DataAccess
             removeRow["Volume"] = bar.Volume;
             removeRow["OpenInterest"] = bar.OpenInterest;
 
-            removeRow["PHigh"] = bar.PHigh;
-            removeRow["PLow"] = bar.PLow;
-            removeRow["PTypical"] = bar.PTypical;
-            removeRow["PStrength"] = bar.PStrength;
-            removeRow["PTypical2"] = bar.PTypical2;
-            removeRow["PTypical3"] = bar.PTypical3;
-            removeRow["PRelativeStrength"] = bar.PRelativeStrength;
+            removeRow["PHigh"] = (object)bar.PHigh ?? DBNull.Value;
+            removeRow["PLow"] = (object)bar.PLow ?? DBNull.Value;
+            removeRow["PTypical"] = (object)bar.PTypical ?? DBNull.Value;
+            removeRow["PStrength"] = (object)bar.PStrength ?? DBNull.Value;
+            removeRow["PTypical2"] = (object)bar.PTypical2 ?? DBNull.Value;
+            removeRow["PTypical3"] = (object)bar.PTypical3 ?? DBNull.Value;
+            removeRow["PRelativeStrength"] = (object)bar.PRelativeStrength ?? DBNull.Value;
             removeRow["Mark"] = bar.Mark;
             table.Rows.Add(removeRow);
         }
