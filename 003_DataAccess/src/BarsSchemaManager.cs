@@ -363,17 +363,11 @@ namespace DataAccess
         {
             switch (duration)
             {
-                case BarDuration.OneMinute:
+                case BarDuration.Minute:
                     return DateTime.Now.AddDays(-14);
-                case BarDuration.TwoMinute:
-                    return DateTime.Now.AddDays(-14);
-                case BarDuration.ThreeMinute:
-                    return DateTime.Now.AddDays(-14);
-                case BarDuration.FiveMinute:
+                case BarDuration.Minute5:
                     return DateTime.Now.AddMonths(-1);
-                case BarDuration.TenMinute:
-                    return DateTime.Now.AddMonths(-1);
-                case BarDuration.ThirtyMinute:
+                case BarDuration.Minute30:
                     return DateTime.Now.AddMonths(-4);
                 case BarDuration.Day:
                     return DateTime.Now.AddYears(-5);
@@ -795,13 +789,13 @@ namespace DataAccess
             removeRow["Volume"] = bar.Volume;
             removeRow["OpenInterest"] = bar.OpenInterest;
 
-            removeRow["PHigh"] = bar.PHigh;
-            removeRow["PLow"] = bar.PLow;
-            removeRow["PTypical"] = bar.PTypical;
-            removeRow["PStrength"] = bar.PStrength;
-            removeRow["PTypical2"] = bar.PTypical2;
-            removeRow["PTypical3"] = bar.PTypical3;
-            removeRow["PRelativeStrength"] = bar.PRelativeStrength;
+            removeRow["PHigh"] = (object)bar.PHigh ?? DBNull.Value;
+            removeRow["PLow"] = (object)bar.PLow ?? DBNull.Value;
+            removeRow["PTypical"] = (object)bar.PTypical ?? DBNull.Value;
+            removeRow["PStrength"] = (object)bar.PStrength ?? DBNull.Value;
+            removeRow["PTypical2"] = (object)bar.PTypical2 ?? DBNull.Value;
+            removeRow["PTypical3"] = (object)bar.PTypical3 ?? DBNull.Value;
+            removeRow["PRelativeStrength"] = (object)bar.PRelativeStrength ?? DBNull.Value;
             removeRow["Mark"] = bar.Mark;
             table.Rows.Add(removeRow);
         }
