@@ -2,7 +2,7 @@ using System;
 using System.Windows;
 // using BusinessServer; joined when BusinessServer lands
 using ModelView.Properties;
-// using Slps; joined when the licensing parts land
+using Slps;
 using Utility.Logging;
 using VPApp;
 
@@ -65,8 +65,16 @@ namespace Licensing
         /// </summary>
         private static bool SetupLicense()
         {
-            // joined when the licensing parts land
-            return false;
+            AgentBootstrap.AgentContextHolder.InitializeStores();
+            License.Update();
+            if (LicenseOperations.IsRenewalNeeded())
+            {
+                LicenseOperations.ActivateAndUpdate();
+            }
+            Settings.Default.IsPlus = License.IsPlus();
+            Settings.Default.IsEnterprise = License.IsEnterprise();
+            Settings.Default.Save();
+            return License.IsNoLicense || License.CheckIfProductVersionAllowed();
         }
     }
 }
