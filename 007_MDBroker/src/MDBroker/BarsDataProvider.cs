@@ -4,6 +4,7 @@ using System.Linq;
 using System.ServiceModel;
 using System.Threading.Tasks;
 using DataModel;
+using DataProvider;
 using MDBroker.Properties;
 using Shared;
 using Shared.TODataService;
@@ -200,9 +201,9 @@ namespace MDBroker
         /// </summary>
         private BarsData GetAggregatedBarsData(Symbol symbol, BarDuration duration, DateTime start, DateTime end, BarsData data)
         {
-            var primaryDuration = duration.GetPrimaryDuration();
+            var primaryDuration = BarHelper.GetPrimaryDuration(duration);
             var daily = _barsCache.GetBars(symbol, primaryDuration, start, end, out _).Bars.OfType<PBar>();
-            return new BarsData(daily.Aggregate(duration), data.EarningsData, data.OptionData);
+            return new BarsData(BarHelper.Aggregate(daily, duration), data.EarningsData, data.OptionData);
         }
 
         /// <summary>
