@@ -1,0 +1,133 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.ServiceModel;
+using DataModel;
+using MDBroker;
+using Newtonsoft.Json;
+using Shared;
+using Shared.TODataService;
+using Xunit;
+
+namespace Tests
+{
+    // The bars provider and the data service client against the stand-in server (stubs/DataService)
+    // on 127.0.0.1, with a data folder each test fills.
+    public class MDBrokerTests : IDisposable
+    {
+        private const int Port = 18917;
+        private readonly string _folder = Path.Combine(Path.GetTempPath(), "mdbroker-" + Guid.NewGuid().ToString("N"));
+        private IDisposable _server;
+
+        private class Settings : IDataProviderConfiguration
+        {
+            public string Name => "test";
+            public string UserName => "user";
+            public string Password => "secret";
+            public bool IsIntraDay => false;
+            public bool IsSame(IDataProviderConfiguration provider) => provider == this;
+        }
+
+        static MDBrokerTests()
+        {
+            PathManager.SetProductAssembly();
+        }
+
+        public MDBrokerTests()
+        {
+            DataServiceClient.Address = $"http://127.0.0.1:{Port}/DataService";
+        }
+
+        public void Dispose()
+        {
+            _server?.Dispose();
+            Directory.Delete(_folder, true);
+        }
+
+        private void Store(string name, object value)
+        {
+            var path = Path.Combine(_folder, name + ".json");
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            File.WriteAllText(path, JsonConvert.SerializeObject(value));
+        }
+
+        private BarsDataProvider NewProvider(bool serve = true)
+        {
+            Directory.CreateDirectory(_folder);
+            if (serve)
+                _server = DataService.DataService.Start(_folder, Port);
+            var provider = new BarsDataProvider();
+            Assert.True(provider.Startup());
+            provider.ClearCache();
+            Assert.True(provider.Setup(new Settings()));
+            return provider;
+        }
+
+        private static float[] Closes(BarsData data) => data.Bars.Select(b => b.Close).ToArray();
+
+        [Fact]
+        public void BarsComeFromTheServiceThenFromTheCache()
+        {
+            var monday = new DateTime(2024, 3, 4);
+            Store("bars/7_Day", Enumerable.Range(0, 4).Select(i => new PBarData { StartTime = monday.AddDays(i), Open = i, High = i + 2, Low = i, Close = i + 1, PHigh = 9, PLow = 0, PTypical = 5, PStrength = 1, PTypical2 = 5, PTypical3 = 5, PRelativeStrength = 1 }).ToArray());
+            var provider = NewProvider();
+            var symbol = new Symbol { ID = 7 };
+
+            Assert.Equal(new float[] { 1, 2 }, Closes(provider.GetBars(symbol, BarDuration.Day, monday, monday.AddDays(1), null, null, null)));
+            // Only the missing end is asked for, and merged with the cached start.
+            Assert.Equal(new float[] { 1, 2, 3, 4 }, Closes(provider.GetBars(symbol, BarDuration.Day, monday, monday.AddDays(3), null, null, null)));
+
+            _server.Dispose();
+            _server = null;
+            Assert.Equal(new float[] { 2, 3 }, Closes(provider.GetBars(symbol, BarDuration.Day, monday.AddDays(1), monday.AddDays(2), null, null, null)));
+            Assert.True(provider.IsOnline);
+        }
+
+        [Fact]
+        public void VersionCheckReportsTheStoredVersion()
+        {
+            Store("versions/Product", new ProductVersionInfo { ProductName = "Product", ProductVersion = "3.2", UpgradeVersion = "3.2", InstallerName = "setup-3.2.exe" });
+            NewProvider();
+
+            var request = new CheckProductVersionRequest { clientId = "user", password = "secret", productName = "Product", productVersion = "3.1" };
+            var result = DataServiceClient.Invoke(s => s.CheckProductVersion(request)).CheckProductVersionResult;
+
+            Assert.Equal("3.2", result.UpgradeVersion);
+            Assert.Equal("setup-3.2.exe", result.InstallerName);
+            Assert.Equal("127.0.0.1:" + Port, DataServiceClient.GetAuthority());
+        }
+
+        [Fact]
+        public void UploadedIntelliScanIsListedDownloadedAndRemoved()
+        {
+            var provider = NewProvider();
+            var grids = new Dictionary<IntelliScanGrid, Indicator[]> { [new IntelliScanGrid { Name = "Scan" }] = new[] { new Indicator { Abbreviation = "RSI" } } };
+
+            provider.UploadIntelliScanToTODS("Mine", grids, UserDataTypes.PersonalIntelliScanFile, "<scan/>", true);
+            var listed = provider.GetIntelliscanList().Single();
+            Assert.Equal(("Mine", UserDataTypes.PersonalIntelliScanFile), (listed.Item2, listed.Item5));
+            Assert.Contains("&lt;scan/&gt;", provider.DownloadIntelliScan(listed.Item1));
+
+            provider.DeleteIntelliScan("Mine", UserDataTypes.PersonalIntelliScanFile);
+            Assert.Empty(provider.GetIntelliscanList());
+        }
+
+        [Fact]
+        public void UnreachableServiceGoesToOnErrorAndTurnsOffline()
+        {
+            var provider = NewProvider(serve: false);
+            var symbol = new Symbol { ID = 8 };
+
+            Assert.ThrowsAny<CommunicationException>(() => provider.GetBars(symbol, BarDuration.Day, new DateTime(2024, 3, 4), new DateTime(2024, 3, 5), null, null, null));
+            Assert.False(provider.IsOnline);
+
+            Exception seen = null;
+            provider.OnError = e => (seen = e) != null;
+            provider.IsOnline = true;
+            Assert.True(provider.GetBars(symbol, BarDuration.Day, new DateTime(2024, 3, 4), new DateTime(2024, 3, 5), null, null, null).IsEmpty());
+            Assert.IsAssignableFrom<CommunicationException>(seen);
+            Assert.False(provider.IsOnline);
+        }
+    }
+}
