@@ -121,6 +121,9 @@ namespace Tests
 
             Assert.ThrowsAny<CommunicationException>(() => provider.GetBars(symbol, BarDuration.Day, new DateTime(2024, 3, 4), new DateTime(2024, 3, 5), null, null, null));
             Assert.False(provider.IsOnline);
+            // Unhandled, a lost connection makes the edges come from the cache.
+            provider.IsOnline = true;
+            Assert.True(provider.GetBarEdges(symbol, BarDuration.Day).IsCachedData);
 
             Exception seen = null;
             provider.OnError = e => (seen = e) != null;
