@@ -174,7 +174,27 @@ namespace Shared.TODataService
 
     public class CandlestickAccuracyInformation { }
 
-    public class CandlestickAccuracyInformationForMarket { }
+    public class CandlestickAccuracyInformationForMarket
+    {
+        public CandlestickAccuracyTestDTO GlobalData { get; set; }
+        public CandlestickAccuracyTestDTO Data { get; set; }
+    }
+
+    public class CandlestickAccuracyTestDTO
+    {
+        public int? TradingDaysAnalyzed { get; set; }
+        public DateTime? FromDate { get; set; }
+        public DateTime? ToDate { get; set; }
+        public CandlestickAccuracyItemDTO[] Data { get; set; }
+    }
+
+    public class CandlestickAccuracyItemDTO
+    {
+        public short PatternType { get; set; }
+        public int TotalCount { get; set; }
+        public int CorrectIndicationCount { get; set; }
+        public int PatternTotalCount { get; set; }
+    }
 
     public class ClientSLPLicenseDTO { }
 
