@@ -70,7 +70,7 @@ namespace Tests
         public void BarsComeFromTheServiceThenFromTheCache()
         {
             var monday = new DateTime(2024, 3, 4);
-            Store("bars/7_Day", Enumerable.Range(0, 4).Select(i => new PBarData { StartTime = monday.AddDays(i), Open = i, High = i + 2, Low = i, Close = i + 1, PHigh = 9, PLow = 0, PTypical = 5, PStrength = 1, PTypical2 = 5, PTypical3 = 5, PRelativeStrength = 1 }).ToArray());
+            Store("bars/7_Day", Enumerable.Range(0, 4).Select(i => new PBarData { StartTime = monday.AddDays(i), Open = i, High = i + 2, Low = i, Close = i + 1 }).ToArray());
             var provider = NewProvider();
             var symbol = new Symbol { ID = 7 };
 
