@@ -2,6 +2,7 @@ using System;
 using System.Windows;
 // using BusinessServer; joined when BusinessServer lands
 using ModelView.Properties;
+using Shared;
 using Slps;
 using Utility.Logging;
 using VPApp;
@@ -43,7 +44,8 @@ namespace Licensing
             }
 
             splash.SetProgressText("Loading data...");
-            // PathManager.SetProductAssembly(), DataMgr.Instance and BusinessMgr.Instance: joined when BusinessServer lands
+            PathManager.SetProductAssembly();
+            // DataMgr.Instance and BusinessMgr.Instance: joined when BusinessServer lands
 
             splash.SetProgressText("Starting...");
             _ = ModelView.Models.ApplicationContext.Instance;
