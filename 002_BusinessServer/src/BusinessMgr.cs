@@ -1,5 +1,94 @@
+using System;
+using System.Collections.Generic;
+using DataModel;
+using MDBroker;
+using Shared;
+using Shared.TODataService;
+using Utility.Logging;
+
 namespace BusinessServer
 {
+    /// <summary>
+    /// Front of the remote data: the bars provider, set up with the global settings as its
+    /// configuration, and the COT manager over it. The first Instance access creates them.
+    /// </summary>
+    public sealed class BusinessMgr : ThreadsafeSingleton<BusinessMgr>
+    {
+        private readonly BarsDataProvider provider = new BarsDataProvider();
+        private readonly COTMgr cot;
+
+        private BusinessMgr()
+        {
+            if (!provider.Startup())
+                Log.Error("The bars cache could not be started");
+            if (!provider.Setup(DataMgr.GlobalSettings))
+                Log.Error("The data provider could not be set up");
+            cot = new COTMgr(provider);
+        }
+
+        public bool IsOnline => provider.IsOnline;
+
+        public void ClearCache() => provider.ClearCache();
+
+        public void ClearCache(IEnumerable<long> symbolIds) => provider.ClearCache(symbolIds);
+
+        /// <summary>
+        /// Bars from the cache, completed from the service; a failure comes back in ExceptionInfo.
+        /// </summary>
+        public BarsResult GetBarsForDates(Symbol symbol, BarDuration duration, DateTime start, DateTime end)
+        {
+            try
+            {
+                return BarsResult.FromBarsData(start, end, provider.GetBars(symbol, duration, start, end, null, null, null));
+            }
+            catch (Exception e)
+            {
+                Log.Error(e);
+                return BarsResult.FromException(start, end, e);
+            }
+        }
+
+        /// <summary>
+        /// The start of the bar after startTime, stepping over the market exchange's weekends and
+        /// holidays.
+        /// </summary>
+        public DateTime GetNextPeriod(DateTime startTime, BarDuration duration, ComplexMarket market, bool everydayTrading)
+        {
+            var exchange = ExchangeCache.GetExchange(market.ExchangeId);
+            exchange.SetHolidays(ExchangeCache.GetHolidays(market.ExchangeId));
+            return BarHelper.GetLookforwardDate(startTime, duration, 1, exchange, everydayTrading);
+        }
+
+        public float[][] GetCOTData(Symbol symbol, IList<IBar> bars, int smallMultiplier) => cot.GetCOTData(symbol, bars, smallMultiplier);
+
+        public List<COTData> GetCOTIndexData(Symbol symbol, IList<IBar> bars, int lookback) => cot.GetCOTIndexData(symbol, bars, lookback);
+
+        public float[] GetSeasonalData(Symbol symbol, BarDuration duration, int resultYear, int lookbackYears) =>
+            provider.GetSeasonalData(symbol, duration, resultYear, lookbackYears);
+
+        public float[] GetWilliamsSeasonalData(Symbol symbol, BarDuration duration, int lookbackYears, DateTime start, DateTime end,
+                                               List<DateTime> futureDates, int lookBack, bool useDetrend) =>
+            provider.GetWilliamsSeasonalData(symbol, duration, lookbackYears, start, end, futureDates, lookBack, useDetrend);
+
+        public IVTrendItem[] GetIVTrendData(Symbol symbol) => provider.GetIVTrendData(symbol);
+
+        public BullBearData GetBullBearGaugeData(int symbolId, CorrelationPeriod period, BullBearCriteria criteria) =>
+            provider.GetBullBearGaugeData(symbolId, period, criteria);
+
+        public SmartMoneyFinderData GetSmartMoneyFinderData(int symbolId, CorrelationPeriod period, int bullBearThreshold, int aiCoreThreshold) =>
+            provider.GetSmartMoneyFinderData(symbolId, period, bullBearThreshold, aiCoreThreshold);
+
+        public OptionsStrategyData GetOptionsStrategyData(int symbolId, int emaPeriods, int rocPeriods) =>
+            provider.GetOptionsStrategyData(symbolId, emaPeriods, rocPeriods);
+
+        public SeasonalityData GetSeasonalityData(Symbol symbol) => provider.GetSeasonalityData(symbol);
+
+        public List<OptionStrikePrices> GetOptionStrikePrices(List<Symbol> symbols, DateTime start) => provider.GetOptionStrikePrices(symbols, start);
+
+        public Dictionary<int, ContinuousContractTransitionDateData[]> GetAllContinuousContractTransitionDates() =>
+            provider.GetAllContinuousContractTransitionDates();
+    }
+
 	/// <summary>
 	/// Unknown is 0, so an unset field of this type defaults to it.
 	/// </summary>
@@ -7,7 +96,8 @@ namespace BusinessServer
 	{
 		Unknown = 0,
 		Bullish,
-		Bearish
+		Bearish,
+		Undecided
 	}
 
     public enum DocumentFileType {

@@ -1,4 +1,3 @@
-using Base;
 using DataModel;
 using Shared;
 using Shared.Code.Predictive;

@@ -2,7 +2,6 @@ namespace BusinessServer
 {
     using MDBroker;
     using DataModel;
-    using DataProvider;
     using Shared;
     using System;
     using System.IO;

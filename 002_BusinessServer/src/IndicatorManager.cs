@@ -787,7 +787,7 @@ namespace BusinessServer
             return cache.GetIndicators().FirstOrDefault(ind => ind.GroupType == indicatorGroupType && ind.Abbreviation.IsSame(abbrv) && ind.CopyId == copyId);
         }
 
-        public Indicator GetIndicator(string abbrv, string copyId)
+        public Indicator GetIndicator(string abbrv, string copyId = null)
         {
             return cache.GetIndicators().FirstOrDefault(x => x.Abbreviation.IsSame(abbrv) && x.CopyId == copyId);
         }

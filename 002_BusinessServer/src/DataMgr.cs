@@ -1,0 +1,81 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using DataAccess;
+using DataModel;
+using Shared;
+using Utility.Logging;
+
+namespace BusinessServer
+{
+    /// <summary>
+    /// Front of the local data: the product database and the managers built over it. The first
+    /// Instance access starts them all (PathManager.SetProductAssembly must have run before).
+    /// </summary>
+    public sealed class DataMgr : ThreadsafeSingleton<DataMgr>
+    {
+        private DataMgr()
+        {
+            var exceptions = new List<Exception>();
+            GlobalSettings.Startup(exceptions);
+            NonVolatileData = new NonVolatileSchemaManager();
+            MarketManager.Instance.Startup(NonVolatileData);
+            ExchangeManager.Instance.Startup(NonVolatileData);
+            IndicatorManager.Instance.Startup(NonVolatileData, exceptions, false);
+            // Templates after indicators; user settings after templates, whose standard template
+            // gives the default template.
+            TemplateManager.Instance.Startup(exceptions);
+            UserSettingsManager.Instance.Startup(exceptions);
+            PortfolioManager.Instance.Startup(NonVolatileData);
+            IntelliScanManager.Instance.Startup(NonVolatileData);
+            exceptions.ForEach(e => Log.Error(e));
+        }
+
+        public static GlobalSettingsManager GlobalSettings => GlobalSettingsManager.Instance;
+
+        public static ExchangeManager Exchanges => ExchangeManager.Instance;
+
+        public static PathManager Paths => PathManager.Instance;
+
+        public static Template StandardTemplate => TemplateManager.Instance.StandardTemplate;
+
+        /// <summary>
+        /// A new chart with the standard template's chart settings.
+        /// </summary>
+        public static Chart Chart() => StandardTemplate.NewChart();
+
+        public INonVolatileSchemaManager NonVolatileData { get; }
+
+        public List<Symbol> GetSymbolsBySymbolIds(List<long> symbolIds) => MarketManager.Instance.GetSymbolsBySymbolIds(symbolIds);
+
+        public List<Symbol> GetSymbols(List<long> symbolIds) => GetSymbolsBySymbolIds(symbolIds);
+
+        public ComplexMarket GetComplexMarketById(long marketId) => MarketManager.Instance.GetComplexMarketById(marketId);
+
+        public ComplexMarket GetMarket(long marketId) => GetComplexMarketById(marketId);
+
+        public ComplexMarket Market(long marketId) => GetComplexMarketById(marketId);
+
+        public Exchange Exchange(long exchangeId) => ExchangeCache.GetExchange(exchangeId);
+
+        /// <summary>
+        /// Gives the indicator items of a template's views the flags of the same items in the
+        /// indicator catalogue; indicators the catalogue lacks are left as they are.
+        /// </summary>
+        public void FixTemplateIndicators(Template template)
+        {
+            foreach (var indicator in template.GetTemplateViews().SelectMany(v => v.GetIndicators()))
+            {
+                var known = IndicatorManager.Instance.GetIndicator(indicator.Abbreviation, indicator.CopyId);
+                if (known == null)
+                    continue;
+                foreach (var item in indicator.GetIndicatorItems())
+                {
+                    var knownItem = known.GetIndicatorItems().FirstOrDefault(i => i.Abbreviation == item.Abbreviation);
+                    if (knownItem != null)
+                        item.Flags = knownItem.Flags;
+                }
+            }
+        }
+    }
+}
