@@ -555,6 +555,7 @@ namespace Shared {
     Optional = 0x0008,
     WithPredictions = 0x0010,
     EverydayTrading = 0x0020,
+    HasDividends = 0x0040,
   }
 
   public enum MarketType {

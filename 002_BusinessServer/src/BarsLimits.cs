@@ -28,7 +28,7 @@ namespace BusinessServer
             Symbol = symbol;
             Market = market;
             Duration = duration;
-            Range = Shared.BarRange.Unspecified;
+            Range = Shared.BarRange.None;
             LookBackPeriods = 0;
         }
 
@@ -38,7 +38,7 @@ namespace BusinessServer
         public Shared.BarRange Range { get; }
         public int LookBackPeriods { get; }
 
-        public bool AllData { get{ return Range == Shared.BarRange.Unspecified; } }
+        public bool AllData { get{ return Range == Shared.BarRange.None; } }
     }
 
     public class BarsResult

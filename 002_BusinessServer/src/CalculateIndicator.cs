@@ -213,7 +213,7 @@ namespace BusinessServer
                     {
                         var market = DataMgr.Instance.GetComplexMarketById(symbol.MarketId);
                         values = new float[1][];
-                        bool hasDividends = market != null && market.Flags.HasFlag(ComplexMarket.MarketsFlags.HasDividends);
+                        bool hasDividends = market != null && ((MarketFlags)market.Flags).HasFlag(MarketFlags.HasDividends);
                         values[0] = hasDividends ? 1f.AsArray() : 0f.AsArray();
                     }
                     break;
@@ -1410,13 +1410,13 @@ namespace BusinessServer
             if (sensitivity == EarlyDetectionSensitivity.Custom && 
                 !License.IsFeatureValid("Experimental"))
             {
-                sensitivity = EarlyDetectionSensitivity.Anticipate;
+                sensitivity = EarlyDetectionSensitivity.Higher;
             }
             var trendLengthParam = indicator.GetIndicatorParameters().FirstOrDefault(p => p.Name.IsSame("TrendLength"));
             trendLength = trendLengthParam?.ParameterValue.ParseEnum(TrendLength.Short) ?? TrendLength.Short;
             switch (sensitivity)
             {
-                case EarlyDetectionSensitivity.Anticipate:
+                case EarlyDetectionSensitivity.Higher:
                     allowOverlap = true;
                     threshold = 15;
                     startInConfirmation = true;
@@ -1428,7 +1428,7 @@ namespace BusinessServer
                     checkTrendDays = 3;
                     breakDetectionDays = 2;
                     break;
-                case EarlyDetectionSensitivity.Confirmation:
+                case EarlyDetectionSensitivity.Lower:
                     allowOverlap = true;
                     threshold = 15;
                     startInConfirmation = true;
@@ -1485,7 +1485,7 @@ namespace BusinessServer
                 // The typical price of the first bar anchors the seasonal price only when the
                 // previous yearly period starts in an earlier year; otherwise the anchor stays NaN
                 // until the next year begins.
-                if (BarHelper.GetPreviousStartTime(start, BarDuration.Year).Year < lastDate) {
+                if (start.AddYears(-1).Year < lastDate) {
                     startTypical = bars[0].Typical;
                 }
                 for (int i = 0; i < bars.Count; i++)
@@ -1580,8 +1580,8 @@ namespace BusinessServer
             int verifiedSeasonalStartIndex = bars.Select((b, i) => (b, i))
                                                  .FirstOrDefault(pair => pair.b.EndTime >= anchorDate).i;
             int verifiedSeasonalEndIndex = bars.Count - 1 - verifiedSeasonalStartIndex;
-            float[] expectedValues2 =  expectedValues.Range(verifiedSeasonalStartIndex, verifiedSeasonalEndIndex).ToArray();
-            float[] verifiedClosePrices = bars.Range(verifiedSeasonalStartIndex, verifiedSeasonalEndIndex)
+            float[] expectedValues2 =  ValueHelper.Range(expectedValues, verifiedSeasonalStartIndex, verifiedSeasonalEndIndex).ToArray();
+            float[] verifiedClosePrices = ValueHelper.Range(bars, verifiedSeasonalStartIndex, verifiedSeasonalEndIndex)
                                          .Select(b => b.ClosePrice).ToArray();
 
             float[] mva = FastMathHelper.SimpleMovingAverage(expectedValues2, 3);

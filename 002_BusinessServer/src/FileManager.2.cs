@@ -14,7 +14,7 @@ namespace BusinessServer
             {
                 this.DoSave();
             }
-            this.current = null;
+            this.current = default;
         }
 
         /// <summary>

@@ -385,9 +385,9 @@ namespace BusinessServer
                     symbolName = symbolName.Replace("'", "''");
                 }
 
-                int stockType = (int)ContractType.Stock;
-                int fundType = (int)ContractType.Fund;
-                int futuresType = (int)ContractType.Futures;
+                int stockType = (int)ContractType.Equity;
+                int fundType = (int)ContractType.Equity;
+                int futuresType = (int)ContractType.FutureContract;
 
                 string conditionTypes = $"({stockType},{fundType},{futuresType})";
 

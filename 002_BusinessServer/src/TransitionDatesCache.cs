@@ -21,7 +21,7 @@ namespace BusinessServer
         /// </summary>
         public static ContinuousContractTransitionDateData[] GetInDescendingDateOrder(Symbol symbol)
         {
-            if (symbol.ContractType != ContractType.Continuous)
+            if (symbol.ContractType != ContractType.FutureContinuous)
                 return new ContinuousContractTransitionDateData[0];
 
             lock (_sync)
@@ -40,7 +40,7 @@ namespace BusinessServer
         public static ContinuousContractTransitionDateData[] GetInDescendingDateOrder(IEnumerable<Symbol> symbols)
         {
             // SingleOrDefault throws if the sequence holds more than one continuous symbol.
-            var continuousContract = symbols.SingleOrDefault(x => x.ContractType == ContractType.Continuous);
+            var continuousContract = symbols.SingleOrDefault(x => x.ContractType == ContractType.FutureContinuous);
 
             if (continuousContract == null)
                 return new ContinuousContractTransitionDateData[0];

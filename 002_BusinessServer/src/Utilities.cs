@@ -62,7 +62,7 @@ namespace BusinessServer
 
                 indexSymbols.ForEach(s =>
                 {
-                    var barsForDates = BusinessMgr.Instance.GetBarsForDates(s, BarDuration.OneDay, startDate, endDate);
+                    var barsForDates = BusinessMgr.Instance.GetBarsForDates(s, BarDuration.Day, startDate, endDate);
                     var indexBars = barsForDates?.Data?.Bars;
                     if (indexBars.IsNone())
                     {
