@@ -188,9 +188,9 @@ namespace BusinessServer
 
         protected void DoUpdatePathInfo(string newFilePath)
         {
-            // The trailing backslash keeps the stored directory in the same form as other callers
-            // expect; GetDirectoryName returns null for a root path, which yields a bare "\".
-            string newDir = string.Format(@"{0}\", System.IO.Path.GetDirectoryName(newFilePath));
+            // The trailing separator keeps the stored directory in the same form as other callers
+            // expect; GetDirectoryName returns null for a root path, which yields a bare separator.
+            string newDir = System.IO.Path.GetDirectoryName(newFilePath) + System.IO.Path.DirectorySeparatorChar;
             if (!System.IO.Directory.Exists(newDir))
             {
                 // Thrown before any field changes, so a bad path leaves the current path info
