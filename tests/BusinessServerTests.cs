@@ -278,5 +278,22 @@ namespace Tests
             var offline = BusinessMgr.Instance.GetCOTData(Symbol5, bars, 2);
             Assert.True(offline.All(series => series.All(v => v == 0)));
         }
+    
+
+        [Fact]
+        public void Strike_prices_of_the_last_bar_come_from_the_data_service()
+        {
+            env.Store("strikeprices/5", new OptionStrikePrices { SymbolId = 5, StrikePrices = new[] {
+                new OptionStrikePrice { ExpirationDate = new DateTime(2025, 6, 20), Price = 105 },
+                new OptionStrikePrice { ExpirationDate = new DateTime(2025, 1, 17), Price = 95 } } });
+            var bars = new[] { 10, 11 }.Select(day => (IBar)Bar(new DateTime(2025, 3, day), 1, 1, 1, 1)).ToList();
+
+            OptionStrikePrices strikes;
+            using (DataService.DataService.Start(env.ServiceFolder, BusinessServerEnvironment.Port))
+                strikes = StrikePrices.Calculate(Symbol5, bars);
+
+            Assert.Equal(105f, strikes.StrikePrices.Single().Price);
+            Assert.Null(StrikePrices.Calculate(Symbol5, bars.Take(1).ToList()));
+        }
     }
 }

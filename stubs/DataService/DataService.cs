@@ -12,6 +12,7 @@
 //   seasonal/<symbolId>_<duration>.json    float[]           ivtrend/<symbolId>.json  IVTrendItem[]
 //   correlations/<symbolId>.json           SymbolCorrelationData[]
 //   intelliscan/<symbolId>.json            { indicator abbreviation: float[] }
+//   strikeprices/<symbolId>.json           OptionStrikePrices
 //   userdata/<clientId>/<id>.json          UserDataItem (written by the service itself)
 using System;
 using System.Collections.Generic;
@@ -241,7 +242,12 @@ namespace DataService
         public void UnregisterMobileDeviceLicense(string clientId, string password, string clientDeviceId) { }
         public Dictionary<int, ContinuousContractTransitionDateData[]> GetAllContinuousContractTransitionDates(string clientId, string password) => new Dictionary<int, ContinuousContractTransitionDateData[]>();
         public void PublishStartPageFile(string clientId, string password, string content, bool runAnnouncementsReports) { }
-        public OptionStrikePrices[] GetOptionStrikePrices(string clientId, string password, long[] symbolIds, DateTime start) => new OptionStrikePrices[0];
+        public OptionStrikePrices[] GetOptionStrikePrices(string clientId, string password, long[] symbolIds, DateTime start)
+        {
+            // The stored strikes of each symbol whose options have not expired at start.
+            return symbolIds.Select(id => Read<OptionStrikePrices>($"strikeprices/{id}")).Where(s => s != null)
+                .Select(s => { s.StrikePrices = s.StrikePrices.Where(x => x.ExpirationDate >= start).ToArray(); return s; }).ToArray();
+        }
         public void SaveErrorReport(string clientId, string password, string reportInfo) { }
         public bool SaveSLPLicense(string clientId, string password, ClientSLPLicenseDTO license) => false;
         public BullBearData GetBullBearGaugeData(string clientId, string password, int symbolId, CorrelationPeriod period, BullBearCriteria criteria) => null;
