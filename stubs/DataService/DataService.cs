@@ -12,7 +12,8 @@
 //   seasonal/<symbolId>_<duration>.json    float[]           ivtrend/<symbolId>.json  IVTrendItem[]
 //   correlations/<symbolId>.json           SymbolCorrelationData[]
 //   intelliscan/<symbolId>.json            { indicator abbreviation: float[] }
-//   strikeprices/<symbolId>.json           OptionStrikePrices
+//   strikeprices/<symbolId>.json           OptionStrikePrices   williamsseasonal/<symbolId>_<duration>.json  float[]
+//   bullbear/, optionsstrategy/, smartmoney/<symbolId>.json   transitiondates.json  { marketId: dates[] }
 //   userdata/<clientId>/<id>.json          UserDataItem (written by the service itself)
 using System;
 using System.Collections.Generic;
@@ -235,12 +236,16 @@ namespace DataService
             return Read<SymbolCorrelationData[]>($"correlations/{symbolId}")?.Where(c => c.Days == period).ToArray();
         }
 
+        public float[] GetWilliamsSeasonalData(string clientId, string password, long symbolId, BarDuration duration, int lookbackYears, DateTime start, DateTime end, DateTime[] futureDates, int lookBack, bool useDetrend) => Read<float[]>($"williamsseasonal/{symbolId}_{duration}");
+        public Dictionary<int, ContinuousContractTransitionDateData[]> GetAllContinuousContractTransitionDates(string clientId, string password) => Read<Dictionary<int, ContinuousContractTransitionDateData[]>>("transitiondates") ?? new Dictionary<int, ContinuousContractTransitionDateData[]>();
+        public BullBearData GetBullBearGaugeData(string clientId, string password, int symbolId, CorrelationPeriod period, BullBearCriteria criteria) => Read<BullBearData>($"bullbear/{symbolId}");
+        public OptionsStrategyData GetOptionsStrategyData(string clientId, string password, int symbolId, int emaPeriods, int rocPeriods) => Read<OptionsStrategyData>($"optionsstrategy/{symbolId}");
+        public SmartMoneyFinderData GetSmartMoneyFinderData(string clientId, string password, int symbolId, CorrelationPeriod period, int bullBearThreshold, int aiCoreThreshold) => Read<SmartMoneyFinderData>($"smartmoney/{symbolId}");
+
         // Nothing is stored for these; licences are never valid here.
-        public float[] GetWilliamsSeasonalData(string clientId, string password, long symbolId, BarDuration duration, int lookbackYears, DateTime start, DateTime end, DateTime[] futureDates, int lookBack, bool useDetrend) => null;
         public int[] GetIntermarkets(string clientId, string password, long marketId, BarDuration duration) => new int[0];
         public MobileDeviceLicenseData GetMobileDeviceLicenseData(string clientId, string password) => null;
         public void UnregisterMobileDeviceLicense(string clientId, string password, string clientDeviceId) { }
-        public Dictionary<int, ContinuousContractTransitionDateData[]> GetAllContinuousContractTransitionDates(string clientId, string password) => new Dictionary<int, ContinuousContractTransitionDateData[]>();
         public void PublishStartPageFile(string clientId, string password, string content, bool runAnnouncementsReports) { }
         public OptionStrikePrices[] GetOptionStrikePrices(string clientId, string password, long[] symbolIds, DateTime start)
         {
@@ -250,9 +255,6 @@ namespace DataService
         }
         public void SaveErrorReport(string clientId, string password, string reportInfo) { }
         public bool SaveSLPLicense(string clientId, string password, ClientSLPLicenseDTO license) => false;
-        public BullBearData GetBullBearGaugeData(string clientId, string password, int symbolId, CorrelationPeriod period, BullBearCriteria criteria) => null;
-        public OptionsStrategyData GetOptionsStrategyData(string clientId, string password, int symbolId, int emaPeriods, int rocPeriods) => null;
-        public SmartMoneyFinderData GetSmartMoneyFinderData(string clientId, string password, int symbolId, CorrelationPeriod period, int bullBearThreshold, int aiCoreThreshold) => null;
         public SalesforceReportDTO[] GetSalesforceReports(string clientId, string password) => new SalesforceReportDTO[0];
         public string[] GetSalesforceReportClients(string clientId, string password) => new string[0];
         public SymbolAvailabilityInfo GetSymbolAvailability(string clientId, string password, string query) => null;
