@@ -1,6 +1,6 @@
 using System;
 using System.Windows;
-// using BusinessServer; joined when BusinessServer lands
+using BusinessServer;
 using ModelView.Properties;
 using Shared;
 using Slps;
@@ -45,7 +45,9 @@ namespace Licensing
 
             splash.SetProgressText("Loading data...");
             PathManager.SetProductAssembly();
-            // DataMgr.Instance and BusinessMgr.Instance: joined when BusinessServer lands
+            // The first Instance access starts each of them.
+            _ = DataMgr.Instance;
+            _ = BusinessMgr.Instance;
 
             splash.SetProgressText("Starting...");
             _ = ModelView.Models.ApplicationContext.Instance;
