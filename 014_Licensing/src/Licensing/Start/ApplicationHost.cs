@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using BusinessServer;
-using ModelView.Properties;
 using Shared;
 using Slps;
 using Utility.Logging;
@@ -64,7 +63,7 @@ namespace Licensing
         public void OnApplicationExit() => Log.ApplicationEnded();
 
         /// <summary>
-        /// Reads the licence, renews it when due and stores its edition for the next splash; false
+        /// Reads the licence, renews it when due; false
         /// when there is a licence and it does not cover this version.
         /// </summary>
         private static bool SetupLicense()
@@ -75,9 +74,6 @@ namespace Licensing
             {
                 LicenseOperations.ActivateAndUpdate();
             }
-            Settings.Default.IsPlus = License.IsPlus();
-            Settings.Default.IsEnterprise = License.IsEnterprise();
-            Settings.Default.Save();
             return License.IsNoLicense || License.CheckIfProductVersionAllowed();
         }
     }

@@ -1,20 +1,13 @@
-using System;
-using Utility;
 using Utility.Logging;
 
 namespace Licensing
 {
     /// <summary>
-    /// The first step of the start: the log level from the command line ("/LogLevel:Debug").
+    /// The first step of the start: the log folder is set up before the crash handler, so that
+    /// what it records has a place.
     /// </summary>
     internal static class LoggingBootstrapper
     {
-        public static void Initialize()
-        {
-            if (Enum.TryParse(CommandLine.GetParam("LogLevel"), true, out Log.Level level))
-            {
-                Log.SetLogLevel(level);
-            }
-        }
+        public static void Initialize() => Log.Init();
     }
 }
