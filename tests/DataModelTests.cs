@@ -174,7 +174,7 @@ namespace Tests
             Assert.Equal(new[] { "ESZ6", "SPY" }, read.GetSymbols().Select(s => s.Name));
             Assert.Equal(ContractType.FutureContract, read.GetSymbols()[0].ContractType);
             Assert.Equal(new long[] { 1, 2 }, read.GetCharts().Select(c => c.ID));
-            Assert.Equal("ESZ6", read.GetHistoryGrids().Single().Symbol.Name);
+            Assert.Equal(1, read.HistoryGridCount);
             Assert.Equal("<Layout />", read.WorkspaceLayout);
         }
     }

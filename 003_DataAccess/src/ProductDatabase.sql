@@ -17,8 +17,8 @@ CREATE TABLE [MarketTheme] ([Id] INTEGER PRIMARY KEY, [ThemeId] INT NOT NULL, [M
 CREATE TABLE [Indicator] ([ID] INTEGER PRIMARY KEY, [Name] NVARCHAR NOT NULL, [Abbreviation] NVARCHAR NOT NULL, [Description] NVARCHAR, [GroupType] INT NOT NULL DEFAULT 0, [Region] INTEGER NOT NULL DEFAULT 0, [Axis] INTEGER NOT NULL DEFAULT 0, [Formula] NVARCHAR NOT NULL, [Duration] INT NOT NULL DEFAULT 0, [GroupOrdinal] INT NOT NULL DEFAULT 0, [Flags] INT NOT NULL DEFAULT 0, [LookbackPeriods] INT NOT NULL DEFAULT 0, [LicenseCode] NVARCHAR, [Updated] DATETIME);
 CREATE TABLE [IndicatorItem] ([ID] INTEGER PRIMARY KEY, [IndicatorId] INT NOT NULL, [ConstantValue] FLOAT NOT NULL DEFAULT 0, [Format] INT NOT NULL DEFAULT 0, [Name] NVARCHAR NOT NULL, [EditAsType] NVARCHAR, [Abbreviation] NVARCHAR NOT NULL, [Heading] NVARCHAR NOT NULL, [Flags] INTEGER NOT NULL DEFAULT 0, [SeriesIndex] INTEGER NOT NULL DEFAULT 0, [Label] NVARCHAR NOT NULL, [Ordinal] INTEGER NOT NULL DEFAULT 0, [Updated] DATETIME);
 CREATE TABLE [IndicatorParameter] ([ID] INTEGER PRIMARY KEY, [IndicatorId] INTEGER NOT NULL, [Name] NVARCHAR NOT NULL, [ParameterValue] NVARCHAR NOT NULL, [ParameterMin] FLOAT, [ParameterMax] FLOAT, [Updated] DATETIME);
-CREATE TABLE [SchemaUpdates] ([Id] INTEGER PRIMARY KEY, [SoftwareVersion] NVARCHAR NOT NULL, [SchemaVersion] INTEGER NOT NULL, [Updated] DATETIME);
--- Required by IsValid; nothing reads their columns.
+-- Required by IsValid, or loaded with the others (SchemaUpdates); nothing reads their columns.
+CREATE TABLE [SchemaUpdates] ([Id] INTEGER PRIMARY KEY);
 CREATE TABLE [Chart] ([Id] INTEGER PRIMARY KEY);
 CREATE TABLE [Column] ([Id] INTEGER PRIMARY KEY);
 CREATE TABLE [Expression] ([Id] INTEGER PRIMARY KEY);

@@ -9,7 +9,6 @@ namespace DataModel
     [Flags]
     public enum ItemView : uint
     {
-        None = 0,
         Chart = 1,
         History = 2,
         Intelliscan = 4,

@@ -147,11 +147,6 @@ namespace DataModel
 			return current.Charts;
 		}
 
-		public List<HistoryGrid> GetHistoryGrids()
-		{
-			return current.HistoryGrids;
-		}
-
 		/// <summary>
 		/// A symbol already in the portfolio is not added twice.
 		/// </summary>
