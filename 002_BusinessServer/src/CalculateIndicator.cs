@@ -1894,7 +1894,7 @@ namespace BusinessServer
                 {
                     result.Add(up
                         ? ConfirmationStateMachine.Events.Detected
-                        : ConfirmationStateMachine.Events.Detected);
+                        : ConfirmationStateMachine.Events.DetectionBreak);
                 }
                 else if (potentialEarlyDetections[index] == -1)
                 {
@@ -1902,7 +1902,7 @@ namespace BusinessServer
                     // event, so each machine sees crosses both ways.
                     result.Add(!up
                         ? ConfirmationStateMachine.Events.Detected
-                        : ConfirmationStateMachine.Events.Detected);
+                        : ConfirmationStateMachine.Events.DetectionBreak);
                 }
                 // Break conditions are only raised when breakDetectionDays is greater than 1.
                 if (breakDetectionDays > 1)
