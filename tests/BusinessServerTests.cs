@@ -20,7 +20,7 @@ namespace Tests
     // user documents stay under $HOME ("Tests N"), and are removed afterwards when this made them.
     public sealed class BusinessServerEnvironment : IDisposable
     {
-        public const int Port = 18927;
+        public readonly int Port = MDBrokerTests.FreePort();
         public readonly string Dir = Path.Combine(Path.GetTempPath(), "BusinessServerTests-" + Guid.NewGuid().ToString("N"));
         public readonly string ServiceFolder;
         public readonly Exception NoStandardTemplate;
@@ -244,7 +244,7 @@ namespace Tests
             env.Store("versions/Product", new ProductVersionInfo { ProductName = "Product", ProductVersion = "2.0", ForceUpdate = true });
             env.Store("exchangeschedules", new[] { new ExchangeScheduleItem { ExchangeId = 3, DataPullTimeUTC = TimeSpan.FromHours(22) }, new ExchangeScheduleItem { ExchangeId = 99 } });
             env.Store("currencyexchanges", new[] { new CurrencyExchangeItem { Id = 1, MarketId = 100, Name = "EUR", ConversionValue = 1.1f } });
-            using (DataService.DataService.Start(env.ServiceFolder, BusinessServerEnvironment.Port))
+            using (DataService.DataService.Start(env.ServiceFolder, env.Port))
             {
                 var version = DownloadTODS.GetLatestVersionNumber("Product", "1.0");
                 Assert.Equal(("2.0", true), (version.ProductVersion, version.ForceUpdate));
@@ -268,7 +268,7 @@ namespace Tests
             var bars = new[] { 10, 12, 17 }.Select(day => (IBar)Bar(new DateTime(2025, 3, day), 1, 1, 1, 1)).ToList();
 
             float[][] cot;
-            using (DataService.DataService.Start(env.ServiceFolder, BusinessServerEnvironment.Port))
+            using (DataService.DataService.Start(env.ServiceFolder, env.Port))
                 cot = BusinessMgr.Instance.GetCOTData(Symbol5, bars, 2);
 
             // A Wednesday bar takes the report of its Monday, a week without one is NaN; small speculators are scaled.
@@ -289,7 +289,7 @@ namespace Tests
             var bars = new[] { 10, 11 }.Select(day => (IBar)Bar(new DateTime(2025, 3, day), 1, 1, 1, 1)).ToList();
 
             OptionStrikePrices strikes;
-            using (DataService.DataService.Start(env.ServiceFolder, BusinessServerEnvironment.Port))
+            using (DataService.DataService.Start(env.ServiceFolder, env.Port))
                 strikes = StrikePrices.Calculate(Symbol5, bars);
 
             Assert.Equal(105f, strikes.StrikePrices.Single().Price);

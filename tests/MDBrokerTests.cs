@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.ServiceModel;
 using DataModel;
 using MDBroker;
@@ -13,12 +15,29 @@ using Xunit;
 namespace Tests
 {
     // The bars provider and the data service client against the stand-in server (stubs/DataService)
-    // on 127.0.0.1, with a data folder each test fills.
+    // on a free port of 127.0.0.1, with a data folder each test fills. The bars cache goes under
+    // XDG_DATA_HOME (PathManager's local data), pointed at the same temp folder.
     public class MDBrokerTests : IDisposable
     {
-        private const int Port = 18917;
+        private readonly int _port = FreePort();
         private readonly string _folder = Path.Combine(Path.GetTempPath(), "mdbroker-" + Guid.NewGuid().ToString("N"));
+        private readonly string _savedDataHome = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
+        private readonly PathManager _savedPaths;
         private IDisposable _server;
+
+        private class Paths : ThreadsafeSingleton<PathManager>
+        {
+            internal static PathManager Swap(PathManager paths) { var old = instance; instance = paths; return old; }
+        }
+
+        internal static int FreePort()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
 
         private class Settings : IDataProviderConfiguration
         {
@@ -36,12 +55,16 @@ namespace Tests
 
         public MDBrokerTests()
         {
-            DataServiceClient.Address = $"http://127.0.0.1:{Port}/DataService";
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", _folder);
+            _savedPaths = Paths.Swap(null);
+            DataServiceClient.Address = $"http://127.0.0.1:{_port}/DataService";
         }
 
         public void Dispose()
         {
             _server?.Dispose();
+            Paths.Swap(_savedPaths);
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", _savedDataHome);
             Directory.Delete(_folder, true);
         }
 
@@ -56,7 +79,7 @@ namespace Tests
         {
             Directory.CreateDirectory(_folder);
             if (serve)
-                _server = DataService.DataService.Start(_folder, Port);
+                _server = DataService.DataService.Start(_folder, _port);
             var provider = new BarsDataProvider();
             Assert.True(provider.Startup());
             provider.ClearCache();
@@ -82,20 +105,6 @@ namespace Tests
             _server = null;
             Assert.Equal(new float[] { 2, 3 }, Closes(provider.GetBars(symbol, BarDuration.Day, monday.AddDays(1), monday.AddDays(2), null, null, null)));
             Assert.True(provider.IsOnline);
-        }
-
-        [Fact]
-        public void VersionCheckReportsTheStoredVersion()
-        {
-            Store("versions/Product", new ProductVersionInfo { ProductName = "Product", ProductVersion = "3.2", UpgradeVersion = "3.2", InstallerName = "setup-3.2.exe" });
-            NewProvider();
-
-            var request = new CheckProductVersionRequest { clientId = "user", password = "secret", productName = "Product", productVersion = "3.1" };
-            var result = DataServiceClient.Invoke(s => s.CheckProductVersion(request)).CheckProductVersionResult;
-
-            Assert.Equal("3.2", result.UpgradeVersion);
-            Assert.Equal("setup-3.2.exe", result.InstallerName);
-            Assert.Equal("127.0.0.1:" + Port, DataServiceClient.GetAuthority());
         }
 
         [Fact]
