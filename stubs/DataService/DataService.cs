@@ -14,6 +14,8 @@
 //   intelliscan/<symbolId>.json            { indicator abbreviation: float[] }
 //   strikeprices/<symbolId>.json           OptionStrikePrices   williamsseasonal/<symbolId>_<duration>.json  float[]
 //   bullbear/, optionsstrategy/, smartmoney/<symbolId>.json   transitiondates.json  { marketId: dates[] }
+//   intermarkets/<marketId>_<duration>.json  int[] (category ids)   candlestickaccuracy/<marketId>.json
+//   symbolavailability/<query>.json        SymbolAvailabilityInfo
 //   userdata/<clientId>/<id>.json          UserDataItem (written by the service itself)
 using System;
 using System.Collections.Generic;
@@ -135,10 +137,8 @@ namespace DataService
 
         public RemoveUserDataResponse RemoveUserData(RemoveUserDataRequest request)
         {
-            var path = Path.Combine(UserFolder(request.clientId), request.userDataId + ".json");
-            var exists = File.Exists(path);
-            File.Delete(path);
-            return new RemoveUserDataResponse { RemoveUserDataResult = exists };
+            File.Delete(Path.Combine(UserFolder(request.clientId), request.userDataId + ".json"));
+            return new RemoveUserDataResponse();
         }
 
         public UploadUserDataResponse UploadUserData(UploadUserDataRequest request)
@@ -147,9 +147,9 @@ namespace DataService
             Directory.CreateDirectory(folder);
             var all = Directory.GetFiles(PathOf("userdata"), "*.json", SearchOption.AllDirectories).Select(f => int.Parse(Path.GetFileNameWithoutExtension(f)));
             var id = UserData(request.clientId).FirstOrDefault(u => u.Name == request.name && u.DataType == request.dataType)?.Id ?? all.DefaultIfEmpty().Max() + 1;
-            var item = new UserDataItem { Id = id, Name = request.name, DataType = request.dataType, DataItemCount = request.dataItemCount, LastModified = DateTime.UtcNow, XmlData = request.xmlData };
+            var item = new UserDataItem { Id = id, Name = request.name, DataType = request.dataType, LastModified = DateTime.UtcNow, XmlData = request.xmlData };
             File.WriteAllText(Path.Combine(folder, id + ".json"), JsonConvert.SerializeObject(item));
-            return new UploadUserDataResponse { UploadUserDataResult = id };
+            return new UploadUserDataResponse();
         }
 
         public IsLicenseValidResponse IsLicenseValid(IsLicenseValidRequest request)
@@ -242,24 +242,25 @@ namespace DataService
         public OptionsStrategyData GetOptionsStrategyData(string clientId, string password, int symbolId, int emaPeriods, int rocPeriods) => Read<OptionsStrategyData>($"optionsstrategy/{symbolId}");
         public SmartMoneyFinderData GetSmartMoneyFinderData(string clientId, string password, int symbolId, CorrelationPeriod period, int bullBearThreshold, int aiCoreThreshold) => Read<SmartMoneyFinderData>($"smartmoney/{symbolId}");
 
-        // Nothing is stored for these; licences are never valid here.
-        public int[] GetIntermarkets(string clientId, string password, long marketId, BarDuration duration) => new int[0];
-        public MobileDeviceLicenseData GetMobileDeviceLicenseData(string clientId, string password) => null;
-        public void UnregisterMobileDeviceLicense(string clientId, string password, string clientDeviceId) { }
-        public void PublishStartPageFile(string clientId, string password, string content, bool runAnnouncementsReports) { }
+        public int[] GetIntermarkets(string clientId, string password, long marketId, BarDuration duration) => Read<int[]>($"intermarkets/{marketId}_{duration}") ?? new int[0];
+        public SymbolAvailabilityInfo GetSymbolAvailability(string clientId, string password, string query) => Read<SymbolAvailabilityInfo>($"symbolavailability/{Path.GetFileName(query)}");
+        public CandlestickAccuracyInformationForMarket GetCandlestickPatternsAccuracyForMarket(string clientId, string password, int marketId) => Read<CandlestickAccuracyInformationForMarket>($"candlestickaccuracy/{marketId}");
         public OptionStrikePrices[] GetOptionStrikePrices(string clientId, string password, long[] symbolIds, DateTime start)
         {
             // The stored strikes of each symbol whose options have not expired at start.
             return symbolIds.Select(id => Read<OptionStrikePrices>($"strikeprices/{id}")).Where(s => s != null)
                 .Select(s => { s.StrikePrices = s.StrikePrices.Where(x => x.ExpirationDate >= start).ToArray(); return s; }).ToArray();
         }
+
+        // Nothing is stored for these; licences are never valid here.
+        public MobileDeviceLicenseData GetMobileDeviceLicenseData(string clientId, string password) => null;
+        public void UnregisterMobileDeviceLicense(string clientId, string password, string clientDeviceId) { }
+        public void PublishStartPageFile(string clientId, string password, string content, bool runAnnouncementsReports) { }
         public void SaveErrorReport(string clientId, string password, string reportInfo) { }
         public bool SaveSLPLicense(string clientId, string password, ClientSLPLicenseDTO license) => false;
         public SalesforceReportDTO[] GetSalesforceReports(string clientId, string password) => new SalesforceReportDTO[0];
         public string[] GetSalesforceReportClients(string clientId, string password) => new string[0];
-        public SymbolAvailabilityInfo GetSymbolAvailability(string clientId, string password, string query) => null;
         public CandlestickAccuracyInformation GetCandlestickPatternsAccuracy(string clientId, string password) => null;
-        public CandlestickAccuracyInformationForMarket GetCandlestickPatternsAccuracyForMarket(string clientId, string password, int marketId) => null;
         public void RecordStockClubCandidateRequest(string clientId, string password, string market, string symbol) { }
         public void SubmitFeedback(string clientId, string password, ClientFeedbackType feedbackType, int rating, string details) { }
     }

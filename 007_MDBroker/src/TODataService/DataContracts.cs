@@ -229,7 +229,6 @@ namespace Shared.TODataService
         public int Id { get; set; }
         public string Name { get; set; }
         public UserDataTypes DataType { get; set; }
-        public int DataItemCount { get; set; }
         public DateTime LastModified { get; set; }
         public string XmlData { get; set; }
     }
@@ -321,10 +320,7 @@ namespace Shared.TODataService
     }
 
     [MessageContract(WrapperName = "RemoveUserDataResponse", IsWrapped = true)]
-    public class RemoveUserDataResponse
-    {
-        [MessageBodyMember] public bool RemoveUserDataResult;
-    }
+    public class RemoveUserDataResponse { }
 
     [MessageContract(WrapperName = "UploadUserData", IsWrapped = true)]
     public class UploadUserDataRequest : CredentialsRequest
@@ -336,10 +332,7 @@ namespace Shared.TODataService
     }
 
     [MessageContract(WrapperName = "UploadUserDataResponse", IsWrapped = true)]
-    public class UploadUserDataResponse
-    {
-        [MessageBodyMember] public int UploadUserDataResult;
-    }
+    public class UploadUserDataResponse { }
 
     [MessageContract(WrapperName = "IsLicenseValid", IsWrapped = true)]
     public class IsLicenseValidRequest : CredentialsRequest
