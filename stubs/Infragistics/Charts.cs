@@ -11,24 +11,20 @@ using System.Windows.Shapes;
 
 namespace Infragistics.Controls.Charts
 {
-    public enum GridMode { None, BeforeSeries, BehindSeries }
-    public enum MarkerType { None, Automatic, Circle }
-    public enum UnknownValuePlotting { LinearInterpolate, DontPlot }
+    public enum GridMode { None, BehindSeries }
+    public enum MarkerType { None }
+    public enum UnknownValuePlotting { DontPlot }
     public enum PriceDisplayType { Candlestick, OHLC }
 
     public class ScalerParams
     {
-        public ScalerParams(Rect windowRect, Rect viewportRect, bool isInverted) { WindowRect = windowRect; ViewportRect = viewportRect; IsInverted = isInverted; }
-        public Rect WindowRect { get; set; }
-        public Rect ViewportRect { get; set; }
+        public ScalerParams(Rect windowRect, Rect viewportRect, bool isInverted) { IsInverted = isInverted; }
         public bool IsInverted { get; set; }
     }
 
     public class AxisRange
     {
-        public AxisRange(double minimum, double maximum) { Minimum = minimum; Maximum = maximum; }
-        public double Minimum { get; }
-        public double Maximum { get; }
+        public AxisRange(double minimum, double maximum) { }
     }
 
     public class AxisLabelSettings : DependencyObject
@@ -64,7 +60,6 @@ namespace Infragistics.Controls.Charts
 
     public class CategoryAxisBase : Axis
     {
-        public System.Collections.IEnumerable ItemsSource { get; set; }
         public int ItemsCount { get; set; }
     }
 

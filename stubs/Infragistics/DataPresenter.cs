@@ -17,16 +17,16 @@ using Infragistics.Windows.DataPresenter.Events;
 
 namespace Infragistics.Windows.DataPresenter
 {
-    public enum FixedFieldLocation { Scrollable, FixedToNearEdge, FixedToFarEdge }
-    public enum AllowFieldFixing { Default, No, Near, Far, NearOrFar }
-    public enum BindingType { Default, UseNameBinding, UseAlternateBinding, Unbound }
-    public enum BindingRetentionMode { Discard, Retain }
-    public enum CustomizationType { None, FieldExtent, FieldPosition, RecordFilters, All }
-    public enum FilterOperandUIType { Default, None, TextBox, Combo, DropDownList }
-    public enum FilterEvaluationTrigger { Default, OnCellValueChange, OnLeaveCell }
-    public enum LabelClickAction { Default, Nothing, SortByOneFieldOnly, SortByMultipleFields, SelectField }
-    public enum RecordSelectorLocation { Default, None, LeftOfCellArea, AboveCellArea }
-    public enum FieldLengthUnitType { Auto, Pixel, Star }
+    public enum FixedFieldLocation { Scrollable, FixedToNearEdge }
+    public enum AllowFieldFixing { No, Near }
+    public enum BindingType { UseAlternateBinding }
+    public enum BindingRetentionMode { Retain }
+    public enum CustomizationType { All }
+    public enum FilterOperandUIType { Combo }
+    public enum FilterEvaluationTrigger { OnCellValueChange }
+    public enum LabelClickAction { SortByOneFieldOnly }
+    public enum RecordSelectorLocation { None, AboveCellArea }
+    public enum FieldLengthUnitType { Auto, Pixel }
 
     public struct FieldLength
     {
@@ -36,7 +36,7 @@ namespace Infragistics.Windows.DataPresenter
         public FieldLengthUnitType UnitType { get; }
     }
 
-    public class FieldPosition { public int Column { get; set; } public int Row { get; set; } }
+    public class FieldPosition { public int Column { get; set; } }
 
     public class FieldSettings : DependencyObject
     {
@@ -102,7 +102,7 @@ namespace Infragistics.Windows.DataPresenter
         public int IndexOf(string name) => this.ToList().FindIndex(f => f.Name == name);
     }
 
-    public class FieldSortDescription { public string FieldName { get; set; } public Field Field { get; set; } public ListSortDirection Direction { get; set; } }
+    public class FieldSortDescription { public string FieldName { get; set; } public ListSortDirection Direction { get; set; } }
 
     public class FieldSortDescriptionCollection : ObservableCollection<FieldSortDescription>
     {
@@ -137,7 +137,7 @@ namespace Infragistics.Windows.DataPresenter
     public class GroupByRecord : Record { }
     public class ExpandableFieldRecord : Record { }
     public class RecordCollectionBase : ObservableCollection<Record> { public void RefreshSort() { } }
-    public class Cell { public object Value { get; set; } public Field Field { get; set; } public DataRecord Record { get; set; } }
+    public class Cell { public object Value { get; set; } public Field Field { get; set; } }
     public class FilterCell : Cell { public bool EndEditMode() => true; }
     public class CellValuePresenter : ContentControl { public Field Field { get; set; } }
     public class FilterCellValuePresenter : CellValuePresenter { }
@@ -155,8 +155,7 @@ namespace Infragistics.Windows.DataPresenter
 
     public class FilterDropDownItem
     {
-        public FilterDropDownItem(object value, string displayText) { Value = value; DisplayText = displayText; }
-        public object Value { get; }
+        public FilterDropDownItem(object value, string displayText) { DisplayText = displayText; }
         public string DisplayText { get; }
     }
 
@@ -184,11 +183,9 @@ namespace Infragistics.Windows.DataPresenter
         public event EventHandler<RecordFilterChangedEventArgs> RecordFilterChanged;
         public event EventHandler<RecordFilterChangingEventArgs> RecordFilterChanging;
         public event EventHandler<RecordsDeletedEventArgs> RecordsDeleted;
-        public event EventHandler<RecordsDeletingEventArgs> RecordsDeleting;
         public event EventHandler<FieldPositionChangedEventArgs> FieldPositionChanged;
         public event EventHandler<RecordFilterDropDownPopulatingEventArgs> RecordFilterDropDownPopulating;
         public event EventHandler<ClipboardCopyingEventArgs> ClipboardCopying;
-        public event EventHandler<InitializeRecordEventArgs> InitializeRecord;
     }
 }
 
@@ -205,7 +202,7 @@ namespace Infragistics.Windows.DataPresenter.Events
     public class RecordsDeletingEventArgs : CancelEventArgs { public IList<DataRecord> Records { get; set; } }
     public class RecordsInViewChangedEventArgs : EventArgs { }
     public class InitializeRecordEventArgs : EventArgs { public Record Record { get; set; } }
-    public class FieldPositionChangedEventArgs : EventArgs { public Field Field { get; set; } }
+    public class FieldPositionChangedEventArgs : EventArgs { }
 
     public class RecordFilterDropDownPopulatingEventArgs : EventArgs
     {
@@ -228,10 +225,8 @@ namespace Infragistics.Windows.DataPresenter.Events
     public class ClipboardCopyingEventArgs : CancelEventArgs
     {
         public CellValueHolderCollection Values { get; set; } = new CellValueHolderCollection(0, 0);
-        public IList<DataRecord> SourceRecords { get; } = new List<DataRecord>();
-        public IList<Field> SourceFields { get; } = new List<Field>();
-        public DataRecord GetSourceRecord(int recordIndex) => SourceRecords[recordIndex];
-        public Field GetSourceField(int fieldIndex) => SourceFields[fieldIndex];
+        public DataRecord GetSourceRecord(int recordIndex) => null;
+        public Field GetSourceField(int fieldIndex) => null;
     }
 }
 
@@ -239,7 +234,7 @@ namespace Infragistics.Windows.DataPresenter.ExcelExporter
 {
     using Infragistics.Documents.Excel;
 
-    public enum RecordExportCancellationReason { Unknown, Exception, EventHandler }
+    public enum RecordExportCancellationReason { Exception }
     public class RecordExportCancellationInfo { public RecordExportCancellationReason Reason { get; set; } public Exception Exception { get; set; } }
     public class ExportEndedEventArgs : EventArgs { public bool Canceled { get; set; } public RecordExportCancellationInfo CancelInfo { get; set; } }
 
@@ -261,7 +256,7 @@ namespace Infragistics.Windows.DataPresenter.ExcelExporter
 
 namespace Infragistics.Documents.Excel
 {
-    public enum WorkbookFormat { Excel97To2003, Excel2007 }
+    public enum WorkbookFormat { Excel97To2003 }
     public class WorksheetCell { public object Value { get; set; } }
     public class WorksheetRow { private readonly Dictionary<int, WorksheetCell> cells = new Dictionary<int, WorksheetCell>(); public WorksheetRowCells Cells => new WorksheetRowCells(cells); }
     public class WorksheetRowCells { private readonly Dictionary<int, WorksheetCell> cells; internal WorksheetRowCells(Dictionary<int, WorksheetCell> c) { cells = c; } public WorksheetCell this[int i] => cells.TryGetValue(i, out var c) ? c : cells[i] = new WorksheetCell(); }
@@ -271,8 +266,7 @@ namespace Infragistics.Documents.Excel
 
     public class Workbook
     {
-        public Workbook(WorkbookFormat format) { Format = format; }
-        public WorkbookFormat Format { get; }
+        public Workbook(WorkbookFormat format) { }
         public WorksheetCollection Worksheets { get; } = new WorksheetCollection();
         public void Save(string fileName, object saveOptions) { }
     }

@@ -16,8 +16,8 @@ using Infragistics.Windows.DockManager.Events;
 namespace Infragistics.Windows.DockManager
 {
     public enum PaneNavigationOrder { ActivationOrder, VisibleOrder }
-    public enum PaneLocation { Unknown, DockedLeft, DockedTop, DockedRight, DockedBottom, Document, Floating, FloatingOnly, Unpinned }
-    public enum PaneCloseAction { HidePane, RemovePane }
+    public enum PaneLocation { Floating, FloatingOnly }
+    public enum PaneCloseAction { RemovePane }
 
     public static class ContentPaneCommands
     {

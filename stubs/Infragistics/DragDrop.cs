@@ -12,10 +12,8 @@ namespace Infragistics.DragDrop
     public class DragDropEventArgs : EventArgs
     {
         public object Data { get; set; }
-        public UIElement DragSource { get; set; }
         public UIElement DropTarget { get; set; }
-        public Point Position { get; set; }
-        public Point GetPosition(UIElement relativeTo) => Position;
+        public Point GetPosition(UIElement relativeTo) => default(Point);
     }
 
     public class DragDropCancelEventArgs : DragDropEventArgs { public bool Cancel { get; set; } }
@@ -49,19 +47,16 @@ namespace Infragistics.DragDrop
         public static readonly DependencyProperty DropTargetProperty = DependencyProperty.RegisterAttached("DropTarget", typeof(DropTarget), typeof(DragDropManager));
         public static DragSource GetDragSource(DependencyObject element) => (DragSource)element.GetValue(DragSourceProperty);
         public static void SetDragSource(DependencyObject element, DragSource value) => element.SetValue(DragSourceProperty, value);
-        public static DropTarget GetDropTarget(DependencyObject element) => (DropTarget)element.GetValue(DropTargetProperty);
-        public static void SetDropTarget(DependencyObject element, DropTarget value) => element.SetValue(DropTargetProperty, value);
         public static bool IsDragging { get; set; }
     }
 }
 
 namespace Infragistics.Controls.Interactions
 {
-    public enum WindowState { Normal, Minimized, Maximized, Hidden }
+    public enum WindowState { Normal, Hidden }
 
     public class WindowStateChangingEventArgs : CancelEventArgs
     {
-        public WindowState CurrentWindowState { get; set; }
         public WindowState NewWindowState { get; set; }
     }
 

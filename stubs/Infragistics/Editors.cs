@@ -16,7 +16,6 @@ namespace Infragistics.Controls.Editors
     public class SelectedColorChangedEventArgs : EventArgs
     {
         public Color? NewColor { get; set; }
-        public Color? OldColor { get; set; }
         public Color? NewValue => NewColor;
     }
 
@@ -28,7 +27,7 @@ namespace Infragistics.Controls.Editors
         public Color? SelectedColor
         {
             get => selectedColor;
-            set { var old = selectedColor; selectedColor = value; if (old != value) SelectedColorChanged?.Invoke(this, new SelectedColorChangedEventArgs { OldColor = old, NewColor = value }); }
+            set { var old = selectedColor; selectedColor = value; if (old != value) SelectedColorChanged?.Invoke(this, new SelectedColorChangedEventArgs { NewColor = value }); }
         }
         public event EventHandler<SelectedColorChangedEventArgs> SelectedColorChanged;
         public event EventHandler<CancelEventArgs> DropDownOpening;
@@ -59,8 +58,6 @@ namespace Infragistics.Windows.Editors
     public class XamComboEditor : TextEditorBase
     {
         public static readonly DependencyProperty SelectedItemProperty = DependencyProperty.Register("SelectedItem", typeof(object), typeof(XamComboEditor), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
-        public object SelectedItem { get => GetValue(SelectedItemProperty); set => SetValue(SelectedItemProperty, value); }
         public int SelectedIndex { get; set; } = -1;
-        public System.Collections.IEnumerable ItemsSource { get; set; }
     }
 }

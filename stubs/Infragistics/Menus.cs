@@ -23,21 +23,19 @@ namespace Infragistics.Controls.Menus
 
     public class XamDataTreeNodesCollection : ObservableCollection<XamDataTreeNode> { }
     public class XamDataTreeNodeControl : ContentControl { }
-    public class XamDataTreeNodeDataContext { public object Data { get; set; } public XamDataTreeNode Node { get; set; } }
+    public class XamDataTreeNodeDataContext { public object Data { get; set; } }
     public class SelectedNodesCollection : ObservableCollection<XamDataTreeNode> { }
     public class TreeSelectionSettings { public SelectedNodesCollection SelectedNodes { get; } = new SelectedNodesCollection(); }
 
     public class NodeSelectionEventArgs : EventArgs
     {
         public ReadOnlyCollection<XamDataTreeNode> CurrentSelectedNodes { get; set; }
-        public ReadOnlyCollection<XamDataTreeNode> OriginalSelectedNodes { get; set; }
     }
 
     public class CancellableNodeExpansionChangedEventArgs : EventArgs
     {
         public XamDataTreeNode Node { get; set; }
         public bool NewValue { get; set; }
-        public bool Cancel { get; set; }
     }
 
     public class XamDataTree : Control
@@ -49,7 +47,6 @@ namespace Infragistics.Controls.Menus
         protected NodesPanel SelectedNodesPanel { get; set; }
         protected NodesPanel NodesPanel => SelectedNodesPanel;
         public event EventHandler<NodeSelectionEventArgs> SelectedNodesCollectionChanged;
-        public event EventHandler<CancellableNodeExpansionChangedEventArgs> NodeExpansionChanging;
     }
 
     public class XamMenu : ItemsControl { }

@@ -2,10 +2,8 @@
 // the XAML namespace URIs its .xaml files name.
 using System.Windows.Markup;
 
-[assembly: XmlnsDefinition("http://schemas.infragistics.com/xaml", "Infragistics.Controls.Charts")]
 [assembly: XmlnsDefinition("http://schemas.infragistics.com/xaml", "Infragistics.Controls.Menus")]
 [assembly: XmlnsDefinition("http://schemas.infragistics.com/xaml", "Infragistics.Controls.Editors")]
-[assembly: XmlnsDefinition("http://schemas.infragistics.com/xaml", "Infragistics.Controls.Interactions")]
 [assembly: XmlnsDefinition("http://schemas.infragistics.com/xaml", "Infragistics.DragDrop")]
 [assembly: XmlnsDefinition("http://infragistics.com/Editors", "Infragistics.Windows.Editors")]
 [assembly: XmlnsDefinition("http://infragistics.com/Windows", "Infragistics.Windows.Controls")]

@@ -10,9 +10,9 @@ using Infragistics.Windows.Reporting.Events;
 namespace Infragistics.Windows.Reporting
 {
     public enum PageOrientation { Portrait, Landscape }
-    public enum PrintStatus { Successful, Cancelled }
+    public enum PrintStatus { Cancelled }
     public enum HorizontalPaginationMode { Mosaic, Scale }
-    public enum RepeatType { PageBreak, FirstOccurrence, LastOccurrence }
+    public enum RepeatType { PageBreak }
 
     public class ReportSettings
     {
@@ -23,7 +23,7 @@ namespace Infragistics.Windows.Reporting
     }
 
     public abstract class ReportSection { }
-    public class EmbeddedVisualReportSection : ReportSection { public EmbeddedVisualReportSection(Visual sourceVisual) { SourceVisual = sourceVisual; } public Visual SourceVisual { get; } }
+    public class EmbeddedVisualReportSection : ReportSection { public EmbeddedVisualReportSection(Visual sourceVisual) { } }
 
     public class Report
     {

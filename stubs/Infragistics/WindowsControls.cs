@@ -15,7 +15,7 @@ namespace Infragistics.Windows.Controls
     public enum ComparisonOperator { Equals, NotEquals, LessThan, LessThanOrEqualTo, GreaterThan, GreaterThanOrEqualTo, Contains, StartsWith, EndsWith, Top, Bottom, TopPercentile, BottomPercentile }
 
     [Flags]
-    public enum ComparisonOperatorFlags { None = 0, Equals = 1, NotEquals = 2, LessThan = 4, LessThanOrEqualsTo = 8, GreaterThan = 16, GreaterThanOrEqualsTo = 32, Contains = 64, StartsWith = 128, EndsWith = 256, In = 512, Top = 1024, Bottom = 2048, TopPercentile = 4096, BottomPercentile = 8192 }
+    public enum ComparisonOperatorFlags { Equals = 1, NotEquals = 2, LessThan = 4, LessThanOrEqualsTo = 8, GreaterThan = 16, GreaterThanOrEqualsTo = 32, Contains = 64, StartsWith = 128, In = 512, Top = 1024, Bottom = 2048, TopPercentile = 4096, BottomPercentile = 8192 }
 
     public enum LogicalOperator { And, Or }
 
@@ -59,8 +59,6 @@ namespace Infragistics.Windows.Controls
 
     public static class SpecialFilterOperands
     {
-        private static readonly System.Collections.Generic.Dictionary<string, SpecialFilterOperandBase> registered = new System.Collections.Generic.Dictionary<string, SpecialFilterOperandBase>();
-        public static void Register(SpecialFilterOperandBase operand) => registered[operand.Name] = operand;
-        public static SpecialFilterOperandBase GetRegisteredOperand(string name) => name != null && registered.TryGetValue(name, out var o) ? o : null;
+        public static SpecialFilterOperandBase GetRegisteredOperand(string name) => null;
     }
 }
