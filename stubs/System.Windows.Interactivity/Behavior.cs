@@ -10,20 +10,10 @@ namespace System.Windows.Interactivity
     {
         protected T AssociatedObject { get; private set; }
 
-        /// <summary>
-        /// Sets the associated object and calls OnAttached. Attaching again to the same object
-        /// does nothing; attaching while bound to another object, or to an object that is not a
-        /// T, throws.
-        /// </summary>
+        /// <summary>Sets the associated object and calls OnAttached.</summary>
         public void Attach(DependencyObject dependencyObject)
         {
-            if (ReferenceEquals(dependencyObject, AssociatedObject))
-                return;
-            if (AssociatedObject != null)
-                throw new InvalidOperationException("The behavior is already attached to another object.");
-            if (!(dependencyObject is T associated))
-                throw new InvalidOperationException($"The behavior can only be attached to {typeof(T).Name}.");
-            AssociatedObject = associated;
+            AssociatedObject = (T)dependencyObject;
             OnAttached();
         }
 
