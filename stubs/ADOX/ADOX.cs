@@ -65,15 +65,8 @@ namespace ADODB
 
     public class Connection : _Connection
     {
-        public string ConnectionString { get; private set; }
-        public bool IsOpen { get; private set; }
+        public void Open(string connectionString) { }
 
-        public void Open(string connectionString)
-        {
-            ConnectionString = connectionString;
-            IsOpen = true;
-        }
-
-        public void Close() { IsOpen = false; }
+        public void Close() { }
     }
 }
