@@ -8,8 +8,8 @@ namespace Utility.Wpf.Controls
     /// </summary>
     public class DrawingCanvas : Canvas
     {
-        public event System.EventHandler<DependencyObject> ChildAdded;
-        public event System.EventHandler<DependencyObject> ChildRemoved;
+        public event System.EventHandler<DependencyObject> OnChildAdded;
+        public event System.EventHandler<DependencyObject> OnChildRemoved;
 
         protected override void OnVisualChildrenChanged(DependencyObject visualAdded, DependencyObject visualRemoved)
         {
@@ -17,7 +17,7 @@ namespace Utility.Wpf.Controls
             {
 
                 // Raised before base processing, while the child has already been attached.
-                ChildAdded?.Invoke(this, visualAdded);
+                OnChildAdded?.Invoke(this, visualAdded);
             }
 
             base.OnVisualChildrenChanged(visualAdded, visualRemoved);
@@ -25,7 +25,7 @@ namespace Utility.Wpf.Controls
             if (visualRemoved != null)
             {
                 // Raised after base processing has detached the child.
-                ChildRemoved?.Invoke(this, visualRemoved);
+                OnChildRemoved?.Invoke(this, visualRemoved);
             }
         }
     }
