@@ -3,8 +3,8 @@ using System.Configuration;
 namespace ModelView.Properties
 {
     /// <summary>
-    /// The user's saved settings (user.config); the start stores the licensed edition here so that
-    /// the next splash shows it before the licence is read.
+    /// The user's saved settings (user.config); the splash reads the edition from here before the
+    /// licence is read.
     /// </summary>
     public sealed partial class Settings : ApplicationSettingsBase
     {

@@ -38,7 +38,7 @@ namespace Licensing
             if (!SetupLicense())
             {
                 splash.HideSplash();
-                MessageBox.Show("The license does not cover this version of ZalveFen.");
+                MessageBox.Show("No license covers this version of ZalveFen.");
                 return;
             }
 
@@ -63,8 +63,7 @@ namespace Licensing
         public void OnApplicationExit() => Log.ApplicationEnded();
 
         /// <summary>
-        /// Reads the licence, renews it when due; false
-        /// when there is a licence and it does not cover this version.
+        /// Reads the licence, renews it when due; false when no licence covers this version.
         /// </summary>
         private static bool SetupLicense()
         {
@@ -74,7 +73,7 @@ namespace Licensing
             {
                 LicenseOperations.ActivateAndUpdate();
             }
-            return License.IsNoLicense || License.CheckIfProductVersionAllowed();
+            return License.CheckIfProductVersionAllowed();
         }
     }
 }
