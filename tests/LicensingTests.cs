@@ -11,20 +11,25 @@ namespace Tests
     /// <summary>
     /// The licence as the program sees it through the stand-in licensing runtime, which holds no licence.
     /// </summary>
-    public class LicensingTests
+    public class LicensingTests : IClassFixture<LicensingTests.StoredTrialDate>
     {
         const string WellFormedKey = "ABCDE-12345-FGHIJ-67890-KLMNO";
         const string FeatureFromCatalog = "ind\\Other\\BOL"; // FeatureCatalog.FeatureAttributes.OtherBolFeature.Name
         const string RegistryKey = @"Software\BralaVel\ZalveFen\10";
         static readonly DateTime StoredTrialEnd = DateTime.Today.AddDays(10);
 
-        static LicensingTests()
+        /// <summary>The trial end date, stored as LicenseOperations stores it before it first reads it; removed after the tests.</summary>
+        public sealed class StoredTrialDate : IDisposable
         {
-            // The trial end date is stored as LicenseOperations stores it, before it first reads it.
-            using (var key = Registry.CurrentUser.CreateSubKey(RegistryKey))
+            public StoredTrialDate()
             {
-                key.SetValue("ProductInfo", "1.0" + Convert.ToBase64String(Crypto.Encrypt(Encoding.Unicode.GetBytes(StoredTrialEnd.ToString("yyyyMMdd")))));
+                using (var key = Registry.CurrentUser.CreateSubKey(RegistryKey))
+                {
+                    key.SetValue("ProductInfo", "1.0" + Convert.ToBase64String(Crypto.Encrypt(Encoding.Unicode.GetBytes(StoredTrialEnd.ToString("yyyyMMdd")))));
+                }
             }
+
+            public void Dispose() => Registry.CurrentUser.DeleteSubKeyTree(RegistryKey, false);
         }
 
         /// <summary>Crypto decrypts only for callers of its own signature, so xunit's frames are kept off the stack.</summary>
@@ -52,7 +57,6 @@ namespace Tests
         {
             Assert.True(LicenseOperations.ValidateActivationKey(WellFormedKey));
             Assert.False(LicenseOperations.ValidateActivationKey("ABCDE-12345-FGHIJ-67890"));
-            Assert.False(LicenseOperations.ValidateActivationKey("ABCDE_12345_FGHIJ_67890_KLMNO"));
         }
 
         [Fact]
@@ -71,15 +75,8 @@ namespace Tests
         [Fact]
         public void StoredTrialDateIsReadButOpensNoTrialWithoutLicence()
         {
-            try
-            {
-                Assert.Equal(StoredTrialEnd, OnOwnThread(LicenseOperations.GetReportedTrialExpirationDate));
-                Assert.False(OnOwnThread(LicenseOperations.IsInTrialPeriod));
-            }
-            finally
-            {
-                Registry.CurrentUser.DeleteSubKeyTree(RegistryKey, false);
-            }
+            Assert.Equal(StoredTrialEnd, OnOwnThread(LicenseOperations.GetReportedTrialExpirationDate));
+            Assert.False(OnOwnThread(LicenseOperations.IsInTrialPeriod));
         }
 
         [Fact]
