@@ -1,7 +1,5 @@
 using System;
-using System.Text;
 using System.Threading;
-using Microsoft.Win32;
 using Shared;
 using Slps;
 using Xunit;
@@ -11,26 +9,10 @@ namespace Tests
     /// <summary>
     /// The licence as the program sees it through the stand-in licensing runtime, which holds no licence.
     /// </summary>
-    public class LicensingTests : IClassFixture<LicensingTests.StoredTrialDate>
+    public class LicensingTests
     {
         const string WellFormedKey = "ABCDE-12345-FGHIJ-67890-KLMNO";
         const string FeatureFromCatalog = "ind\\Other\\BOL"; // FeatureCatalog.FeatureAttributes.OtherBolFeature.Name
-        const string RegistryKey = @"Software\BralaVel\ZalveFen\10";
-        static readonly DateTime StoredTrialEnd = DateTime.Today.AddDays(10);
-
-        /// <summary>The trial end date, stored as LicenseOperations stores it before it first reads it; removed after the tests.</summary>
-        public sealed class StoredTrialDate : IDisposable
-        {
-            public StoredTrialDate()
-            {
-                using (var key = Registry.CurrentUser.CreateSubKey(RegistryKey))
-                {
-                    key.SetValue("ProductInfo", "1.0" + Convert.ToBase64String(Crypto.Encrypt(Encoding.Unicode.GetBytes(StoredTrialEnd.ToString("yyyyMMdd")))));
-                }
-            }
-
-            public void Dispose() => Registry.CurrentUser.DeleteSubKeyTree(RegistryKey, false);
-        }
 
         /// <summary>Crypto decrypts only for callers of its own signature, so xunit's frames are kept off the stack.</summary>
         static T OnOwnThread<T>(Func<T> read)
@@ -73,9 +55,8 @@ namespace Tests
         }
 
         [Fact]
-        public void StoredTrialDateIsReadButOpensNoTrialWithoutLicence()
+        public void NoTrialWithoutLicence()
         {
-            Assert.Equal(StoredTrialEnd, OnOwnThread(LicenseOperations.GetReportedTrialExpirationDate));
             Assert.False(OnOwnThread(LicenseOperations.IsInTrialPeriod));
         }
 

@@ -334,16 +334,16 @@ public static class LicenseOperations
     ///     Gets the trial expiration date.
     /// </summary>
     [Obfuscation(Exclude = false)]
-    static DateTime GetTrialExpirationDate() => License.GetRnDExpirationDate() ?? DateTime.FromBinary(trialExpirationInfoBinary ?? (trialExpirationInfoBinary = DecryptDate(trialExpirationInfo)?.ToBinary() ?? DateTime.MinValue.ToBinary()) ?? DateTime.MinValue.ToBinary());
+    static DateTime GetTrialExpirationDate() => License.GetRnDExpirationDate() ?? DateTime.FromBinary(trialExpirationInfoBinary ?? (trialExpirationInfoBinary = DecryptDate(trialExpirationInfo, "")?.ToBinary() ?? DateTime.MinValue.ToBinary()) ?? DateTime.MinValue.ToBinary());
 
     /// <summary>
     ///     only get the date. no checks for license or Date minvalue
     /// </summary>
     [Obfuscation(Exclude = false)]
-    public static DateTime GetReportedTrialExpirationDate() => DateTime.FromBinary(trialExpirationInfoBinary ?? (trialExpirationInfoBinary = DecryptDate(trialExpirationInfo)?.ToBinary() ?? DateTime.MinValue.ToBinary()) ?? DateTime.MinValue.ToBinary());
+    public static DateTime GetReportedTrialExpirationDate() => DateTime.FromBinary(trialExpirationInfoBinary ?? (trialExpirationInfoBinary = DecryptDate(trialExpirationInfo, "")?.ToBinary() ?? DateTime.MinValue.ToBinary()) ?? DateTime.MinValue.ToBinary());
 
     [Obfuscation(Exclude = false)]
-    public static DateTime GetLastActivationDate() => DateTime.FromBinary(lastActivationDateBinary ?? (lastActivationDateBinary = DecryptDate(lastActivationInfo, "yyyyMMddHHmmss")?.ToBinary() ?? DateTime.MinValue.ToBinary()) ?? DateTime.MinValue.ToBinary());
+    public static DateTime GetLastActivationDate() => DateTime.FromBinary(lastActivationDateBinary ?? (lastActivationDateBinary = DecryptDate(lastActivationInfo, "")?.ToBinary() ?? DateTime.MinValue.ToBinary()) ?? DateTime.MinValue.ToBinary());
 
     [Obfuscation(Exclude = false)]
     public static DateTime? GetStockClubExpirationDate()
@@ -351,7 +351,7 @@ public static class LicenseOperations
         if (stockClubExpirationDateBinary == null)
         {
             if (stockClubExpirationInfo == null) { return null; }
-            var decryptDate = DecryptDate(stockClubExpirationInfo, "yyyyMMddHHmmss");
+            var decryptDate = DecryptDate(stockClubExpirationInfo, "");
 
             if (decryptDate == null) { return null; }
 
