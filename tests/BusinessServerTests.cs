@@ -111,7 +111,7 @@ namespace Tests
             var indicator = DataMgr.Instance.NonVolatileData.LoadAndFillIndicators("Abbreviation = 'MA'").Single();
             var bars = Enumerable.Range(0, 4).Select(i => (IBar)Bar(new DateTime(2025, 3, 3).AddDays(i), 10 + i, 10 + i, 10 + i, 10 + i)).ToList();
             for (var i = 0; i < 4; i++)
-                bars[i].PClose = 14 + i;
+                (bars[i].PHigh, bars[i].PLow, bars[i].PTypical) = (15 + i, 13 + i, 14 + i);
 
             var (values, _) = CalculateIndicator.Calculate(bars, Symbol5, false, bars, new List<IBar>(), indicator, false, abbr => IndicatorManager.Instance.GetIndicator(abbr), null);
 

@@ -20,7 +20,7 @@ namespace Tests
         {
             var bars = Enumerable.Range(0, 4).Select(i => (IBar)Bar(Start.AddDays(i), 10 + i, 10 + i, 10 + i, 10 + i)).ToList();
             for (var i = 0; i < 4; i++)
-                bars[i].PClose = 14 + i;
+                (bars[i].PHigh, bars[i].PLow, bars[i].PTypical) = (15 + i, 13 + i, 14 + i);
 
             var values = Compute(bars, "MovAvg(Close,3,Simple)")[0];
 

@@ -48,7 +48,8 @@ namespace Shared {
 
     public float? PHigh { get; set; }
     public float? PLow { get; set; }
-    public float? PClose { get; set; }
+    float? pClose;
+    public float? PClose { get => pClose ?? 3 * PTypical - PHigh - PLow; set => pClose = value; }
     public float? PTypical { get; set; }
     public float? PTypical2 { get; set; }
     public float? PTypical3 { get; set; }
