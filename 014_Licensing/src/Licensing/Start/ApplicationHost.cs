@@ -1,6 +1,7 @@
 using System;
 using System.Windows;
 using BusinessServer;
+using Jalvavel.Agent;
 using Shared;
 using Slps;
 using Utility.Logging;
@@ -67,7 +68,7 @@ namespace Licensing
         /// </summary>
         private static bool SetupLicense()
         {
-            AgentBootstrap.AgentContextHolder.InitializeStores();
+            SpAgent.Product.Stores.ForInitialization().Initialize();
             License.Update();
             if (LicenseOperations.IsRenewalNeeded())
             {
