@@ -10,7 +10,7 @@ namespace Tests
     public class FxExportTests
     {
         [Fact]
-        public void MissingIndexAndBadIndexLineAreLoggedAndNothingIsWritten()
+        public void MissingIndexBadIndexLineAndMissingFolderAreLoggedAndNothingIsWritten()
         {
             var folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName;
             var outputFolder = @"C:\Program Files\Market Technologies\ZalveFen Intermarket Analysis Software\Database\";
@@ -30,6 +30,10 @@ namespace Tests
                 File.WriteAllText(Path.Combine(folder, "Descriptions.csv"), "1,EURUSD,EURUSD.csv");
                 new CustomForexExport().Perform();
                 Assert.Contains("Invalid data format. 1,EURUSD,EURUSD.csv", console.ToString());
+
+                CommandLine.Args = new[] { Path.Combine(folder, "missing") };
+                new CustomForexExport().Perform();
+                Assert.Contains("Input folder [" + Path.Combine(folder, "missing") + "] does not exist", console.ToString());
 
                 Assert.DoesNotContain("Converting", console.ToString());
                 Assert.Single(Directory.GetFileSystemEntries(folder));

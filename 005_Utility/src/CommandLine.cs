@@ -15,8 +15,8 @@ namespace Utility
 
         static readonly char[] valueSeparators = { ':', '=' };
 
-        // An existing folder such as /data/forex is a plain argument, not a switch.
-        static bool IsSwitch(string arg) => (arg.StartsWith("/") || arg.StartsWith("-")) && !Directory.Exists(arg);
+        // An existing folder such as /data, or a path such as /data/forex (a '/' in the name part), is a plain argument, not a switch.
+        static bool IsSwitch(string arg) => (arg.StartsWith("/") || arg.StartsWith("-")) && !Directory.Exists(arg) && !arg.Substring(1).Split(valueSeparators, 2)[0].Contains('/');
 
         static IEnumerable<(string Name, string Value)> Switches =>
             Args.Where(IsSwitch).Select(arg => arg.Substring(1).Split(valueSeparators, 2)).Select(parts => (parts[0], parts.ElementAtOrDefault(1)));
