@@ -174,14 +174,14 @@ namespace Tests
             portfolios.Open(path);
 
             Assert.Equal(("Energy_1", 1, 1), (portfolios.Name, portfolios.SymbolCount, portfolios.ChartCount));
-            Assert.Contains(path, portfolios.ListAvailable());
+            Assert.Single(portfolios.ListAvailable(), path);
 
             var scans = IntelliScanManager.Instance;
             scans.New("Scan");
             scans.Save();
             scans.Open(scans.Path);
             Assert.Equal(("Scan", 0), (scans.Name, scans.ScanCount));
-            Assert.Contains(scans.Path, scans.ListAvailable());
+            Assert.Single(scans.ListAvailable(), scans.Path);
         }
 
         [Fact]

@@ -172,7 +172,7 @@ namespace BusinessServer
                 }
                 // The second folder is only scanned when it differs, so the same file is not
                 // listed twice.
-                if (directory != homeDirectory)
+                if (directory.TrimEnd(System.IO.Path.DirectorySeparatorChar) != homeDirectory.TrimEnd(System.IO.Path.DirectorySeparatorChar))
                 {
                     foreach (string fullName in System.IO.Directory.GetFiles(directory))
                     {
