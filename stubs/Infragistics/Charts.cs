@@ -61,6 +61,7 @@ namespace Infragistics.Controls.Charts
     public class CategoryAxisBase : Axis
     {
         public int ItemsCount { get; set; }
+        public double Gap { get; set; }
     }
 
     public class CategoryXAxis : CategoryAxisBase { }
@@ -154,19 +155,24 @@ namespace Infragistics.Controls.Charts
         public CategoryAxisBase ActualCategoryAxis => XAxis;
     }
 
-    public class HorizontalAnchoredCategorySeries : CategorySeries { }
+    public class HorizontalAnchoredCategorySeries : CategorySeries { public string ValueMemberPath { get; set; } }
     public class LineSeries : HorizontalAnchoredCategorySeries { public UnknownValuePlotting UnknownValuePlotting { get; set; } }
     public class ColumnSeries : HorizontalAnchoredCategorySeries { }
     public class PointSeries : HorizontalAnchoredCategorySeries { }
     public class RangeAreaSeries : CategorySeries { }
-    public class StackedColumnSeries : HorizontalAnchoredCategorySeries { }
-    public class StackedFragmentSeries : DependencyObject { }
+    public class StackedColumnSeries : HorizontalAnchoredCategorySeries { public ObservableCollection<StackedFragmentSeries> Series { get; } = new ObservableCollection<StackedFragmentSeries>(); }
+    public class StackedFragmentSeries : DependencyObject { public string ValueMemberPath { get; set; } public string Title { get; set; } public Brush Brush { get; set; } public double Opacity { get; set; } = 1; }
+    public class ColumnFragment : ColumnSeries { internal StackedColumnSeries ParentSeries { get; set; } }
 
     public class FinancialPriceSeries : CategorySeries
     {
         public static readonly DependencyProperty DisplayTypeProperty = DependencyProperty.Register("DisplayType", typeof(PriceDisplayType), typeof(FinancialPriceSeries));
         public PriceDisplayType PriceDisplayType { get => (PriceDisplayType)GetValue(DisplayTypeProperty); set => SetValue(DisplayTypeProperty, value); }
         public IEnumerable<Path> SeriesElementPaths => RootCanvas.Children.OfType<Path>();
+        public string OpenMemberPath { get; set; }
+        public string HighMemberPath { get; set; }
+        public string LowMemberPath { get; set; }
+        public string CloseMemberPath { get; set; }
     }
 
     public class SeriesCollection : ObservableCollection<Series>
@@ -180,6 +186,7 @@ namespace Infragistics.Controls.Charts
     }
 
     public class ItemLegend : ContentControl { }
+    public class DataContext { public object Item { get; set; } }
 }
 
 namespace Infragistics.Controls

@@ -88,6 +88,7 @@ namespace Infragistics.Windows.DataPresenter
         public BindingRetentionMode AlternateBindingRetentionMode { get; set; }
         public BindingType BindingType { get; set; }
         public FieldPositionInfo Position { get; } = new FieldPositionInfo();
+        public FieldLayout Owner { get; set; }
         public void PerformAutoSize() { }
     }
 
@@ -137,7 +138,7 @@ namespace Infragistics.Windows.DataPresenter
     public class GroupByRecord : Record { }
     public class ExpandableFieldRecord : Record { }
     public class RecordCollectionBase : ObservableCollection<Record> { public void RefreshSort() { } }
-    public class Cell { public object Value { get; set; } public Field Field { get; set; } }
+    public class Cell { public object Value { get; set; } public Field Field { get; set; } public DataRecord Record { get; set; } }
     public class FilterCell : Cell { public bool EndEditMode() => true; }
     public class CellValuePresenter : ContentControl { public Field Field { get; set; } }
     public class FilterCellValuePresenter : CellValuePresenter { }

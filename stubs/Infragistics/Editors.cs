@@ -24,6 +24,8 @@ namespace Infragistics.Controls.Editors
         private Color? selectedColor;
         public ObservableCollection<ColorPalette> ColorPalettes { get; } = new ObservableCollection<ColorPalette> { new ColorPalette() };
         public ColorPalette CurrentPalette { get; set; }
+        public int DerivedPalettesCount { get; set; }
+        public bool ShowDerivedColorPalettes { get; set; }
         public Color? SelectedColor
         {
             get => selectedColor;

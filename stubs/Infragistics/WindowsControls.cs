@@ -19,7 +19,9 @@ namespace Infragistics.Windows.Controls
 
     public enum LogicalOperator { And, Or }
 
-    public class ConditionEvaluationContext { }
+    public class ConditionEvaluationContext { public ValueEntry CurrentValue { get; set; } public System.Collections.IComparer Comparer { get; set; } }
+
+    public class ValueEntry { public object Context { get; set; } }
 
     public interface ICondition { bool IsMatch(object value, ConditionEvaluationContext context); }
 

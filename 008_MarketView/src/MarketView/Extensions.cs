@@ -38,40 +38,40 @@ namespace MarketView
             // The separator between the two counts is appended only when both are positive; a zero
             // or negative count adds nothing of its own.
             var hasBoth = week > 0 && dayOfWeek > 0;
-            var builder = new StringBuilder(global::ResourceStrings.LookupText(193882));
+            var builder = new StringBuilder(ResourceStrings.LookupText(193882));
             // A count of exactly one uses the singular text, and counts above one format the
             // number into the plural text.
             if (week == 1)
             {
-                builder.AppendFormat(global::ResourceStrings.LookupText(193899));
+                builder.AppendFormat(ResourceStrings.LookupText(193899));
             }
 
             if (week > 1)
             {
-                builder.AppendFormat(global::ResourceStrings.LookupText(193916), week);
+                builder.AppendFormat(ResourceStrings.LookupText(193916), week);
             }
 
             if (hasBoth)
             {
-                builder.AppendFormat(global::ResourceStrings.LookupText(193939));
+                builder.AppendFormat(ResourceStrings.LookupText(193939));
             }
 
             if (dayOfWeek == 1)
             {
-                builder.AppendFormat(global::ResourceStrings.LookupText(193950));
+                builder.AppendFormat(ResourceStrings.LookupText(193950));
             }
 
             if (dayOfWeek > 1)
             {
-                builder.AppendFormat(global::ResourceStrings.LookupText(193965), dayOfWeek);
+                builder.AppendFormat(ResourceStrings.LookupText(193965), dayOfWeek);
             }
 
             // The trailing text and line breaks are always appended, so the label is never empty
             // even when both counts are zero.
-            builder.AppendFormat(global::ResourceStrings.LookupText(193986));
+            builder.AppendFormat(ResourceStrings.LookupText(193986));
             builder.AppendLine();
-            builder.AppendFormat(global::ResourceStrings.LookupText(194033));
-            builder.AppendFormat(global::ResourceStrings.LookupText(194167));
+            builder.AppendFormat(ResourceStrings.LookupText(194033));
+            builder.AppendFormat(ResourceStrings.LookupText(194167));
             builder.AppendLine();
             return builder.ToString();
         }
@@ -91,37 +91,37 @@ namespace MarketView
             var hasBoth = dayOfWeek > 0 && hourOfDay > 0;
             // For example, with week 3, dayOfWeek 2 and hourOfDay 1 the heading carries 3, then
             // the plural text with 2, the separator, and the singular text.
-            var builder = new StringBuilder(string.Format(global::ResourceStrings.LookupText(194264), week));
+            var builder = new StringBuilder(string.Format(ResourceStrings.LookupText(194264), week));
             if (dayOfWeek == 1)
             {
-                builder.AppendFormat(global::ResourceStrings.LookupText(193899));
+                builder.AppendFormat(ResourceStrings.LookupText(193899));
             }
 
             if (dayOfWeek > 1)
             {
-                builder.AppendFormat(global::ResourceStrings.LookupText(193916), dayOfWeek);
+                builder.AppendFormat(ResourceStrings.LookupText(193916), dayOfWeek);
             }
 
             if (hasBoth)
             {
-                builder.AppendFormat(global::ResourceStrings.LookupText(193939));
+                builder.AppendFormat(ResourceStrings.LookupText(193939));
             }
 
             if (hourOfDay == 1)
             {
-                builder.AppendFormat(global::ResourceStrings.LookupText(193950));
+                builder.AppendFormat(ResourceStrings.LookupText(193950));
             }
 
             if (hourOfDay > 1)
             {
-                builder.AppendFormat(global::ResourceStrings.LookupText(193965), hourOfDay);
+                builder.AppendFormat(ResourceStrings.LookupText(193965), hourOfDay);
             }
 
-            builder.AppendFormat(global::ResourceStrings.LookupText(193986));
+            builder.AppendFormat(ResourceStrings.LookupText(193986));
             builder.AppendLine();
-            builder.AppendFormat(global::ResourceStrings.LookupText(194033));
-            builder.AppendFormat(global::ResourceStrings.LookupText(194398));
-            builder.AppendFormat(global::ResourceStrings.LookupText(194546));
+            builder.AppendFormat(ResourceStrings.LookupText(194033));
+            builder.AppendFormat(ResourceStrings.LookupText(194398));
+            builder.AppendFormat(ResourceStrings.LookupText(194546));
             builder.AppendLine();
             return builder.ToString();
         }
@@ -130,13 +130,13 @@ namespace MarketView
         /// <returns>The label text.</returns>
         public static string BuildEmptyLabel()
         {
-            var builder = new StringBuilder(global::ResourceStrings.LookupText(194651));
+            var builder = new StringBuilder(ResourceStrings.LookupText(194651));
             // AppendLine("") only adds a line break, and Append("") adds nothing.
             builder.AppendLine("");
-            builder.Append(global::ResourceStrings.LookupText(194742));
+            builder.Append(ResourceStrings.LookupText(194742));
             builder.Append("");
             builder.AppendLine();
-            builder.Append(global::ResourceStrings.LookupText(194789));
+            builder.Append(ResourceStrings.LookupText(194789));
             return builder.ToString();
         }
 

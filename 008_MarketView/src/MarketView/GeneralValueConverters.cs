@@ -7,7 +7,6 @@ using ModelView.Views.Helpers;
 using Infragistics.Windows.DataPresenter;  
 using DataModel;
 using Infragistics.Windows.Editors;
-using Infragistics.Windows.Helpers;
 using ModelView.Models;
 using ModelView.ViewModels; 
 using Shared; 

@@ -1,11 +1,6 @@
-using Slps = ModelView.SharedLocalization.ProgramStrings;
-using ServerReference2 = ModelView.ServerReference2;
 using System.Windows;
 using Microsoft.VisualBasic;
 using System.Xml.Serialization;
-using Widget = ModelView.Features.ScreenAnalysisDataWidget;
-using Utility.PopupWindow;
-using ModelView.Features.MessageWindow;
 
 
 namespace MarketView

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using ModelView.Models;
 using Utility.Helpers;
+using Utility.Logging;
 
 namespace MarketView
 {
@@ -18,7 +19,7 @@ namespace MarketView
             }
             catch (InvalidOperationException)
             {
-                CommonData.Logger.AddLogMessage("FixExpirationValueDate: InvalidOperationException while fixing Expiration/ValueDate pairs.");
+                Log.Warning("FixExpirationValueDate: InvalidOperationException while fixing Expiration/ValueDate pairs.");
                 return Enumerable.Empty<ViewSymbol>();
             }
             catch
@@ -31,7 +32,7 @@ namespace MarketView
         {
             // Materialised once so the per-market filter below re-reads this array instead of
             // re-enumerating the source.
-            ViewSymbol[] o = a.WhereAssigned().Where(x => Enums.GetContractType(x.Symbol) == Shared.ContractType.CASH).ToArray();
+            ViewSymbol[] o = a.WhereAssigned().Where(x => x.Symbol.ContractType == Shared.ContractType.FutureCash).ToArray();
             if (o.IsNone()) yield break;
 
             List<ViewMarket> markets = SymbolGrouping.GroupByMarket(o).Select(x => x.Key).WhereAssigned().ToList();
@@ -44,7 +45,7 @@ namespace MarketView
                 // one market has no current symbol.
                 if (forwardSymbol == null) yield break;
 
-                foreach(ViewSymbol cashSymbol in o.Where(x => x.Market.MarketId == market.MarketId && Enums.GetContractType(x.Symbol) == Shared.ContractType.CASH && x.Symbol.Tenor().Equals(forwardSymbol.Symbol.Tenor()))) yield return cashSymbol;
+                foreach(ViewSymbol cashSymbol in o.Where(x => x.Market.MarketId == market.MarketId && x.Symbol.ContractType == Shared.ContractType.FutureCash && x.Symbol.ContractExpiration.Equals(forwardSymbol.Symbol.ContractExpiration))) yield return cashSymbol;
             }
         }
 

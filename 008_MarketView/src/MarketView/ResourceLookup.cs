@@ -23,8 +23,16 @@ namespace MarketView
     /// debug output and return null, while the few direct FindResource calls throw
     /// ResourceReferenceKeyNotFoundException when the key is absent.
     /// </summary>
-    internal static class ResourceLookup
+    internal static partial class ResourceLookup
     {
+        /// <summary>
+        /// Searches the element's resources, its parents' and the application's; null on a miss.
+        /// </summary>
+        internal static object GetResource(this FrameworkElement startFrom, object key)
+        {
+            return startFrom.TryFindResource(key);
+        }
+
         internal static Style GetDialogStyle(XamDialogWindow startFrom)
         {
             return startFrom.GetResource("DialogStyle") as Style;
@@ -136,10 +144,6 @@ namespace MarketView
             return FindResource<Brush>("WhiteBrushForBackground");
         }
 
-        internal static Style GetIndicatorStyle(ModelView.Models.ViewIndicatorItem viItem)
-        {
-            return GetIndicatorStyle(viItem.BaseAbbreviation);
-        }
         /// <summary>
         /// Returns null silently when the key is missing or is not a Style. GetItemStyle resolves
         /// the same key but logs the miss.
@@ -203,10 +207,6 @@ namespace MarketView
         {
             return GetStyleByName(ResourceStrings.Lookup(13618));
         }
-        internal static Style GetItemStyle(IChartIndicator indicator)
-        {
-            return GetStyleByName(indicator.BaseAbbreviation);
-        }
 
         internal static DataTemplate GetCrosshairTemplate()
         {
@@ -243,15 +243,6 @@ namespace MarketView
         internal static DataTemplate GetRowTemplate()
         {
             return FindResource<DataTemplate>(ResourceStrings.Lookup(14045));
-        }
-
-        /// <summary>
-        /// The key comes from a composite format looked up in ResourceStrings, filled with the
-        /// indicator abbreviation as {0} and the suffix as {1}.
-        /// </summary>
-        internal static Style GetFormattedItemStyle(IChartIndicator indicator, string suffix)
-        {
-            return FindResource<Style>(string.Format(ResourceStrings.Lookup(14094), indicator.BaseAbbreviation, suffix));
         }
 
         internal static ContextMenu GetAxisContextMenu()
@@ -302,18 +293,6 @@ namespace MarketView
             return FindResource<DataTemplate>(ResourceStrings.Lookup(14613));
         }
 
-        /// <summary>
-        /// The key is the item label prefixed with "CM_", so a label "X" resolves "CM_X".
-        /// FindResource throws if no such resource exists, while a resource of another type yields
-        /// null.
-        /// </summary>
-        internal static Style GetIndicatorItemStyle(ModelView.Models.ViewIndicator indicator, DataModel.IndicatorItem dataItem)
-        {
-            string key = IndicatorHelpers.GetItemLabel(indicator, dataItem);
-            string baseName = $"CM_{key}";
-            return Application.Current.FindResource(baseName) as Style;
-        }
-
         internal static DataTemplate GetPanelTemplate()
         {
             return FindResource<DataTemplate>(ResourceStrings.Lookup(14679));
@@ -337,11 +316,6 @@ namespace MarketView
             return FindResource<Brush>(ResourceStrings.Lookup(14802));
         }
 
-        internal static Popup GetLicenseStatusPopup(ModelView.Views.MainView mainView)
-        {
-            return mainView.GetResource(ResourceStrings.Lookup(14861)) as Popup;
-        }
-
         internal static Style GetListViewGroupItem(ListView listView)
         {
             return listView.GetResource(ResourceStrings.Lookup(14898)) as Style;
@@ -356,23 +330,6 @@ namespace MarketView
             report.PageContentTemplate = view.Resources[ResourceStrings.Lookup(14933)] as DataTemplate;
             report.PageHeaderTemplate = view.Resources[ResourceStrings.Lookup(14974)] as DataTemplate;
             report.PageFooterTemplate = view.Resources[ResourceStrings.Lookup(15029)] as DataTemplate;
-        }
-        /// <summary>
-        /// Sets header and footer only; the page content template on the report is left unchanged.
-        /// </summary>
-        internal static void ApplyReportTemplates(Report report, HistoryReportControl view)
-        {
-            report.PageFooterTemplate = view.Resources[ResourceStrings.Lookup(15029)] as DataTemplate;
-            report.PageHeaderTemplate = view.Resources[ResourceStrings.Lookup(14974)] as DataTemplate;
-        }
-        /// <summary>
-        /// Sets header and footer only, in the same way as the HistoryReportControl overload; the
-        /// content template is not touched.
-        /// </summary>
-        internal static void ApplyReportTemplates(Report report, IntelliScanGridView view)
-        {
-            report.PageFooterTemplate = view.Resources[ResourceStrings.Lookup(15029)] as DataTemplate;
-            report.PageHeaderTemplate = view.Resources[ResourceStrings.Lookup(14974)] as DataTemplate;
         }
 
         internal static Style GetHeaderStyle()

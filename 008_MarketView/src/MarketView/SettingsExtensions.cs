@@ -1,6 +1,7 @@
 using System;
 using System.Configuration;
 using System.Threading;
+using Utility.Logging;
 
 
 namespace MarketView
@@ -13,7 +14,7 @@ namespace MarketView
             for (int tryNo = 3; 0 < tryNo--;)
             {
                 try { self.Save(); return true; }
-                catch (Exception ex) { ex.LogError($"TrySave Setup App Base Settings #{tryNo + 1}"); Thread.Sleep(10); }
+                catch (Exception ex) { ex.Log($"TrySave Setup App Base Settings #{tryNo + 1}"); Thread.Sleep(10); }
             }
 
             return false;

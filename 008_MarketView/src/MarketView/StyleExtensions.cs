@@ -14,6 +14,14 @@ namespace MarketView
 {
     internal static class StyleExtensions
     {
+        /// <summary>
+        /// The colour lookups' fallback: all channels zero.
+        /// </summary>
+        static class C
+        {
+            internal static readonly Color Empty = default(Color);
+        }
+
         internal static readonly string StyleKeyPrefix = ResourceStrings.Lookup(128487);
 
         #region StyleExtensions
@@ -23,7 +31,7 @@ namespace MarketView
         /// Null or empty text and the bare prefix both count as not raw, so callers keep their
         /// default style.
         /// </summary>
-        internal static bool IsRawStyleText(this string a) => StringHelper.IsAny(a) ? !a.HasStyleKeyPrefix() : false;
+        internal static bool IsRawStyleText(this string a) => LinqHelper.IsAny(a) ? !a.HasStyleKeyPrefix() : false;
         internal static Style ParseStyleOrDefault(this string a, Style b) => IsRawStyleText(a) ? ParseStyleText(a, b) : b;
 
         internal static Style ParseStyleText(string a, Style b)
@@ -196,7 +204,7 @@ namespace MarketView
             double _ = 0;
             if (GetDefaultValue(a, b, out object o))
             {
-                if (o.GetType().IsIn(typeof(DynamicResourceExtension)))
+                if (o.GetType().In(typeof(DynamicResourceExtension)))
                     _ = (double)Application.Current.FindResource(((DynamicResourceExtension)o).ResourceKey);
                 else
                     _ = (double)o;

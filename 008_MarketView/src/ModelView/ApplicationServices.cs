@@ -11,7 +11,6 @@ using ModelView.Views;
 using ModelView.Views.Helpers;
 using ModelView.Services;
 using Shared;
-using Shared.ApplicationContracts;
 using Shared.TODataService;
 using System;
 using System.Collections.Generic;
@@ -65,7 +64,7 @@ namespace ModelView
         // ------------------------------------------------------------
         public void ShowIntelliscanPanel()
         {
-            Log.Debug("IScan...");
+            Log.Diagnostics("IScan...");
 
             var mainView = Application.Current.MainWindow as MainView;
             if (mainView != null)
@@ -76,7 +75,7 @@ namespace ModelView
                 Trace.TraceInformation("ViewActivation");
             }
 
-            Log.Debug("IScan...");
+            Log.Diagnostics("IScan...");
         }
 
         // ------------------------------------------------------------
@@ -643,7 +642,7 @@ namespace ModelView
         {
             try
             {
-                Log.Debug(ResourceStrings.Lookup(7217));
+                Log.Diagnostics(ResourceStrings.Lookup(7217));
                 MainView.ShowDockPanels();
             }
             catch (Exception e)
@@ -688,7 +687,7 @@ namespace ModelView
                 // decides for itself whether to act.
                 if (!_hasRaisedLicenseRenewCheck)
                 {
-                    Log.Debug($"check license expiration date {expiration}, {serverTime}");
+                    Log.Diagnostics($"check license expiration date {expiration}, {serverTime}");
                 }
 
                 RenewLicense();
@@ -704,7 +703,7 @@ namespace ModelView
             // its exceptions are not observed here; the log is still flushed.
             var t = Task.Run(() =>
             {
-                Log.Debug("Check to see if new version is available");
+                Log.Diagnostics("Check to see if new version is available");
                 try
                 {
                     if (UpgradeNotificationViewModel.Instance.DetermineIfNewVersionIsAvailable())
@@ -845,7 +844,7 @@ namespace ModelView
             // Unlike SearchWebForMarket, the market here is dereferenced without a null check, so
             // an unknown MarketId throws.
             var market = DataMgr.Instance.Market(viewSymbol.Market.MarketId);
-            var exchange = DataMgr.Instance.Exchange(market.SupExchange);
+            var exchange = DataMgr.Instance.Exchange(market.ExchangeId);
 
             // An empty or null template falls back to the application-wide web search template.
             var searchTerm = ApplicationContext.ComposeWebSearchTerm(String.IsNullOrEmpty(template) ? ApplicationContext.Instance.WebSearchTemplate : template, market.AlternateExchangeSymbol,
@@ -855,13 +854,13 @@ namespace ModelView
             OpenInBrowser(searchTerm);
         }
 
-        internal void SearchWebForMarket(ViewMarket viewMarket, string template)
+        internal void SearchWebForMarket(Models.ViewMarket viewMarket, string template)
         {
             var dataMgr = DataMgr.Instance;
 
             // A market with no ComplexMarket is looked up with exchange id -1, and the exchange
             // may then be null. Exchange and market names are therefore passed null-conditionally.
-            var exchange = dataMgr.Exchange(viewMarket.ComplexMarket?.SupExchange ?? -1);
+            var exchange = dataMgr.Exchange(viewMarket.ComplexMarket?.ExchangeId ?? -1);
             var market = DataMgr.Instance.Market(viewMarket.MarketId);
 
             var searchTerm = ApplicationContext.ComposeWebSearchTerm(String.IsNullOrEmpty(template) ? ApplicationContext.Instance.WebSearchTemplate : template, viewMarket.ExchangeSymbol,
@@ -873,7 +872,7 @@ namespace ModelView
 
         internal void OpenInBrowser(String searchTerm)
         {
-            Log.Debug($"...Launching external search service. \"{searchTerm}\"");
+            Log.Diagnostics($"...Launching external search service. \"{searchTerm}\"");
             try
             {
                 var browser = SearchBrowserUrl;
@@ -907,7 +906,7 @@ namespace ModelView
         {
             try
             {
-                Log.Debug(string.Concat("Launching ", url));
+                Log.Diagnostics(string.Concat("Launching ", url));
                 // Starting a URL lets the shell pick the handler. If that fails, the error is
                 // reported and the same URL is sent to the registry browser instead.
                 Process.Start(url.ToString());
@@ -921,7 +920,7 @@ namespace ModelView
 
         private void LaunchBrowserProcessAndArgument(string processName, string arguments)
         {
-            Log.Debug(string.Concat(new[] { "Launching ", processName, " ", arguments, "\"" }));
+            Log.Diagnostics(string.Concat(new[] { "Launching ", processName, " ", arguments, "\"" }));
             // Embedded double quotes are escaped with backslashes so the term stays one quoted
             // argument. The argument opens with the looked-up string and always ends with a
             // closing quote.

@@ -1,10 +1,12 @@
 using System;
 using System.Configuration;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using MarketView;
 using Utility;
+using Utility.Logging;
 
 namespace ModelView
 {
@@ -41,7 +43,7 @@ namespace ModelView
             {
                 var fromRegPath = ResourceStrings.Lookup( 5435 );
                 var toRegPath = string.Format( ResourceStrings.Lookup( 5492 ), Assembly.GetEntryAssembly().GetName().Name );
-                XTrace.WriteLine( string.Concat(
+                Trace.WriteLine( string.Concat(
                     ResourceStrings.Lookup( 5511 ),
                     fromRegPath,
                     ResourceStrings.Lookup( 5554 ),
@@ -51,7 +53,7 @@ namespace ModelView
                 var fromKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey( fromRegPath );
                 if ( fromKey == null )
                 {
-                    XTrace.WriteLine( string.Concat( ResourceStrings.Lookup( 5570 ), fromRegPath, ResourceStrings.Lookup( 5583 ) ) );
+                    Trace.WriteLine( string.Concat( ResourceStrings.Lookup( 5570 ), fromRegPath, ResourceStrings.Lookup( 5583 ) ) );
                     return;
                 }
 
@@ -60,7 +62,7 @@ namespace ModelView
                     var deviceId = fromKey.GetValue( BusinessServer.BusinessMgr.DeviceIdValueName )?.ToString();
                     if ( deviceId == null )
                     {
-                        XTrace.WriteLine( ResourceStrings.Lookup( 5616 ) );
+                        Trace.WriteLine( ResourceStrings.Lookup( 5616 ) );
                     }
                     else
                     {
@@ -85,14 +87,14 @@ namespace ModelView
                 }
 
                 // Delete old key
-                XTrace.WriteLine( string.Concat( ResourceStrings.Lookup( 5673 ), toRegPath, ResourceStrings.Lookup( 5567 ) ) );
+                Trace.WriteLine( string.Concat( ResourceStrings.Lookup( 5673 ), toRegPath, ResourceStrings.Lookup( 5567 ) ) );
                 // Runs even when the device id was missing or the destination key could not be
                 // opened, so the old key is removed whether or not its value was copied.
                 Microsoft.Win32.Registry.LocalMachine.DeleteSubKeyTree( fromRegPath );
             }
             catch ( Exception ex )
             {
-                ex.Process( ResourceStrings.Lookup( 5690 ) );
+                ex.Log( ResourceStrings.Lookup( 5690 ) );
             }
         }
 
@@ -103,7 +105,7 @@ namespace ModelView
                 var settingsDir = new DirectoryInfo( ConfigurationManager.OpenExeConfiguration( ConfigurationUserLevel.PerUserRoamingAndLocal ).FilePath ).Parent.Parent;
                 var fromRoot = Path.Combine( mSettingsAppRoot, settingsDir.Name );
                 var toRoot = settingsDir.FullName;
-                XTrace.WriteLine( string.Concat(
+                Trace.WriteLine( string.Concat(
                     ResourceStrings.Lookup( 5872 ),
                     fromRoot,
                     ResourceStrings.Lookup( 5554 ),
@@ -112,7 +114,7 @@ namespace ModelView
 
                 if ( !Directory.Exists( fromRoot ) )
                 {
-                    XTrace.WriteLine( string.Concat( ResourceStrings.Lookup( 5570 ), fromRoot, ResourceStrings.Lookup( 5583 ) ) );
+                    Trace.WriteLine( string.Concat( ResourceStrings.Lookup( 5570 ), fromRoot, ResourceStrings.Lookup( 5583 ) ) );
                     return;
                 }
 
@@ -121,7 +123,7 @@ namespace ModelView
                 // below.
                 CopyDirNames( fromRoot, toRoot );
                 
-                XTrace.WriteLine( string.Concat(
+                Trace.WriteLine( string.Concat(
                     ResourceStrings.Lookup( 5673 ),
                     fromRoot,
                     ResourceStrings.Lookup( 5567 ) ) );
@@ -129,7 +131,7 @@ namespace ModelView
             }
             catch ( Exception ex )
             {
-                ex.Process( ResourceStrings.Lookup( 5923 ) );
+                ex.Log( ResourceStrings.Lookup( 5923 ) );
             }
         }
         
@@ -144,7 +146,7 @@ namespace ModelView
                 var fromRoot = Path.Combine( mDataRoot, toDir.Parent.Name, toDir.Name );
                 var toRoot = toDir.FullName;
                 var filePattern = string.Format( ResourceStrings.Lookup( 5737 ), Path.GetFileName( Assembly.GetEntryAssembly().Location ) );
-                XTrace.WriteLine( string.Concat(
+                Trace.WriteLine( string.Concat(
                     ResourceStrings.Lookup( 5740 ),
                     fromRoot,
                     ResourceStrings.Lookup( 5554 ),
@@ -153,7 +155,7 @@ namespace ModelView
                 
                 if ( !Directory.Exists( fromRoot ) )
                 {
-                    XTrace.WriteLine( string.Concat( ResourceStrings.Lookup( 5570 ), fromRoot, ResourceStrings.Lookup( 5583 ) ) );
+                    Trace.WriteLine( string.Concat( ResourceStrings.Lookup( 5570 ), fromRoot, ResourceStrings.Lookup( 5583 ) ) );
                     return;
                 }
 
@@ -164,7 +166,7 @@ namespace ModelView
                 // Deletes one level above fromRoot, so sibling folders under the old application
                 // folder are removed too, not only the one that was copied.
                 var movedFromPath = Path.Combine( mDataRoot, toDir.Parent.Name );
-                XTrace.WriteLine( string.Concat(
+                Trace.WriteLine( string.Concat(
                     ResourceStrings.Lookup( 5673 ),
                     movedFromPath,
                     ResourceStrings.Lookup( 5567 ) ) );
@@ -172,7 +174,7 @@ namespace ModelView
             }
             catch ( Exception ex )
             {
-                ex.Process( ResourceStrings.Lookup( 5799 ) );
+                ex.Log( ResourceStrings.Lookup( 5799 ) );
             }
         }
 
@@ -184,7 +186,7 @@ namespace ModelView
                 var toDir = new DirectoryInfo( root );
                 var fromRoot = Path.Combine( mDataRoot, toDir.Parent.Name, toDir.Name );
                 var toRoot = toDir.FullName;
-                XTrace.WriteLine( string.Concat(
+                Trace.WriteLine( string.Concat(
                     ResourceStrings.Lookup( 5988 ),
                     fromRoot,
                     ResourceStrings.Lookup( 5554 ),
@@ -193,7 +195,7 @@ namespace ModelView
                 
                 if ( !Directory.Exists( fromRoot ) )
                 {
-                    XTrace.WriteLine( string.Concat( ResourceStrings.Lookup( 5570 ), fromRoot, ResourceStrings.Lookup( 5583 ) ) );
+                    Trace.WriteLine( string.Concat( ResourceStrings.Lookup( 5570 ), fromRoot, ResourceStrings.Lookup( 5583 ) ) );
                     return;
                 }
                 
@@ -201,7 +203,7 @@ namespace ModelView
                 // in the old folder and is then deleted with it.
                 CopyDir( fromRoot, toRoot, ResourceStrings.Lookup( 6021 ) );
 
-                XTrace.WriteLine( string.Concat(
+                Trace.WriteLine( string.Concat(
                     ResourceStrings.Lookup( 5673 ),
                     fromRoot,
                     ResourceStrings.Lookup( 5567 ) ) );
@@ -209,7 +211,7 @@ namespace ModelView
             }
             catch ( Exception ex )
             {
-                ex.Process( ResourceStrings.Lookup( 6028 ) );
+                ex.Log( ResourceStrings.Lookup( 6028 ) );
             }
         }
         

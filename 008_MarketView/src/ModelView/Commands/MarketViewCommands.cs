@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Windows.Input;
 using MarketView;
-using Utility.FocusCode.Lib;
 using Utility.Logging;
 
 namespace ModelView.Commands

@@ -1235,7 +1235,7 @@ namespace ModelView.Commands
         {
             // Logged before any command is touched, so a failure while reading the feature flag
             // shows up after this entry in the log.
-            Log.Instance.Write(Log.Level.Debug, UiStrings.ViewCommandsInitializeStartMsg);
+            Log.Diagnostics(UiStrings.ViewCommandsInitializeStartMsg);
 
             // Hide IntelliScan commands if not supported
             bool intellsupported = IntelliScanViewModel2.IsFeatureEnabled;

@@ -4,6 +4,7 @@ using System.Windows;
 using System.Windows.Data;
 using System.Runtime.CompilerServices;
 using DataModel;
+using Shared;
 
 namespace ModelView.Converters
 {

@@ -14,7 +14,7 @@ namespace ModelView.Helpers
     {
         public DataRange(IList<DateTime> dateTimes, BarDuration duration, BarRange dataRangeType)
         {
-            if (!duration.IsValidRange(dataRangeType))
+            if (!BarHelper.IsBarRangeValid(duration, dataRangeType))
             {
                 throw new ArgumentException(
                     string.Format("Unsupported BarDuration for BarRange. BarDuration: {0}. BarRange: {1}.",
@@ -22,7 +22,7 @@ namespace ModelView.Helpers
             }
 
             _duration = duration;
-            _timeSpan = duration.AsTimeSpan();
+            _timeSpan = BarHelper.GetDurationTime(duration);
             _dataRangeType = dataRangeType;
 
             Initialize(dateTimes);
@@ -31,9 +31,9 @@ namespace ModelView.Helpers
         public DataRange(IList<DateTime> dateTimes, BarDuration duration, DateTime begin,
             DateTime end)
         {
-            _dataRangeType = BarRange.Specific;
+            _dataRangeType = BarRange.Custom;
             _duration = duration;
-            _timeSpan = duration.AsTimeSpan();
+            _timeSpan = BarHelper.GetDurationTime(duration);
             _beginRequested = begin;
             _endRequested = end;
             // The span includes both end bars, so it is one bar wider than end minus begin. For
@@ -45,9 +45,9 @@ namespace ModelView.Helpers
 
         public DataRange(IList<DateTime> dateTimes, BarDuration duration, int periods)
         {
-            _dataRangeType = BarRange.Specific;
+            _dataRangeType = BarRange.Custom;
             _duration = duration;
-            _timeSpan = duration.AsTimeSpan();
+            _timeSpan = BarHelper.GetDurationTime(duration);
             // Calls Last() before Initialize checks the list, so an empty list fails here rather
             // than with the ArgumentException from Initialize.
             _endRequested = dateTimes.Last();
@@ -172,7 +172,7 @@ namespace ModelView.Helpers
             _first = dateTimes.First();
             _last = dateTimes.Last();
 
-            if (_dataRangeType == BarRange.Specific)
+            if (_dataRangeType == BarRange.Custom)
             {
                 _beginRequested = _beginRequested >= _first ? _beginRequested : _first;
                 _endRequested = _endRequested <= _last ? _endRequested : _last;
@@ -214,7 +214,7 @@ namespace ModelView.Helpers
 
             switch (_dataRangeType)
             {
-                case BarRange.Specific:
+                case BarRange.Custom:
                     if (isForwards)
                     {
                         _beginRequested = _beginRequested.Add(_desiredSpan);
@@ -226,7 +226,7 @@ namespace ModelView.Helpers
                         _endRequested = _endRequested.Subtract(_desiredSpan);
                     }
                     break;
-                case BarRange.Hour:
+                case BarRange.Hour1:
                     {
                         int count = isForwards ? +1 : -1;
                         _beginRequested = _beginRequested.AddHours(count);
@@ -247,7 +247,7 @@ namespace ModelView.Helpers
                         _endRequested = _endRequested.AddHours(count);
                     }
                     break;
-                case BarRange.Day:
+                case BarRange.Day1:
                     {
                         int count = isForwards ? 1 : -1;
                         _beginRequested = _beginRequested.AddDays(count);
@@ -268,7 +268,7 @@ namespace ModelView.Helpers
                         _endRequested = _endRequested.AddDays(count);
                     }
                     break;
-                case BarRange.Week:
+                case BarRange.Week1:
                     {
                         int count = isForwards ? 7 : -7;
                         _beginRequested = _beginRequested.AddDays(count);
@@ -289,7 +289,7 @@ namespace ModelView.Helpers
                         _endRequested = _endRequested.AddDays(count);
                     }
                     break;
-                case BarRange.Month:
+                case BarRange.Month1:
                     {
                         int count = isForwards ? 1 : -1;
                         _beginRequested = _beginRequested.AddMonths(count);
@@ -324,7 +324,7 @@ namespace ModelView.Helpers
                         _endRequested = _endRequested.AddMonths(count);
                     }
                     break;
-                case BarRange.Year:
+                case BarRange.Year1:
                     {
                         int count = isForwards ? 1 : -1;
                         _beginRequested = _beginRequested.AddYears(count);

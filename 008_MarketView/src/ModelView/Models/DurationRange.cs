@@ -21,21 +21,28 @@ namespace ModelView.Models {
     /// <summary>
     /// Defaults give a daily chart with no custom dates and no look forward.
     /// </summary>
-    public DurationRange() : this(BarDuration.Day, BarRange.Day, DateTime.MinValue, DateTime.MinValue, 0, false) { }
+    public DurationRange() : this(BarDuration.Day, BarRange.Day1, DateTime.MinValue, DateTime.MinValue, 0, false) { }
 
     public DateTime DataBegin {
       // if range is all then start at the base start date, else go back from now
       get {
-        // Only ChartAll loads from the entity's base start date; every other range counts back
-        // from the cursor's current time, so the begin moves as time moves.
-        return Range != BarRange.ChartAll ? RangeCalculator.DurationToDateMinMax(Duration, Range, null, CursorTracker.Now())
+        // Only Custom loads from the entity's base start date; every other range counts back
+        // from the current time, so the begin moves as time moves.
+        return Range != BarRange.Custom ? CreateDateTimeRange(Duration, Range, null, DateTime.Now)
           : DataModel.Entity.BaseStartDate;
         }
       }
 
     public DateTime DataEnd {
       // Read on each access, so DataBegin and DataEnd can differ if the clock moves between reads.
-      get { return CursorTracker.Now(); }
+      get { return DateTime.Now; }
+      }
+
+    /// <summary>
+    /// The start of a range that ends at endTime; a Custom range keeps startTime.
+    /// </summary>
+    public static DateTime CreateDateTimeRange(BarDuration duration, BarRange range, DateTime? startTime, DateTime endTime) {
+      return BarHelper.GetRangeStartTime(duration, range, startTime, endTime);
       }
 
     public BarDuration Duration { get; private set; }

@@ -14,13 +14,13 @@ namespace ModelView.Models
     static GlobalDurationRange()
     {
       BarDuration barDuration;
-      barDuration = BarDuration.Daily;
-      // Saved values that are missing or no longer name a defined member fall back to Daily and
-      // OneYear instead of failing the type initializer.
+      barDuration = BarDuration.Day;
+      // Saved values that are missing or no longer name a defined member fall back to Day and
+      // Year1 instead of failing the type initializer.
       if (Properties.Settings.Default.GlobalBarDuration != null && Enum.IsDefined(typeof (BarDuration), Properties.Settings.Default.GlobalBarDuration))
         barDuration = (BarDuration) Enum.Parse(typeof (BarDuration), Properties.Settings.Default.GlobalBarDuration);
       BarRange barRange;
-      barRange = BarRange.OneYear;
+      barRange = BarRange.Year1;
       if (Properties.Settings.Default.GlobalBarRange != null && Enum.IsDefined(typeof (BarRange), Properties.Settings.Default.GlobalBarRange))
         barRange = (BarRange) Enum.Parse(typeof (BarRange), Properties.Settings.Default.GlobalBarRange);
       DateTime dateTime1;

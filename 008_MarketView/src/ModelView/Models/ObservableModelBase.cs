@@ -90,7 +90,7 @@ namespace ModelView.Models
 			}
 			catch( Exception exc )
 			{
-				MessageBox.ExceptionMessageBox( exc, MarketView.ResourceStrings.Lookup( 131692 ) );
+				System.Windows.MessageBox.Show( exc.Message, MarketView.ResourceStrings.Lookup( 131692 ), System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Error );
 			}
 		}
 

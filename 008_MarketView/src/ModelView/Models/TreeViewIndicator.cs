@@ -1,5 +1,4 @@
 using DataModel;
-using Services;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
@@ -164,9 +163,9 @@ namespace ModelView.Models
                 // Each line is a fresh instance filled between BeginInit and EndInit, so edits to
                 // the copy never reach the source.
                 var line = new Line();
-                line.BeginInit();
-                line.CopyFrom(key.Value);
-                line.EndInit();
+                line.BeginConstructing();
+                line.Copy(key.Value);
+                line.EndConstructing();
                 _lines.Add(key.Key, line);
             }
 
@@ -174,9 +173,9 @@ namespace ModelView.Models
             foreach (var key in viewIndicator._columns)
             {
                 var line = new Column();
-                line.BeginInit();
-                line.CopyFrom(key.Value);
-                line.EndInit();
+                line.BeginConstructing();
+                line.Copy(key.Value);
+                line.EndConstructing();
                 _columns.Add(key.Key, line);
             }
         }

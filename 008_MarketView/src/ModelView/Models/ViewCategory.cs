@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using Shared;
 using DataModel;
 using MarketView;
-using MarketView.InfraGlue;
 using Utility.Helpers;
 
 namespace ModelView.Models
@@ -260,7 +259,7 @@ namespace ModelView.Models
         public virtual bool Matches(ViewSymbol symbol)
         {
             // Check if the category matches
-            if (Name != symbol?.Market?.Category)
+            if (Name != symbol?.Market?.CategoryName)
             {
                 // Get the market and return if it's null
                 var market = symbol?.Parent as ViewMarket;

@@ -68,7 +68,7 @@ namespace ModelView.Models
         {
             IndicatorItem = item;
             SetIndicatorItemParent(parent);
-            _isActive = line.IsVisible();
+            _isActive = line.IsVisible;
             ViewModelObject = line;
 
             // The weak listener lets the IndicatorItem be collected without this wrapper
@@ -81,7 +81,7 @@ namespace ModelView.Models
         {
             IndicatorItem = item;
             SetIndicatorItemParent(parent);
-            _isActive = column.IsVisible();
+            _isActive = column.IsVisible;
             ViewModelObject = column;
 
             PropertyChangedEventManager.AddListener(IndicatorItem, this, string.Empty);
@@ -102,7 +102,7 @@ namespace ModelView.Models
             // The != false test returns early both when there is no parent and when the parent
             // abbreviation is null or empty, so Tag and the licensing of Include stay at their
             // defaults.
-            if (_parent?.BaseAbbreviation.IsNullOrEmpty() != false)
+            if (string.IsNullOrEmpty(_parent?.BaseAbbreviation))
                 return;
 
             if (_parent.IsConsensus())
@@ -114,14 +114,14 @@ namespace ModelView.Models
             }
             else if (_parent.IsAICore())
             {
-                switch (IndicatorItem.Id())
+                switch (IndicatorItem.Id)
                 {
                     case 4:
                         // Include is only ever narrowed here: an item already excluded by the user
                         // is not re-enabled even when the resource is licensed.
                         if (Include)
                         {
-                            var coreProbability = DataModel.Indicator.Factory(DataModel.Entities, IndicatorGroupType.AICore, ResourceStrings.Lookup(110372));
+                            var coreProbability = BusinessServer.IndicatorManager.Instance.GetIndicator(IndicatorGroupType.AICore, ResourceStrings.Lookup(110372), null);
                             Include = ViewIndicator.IsIndicatorLicensed(coreProbability);
                         }
                         break;
@@ -129,7 +129,7 @@ namespace ModelView.Models
                     case 5:
                         if (Include)
                         {
-                            var coreProbability = DataModel.Indicator.Factory(DataModel.Entities, IndicatorGroupType.AICore, ResourceStrings.Lookup(110381));
+                            var coreProbability = BusinessServer.IndicatorManager.Instance.GetIndicator(IndicatorGroupType.AICore, ResourceStrings.Lookup(110381), null);
                             Include = ViewIndicator.IsIndicatorLicensed(coreProbability);
                         }
                         break;
@@ -160,7 +160,7 @@ namespace ModelView.Models
                         return false;
 
                     var vm = _parent.ViewModel as ChartViewModel2;
-                    if (vm?.Duration.IsNull() == false)
+                    if (vm?.Duration != null)
                         if (_parent.HasGauge())
                             if (!IsGaugeItem)
                                 return false;
@@ -191,7 +191,7 @@ namespace ModelView.Models
         {
             // The Has check keeps a handler from being subscribed twice, so it fires once per
             // change and one Deassign fully removes it.
-            if (IsActiveChanged.Has(handler))
+            if (IsActiveChanged?.GetInvocationList().Contains(handler) == true)
                 return;
             IsActiveChanged += handler;
         }
@@ -202,7 +202,7 @@ namespace ModelView.Models
         /// <param name="handler">The handler.</param>
         public void DeassignIsActiveChangedHandler(EventHandler handler)
         {
-            if (!IsActiveChanged.Has(handler))
+            if (IsActiveChanged?.GetInvocationList().Contains(handler) != true)
                 return;
             IsActiveChanged -= handler;
         }
@@ -223,10 +223,10 @@ namespace ModelView.Models
             get {
                 var line = ViewModelObject as Line;
                 if (line != null)
-                    return line.IsVisible();
+                    return line.IsVisible;
 
                 var column = ViewModelObject as Column;
-                return column?.IsVisible() ?? false;
+                return column?.IsVisible ?? false;
             }
         }
 
@@ -247,10 +247,10 @@ namespace ModelView.Models
         public long GetParametrizedAbbreviationHash(string parameter)
         {
             var abbreviation = GetFullAbbreviation();
-            return abbreviation?.AddParameter(parameter).GetHashCode() ?? -1;
+            return abbreviation == null ? -1 : string.Concat(abbreviation, ":", parameter).GetHashCode();
         }
 
-        public long Id => IndicatorItem.Id();
+        public long Id => IndicatorItem.Id;
 
         public IndicatorItem IndicatorItem { get; private set; }
         public object Tag { get; private set; }
@@ -258,18 +258,18 @@ namespace ModelView.Models
         public long IndicatorId => Parent.Id;
 
         public float ConstantValue {
-            get { return IndicatorItem.ConstantValue(); }
-            set { IndicatorItem.ConstantValue(value); }
+            get { return IndicatorItem.ConstantValue; }
+            set { IndicatorItem.ConstantValue = value; }
         }
 
         public DisplayFactor Format {
-            get { return IndicatorItem.Format(); }
-            set { IndicatorItem.Format(value); }
+            get { return IndicatorItem.Format; }
+            set { IndicatorItem.Format = value; }
         }
 
         public string Name {
-            get { return IndicatorItem.Name(); }
-            set { IndicatorItem.Name(value); }
+            get { return IndicatorItem.Name; }
+            set { IndicatorItem.Name = value; }
         }
 
         public bool IncludeDefault {
@@ -279,17 +279,17 @@ namespace ModelView.Models
 
         public bool Include {
             get {
-                var value = IndicatorItem.Include();
-                return value.IsNull() ? IncludeDefault : value.Value;
+                var value = IndicatorItem.Include;
+                return value == null ? IncludeDefault : value.Value;
             }
 
             set {
                 // Storing null when the value equals the default keeps the item following
                 // IncludeDefault instead of pinning an explicit value.
                 if (value == IncludeDefault)
-                    IndicatorItem.Include(null);
+                    IndicatorItem.Include = null;
                 else
-                    IndicatorItem.Include(value);
+                    IndicatorItem.Include = value;
 
                 // This assumes a parent is set; an item built without one throws here.
                 _parent.NotifyPropertyChanged("_viewModel");
@@ -297,67 +297,67 @@ namespace ModelView.Models
         }
 
         public string EditAsType {
-            get { return IndicatorItem.EditAsType(); }
-            set { IndicatorItem.EditAsType(value); }
+            get { return IndicatorItem.EditAsType; }
+            set { IndicatorItem.EditAsType = value; }
         }
 
-        public string Abbreviation => IndicatorItem.Abbreviation();
-        public string BaseAbbreviation => IndicatorItem.Abbreviation();
+        public string Abbreviation => IndicatorItem.Abbreviation;
+        public string BaseAbbreviation => IndicatorItem.Abbreviation;
 
         public string Heading {
-            get { return ProcessLabel(IndicatorItem.Heading()); }
-            set { IndicatorItem.Heading(value); }
+            get { return ProcessLabel(IndicatorItem.Heading); }
+            set { IndicatorItem.Heading = value; }
         }
 
         /// <summary>
         /// A heading containing "##" is treated as a macro template and expanded; otherwise this
         /// returns null and GetHeading falls back to the plain heading.
         /// </summary>
-        public string GetForcedHeading() => Heading?.Contains("##") == true ? Heading.ReplaceMacros(1) : (string)null;
+        public string GetForcedHeading() => Heading?.Contains("##") == true ? Heading.Replace("##", "1") : (string)null;
 
         public string GetHeading() => GetForcedHeading() ?? Heading;
         
-        internal string GetDefaultHeading() => Parent?.GetFactoryDefault()?.EnumerateIndicatorItems()?.FirstOrDefault(ii => ii.Abbreviation() == BaseAbbreviation)?.Heading();
+        internal string GetDefaultHeading() => Parent?.GetFactoryDefault()?.GetIndicatorItems()?.FirstOrDefault(ii => ii.Abbreviation == BaseAbbreviation)?.Heading;
 
         public long Flags {
-            get { return IndicatorItem.Flags(); }
-            set { IndicatorItem.Flags(value); }
+            get { return IndicatorItem.Flags; }
+            set { IndicatorItem.Flags = value; }
         }
 
         public int SeriesIndex {
-            get { return IndicatorItem.SeriesIndex(); }
-            set { IndicatorItem.SeriesIndex(value); }
+            get { return IndicatorItem.SeriesIndex; }
+            set { IndicatorItem.SeriesIndex = value; }
         }
 
         public string Label {
-            get { return ProcessLabel(IndicatorItem.Label()); }
-            set { IndicatorItem.Label(value); }
+            get { return ProcessLabel(IndicatorItem.Label); }
+            set { IndicatorItem.Label = value; }
         }
         /// <summary>
         /// For the item named h8 the menu shows the raw name rather than the processed label.
         /// </summary>
-        public string IndicatorMenuLabel => IndicatorItem.Name() == "h8" ? IndicatorItem.Name() : Label;
+        public string IndicatorMenuLabel => IndicatorItem.Name == "h8" ? IndicatorItem.Name : Label;
 
         public long Ordinal {
-            get { return IndicatorItem.Ordinal(); }
-            set { IndicatorItem.Ordinal(value); }
+            get { return IndicatorItem.Ordinal; }
+            set { IndicatorItem.Ordinal = value; }
         }
 
-        public bool IsChart => IndicatorItem.IsChart();
+        public bool IsChart => IndicatorItem.IsChart;
 
-        public bool IsHistoryGrid => IndicatorItem.IsHistoryGrid();
+        public bool IsHistoryGrid => IndicatorItem.IsHistoryGrid;
         
-        public bool IsIntelliscan => IndicatorItem.IsIntelliscan();
+        public bool IsIntelliscan => IndicatorItem.IsIntelliscan;
 
-        public bool IsFixedColumn => IndicatorItem.IsFixedColumn();
+        public bool IsFixedColumn => IndicatorItem.IsFixedColumn;
 
-        public bool IsPredictive => IndicatorItem.IsPredictive();
+        public bool IsPredictive => IndicatorItem.IsPredictive;
 
         public IChartTab ViewModel => _parent.ViewModel;
         
         public PositionCriteria PositionCriteria {
             get {
-                return _parent?.PositionCriteria ?? PositionCriteria.Position;
+                return _parent?.PositionCriteria ?? PositionCriteria.Undefined;
             }
 
             set {
@@ -395,7 +395,7 @@ namespace ModelView.Models
         {
             // A null state leaves the item unchanged. Unlike the IsActive setter, this raises the
             // property notifications before IsActiveChanged and does not notify the parent.
-            if (!state.IsNull() && _isActive != state.Value) {
+            if (state.HasValue && _isActive != state.Value) {
                 _isActive = state.Value;
                 ResolveVisible();
                 NotifyPropertyChanged("IsActive");
@@ -420,8 +420,7 @@ namespace ModelView.Models
         {
             // Copy gets a fresh IndicatorItem and a cloned line or column, so later edits do not
             // reach the source; the parent is shared, not copied.
-            IndicatorItem = IndicatorItem.Factory();
-            IndicatorItem.CopyFrom(source.IndicatorItem);
+            IndicatorItem = new IndicatorItem(source.IndicatorItem);
             _parent = source._parent;
             _isActive = source._isActive;
             // A source whose view object is neither Line, Column nor null leaves this item's
@@ -434,7 +433,7 @@ namespace ModelView.Models
         internal void SetIndicatorItemParent(ViewIndicator indicator)
         {
             if ((_parent = indicator) != null) {
-                IndicatorItem.Indicator(_parent.Indicator.Id());
+                IndicatorItem.IndicatorId = _parent.Indicator.Id;
                 // This seeds the cached hash from the parent-aware title, while the lazy path in
                 // AbbreviationHash uses the item-only title, so the value differs depending on
                 // whether a parent was set first.
@@ -480,7 +479,7 @@ namespace ModelView.Models
                     return value;
                 }
 
-                if (Parent?.BaseAbbreviation.Eq("J2") == true) {
+                if (Parent?.BaseAbbreviation == "J2") {
                     var val = (float)value;
                     if (Abbreviation == "J2_5") {
                         if (val == -1)
@@ -491,10 +490,10 @@ namespace ModelView.Models
                     }
                 }
 
-                if (Parent?.BaseAbbreviation.Eq("ot") == true) {
+                if (Parent?.BaseAbbreviation == "ot") {
                     if (Abbreviation == "ot_7") {
                         var val = (float)value;
-                        if (val.IsNaN())
+                        if (float.IsNaN(val))
                             return string.Empty;
 
                         var strategy = (TOData.OptionsStrategy)(int)val;
@@ -512,7 +511,7 @@ namespace ModelView.Models
                     return value;
                 }
 
-                if (Parent?.BaseAbbreviation.Eq("H7") == true) {
+                if (Parent?.BaseAbbreviation == "H7") {
                     if (ValueHelper.In(BaseAbbreviation, "h7_1")) {
                         return ((EearningTOD)(value as float? ?? 0)).Description();
                     }
@@ -523,7 +522,7 @@ namespace ModelView.Models
 
                 // A NaN or non-float value becomes 0 from here on, so the date cases below get
                 // tick 0 and the enum cases get their zero member rather than throwing.
-                if ((value as float?).Unwrap(float.NaN).IsNaN()) {
+                if (float.IsNaN((value as float?) ?? float.NaN)) {
                     value = 0f;
                 }
 
@@ -544,7 +543,7 @@ namespace ModelView.Models
                             var number = (int)(float)value;
                             return number.ToString();
                         } catch (Exception ex) {
-                            ex.Report();
+                            LogManager.ReportHandled(ex, string.Empty);
                             return 0;
                         }
 
@@ -568,11 +567,11 @@ namespace ModelView.Models
                     //text
                     case "%P":
                         // Only positive values are "Up"; zero shows as "Down".
-                        return XPConvert.ToInt32(value) > 0 ? "Up" : "Down";
+                        return Convert.ToInt32(value) > 0 ? "Up" : "Down";
 
                     //text
                     case "n0_2":
-                        switch (XPConvert.ToInt32(value)) {
+                        switch (Convert.ToInt32(value)) {
                             case 1:
                                 return "Up";
                             case 2:
@@ -591,14 +590,14 @@ namespace ModelView.Models
                     case "n0":
                     case "n6":
                     case "z8": {
-                        switch ((TrendDirection) XPConvert.ToInt32(value)) {
-                            case TrendDirection.Flat:
+                        switch ((TrendDirection) Convert.ToInt32(value)) {
+                            case TrendDirection.None:
                                 return UiStrings.DirectionFlat;
                             case TrendDirection.Up:
-                            case TrendDirection.NewUp:
+                            case TrendDirection.FreshUp:
                                 return UiStrings.DirectionUp;
                             case TrendDirection.Down:
-                            case TrendDirection.NewDown:
+                            case TrendDirection.FreshDown:
                                 return UiStrings.DirectionDown;
                             default:
                                 return "N/A";
@@ -607,7 +606,7 @@ namespace ModelView.Models
                     //text
                     case "n2_4":
                     case "n8_7":
-                        switch (XPConvert.ToInt32(value)) {
+                        switch (Convert.ToInt32(value)) {
                             case -1:
                                 return "Weak";
                             case 0:
@@ -620,7 +619,7 @@ namespace ModelView.Models
 
                     //text
                     case "n6_5": {
-                        switch ((PRangeTrend) XPConvert.ToInt32(value)) {
+                        switch ((PRangeTrend) Convert.ToInt32(value)) {
                             case PRangeTrend.None:
                                 return UiStrings.PRangeTrendNone;
                             case PRangeTrend.Up:
@@ -637,7 +636,7 @@ namespace ModelView.Models
                     //text
                     case "n7_2":
                     case "n7_5": {
-                        var t = XPConvert.ToInt32(value);
+                        var t = Convert.ToInt32(value);
                         var abbrev = Abbreviation;
 
                         // The two items use mirrored signs: n7_2 is Long at 1, n7_5 at -1. Any
@@ -653,28 +652,28 @@ namespace ModelView.Models
                     }
                     //enum
                     case "P0_1":
-                        return ((HarmonicPatternTypes)XPConvert.ToInt32(value)).Description();
+                        return TaldaDex.Code.ZigZagHarmonicPatterns.GetPatternNameCSV(new TaldaDex.Code.ZigZagHarmonicPatterns.HarmonicPatternTypes((TaldaDex.Code.ZigZagHarmonicPatterns.HarmonicPatternType)Convert.ToInt32(value)), 0, false);
 
                     case "P0_2":
-                        var xv = (TaldaDex.Code.ZigZagHarmonicPatterns.HarmonicPatternType)XPConvert.ToInt32(value);
-                        return TaldaDex.Code.ZigZagHarmonicPatterns.GetPatternName(xv, 1);
+                        var xv = (TaldaDex.Code.ZigZagHarmonicPatterns.HarmonicPatternType)Convert.ToInt32(value);
+                        return TaldaDex.Code.ZigZagHarmonicPatterns.GetPatternName(new TaldaDex.Code.ZigZagHarmonicPatterns.HarmonicPatternTypes(xv), 1, false);
 
                     case "P2_4":
-                        var xu = (TaldaDex.Code.ZigZagHarmonicPatterns.HarmonicPatternType)XPConvert.ToInt32(value);
-                        return TaldaDex.Code.ZigZagHarmonicPatterns.GetPatternName(xu, -1);
+                        var xu = (TaldaDex.Code.ZigZagHarmonicPatterns.HarmonicPatternType)Convert.ToInt32(value);
+                        return TaldaDex.Code.ZigZagHarmonicPatterns.GetPatternName(new TaldaDex.Code.ZigZagHarmonicPatterns.HarmonicPatternTypes(xu), -1, false);
 
                     case "P1":
-                        var cp = XPConvert.ToInt32(value);
+                        var cp = Convert.ToInt32(value);
                         return GetCandlestickPatternNamesFromBitmap(cp);
 
                     case "P3":
-                        var cps = XPConvert.ToInt32(value);
+                        var cps = Convert.ToInt32(value);
                         return GetCandlestickPatternNamesFromBitmap(cps);
 
                     //enum
                     case "t6":
-                        switch ((TradeAction) XPConvert.ToInt32(value)) {
-                            case TradeAction.Long:
+                        switch ((TradeAction) Convert.ToInt32(value)) {
+                            case TradeAction.Buy:
                                 return "Strong";
                             case TradeAction.Short:
                                 return "Weak";
@@ -695,7 +694,7 @@ namespace ModelView.Models
             } catch(Exception ex) {
                 // Any unexpected value type or failed cast lands here and shows "N/A" rather than
                 // breaking the grid.
-                ex.Report($"Conversion Error: {Abbreviation}, {value}");
+                LogManager.ReportHandled(ex, $"Conversion Error: {Abbreviation}, {value}");
 
                 return "N/A";
             }
@@ -704,7 +703,7 @@ namespace ModelView.Models
         private string GetCandlestickPatternNamesFromBitmap(int patternBitmap)
         {
             var patternNames = new List<string>();
-            EnumHelper.GetValues<CandlestickPatternType>()
+            EnumUtils.GetValues<CandlestickPatternType>()
                 .Cast<CandlestickPatternType>()
                 .ForEach(cp => {
                     // Each set bit names one pattern by its enum value, so a bitmap of 5 (bits 0
@@ -797,16 +796,16 @@ namespace ModelView.Models
         internal void NotifyPropertyChanged(params string[] propertyNames)
         {
             foreach (var name in propertyNames)
-                PropertyChanged?.Raise(this, name.AsPropertyChangedEventArgs());
+                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(name));
         }
         
         private void ResolveVisible()
         {
             var line = ViewModelObject as Line;
-            line?.SetVisible(_isActive);
+            if (line != null) line.IsVisible = _isActive;
 
             var column = ViewModelObject as Column;
-            column?.SetVisible(_isActive);
+            if (column != null) column.IsVisible = _isActive;
         }
 
         private void CopyViewModelObject(object viewModelObject)
@@ -815,7 +814,7 @@ namespace ModelView.Models
                 var line = viewModelObject as Line;
                 if (line != null) {
                     var copy = new Line();
-                    copy.CopyFrom(line);
+                    copy.Copy(line);
                     ViewModelObject = copy;
                     return;
                 }
@@ -824,7 +823,7 @@ namespace ModelView.Models
                 var column = viewModelObject as Column;
                 if (column != null) {
                     var copy = new Column();
-                    copy.CopyFrom(column);
+                    copy.Copy(column);
                     ViewModelObject = copy;
                     return;
                 }
@@ -862,23 +861,23 @@ namespace ModelView.Models
             if (_parent.IsConsensus()) {
                 var splits = original.Split('{', '}');
                 if (splits.Length > 1)
-                   return _parent.FormatParameterColumnHeader(splits[1].ToIntOrDefault());
+                   return _parent.FormatParameterColumnHeader(splits[1].ToInt());
             }
 
-            if (_parent?.BaseAbbreviation.Eq(ResourceStrings.Lookup(134131)) == true) {
-                var param = _parent.Indicator.GetParameters().FirstOrDefault(p => p.Abbreviation().Eq(ResourceStrings.Lookup(130460)));
+            if (_parent?.BaseAbbreviation == ResourceStrings.Lookup(134131)) {
+                var param = _parent.Indicator.GetIndicatorParameters().FirstOrDefault(p => p.Name == ResourceStrings.Lookup(130460));
                 // A missing or non-integer parameter gives 0, whose StartsAt name then replaces
                 // "{Prd}".
-                var timeframe = (StartsAt)(param?.Value().ToIntOrDefault(0, System.Globalization.NumberStyles.Integer) ?? 0);
+                var timeframe = (StartsAt)(param?.ParameterValue.ToInt(0, System.Globalization.NumberStyles.Integer) ?? 0);
                 return original.Replace("{Prd}", timeframe.ToString());
             }
 
             // A configured override for the label wins; with no parent or no override the original
             // text is kept.
-            return _parent?.Indicator.GetConfigValue(original) ?? original;
+            return _parent?.Indicator.ReplaceParameters(original) ?? original;
         }
 
-        public string GetIndicatorItemKey() => GridModes.GetItemKey(Parent.Indicator, IndicatorItem);
+        public string GetIndicatorItemKey() => Parent.Indicator.FullAbbreviation(IndicatorItem);
         
         public bool IsAICore() => Parent?.IsAICore() == true;
         public bool IsAIMomentum() => Parent?.IsAIMomentum() == true;

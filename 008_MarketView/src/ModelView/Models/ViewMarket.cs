@@ -7,7 +7,7 @@ using System.ComponentModel;
 using System.Diagnostics;
 using System.Linq;
 using Utility.Helpers;
-using static ModelView.Globals;
+using BusinessServer;
 namespace ModelView.Models;
 
 // Represents a market (or more precisely, a DataModel.ComplexMarket). It belongs to a ViewCategory.
@@ -36,7 +36,7 @@ internal sealed class ViewMarket : ObservableViewModel, ITreeNode, INotifyProper
     static readonly HashSet<string> verifiedSymbolLookups = new HashSet<string>();
 
     public static ViewMarket Create(long marketId, bool initViewable = false) =>
-        Create(Src.Market(marketId), initViewable);
+        Create(DataMgr.Instance.Market(marketId), initViewable);
 
     // Returns a new ViewMarket given data in the ComplexMarket row.
     public static ViewMarket Create(ComplexMarket market, bool initViewable = false)
@@ -50,8 +50,8 @@ internal sealed class ViewMarket : ObservableViewModel, ITreeNode, INotifyProper
 
     static ViewCategory CreateViewCategory(long profileCategoryId)
     {
-        var viewCategoryType = new ViewCategoryType(Src.CategoryType(profileCategoryId, false));
-        var category = Src.Category(profileCategoryId);
+        var viewCategoryType = new ViewCategoryType(MarketManager.Instance.GetGroupByCategoryId(profileCategoryId, false));
+        var category = MarketManager.Instance.GetCategoryById(profileCategoryId);
         return new(viewCategoryType, category);
     }
 
@@ -152,7 +152,7 @@ internal sealed class ViewMarket : ObservableViewModel, ITreeNode, INotifyProper
     /// </summary>
     public string? Name => ComplexMarket == null ? "" : !ApplicationContext.Instance.IsMarketNameTrimmed ? ComplexMarket.DisplayName : 
                                                                         (ComplexMarket.DisplayName.Length > ApplicationContext.Instance.MarketNameSize)
-                                                                        ? ComplexMarket.DisplayName[..ApplicationContext.Instance.MarketNameSize] : ComplexMarket.DisplayName;
+                                                                        ? ComplexMarket.DisplayName.Substring(0, ApplicationContext.Instance.MarketNameSize) : ComplexMarket.DisplayName;
 
     public string MarketTreeName
     {
@@ -160,12 +160,12 @@ internal sealed class ViewMarket : ObservableViewModel, ITreeNode, INotifyProper
         {
             // A trimmed name never gets the first-symbol suffix.
             if (ApplicationContext.Instance.IsMarketNameTrimmed && ComplexMarket.DisplayName.Length > ApplicationContext.Instance.MarketNameSize)
-                return ComplexMarket.DisplayName[..ApplicationContext.Instance.MarketNameSize];
+                return ComplexMarket.DisplayName.Substring(0, ApplicationContext.Instance.MarketNameSize);
 
             var name = ComplexMarket.DisplayName;
             // Markets outside the AllWeekDates group show their first contract with data in
             // brackets, followed by a trailing space.
-            if (ComplexMarket.Group != GroupType.AllWeekDates)
+            if (ComplexMarket.GroupType != GroupType.AllWeekDates)
             {
                 var firstSymbol = Symbols.FirstOrDefault();
                 if (firstSymbol != null)
@@ -386,13 +386,13 @@ internal sealed class ViewMarket : ObservableViewModel, ITreeNode, INotifyProper
 
     // Existing code uses .ToList but the amount of extra categories per market is around 10 thusly Array is faster.
     public IdName[] ExtraCategories =>
-             extraCategories ??= CategorySrc.GetExtraCategories(MarketId).ToArray();
+             extraCategories ??= MarketManager.Instance.GetExtraCategories(MarketId).ToArray();
 
     IdName[]? extraCategories;
 
     // Existing code uses .ToList but the amount of extra themes per market is around 10 thusly Array is faster.
     public IdName[] MarketThemes =>
-        marketThemeIdNames ??= CategorySrc.GetMarketThemes(MarketId).ToArray();
+        marketThemeIdNames ??= MarketManager.Instance.GetMarketThemes(MarketId).ToArray();
 
     IdName[]? marketThemeIdNames;
 
@@ -421,7 +421,7 @@ internal sealed class ViewMarket : ObservableViewModel, ITreeNode, INotifyProper
     /// HasChildren value is returned.
     /// </summary>
     public bool? ShowChildren => HasChildren == true
-        ? ComplexMarket?.Group == GroupType.AllWeekDates
+        ? ComplexMarket?.GroupType == GroupType.AllWeekDates
         : HasChildren;
 
     public bool AlignToParent => ShowChildren != true;
@@ -476,15 +476,15 @@ internal sealed class ViewMarket : ObservableViewModel, ITreeNode, INotifyProper
         // every call.
         if (symbols.IsAny()) return;
 
-        var descriptors = ComplexMarket.Symbols
-            .Select(x => new SymbolDescriptor(x, x.ExpirationDate, ComplexMarket.CategoryId))
+        var descriptors = ComplexMarket.GetSymbols()
+            .Select(x => new SymbolDescriptor(x, x.MarketId, ComplexMarket.CategoryId))
             .ToList();
-        var transitionDates = RolloverHelper.GetTransitionDates(descriptors.Select(static x => x.Symbol));
-        // Only one contract is marked continuous, chosen from today's trading date, the transition
+        var transitionDates = TransitionDatesCache.GetInDescendingDateOrder(descriptors.Select(static x => x.Symbol));
+        // Only one contract is marked continuous, chosen from today's date, the transition
         // dates and the configured number of days before expiry; a null result marks none.
-        var continuousSymbol = RolloverHelper.GetContinuousSymbol(
+        var continuousSymbol = Symbol.GetCurrentContract(
             ApplicationContext.Instance.FuturesNumberOfDaysPriorToContractExpirationBeforeSwitching,
-            TradingCalendar.Current.Today,
+            false,
             transitionDates,
             descriptors);
 

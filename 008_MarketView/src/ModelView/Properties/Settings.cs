@@ -25,5 +25,56 @@ namespace ModelView.Properties
             get => (bool)this[nameof(IsEnterprise)];
             set => this[nameof(IsEnterprise)] = value;
         }
+
+        /// <summary>
+        /// The file dialogs' last folders, as "extension|folder" entries.
+        /// </summary>
+        [UserScopedSetting]
+        public System.Collections.Specialized.StringCollection LastSavedPlaces
+        {
+            get => (System.Collections.Specialized.StringCollection)this[nameof(LastSavedPlaces)];
+            set => this[nameof(LastSavedPlaces)] = value;
+        }
+
+        /// <summary>
+        /// The bar duration and range shared by all charts (GlobalDurationRange), by member name.
+        /// </summary>
+        [UserScopedSetting]
+        public string GlobalBarDuration
+        {
+            get => (string)this[nameof(GlobalBarDuration)];
+            set => this[nameof(GlobalBarDuration)] = value;
+        }
+
+        [UserScopedSetting]
+        public string GlobalBarRange
+        {
+            get => (string)this[nameof(GlobalBarRange)];
+            set => this[nameof(GlobalBarRange)] = value;
+        }
+
+        [UserScopedSetting]
+        [DefaultSettingValue("1970-01-01")]
+        public System.DateTime GlobalCustomDateFrom
+        {
+            get => (System.DateTime)this[nameof(GlobalCustomDateFrom)];
+            set => this[nameof(GlobalCustomDateFrom)] = value;
+        }
+
+        [UserScopedSetting]
+        [DefaultSettingValue("1970-01-01")]
+        public System.DateTime GlobalCustomDateTo
+        {
+            get => (System.DateTime)this[nameof(GlobalCustomDateTo)];
+            set => this[nameof(GlobalCustomDateTo)] = value;
+        }
+
+        [UserScopedSetting]
+        [DefaultSettingValue("False")]
+        public bool GlobalIsCustomDateToNow
+        {
+            get => (bool)this[nameof(GlobalIsCustomDateToNow)];
+            set => this[nameof(GlobalIsCustomDateToNow)] = value;
+        }
     }
 }

@@ -56,7 +56,15 @@ namespace ModelView.Services
                 dialog.WindowStartupLocation = WindowStartupLocation.CenterScreen;
             }
 
-            return NetworkControlDialogHelper.ShowAppDialog(dialog.WithSystemButtons(Utility.Wpf.Helpers.WindowSystemButtonsConfiguration.MinimizeMaximizeClose));
+            return NetworkControlDialogHelper.ShowAppDialog(dialog.RemoveButtons(Utility.Wpf.Helpers.WindowSystemButtonsConfiguration.Standard));
         }
+
+        /// <summary>
+        /// Sets the result of a dialog shown by ShowDialog, which closes it unless it is already
+        /// closing.
+        /// </summary>
+        public static void SetDialogResult(Window dialog, bool? result) => dialog.DialogResult = result;
+
+        public static bool? DialogResult(Window dialog) => dialog.DialogResult;
     }
 }

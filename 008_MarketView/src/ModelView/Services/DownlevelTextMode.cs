@@ -1,10 +1,8 @@
 using System.ServiceModel;
 using System.Windows;
-using Services.View;
 using Infragistics.Windows.Controls;
 using Infragistics.Windows.DataPresenter;
 using BusinessServer;
-using Services;
 
 namespace ModelView.Services
 {

@@ -1,4 +1,4 @@
-using ModelAPI.Shared;
+using Shared;
 
 using System;
 using System.Threading.Tasks;

@@ -1,0 +1,10 @@
+// Call proxies waiting for CategoryHelper (package A).
+using ModelView.Models;
+
+namespace MarketView
+{
+    internal static class Holder80
+    {
+        internal static bool Invoke(string lookupKey) => CategoryHelper.IsLicensed(lookupKey);
+    }
+}

@@ -1,0 +1,9 @@
+// Call proxy overload that waits for ViewCategoryType (package A): ViewCategoryType.ToString passes
+// itself, so the forward is Object.ToString, not the override.
+namespace MarketView
+{
+    internal static partial class BuilderTextExtractor
+    {
+        internal static string Invoke(ModelView.Models.ViewCategoryType value) => value.GetType().ToString();
+    }
+}

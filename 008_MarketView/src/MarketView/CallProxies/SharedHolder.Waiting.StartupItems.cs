@@ -1,0 +1,11 @@
+// Call proxies waiting for ApplicationContext.StartupItems' type.
+using BusinessServer;
+using ModelView.Models;
+
+namespace MarketView
+{
+    internal static class SharedHolder0422
+    {
+        internal static bool ContainsFileType(StartupItems items, DocumentFileType type) => items.Contains(type);
+    }
+}

@@ -1,0 +1,11 @@
+namespace MarketView
+{
+    /// <summary>
+    /// Two-way switch carried by MarkerKindChangedMessage; Off is the default.
+    /// </summary>
+    public enum ToggleState
+    {
+        Off,
+        On,
+    }
+}
