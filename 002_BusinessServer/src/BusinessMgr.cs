@@ -26,7 +26,14 @@ namespace BusinessServer
             cot = new COTMgr(provider);
         }
 
-        public bool IsOnline => provider.IsOnline;
+        /// <summary>
+        /// Setting it hands on to the bars provider (the UI's go-online and offline switch).
+        /// </summary>
+        public bool IsOnline
+        {
+            get => provider.IsOnline;
+            set => provider.IsOnline = value;
+        }
 
         public void ClearCache() => provider.ClearCache();
 
@@ -87,6 +94,18 @@ namespace BusinessServer
 
         public Dictionary<int, ContinuousContractTransitionDateData[]> GetAllContinuousContractTransitionDates() =>
             provider.GetAllContinuousContractTransitionDates();
+
+        public SymbolCorrelationData[] GetCorrelations(IEnumerable<long> symbolIds) => provider.GetCorrelations(symbolIds);
+
+        public void SaveErrorReport(string reportInfo) => provider.SaveErrorReport(reportInfo);
+
+        /// <summary>
+        /// Sends the report without the account's credentials.
+        /// </summary>
+        public static void SaveErrorReportAnonymous(string reportInfo) => BarsDataProvider.SaveErrorReportAnonymous(reportInfo);
+
+        public System.Threading.Tasks.Task PublishStartPageFileAsync(string content, bool runAnnouncementsReports) =>
+            provider.PublishStartPageFileAsync(content, runAnnouncementsReports);
     }
 
 	/// <summary>

@@ -169,6 +169,14 @@ namespace BusinessServer
         }
 
         /// <summary>
+        /// The data service's address and its authority, which the upgrade check needs before it
+        /// builds the installer's download address.
+        /// </summary>
+        public string TomorrowOrYesterday_ServerURI => Shared.TODataService.DataServiceClient.Address;
+
+        public string TomorrowOrYesterday_ServerBaseURI => Shared.TODataService.DataServiceClient.GetAuthority();
+
+        /// <summary>
         /// Set default values that may or may not be overriden
         /// </summary>
         protected override void InitializeSettings()

@@ -369,6 +369,28 @@ namespace BusinessServer
 
         public List<MarketInfo> GetMarketIdsByQuery(string query) => schemaManager.GetMarketIdsByQuery(query);
 
+        /// <summary>
+        /// Lookup rows for the symbols that match the filter, each with its market's ids; symbols of
+        /// cancelled or unknown markets are left out.
+        /// </summary>
+        public List<MarketInfo> GetSymbolInfo(string filterExpression)
+        {
+            var result = new List<MarketInfo>();
+            foreach (var symbol in GetSymbolsByQuery(filterExpression))
+            {
+                var info = GetMarketIdsById(symbol.MarketId);
+                if (info.MarketId == 0)
+                    continue;
+                info.SymbolId = symbol.Id;
+                info.SymbolName = symbol.Name;
+                info.SymbolDescription = symbol.Description;
+                info.SymbolType = symbol.ContractType;
+                info.SearchObjectType = SearchFor.Symbols;
+                result.Add(info);
+            }
+            return result;
+        }
+
         public String GetMarketNameBySymbolName(string symbolName, bool futuresOnly)
         {
             lock (syncRoot)

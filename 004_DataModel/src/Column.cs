@@ -338,6 +338,14 @@ public class Column
 
 	#endregion
 
+	/// <summary>
+	/// The indicator code and the view a column is tied to while it belongs to a view; blank and -1 once
+	/// it is the catalogue's own column.
+	/// </summary>
+	public string IndicatorCode { get; set; } = string.Empty;
+
+	public long ViewId { get; set; } = -1;
+
 	#region Flags related convenience properties
 
 	/// <summary>

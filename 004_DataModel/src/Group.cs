@@ -196,6 +196,18 @@ namespace DataModel
 			get { return GroupType == GroupType.Funds || GroupType == GroupType.MutualFund || GroupType == GroupType.NotMappedCommodity || GroupType == GroupType.USStock || GroupType == GroupType.InternationalStock || GroupType == GroupType.Crypto; }
 		}
 
+		/// <summary>The stock-club group is the portfolio-typed group that the UI builds for its markets.</summary>
+		public bool IsStockClubGroup
+		{
+			get { return GroupType == GroupType.Portfolio; }
+		}
+
+		/// <summary>A card group is a generic group of market cards (themes) that the UI builds.</summary>
+		public bool IsCardGroup
+		{
+			get { return GroupType == GroupType.Generic; }
+		}
+
 		public GroupType Type
 		{
 			get { return GroupType; }

@@ -36,5 +36,7 @@ namespace DataModel
         bool ShowFilter { get; set; }
 
         string FontDescriptor { get; set; }
+
+        string SelectedIndicatorItem { get; set; }
     }
 }

@@ -1336,6 +1336,12 @@ namespace DataModel
 		public bool IsOptional => Shared.Flags.GetFlag((uint) Flags, OptionalFlag);
 
 		/// <summary>
+		/// A pseudo node only groups items in the indicator tree: it has no formula of its own, so
+		/// its items get no columns.
+		/// </summary>
+		public bool IsPseudoNode() => string.IsNullOrEmpty(Formula);
+
+		/// <summary>
 		/// IndicatorParameters
 		/// </summary>
 		public List<IndicatorParameter> GetIndicatorParameters()
@@ -1594,6 +1600,23 @@ namespace DataModel
 		public Indicator Clone()
 		{
 			return new Indicator(this);
+		}
+
+		/// <summary>
+		/// What the view keys of this indicator are qualified with (the part after ':'); null for none.
+		/// </summary>
+		public object Tag { get; set; }
+
+		/// <summary>
+		/// Takes over the source's settings (parameters, formula, display and detection settings),
+		/// keeping this indicator's identity and its own items.
+		/// </summary>
+		public void CopySettings(Indicator source)
+		{
+			var items = current.IndicatorItems;
+			current = new Indicator(source).current;
+			current.IndicatorItems = items;
+			NotifyPropertyChanged(string.Empty);
 		}
 
 		/// <summary>

@@ -402,6 +402,26 @@ namespace DataModel
 
         public object Tag { get; set; }  
 
+        /// <summary>
+        /// The chart part of Flags (ItemView.Chart), which a chart template hands on to the item.
+        /// </summary>
+        public Int64 ChartSettings
+        {
+            get { return Flags & (Int64)ItemView.Chart; }
+            set { Flags = (Flags & ~(Int64)ItemView.Chart) | (value & (Int64)ItemView.Chart); }
+        }
+
+        /// <summary>
+        /// The grid part of Flags (history, IntelliScan, fixed column), which a grid template hands on.
+        /// </summary>
+        public Int64 GridSettings
+        {
+            get { return Flags & GridFlags; }
+            set { Flags = (Flags & ~GridFlags) | (value & GridFlags); }
+        }
+
+        private const Int64 GridFlags = (Int64)(ItemView.History | ItemView.Intelliscan | ItemView.FixedColumn);
+
         private bool HasFlag( ItemView view )
         {
             // Only the low 32 bits of Flags are tested; any higher bit set in the Int64 is

@@ -341,6 +341,14 @@ namespace DataModel
             }
         }
 
+        /// <summary>
+        /// The item key of the indicator item selected, and of the one expanded, in the view's
+        /// indicator list; null when none.
+        /// </summary>
+        public string SelectedIndicatorItem { get; set; }
+
+        public string ExpandedIndicatorItem { get; set; }
+
         #endregion
 
     }

@@ -38,6 +38,7 @@ namespace Infragistics.Windows.DockManager
         public bool AllowClose { get; set; } = true;
         public bool AllowPinning { get; set; } = true;
         public bool IsPinned { get; set; } = true;
+        public bool SaveInLayout { get; set; } = true;
         public bool AllowInDocumentHost { get; set; } = true;
         public PaneCloseAction CloseAction { get; set; }
         public object Image { get; set; }
@@ -58,6 +59,7 @@ namespace Infragistics.Windows.DockManager
     public class TabGroupPane : TabControl
     {
         public static readonly RoutedEvent FilesMenuOpeningEvent = EventManager.RegisterRoutedEvent("FilesMenuOpening", RoutingStrategy.Bubble, typeof(EventHandler<FilesMenuOpeningEventArgs>), typeof(TabGroupPane));
+        public event EventHandler<FilesMenuOpeningEventArgs> FilesMenuOpening { add => AddHandler(FilesMenuOpeningEvent, value); remove => RemoveHandler(FilesMenuOpeningEvent, value); }
     }
 
     [ContentProperty("Panes")]
@@ -83,6 +85,7 @@ namespace Infragistics.Windows.DockManager
     {
         private readonly List<ContentPane> panes = new List<ContentPane>();
         public ContentPane ActivePane { get; set; }
+        public ObservableCollection<SplitPane> Panes { get; } = new ObservableCollection<SplitPane>();
         public IEnumerable<ContentPane> GetPanes(PaneNavigationOrder order) => panes.ToList();
         public ContentPane AddDocument(object header, object content) { var pane = new ContentPane { Header = header, Content = content }; panes.Add(pane); return pane; }
         public string SaveLayout() => string.Empty;

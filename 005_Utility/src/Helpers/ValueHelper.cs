@@ -21,6 +21,26 @@ namespace Utility.Helpers
 
         public static float? IfNaN(this float value, float? replacement) => float.IsNaN(value) ? replacement : value;
 
+        public static bool IsNaN(this double value) => double.IsNaN(value);
+
+        public static bool IsInfinite(this double value) => double.IsPositiveInfinity(value);
+
+        public static bool IsNegativeInfinite(this double value) => double.IsNegativeInfinity(value);
+
+        /// <summary>
+        /// False for NaN and for the infinities.
+        /// </summary>
+        public static bool IsNotNaNorInfinity(this double value) => !double.IsNaN(value) && !double.IsInfinity(value);
+
+        public static bool IsReal(this double value) => value.IsNotNaNorInfinity();
+
+        public static bool IsNaNOrZero(this double value) => double.IsNaN(value) || value == 0d;
+
+        /// <summary>
+        /// The value at x on the straight line through (x1, y1) and (x2, y2).
+        /// </summary>
+        public static double MapValue(this double x1, double y1, double x2, double y2, double x) => y1 + (y2 - y1) * (x - x1) / (x2 - x1);
+
         /// <summary>
         /// Inclusive at both ends.
         /// </summary>

@@ -6,8 +6,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using ModelView.Commands;
-using ModelView.DTO.Common;
-using ModelView.Helpers.HelperClasses;
 using ModelView.Models;
 using Newtonsoft.Json.Linq;
 using Utility.Helpers;

@@ -1,5 +1,3 @@
-using Common.Utility;
-using Common.WPF;
 using System.Collections.ObjectModel;
 using System.Windows.Input;
 using System.Windows.Shapes;

@@ -11,10 +11,8 @@ using ModelView.CustomSeries;
 using ModelView.Features.ChartSimple;
 using ModelView.Views;
 using Utility;
-using Utility.Exceptions;
 using Utility.Helpers;
 using Utility.Logging;
-using Utility.UI;
 using Utility.Wpf;
 using Utility.Wpf.Controls;
 
@@ -242,6 +240,7 @@ namespace MarketView
                 var width = e.NewSize.Width;
                 // The axis label step is recomputed only when the width changes; a height-only
                 // change keeps the current interval.
+                DateFormatter.CategoryCount = this.viewModel.ViewBars.Count();
                 this.CategoryAxis.Interval = DateFormatter.ComputeStep(width);
             }
         }

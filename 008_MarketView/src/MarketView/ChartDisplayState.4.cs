@@ -6,7 +6,6 @@ using System.Windows.Media;
 using ModelView.Models;
 using Shared;
 using Utility.Helpers;
-using Visual_Operator_Motives;
 using DataModel;
 
 namespace MarketView

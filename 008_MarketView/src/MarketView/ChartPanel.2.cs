@@ -6,27 +6,16 @@ namespace MarketView {
 	using System.Windows;
 	using System.Windows.Controls;
 
-	using ModelUtils;
 	using Utility;
-	using Common.Props;
-	using Utility.ModelHelpers;
-	using Utility.Structures;
 	using Shared;
 
-	using Securities;
 	using ModelView;
-	using ModelView.Util;
 
-	using ModelView.Settings;
 	using BusinessServer;
 	using Infragistics.Controls.Charts;
-	using Utility.Infrastructure;
 	using ModelView.Views;
-	using ModelView.ChartData;
-	using Utility.ChartingExtensions;
 	using Utility.Helpers;
 	using ModelView.Models;
-	using Utility.XamlUI;
 	using ModelView.CustomSeries;
 
 	internal sealed partial class ChartPanel : UserControl {

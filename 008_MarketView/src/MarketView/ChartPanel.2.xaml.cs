@@ -28,7 +28,7 @@ namespace MarketView
 			}
 			catch (Exception ex)
 			{
-				Trace.LogException(ex, string.Format("{0}({1},{2})", nameof(GetIndicatorPrimaryPosition), uppStrike, bubbleChart));
+				ErrorLogger.LogError(ex, string.Format("{0}({1},{2})", nameof(GetIndicatorPrimaryPosition), uppStrike, bubbleChart));
 				return double.NaN;
 			}
 		}
@@ -43,7 +43,7 @@ namespace MarketView
 			}
 			catch (Exception ex)
 			{
-				Trace.LogException(ex, string.Format("{0}({1},{2})", nameof(GetIndicatorSecondaryPosition), uppStrike, bubbleChart));
+				ErrorLogger.LogError(ex, string.Format("{0}({1},{2})", nameof(GetIndicatorSecondaryPosition), uppStrike, bubbleChart));
 				return double.NaN;
 			}
 		}
@@ -60,7 +60,7 @@ namespace MarketView
 			}
 			catch (Exception ex)
 			{
-				Trace.LogException(ex, string.Format("{0}({1},{2},{3})", nameof(GetNumericValueForAxis), colNum, bubbleChart, axis));
+				ErrorLogger.LogError(ex, string.Format("{0}({1},{2},{3})", nameof(GetNumericValueForAxis), colNum, bubbleChart, axis));
 				return double.NaN;
 			}
 		}

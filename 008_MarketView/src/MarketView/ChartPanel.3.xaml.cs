@@ -1,4 +1,3 @@
-using CustomExtensions;
 using Infragistics.Controls.Charts;
 using ModelView;
 using ModelView.Models;
@@ -150,7 +149,7 @@ namespace MarketView
                     }
                 }
 
-                var viewIndicator = b.SeriesViewer.DataContext as IAnnotationPosition;
+                var viewIndicator = b.SeriesViewer.DataContext as IChartIndicator;
                 var num = Math.Round(c, MidpointRounding.AwayFromZero);
 
                 var text = "";
@@ -194,7 +193,7 @@ namespace MarketView
                 a.Text = text;
             }
 
-            internal object GetIndicatorValue(IAnnotationPosition a, int index)
+            internal object GetIndicatorValue(IChartIndicator a, int index)
             {
                 var i = a as ViewIndicatorItem;
                 if (i != null)

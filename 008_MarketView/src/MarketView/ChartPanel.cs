@@ -100,7 +100,7 @@ namespace MarketView
             }
         }
 
-        public static DateFormatterConverter DateFormatter { get; }
+        public static DateFormatterConverter DateFormatter { get; } = new DateFormatterConverter();
 
         public Canvas CrosshairCanvas => crosshairCanvas;
 
@@ -131,13 +131,13 @@ namespace MarketView
             get { return this.IsVisible; }
         }
 
-        private void UpdateYAxisLabel(CustomNumericYAxis axis, TextBlock axisLabel, ref CrosshairState state)
+        private void UpdateYAxisLabel(CustomNumericYAxis axis, TextBlock axisLabel, ref Point state)
         {
             ScalerParams scalerParams = new ScalerParams(DataChart.WindowRect, DataChart.ViewportRect, axis.IsInverted);
 
             // Turns the crosshair's pixel height back into an axis value, honouring an inverted
             // axis.
-            double axisValue = axis.GetUnscaledValue(state.Position.Y, scalerParams);
+            double axisValue = axis.GetUnscaledValue(state.Y, scalerParams);
 
             string label = FormatYAxisLabel(axis, axisValue);
             // An empty label hides the text block instead of leaving a blank box.

@@ -8,7 +8,6 @@ namespace MarketView
     using System.Windows.Controls;
     using System.Windows.Input;
     using Infragistics.Controls.Charts;
-    using ModelView.Common;
     using ModelView.Controls;
     using ModelView.CustomSeries;
     using ModelView.Models;
@@ -17,12 +16,12 @@ namespace MarketView
 
     internal sealed partial class ChartPanel : UserControl
     {
-        public ChartRegion2 ChartRegionModel
+        public RegionAxisManager ChartRegionModel
         {
             get { return chartRegionModel; }
         }
 
-        public ChartModel2 ViewModel
+        public ChartViewModel2 ViewModel
         {
             get { return viewModel; }
         }
@@ -111,15 +110,15 @@ namespace MarketView
         /// <summary>
         /// Updates the position of annotation block based on the model 
         /// </summary>
-        private void PositionAnnotation(AnnotationItem d, IAnnotationPosition sb)
+        private void PositionAnnotation(IIndicatorHost d, IChartIndicator sb)
         {
             var filter = new IndicatorFilter();
             filter.Indicator = sb;
             var canvas = chartRegionModel.RegionChartControl.DrawingCanvas;
             
-            // Only the first Annotation2 on the drawing canvas that matches the indicator is
+            // Only the first gauge on the drawing canvas that matches the indicator is
             // moved; when none matches, nothing is placed and groups are not refreshed.
-            var ab = canvas.Children.OfType<Annotation2>().FirstOrDefault(filter.IsIndicatorMatch);
+            var ab = canvas.Children.OfType<UserControl>().FirstOrDefault(filter.IsIndicatorMatch);
             
             if (ab == null)
                 return;
@@ -184,7 +183,7 @@ namespace MarketView
             RefreshAnnotationGroups();
         }
         //Автоматически выставляет lineAnnotation повыше, либо пониже в зависимости от близости баров
-        private void PositionAlongBars(AnnotationItem d, Annotation2 ab, double marginFromTop, double canvasWidth, double canvasHeight)
+        private void PositionAlongBars(IIndicatorHost d, UserControl ab, double marginFromTop, double canvasWidth, double canvasHeight)
         {
             var margin = 0d;
             var bars = viewModel.ViewBars;
@@ -221,7 +220,7 @@ namespace MarketView
             grouping.Owner = this;
             grouping.LayoutCanvas = DrawingCanvas;
 
-            var annotationsBlocks = grouping.LayoutCanvas.Children.OfType<Annotation2>();
+            var annotationsBlocks = grouping.LayoutCanvas.Children.OfType<UserControl>();
 
             // With no annotation boxes on the canvas there is nothing to group.
             if(annotationsBlocks.IsNone())

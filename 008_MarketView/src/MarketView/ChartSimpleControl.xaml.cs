@@ -60,36 +60,6 @@ namespace MarketView
         public static readonly DependencyProperty OpacitySourceProperty =
             DependencyProperty.Register("OpacitySource", typeof(double), typeof(ChartPanel), new PropertyMetadata(1d));
 
-        internal Border ChartAreaBorder;
-        internal Border footerBorder;
-        internal Grid chartGrid;
-        internal TextBlock SeriesCurrentDateTimeBlock;
-        internal CustomLegend LegendControl;
-        internal ToggleButton CollapseToggle;
-        internal Button CollapseButton;
-        internal Grid headerGrid;
-        internal Border chartBorder;
-        internal XamDataChart DataChart;
-        internal CategoryXAxis CategoryAxis;
-        internal AxisLabelSettings axisLabelSettings;
-        internal CustomNumericYAxis leftYAxis;
-        internal CustomNumericYAxis rightYAxis;
-        internal ChartOverlay chartOverlay;
-        internal Grid plotGrid;
-        internal DrawingCanvas drawingCanvas;
-        internal Canvas drawingCanvas2;
-        internal Canvas crosshairCanvas;
-        internal Border IndicatorBorder;
-        internal TextBlock priceText;
-        internal Border ThresholdBorder;
-        internal TextBlock dateText;
-        internal Border HeaderBorder;
-        internal TextBlock dateLabel;
-        internal Line TopLine;
-        internal Line BottomLine;
-        internal AnnotationsCanvas AnnotationsLayer;
-        internal Canvas minorTicksCanvas;
-
         bool isInitialized;
 
         /// <summary>

@@ -5,12 +5,8 @@ using System.Linq;
 using System.Windows.Controls;
 using ModelView.Features.ChartSimple;
 using System.Windows;
-using Security.Classes.Organization;
-using Base;
 using DataModel;
 using Utility.Helpers;
-using Utility.Shared;
-using Utility.Support.SupportServices;
 using System.Xml.Linq;
 using Utility.Wpf.Helpers;
 
@@ -47,15 +43,15 @@ namespace MarketView
         /// </summary>
         private bool FindKeyControls()
         {
-            _priceRegionsPanel ??= _canvas.FindName(nameof(_priceRegionsPanel)) as ItemsControl;
+            _priceRegionsPanel ??= _canvas.FindName("DashboardItems") as ItemsControl;
             _priceRegionsResizablePanel ??= _priceRegionsPanel?.FindFirstChild<SubChartRegionsPanel>();
 
-            _grabDashboardResizerHandlebar ??= _canvas.FindName(nameof(_grabDashboardResizerHandlebar)) as ContentControl;
+            _grabDashboardResizerHandlebar ??= _canvas.FindName("DashboardContent") as ContentControl;
 
-            _volumeRegionsPanel ??= _canvas.FindName(nameof(_volumeRegionsPanel)) as ItemsControl;
+            _volumeRegionsPanel ??= _canvas.FindName("seriesItems") as ItemsControl;
             _volumeRegionsResizablePanel ??= _volumeRegionsPanel?.FindFirstChild<SubChartRegionsPanel>();
 
-            _userSettingsService ??= _canvas.FindName(nameof(_userSettingsService)) as DashboardView;
+            _userSettingsService ??= _canvas.FindName("BusyScope") as DashboardView;
 
             return _priceRegionsPanel != null
                 && _priceRegionsResizablePanel != null
@@ -78,11 +74,11 @@ namespace MarketView
 
             // Second, let's establish our starting document.
 
-            XDocument defaultXDocument = GuiHelper.GetNavigationXDocument("<UserConfiguration />");
+            XDocument defaultXDocument = XDocument.Parse("<UserConfiguration />");
             // The existing configuration is parsed only so its PriceChart and VolumeChart elements
             // can be reused; everything is written into the fresh default document, so any other
             // stored elements are dropped on save.
-            XDocument doc = chart.UserConfiguration.IsNotEmpty() ? GuiHelper.GetNavigationXDocument(chart.UserConfiguration) : defaultXDocument;
+            XDocument doc = chart.UserConfiguration.IsNotEmpty() ? XDocument.Parse(chart.UserConfiguration) : defaultXDocument;
 
            // Third, let's process the PRICE regions, but only if we really have any to save.
             if (priceRegions.IsAny())
@@ -212,7 +208,7 @@ namespace MarketView
 
                 if (chart.UserConfiguration.IsNotEmpty())
                 {
-                    var doc = GuiHelper.GetNavigationXDocument(chart.UserConfiguration);
+                    var doc = XDocument.Parse(chart.UserConfiguration);
                     XElement priceChartResizablePanelNode = doc?.Descendants("PriceChart")?.FirstOrDefault();
                     if (priceChartResizablePanelNode != null)
                     {

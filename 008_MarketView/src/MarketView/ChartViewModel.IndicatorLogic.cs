@@ -42,11 +42,11 @@ namespace MarketView
                 if (oldDuration != this.Duration)
                 {
                     await this.NotifyRangeAsync();
-                    this.OnPropertyChanged(StringTable.Lookup(108899));
+                    this.OnPropertyChanged(ResourceStrings.Lookup(108899));
                 }
                 else
                 {
-                    var success = await this.LoadingStateNotifier.InitChartTaskAsync(Localization.GetString("__Base_PreprocessData"), () => _InitData(this, null), null, Localization.GetString("_Array_GetData"));
+                    var success = await this.LoadingStateNotifier.InitChartTaskAsync(UiStrings.ResourceManager.GetString("__Base_PreprocessData"), () => _InitData(this, null), null, UiStrings.ResourceManager.GetString("_Array_GetData"));
 
                     this.UpdatePageBounds();
                 }

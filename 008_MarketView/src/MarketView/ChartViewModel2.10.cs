@@ -19,7 +19,7 @@ namespace MarketView {
 			DateTime? date2 = date;
 			long num = item.AbbreviationHash;
 			if (columnValues.ContainsKey(num)) {
-				ValueSeries cd = columnValues[num];
+				CalculatedValues cd = columnValues[num];
 				// With a date this takes the first value at or after it. With no date it takes the
 				// latest value. A missing series, a missing holder or a non-numeric holder all
 				// give NaN.
@@ -36,10 +36,10 @@ namespace MarketView {
 		private void BuildIndexSeries(int cnt, ViewIndicator ind) {
 			List<ViewIndicatorItem> list = ind.IndicatorItems.ToList();
 			ViewIndicatorItem item = list.Where(DelegateCache.Instance.IsNameMatchFirst).FirstOrDefault();
-			ValueSeries computedIndicatorData = columnValues[item.AbbreviationHash];
+			CalculatedValues computedIndicatorData = columnValues[item.AbbreviationHash];
 			ViewIndicatorItem item2 = list.Where(DelegateCache.Instance.IsNameMatchSecond).FirstOrDefault();
-			ValueSeries computedIndicatorData2 = columnValues[item2.AbbreviationHash];
-			RangeSeries indicatorItemPriceBarData = new RangeSeries(cnt);
+			CalculatedValues computedIndicatorData2 = columnValues[item2.AbbreviationHash];
+			PriceBarList indicatorItemPriceBarData = new PriceBarList(cnt);
 			// This reads index b of both series, so both must hold at least cnt entries. The
 			// second item's series is indexed by the first item's positions, and the timestamps
 			// come from the first series only.
@@ -62,10 +62,10 @@ namespace MarketView {
 		private void BuildDifferenceSeries(int cnt, ViewIndicator ind) {
 			List<ViewIndicatorItem> list = ind.IndicatorItems.ToList();
 			ViewIndicatorItem item = list.FirstOrDefault(DelegateCache.Instance.HasAbbreviationN);
-			ValueSeries computedIndicatorData = columnValues[item.AbbreviationHash];
+			CalculatedValues computedIndicatorData = columnValues[item.AbbreviationHash];
 			ViewIndicatorItem item2 = list.FirstOrDefault(DelegateCache.Instance.HasAbbreviationO);
-			ValueSeries computedIndicatorData2 = columnValues[item2.AbbreviationHash];
-			RangeSeries indicatorItemPriceBarData = new RangeSeries(cnt);
+			CalculatedValues computedIndicatorData2 = columnValues[item2.AbbreviationHash];
+			PriceBarList indicatorItemPriceBarData = new PriceBarList(cnt);
 			for (int b = 0; b < cnt; b++) {
 				DateTime timeStamp = computedIndicatorData[b].TimeStamp;
 				PriceBar item3 = new PriceBar {
@@ -85,9 +85,9 @@ namespace MarketView {
 		private void AddIndicatorSeries(int cnt, float[] values, long abbreviationHash, ViewIndicatorItem item, IList<DateTime> xvalues, float[] compareData, object ooo, bool negative) {
 			// A zero count leaves any existing series for this hash in place.
 			if (cnt != 0) {
-				ValueSeries computedIndicatorData = new ValueSeries(cnt);
+				CalculatedValues computedIndicatorData = new CalculatedValues(cnt);
 				computedIndicatorData.IndicatorSpecificData = ooo;
-				List<int> list = Utility.Helpers.ListHelper.Create<int>();
+				List<int> list = new List<int>();
 				DateTime date = DateTime.MinValue;
 				float f = float.NaN;
 				for (int i = 0; i < cnt; i++) {
@@ -119,7 +119,7 @@ namespace MarketView {
 					computedIndicatorData.Add(computedValueHolder);
 				}
 
-				computedIndicatorData.HighlightedIndices = ListHelper.ToList(list);
+				computedIndicatorData.HighlightedIndices = list.ToArray();
 				columnValues[abbreviationHash] = computedIndicatorData;
 			}
 		}
@@ -135,7 +135,7 @@ namespace MarketView {
 				long abbreviationHash = viewIndicatorItem.AbbreviationHash;
 				// The series must already exist under this hash, because the indexer throws on a
 				// missing key.
-				ValueSeries series = columnValues[abbreviationHash];
+				CalculatedValues series = columnValues[abbreviationHash];
 				ComputedValueHolder item = new ComputedValueHolder(timestamp, value);
 				series.Add(item);
 			}

@@ -4,16 +4,10 @@ using System.Linq;
 using System.Threading.Tasks;
 using BusinessServer;
 using DataModel;
-using DataModel.Extension;
-using ModelView.Extensions;
 using ModelView.Features.ChartSimple;
 using ModelView.Models;
 using ModelView.ViewModels;
-using MarketView.Extensions;
-using MarketView.Utility.Extensions;
 using Shared;
-using Utility.Event;
-using Utility.EventBrokerPattern;
 using Utility.Helpers;
 
 namespace MarketView
@@ -40,7 +34,7 @@ namespace MarketView
 
                 // A submenu is attached only when more than one visible item exists; a single item
                 // is reached through the parent entry.
-                List<MenuIndicator> indicatorItems = associatedIndicator.IndicatorItems.Where(x => x.IsVisible).Select(x => new MenuIndicator(x)).ToList();
+                List<MenuIndicator> indicatorItems = associatedIndicator.IndicatorItems.Where(x => x.IsVisible).Select(x => new MenuIndicator { Name = x.IndicatorMenuLabel, Indicator = x }).ToList();
                 if (indicatorItems.Count > 1)
                     menuIndicator.MenuIndicatorItems = indicatorItems;
                 MenuIndicators.Add(menuIndicator);

@@ -24,7 +24,7 @@ namespace MarketView
         public IEnumerable<ChartViewModel2> OpenCharts => PortfolioViewModel.Instance.OpenViews.OfType<ChartViewModel2>().Where(chart => Equals(chart.Instrument.Symbol, Instrument.Symbol) && chart != this).ToList();
         public ChartViewModel2 SelectedOpenChart => this;
 
-        public List<MenuEntry> MenuIndicators { get => indicatorSeries; private set => indicatorSeries = value; }
+        public List<MenuIndicator> MenuIndicators { get => indicatorSeries; private set => indicatorSeries = value; }
         public bool IsCustomDatesPopupOpen { get => isChartReady; set => SetProperty(ref isChartReady, value); }
         public string[] BarRanges { get => barRanges; private set => barRanges = value; }
         /// <summary>

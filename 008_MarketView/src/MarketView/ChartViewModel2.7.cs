@@ -4,7 +4,7 @@ namespace MarketView
     using System.Linq;
     using System.Collections.Generic;
     using Shared;
-    using BusinessServer.CalculateIndicator;
+    using static BusinessServer.CalculateIndicator;
     using Utility.Helpers;
     using ModelView.Models;
     using ModelView.ViewModels;

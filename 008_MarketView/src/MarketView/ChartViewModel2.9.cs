@@ -2,16 +2,14 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using TaldaDex.Code;
-using TaldaDex.Code.ChartPatterns;
-using TaldaDex.Code.ZigZagHarmonicPatterns;
+using static TaldaDex.Code.ChartPatterns;
+using static TaldaDex.Code.ZigZagHarmonicPatterns;
 using ModelView;
 using ModelView.Models;
 using ModelView.ViewModels;
 using ModelView.Features.ChartSimple;
 using Shared;
-using Utility.Components;
 using Utility.Helpers;
-using static Shared.Script;
 using OptionsStrategy = Shared.TODataService.OptionsStrategy;
 
 namespace MarketView

@@ -8,7 +8,7 @@ using ModelView.ViewModels;
 using Shared;
 using Utility.Helpers;
 using TaldaDex.Code;
-using TaldaDex.Code.ChartPatterns;
+using static TaldaDex.Code.ChartPatterns;
 
 namespace MarketView
 {

@@ -17,13 +17,13 @@ namespace MarketView
             /// This builds an informational notice titled with the indicator's display name; the
             /// message text comes from the string table.
             /// </summary>
-            internal NotificationRequest CreateNotification(DataModel.Indicator indicator)
+            internal NotificationInfo CreateNotification(DataModel.Indicator indicator)
             {
-                return new NotificationRequest
+                return new NotificationInfo
                 {
-                    Kind = NotificationType.Information,
+                    Kind = NotificationType.Info,
                     Title = ChartViewModel2.GetIndicatorName(indicator),
-                    Message = StringTable.Lookup(209078)
+                    Message = ResourceStrings.Lookup(209078)
                 };
             }
 
@@ -42,12 +42,12 @@ namespace MarketView
             internal bool IsAggregationEligible(ChartViewModel2 viewModel) => viewModel.IsEligibleForAggregation;
 
             internal bool IsAbbreviationMatchFirst(ViewIndicator indicator) =>
-                StringEquality.Invoke(indicator.Abbreviation, StringTable.Lookup(195779));
+                StringEquality.Invoke(indicator.Abbreviation, ResourceStrings.Lookup(195779));
 
             internal DateTime GetBarTime(IBar bar) => BarTimeHelper.Get(bar);
 
             internal bool IsAbbreviationMatchSecond(ViewIndicator indicator) =>
-                StringEquality.Invoke(indicator.Abbreviation, StringTable.Lookup(195779));
+                StringEquality.Invoke(indicator.Abbreviation, ResourceStrings.Lookup(195779));
 
             internal IntPairSpan<int, int> CreateIntPair(int first, int second) => new IntPairSpan<int, int>(first, second);
 
@@ -111,7 +111,7 @@ namespace MarketView
             internal IEnumerable<ViewIndicatorItem> GetIndicatorItems(ViewIndicator indicator) => indicator.IndicatorItems;
 
             internal bool HasBaseAbbreviationLookup(ViewIndicatorItem item) =>
-                BaseAbbreviationHelper.Invoke(item.BaseAbbreviation, StringTable.Lookup(106650));
+                BaseAbbreviationHelper.Invoke(item.BaseAbbreviation, ResourceStrings.Lookup(106650));
 
             internal bool GetShowProfitCalc(CustomLine2 line) => line.ShowProfitCalc;
 
@@ -129,10 +129,10 @@ namespace MarketView
             internal DateTime GetBarDate(IBar bar) => BarTimeHelper.Get(bar);
 
             internal bool HasBaseAbbreviationB(ViewIndicator indicator) =>
-                BaseAbbreviationHelper.Invoke(indicator.BaseAbbreviation, StringTable.Lookup(109092));
+                BaseAbbreviationHelper.Invoke(indicator.BaseAbbreviation, ResourceStrings.Lookup(109092));
 
             internal bool HasBaseAbbreviationC(ViewIndicator indicator) =>
-                BaseAbbreviationHelper.Invoke(indicator.BaseAbbreviation, StringTable.Lookup(97829));
+                BaseAbbreviationHelper.Invoke(indicator.BaseAbbreviation, ResourceStrings.Lookup(97829));
 
             /// <summary>
             /// Only option contracts match.
@@ -140,7 +140,7 @@ namespace MarketView
             internal bool IsContractTypeFive(DataModel.Symbol symbol) => SymbolHelper.Get(symbol) == ContractType.Option;
 
             internal bool HasBaseAbbreviationD(ViewIndicatorItem item) =>
-                BaseAbbreviationHelper.Invoke(item.BaseAbbreviation, StringTable.Lookup(106650));
+                BaseAbbreviationHelper.Invoke(item.BaseAbbreviation, ResourceStrings.Lookup(106650));
 
             internal bool IsIndicatorItemFlag(DataModel.IndicatorItem item) => IndicatorItemHelper.Get(item);
 
@@ -149,7 +149,7 @@ namespace MarketView
             internal bool IsChartItem(ViewIndicatorItem item) => item.IsChart;
 
             internal bool HasParameterAbbreviation(DataModel.IndicatorParameter parameter) =>
-                StringEquality.Invoke(ParameterHelper.Get(parameter), StringTable.Lookup(214525));
+                StringEquality.Invoke(ParameterHelper.Get(parameter), ResourceStrings.Lookup(214525));
 
             internal bool IsAISentiment(ViewIndicator indicator) => indicator.IsAISentiment;
 
@@ -166,12 +166,12 @@ namespace MarketView
                 string name = pair.Item1;
                 if (EmptyStringHelper.Invoke(name))
                     return true;
-                if (StringEquality.Invoke(name, StringTable.Lookup(214560)))
+                if (StringEquality.Invoke(name, ResourceStrings.Lookup(214560)))
                     return false;
                 // For this name the outcome depends only on the two prefix checks, not on the name
                 // itself. It is excluded only when neither prefix helper reports a match.
-                if (StringEquality.Invoke(name, StringTable.Lookup(214577)))
-                    return !PrefixHelper.Invoke(StringTable.Lookup(214608)) && !PrefixHelper.Invoke(StringTable.Lookup(214655));
+                if (StringEquality.Invoke(name, ResourceStrings.Lookup(214577)))
+                    return !PrefixHelper.Invoke(ResourceStrings.Lookup(214608)) && !PrefixHelper.Invoke(ResourceStrings.Lookup(214655));
                 if (ExcludedNameHelper.Invoke(name))
                     return false;
                 // Any remaining name is excluded exactly when no tree indicator exists for it.
@@ -185,20 +185,20 @@ namespace MarketView
             internal int GetPairCount(ValueTuple<string, int> pair) => pair.Item2;
 
             internal bool HasBaseAbbreviationE(ViewIndicatorItem item) =>
-                StringEquality.Invoke(item.BaseAbbreviation, StringTable.Lookup(213766));
+                StringEquality.Invoke(item.BaseAbbreviation, ResourceStrings.Lookup(213766));
 
             internal bool HasBaseAbbreviationF(ViewIndicatorItem item) =>
-                StringEquality.Invoke(item.BaseAbbreviation, StringTable.Lookup(213737));
+                StringEquality.Invoke(item.BaseAbbreviation, ResourceStrings.Lookup(213737));
 
             internal float GetStrikePriceValue(DataModel.OptionStrikePrice strikePrice) => StrikePriceHelper.Get(strikePrice);
 
             internal float GetStrikePriceValueCopy(DataModel.OptionStrikePrice strikePrice) => StrikePriceHelper.Get(strikePrice);
 
             internal bool HasAbbreviationG(ViewIndicatorItem item) =>
-                StringEquality.Invoke(item.BaseAbbreviation, StringTable.Lookup(136845));
+                StringEquality.Invoke(item.BaseAbbreviation, ResourceStrings.Lookup(136845));
 
             internal bool HasAbbreviationH(ViewIndicatorItem item) =>
-                StringEquality.Invoke(item.BaseAbbreviation, StringTable.Lookup(136870));
+                StringEquality.Invoke(item.BaseAbbreviation, ResourceStrings.Lookup(136870));
 
             /// <summary>
             /// Both conditions must hold: the indicator sits in the primary region and its
@@ -206,10 +206,10 @@ namespace MarketView
             /// does not qualify.
             /// </summary>
             internal bool IsRegionOneAbbreviationA(ViewIndicator indicator) =>
-                indicator.Region == Region.Primary && BaseAbbreviationHelper.Invoke(indicator.Abbreviation, StringTable.Lookup(136644));
+                indicator.Region == Region.Primary && BaseAbbreviationHelper.Invoke(indicator.Abbreviation, ResourceStrings.Lookup(136644));
 
             internal bool IsRegionOneAbbreviationB(ViewIndicator indicator) =>
-                indicator.Region == Region.Primary && BaseAbbreviationHelper.Invoke(indicator.Abbreviation, StringTable.Lookup(136661));
+                indicator.Region == Region.Primary && BaseAbbreviationHelper.Invoke(indicator.Abbreviation, ResourceStrings.Lookup(136661));
 
             /// <summary>
             /// NaN stands in for non-numeric values, so they still occupy a slot but compare false
@@ -220,17 +220,17 @@ namespace MarketView
             internal float GetNumericOrNaNCopy(ComputedValueHolder holder) => holder.IsNumber ? holder.NumericValue : float.NaN;
 
             internal bool IsRegionOneAbbreviationC(ViewIndicator indicator) =>
-                indicator.Region == Region.Primary && BaseAbbreviationHelper.Invoke(indicator.Abbreviation, StringTable.Lookup(136629));
+                indicator.Region == Region.Primary && BaseAbbreviationHelper.Invoke(indicator.Abbreviation, ResourceStrings.Lookup(136629));
 
             internal float GetNumericOrNaNSecond(ComputedValueHolder holder) => holder.IsNumber ? holder.NumericValue : float.NaN;
 
             internal float GetNumericOrNaNThird(ComputedValueHolder holder) => holder.IsNumber ? holder.NumericValue : float.NaN;
 
             internal bool HasAbbreviationI(ViewIndicatorItem item) =>
-                StringEquality.Invoke(item.Abbreviation, StringTable.Lookup(214708));
+                StringEquality.Invoke(item.Abbreviation, ResourceStrings.Lookup(214708));
 
             internal bool HasAbbreviationJ(ViewIndicatorItem item) =>
-                StringEquality.Invoke(item.Abbreviation, StringTable.Lookup(214731));
+                StringEquality.Invoke(item.Abbreviation, ResourceStrings.Lookup(214731));
 
             internal bool HasTripleCrossPlaceholder(ViewIndicatorItem item) =>
                 TripleCrossHelper.Invoke(item.Abbreviation, CalculateIndicator.TripleCrossPlaceHolderAbbreviation);
@@ -243,29 +243,29 @@ namespace MarketView
                 CountByAbbreviationHelper.Get(ChartViewModel2._tripliCrossItemsByPeriods, item.Abbreviation);
 
             internal bool IsNotBaseAbbreviationK(ViewIndicatorItem item) =>
-                !AbbreviationHelper.Get(item.Abbreviation, StringTable.Lookup(212401));
+                !AbbreviationHelper.Get(item.Abbreviation, ResourceStrings.Lookup(212401));
 
             internal bool IsStrategyStepEnabled(StrategyStep step) => StrategyStepHelper.Invoke(StrategyStepLookup.Get(step));
 
-            internal bool IsValueFlag(ValueHolder2 holder) => SingletonHolder10.Invoke(holder.Value);
+            internal bool IsValueFlag(GaugeItem holder) => SingletonHolder10.Invoke(holder.Value);
 
             internal bool HasAbbreviationL(ViewIndicatorItem item) =>
-                BaseAbbreviationHelper.Invoke(item.Abbreviation, StringTable.Lookup(132627));
+                BaseAbbreviationHelper.Invoke(item.Abbreviation, ResourceStrings.Lookup(132627));
 
             internal bool HasAbbreviationM(ViewIndicatorItem item) =>
-                BaseAbbreviationHelper.Invoke(item.Abbreviation, StringTable.Lookup(132517));
+                BaseAbbreviationHelper.Invoke(item.Abbreviation, ResourceStrings.Lookup(132517));
 
             internal bool IsNameMatchFirst(ViewIndicatorItem item) =>
-                NameHelper.Get(item.Abbreviation, StringTable.Lookup(214756));
+                NameHelper.Get(item.Abbreviation, ResourceStrings.Lookup(214756));
 
             internal bool IsNameMatchSecond(ViewIndicatorItem item) =>
-                NameHelper.Get(item.Abbreviation, StringTable.Lookup(212401));
+                NameHelper.Get(item.Abbreviation, ResourceStrings.Lookup(212401));
 
             internal bool HasAbbreviationN(ViewIndicatorItem item) =>
-                BaseAbbreviationHelper.Invoke(item.Abbreviation, StringTable.Lookup(155869));
+                BaseAbbreviationHelper.Invoke(item.Abbreviation, ResourceStrings.Lookup(155869));
 
             internal bool HasAbbreviationO(ViewIndicatorItem item) =>
-                BaseAbbreviationHelper.Invoke(item.Abbreviation, StringTable.Lookup(155920));
+                BaseAbbreviationHelper.Invoke(item.Abbreviation, ResourceStrings.Lookup(155920));
 
             internal bool GetIsIndexCompare(ViewIndicator indicator) => indicator.IsIndexCompare;
 
@@ -317,7 +317,7 @@ namespace MarketView
             internal bool IsNotGaugeItem(ViewIndicatorItem item) => !item.IsGaugeItem;
 
             internal bool HasBaseAbbreviationG(ViewIndicator indicator) =>
-                BaseAbbreviationHelper.Invoke(indicator.BaseAbbreviation, StringTable.Lookup(97829));
+                BaseAbbreviationHelper.Invoke(indicator.BaseAbbreviation, ResourceStrings.Lookup(97829));
 
             internal bool IsCompareItem(ViewIndicatorItem item) => ChartViewModel2.IsCompareItem(item);
 
@@ -337,21 +337,21 @@ namespace MarketView
                     return false;
                 // Items that match the first lookup are dropped, except the one abbreviation
                 // compared for exact equality, which goes on to the later checks.
-                if (IncludedItemHelper.Get(item.Abbreviation, StringTable.Lookup(73103)) &&
-                    !StringEquality.Invoke(item.Abbreviation, StringTable.Lookup(160613)))
+                if (IncludedItemHelper.Get(item.Abbreviation, ResourceStrings.Lookup(73103)) &&
+                    !StringEquality.Invoke(item.Abbreviation, ResourceStrings.Lookup(160613)))
                     return false;
                 // A negative SeriesIndex is accepted only for the two listed abbreviations. Any
                 // other item without a series index is rejected.
                 if (item.SeriesIndex < 0 &&
-                    !ValueHelper.In(item.Abbreviation, new[] { StringTable.Lookup(130762), StringTable.Lookup(130797) }))
+                    !ValueHelper.In(item.Abbreviation, new[] { ResourceStrings.Lookup(130762), ResourceStrings.Lookup(130797) }))
                     return false;
                 // Reaching here means every earlier filter passed. The final say is the
                 // primary-or-secondary item check, inverted.
                 return !IndicatorFlagHelper.IsItemPrimaryOrSecondary(item);
             }
 
-            internal MenuEntry CreateMenuEntry(ViewIndicatorItem item) =>
-                new MenuEntry { Name = item.IndicatorMenuLabel, Indicator = item };
+            internal MenuIndicator CreateMenuEntry(ViewIndicatorItem item) =>
+                new MenuIndicator { Name = item.IndicatorMenuLabel, Indicator = item };
 
             internal string GetBarRangeName(BarRange range) => EnumNameHelper.Invoke(range);
 

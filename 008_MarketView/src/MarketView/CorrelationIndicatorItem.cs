@@ -5,10 +5,8 @@ using System.Globalization;
 using System.Linq;
 using DataModel;
 using ModelView.Models;
-using Shared.Common;
 using Shared.TODataService;
 using Utility.Helpers;
-using Utility.ModelHelpers;
 
 namespace MarketView
 {

@@ -7,6 +7,7 @@ namespace MarketView
     /// </summary>
     internal static class ErrorLogger
     {
+        internal static void Log(Exception exception) => Utility.Logging.Log.Error(exception);
         internal static void Log(Exception exception, string format, params object[] args) => Utility.Logging.Log.Error(exception, format, args);
         internal static void Error(Exception exception, string format, params object[] args) => Utility.Logging.Log.Error(exception, format, args);
         internal static void LogError(Exception exception, string message) => Utility.Logging.Log.Error(exception, message);

@@ -38,7 +38,7 @@ namespace MarketView
                 // settings.
                 if (ii.ViewModelObject is Column col)
 				{
-					SetDefaultColumnWidthAtTableView(col, ii.Parent.Indicator.GetCodeIndicator(ii.IndicatorItem));
+					SetDefaultColumnWidthAtTableView(col, ii.Parent.Indicator.FullAbbreviation(ii.IndicatorItem));
 					// callout
 				    bool res = SetColumnCalloutProperties(view, col);
 				}
@@ -51,7 +51,7 @@ namespace MarketView
 		{
             // Indicators that are not relevant are filtered out here, and unlicensed ones are
             // skipped in the loop below.
-            var indicators = view.ExtendultimateIndicators.Where(ViewIndicator.IsIndicatorRelevant);
+            var indicators = view.GetIndicators().Where(ViewIndicator.IsIndicatorRelevant);
             // Columns are read once into an array so each item's lookup scans the same set.
             var columns = view.GetColumns().ToArray();
             _selected = view.SelectedIndicatorItem;
@@ -65,10 +65,10 @@ namespace MarketView
 					foreach (var item in indicator.GetIndicatorItems()) // клоны IndicatorItem
 					{
                         // сопоставить клону колонку и модель (с клонами колонок)
-						var code = indicator.GetCodeIndicator(item);
+						var code = indicator.FullAbbreviation(item);
 						// Only the first column whose Name equals the item's code is used; later
 						// columns with the same name are never matched.
-						var viewColumn = columns.FirstOrDefault(col => col.Name == code); // обертка поля индикатора в колонку
+						var viewColumn = columns.FirstOrDefault(col => col.ItemKey == code); // обертка поля индикатора в колонку
                         if (viewColumn != null)
 						{
 							var viewIndicatorItem = new ViewIndicatorItem(item, viewColumn, viewIndicator);
@@ -95,5 +95,25 @@ namespace MarketView
 				}
 			}
 		}
+
+		/// <summary>
+		/// A table view is a grid of many markets (IntelliScan); a history grid is a time series.
+		/// </summary>
+		private static bool IsTableView(IGridView view) => view is TimePointGridView;
+
+		/// <summary>
+		/// A column without a width gets the auto width (-1) that the grid builder keeps.
+		/// </summary>
+		private static void SetDefaultColumnWidthAtTableView(Column column, string itemKey)
+		{
+			if (column.Width == 0 && column.ItemKey == itemKey)
+				column.Width = -1;
+		}
+
+		/// <summary>
+		/// The grid's columns keep no callout settings of their own (only chart lines carry
+		/// callouts); true when the column is shown, so its value can be called out.
+		/// </summary>
+		private static bool SetColumnCalloutProperties(IGridView view, Column column) => column.IsVisible;
 	}
 }

@@ -1,10 +1,7 @@
-using ModelView.ChartSimple;
-using ModelView.ServerReference2;
 using System.Runtime.Remoting.Messaging;
 using System.Windows;
 using System.Windows.Media.Media3D;
 using ModelView.Features.ChartSimple;
-using Sys = ModelView.HelpPanel.System;
 
 
 namespace MarketView

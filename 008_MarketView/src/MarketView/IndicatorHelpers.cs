@@ -97,15 +97,15 @@ namespace MarketView
 
         internal static string GetItemTitle(ViewIndicator vi, IndicatorItem indicatorItem)
         {
-            return vi.Indicator.GetTitle(indicatorItem);
+            return vi.Indicator.FullAbbreviation(indicatorItem);
         }
         internal static string GetItemLabel(ViewIndicator vi, IndicatorItem indicatorItem)
         {
-            return vi.Indicator.GetLabel(indicatorItem);
+            return vi.Indicator.BaseAbbreviation(indicatorItem);
         }
         internal static string GetItemTitle(ViewIndicator vi, string key)
         {
-            return vi.Indicator.GetTitle(key);
+            return vi.Indicator.FullAbbreviation(key);
         }
 
         /// <summary>
@@ -128,7 +128,7 @@ namespace MarketView
             Binding ret = new Binding()
             {
                 Path = new PropertyPath("ShowAccuracyLabel"),
-                Converter = new FuncValueConverter(new Func<object, CultureInfo, object>((p, q) =>
+                Converter = new Utility.Wpf.RuntimeConverter(new Func<object, CultureInfo, object>((p, q) =>
                 {
                     // A null value from the source counts as true, so the label stays visible
                     // until the property is set to false. The cast throws if the bound value is
@@ -271,8 +271,8 @@ namespace MarketView
         {
             // The composite abbreviation is split into the indicator part and the item part. This
             // returns null when no indicator in the tree matches.
-            TreeViewIndicator t = IndicatorCollectionViewModel.Instance.GetIndicatorByAbbreviation(abbreviation.GetIndicatorAbbreviation());
-            return t?[abbreviation.GetItemAbbreviation()];
+            TreeViewIndicator t = IndicatorCollectionViewModel.Instance.GetIndicatorByAbbreviation(abbreviation.AsFullIndicatorAbbreviation());
+            return t?[abbreviation.AsIndicatorItemAbbreviation()];
         }
         /// <summary>
         /// Single throws when no item, or more than one item, contains the base abbreviation plus
@@ -305,11 +305,11 @@ namespace MarketView
         }
         internal static ViewIndicator FindIndicatorFor(IndicatorItem indicatorItem)
         {
-            return FindIndicator(indicatorItem.OwnerHash, indicatorItem.Abbreviation);
+            return FindIndicator(indicatorItem.IndicatorId, indicatorItem.Abbreviation);
         }
         internal static string GetAbbreviationFor(IndicatorItem indicatorItem)
         {
-            var ret = FindIndicator(indicatorItem.OwnerHash, indicatorItem.Abbreviation);
+            var ret = FindIndicator(indicatorItem.IndicatorId, indicatorItem.Abbreviation);
             return ret?.Abbreviation;
         }
         /// <summary>
@@ -317,8 +317,8 @@ namespace MarketView
         /// </summary>
         internal static string GetItemTitle(IndicatorItem indicatorItem)
         {
-            var ret = FindIndicator(indicatorItem.OwnerHash, indicatorItem.Abbreviation);
-            return ret?.Indicator.GetTitle(indicatorItem);
+            var ret = FindIndicator(indicatorItem.IndicatorId, indicatorItem.Abbreviation);
+            return ret?.Indicator.FullAbbreviation(indicatorItem);
         }
     }
 }

@@ -4,11 +4,9 @@ using System.Collections.Generic;
 using System.Linq;
 using BusinessServer;
 using DataModel;
-using ModelView.Interfaces;
 using ModelView.Models;
 using ModelView.ViewModels;
 using Shared;
-using Shared.Classes;
 using Utility.Helpers;
 #pragma warning disable 168
 
@@ -67,8 +65,8 @@ namespace MarketView
             {
                 foreach (
                     Indicator pIndicator in
-                        ((IProfileRowSource)ViewModelFunctions.GetAllIndicators())
-                            .GetProfileRowIndicators((int)indicator.GroupType))
+                        ViewModelFunctions.GetAllIndicators()
+                            .GetIndicatorsByGroupType(indicator.GroupType))
                 {
                     if (ViewIndicator.IsIndicatorLicensed(pIndicator))
                     {
@@ -114,9 +112,9 @@ namespace MarketView
             {
                 // A default bar that equals the item's IncludeDefault flag is cleared to null.
                 // Only values that differ from that flag are kept.
-                if (x.IndicatorItem.DefaultBar.HasValue && x.IndicatorItem.DefaultBar.Value == x.IncludeDefault)
+                if (x.IndicatorItem.Include.HasValue && x.IndicatorItem.Include.Value == x.IncludeDefault)
                 {
-                    x.IndicatorItem.DefaultBar = null;
+                    x.IndicatorItem.Include = null;
                 }
             });
         }
@@ -133,7 +131,7 @@ namespace MarketView
                 // lines or columns survive.
                 indicator.ClearCollections();
 
-                ViewIndicator viewObject = new ViewIndicator(ViewModelFunctions.GetAllIndicators().GetIndicator(entity));
+                ViewIndicator viewObject = new ViewIndicator(ViewModelFunctions.GetAllIndicators().GetIndicator(entity.Abbreviation, entity.CopyId));
                 indicator.Copy(viewObject);
 
                 ResetViewIndicatorItems(indicator);
@@ -158,7 +156,7 @@ namespace MarketView
         {
             // The copy is built from the stored entity, so unsaved edits on the source are not
             // carried over.
-            ViewIndicator viewObject = new ViewIndicator(ViewModelFunctions.GetAllIndicators().GetIndicator(indicator.Indicator));
+            ViewIndicator viewObject = new ViewIndicator(ViewModelFunctions.GetAllIndicators().GetIndicator(indicator.Indicator.Abbreviation, indicator.Indicator.CopyId));
 
             // The parent is cast with as, so a parent that is not a TreeViewIndicatorGroup gives a
             // null group.
@@ -178,7 +176,7 @@ namespace MarketView
                 string abbreviation = ViewModelFunctions.GetAbbreviation(indicator.Indicator, item.Abbreviation);
                 if (item.IsChart)
                 {
-                    Line line = ViewModelFunctions.GetAllIndicators().GetLineWithAbbreviation(abbreviation);
+                    Line line = ViewModelFunctions.GetAllIndicators().GetLine(abbreviation);
                     if (line != null)
                     {
                         indicator.SetLine(item.Id, line);
@@ -190,7 +188,7 @@ namespace MarketView
                 // chart item.
                 if (item.IsHistoryGrid || item.IsIntelliscan)
                 {
-                    Column column = ViewModelFunctions.GetAllIndicators().GetColumnWithAbbreviation(abbreviation);
+                    Column column = ViewModelFunctions.GetAllIndicators().GetColumn(abbreviation);
                     if (column != null)
                     {
                         indicator.SetColumn(item.Id, column);
@@ -226,7 +224,7 @@ namespace MarketView
             // still refreshes the compute settings at the end.
             foreach (ViewType type in viewFilter)
             {
-                ISerializableView template = lTemplate.GetView(type);
+                ISerializableView template = lTemplate.GetTemplateViewFor(type);
                 foreach (Indicator templateItem in template.GetIndicators().Where(x => settingsMap.ContainsKey(ViewModelFunctions.GetAbbreviation(x, ""))))
                 {
                     // The key was checked by the Where filter above, so this lookup cannot miss.
@@ -237,7 +235,7 @@ namespace MarketView
                     // afterwards, so the settingsMap keys stay valid.
                     string name = entity.Name;
                     string abbreviation = entity.Abbreviation;
-                    string label = entity.DisplayName;
+                    string label = settings.Label;
                     entity.CopySettings(templateItem);
                     entity.Name = name;
                     entity.Abbreviation = abbreviation;
@@ -273,9 +271,9 @@ namespace MarketView
                 {
                     // Only lines whose abbreviation matches a mapped placeholder item are applied.
                     // Other lines in the template are ignored.
-                    foreach (Line line in chart.GetLines().Where(x => indicatorItemMap.ContainsKey(x.Abbreviation)))
+                    foreach (Line line in chart.GetLines().Where(x => indicatorItemMap.ContainsKey(x.ItemKey)))
                     {
-                        ViewIndicatorItem item = indicatorItemMap[line.Abbreviation];
+                        ViewIndicatorItem item = indicatorItemMap[line.ItemKey];
                         // The as-cast assumes every mapped item belongs to a TreeViewIndicator.
                         // Any other owner would be null and throw on the next call.
                         TreeViewIndicator owner = item.GetViewIndicator() as TreeViewIndicator;
@@ -288,9 +286,9 @@ namespace MarketView
                 }
                 else if (intelliScanGrid != null)
                 {
-                    foreach (Column column in intelliScanGrid.GetColumns().Where(x => indicatorItemMap.ContainsKey(x.Abbreviation)))
+                    foreach (Column column in intelliScanGrid.GetColumns().Where(x => indicatorItemMap.ContainsKey(x.ItemKey)))
                     {
-                        ViewIndicatorItem item = indicatorItemMap[column.Abbreviation];
+                        ViewIndicatorItem item = indicatorItemMap[column.ItemKey];
                         TreeViewIndicator owner = item.GetViewIndicator() as TreeViewIndicator;
                         owner.SetColumn(item.Id, column);
                         if (!changedIndicators.Contains(owner))
@@ -301,9 +299,9 @@ namespace MarketView
                 }
                 else if (historyGrid != null)
                 {
-                    foreach (Column column in historyGrid.GetColumns().Where(x => indicatorItemMap.ContainsKey(x.Abbreviation)))
+                    foreach (Column column in historyGrid.GetColumns().Where(x => indicatorItemMap.ContainsKey(x.ItemKey)))
                     {
-                        ViewIndicatorItem item = indicatorItemMap[column.Abbreviation];
+                        ViewIndicatorItem item = indicatorItemMap[column.ItemKey];
                         TreeViewIndicator owner = item.GetViewIndicator() as TreeViewIndicator;
                         owner.SetColumn(item.Id, column);
                         if (!changedIndicators.Contains(owner))
@@ -315,7 +313,7 @@ namespace MarketView
                     // Key columns are matched to the target indicator's items by position. The
                     // first key column goes to the first item, and so on. Items past the number of
                     // key columns keep their current column.
-                    List<Column> keyColumns = historyGrid.GetColumns().Where(x => x.Abbreviation.StartsWith(ResourceStrings.Lookup(8117))).ToList();
+                    List<Column> keyColumns = historyGrid.GetColumns().Where(x => x.ItemKey.StartsWith(ResourceStrings.Lookup(8117))).ToList();
                     TreeViewIndicator targetIndicator = settingsMap.ItemWithKeyOrDefault(ResourceStrings.Lookup(8117));
                     if (keyColumns.IsAny() && targetIndicator != null)
                     {

@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using Utility.Development;
-using MarketView.Utils;
 using System;
 
 namespace MarketView

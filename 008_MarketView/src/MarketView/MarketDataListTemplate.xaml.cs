@@ -4,10 +4,8 @@ using Infragistics.DragDrop;
 using ModelView.Models;
 using ModelView.Services;
 using ModelView.ViewModels;
-using ModelView.ViewModels.Commands;
 using ModelView.Views;
 using ModelView.Views.Helpers;
-using Base.Helpers;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -22,7 +20,6 @@ using System.Windows.Input;
 using Utility.Helpers;
 using Infragistics.Controls.Menus;
 using Utility.Wpf.Helpers;
-using ModelView.Models.Services;
 using Infragistics.Windows.Controls;
 
 namespace MarketView

@@ -88,11 +88,11 @@ namespace MarketView
 
             if (_searchCriteria.SearchByContract)
             {
-                marketInfo = MarketDataAccess.Instance.GetMarketInfo(matchPattern).Where(r => (int)r.GroupId == 1).ToList();
+                marketInfo = BusinessServer.MarketManager.Instance.GetMarketIdsByQuery(matchPattern).Where(r => (int)r.GroupId == 1).ToList();
             }
             else if (_searchCriteria.SearchBySymbol)
             {
-                marketInfo = MarketDataAccess.Instance.GetMarketInfo(matchPattern);
+                marketInfo = BusinessServer.MarketManager.Instance.GetMarketIdsByQuery(matchPattern);
             }
             else if (_searchCriteria.SearchByAll)
             {
@@ -103,7 +103,7 @@ namespace MarketView
 
                 matchPattern = matchPattern + GetExpiryDateFilter();
 
-                foreach (Model.MarketInfo marketInfoRecord in MarketDataAccess.Instance.GetMarketInfo(matchPattern))
+                foreach (Model.MarketInfo marketInfoRecord in BusinessServer.MarketManager.Instance.GetMarketIdsByQuery(matchPattern))
                 {
                     if (!marketInfo.Any(r => r.SymbolId == marketInfoRecord.SymbolId))
                     {
@@ -114,7 +114,7 @@ namespace MarketView
 
                 symbolNameToSearchFor = CreateSearch(searchText, ResourceStrings.Lookup(105135));
 
-                foreach (Model.MarketInfo marketInfoRecord in MarketDataAccess.Instance.GetSymbolInfo(symbolNameToSearchFor))
+                foreach (Model.MarketInfo marketInfoRecord in BusinessServer.MarketManager.Instance.GetSymbolInfo(symbolNameToSearchFor))
                 {
                     Model.MarketInfo newRow = marketInfoRecord;
                     newRow.SymbolDescription = "";
@@ -131,7 +131,7 @@ namespace MarketView
             }
             else
             {
-                marketInfo = MarketDataAccess.Instance.GetSymbolInfo(symbolNameToSearchFor);
+                marketInfo = BusinessServer.MarketManager.Instance.GetSymbolInfo(symbolNameToSearchFor);
             }
 
             return marketInfo.Cast<object>();

@@ -10,7 +10,6 @@ using Shared;
 using Utility;
 using Utility.Helpers;
 using Utility.Logging;
-using Utility.Time;
 using Utility.Wpf;
 
 namespace MarketView {

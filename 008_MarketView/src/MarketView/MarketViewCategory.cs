@@ -1,4 +1,3 @@
-using Common.CommonTypes;
 using DataModel;
 using ModelView.Models;
 using System.Collections.Generic;

@@ -4,7 +4,6 @@ using System.Windows.Input;
 using ModelView.Models;
 using ModelView.ViewModels;
 using ModelView.Views.Helpers;
-using Utility.Extensions;
 using Utility.Helpers;
 
 namespace MarketView {

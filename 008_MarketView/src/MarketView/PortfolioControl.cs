@@ -18,7 +18,6 @@ using ModelView.Views;
 using ModelView.Views.Controls;
 using Utility.Helpers;
 using Utility.Logging;
-using Utility.Exceptions;
 
 namespace MarketView
 {

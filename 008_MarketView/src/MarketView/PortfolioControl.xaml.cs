@@ -1,5 +1,4 @@
 using BusinessServer;
-using BusinessServer.MarketView;
 using Infragistics.Controls;
 using Infragistics.Controls.Menus;
 using Infragistics.Windows;
@@ -12,7 +11,6 @@ using ModelView.Services;
 using ModelView.Views;
 using ModelView.Views.Helpers;
 using ModelView.ViewModels;
-using Utility.Extensions;
 using Utility.Helpers;
 using Utility.Wpf.Helpers;
 using Utility;

@@ -8,7 +8,6 @@ using Newtonsoft.Json.Linq;
 
 using Utility;
 using Utility.Helpers;
-using Utility.Strings;
 
 
 namespace MarketView

@@ -1,5 +1,4 @@
 using Infragistics.Controls.Editors;
-using MarketView.DataAccessLayer.DataServices;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -14,10 +13,7 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
 using Utility;
-using MarketView.Services.ChainData;
 using Shared;
-using ModelView.Views.Controls.PropertyGrid.Classes;
-using MarketView.UI.Shared;
 using System.Windows.Threading;
 using System.CodeDom;
 using System.ComponentModel.Design.Serialization;

@@ -29,14 +29,14 @@ namespace MarketView
             try
             {
                 // Entries that Parse rejects come back as null and are dropped here.
-                if (ModelView.Properties.Settings.Default.RecentOpenedMarkets.IsAssigned())
+                if (ModelView.Properties.Settings.Default.RecentOpenedMarkets != null)
                     this.RecentOpenMarkets = ModelView.Properties.Settings.Default.RecentOpenedMarkets.OfType<string>().Select(v => RecentMarket.Parse(v)).WhereAssigned().ToArray();
                 else
                     this.RecentOpenMarkets = new RecentMarket[] { };
             }
             catch (Exception ex)
             {
-                AppExtensions.LogException(ex, "Although this is not a critical error, please report this issue to help avoid this in future.");
+                ErrorLogger.LogError(ex, "Although this is not a critical error, please report this issue to help avoid this in future.");
                 this.RecentOpenMarkets = new RecentMarket[] { };
             }
         }
@@ -76,7 +76,7 @@ namespace MarketView
             }
             catch (Exception ex)
             {
-                AppExtensions.LogException(ex, "Although this is not a critical error, please report this issue to help avoid this in future.");
+                ErrorLogger.LogError(ex, "Although this is not a critical error, please report this issue to help avoid this in future.");
             }
         }
 
@@ -89,7 +89,7 @@ namespace MarketView
             var clb = OnChanged;
             if (clb != null)
             {
-                EventExtension.Raise(clb, this, EventArgs.Empty);
+                clb(this, EventArgs.Empty);
             }
             SaveChanges();
         }
@@ -122,7 +122,7 @@ namespace MarketView
         /// </summary>
         internal static RecentMarket Parse(string value)
         {
-            if (value.IsNullOrEmpty())
+            if (string.IsNullOrEmpty(value))
                 return null;
 
             // Empty entries are removed, so an empty field shifts the later ones down one place.
@@ -168,11 +168,11 @@ namespace MarketView
             // A null market or symbol id becomes 0.
             return new RecentMarket()
             {
-                Name = vs.MarketName + '(' + (vs.Symbol.ToStringSafe()) + ')',
-                MarketId = ((long?)vs.Market) ?? 0,
-                SymbolName = vs.Symbol.ToStringSafe(),
+                Name = vs.MarketName + '(' + (vs.Symbol?.ToString()) + ')',
+                MarketId = vs.Market?.MarketId ?? 0,
+                SymbolName = vs.Symbol?.ToString(),
                 IsGrid = isGrid,
-                SymbolId = ((long?)vs.Symbol) ?? 0
+                SymbolId = vs.Symbol?.Id ?? 0
             };
         }
 

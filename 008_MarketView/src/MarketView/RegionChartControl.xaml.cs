@@ -269,7 +269,7 @@ namespace MarketView
                 }
                 catch (Exception ex)
                 {
-                    ErrorLogger2.Log(ex);
+                    ErrorLogger.Log(ex);
                 }
             }
         }

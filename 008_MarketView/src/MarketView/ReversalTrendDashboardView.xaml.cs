@@ -8,19 +8,12 @@ using System.Windows.Media.Animation;
 using System.Windows.Shapes;
 using DataModel;
 using ModelView.Features.ChartSimple;
-using ModelView.Features.GridView;
-using ModelView.Features.GridView.WatchlistGridView;
-using ModelView.Features.PatternRecognition;
-using ModelView.Features.ShortTermTrading;
 using ModelView.Helpers;
 using ModelView.Models;
-using ModelView.UserControls.Base;
 using ModelView.ViewModels;
 using Shared;
-using Shared.Types;
 using Utility; 
 using Utility.Helpers; 
-using Utility.Multithreading;
 namespace MarketView {
     internal sealed class ComputedValueThresholdConverter2: IValueConverter {
         public ComputedValueThresholdConverter2() { } 

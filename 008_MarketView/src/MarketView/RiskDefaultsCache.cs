@@ -6,7 +6,6 @@ using System.IO;
 using System.Linq;
 using ModelView.Controls;
 using ModelView.Models;
-using Utility.Debugging;
 
 namespace MarketView
 {

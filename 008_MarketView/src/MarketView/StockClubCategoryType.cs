@@ -12,7 +12,7 @@ namespace MarketView
         /// <summary>
         /// Visible only to this assembly, unlike the theme type's public constructor.
         /// </summary>
-        internal StockClubCategoryType() : base(StockClubMarkets.CategoryName)
+        internal StockClubCategoryType() : base(StockClubMarkets.GetCurrentIC)
         { }
 
         internal override bool CanBeSelected()
@@ -23,7 +23,7 @@ namespace MarketView
         public override bool Matches(ViewSymbol a)
         {
             // A symbol with no market passes a null key to the eligibility check.
-            return StockClubMarkets.IsEligibleCandidate(a?.Market?.GetStringKey());
+            return StockClubMarkets.IsEligibleCandidate(a?.Market?.LicenseCode);
         }
         #endregion
 
@@ -38,8 +38,8 @@ namespace MarketView
             if (null != childCategories) return;
 
             // Clubs whose category yields no ViewMarket children are left out.
-            var subtype = from key in StockClubMarkets.ClubNames.Select(c => new MarketViewCategory2(this, c))
-                        .Where(c => c.GetChildren().OfType<ViewMarket>().IsAny()) select key;
+            var subtype = from key in StockClubMarkets.MarketNames.Select(c => new MarketViewCategory2(this, c))
+                        .Where(c => c.GetChildren().OfType<ModelView.Models.ViewMarket>().IsAny()) select key;
             childCategories = new SortableObservableCollection<ViewCategory>(subtype);
         }
 

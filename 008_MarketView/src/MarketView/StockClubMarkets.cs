@@ -6,8 +6,6 @@ using System.Threading;
 
 using DataModel;
 
-using FeatureCode;
-
 using Shared;
 
 namespace MarketView
@@ -46,10 +44,10 @@ namespace MarketView
         internal static bool IsMatchingMarket(ComplexMarket market, string marketText)
         {
             // A market without an id never matches, and the eligibility checks are skipped for it.
-            if (string.IsNullOrEmpty(market.CCMMId))
+            if (string.IsNullOrEmpty(market.LicenseCode))
                 return false;
 
-            if (!IsEligibleCandidate(market.CCMMId))
+            if (!IsEligibleCandidate(market.LicenseCode))
                 return false;
 
             // Stocks must match by GroupType; ETFs only need the ETF label; other market types
@@ -57,7 +55,7 @@ namespace MarketView
             if (market.MarketType == MarketType.Stock)
             {
                 if (marketText == USStock)
-                    return market.GroupType == GroupType.USStocks;
+                    return market.GroupType == GroupType.USStock;
 
                 if (marketText == CanadaStock)
                     return market.GroupType == GroupType.CanadaStocks;
@@ -97,7 +95,7 @@ namespace MarketView
                 // The month is compared as its first day, so a pack for the current month is
                 // already eligible.
                 DateTime d = new DateTime(year, month, 1);
-                return (d <= DateTime.Now || FeatureCodes.IsEnabled(ResourceStrings.Lookup(121089)));
+                return (d <= DateTime.Now || Slps.License.IsFeatureLicensed(ResourceStrings.Lookup(121089)));
             }
             catch (Exception ex)
             {
@@ -124,7 +122,7 @@ namespace MarketView
             get
             {
                 Group group = new Group();
-                group.GroupId = GroupIndex;
+                group.Id = GroupIndex;
                 group.Name = GroupName;
                 group.Description = GroupLabel;
                 group.GroupType = GroupType.Portfolio;
@@ -137,7 +135,7 @@ namespace MarketView
         /// </summary>
         public static bool IsDefaultGroupId(long currIC)
         {
-                return GetCurrentIC.GroupId == currIC;
+                return GetCurrentIC.Id == currIC;
         }
 
         internal static List<string> MarketNames   // read-only property
@@ -154,7 +152,7 @@ namespace MarketView
             {
                 // Filtered once and cached; markets added to StockLib later are not picked up. The
                 // lazy assignment is not locked, so concurrent first calls may each build a list.
-                return _IndividualMarkets ??= StockLib.Instance.Markets().Where(a => IsStockClubPath(a.CCMMId)).ToList();
+                return _IndividualMarkets ??= StockLib.Instance.Markets().Where(a => IsStockClubPath(a.LicenseCode)).ToList();
             }
         }
 
@@ -162,7 +160,7 @@ namespace MarketView
         {
             get
             {
-                return _ETFMarkets ??= StockLib.Instance.Markets().Where(a => IsEnterprisePath(a.CCMMId)).ToList();
+                return _ETFMarkets ??= StockLib.Instance.Markets().Where(a => IsEnterprisePath(a.LicenseCode)).ToList();
             }
         }
 
@@ -327,7 +325,7 @@ namespace MarketView
                 if (latestPackDate.HasValue && latestPackDate != lastPackDate)
                     StockLib.LastPackDate = latestPackDate;
 
-                DateTime today = Period.GetCurrentDate().Date;
+                DateTime today = DateTime.Now.Date;
                 // Packs become due on the pack date itself, because the comparison is >=. If both
                 // dates are null, MinValue is used, so the result is always true.
                 _isLatestPackDue = today >= (latestPackDate ?? lastPackDate ?? DateTime.MinValue);
@@ -351,7 +349,7 @@ namespace MarketView
         internal static bool IsStockClubMarket(ComplexMarket market)
         {
             bool exactFolder;
-            if (!TryGetStockClubPath(market.CCMMId, out exactFolder))
+            if (!TryGetStockClubPath(market.LicenseCode, out exactFolder))
                 return false;
 
             // Before the latest pack is due, every stock-club path is visible. Once it is due,
@@ -361,7 +359,7 @@ namespace MarketView
                 return true;
 
             if (exactFolder)
-                return FeatureCodes.IsEnabled(market.CCMMId);
+                return Slps.License.IsFeatureLicensed(market.LicenseCode);
 
             return false;
         }

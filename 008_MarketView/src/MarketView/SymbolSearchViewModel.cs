@@ -8,12 +8,7 @@ using System.Diagnostics;
 using DataModel;
 using ModelView.Models;
 using ModelView.ViewModels;
-using Shared.MEF;
-using Shared.Services;
 using Shared.TODataService;
-using Slps.DataProvider.DataTransfer;
-using Slps.Shared.Model;
-using Slps.TO.BusinessObjects;
 using Utility;
 using Utility.Helpers;
 

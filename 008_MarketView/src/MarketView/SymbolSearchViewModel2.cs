@@ -7,7 +7,6 @@ using DataModel;
 using ModelView.Models;
 using ModelView.Views.Helpers;
 using Shared;
-using Utility.Extensions;
 using Utility.Helpers;
 
 namespace MarketView
@@ -191,7 +190,7 @@ namespace MarketView
             }
             catch (Exception ex)
             {
-                ex.LogException($"{nameof(SymbolSearchViewModel2)} on {new { SearchQuery }}");
+                ErrorLogger.LogError(ex, $"{nameof(SymbolSearchViewModel2)} on {new { SearchQuery }}");
             }
 
             if (result is null)
@@ -211,10 +210,10 @@ namespace MarketView
         /// </summary>
         private static bool CanAddMarket(ComplexMarket market)
         {
-            if (ViewCategory.IsCategoryAvailable(market.Category2(), market.Category1(),
-                market.Category3()))
+            if (ViewCategory.IsCategoryAvailable(market.GroupName, market.GroupType,
+                market.CategoryName))
                 return true;
-            return market.Category3s().Any(cat3 => ViewCategory.IsCategoryAvailable(market.Category2(), market.Category1(), cat3));
+            return MarketManager.Instance.GetExtraCategories(market.MarketId).Select(x => x.Name).Any(cat3 => ViewCategory.IsCategoryAvailable(market.GroupName, market.GroupType, cat3));
         }
 
         private IEnumerable<object> RunSearch(object a)
@@ -224,7 +223,7 @@ namespace MarketView
                 case MarketInfo msm:
                     ComplexMarket market = DataMgr.Instance.GetMarket(msm.MarketId);
 
-                    if (ViewMarket.CanOpenMarketWithCategory(market) is false)
+                    if (ModelView.Models.ViewMarket.CanOpenMarketWithCategory(market) is false)
                         yield break;
 
                     if (ApplicationContext.Instance.IsRMEUser
@@ -234,33 +233,32 @@ namespace MarketView
 
                     switch (msm.SearchObjectType)
                     {
-                        case SearchFor.Markets:
+                        case SearchFor.Market:
                             List<SymbolDescriptor> descriptors = market
-                                        .Symbols()
+                                        .GetSymbols()
                                         .Where(x => ViewSymbol.IsSymbolTradeable(x))
-                                        .Select(x => new SymbolDescriptor(x, market.Id(), market.MarketHoursGroup()))
+                                        .Select(x => new SymbolDescriptor(x, market.MarketId, market.CategoryId))
                                         .ToList();
 
                             // The contract is chosen from tradeable symbols only, using today's
                             // local date and the configured number of days before expiry to
                             // switch. If none qualifies, the market is left out of the results.
-                            Symbol symbol = ContractHelper.GetPreferredContract(
-                                market.Type(),
+                            Symbol symbol = Symbol.GetCurrentContract(
                                 ApplicationContext.Instance.FuturesNumberOfDaysPriorToContractExpirationBeforeSwitching,
-                                DateTime.Now.Date,
-                                descriptors,
-                                descriptors.Select(x => x.Symbol).ToList());
+                                false,
+                                TransitionDatesCache.GetInDescendingDateOrder(descriptors.Select(x => x.Symbol)),
+                                descriptors);
 
                             if (symbol is null)
                                 yield break;
 
                             // The MarketInfo instance is changed in place, so the chosen contract
                             // stays on the object the provider gave.
-                            msm.SymbolId = symbol.Id();
-                            msm.SymbolName = symbol.Name();
-                            msm.SymbolDescription = symbol.Description();
-                            msm.SymbolType = symbol.Type();
-                            msm.SearchObjectType = SearchFor.Markets;
+                            msm.SymbolId = symbol.Id;
+                            msm.SymbolName = symbol.Name;
+                            msm.SymbolDescription = symbol.Description;
+                            msm.SymbolType = symbol.ContractType;
+                            msm.SearchObjectType = SearchFor.Market;
                             yield return msm;
                             yield break;
                         case SearchFor.Symbols:
@@ -273,11 +271,11 @@ namespace MarketView
                             yield break;
                     }
                 case ViewSymbol vs:
-                    if (ViewMarket.CanOpenMarketWithCategory(vs.Market))
+                    if (ModelView.Models.ViewMarket.CanOpenMarketWithCategory(vs.Market))
                         yield return a;
                     yield break;
                 case IChartTab tab:
-                    if (ViewMarket.CanOpenMarketWithCategory(tab.Symbol.Market))
+                    if (ModelView.Models.ViewMarket.CanOpenMarketWithCategory(tab.Symbol.Market))
                         yield return a;
                     yield break;
                 default:
@@ -371,7 +369,7 @@ namespace MarketView
                     {
                         case MarketInfo msm:
                             ComplexMarket market = DataMgr.Instance.GetMarket(msm.MarketId);
-                            bool visible = ViewMarket.CanOpenMarketWithCategory(market);
+                            bool visible = ModelView.Models.ViewMarket.CanOpenMarketWithCategory(market);
 
                             if (visible
                                 && ApplicationContext.Instance.IsRMEUser
@@ -393,9 +391,9 @@ namespace MarketView
                             return visible;
 
                         case ViewSymbol vs:
-                            return ViewMarket.CanOpenMarketWithCategory(vs.Market);
+                            return ModelView.Models.ViewMarket.CanOpenMarketWithCategory(vs.Market);
                         case IChartTab tab:
-                            return ViewMarket.CanOpenMarketWithCategory(tab.Symbol.Market);
+                            return ModelView.Models.ViewMarket.CanOpenMarketWithCategory(tab.Symbol.Market);
                         default:
                         {
                             return false;

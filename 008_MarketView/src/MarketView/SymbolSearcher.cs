@@ -70,7 +70,7 @@ namespace MarketView
                         continue;
                     }
 
-                    else if (this.viewModel.SearchByContract && (int)market.ContractSymbol != 1)
+                    else if (this.viewModel.SearchByContract && (int)market.GroupType != 1)
                     {
                         continue;
                     }
@@ -81,14 +81,14 @@ namespace MarketView
                     // later checks run only while nothing has matched yet.
                     if (this.viewModel.SearchByName || this.viewModel.SearchByAll)
                     {
-                        found = FindSymbol(market.ContractNumber.ToString());
+                        found = FindSymbol(market.MarketName.ToString());
                     }
 
                     if (found == false && (this.viewModel.SearchBySymbol || this.viewModel.SearchByAll))
                     {
                         // A market without symbols is never matched on name or description, only
                         // on contract number.
-                        if (market.Symbols.Any())
+                        if (market.GetSymbols().Any())
                         {
                             found = FindSymbol(symbol.Symbol.Name);
                         }
@@ -96,7 +96,7 @@ namespace MarketView
 
                     if (found == false && (this.viewModel.SearchByContract || this.viewModel.SearchByAll))
                     {
-                        if (market.Symbols.Any())
+                        if (market.GetSymbols().Any())
                         {
                             found = FindSymbol(symbol.Symbol.Description);
                         }
@@ -117,7 +117,7 @@ namespace MarketView
                         continue;
                     }
 
-                    else if (this.viewModel.SearchByContract && (int)market.ContractSymbol != 1)
+                    else if (this.viewModel.SearchByContract && (int)market.GroupType != 1)
                     {
                         continue;
                     }
@@ -126,12 +126,12 @@ namespace MarketView
 
                     if (this.viewModel.SearchByName || this.viewModel.SearchByAll)
                     {
-                        found = FindSymbol(market.ContractNumber.ToString());
+                        found = FindSymbol(market.MarketName.ToString());
                     }
 
                     if (found == false && (this.viewModel.SearchBySymbol || this.viewModel.SearchByAll))
                     {
-                        if (market.Symbols.FirstOrDefault() != null)
+                        if (market.GetSymbols().FirstOrDefault() != null)
                         {
                             found = FindSymbol(group.Symbol.Symbol.Name);
                         }
@@ -139,7 +139,7 @@ namespace MarketView
 
                     if (found == false && (this.viewModel.SearchByContract || this.viewModel.SearchByAll))
                     {
-                        if (market.Symbols.FirstOrDefault() != null)
+                        if (market.GetSymbols().FirstOrDefault() != null)
                         {
                             found = FindSymbol(group.Symbol.Description);
                         }

@@ -5,6 +5,7 @@ using DataModel;
 using ModelView;
 using ModelView.ViewModels;
 using Utility;
+using Utility.Messaging;
 
 namespace MarketView
 {
@@ -21,7 +22,7 @@ namespace MarketView
             _serializationId = id;
 
             // Layout messages raise the grid shape properties again so the grid redraws.
-            TileSingletonManager.Instance.Register<LayoutMessage>(this, this.OnClearTileLayout);
+            Messenger.Default.Register<LayoutMessage>(this, this.OnClearTileLayout);
         }
 
         public TiledTabViewModel(TiledTemplate tiledTemplate, string id) : this (id)
@@ -47,7 +48,7 @@ namespace MarketView
         public bool InsertTile(ChartViewModel2 window, int position)
         {
             // The tab is full.
-            if (views.Count >= Layout.MaxTileCount())
+            if (views.Count >= Layout.Count())
             {
                 return false;
             }
@@ -110,7 +111,7 @@ namespace MarketView
             
             var j = 0;
             var i = 0;
-            var max = Layout.MaxTileCount();
+            var max = Layout.Count();
             // The caller's list is cleared and then filled with the views removed here, so it only
             // reports the result of this reflow.
             toRemove.Clear();
@@ -154,7 +155,7 @@ namespace MarketView
         }
         public int Rows => layout.Rows();
         public int Cols => layout.Cols();
-        public bool RowsFirst => layout == TilesLayout.RByC;
+        public bool RowsFirst => layout == TilesLayout.ThreeRowsTwoCols;
         public IEnumerable<IChartTab> Views => views;
         public IChartTab SelectedView => selectedTile;
         public ChartViewModel2 Selected
@@ -217,7 +218,7 @@ namespace MarketView
             }
         }
         
-        public (long viewId, DateTime timeStamp)[] LastUpdateInfo => Views.OfType<ICanStale>().SelectMany(x => x.LastUpdateInfo).ToArray();
+        public (long Id, DateTime Date)[] LastUpdateInfo => Views.OfType<ICanStale>().SelectMany(x => x.LastUpdateInfo).ToArray();
 
         public void PropagateStale(bool visible)
         {
@@ -239,7 +240,7 @@ namespace MarketView
         {
             // The layout is replaced only when its capacity differs, so a layout of the same tile
             // count is kept.
-            if (Layout.MaxTileCount() != tileCount)
+            if (Layout.Count() != tileCount)
             {
                 Layout = TilesLayouts.Get(tileCount);
             }

@@ -56,7 +56,7 @@ namespace MarketView {
                 throw new ArgumentNullException(nameof(model));
             }
 
-            this.Identifier = model.Identifier;
+            this.Identifier = model.Id;
 
             this.OriginalName = this.Name = model.Name.Trim();
             this.HotKey = model.HotKey?.Trim() ?? "";
@@ -69,7 +69,7 @@ namespace MarketView {
             int index = 0;
             // Each stored GUID goes into the tile at the same position; more than nine entries
             // would throw, since the list holds exactly nine slots.
-            foreach((Guid guid, int colIndex) in model.Entries.Select((x, y) => (x, y)))
+            foreach((Guid guid, int colIndex) in model.GetChildTemplateRefIds().Select((x, y) => (x, y)))
             {
                 // A GUID that no longer matches a known entry falls back to the default, which
                 // shows as the None name rather than failing the load.
@@ -81,7 +81,7 @@ namespace MarketView {
             }
             // The layout is applied after the tiles are filled, so the Count-limited Entries view
             // reflects the loaded grid.
-            SetConfiguration(model.Configuration);
+            SetConfiguration(model.Layout);
         }
 
         internal override void PopulateFrom(CustomViewManager manager) {
@@ -124,7 +124,7 @@ namespace MarketView {
                 index++;
             }
             SetConfiguration(parent.Configuration);
-            FinishCopy();
+            Refresh();
         }
 
         internal void SaveTo(DataModel.TiledTemplate model) {
@@ -135,10 +135,10 @@ namespace MarketView {
             model.IsFavorite = IsFavorite;
             // Only the first Count tiles are saved, along with the layout they fill; e.g. 3 x 2
             // saves six RefIds and drops slots 6 to 8.
-            model.SetEntries(Entries.Select(item => item.Descriptor.RefId), Configuration);
+            model.SetChildTemplateRefIds(Entries.Select(item => item.Descriptor.RefId), Configuration);
         }
         /// <summary>
-        /// Converts the stored layout to its display text. Any other value, Default included,
+        /// Converts the stored layout to its display text. Any other value, None included,
         /// becomes an empty selection, which makes Rows, Cols and Count zero and Entries empty.
         /// </summary>
         private void SetConfiguration(DataModel.TilesLayout configuration)
@@ -146,16 +146,16 @@ namespace MarketView {
             string selectedConfiguration;
             switch (configuration)
             {
-                case DataModel.TilesLayout.Grid_2x2:
+                case DataModel.TilesLayout.TwoRowsTwoCols:
                     selectedConfiguration = TiledTemplateItem.MODE_TWO_BY_TWO;
                     break;
-                case DataModel.TilesLayout.Grid_3x2:
+                case DataModel.TilesLayout.TwoRowsThreeCols:
                     selectedConfiguration = TiledTemplateItem.MODE_THREE_BY_TWO;
                     break;
-                case DataModel.TilesLayout.Grid_2x3:
+                case DataModel.TilesLayout.ThreeRowsTwoCols:
                     selectedConfiguration = TiledTemplateItem.MODE_TWO_BY_THREE;
                     break;
-                case DataModel.TilesLayout.Grid_3x3:
+                case DataModel.TilesLayout.ThreeRowsThreeCols:
                     selectedConfiguration = TiledTemplateItem.MODE_THREE_BY_THREE;
                     break;
                 default:
@@ -165,7 +165,7 @@ namespace MarketView {
             this.SelectedConfiguration = selectedConfiguration;
         } 
 
-        protected override CustomViewBase FindSameNamed() {
+        protected override CustomViewBase FindExisting() {
             return EntryCatalog.AllTiledEntries.FirstOrDefault(this.HasSameName);
         }
 
@@ -179,7 +179,7 @@ namespace MarketView {
         public List<String> Configurations => this.configurations;
 
         /// <summary>
-        /// Reverse of SetConfiguration. Text that matches none of the modes maps to Default.
+        /// Reverse of SetConfiguration. Text that matches none of the modes maps to None.
         /// </summary>
         public DataModel.TilesLayout Configuration
         {
@@ -189,23 +189,23 @@ namespace MarketView {
                 DataModel.TilesLayout result;
                 if (text == MODE_TWO_BY_TWO)
                 {
-                    result = DataModel.TilesLayout.Grid_2x2;
+                    result = DataModel.TilesLayout.TwoRowsTwoCols;
                 }
                 else if (text == MODE_THREE_BY_TWO)
                 {
-                    result = DataModel.TilesLayout.Grid_3x2;
+                    result = DataModel.TilesLayout.TwoRowsThreeCols;
                 }
                 else if (text == MODE_THREE_BY_THREE)
                 {
-                    result = DataModel.TilesLayout.Grid_3x3;
+                    result = DataModel.TilesLayout.ThreeRowsThreeCols;
                 }
                 else if (text == MODE_TWO_BY_THREE)
                 {
-                    result = DataModel.TilesLayout.Grid_2x3;
+                    result = DataModel.TilesLayout.ThreeRowsTwoCols;
                 }
                 else
                 {
-                    result = DataModel.TilesLayout.Default;
+                    result = DataModel.TilesLayout.None;
                 }
                 return result;
             }

@@ -109,5 +109,17 @@ namespace MarketView {
                 return ResourceManager.GetString("ZoomOutCommand", resourceCulture);
             }
         }
+        
+        internal static string CategoryRoot {
+            get {
+                return ResourceManager.GetString("CategoryRoot", resourceCulture);
+            }
+        }
+        
+        internal static string MarketTypeRoot {
+            get {
+                return ResourceManager.GetString("MarketTypeRoot", resourceCulture);
+            }
+        }
     }
 }

@@ -1,4 +1,3 @@
-using ModelView.Views.WinUI;
 using System.Windows.Input;
 using static ModelView.Commands.ViewCommands;
 namespace MarketView

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Windows;
 using MarketView;
-using ModelView.Extensions;
 using ModelView.Services;
 using ModelView.Views;
 
@@ -22,7 +21,7 @@ namespace ModelView
 			"The attempt to send a report also has failed. If this error happens again, please call " +
 			"our Customer Support for help. We are sorry for inconvenience and appreciate your help";
 
-		public static void HandleError(Exception exception, ErrorReportType errorType,
+		public static void HandleError(Exception exception, ErrorReportType errorType = ErrorReportType.NonCriticalError,
 			string reportTags = "", bool anonymous = false)
 		{
 			Logger.Instance.Exception(exception, $"{nameof(HandleError)}|{errorType}");

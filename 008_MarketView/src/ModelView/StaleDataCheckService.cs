@@ -1,7 +1,6 @@
 using MarketView;
 using ModelView.Commands;
 using ModelView.ViewModels;
-using Services;
 using System;
 using System.Collections.Generic;
 using System.Linq;

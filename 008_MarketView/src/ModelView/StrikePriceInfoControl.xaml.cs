@@ -5,10 +5,8 @@ using Utility.Wpf.Helpers;
 using Utility;
 using DataModel;
 using Shared;
-using ModelView.Features.StrikePrices;
 using ModelView.Models;
 using MarketView;
-using Utility.PublishingInterface;
 
 namespace ModelView;
 

@@ -1,9 +1,7 @@
-using Base.Extensions;
-using GalaSoft.MvvmLight.Messaging;
 using Microsoft.VisualBasic;
+using ModelView;
 using ModelView.Models;
 using Shared;
-using Slps.Extensions;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -12,6 +10,7 @@ using System.Windows.Media;
 using System.Windows.Shapes;
 using Utility;
 using Utility.Helpers;
+using Utility.Messaging;
 
 namespace Themes
 {
@@ -106,12 +105,12 @@ namespace Themes
         }
 
         /// <summary>
-        /// A value already known to ProviderFactory wins. Otherwise the edition is inferred from
+        /// A value already known to the licence wins. Otherwise the edition is inferred from
         /// either assembly being present next to the executable.
         /// </summary>
         private static bool IsEnterprise()
         {
-            var verified = DataProvider.ProviderFactory.IsEnterprise;
+            var verified = Slps.License.IsEnterpriseOrNull();
             if (verified is not null) return verified.Value;
 
             var proAssembly = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, @"SLPS-EnterpriseProvider.dll");
@@ -151,7 +150,7 @@ namespace Themes
             // Source is set between these two calls. Keep this order when changing how the
             // dictionary is loaded.
             App.EnableFrameworkSource(resDict);
-            resDict.SetValue(ResourceDictionary.SourceProperty, sourceUri);
+            resDict.Source = sourceUri;
             App.DisableFrameworkSource(resDict);
             return resDict;
         }

@@ -2,9 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Shapes;
 using Infragistics.Controls.Charts;
-using Infragistics.Windows.Helpers;
-using Services;
-using ModelView.Resources;
 
 namespace ModelView.Controls
 {

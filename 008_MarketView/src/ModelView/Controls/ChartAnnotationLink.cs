@@ -2,9 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using Infragistics.Windows.Editors;
-using Infragistics.Windows.Helpers;
-using Services;
-using ModelView.Resources;
 
 namespace ModelView.Controls
 {

@@ -157,7 +157,7 @@ namespace ModelView.CustomSeries
         /// </summary>
         protected override IEnumerable<UIElement> CreateUIElements()
         {
-            IEnumerable<ComputedValueHolder> enumerable = DataSource as IEnumerable<ComputedValueHolder>;
+            IEnumerable<ComputedValueHolder> enumerable = ItemsSource as IEnumerable<ComputedValueHolder>;
             if (enumerable == null)
                 yield break;
 
@@ -616,7 +616,7 @@ namespace ModelView.CustomSeries
             {
                 // The crossing is looked for on the whole segment, then kept only if it lies
                 // before the cut point.
-                bool flag = Math.Sign(ama2Start - ama3Start) * Math.Sign(ama2End - ama3End) < 0 && MathHelpers.GetIntersection(ama2StartPoint, ama2EndPoint, ama3StartPoint, ama3EndPoint, ref point);
+                bool flag = Math.Sign(ama2Start - ama3Start) * Math.Sign(ama2End - ama3End) < 0 && GeometryHelper.LineIntersectsLine(ama2StartPoint, ama2EndPoint, ama3StartPoint, ama3EndPoint, out point);
                 double partialX = x1 + (x2 - x1) * fraction;
                 double partialAma2 = x1.MapValue(ama2Start, x2, ama2End, partialX);
                 double partialAma3 = x1.MapValue(ama3Start, x2, ama3End, partialX);
@@ -641,7 +641,7 @@ namespace ModelView.CustomSeries
                 return;
             }
 
-            bool crossing = Math.Sign(td1Start - td2Start) * Math.Sign(td1End - td2End) < 0 && MathHelpers.GetIntersection(td1StartPoint, td1EndPoint, td2StartPoint, td2EndPoint, ref point);
+            bool crossing = Math.Sign(td1Start - td2Start) * Math.Sign(td1End - td2End) < 0 && GeometryHelper.LineIntersectsLine(td1StartPoint, td1EndPoint, td2StartPoint, td2EndPoint, out point);
             double partialPosition = x1 + (x2 - x1) * fraction;
             double partialTd1 = x1.MapValue(td1Start, x2, td1End, partialPosition);
             double partialTd2 = x1.MapValue(td2Start, x2, td2End, partialPosition);
@@ -798,7 +798,7 @@ namespace ModelView.CustomSeries
         private void DrawPriceRegionSegment(List<(List<Point>, SignalKind)> result, SignalKind kind, double xFirstStart, double xLastEnd, double ama2Start, double ama2End, double ama3Start, double ama3End, Point ama2StartPoint, Point ama2EndPoint, Point ama3StartPoint, Point ama3EndPoint, ScalerParams sx, ScalerParams sy)
         {
             Point? point1 = new Point?();
-            bool flag1 = Math.Sign(ama2Start - ama3Start) * Math.Sign(ama2End - ama3End) < 0 && MathHelpers.GetIntersection(ama2StartPoint, ama2EndPoint, ama3StartPoint, ama3EndPoint, ref point1);
+            bool flag1 = Math.Sign(ama2Start - ama3Start) * Math.Sign(ama2End - ama3End) < 0 && GeometryHelper.LineIntersectsLine(ama2StartPoint, ama2EndPoint, ama3StartPoint, ama3EndPoint, out point1);
             if (Up == true)
             {
                 if (flag1)
@@ -815,7 +815,7 @@ namespace ModelView.CustomSeries
         private void DrawIndicatorRegionSegment(List<(List<Point>, SignalKind)> result, SignalKind kind, float lowerBound, float upperBound, double xFirstStart, double xLastEnd, double td1Start, double td2Start, double td1End, double td2End, Point td1StartPoint, Point td1EndPoint, Point td2StartPoint, Point td2EndPoint)
         {
             Point? point1 = new Point?();
-            bool flag1 = Math.Sign(td1Start - td2Start) * Math.Sign(td1End - td2End) < 0 && MathHelpers.GetIntersection(td1StartPoint, td1EndPoint, td2StartPoint, td2EndPoint, ref point1);
+            bool flag1 = Math.Sign(td1Start - td2Start) * Math.Sign(td1End - td2End) < 0 && GeometryHelper.LineIntersectsLine(td1StartPoint, td1EndPoint, td2StartPoint, td2EndPoint, out point1);
             if (Up == true)
             {
                 if (flag1)
@@ -947,7 +947,7 @@ namespace ModelView.CustomSeries
             Point? point = new Point?();
             if (ShowInPriceRegion == true)
             {
-                if (MathHelpers.GetIntersection(ama2StartPoint, ama2EndPoint, ama3StartPoint, ama3EndPoint, ref point) == false)
+                if (GeometryHelper.LineIntersectsLine(ama2StartPoint, ama2EndPoint, ama3StartPoint, ama3EndPoint, out point) == false)
                     return false;
 
                 lastPrice = point.Value.X;
@@ -958,7 +958,7 @@ namespace ModelView.CustomSeries
             }
             else
             {
-                if (MathHelpers.GetIntersection(td1StartPoint, td1EndPoint, td2StartPoint, td2EndPoint, ref point) == false)
+                if (GeometryHelper.LineIntersectsLine(td1StartPoint, td1EndPoint, td2StartPoint, td2EndPoint, out point) == false)
                     return false;
 
                 lastPrice = point.Value.X;

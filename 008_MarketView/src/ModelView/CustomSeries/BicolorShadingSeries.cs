@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Media;
 using System.Windows.Shapes;
 using System.Linq;
-using Interfaces;
 using Infragistics.Controls.Charts;
 using System.Windows.Controls;
 using MarketView;
@@ -118,7 +117,7 @@ namespace ModelView.CustomSeries
         {
             Point? intersection;
 
-            var areInteresected = Geometry.Intercect(series1Start, series2Start, series1End, series2End, out intersection);
+            var areInteresected = GeometryHelper.LineIntersectsLine(series1Start, series1End, series2Start, series2End, out intersection);
             if (areInteresected)
             {
                 List<Point> points1 = new List<Point>();
@@ -246,7 +245,7 @@ namespace ModelView.CustomSeries
             // series itself.
             var pointColl = new Polygon()
             {
-                Points = points.ToPointCollection(),
+                Points = new PointCollection(points),
                 IsHitTestVisible = this.IsHitTestVisible,
                 Fill = aa,
                 StrokeThickness = 0,

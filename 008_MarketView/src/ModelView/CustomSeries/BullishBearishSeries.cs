@@ -1,11 +1,14 @@
 using System.Windows;
 using System.Windows.Media;
+using System.Windows.Media.Effects;
+using MarketView;
 
 namespace ModelView.CustomSeries
 {
     public class BullishBearishSeries : CustomHorizontalAnchoredCategorySeriesBase
     {
         public static readonly DependencyProperty NegativeBrushProperty;
+        public static readonly DependencyProperty PositiveBrushProperty = DependencyProperty.Register("PositiveBrush", typeof(Brush), typeof(BullishBearishSeries), new PropertyMetadata());
 
         static BullishBearishSeries()
         {
@@ -39,5 +42,19 @@ namespace ModelView.CustomSeries
                 SetValue(NegativeBrushProperty, value);
             }
         }
+
+        /// <summary>
+        /// Brush for bullish marks, the counterpart of NegativeBrush.
+        /// </summary>
+        public Brush PositiveBrush
+        {
+            get { return (Brush)GetValue(PositiveBrushProperty); }
+            set { SetValue(PositiveBrushProperty, value); }
+        }
+
+        /// <summary>
+        /// The application's shadow effect, given to completed (not forecast) marks.
+        /// </summary>
+        protected Effect DefaultDropShadowEffect => ResourceLookup.GetShadowEffect();
     }
 }

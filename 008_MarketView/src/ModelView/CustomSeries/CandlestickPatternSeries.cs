@@ -28,6 +28,7 @@ namespace ModelView.CustomSeries
         public static readonly DependencyProperty NegativeBrushProperty;
         public static readonly DependencyProperty NeutralBrushProperty;
         private const int RECTANGLE_GAP = 2;
+        private static readonly DependencyProperty TagsStringFormattedDataProperty = ItemsSourceProperty;
         #endregion //Fields
 
         #region Constructors
@@ -63,9 +64,9 @@ namespace ModelView.CustomSeries
             // A NaN or zero minimum on the value axis means the axis has no usable range yet, so
             // nothing is drawn.
             if (computedValues.IsNone()
-                || DateTimeYAxis == null
-                || double.IsNaN(DateTimeYAxis.ActualMinimumValue)
-                || DateTimeYAxis.ActualMinimumValue == 0)
+                || YAxis == null
+                || double.IsNaN(YAxis.ActualMinimumValue)
+                || YAxis.ActualMinimumValue == 0)
             {
                 yield break;
             }
@@ -88,14 +89,14 @@ namespace ModelView.CustomSeries
             {
                 yield break;
             }
-            var horizontalScaler = new ScalerParams(SeriesViewer.ActualWindowRect, ViewportRect, CategoryAxis.IsInverted);
-            var verticalScaler = new ScalerParams(SeriesViewer.ActualWindowRect, ViewportRect, DateTimeYAxis.IsInverted);
+            var horizontalScaler = new ScalerParams(SeriesViewer.ActualWindowRect, ViewportRect, XAxis.IsInverted);
+            var verticalScaler = new ScalerParams(SeriesViewer.ActualWindowRect, ViewportRect, YAxis.IsInverted);
 
             var elements = new List<UIElement>();
             orderedFilteredPatterns.ForEach(computedValue =>
             {
                 var date = computedValue.Data.TimeStamp;
-                var pattern = searchDict.GetPattern(date);
+                var pattern = searchDict[date];
                 // A null result means the bar has no patterns, and the null-conditional call skips
                 // it.
                 ComputeCandlestickPattern(date, pattern, horizontalScaler, verticalScaler, computedValue.Index)?.ForEach(elements.Add);
@@ -110,7 +111,7 @@ namespace ModelView.CustomSeries
         {
             var elements = new List<UIElement>();
             if (patterns == null
-                || patterns.Patterns.IsNone())
+                || patterns.PatternList.IsNone())
             {
                 // Returning null rather than an empty list signals "no patterns" to the caller.
                 return null;
@@ -127,7 +128,7 @@ namespace ModelView.CustomSeries
 
         private void CreatePattern(DateTime stamp, BarCandlestickPatterns patterns, ScalerParams horizontalScaler, ScalerParams verticalScaler, int index, List<UIElement> elements, bool bullish)
         {
-            var patternsFiltered = patterns.Patterns.Where(x => x.IsBullish() == bullish);
+            var patternsFiltered = patterns.PatternList.Where(x => (x.Bullish == true) == bullish);
             if (patternsFiltered.IsNone())
             {
                 return;
@@ -136,7 +137,7 @@ namespace ModelView.CustomSeries
             var pattern_uis = new List<UIElement>();
             // Index + 0.5 scales to the horizontal centre of the pattern's last candle. Every
             // marker for this bar is moved there, whatever its candle count.
-            var gap = CategoryAxis.GetScaledValue(index + GAP, horizontalScaler);
+            var gap = XAxis.GetScaledValue(index + GAP, horizontalScaler);
             patternsFiltered.ForEach(patternEntry =>
             {
                 var element = ComputePattern(stamp, patterns, patternEntry, horizontalScaler, verticalScaler, index, bullish);
@@ -219,18 +220,18 @@ namespace ModelView.CustomSeries
             patternElement.SetBinding(UIElement.VisibilityProperty, GetCandlestickVisibilityBindingSinglePattern(pattern));
             patternElement.SetBinding(CandlestickMarker.LinesVisibleProperty, GetCandlestickLinesVisibilityBindingSinglePattern(pattern));
 
-            var candleCount = pattern.GetCandleCount();
+            var candleCount = CandlestickPatterns.GetPatternNumberOfBars(pattern.PatternType);
             // The box covers candleCount bars ending at index. For example, index 10 and 3 candles
             // span from 8.2 to 10.8 in category units, widened by RECTANGLE_GAP pixels on each
             // side.
-            var rectangleRight = CategoryAxis.GetScaledValue(index + 1 - 0.2, horizontalScaler) + RECTANGLE_GAP;
-            var rectangleLeft = CategoryAxis.GetScaledValue(index - candleCount + 1 + 0.2, horizontalScaler) - RECTANGLE_GAP;
+            var rectangleRight = XAxis.GetScaledValue(index + 1 - 0.2, horizontalScaler) + RECTANGLE_GAP;
+            var rectangleLeft = XAxis.GetScaledValue(index - candleCount + 1 + 0.2, horizontalScaler) - RECTANGLE_GAP;
             var value1 = GetVisualizedValue(patterns, candleCount);
             var value2 = GetVisualizedValue2(patterns, candleCount);
             // The extra 1 pixel on top of RECTANGLE_GAP keeps the outline clear of the candle
             // wicks. The height uses Math.Abs, so it stays positive on an inverted axis.
-            var candlestickTop = DateTimeYAxis.GetScaledValue(value1, verticalScaler) - RECTANGLE_GAP - 1d;
-            var candlestickBottom = DateTimeYAxis.GetScaledValue(value2, verticalScaler) + RECTANGLE_GAP + 1d;
+            var candlestickTop = YAxis.GetScaledValue(value1, verticalScaler) - RECTANGLE_GAP - 1d;
+            var candlestickBottom = YAxis.GetScaledValue(value2, verticalScaler) + RECTANGLE_GAP + 1d;
             var rectangle = new Rectangle()
             {
                 Width = rectangleRight - rectangleLeft,
@@ -287,15 +288,15 @@ namespace ModelView.CustomSeries
             switch (lowerBoundIndex)
             {
                 case 2:
-                    return patterns.GetVisualizedValueOrden2();
+                    return patterns.Highest2;
                 case 3:
-                    return patterns.GetVisualizedValueOrden3();
+                    return patterns.Highest3;
                 case 4:
-                    return patterns.GetVisualizedValueOrden4();
+                    return patterns.Highest4;
                 case 5:
-                    return patterns.GetVisualizedValueOrden5();
+                    return patterns.Highest5;
                 default:
-                    return patterns.GetVisualizedValue();
+                    return patterns.High;
             }
         }
         /// <summary>
@@ -307,15 +308,15 @@ namespace ModelView.CustomSeries
             switch (upperBoundIndex)
             {
                 case 2:
-                    return patterns.GetVisualizedValue2Orden2();
+                    return patterns.Lowest2;
                 case 3:
-                    return patterns.GetVisualizedValue2Orden3();
+                    return patterns.Lowest3;
                 case 4:
-                    return patterns.GetVisualizedValue2Orden4();
+                    return patterns.Lowest4;
                 case 5:
-                    return patterns.GetVisualizedValue2Orden5();
+                    return patterns.Lowest5;
                 default:
-                    return patterns.GetVisualizedValue2();
+                    return patterns.Low;
             }
         }
 
@@ -328,7 +329,7 @@ namespace ModelView.CustomSeries
         {
             var binding = new Binding
             {
-                Path = new PropertyPath($"{nameof(TagsStringFormattedDataProperty)}[{((int)pattern) - 1}]"),
+                Path = new PropertyPath($"{nameof(TagsStringFormattedDataProperty)}[{((int)pattern.PatternType) - 1}]"),
                 Mode = BindingMode.OneWay,
             };
 
@@ -345,7 +346,7 @@ namespace ModelView.CustomSeries
         {
             var binding = new Binding
             {
-                Path = new PropertyPath($"{nameof(TagsStringFormattedDataProperty)}[{((int)pattern) - 1}]"),
+                Path = new PropertyPath($"{nameof(TagsStringFormattedDataProperty)}[{((int)pattern.PatternType) - 1}]"),
                 Mode = BindingMode.OneWay,
             };
 

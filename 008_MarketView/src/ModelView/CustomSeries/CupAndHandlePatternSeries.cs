@@ -10,9 +10,8 @@ using System.Windows.Shapes;
 using Infragistics.Controls.Charts;
 
 using Utility.Helpers;
-using Utility.Wpf.Modules.Charts;
 
-using TaldaDex.Code.ChartPatterns;
+using static TaldaDex.Code.ChartPatterns;
 
 using Utility.Wpf.Helpers;
 
@@ -51,7 +50,7 @@ namespace ModelView.CustomSeries
             if (dataDict.IsNone()) yield break;
             // Only bars whose timestamp is a key in the pattern dictionary are kept, sorted by bar
             // index, so each pattern is drawn at the bar it is keyed to.
-            var indexedData = data.Select ((d, index) => new IndexedHolder<int, ComputedValueHolder>(index, d)).Where (draw => dataDict.ContainsKey(draw.Data.TimeStamp)).OrderBy (draw => draw.Index).Select (draw => new TimedIndex<int, DateTime>(draw.Index, draw.Data.TimeStamp)).ToList();
+            var indexedData = data.Select ((d, index) => new { Index = index, Data = d }).Where (draw => dataDict.ContainsKey(draw.Data.TimeStamp)).OrderBy (draw => draw.Index).Select (draw => new { Index = draw.Index, Date = draw.Data.TimeStamp }).ToList();
 
             var viewer = chart.SeriesViewer;
             var xScaler = new ScalerParams(viewer.WindowRect, chart.Viewport, chart.XAxis.IsInverted);
@@ -76,20 +75,20 @@ namespace ModelView.CustomSeries
             List<UIElement> items = new List<UIElement>(30);
 
             // An empty list here draws nothing for this pattern and leaves the others unaffected.
-            if (pattern.Bars().IsNone() && pattern.BreakoutIndex >= pattern.BreakupIndex)
+            if (pattern.Bars.IsNone() && pattern.EndIndex >= pattern.StartIndex)
                 return items;
 
             // Pattern indices are relative to the keyed bar, so offsetX is added; the extra 0.5
             // puts the edge at the centre of the bar slot.
-            var y1 = viewer.XAxis.GetScaledValue(pattern.EntryIndex + offsetX + 0.5, xScaler);
+            var y1 = viewer.XAxis.GetScaledValue(pattern.LeftPeakIndex + offsetX + 0.5, xScaler);
 
             // The rim value sets the rectangle's top, so the rectangle is drawn downward from the
             // left rim toward the bottom value.
-            var y2 = Math.Abs(viewer.YAxis.GetScaledValue(pattern.LeftRimValue, yScaler));
+            var y2 = Math.Abs(viewer.YAxis.GetScaledValue(pattern.LeftPeak, yScaler));
 
-            var y3 = viewer.XAxis.GetScaledValue(pattern.RightRimIndex + 0.5 + offsetX, xScaler);
+            var y3 = viewer.XAxis.GetScaledValue(pattern.HandlePeakIndex + 0.5 + offsetX, xScaler);
 
-            var height = Math.Abs(viewer.YAxis.GetScaledValue(pattern.BottomValue, yScaler) - y2);
+            var height = Math.Abs(viewer.YAxis.GetScaledValue(pattern.HandleLow, yScaler) - y2);
 
             var yDiff = Math.Abs(y3 - y1);
 
@@ -104,8 +103,8 @@ namespace ModelView.CustomSeries
 
             // The target line spans three bars past the right rim, for example from rim index 10
             // (10.5) to 13.5.
-            var y4 = viewer.XAxis.GetScaledValue(pattern.RightRimIndex + 0.5 + offsetX + 3, xScaler);
-            var y5 = viewer.YAxis.GetScaledValue(pattern.TargetValue, yScaler);
+            var y4 = viewer.XAxis.GetScaledValue(pattern.HandlePeakIndex + 0.5 + offsetX + 3, xScaler);
+            var y5 = viewer.YAxis.GetScaledValue(pattern.RightTrough, yScaler);
 
             var line = new System.Windows.Shapes.Line();
             line.X1 = y3;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using Base;
 using DataModel;
 using DataProvider;
 using Infragistics.Controls.Charts;

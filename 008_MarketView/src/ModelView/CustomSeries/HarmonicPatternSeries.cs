@@ -16,7 +16,7 @@ namespace ModelView.CustomSeries
     using Utility.Helpers;
     using TaldaDex.Code;
     using TaldaDex.Code.Extensions;
-    using TaldaDex.Code.ZigZagHarmonicPatterns;
+    using static TaldaDex.Code.ZigZagHarmonicPatterns;
 
     /// <summary>
     /// Represents a Custom Series for Harmonics
@@ -97,10 +97,10 @@ namespace ModelView.CustomSeries
             // it spans the whole range. A pattern lying fully before or fully after the loaded
             // items is dropped, and so are invalidated ones.
             var validHarmonicPatterns = allHarmonicPatterns
-                                     .Where(p => !p.Invalidated &&
-                                                 ((p.StartTime >= firstTimeStamp && p.StartTime <= lastTimeStamp) ||
-                                                  (p.CompletionTime >= firstTimeStamp && p.CompletionTime <= lastTimeStamp) ||
-                                                  (p.StartTime <= firstTimeStamp && p.CompletionTime >= lastTimeStamp)))
+                                     .Where(p => !p.IsRepeatPattern &&
+                                                 ((p.StartBarDateTime >= firstTimeStamp && p.StartBarDateTime <= lastTimeStamp) ||
+                                                  (p.BarDateTime >= firstTimeStamp && p.BarDateTime <= lastTimeStamp) ||
+                                                  (p.StartBarDateTime <= firstTimeStamp && p.BarDateTime >= lastTimeStamp)))
                                      .ToList();
 
             if (validHarmonicPatterns.IsNone())
@@ -116,31 +116,31 @@ namespace ModelView.CustomSeries
             ComputedValueHolder currentValue = source.First();
             var patternTimes = cvh[ChoppinessAndPatternsMetrics.PATTERN_TIST_KEY] as IList<DateTime>;
             int buffer;
-            // The buffer corrects the first pattern's IndexOffset for how many pattern timestamps
+            // The buffer corrects the first pattern's BarIndex for how many pattern timestamps
             // lie between the first loaded item and that pattern's completion. If the item is at
             // or after the completion, the count includes the completion itself, so one is
             // subtracted. Otherwise the count is negated and one is added. For example, with three
             // timestamps from completion to first item inclusive, the buffer is 2. With three the
             // other way, it is -2.
-            if (currentValue.TimeStamp >= currentPattern.CompletionTime)
+            if (currentValue.TimeStamp >= currentPattern.BarDateTime)
             {
-                buffer = -1 + patternTimes.Count(t => t >= currentPattern.CompletionTime && t <= currentValue.TimeStamp);
+                buffer = -1 + patternTimes.Count(t => t >= currentPattern.BarDateTime && t <= currentValue.TimeStamp);
             }
             else
             {
-                buffer = 1 - patternTimes.Count(t => t >= currentValue.TimeStamp && t <= currentPattern.CompletionTime);
+                buffer = 1 - patternTimes.Count(t => t >= currentValue.TimeStamp && t <= currentPattern.BarDateTime);
             }
 
             // Every marker and line is placed by subtracting this one shared offset from its own
             // index. It is therefore derived only from the first valid pattern, and all patterns
             // must share its index base.
-            int indexOffset = currentPattern.IndexOffset + buffer;
+            int indexOffset = currentPattern.BarIndex + buffer;
 
             List<Line> lines = new List<Line>();
             List<UIElement> elements = new List<UIElement>();
             // Patterns that complete at the same index share one arrow and one card. The first
             // pattern in each group decides the arrow's price, direction and forecast style.
-            ILookup<int, HarmonicPattern> patternsByIndex = validHarmonicPatterns.ToLookup(p => p.IndexOffset);
+            ILookup<int, HarmonicPattern> patternsByIndex = validHarmonicPatterns.ToLookup(p => p.BarIndex);
             foreach (int indexValue in patternsByIndex.Select(g => g.Key).ToList())
             {
                 HarmonicPattern pattern = patternsByIndex[indexValue].First();
@@ -150,9 +150,9 @@ namespace ModelView.CustomSeries
                     horizontalScalerParams,
                     verticalScalerParams,
                     indexOffset,
-                    pattern.CompletionPrice,
-                    pattern.Start > 0,
-                    pattern.Forecast,
+                    pattern.Value,
+                    pattern.Direction > 0,
+                    pattern.IsPredicted,
                     lines);
                 elements.Add(marker);
                 elements.Add(popup);
@@ -279,23 +279,23 @@ namespace ModelView.CustomSeries
         {
             // The card's direction and line colour follow the first pattern in the group, even
             // where later patterns differ.
-            var bullish = harmonicPatterns.First().Start > 0;
+            var bullish = harmonicPatterns.First().Direction > 0;
             var tip = new PatternGroup() { Bullish = bullish };
-            // Patterns are listed on the card in order of Itinerary.
-            foreach (var pattern in harmonicPatterns.OrderBy(p => p.Itinerary))
+            // Patterns are listed on the card in order of Period.
+            foreach (var pattern in harmonicPatterns.OrderBy(p => p.Period))
             {
                 List<Line> primaryLines = null;
                 List<Line> secondaryLines = null;
                 List<Line> tertiaryLines = null;
                 Brush brush = GetBrushByBullish(bullish);
 
-                // One card entry is made for each flag set in PatternType, so a combined value
+                // One card entry is made for each flag set in PatternTypes, so a combined value
                 // adds several entries to the card.
                 Enum.GetValues(typeof(HarmonicPatternType))
                     .Cast<HarmonicPatternType>()
                     .ForEach(patternType =>
                     {
-                        if (!pattern.PatternType.HasFlag(patternType))
+                        if (!pattern.PatternTypes[patternType])
                         {
                             return;
                         }
@@ -304,11 +304,11 @@ namespace ModelView.CustomSeries
                         {
                             Label = string.Format(
                                 "{0} {1}",
-                                patternType.ToPatternAbbreviation(pattern.Start, pattern.Forecast),
-                                pattern.Itinerary)
+                                GetSinglePatternName(patternType, pattern.Direction, pattern.IsPredicted),
+                                pattern.Period)
                         };
 
-                        if (patternType.IsPrimaryPattern())
+                        if (HarmonicPattern.IsWMPatternType(patternType))
                         {
                             // Lines for each group are built once per pattern and added to the
                             // shared output only once. Later flags in the same group reuse the
@@ -320,7 +320,7 @@ namespace ModelView.CustomSeries
                                                                       verticalScalerParams,
                                                                       indexOffset,
                                                                       pattern,
-                                                                      pattern.PrimaryLines,
+                                                                      pattern.Lines,
                                                                       brush);
 
                                 patternLines.AddRange(primaryLines);
@@ -328,7 +328,7 @@ namespace ModelView.CustomSeries
 
                             source.Lines = primaryLines;
                         }
-                        else if (patternType.IsSecondaryPattern())
+                        else if (HarmonicPattern.IsABCDPatternType(patternType))
                         {
                             if (secondaryLines == null)
                             {
@@ -337,7 +337,7 @@ namespace ModelView.CustomSeries
                                                                         verticalScalerParams,
                                                                         indexOffset,
                                                                         pattern,
-                                                                        pattern.SecondaryLines,
+                                                                        pattern.ABCDLines,
                                                                         brush);
 
                                 patternLines.AddRange(secondaryLines);
@@ -354,7 +354,7 @@ namespace ModelView.CustomSeries
                                                                        verticalScalerParams,
                                                                        indexOffset,
                                                                        pattern,
-                                                                       pattern.TertiaryLines,
+                                                                       pattern.DoubleLines,
                                                                        brush);
 
                                 patternLines.AddRange(tertiaryLines);
@@ -385,17 +385,17 @@ namespace ModelView.CustomSeries
                                Line line = new Line();
                                // Forecast lines are drawn with the fade effect so that they stand
                                // apart from completed patterns.
-                               line.Effect = pattern.Forecast ? DropShadowEffects.FADE : DefaultDropShadowEffect;
+                               line.Effect = pattern.IsPredicted ? DropShadowEffects.FADE : DefaultDropShadowEffect;
                                line.Fill = lineStroke;
                                line.StrokeThickness = DEFAULT_LINE_WIDTH;
                                line.Stroke = lineStroke;
-                               // Start and End are indices, placed on the same offset grid as the
-                               // arrows. Left and Right are prices.
-                               line.X1 = GetCanvasXCoordinate(l.Start, horizontalScalerParams, indexOffset);
-                               line.X2 = GetCanvasXCoordinate(l.End, horizontalScalerParams, indexOffset);
-                               line.Y1 = GetCanvasYCoordinate(l.Left, verticalScalerParams);
-                               line.Y2 = GetCanvasYCoordinate(l.Right, verticalScalerParams);
-                               line.StrokeDashArray = ChartFormatHelper.GetDashArray(pattern.PatternType, pattern.Start, pattern.Forecast);
+                               // x1 and x2 are indices, placed on the same offset grid as the
+                               // arrows. y1 and y2 are prices.
+                               line.X1 = GetCanvasXCoordinate(l.x1, horizontalScalerParams, indexOffset);
+                               line.X2 = GetCanvasXCoordinate(l.x2, horizontalScalerParams, indexOffset);
+                               line.Y1 = GetCanvasYCoordinate(l.y1, verticalScalerParams);
+                               line.Y2 = GetCanvasYCoordinate(l.y2, verticalScalerParams);
+                               line.StrokeDashArray = ChartFormatHelper.GetDashArray(pattern.PatternTypes, pattern.Direction, pattern.IsPredicted);
                                line.Opacity = DEFAULT_LINE_OPACITY;
                                lines.Add(line);
                            });

@@ -8,7 +8,6 @@ using Infragistics.Controls.Charts;
 using Shared;
 using DataModel;
 using Utility.Helpers;
-using ModelView.ChartHelpers;
 using MarketView;
 
 namespace ModelView.CustomSeries

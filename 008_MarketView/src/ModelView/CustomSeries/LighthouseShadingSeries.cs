@@ -1,7 +1,6 @@
 using Infragistics;
 using Infragistics.Controls.Charts;
 using MarketView;
-using ModelView.Enums;
 using ModelView.Helpers;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,7 +1,7 @@
 using DataModel;
 using Infragistics.Controls.Charts;
 using MarketView;
-using MVVM.Logger;
+using Shared;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;

@@ -1,13 +1,9 @@
 using BusinessServer;
 using Infragistics.Controls.Charts;
 using MarketView;
-using MarketView.Properties;
 using ModelView.Models;
 using Shared;
-using SlpsTA.StaticMethods;
 using Utility.Helpers;
-using Utility.MathCalc;
-using Utility.WPF;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,4 +1,3 @@
-using Base;
 using BusinessServer;
 using Infragistics.Controls.Charts;
 using Shared;

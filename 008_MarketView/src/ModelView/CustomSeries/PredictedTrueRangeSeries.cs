@@ -11,7 +11,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Shapes;
-using Utility.Extensions;
 using Utility.Wpf;
 using Utility.Wpf.Helpers;
 

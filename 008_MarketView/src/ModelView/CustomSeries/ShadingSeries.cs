@@ -1,9 +1,7 @@
-using DALLAVAN.Helpers;
 using Infragistics.Controls.Charts;
 using MarketView;
 using ModelView;
 using ModelView.Models;
-using ModelView.Models.General;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
@@ -13,7 +11,6 @@ using System.Windows.Media;
 using System.Windows.Shapes;
 using Utility.Helpers;
 using TaldaDex;
-using TaldaDex.Primitive;
 
 namespace ModelView.CustomSeries
 {
@@ -83,7 +80,7 @@ namespace ModelView.CustomSeries
         {
             base.OnApplyTemplate();
             // Clips shading to the plot area and draws edges aliased.
-            ClipPanel.SetClipToBounds(this, true);
+            ClipToBounds = true;
             RenderOptions.SetEdgeMode(this, EdgeMode.Aliased);
         }
 
@@ -94,18 +91,18 @@ namespace ModelView.CustomSeries
 
             // Both scalers use the viewer viewport and the series viewport, each with its own axis
             // inversion flag.
-            var yAxisRect = Viewer.ViewportRect;
+            var yAxisRect = SeriesViewer.ViewportRect;
             var canvasRect = ViewportRect;
             CategoryAxisBase xAxis = XAxis;
-            bool invertCoordinatesX = xAxis.InvertCoordinates();
-            var xParams = yAxisRect.MakeParams(canvasRect, invertCoordinatesX);
+            bool invertCoordinatesX = xAxis.IsInverted;
+            var xParams = new ScalerParams(yAxisRect, canvasRect, invertCoordinatesX);
             ScalerParams xRoundingParams = xParams;
 
-            yAxisRect = Viewer.ViewportRect;
+            yAxisRect = SeriesViewer.ViewportRect;
             canvasRect = ViewportRect;
             NumericYAxis yAxis = YAxis;
-            bool invertCoordinatesY = yAxis.InvertCoordinates();
-            var yParams = yAxisRect.MakeParams(canvasRect, invertCoordinatesY);
+            bool invertCoordinatesY = yAxis.IsInverted;
+            var yParams = new ScalerParams(yAxisRect, canvasRect, invertCoordinatesY);
             ScalerParams yRoundingParams = yParams;
 
             // Rows are sorted by time because the category index used for x comes from list
@@ -237,8 +234,8 @@ namespace ModelView.CustomSeries
         /// </summary>
         private (ShadeKind p1Status, double p1MaxActual, double p1MaxPredictive) GetDataModelStatus(double p1Max, double p1MaxActual)
         {
-            double p1MaxPredictive = MinMax.Max(p1Max, p1MaxActual);
-            double p1MaxActualMinMax = MinMax.Min(p1Max, p1MaxActual);
+            double p1MaxPredictive = System.Math.Max(p1Max, p1MaxActual);
+            double p1MaxActualMinMax = System.Math.Min(p1Max, p1MaxActual);
 
             ShadeKind p1Status = ShadeKind.None;
 
@@ -271,7 +268,7 @@ namespace ModelView.CustomSeries
                 propertyName == nameof(ActuaShadeBrush) ||
                 propertyName == nameof(IsActualShadeVisible))
             {
-                UpdateUI(false);
+                RenderSeries(false);
             }
         }
 

@@ -2,7 +2,6 @@ using Infragistics.Controls.Charts;
 using MarketView;
 using ModelView.Models;
 using Shared;
-using STL.BL.AlgoBasedTrading;
 using System;
 using System.Collections.Generic;
 using System.Linq;

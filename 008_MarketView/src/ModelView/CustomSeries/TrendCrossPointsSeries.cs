@@ -78,7 +78,7 @@ namespace ModelView.CustomSeries
             var baseViewIndicator = BaseLine?.GetViewIndicator();
 
             if (baseViewIndicator == null
-                || !(this.DataChart as ChartViewModel2 is ChartViewModel2 categoryChart)
+                || !(this.DataContext as ChartViewModel2 is ChartViewModel2 categoryChart)
                 || categoryChart.Series.Count == 0)
             {
                 return elements;
@@ -151,7 +151,7 @@ namespace ModelView.CustomSeries
 
             // The scaler pairs the chart's window with this series' window so that crossing points
             // in category and value units map to this series' pixel space.
-            var scalerParams = new ScalerParams(CategoryChart.ActualWindowRect, ActualWindowRect, false);
+            var scalerParams = new ScalerParams(SeriesViewer.ActualWindowRect, Viewport, false);
 
             // The base line's colour outlines each triangle, and the border brush fills it.
             var baseLineBrush = GetSeriesBrushOrDefault(baseLineSeries);
@@ -198,7 +198,7 @@ namespace ModelView.CustomSeries
                     otherValueLastPoint.SetValue(previousIndex, otherValueLast);
                     otherValuePoint.SetValue(seriesIndex, otherValue);
 
-                    if (MathHelper.LinesIntersectTest(baseValueLastPoint, baseValuePoint, otherValueLastPoint,
+                    if (GeometryHelper.LineIntersectsLine(baseValueLastPoint, baseValuePoint, otherValueLastPoint,
                         otherValuePoint, out var interactionPoint))
                     {
                         if (interactionPoint.HasValue)
@@ -239,7 +239,7 @@ namespace ModelView.CustomSeries
         /// </summary>
         private LineSeries GetLineSeriesFromLineViewItem(ViewIndicatorItem viewIndicatorItem)
         {
-            return (CategoryChart.Series.FirstOrDefault(q => q.Name == viewIndicatorItem.AbbreviationHash.ToString()) as LineSeries);
+            return (SeriesViewer.Series.FirstOrDefault(q => q.Name == viewIndicatorItem.AbbreviationHash.ToString()) as LineSeries);
         }
 
         private SolidColorBrush GetSeriesBrushOrDefault(Series series)

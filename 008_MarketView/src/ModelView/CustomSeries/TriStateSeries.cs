@@ -109,7 +109,7 @@ namespace ModelView.CustomSeries
             if (list == null)
                 yield break;
 
-            var scalerParams = Utilities.CreateScalerParams(this.SeriesViewer.ActualWindowRect, this.ActualPlotAreaRect, this.XAxis.IsInverted);
+            var scalerParams = new ScalerParams(this.SeriesViewer.ActualWindowRect, this.ActualPlotAreaRect, this.XAxis.IsInverted);
             // Pixel width of one category slot, e.g. index 0 at 100 px and index 1 at 140 px gives
             // 40.
             var barWidth = this.XAxis.GetScaledValue(1.0, scalerParams) - this.XAxis.GetScaledValue(0.0, scalerParams);
@@ -175,7 +175,7 @@ namespace ModelView.CustomSeries
         {
             // One scaler is shared by both axes, so IsInverted is set again before each axis is
             // scaled.
-            var scalerParams = Utilities.CreateScalerParams(this.SeriesViewer.ActualWindowRect, this.ActualPlotAreaRect, false);
+            var scalerParams = new ScalerParams(this.SeriesViewer.ActualWindowRect, this.ActualPlotAreaRect, false);
             Point viewportPoint = new Point(
                 this.SeriesViewer.ViewportRect.Width * worldPoint.X,
                 this.SeriesViewer.ViewportRect.Height * worldPoint.Y);

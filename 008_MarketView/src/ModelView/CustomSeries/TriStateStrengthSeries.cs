@@ -81,7 +81,7 @@ namespace ModelView.CustomSeries
         protected override IEnumerable<UIElement> CreateUIElements()
         {
             // Obtain the computed series data of this - a sequence of series names and values
-            if (!(GetComputedSeriesData(this) is IEnumerable<ComputedValueHolder> values))
+            if (!(ItemsSource is IEnumerable<ComputedValueHolder> values))
                 yield break;
             
             var scalerParams = new ScalerParams(SeriesViewer.ActualWindowRect, Viewport, ActualCategoryAxis.IsInverted);
@@ -101,14 +101,14 @@ namespace ModelView.CustomSeries
         
             if (Position == TriStatePosition.Bottom)
             {
-                totalOffsetY = Canvas.ActualHeight - (height + barDelta);
+                totalOffsetY = RootCanvas.ActualHeight - (height + barDelta);
             }
             else if (Position == TriStatePosition.BottomWithStrength)
             {
                 // Room is reserved above the bottom edge for every possible stacked bar. For
                 // example, with height 10, barDelta 1 and three levels (barCount 4), the base bar
                 // starts 44 pixels above the bottom.
-                totalOffsetY = Canvas.ActualHeight - (height + barDelta) * barCount;
+                totalOffsetY = RootCanvas.ActualHeight - (height + barDelta) * barCount;
             }
             else if (Position == TriStatePosition.TopWithStrength)
             {

@@ -5,7 +5,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using Utility.Logging;
 using ModelView.ViewModels;
-using Services;
 using Shared;
 using System.Xml.Serialization;
 using System.IO;

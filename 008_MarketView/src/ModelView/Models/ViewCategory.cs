@@ -6,6 +6,7 @@ using System.Threading.Tasks;
 using Shared;
 using DataModel;
 using MarketView;
+using BusinessServer;
 using Utility.Helpers;
 
 namespace ModelView.Models
@@ -83,7 +84,7 @@ namespace ModelView.Models
                     return isRegisteredByItselfCache.Value;
 
                 // Now, we need to check if the group has a parent or whether the category has a lookup match
-                var registered = categoryType.Group.Parent != null || HasLookupMatch(categoryType.Name, categoryType.Group.Type, Name);
+                var registered = categoryType.Group.MappedGroup != null || HasLookupMatch(categoryType.Name, categoryType.Group.Type, Name);
 
                 // Now cache our result
                 isRegisteredByItselfCache = registered;
@@ -107,9 +108,9 @@ namespace ModelView.Models
         public virtual bool IsTrial
         {
             // Trial state is read once per node and kept; CanViewCategory and GetMarketsToLoad
-            // read ResUtil.IsTrial directly instead, so they can disagree with this value after it
+            // read CategoryHelper.IsTrial directly instead, so they can disagree with this value after it
             // changes.
-            get { return isTrialCache ?? (bool)(isTrialCache = ResUtil.IsTrial);}
+            get { return isTrialCache ?? (bool)(isTrialCache = CategoryHelper.IsTrial);}
         }
 
         /// <summary>
@@ -216,7 +217,7 @@ namespace ModelView.Models
             string categoryName, bool registered)
         {
             // If we are trial or registered, we're always registered! Otherwise check 
-            if (ResUtil.IsTrial || registered)
+            if (CategoryHelper.IsTrial || registered)
                 return true;
 
             // Otherwise, check
@@ -239,12 +240,12 @@ namespace ModelView.Models
             // Stock club and card groups are accessible when they have a parent or a lookup match
             if (group.IsStockClubGroup || group.IsCardGroup)
             {
-                if (group.Parent != null)
+                if (group.MappedGroup != null)
                     return true;
 
                 // A parented stock club or card group is open regardless of keys; otherwise only
                 // CardLookup is checked, never NameLookup, unlike HasLookupMatch.
-                return CardLookup.ContainsKey(BuildLookupKey(group.Name, group.Type, categoryName));
+                return CategoryHelper.IsLicensed(BuildLookupKey(group.Name, group.Type, categoryName));
             }
 
             // Otherwise, check the category
@@ -349,7 +350,7 @@ namespace ModelView.Models
         public static bool HasLookupMatch(string typeName, Shared.GroupType group, string categoryName)
         {
             // Check the lookup key first
-            if (NameLookup.ContainsKey(BuildLookupKey(typeName, group, categoryName)))
+            if (CategoryHelper.IsLicensed(BuildLookupKey(typeName, group, categoryName)))
                 return true;
 
             // Otherwise, check the market lookup for the category
@@ -357,13 +358,13 @@ namespace ModelView.Models
             // Root-level types and the market-type root build their key from words; every other
             // category uses the plain market lookup, so the same name can give different keys
             // depending on where it sits.
-            if (typeName == Resources.CategoryRoot || categoryName == Resources.MarketTypeRoot)
+            if (typeName == UiStrings.CategoryRoot || categoryName == UiStrings.MarketTypeRoot)
                 key = ViewMarket.BuildMarketLookupFromWords(categoryName, string.Empty);
             else
                 key = ViewMarket.BuildMarketLookup(categoryName, string.Empty);                
             
             // Check our key
-            return CardLookup.ContainsKey(key);
+            return CategoryHelper.IsLicensed(key);
         }
 
         /// <summary>
@@ -381,7 +382,7 @@ namespace ModelView.Models
                 return false;
 
             // Find the categories with this name
-            var candidates = MyData.GetCategoriesByName(categoryName);
+            var candidates = MarketManager.Instance.GetCategoryByName(categoryName);
             // With several categories of the same name only the first one is checked against the
             // stock club markets, so the order MyData returns matters.
             if (candidates.IsNone())
@@ -402,7 +403,7 @@ namespace ModelView.Models
         public static bool IsCategoryAvailable(string typeName, Shared.GroupType group, long id)
         {
             // a category for the given id
-            var category = MyData.GetCategory(id);
+            var category = MarketManager.Instance.GetCategoryById(id);
             // An unknown id counts as unavailable rather than falling back to a name lookup.
             if (category == null)
                 return false;
@@ -444,13 +445,13 @@ namespace ModelView.Models
         protected virtual List<DataModel.ComplexMarket> GetMarketsToLoad()
         {
             // Get a list of our category's markets
-            var markets = MyData.GetComplexMarketsForCategory(category.Id);
+            var markets = MarketManager.Instance.GetComplexMarketsByCategory(category.Id);
 
             // Without a lookup match for this category, filter the markets
             if (!HasLookupMatch(categoryType.Name, categoryType.Group.Type, Name))
 
                 // If the group has no parent and we're not trial, keep only the markets that can be opened with a category
-                if (categoryType.Group.Parent == null && !ResUtil.IsTrial)
+                if (categoryType.Group.MappedGroup == null && !CategoryHelper.IsTrial)
                     markets = markets.Where(a => ViewMarket.CanOpenMarketWithCategory(a)).ToList();
 
             // Return our list

@@ -122,16 +122,16 @@ namespace ModelView.Models
 
             if (!ValeHolder.Invoke(result))
             {
-                if (Group.Parent == null || Sheave.Invoke())
+                if (Group.MappedGroup == null || Sheave.Invoke())
                 {
-                    if (Group.Parent == null)
+                    if (Group.MappedGroup == null)
                         DiagnosticLog.Invoke($"CategoryTypeSettings:{result}:offmarket");
                     else
                         DiagnosticLog.Invoke($"CategoryTypeSettings:{result}:offmarket");
                     return false;
                 }
 
-                var fallback = Group.Parent.NativeName;
+                var fallback = Group.MappedGroup.Name;
                 result = string.Format(UiStrings.CategoryTypeLookupFormat, fallback);
 
                 if (!ValeHolder.Invoke(result))
@@ -153,9 +153,9 @@ namespace ModelView.Models
 
             // A child type whose parent is licensed can be selected only when it has at least one
             // visible category.
-            if (Group.Parent != null)
+            if (Group.MappedGroup != null)
             {
-                if (!Holder80.Invoke(ViewCategory.BuildLookupKey(Group.Parent.NativeName, Group.Parent.GroupType, string.Empty)))
+                if (!Holder80.Invoke(ViewCategory.BuildLookupKey(Group.MappedGroup.Name, Group.MappedGroup.GroupType, string.Empty)))
                     return false;
 
                 var hasChildren = HasChildren;
@@ -174,11 +174,11 @@ namespace ModelView.Models
         }
         public long Id => Group.Id;
 
-        public string Name => Group.NativeName;
+        public string Name => Group.Name;
 
         public ITreeNode Parent => null;
 
-        public string NodeDescription => Group.ExpandedName;
+        public string NodeDescription => Group.Description;
 
 
         /// <summary>
@@ -199,8 +199,8 @@ namespace ModelView.Models
 
             // Child types check visibility against the parent's group type, and they query with
             // security only when a parent exists.
-            var contextGroup = Group.Parent ?? Group;
-            var withSecurity = Group.Parent != null;
+            var contextGroup = Group.MappedGroup ?? Group;
+            var withSecurity = Group.MappedGroup != null;
             var result = CategoryQuery.Invoke(InstanceHolder115.Invoke(), Group.Id, withSecurity)
                 .Where(g => ViewCategory.CanViewCategory(Name, contextGroup.GroupType, CategoryFallbackNameProvider.Invoke(g), true))
                 .ToList()
@@ -250,13 +250,13 @@ namespace ModelView.Models
         {
             // A type with no lookup entry falls back to its parent's entry, and without a parent
             // it is not registered.
-            if (!ValeHolder.Invoke(string.Format(UiStrings.CategoryTypeLookupFormat, Group.NativeName)))
+            if (!ValeHolder.Invoke(string.Format(UiStrings.CategoryTypeLookupFormat, Group.Name)))
             {
-                if (Group.Parent == null)
+                if (Group.MappedGroup == null)
                     return false;
 
                 if (!ValeHolder.Invoke(
-                        string.Format(UiStrings.CategoryTypeLookupFormat, Group.Parent.NativeName)))
+                        string.Format(UiStrings.CategoryTypeLookupFormat, Group.MappedGroup.Name)))
                     return false;
             }
 
@@ -272,16 +272,16 @@ namespace ModelView.Models
 
 
             // As a last step, registration is taken from the parent type's license.
-            if (Group.Parent == null)
+            if (Group.MappedGroup == null)
                 return false;
 
             if (!ValeHolder.Invoke(
-                    string.Format(UiStrings.CategoryTypeLookupFormat, Group.Parent.NativeName)))
+                    string.Format(UiStrings.CategoryTypeLookupFormat, Group.MappedGroup.Name)))
                 return false;
 
             return Holder80.Invoke(Group.GroupType == GroupType.Enumeration
                 ? ViewMarket.BuildMarketLookup(string.Empty, string.Empty)
-                : ViewCategory.BuildLookupKey(Group.Parent.NativeName, Group.Parent.GroupType, string.Empty));
+                : ViewCategory.BuildLookupKey(Group.MappedGroup.Name, Group.MappedGroup.GroupType, string.Empty));
         }                 
 
         public virtual bool IsStockClubCategoryType => false;

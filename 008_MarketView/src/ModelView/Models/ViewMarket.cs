@@ -96,15 +96,15 @@ internal sealed class ViewMarket : ObservableViewModel, ITreeNode, INotifyProper
             {
                 case MarketType.SearchOnly:
                 case MarketType.FuturesOnly:
-                    if (!CategoryHelper.HasEODDate(ComplexMarket.Name)
+                    if (!CategoryHelper.HasEODDate(ComplexMarket.LicenseCode)
                        && IsLicensedMarket(ComplexMarket))
                         return true;
                     // Stock-club coverage needs a valid subscription, a stock-club path and
                     // market, and either a current pack or a licence for the market name.
                     b = StockClubMarkets.HasValidSubscription()
-                        && StockClubMarkets.IsStockClubPath(ComplexMarket.Name)
+                        && StockClubMarkets.IsStockClubPath(ComplexMarket.LicenseCode)
                         && StockClubMarkets.IsStockClubMarket(ComplexMarket)
-                        && (!StockClubMarkets.IsLatestPackDue() || CategoryHelper.IsLicensed(ComplexMarket.Name));
+                        && (!StockClubMarkets.IsLatestPackDue() || CategoryHelper.IsLicensed(ComplexMarket.LicenseCode));
                     break;
 
                 default:
@@ -150,26 +150,26 @@ internal sealed class ViewMarket : ObservableViewModel, ITreeNode, INotifyProper
     /// A null market gives an empty name. When trimming is on, names longer than MarketNameSize are
     /// cut; with a size of 10, "Crude Oil Light" becomes "Crude Oil ".
     /// </summary>
-    public string? Name => ComplexMarket == null ? "" : !ApplicationContext.Instance.IsMarketNameTrimmed ? ComplexMarket.DisplayName : 
-                                                                        (ComplexMarket.DisplayName.Length > ApplicationContext.Instance.MarketNameSize)
-                                                                        ? ComplexMarket.DisplayName.Substring(0, ApplicationContext.Instance.MarketNameSize) : ComplexMarket.DisplayName;
+    public string? Name => ComplexMarket == null ? "" : !ApplicationContext.Instance.IsMarketNameTrimmed ? ComplexMarket.MarketName : 
+                                                                        (ComplexMarket.MarketName.Length > ApplicationContext.Instance.MarketNameSize)
+                                                                        ? ComplexMarket.MarketName.Substring(0, ApplicationContext.Instance.MarketNameSize) : ComplexMarket.MarketName;
 
     public string MarketTreeName
     {
         get
         {
             // A trimmed name never gets the first-symbol suffix.
-            if (ApplicationContext.Instance.IsMarketNameTrimmed && ComplexMarket.DisplayName.Length > ApplicationContext.Instance.MarketNameSize)
-                return ComplexMarket.DisplayName.Substring(0, ApplicationContext.Instance.MarketNameSize);
+            if (ApplicationContext.Instance.IsMarketNameTrimmed && ComplexMarket.MarketName.Length > ApplicationContext.Instance.MarketNameSize)
+                return ComplexMarket.MarketName.Substring(0, ApplicationContext.Instance.MarketNameSize);
 
-            var name = ComplexMarket.DisplayName;
+            var name = ComplexMarket.MarketName;
             // Markets outside the AllWeekDates group show their first contract with data in
             // brackets, followed by a trailing space.
             if (ComplexMarket.GroupType != GroupType.AllWeekDates)
             {
                 var firstSymbol = Symbols.FirstOrDefault();
                 if (firstSymbol != null)
-                    name = ComplexMarket.DisplayName + " (" + firstSymbol.Name + ") ";
+                    name = ComplexMarket.MarketName + " (" + firstSymbol.Name + ") ";
             }
             return name;
         }
@@ -192,17 +192,20 @@ internal sealed class ViewMarket : ObservableViewModel, ITreeNode, INotifyProper
 
     internal static bool CanOpenMarket(ComplexMarket marketObj)
     {
-        if (!ViewCategoryType.MatchesLookupNames(marketObj.Exchange, marketObj.CategoryTypeName)) return false;
+        if (!ViewCategoryType.MatchesLookupNames(marketObj.OriginalGroupName, marketObj.GroupName)) return false;
         if (!IsLicensedMarket(marketObj)) return false;
 
         // In trial mode, markets outside the stock club open as soon as they are licensed, before
         // the paid-markets check.
-        if (CategoryHelper.IsTrial && !StockClubMarkets.IsStockClubEligible(marketObj.Name)) return true;
+        if (CategoryHelper.IsTrial && !StockClubMarkets.IsStockClubEligible(marketObj.LicenseCode)) return true;
 
         if (!HasAnyPaidMarkets) return false;
 
         return IsMarketRegistered(marketObj);
     }
+
+    // Paid markets come with a commercial (non-trial) licence.
+    static bool HasAnyPaidMarkets => Slps.License.IsCommercial;
 
     public bool CanOpen
     {
@@ -233,8 +236,8 @@ internal sealed class ViewMarket : ObservableViewModel, ITreeNode, INotifyProper
         CanOpenValue = canOpen;
         // Viewable means openable, not discontinued, and having either predictions or intraday
         // data.
-        IsViewableValue = canOpen && !ComplexMarket.IsDiscontinued
-            && (ComplexMarket.HasPredictions || ComplexMarket.HasIntradayData);
+        IsViewableValue = canOpen && !ComplexMarket.IsCancelled
+            && (ComplexMarket.HasPredictions || !ComplexMarket.IsEODOnly);
     }
 
     public static bool IsSymbolVisible(ViewSymbol marketObj)
@@ -243,11 +246,11 @@ internal sealed class ViewMarket : ObservableViewModel, ITreeNode, INotifyProper
 
         if (!StockClubMarkets.HasValidSubscription()) return true;
 
-        if (CategoryHelper.IsTrial && !StockClubMarkets.IsEligibleCandidate(marketObj.Market.Name)) return true;
+        if (CategoryHelper.IsTrial && !StockClubMarkets.IsEligibleCandidate(marketObj.Market.LicenseCode)) return true;
 
-        if (StockClubMarkets.IsEligibleCandidate(marketObj.Market.Name)
+        if (StockClubMarkets.IsEligibleCandidate(marketObj.Market.LicenseCode)
             || !ApplicationContext.Instance.HideUnlicensedMarket
-            || StockClubMarkets.IsEnterprisePath(marketObj.Market.Name))
+            || StockClubMarkets.IsEnterprisePath(marketObj.Market.LicenseCode))
         {
             // A symbol with no parent chain counts as visible here because the null-coalescing
             // default is true.
@@ -255,16 +258,16 @@ internal sealed class ViewMarket : ObservableViewModel, ITreeNode, INotifyProper
                 || (marketObj?.Parent?.Parent?.IsRegisteredByItself ?? true);
         }
 
-        if (CategoryHelper.HasEODDate(marketObj.Market.Name))
+        if (CategoryHelper.HasEODDate(marketObj.Market.LicenseCode))
             return !marketObj.InViewIntermarket || marketObj.IsRegistered;
 
-        return CategoryHelper.IsLicensed(marketObj.Market.Name);
+        return CategoryHelper.IsLicensed(marketObj.Market.LicenseCode);
     }
 
     internal static bool CanOpenMarketWithCategory(ComplexMarket marketObj) =>
         marketObj != null
-        && !marketObj.IsDiscontinued
-        && (marketObj.HasPredictions || marketObj.HasIntradayData)
+        && !marketObj.IsCancelled
+        && (marketObj.HasPredictions || !marketObj.IsEODOnly)
         && CanOpenMarket(marketObj);
 
     public bool Matches(ViewSymbol symbol) =>
@@ -291,39 +294,39 @@ internal sealed class ViewMarket : ObservableViewModel, ITreeNode, INotifyProper
         if (marketObj == null) return false;
 
         // A valid stock-club subscription overrides the usage-type rules for stock-club paths.
-        if (StockClubMarkets.HasValidSubscription() && StockClubMarkets.IsStockClubPath(marketObj.Name))
+        if (StockClubMarkets.HasValidSubscription() && StockClubMarkets.IsStockClubPath(marketObj.LicenseCode))
             return StockClubMarkets.IsStockClubMarket(marketObj);
 
         switch (CategoryHelper.UsageType(marketObj))
         {
             case MarketType.SearchOnly:
             case MarketType.FuturesOnly:
-                if (!CategoryHelper.HasEODDate(marketObj.Name)
+                if (!CategoryHelper.HasEODDate(marketObj.LicenseCode)
                     && IsLicensedMarket(marketObj)
-                    && !StockClubMarkets.IsEnterprisePath(marketObj.Name))
+                    && !StockClubMarkets.IsEnterprisePath(marketObj.LicenseCode))
                     return true;
                 if (IsAnyCategoryRegistered(marketObj))
                     return true;
-                return StockClubMarkets.IsEnterprisePath(marketObj.Name) && !StockClubMarkets.IsLatestPackDue();
+                return StockClubMarkets.IsEnterprisePath(marketObj.LicenseCode) && !StockClubMarkets.IsLatestPackDue();
 
             case MarketType.IntradayOnly:
-                if (!CategoryHelper.HasEODDate(marketObj.Name) && IsLicensedMarket(marketObj))
+                if (!CategoryHelper.HasEODDate(marketObj.LicenseCode) && IsLicensedMarket(marketObj))
                     return true;
                 // Two exchange/category combinations build the lookup from the category's word
                 // initials instead of its full name.
-                var lookup = marketObj.Exchange != ResourceStrings.Lookup(136977) && marketObj.CategoryName != ResourceStrings.Lookup(136988)
-                    ? BuildMarketLookup(marketObj.CategoryName, marketObj.DisplayName)
-                    : BuildMarketLookupFromWords(marketObj.CategoryName, marketObj.DisplayName);
+                var lookup = marketObj.OriginalGroupName != ResourceStrings.Lookup(136977) && marketObj.CategoryName != ResourceStrings.Lookup(136988)
+                    ? BuildMarketLookup(marketObj.CategoryName, marketObj.MarketName)
+                    : BuildMarketLookupFromWords(marketObj.CategoryName, marketObj.MarketName);
                 return CategoryHelper.IsLicensed(lookup);
 
             case MarketType.BondsOnly:
             case MarketType.ExchangeRatesOnly:
-                if (!CategoryHelper.HasEODDate(marketObj.Name) && CategoryHelper.IsLicensed(marketObj.Name))
+                if (!CategoryHelper.HasEODDate(marketObj.LicenseCode) && CategoryHelper.IsLicensed(marketObj.LicenseCode))
                     return true;
-                return CategoryHelper.IsLicensed(BuildMarketLookup(marketObj.CategoryName, marketObj.DisplayName));
+                return CategoryHelper.IsLicensed(BuildMarketLookup(marketObj.CategoryName, marketObj.MarketName));
 
             // Any usage type not listed throws, so adding a MarketType needs a case here.
-            default: throw new NotSupportedException(marketObj.DisplayName);
+            default: throw new NotSupportedException(marketObj.MarketName);
         }
     }
 
@@ -337,16 +340,16 @@ internal sealed class ViewMarket : ObservableViewModel, ITreeNode, INotifyProper
         get
         {
             // Intraday-only markets and users without a valid subscription never get a badge.
-            if (!StockClubMarkets.HasValidSubscription() || CategoryHelper.IsIntradayOnly(ComplexMarket.Name))
+            if (!StockClubMarkets.HasValidSubscription() || CategoryHelper.IsIntradayOnly(ComplexMarket.LicenseCode))
                 return BadgeKind.None;
 
             if (viewCategory.IsStockClubCategory)
-                return StockClubMarkets.IsCurrentMonthPack(ComplexMarket.Name)
+                return StockClubMarkets.IsCurrentMonthPack(ComplexMarket.LicenseCode)
                     ? BadgeKind.NewStockClub
                     : BadgeKind.None;
 
-            if (!StockClubMarkets.IsStockClubPath(ComplexMarket.Name))
-                return StockClubMarkets.IsStockClubName(ComplexMarket.Name)
+            if (!StockClubMarkets.IsStockClubPath(ComplexMarket.LicenseCode))
+                return StockClubMarkets.IsStockClubName(ComplexMarket.LicenseCode)
                     ? BadgeKind.NewStockClub
                     : BadgeKind.None;
 
@@ -364,7 +367,7 @@ internal sealed class ViewMarket : ObservableViewModel, ITreeNode, INotifyProper
     {
         if (Badge != BadgeKind.NewStockClub) return null;
 
-        var packMonth = StockClubMarkets.ParseStockPackMonth(ComplexMarket.Name);
+        var packMonth = StockClubMarkets.ParseStockPackMonth(ComplexMarket.LicenseCode);
 
         var currentMonth = new DateTime(DateTime.UtcNow.Year, DateTime.UtcNow.Month, 1);
         // A parsed pack month counts as current only when it equals the first day of this UTC
@@ -375,13 +378,13 @@ internal sealed class ViewMarket : ObservableViewModel, ITreeNode, INotifyProper
         if (packMonth == currentMonth)
             return string.Format("Added: {0:d}", packMonth);
 
-        if (StockClubMarkets.IsStockClubName(ComplexMarket.Name))
+        if (StockClubMarkets.IsStockClubName(ComplexMarket.LicenseCode))
             return "View Only";
 
         return null;
     }
 
-    public bool IsStockClub => StockClubMarkets.IsStockClubPath(ComplexMarket.Name)
+    public bool IsStockClub => StockClubMarkets.IsStockClubPath(ComplexMarket.LicenseCode)
         && StockClubMarkets.HasValidSubscription();
 
     // Existing code uses .ToList but the amount of extra categories per market is around 10 thusly Array is faster.
@@ -431,24 +434,24 @@ internal sealed class ViewMarket : ObservableViewModel, ITreeNode, INotifyProper
         // Lookups that passed are kept in a static set shared by all markets, so each lookup
         // string is checked only once per process. A failed lookup is never stored and is checked
         // again on every call.
-        if (verifiedSymbolLookups.Contains(marketObj.SymbolLookup)) return true;
+        if (verifiedSymbolLookups.Contains(marketObj.Signature)) return true;
 
         // The lookup is first rebuilt from exchange, category and display name plus the symbol
         // suffix; when that differs, the category type name is tried in place of the exchange
         // before the market is rejected.
-        if (string.Concat(marketObj.Exchange.Trim(), marketObj.CategoryName.Trim(), marketObj.DisplayName.Trim(),
-                CategoryHelper.SymbolSuffix(marketObj.Name)) != marketObj.SymbolLookup)
+        if (string.Concat(marketObj.OriginalGroupName.Trim(), marketObj.CategoryName.Trim(), marketObj.MarketName.Trim(),
+                CategoryHelper.SymbolSuffix(marketObj.LicenseCode)) != marketObj.Signature)
         {
-            Trace.TraceWarning(ResourceStrings.Lookup(137371), marketObj.DisplayName);
-            if (string.Concat(marketObj.CategoryTypeName.Trim(), marketObj.CategoryName.Trim(), marketObj.DisplayName.Trim(),
-                    CategoryHelper.SymbolSuffix(marketObj.Name)) != marketObj.SymbolLookup)
+            Trace.TraceWarning(ResourceStrings.Lookup(137371), marketObj.MarketName);
+            if (string.Concat(marketObj.GroupName.Trim(), marketObj.CategoryName.Trim(), marketObj.MarketName.Trim(),
+                    CategoryHelper.SymbolSuffix(marketObj.LicenseCode)) != marketObj.Signature)
             {
-                Trace.TraceWarning(ResourceStrings.Lookup(137488), marketObj.DisplayName);
+                Trace.TraceWarning(ResourceStrings.Lookup(137488), marketObj.MarketName);
                 return false;
             }
         }
 
-        verifiedSymbolLookups.Add(marketObj.SymbolLookup);
+        verifiedSymbolLookups.Add(marketObj.Signature);
         return true;
     }
 
@@ -458,15 +461,15 @@ internal sealed class ViewMarket : ObservableViewModel, ITreeNode, INotifyProper
         // its other flags.
         if (!CheckSymbolLookup(marketObj)) return false;
 
-        if (CategoryHelper.HasEODDate(marketObj.Name)) return true;
+        if (CategoryHelper.HasEODDate(marketObj.LicenseCode)) return true;
 
-        if (marketObj.Name == ResourceStrings.Lookup(136453) && ApplicationContext.Instance.Experimental) return true;
+        if (marketObj.LicenseCode == ResourceStrings.Lookup(136453) && ApplicationContext.Instance.Experimental) return true;
 
-        if (StockClubMarkets.IsEnterprisePath(marketObj.Name)) return true;
+        if (StockClubMarkets.IsEnterprisePath(marketObj.LicenseCode)) return true;
 
-        if (StockClubMarkets.IsEligibleCandidate(marketObj.Name)) return true;
+        if (StockClubMarkets.IsEligibleCandidate(marketObj.LicenseCode)) return true;
 
-        return CategoryHelper.IsLicensed(marketObj.Name);
+        return CategoryHelper.IsLicensed(marketObj.LicenseCode);
     }
 
     void InitSymbols()

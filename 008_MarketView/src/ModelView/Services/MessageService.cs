@@ -224,8 +224,8 @@ namespace ModelView.Services
             if (StockClubMarkets.IsLatestPackDue())
             {
                 msg = msg + " Your";
-                if (StockClubMarkets.SubscriptionExpiry.HasValue)
-                    msg = msg + " subscription expired on " + StockClubMarkets.SubscriptionExpiry.Value.ToString();
+                if (StockClubMarkets.EndOfPeriod.HasValue)
+                    msg = msg + " subscription expired on " + StockClubMarkets.EndOfPeriod.Value.ToString();
             }
             this.ShowRenewalMessage(msg);
 

@@ -11,7 +11,6 @@ using MarketView;
 using Shared;
 using ModelView.Models;
 using ModelView.Properties;
-using Utility.ModelView;
 using Slps.ProtectionAttributes;
 using Utility;
 using Utility.Helpers;

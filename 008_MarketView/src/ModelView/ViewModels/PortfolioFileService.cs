@@ -4,7 +4,6 @@ using System.Linq;
 using System.Windows;
 
 using DataModel;
-using DataModel.Services;
 
 using MarketView;
 

@@ -7,22 +7,15 @@ using System.Threading.Tasks;
 using System.Windows;
 using MarketView;
 using ModelView.Commands;
-using ModelView.ViewModel;
 using ModelView.ViewModels;
 using ModelView.Models;
-using ModelView.Service;
 using ModelView.Views;
 using ModelView.Services;
 using DataModel;
 using Utility.Helpers;
-using Utility.Helper;
-using Utility.RegionProvider;
 using System.IO;
 using ModelView.Views.Helpers;
-using ModelView.Utilites;
 using Utility.Logging;
-using Modules.Serializing;
-using Utility.ModelView;
 
 #endregion // Using Directives
 

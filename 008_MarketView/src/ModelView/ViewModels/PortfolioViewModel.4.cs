@@ -7,7 +7,6 @@ using System.Text;
 using System.Windows.Threading;
 using DataModel;
 using MarketView;
-using ModelView.Collections;
 using ModelView.Models;
 using ModelView.Services;
 using ModelView.Views.Helpers;

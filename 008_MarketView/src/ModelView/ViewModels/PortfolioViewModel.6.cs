@@ -4,8 +4,6 @@ using System.Linq;
 using System.Windows;
 using DataModel;
 using DataProvider;
-using Utility.ModelView.Validation;
-using Utility.Modules;
 using BusinessServer;
 using ModelView.Models;
 using System.Threading.Tasks;

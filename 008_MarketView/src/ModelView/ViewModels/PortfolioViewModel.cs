@@ -1,9 +1,6 @@
 using DataModel;
 using ModelView.Models;
 using ModelView.Services;
-using ModelView.ViewModels.Import;
-using ModelView.ViewModels.Import.Indicators;
-using ModelView.ViewModels.Mapping;
 using MV = ModelView;
 using System;
 using System.Collections;
@@ -17,11 +14,8 @@ using Base = Shared.MarketTimeBase;
 using Utility;
 using Utility.Helpers;
 using Utility.Logging;
-using Utility.Maths;
-using Utility.Maths.Original;
 using Common;
 using Shared;
-using Shared.Interfaces;
 using Slps;
 using MarketView;
 

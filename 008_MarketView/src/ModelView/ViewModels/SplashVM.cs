@@ -1,5 +1,4 @@
 using ModelView.Models;
-using ModelView.Views.WinUI;
 
 namespace ModelView.ViewModels
 {

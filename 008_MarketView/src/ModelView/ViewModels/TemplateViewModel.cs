@@ -2,7 +2,6 @@ using DataModel;
 using MarketView;
 using Shared;
 using System.Collections.Generic;
-using Utilities.Messages;
 
 namespace ModelView.ViewModels
 {

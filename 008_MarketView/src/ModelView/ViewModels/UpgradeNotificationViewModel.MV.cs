@@ -1,4 +1,3 @@
-using Base.UICommands;
 using MarketView;
 using System.Threading;
 

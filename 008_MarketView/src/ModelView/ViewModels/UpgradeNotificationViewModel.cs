@@ -41,11 +41,11 @@ namespace ModelView.ViewModels
 
             // Try to generate a fully qualified path-and-filename we can download
             string url = string.Empty;
-            // When download_url is empty, url stays empty and the Uri constructor below throws on
+            // When InstallerName is empty, url stays empty and the Uri constructor below throws on
             // it.
-            if (!string.IsNullOrEmpty(todsVersionAPIResponse.download_url))
+            if (!string.IsNullOrEmpty(todsVersionAPIResponse.InstallerName))
             {
-                url = string.Concat(todsVersionAPIResponse.download_url, ResourceStrings.Lookup(105060), sm.TomorrowOrYesterday_ServerURI, ResourceStrings.Lookup(105081), sm.TomorrowOrYesterday_ServerBaseURI);
+                url = string.Concat(todsVersionAPIResponse.InstallerName, ResourceStrings.Lookup(105060), sm.TomorrowOrYesterday_ServerURI, ResourceStrings.Lookup(105081), sm.TomorrowOrYesterday_ServerBaseURI);
             }
 
             string replacement = string.Empty;
@@ -55,12 +55,12 @@ namespace ModelView.ViewModels
             // Replace throw.
             url = uri.AbsoluteUri.Replace(uri.Query, replacement);
 
-            ProductName = todsVersionAPIResponse.Name;
-            ProductVersion = todsVersionAPIResponse.Version;
+            ProductName = todsVersionAPIResponse.ProductName;
+            ProductVersion = todsVersionAPIResponse.ProductVersion;
             // A forced update also makes the application shut down on exit.
             ShutdownOnExit = ForceUpdate = todsVersionAPIResponse.ForceUpdate;
             InstallerName = url;
-            ServerUpdateMessage = todsVersionAPIResponse.ServerUpdateMessage;
+            ServerUpdateMessage = todsVersionAPIResponse.UpdateMessage;
         }
 
         public string ProductName

@@ -61,7 +61,7 @@ namespace ModelView.Features.ChartSimple
             catch (Exception ex)
             {
                 // Errors are logged and shown here, so none escape this method.
-                ErrorLogger2.Log(ex);
+                ErrorLogger.Log(ex);
                 new MessageService().ShowError(ex);
             }
         }

@@ -1,11 +1,5 @@
-using Base;
-using mdl;
 using MarketView;
-using ModelView.Features.PressureCharts;
-using ModelView.Views.ContentPage;
 using ModelView.Views.Controls;
-using ModelView.Views.SimpleLister;
-using ModelView.Views.Table;
 using Shared;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,19 +1,16 @@
 using Infragistics.Controls.Charts;
 using MarketView;
 using ModelView.Models;
-using Services;
 using Shared;
 using System;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Controls.Interactions;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using Themes;
 using Utility;
 using Utility.Helpers;
-using Utility.Threading;
 using ModelView.Views.Helpers;
 
 namespace ModelView.Features.ChartSimple

@@ -15,7 +15,6 @@ using ModelView.ViewModels;
 using Utility.Helpers;
 using Utility.Logging;
 using Utility.Wpf.Helpers;
-using Utility.Wpf.Services;
 
 namespace ModelView.Features.ChartSimple
 {

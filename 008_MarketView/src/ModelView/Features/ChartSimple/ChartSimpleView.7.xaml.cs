@@ -1,14 +1,10 @@
-using ModelView.Common.Children;
 using ModelView.Controls;
-using ModelView.Controls.Dialogs;
 using ModelView.CustomSeries;
-using ModelView.Globals;
 using ModelView.Models;
 using ModelView.Views.Controls;
 
 using MarketView;
 
-using Services;
 using DataModel;
 using Shared;
 using Utility;
@@ -17,8 +13,6 @@ using Utility.Logging;
 using Utility.Wpf.Controls;
 
 using Infragistics.Controls.Charts;
-using Infragistics.Windows.Editors.Events;
-using Infragistics.Windows.Events;
 using Infragistics.Windows.Reporting;
 
 using System;

@@ -11,8 +11,6 @@ using BusinessServer;
 using Infragistics.Windows.Editors;
 using Infragistics.Windows.Reporting;
 using Microsoft.Win32;
-using Model;
-using Nodes;
 using Shared;
 using Utility;
 using Utility.Helpers;
@@ -21,7 +19,6 @@ using MarketView;
 using ModelView.Models;
 using ModelView.Views.Controls;
 using DataModel;
-using Service;
 using Series = Infragistics.Controls.Charts.Series;
 
 using Environment = System.Environment;

@@ -25,34 +25,6 @@ namespace ModelView.Features.ChartSimple
         private ChartSimpleView2 chartController;
         private ChartViewModel2 viewModel = null;
 
-        internal Grid LayoutGrid;
-        internal Border HeaderBorder;
-        internal ComboBox ChartSelector;
-        internal Border ChartBorder2;
-        internal ChartHeaderControl HeaderControl;
-        internal ChartToolbarControl ToolbarControl;
-        internal Grid ChartGrid2;
-        internal Grid ChartGrid;
-        internal Grid RegionGrid;
-        internal Border ChartBorder;
-        internal Grid ToolbarGrid;
-        internal ContentControl HeaderContent;
-        internal ItemsControl seriesItems;
-        internal Grid RegionsContainerGrid;
-        internal ContentControl DashboardContent;
-        internal ItemsControl DashboardItems;
-        internal Grid ItemsGrid;
-        internal Grid DashboardContainerGrid;
-        internal RepeatButton ZoomInButton;
-        internal RepeatButton ZoomOutButton;
-        internal ChartScrollBar OverlayControl;
-        internal DashboardView BusyScope;
-        internal Image LoadingImage;
-        internal Grid BusyGrid;
-        internal BusyControl busyIndicator;
-        internal ReportProgressControl ReportProgress;
-        internal ItemsControl LegendItems;
-
         private bool contentLoaded;
 
         /// <summary>

@@ -8,7 +8,6 @@ namespace ModelView.Features.ChartSimple
     using System.Windows;
     using System.Windows.Controls;
 
-    using Utility.Data;
     using Utility.Wpf.Helpers;
 
 

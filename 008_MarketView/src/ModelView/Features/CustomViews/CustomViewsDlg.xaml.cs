@@ -11,7 +11,6 @@ using Shared;
 using Infragistics.Windows.Controls;
 
 using ModelView.Views;
-using Utilities;
 using UI = Utilities.MessageUtils;
 
 public partial class CustomViewsDlg : Window

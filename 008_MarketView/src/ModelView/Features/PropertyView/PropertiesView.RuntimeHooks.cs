@@ -1,5 +1,4 @@
 using Infragistics.Windows.Controls;
-using ModelView.Features.IndicatorFeature;
 using System;
 using System.Diagnostics;
 using System.Linq;

@@ -12,13 +12,12 @@ namespace ModelView.Features.TiledCharts
     using System.Windows.Threading;
 
     using ModelView.Features.ChartSimple;
-    using ModelView.Features.Charts;
     using ModelView.Models;
     using ModelView.Views;
     using ModelView.Views.Helpers;
-    using ModelView.Views.Utility;
     using Utility;
     using Utility.Helpers;
+    using Utility.Messaging;
     using Utility.Wpf.Helpers;
     using Themes;
     using ModelView.ViewModels;

@@ -1,4 +1,3 @@
-using GenericTree;
 using System.ComponentModel;
 
 namespace ModelView.Models.IndicatorPropertiesModel

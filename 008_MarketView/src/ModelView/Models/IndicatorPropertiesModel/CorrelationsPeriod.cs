@@ -1,5 +1,4 @@
 using Infragistics.Windows.Editors;
-using GenericTree;
 using ModelView.Helpers;
 
 namespace ModelView.Models.IndicatorPropertiesModel

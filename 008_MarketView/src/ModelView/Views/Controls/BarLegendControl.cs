@@ -6,7 +6,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
-using Utility.Extensions;
 
 namespace ModelView.Views.Controls
 {

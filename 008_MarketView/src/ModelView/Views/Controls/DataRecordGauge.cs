@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Data;
 using System.Windows.Controls;
-using Utility.ModelTools;
 using Infragistics.Windows.DataPresenter;
 using Utility.Helpers;
 using MarketView;

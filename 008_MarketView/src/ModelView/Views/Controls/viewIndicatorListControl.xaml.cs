@@ -7,7 +7,6 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using MarketView;
 using ModelView.Models;
-using Shared.Collections;
 
 namespace ModelView.Views.Controls
 {

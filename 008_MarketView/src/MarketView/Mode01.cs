@@ -1,0 +1,13 @@
+namespace MarketView
+{
+	/// <summary>
+	/// Outcome of one file variant in ResourceFileUpdater: Primary when written, Secondary when it
+	/// has no output path, Tertiary when it failed.
+	/// </summary>
+	internal enum Mode01
+	{
+		Primary,
+		Secondary,
+		Tertiary,
+	}
+}

@@ -1,0 +1,41 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using BusinessServer;
+
+namespace ModelView.API
+{
+    /// <summary>
+    /// The upgrade check's side of the data service: the installer files that must be at hand and
+    /// the service's answer on the latest version of this product (DownloadTODS).
+    /// </summary>
+    internal static class FileDownloader
+    {
+        private static Assembly Product => Assembly.GetEntryAssembly() ?? typeof(FileDownloader).Assembly;
+
+        /// <summary>
+        /// The product whose version information the data service keeps: the program's name.
+        /// </summary>
+        public static string VersionInfoPath => Product.GetName().Name;
+
+        /// <summary>
+        /// The running version, which the service compares with its latest one.
+        /// </summary>
+        public static string AccessToken => Product.GetName().Version.ToString();
+
+        /// <summary>
+        /// True when any of the files, relative to the program's folder, is missing.
+        /// </summary>
+        public static bool IsAnyMissing(IEnumerable<string> files) =>
+            files.Any(file => !File.Exists(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, file)));
+
+        /// <summary>
+        /// The service's version answer for the product; null without credentials, without an
+        /// answer or on a failure.
+        /// </summary>
+        public static TODSVersionAPIResponse ReadPersistedWebserverVersionInfo(string product, string version) =>
+            DownloadTODS.GetLatestVersionNumber(product, version);
+    }
+}

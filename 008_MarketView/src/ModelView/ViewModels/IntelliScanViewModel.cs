@@ -1,0 +1,385 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Windows;
+using BusinessServer;
+using DataModel;
+using MarketView;
+using ModelView.Commands;
+using ModelView.Models;
+using Shared;
+using Utility.Helpers;
+using Utility.Logging;
+
+namespace ModelView.ViewModels
+{
+    /// <summary>
+    /// One IntelliScan tab: a grid of markets (IntelliScanViewModel2 holds the scan's view and its
+    /// symbols), one row per symbol with the values of the indicators at the symbol's last bar. The
+    /// bars come from BusinessMgr and the values from the same calculation as the history grid;
+    /// rows can be filtered by the grid's record filters or by a form filter.
+    /// </summary>
+    internal class IntelliScanViewModel : GridViewModel, ICalculator
+    {
+        private string title;
+        private bool useFormFilter;
+        private FormFilter formFilter = FormFilter.CreateEmpty();
+        private GridFilterData recordFilter = new GridFilterData();
+        private bool isActive;
+        private bool hasDataError;
+        private readonly List<string> hiddenIndicators = new List<string>();
+
+        public IntelliScanViewModel() : base(ViewKind.IntelliScan)
+        {
+        }
+
+        /// <summary>
+        /// The scan: its IntelliScanGrid view and its symbols.
+        /// </summary>
+        public IntelliScanViewModel2 Model
+        {
+            get => ActiveModel as IntelliScanViewModel2;
+            set
+            {
+                ActiveModel = value;
+                OnPropertyChangedEx(nameof(Model), nameof(IntelliScanModel), nameof(ShowFilter), nameof(TopRecordsLimit));
+            }
+        }
+
+        public IntelliScanViewModel2 IntelliScanModel => Model;
+
+        private IntelliScanGrid Grid => Model?.View as IntelliScanGrid;
+
+        /// <summary>
+        /// The tab's title: the name given to the scan, else the market title.
+        /// </summary>
+        public new string Title => title ?? base.Title;
+
+        public override string TabDisplayName => title ?? base.TabDisplayName;
+
+        public void SetTitle(string newTitle)
+        {
+            title = string.IsNullOrEmpty(newTitle) ? null : newTitle;
+            if (Grid != null && title != null)
+                Grid.Name = title;
+            OnPropertyChangedEx(nameof(Title), nameof(TabDisplayName));
+        }
+
+        /// <summary>
+        /// The tab that the IntelliScan window shows in front.
+        /// </summary>
+        public bool IsActive { get => isActive; set => SetProperty(ref isActive, value); }
+
+        public bool ShowFilter
+        {
+            get => Grid?.ShowFilter ?? false;
+            set
+            {
+                if (Grid == null || Grid.ShowFilter == value)
+                    return;
+                Grid.ShowFilter = value;
+                OnPropertyChanged();
+            }
+        }
+
+        /// <summary>
+        /// The number of rows a form filter with a top limit keeps; 0 keeps all.
+        /// </summary>
+        public int TopRecordsLimit
+        {
+            get => Grid?.TopRecordsLimit ?? 0;
+            set
+            {
+                if (Grid == null || Grid.TopRecordsLimit == value)
+                    return;
+                Grid.TopRecordsLimit = value;
+                OnPropertyChanged();
+            }
+        }
+
+        public bool UseFormFilter { get => useFormFilter; private set => SetProperty(ref useFormFilter, value); }
+
+        public FormFilter FormFilter { get => formFilter; private set => SetProperty(ref formFilter, value); }
+
+        /// <summary>
+        /// The grid's column filters, as the grid last reported them.
+        /// </summary>
+        public GridFilterData RecordFilter => recordFilter;
+
+        /// <summary>
+        /// Abbreviations of the indicator items the scan hides.
+        /// </summary>
+        public ICollection<string> HiddenIndicators => hiddenIndicators;
+
+        public bool HasDataError { get => hasDataError; private set => SetProperty(ref hasDataError, value); }
+
+        /// <summary>
+        /// Takes the form filter and whether it filters the rows; the grid keeps it as text.
+        /// </summary>
+        public void ApplyFormFilter(FormFilter filter, bool useFilter)
+        {
+            FormFilter = filter ?? FormFilter.CreateEmpty();
+            UseFormFilter = useFilter;
+            if (Grid != null)
+                Grid.FormFilter = FormFilter.Serialize(FormFilter);
+            NotifyFilterChanged();
+        }
+
+        /// <summary>
+        /// Switches between form filter and record filters; the form filter is kept only when
+        /// keepFilter is set.
+        /// </summary>
+        public void ApplyFormFilter(bool useFilter, bool keepFilter) =>
+            ApplyFormFilter(keepFilter ? FormFilter : FormFilter.CreateEmpty(), useFilter);
+
+        public void SetFormFilter(FormFilter filter) => ApplyFormFilter(filter, filter != null && !filter.IsEmpty);
+
+        /// <summary>
+        /// Keeps the grid's record filters.
+        /// </summary>
+        public void SetGridFilterData(GridFilterData data)
+        {
+            recordFilter = data ?? new GridFilterData();
+            if (Grid != null)
+                Grid.RecordFilter = recordFilter;
+            OnPropertyChanged(nameof(RecordFilter));
+        }
+
+        /// <summary>
+        /// Takes a template's filters: the record filters, the form filter and its use.
+        /// </summary>
+        internal void cdf8e8ec3280b07a37dac962c14dd38a1(GridFilterData data)
+        {
+            SetGridFilterData(data);
+            ApplyFormFilter(recordFilter.FormFilter, recordFilter.UseFormFilter);
+        }
+
+        /// <summary>
+        /// The values a column's filter list offers: the possible values of its indicator item;
+        /// null when the item has none.
+        /// </summary>
+        public IEnumerable<string> GetFieldFilterOptions(string fieldName)
+        {
+            var item = Indicators.SelectMany(i => i.IndicatorItems).FirstOrDefault(i => i.GetFullAbbreviation() == fieldName);
+            return item == null ? null : ViewIndicatorItem.GetItemPossibleValues(item.BaseAbbreviation);
+        }
+
+        public IEnumerable<ViewIndicator> GetViewIndicators() => Indicators.ToList();
+
+        /// <summary>
+        /// Takes the scan to show and scans its markets.
+        /// </summary>
+        public void Initialize(IntelliScanViewModel2 model)
+        {
+            if (model != null && !ReferenceEquals(model, Model))
+                Model = model;
+            if (Grid != null)
+            {
+                SetGridFilterData(Grid.RecordFilter);
+                ApplyFormFilter(FormFilter.Deserialize(Grid.FormFilter) ?? FormFilter.CreateEmpty(), !string.IsNullOrEmpty(Grid.FormFilter));
+            }
+            _ = PerformLoadTaskAsync();
+        }
+
+        /// <summary>
+        /// Adds the symbols that the scan does not hold yet and scans them.
+        /// </summary>
+        public async Task AddSymbolsAsync(IEnumerable<ViewSymbol> symbols, bool replace)
+        {
+            if (Model == null)
+                return;
+            if (replace)
+                Model.Symbols.Clear();
+            var added = symbols.Where(s => Model.Symbols.All(x => x.Id != s.Id)).ToList();
+            Model.Symbols.AddRange(added);
+            Grid?.SetSymbols(Model.Symbols.Select(s => s.Symbol).ToList());
+            IsDirty = true;
+            await PerformLoadTaskAsync();
+        }
+
+        /// <summary>
+        /// Drops the rows' symbols from the scan.
+        /// </summary>
+        public Task RemoveIntelliScanModelsAsync(IEnumerable<CalculatedRow> rows)
+        {
+            if (Model == null || rows == null)
+                return Task.CompletedTask;
+            var removed = rows.ToList();
+            Model.Symbols.RemoveAll(s => removed.Any(r => r.Symbol?.Id == s.Id));
+            Grid?.SetSymbols(Model.Symbols.Select(s => s.Symbol).ToList());
+            CalculatedValues.RemoveAll(r => removed.Contains(r));
+            CalculatedValues.NotifyReset();
+            IsDirty = true;
+            return Task.CompletedTask;
+        }
+
+        /// <summary>
+        /// Replaces each symbol by its market's current contract and scans again.
+        /// </summary>
+        public void RolloverSymbols(IEnumerable<ViewSymbol> symbols)
+        {
+            if (Model == null)
+                return;
+            var changed = false;
+            foreach (var symbol in symbols.ToList())
+            {
+                var current = (symbol.Parent as ViewMarket)?.Symbols.FirstOrDefault(x => x.IsCurrent);
+                var index = Model.Symbols.IndexOf(symbol);
+                if (current == null || index < 0 || ReferenceEquals(current, symbol))
+                    continue;
+                Model.Symbols[index] = current;
+                changed = true;
+            }
+            if (!changed)
+                return;
+            Grid?.SetSymbols(Model.Symbols.Select(s => s.Symbol).ToList());
+            IsDirty = true;
+            _ = PerformLoadTaskAsync();
+        }
+
+        /// <summary>
+        /// Loads the bars of every symbol of the scan and calculates one row per symbol.
+        /// </summary>
+        public async Task PerformLoadTaskAsync()
+        {
+            var symbols = Model?.Symbols.ToList();
+            if (symbols == null)
+                return;
+            var indicators = Indicators.ToList();
+            var token = GetCancellationToken();
+            IsRequestingBars = true;
+            IsBusy = true;
+            try
+            {
+                var rows = await Task.Run(() => symbols.Select(s => ScanSymbol(s, indicators, token)).ToList(), token);
+                CalculatedValues.Clear();
+                CalculatedValues.AddRange(rows);
+                HasDataError = rows.Any(r => r.IsFaulted);
+                RaiseCalculatedValuesChanged();
+            }
+            catch (OperationCanceledException)
+            {
+                Log.Info("IntelliScan load cancelled");
+            }
+            catch (Exception e)
+            {
+                Log.Error(e);
+                SetFault(e, true, ViewCommands.RetryLoadData);
+            }
+            finally
+            {
+                IsRequestingBars = false;
+                IsBusy = false;
+            }
+        }
+
+        private IndicatorRow ScanSymbol(ViewSymbol symbol, List<ViewIndicator> indicators, CancellationToken token)
+        {
+            token.ThrowIfCancellationRequested();
+            var range = DurationRange;
+            var result = BusinessMgr.Instance.GetBarsForDates(symbol.Symbol, range.Duration, range.DataBegin, range.DataEnd);
+            if (result.ExceptionInfo != null || result.Data == null)
+            {
+                var faulted = new IndicatorRow(this, symbol);
+                faulted.ApplyResult(null, result.ExceptionInfo ?? new BarDataMissingException(symbol.Name));
+                return faulted;
+            }
+            var bars = result.Data.Bars;
+            var rowResults = indicators.Select(i => LastValues(CalculateValues(symbol, i, bars))).ToArray();
+            return new IndicatorRow(this, symbol, indicators, rowResults, DateTime.Now);
+        }
+
+        /// <summary>
+        /// The indicator's series over the bars, as the history grid calculates them.
+        /// </summary>
+        private float[][] CalculateValues(ViewSymbol symbol, ViewIndicator indicator, IList<IBar> bars) =>
+            Service.GetCurrentOrDataStoredCalculatedIndicatorValues(
+                symbol.Symbol, symbol.Market, symbol.Market.IsCash, bars, bars, 0,
+                indicator.Indicator, skipCheckingPredictObjectForOptions: false, getIndicatorDelegate: FindIndicator, rvCycleData: null).Item1;
+
+        /// <summary>
+        /// Each series' value at the last bar; an empty series gives NaN.
+        /// </summary>
+        private static float[] LastValues(float[][] series) =>
+            series?.Select(s => s != null && s.Length > 0 ? s[s.Length - 1] : float.NaN).ToArray() ?? new float[0];
+
+        /// <summary>
+        /// Recalculates a row whose bars were reloaded.
+        /// </summary>
+        public void Calculate(IndicatorRow row)
+        {
+            var indicators = Indicators.ToList();
+            var rowResults = indicators.Select(i => LastValues(CalculateValues(row.Symbol, i, row.RowBars))).ToArray();
+            var index = CalculatedValues.IndexOf(row);
+            if (index >= 0)
+                CalculatedValues[index] = new IndicatorRow(this, row.Symbol, indicators, rowResults, DateTime.Now);
+        }
+
+        public void CancelOperation() => ResetCancellation();
+
+        public void ClearErrorCondition()
+        {
+            HasDataError = false;
+            ResetFault();
+        }
+
+        /// <summary>
+        /// Marks the view clean when it matches its template again.
+        /// </summary>
+        public void UpdateViewState() => OnPropertyChanged(nameof(IsViewDirty));
+
+        public void RefreshTemplate()
+        {
+            if (Template != null)
+                CompareViewWithTemplate(Template);
+            UpdateViewState();
+        }
+
+        /// <summary>
+        /// The scan's position among the open scans.
+        /// </summary>
+        public void UpdateTabOrdinal()
+        {
+            if (Grid != null)
+                Grid.Ordinal = IntelliScanCollectionViewModel.Instance.IntelliScans.IndexOf(this);
+        }
+
+        /// <summary>
+        /// Every symbol is rescanned at the next load, as a new trading session may have started.
+        /// </summary>
+        public void ResetPossibleTimeSegments() => _ = PerformLoadTaskAsync();
+
+        /// <summary>
+        /// The grid shows the symbols' current names when it becomes visible.
+        /// </summary>
+        public void SetSymbolPreferenceData() => CalculatedValues.NotifyReset();
+
+        /// <summary>
+        /// Puts the scan's markets on the clipboard, as the list that Paste adds and as their names.
+        /// </summary>
+        public void HandleCopyCommand()
+        {
+            var symbols = Model?.Symbols.ToList() ?? new List<ViewSymbol>();
+            var data = new DataObject(typeof(List<ViewSymbol>), symbols);
+            data.SetText(string.Join(Environment.NewLine, symbols.Select(s => s.Name)));
+            Clipboard.SetDataObject(data, false);
+        }
+
+        public void HandleCutCommand()
+        {
+            HandleCopyCommand();
+            _ = RemoveIntelliScanModelsAsync(CalculatedValues.ToList());
+        }
+
+        /// <summary>
+        /// Adds the markets that Copy or Cut put on the clipboard.
+        /// </summary>
+        public void HandlePasteCommand()
+        {
+            if (Clipboard.GetDataObject()?.GetData(typeof(List<ViewSymbol>)) is List<ViewSymbol> symbols)
+                _ = AddSymbolsAsync(symbols, false);
+        }
+    }
+}
