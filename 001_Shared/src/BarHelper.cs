@@ -11,6 +11,9 @@ namespace Shared
     {
         public static readonly string PConesName = "PCONE";
         public static readonly string EarningsName = "EARNINGS";
+        public static readonly string ElectionIndicatorKeyName = "ELECTION";
+        public static readonly string CustomDataKeyName = "CUSTOMDATA";
+        public static readonly string EarningsIsUpdatingHistoryPropertyName = "IsUpdatingHistory";
         public static readonly string TrendCrossPointsStyleKey = "TrendCrossPoint";
         public static readonly string PredictedTrueRangeSeriesStyleKey = "PredictedTrueRangeKey";
 
@@ -909,6 +912,10 @@ namespace Shared
                     return bar.ClosePrice - bar.OpenPrice;
                 case BarField.PMedian:
                     return (bar.PHigh.GetValueOrDefault() + bar.PLow.GetValueOrDefault()) / 2;
+                case BarField.AcquisitionsPerShare:
+                    return (bar as PBar)?.AcquisitionsPerShare ?? float.NaN;
+                case BarField.DebtCashRatio:
+                    return (bar as PBar)?.DebtCashRatio ?? float.NaN;
             }
             throw new ArgumentException(barField.ToString());
         }

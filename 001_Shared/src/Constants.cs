@@ -11,5 +11,8 @@ namespace Shared {
     public const string HeikinashiLastStopLossKey = "HeikinashiLastStopLossKey";
     public const string HeikinashiLastTradeBullishKey = "HeikinashiLastTradeBullishKey";
     public const string HeikinashiNumberOfLookforwardPeriods = "HeikinashiNumberOfLookforwardPeriods";
+    // Indicator item abbreviations the chart treats specially.
+    public const string AuctionValue = "AuctionValue";
+    public const string SEASONALITY_IND_ITEM_ABBREV = "Seasonality";
   }
 }

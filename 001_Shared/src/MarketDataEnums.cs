@@ -9,6 +9,11 @@ namespace Shared {
     None,
     Left,
     Right,
+    Earnings,  // the scale of earnings values
+    Valuation, // the scale of valuation values
+    RegionalYAxis, // the own scale of the indicator's region
+    Upper,     // the swing-high levels of a swing series
+    Lower,     // the swing-low levels of a swing series
   }
 
   /// <summary>
@@ -73,6 +78,8 @@ namespace Shared {
     PMedian,            // midpoint of PHigh and PLow
     Price,
     Pdo,
+    AcquisitionsPerShare, // fundamental value carried by a PBar
+    DebtCashRatio,        // fundamental value carried by a PBar
   }
 
   /// <summary>
@@ -241,6 +248,8 @@ namespace Shared {
     FutureCash,
     FutureContract,
     FutureContinuous,
+    Strip,
+    Spread,
   }
 
   /// <summary>
@@ -463,6 +472,11 @@ namespace Shared {
     Hundreds,
     Thousands,
     [Description("Thirty Seconds And Halves")] ThirtySecondsAndHalves,
+    // Not a market's factor: Default is no format of its own (None); Effective is the market's
+    // own factor; Percent is a value shown as a percentage.
+    [ListBindable(false)] Default = None,
+    [ListBindable(false)] Effective = ThirtySecondsAndHalves + 1,
+    [ListBindable(false)] Percent,
   } // DisplayFactor
 
   public enum EarlyDetectionSensitivity {
@@ -572,6 +586,13 @@ namespace Shared {
     BondsOnly,
     ExchangeRatesOnly,
     Cancelled,
+  }
+
+  /// <summary>
+  /// Kind of a notification shown to the user about an indicator or a view.
+  /// </summary>
+  public enum NotificationType {
+    Info,
   }
 
   public enum PivotRange {

@@ -58,6 +58,12 @@ namespace Shared {
 
     public virtual bool IsLookForward => false;
 
+    /// <summary>
+    /// Fundamental values of the bar's period; NaN where the bar has none.
+    /// </summary>
+    public float AcquisitionsPerShare { get; set; } = float.NaN;
+    public float DebtCashRatio { get; set; } = float.NaN;
+
     public float this[BarField field] {
       get => this.GetValue(field);
       set => SetBarFloatField(field, value);
@@ -107,6 +113,8 @@ namespace Shared {
         case BarField.PTypical3: PTypical3 = value; break;
         case BarField.PStrength: PStrength = value; break;
         case BarField.PRelativeStrength: PRelativeStrength = value; break;
+        case BarField.AcquisitionsPerShare: AcquisitionsPerShare = value; break;
+        case BarField.DebtCashRatio: DebtCashRatio = value; break;
         default: throw new ArgumentException(field.ToString());
       }
     }

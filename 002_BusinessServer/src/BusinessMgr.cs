@@ -37,6 +37,12 @@ namespace BusinessServer
 
         public void ClearCache() => provider.ClearCache();
 
+        /// <summary>What the data service knows of a symbol's availability.</summary>
+        public SymbolAvailabilityInfo GetSymbolAvailability(string query) => provider.GetSymbolAvailability(query);
+
+        /// <summary>Asks the data service for a symbol's status (a stock-club candidate request).</summary>
+        public void RecordStockClubCandidateRequest(string market, string symbol) => provider.RecordStockClubCandidateRequest(market, symbol);
+
         public void ClearCache(IEnumerable<long> symbolIds) => provider.ClearCache(symbolIds);
 
         /// <summary>
@@ -90,6 +96,8 @@ namespace BusinessServer
 
         public SeasonalityData GetSeasonalityData(Symbol symbol) => provider.GetSeasonalityData(symbol);
 
+        public CandlestickAccuracyInformationForMarket GetCandlestickPatternsAccuracyForMarket(int marketId) => provider.GetCandlestickPatternsAccuracyForMarket(marketId);
+
         public List<OptionStrikePrices> GetOptionStrikePrices(List<Symbol> symbols, DateTime start) => provider.GetOptionStrikePrices(symbols, start);
 
         public Dictionary<int, ContinuousContractTransitionDateData[]> GetAllContinuousContractTransitionDates() =>
@@ -97,7 +105,30 @@ namespace BusinessServer
 
         public SymbolCorrelationData[] GetCorrelations(IEnumerable<long> symbolIds) => provider.GetCorrelations(symbolIds);
 
+        /// <summary>
+        /// Fills the bars cache for the symbols; those it already covers are skipped.
+        /// </summary>
+        public void GetBarsInBatch(IEnumerable<Symbol> symbols, BarDuration duration, DateTime start, DateTime end) =>
+            provider.GetBarsInBatch(symbols, duration, start, end);
+
+        /// <summary>
+        /// The scan's values for each symbol: per indicator, the series' values of its last bar.
+        /// </summary>
+        public Dictionary<long, float[][]> GetIntelliscanData(IEnumerable<long> symbolIds, IEnumerable<Indicator> indicators, IEnumerable<Indicator> childIndicators, GridFilterData filter) =>
+            provider.GetIntelliscanData(symbolIds, indicators, childIndicators, filter);
+
+        public void UploadIntelliScanToTODS(string name, Dictionary<IntelliScanGrid, Indicator[]> intelliScanGridsInfo, UserDataTypes userDataType, string source, bool useFormFilter) =>
+            provider.UploadIntelliScanToTODS(name, intelliScanGridsInfo, userDataType, source, useFormFilter);
+
+        public string DownloadIntelliScan(int userDataItemId) => provider.DownloadIntelliScan(userDataItemId);
+
+        public (int, string, string, DateTime, UserDataTypes)[] GetIntelliscanList() => provider.GetIntelliscanList();
+
+        public void DeleteIntelliScan(string intelliScanName, UserDataTypes dataType) => provider.DeleteIntelliScan(intelliScanName, dataType);
+
         public void SaveErrorReport(string reportInfo) => provider.SaveErrorReport(reportInfo);
+
+        public bool SaveSLPLicense(ClientSLPLicenseDTO license) => provider.SaveSLPLicense(license);
 
         /// <summary>
         /// Sends the report without the account's credentials.

@@ -59,6 +59,15 @@ namespace BusinessServer
         public Exchange Exchange(long exchangeId) => ExchangeCache.GetExchange(exchangeId);
 
         /// <summary>
+        /// The bar durations the data offers: day, week and month, and the intraday ones too when
+        /// includeIntraDay is set.
+        /// </summary>
+        public List<BarDuration> GetBarDurations(bool includeIntraDay) =>
+            Enum.GetValues(typeof(BarDuration)).Cast<BarDuration>()
+                .Where(duration => duration != BarDuration.None && (includeIntraDay || BarHelper.IsDayDuration(duration)))
+                .ToList();
+
+        /// <summary>
         /// Gives the indicator items of a template's views the flags of the same items in the
         /// indicator catalogue; indicators the catalogue lacks are left as they are.
         /// </summary>

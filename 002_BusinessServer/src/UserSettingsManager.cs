@@ -178,6 +178,28 @@ namespace BusinessServer
 			}
 		}
 
+		/// <summary>
+		/// Whether the user lets crash reports be sent; any stored text other than "True" reads as
+		/// false.
+		/// </summary>
+		public bool CrashReporting
+		{
+			get
+			{
+				lock (_syncRoot)
+				{
+					return cache.GetValue(@"CrashReporting") == true.ToString();
+				}
+			}
+			set
+			{
+				lock (_syncRoot)
+				{
+					cache.SetValue(@"CrashReporting", value.ToString());
+				}
+			}
+		}
+
 		public bool CustomContractExpirations
 		{
 			get

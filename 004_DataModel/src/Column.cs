@@ -36,6 +36,7 @@ public class Column
 		// This may be overwritten by base construction calling InitializeData, which also sets -1;
 		// -1 marks the column as not sorted.
 		SortOrder = -1;
+		SeriesIndex = -1;
 	}
 		
 	public Column(Column source)
@@ -62,6 +63,8 @@ public class Column
 		current.Flags = element.GetIntValue("Flags", 0);
 		current.SortOrder = element.GetIntValue("SortOrder", 0);
 		current.Width = element.GetIntValue("Width", 0);
+		current.SeriesIndex = element.GetIntValue("SeriesIndex", -1);
+		current.OnlyAsSupplimentary = element.GetBoolValue("OnlyAsSupplimentary", false);
 	}
 
 	protected override void DoWriteXml(XmlWriter writer)
@@ -79,6 +82,8 @@ public class Column
 		writer.WriteElementInt("Flags", current.Flags);
 		writer.WriteElementInt("SortOrder", current.SortOrder);
 		writer.WriteElementInt("Width", current.Width);
+		writer.WriteElementInt("SeriesIndex", current.SeriesIndex);
+		writer.WriteElementBool("OnlyAsSupplimentary", current.OnlyAsSupplimentary);
 	}
 
 	protected override void DoCopy(Entity source)
@@ -339,6 +344,33 @@ public class Column
 	#endregion
 
 	/// <summary>
+	/// The indicator series the column shows; -1 for the item's own series.
+	/// </summary>
+	public int SeriesIndex
+	{
+		get { return current.SeriesIndex; }
+		set { SetWithNotification(ref current.SeriesIndex, value); }
+	}
+
+	/// <summary>
+	/// The column only supplements another column's value and is not offered on its own.
+	/// </summary>
+	public bool OnlyAsSupplimentary
+	{
+		get { return current.OnlyAsSupplimentary; }
+		set { SetWithNotification(ref current.OnlyAsSupplimentary, value); }
+	}
+
+	/// <summary>
+	/// The number of summary lines the grid shows under the column (not saved).
+	/// </summary>
+	public int SummaryLines
+	{
+		get { return current.SummaryLines; }
+		set { SetWithNotification(ref current.SummaryLines, value); }
+	}
+
+	/// <summary>
 	/// The indicator code and the view a column is tied to while it belongs to a view; blank and -1 once
 	/// it is the catalogue's own column.
 	/// </summary>
@@ -503,6 +535,9 @@ public class Column
 		public string Formula { get; set; }
 		public int Flags { get; set; }
 		public int SortOrder { get; set; }
+		public int SeriesIndex;
+		public bool OnlyAsSupplimentary;
+		public int SummaryLines;
 		public int Width { get; set; }
 	}
 	#endregion

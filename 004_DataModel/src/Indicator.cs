@@ -1608,6 +1608,11 @@ namespace DataModel
 		public object Tag { get; set; }
 
 		/// <summary>
+		/// The name with the copy label, as the IntelliScan rows show it; filled at run time, not saved.
+		/// </summary>
+		public string ExtendedName { get; set; }
+
+		/// <summary>
 		/// Takes over the source's settings (parameters, formula, display and detection settings),
 		/// keeping this indicator's identity and its own items.
 		/// </summary>

@@ -142,8 +142,19 @@ namespace DataModel
         }
         protected override bool IncludeXmlVersion { get { return true; } }
 
-        public List<IntelliScanGrid> InvalidScans { get; set; }
+        public List<IntelliScanGrid> InvalidScans { get; set; } = new List<IntelliScanGrid>();
         public bool LayoutLoadError { get; set; }
+
+        /// <summary>
+        /// A scan filters with column filters (the grid's own filters, not a form filter).
+        /// </summary>
+        public bool HasLegacyFilters => GetScans().Any(scan => scan.GetRecordFilters().Any());
+
+        public List<IntelliScanGrid> Scans
+        {
+            get => GetScans();
+            set => SetScans(value);
+        }
 
         public List<IntelliScanGrid> GetScans()
         {

@@ -353,9 +353,9 @@ namespace DataModel
 
 		#region IIntellScanGridTemplateView
 
-		public List<ComplexMarket> UnlicensedMarkets { get; set; }
+		public List<ComplexMarket> UnlicensedMarkets { get; set; } = new List<ComplexMarket>();
 
-		public List<Symbol> InvalidSymbols { get; set; }
+		public List<Symbol> InvalidSymbols { get; set; } = new List<Symbol>();
 
 		#endregion IIntellScanGridTemplateView
 

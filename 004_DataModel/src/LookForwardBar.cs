@@ -29,5 +29,13 @@ namespace DataModel
         {
             get { return true; }
         }
+
+        /// <summary>
+        /// The bar's start as text: the date alone for a bar that starts at midnight, else date
+        /// and time.
+        /// </summary>
+        public string BarTimeFormatted => StartTime.TimeOfDay == System.TimeSpan.Zero ? StartTime.ToShortDateString() : StartTime.ToString("g");
+
+        public System.DateTime StartDate => StartTime.Date;
     }
 }

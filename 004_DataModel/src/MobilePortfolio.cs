@@ -43,5 +43,17 @@ namespace DataModel
             get { return Symbols.Count; }
         }
 
+        /// <summary>
+        /// Throws when the portfolio cannot be stored by the data service: it needs a name, and each
+        /// symbol a name.
+        /// </summary>
+        public void Validate()
+        {
+            if (string.IsNullOrWhiteSpace(Name))
+                throw new System.InvalidOperationException("A mobile portfolio needs a name.");
+            if (Symbols == null || Symbols.Exists(s => s == null || string.IsNullOrWhiteSpace(s.Name)))
+                throw new System.InvalidOperationException($"Mobile portfolio {Name} has a symbol without a name.");
+        }
+
     }
 }

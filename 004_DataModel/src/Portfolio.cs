@@ -19,6 +19,7 @@ namespace DataModel
 			public List<Symbol> Symbols;
 			public List<Chart> Charts;
 			public List<HistoryGrid> HistoryGrids;
+			public List<MarketDetails> OpenMarkets;
 		}
 
 		MyData? backup;
@@ -52,6 +53,12 @@ namespace DataModel
 				grid.ReadXml(itemElement, this);
 				current.HistoryGrids.Add(grid);
 			});
+			XmlHelper.ForEachItem(element, "OpenMarkets", "MarketDetails", itemElement =>
+			{
+				MarketDetails details = new MarketDetails();
+				details.ReadXml(itemElement, this);
+				current.OpenMarkets.Add(details);
+			});
 		}
 
 		protected override void DoWriteXml(XmlWriter writer)
@@ -61,6 +68,7 @@ namespace DataModel
 			WriteItems(writer, "Symbols", "Symbol", current.Symbols);
 			WriteItems(writer, "Charts", "Chart", current.Charts);
 			WriteItems(writer, "HistoryGrids", "HistoryGrid", current.HistoryGrids);
+			WriteItems(writer, "OpenMarkets", "MarketDetails", current.OpenMarkets);
 		}
 
 		private static void WriteItems<T>(XmlWriter writer, string collectionName, string itemName, List<T> items) where T : Entity
@@ -92,6 +100,7 @@ namespace DataModel
 			current.Symbols = new List<Symbol>();
 			current.Charts = new List<Chart>();
 			current.HistoryGrids = new List<HistoryGrid>();
+			current.OpenMarkets = new List<MarketDetails>();
 		}
 
 		protected override void DoBackupInstanceData()
@@ -145,6 +154,23 @@ namespace DataModel
 		public List<Chart> GetCharts()
 		{
 			return current.Charts;
+		}
+
+		public List<HistoryGrid> GetHistoryGrids()
+		{
+			return current.HistoryGrids;
+		}
+
+		/// <summary>
+		/// The market properties windows open when the portfolio was saved, reopened with it.
+		/// </summary>
+		public List<MarketDetails> OpenMarkets => current.OpenMarkets;
+
+		public void SetMarkets(IEnumerable<MarketDetails> markets)
+		{
+			NotifyPropertyChanging("OpenMarkets");
+			current.OpenMarkets = new List<MarketDetails>(markets);
+			NotifyPropertyChanged("OpenMarkets");
 		}
 
 		/// <summary>

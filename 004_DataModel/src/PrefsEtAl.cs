@@ -11,7 +11,12 @@ namespace DataModel
         IntelliscanAlert = 3,
         IntelliscanAlertResult = 4,
         IntelliscanSubscription = 5,
-        IntelliscanSubscriptionResult = 6
+        IntelliscanSubscriptionResult = 6,
+        // the data service's kinds of uploaded documents (TODataService.UserDataTypes)
+        PersonalIntelliScanFile = 7,
+        FirmwideIntelliScanFile = 8,
+        SubscriptionIntelliScanFile = 9,
+        PersonalAnalysisFile = 10
     };
 
     /// <summary>
@@ -32,6 +37,7 @@ namespace DataModel
     public enum ProfitCalcSummaryFormatting
     {
         OneLine = 0,
-        TwoLines = 1
+        TwoLines = 1,
+        TabHeader = 2 // one line per part, as a tab heading shows them
     };
 }

@@ -349,6 +349,17 @@ namespace DataModel
 
         public string ExpandedIndicatorItem { get; set; }
 
+        /// <summary>
+        /// A read-only view is never overwritten by its template.
+        /// </summary>
+        public bool IsReadOnly { get; set; }
+
+        /// <summary>
+        /// The view carries settings of its own beside its template's; cleared when the factory
+        /// template is applied.
+        /// </summary>
+        public bool HasPreferences { get; set; }
+
         #endregion
 
     }

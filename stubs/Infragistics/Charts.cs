@@ -115,7 +115,7 @@ namespace Infragistics.Controls.Charts
         public Visibility LegendItemVisibility { get; set; }
         public DataTemplate LegendItemTemplate { get; set; }
         public DataTemplate LegendItemBadgeTemplate { get; set; }
-        public UIElement LegendItem { get; set; } = new ContentControl();
+        public ContentControl LegendItem { get; set; } = new ContentControl();
         public SeriesViewer SeriesViewer { get; set; }
         public Rect ViewportRect { get; set; }
         public Rect ViewportWorldRect { get; set; }
@@ -157,6 +157,7 @@ namespace Infragistics.Controls.Charts
 
     public class HorizontalAnchoredCategorySeries : CategorySeries { public string ValueMemberPath { get; set; } }
     public class LineSeries : HorizontalAnchoredCategorySeries { public UnknownValuePlotting UnknownValuePlotting { get; set; } }
+    public class AreaSeries : HorizontalAnchoredCategorySeries { public UnknownValuePlotting UnknownValuePlotting { get; set; } }
     public class ColumnSeries : HorizontalAnchoredCategorySeries { }
     public class PointSeries : HorizontalAnchoredCategorySeries { }
     public class RangeAreaSeries : CategorySeries { }
@@ -164,7 +165,9 @@ namespace Infragistics.Controls.Charts
     public class StackedFragmentSeries : DependencyObject { public string ValueMemberPath { get; set; } public string Title { get; set; } public Brush Brush { get; set; } public double Opacity { get; set; } = 1; }
     public class ColumnFragment : ColumnSeries { internal StackedColumnSeries ParentSeries { get; set; } }
 
-    public class FinancialPriceSeries : CategorySeries
+    public class FinancialSeries : CategorySeries { }
+
+    public class FinancialPriceSeries : FinancialSeries
     {
         public static readonly DependencyProperty DisplayTypeProperty = DependencyProperty.Register("DisplayType", typeof(PriceDisplayType), typeof(FinancialPriceSeries));
         public PriceDisplayType PriceDisplayType { get => (PriceDisplayType)GetValue(DisplayTypeProperty); set => SetValue(DisplayTypeProperty, value); }

@@ -141,7 +141,7 @@ namespace Infragistics.Windows.DataPresenter
     public class Cell { public object Value { get; set; } public Field Field { get; set; } public DataRecord Record { get; set; } }
     public class FilterCell : Cell { public bool EndEditMode() => true; }
     public class CellValuePresenter : ContentControl { public Field Field { get; set; } }
-    public class FilterCellValuePresenter : CellValuePresenter { }
+    public class FilterCellValuePresenter : CellValuePresenter { public bool IsFilteringEnabled { get; set; } }
     public class LabelPresenter : ContentControl { public Field Field { get; set; } public FieldItem FieldItem => Field; }
     public class FieldGroupLabelPresenter : ContentControl { public FieldGroup FieldGroup { get; set; } public FieldItem FieldItem => FieldGroup; }
     public class TabularReportView { public bool ExcludeExpandedState { get; set; } public string Theme { get; set; } }
@@ -172,6 +172,7 @@ namespace Infragistics.Windows.DataPresenter
         public IEnumerable<Record> ViewableRecords => Records;
         public SelectedRecordsCollection SelectedItems { get; } = new SelectedRecordsCollection();
         public RecordManager RecordManager { get; } = new RecordManager();
+        public IEnumerable DataSource { get; set; }
         public Record ActiveRecord { get; set; }
         public Cell ActiveCell { get; set; }
         public object ActiveDataItem { get; set; }
@@ -187,6 +188,8 @@ namespace Infragistics.Windows.DataPresenter
         public event EventHandler<FieldPositionChangedEventArgs> FieldPositionChanged;
         public event EventHandler<RecordFilterDropDownPopulatingEventArgs> RecordFilterDropDownPopulating;
         public event EventHandler<ClipboardCopyingEventArgs> ClipboardCopying;
+        public event EventHandler<InitializeRecordEventArgs> InitializeRecord;
+        public event EventHandler<RecordsDeletingEventArgs> RecordsDeleting;
     }
 }
 
@@ -226,6 +229,8 @@ namespace Infragistics.Windows.DataPresenter.Events
     public class ClipboardCopyingEventArgs : CancelEventArgs
     {
         public CellValueHolderCollection Values { get; set; } = new CellValueHolderCollection(0, 0);
+        public CellValueHolder[] Labels { get; set; } = new CellValueHolder[0];
+        public CellValueHolder GetLabelValueHolder(int fieldIndex) => Labels[fieldIndex];
         public DataRecord GetSourceRecord(int recordIndex) => null;
         public Field GetSourceField(int fieldIndex) => null;
     }

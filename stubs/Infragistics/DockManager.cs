@@ -38,6 +38,7 @@ namespace Infragistics.Windows.DockManager
         public bool AllowClose { get; set; } = true;
         public bool AllowPinning { get; set; } = true;
         public bool IsPinned { get; set; } = true;
+        public bool IsActivePane { get; set; }
         public bool SaveInLayout { get; set; } = true;
         public bool AllowInDocumentHost { get; set; } = true;
         public PaneCloseAction CloseAction { get; set; }

@@ -47,6 +47,7 @@ namespace Infragistics.DragDrop
         public static readonly DependencyProperty DropTargetProperty = DependencyProperty.RegisterAttached("DropTarget", typeof(DropTarget), typeof(DragDropManager));
         public static DragSource GetDragSource(DependencyObject element) => (DragSource)element.GetValue(DragSourceProperty);
         public static void SetDragSource(DependencyObject element, DragSource value) => element.SetValue(DragSourceProperty, value);
+        public static DropTarget GetDropTarget(DependencyObject element) => (DropTarget)element.GetValue(DropTargetProperty);
         public static void SetDropTarget(DependencyObject element, DropTarget value) => element.SetValue(DropTargetProperty, value);
         public static bool IsDragging { get; set; }
     }

@@ -47,6 +47,7 @@ namespace Infragistics.Controls.Menus
         protected NodesPanel SelectedNodesPanel { get; set; }
         protected NodesPanel NodesPanel => SelectedNodesPanel;
         public event EventHandler<NodeSelectionEventArgs> SelectedNodesCollectionChanged;
+        public event EventHandler<CancellableNodeExpansionChangedEventArgs> NodeExpansionChanging;
     }
 
     public class XamMenu : ItemsControl { }

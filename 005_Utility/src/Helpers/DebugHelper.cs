@@ -6,6 +6,16 @@ namespace Utility.Helpers
 {
     public static class DebugHelper
     {
+        /// <summary>
+        /// True in builds with DEBUG defined.
+        /// </summary>
+        public static bool IsDebug =>
+#if DEBUG
+            true;
+#else
+            false;
+#endif
+
         #region VerifyPropertyExists
 
         /// <summary>

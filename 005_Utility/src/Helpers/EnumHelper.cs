@@ -119,6 +119,14 @@ namespace Utility.Helpers
         }
 
         /// <summary>
+        /// The value of TEnum whose Description is the given text; default(TEnum) when none is.
+        /// </summary>
+        public static TEnum GetEnumFromDescription<TEnum>(this string description) where TEnum : struct
+        {
+            return Enum.GetValues(typeof(TEnum)).Cast<System.Enum>().Where(e => e.Description() == description).Cast<TEnum>().FirstOrDefault();
+        }
+
+        /// <summary>
         /// Builds a list of value / description pairs from enumeration TEnum
         /// </summary>
         /// <typeparam name="TEnum"></typeparam>

@@ -272,6 +272,14 @@ namespace Utility.Helpers
          }
          return builder;
       }
+      /// <summary>
+      /// Lower-case hex of the MD5 hash of the text's UTF-8 bytes.
+      /// </summary>
+      public static string Md5Hash(this string text)
+      {
+         using (var md5 = System.Security.Cryptography.MD5.Create())
+            return string.Concat(md5.ComputeHash(Encoding.UTF8.GetBytes(text ?? "")).Select(b => b.ToString("x2")));
+      }
       public static string Prepend(this string text, string prefix)
       {
          // Blank text is returned unchanged without the prefix.

@@ -63,6 +63,11 @@ namespace Utility.Helpers
 
         public static T? NullIfDefault<T>(this T value) where T : struct => EqualityComparer<T>.Default.Equals(value, default) ? (T?)null : value;
 
+        /// <summary>
+        /// whenTrue when the condition holds, else whenFalse (the type's default unless given).
+        /// </summary>
+        public static T Switch<T>(this bool condition, T whenTrue, T whenFalse = default(T)) => condition ? whenTrue : whenFalse;
+
         public static void IfAssigned<T>(this T value, Action<T> action) where T : class
         {
             if (value != null) action(value);

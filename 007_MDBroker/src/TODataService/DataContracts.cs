@@ -168,6 +168,14 @@ namespace Shared.TODataService
     public class SymbolAvailabilityInfo
     {
         public string MainSymbol { get; set; }
+        /// <summary>The kind of product the symbol belongs to, as the service names it.</summary>
+        public string ProductType { get; set; }
+        /// <summary>Whether the symbol's availability is the same as when it became available.</summary>
+        public bool SamePerWhenAvailable { get; set; }
+        /// <summary>Since when all markets of the symbol are available (UTC), if known.</summary>
+        public DateTime? UTCAllMarketsAvailableDate { get; set; }
+        /// <summary>When the data of all markets of the symbol was last refreshed (UTC), if it is outdated.</summary>
+        public DateTime? UTCAllMarketsRefreshTime { get; set; }
     }
 
     public class SalesforceReportDTO { }

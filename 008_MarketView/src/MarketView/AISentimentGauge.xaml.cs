@@ -303,7 +303,7 @@ namespace MarketView
         /// </summary>
         internal void LoadIndicators() {
 
-            SubIndicators = AISentimentData.Keys.Select<string, SentimentIndicator>(BuildSubIndicator).ToList();
+            SubIndicators = AISentimentData.IndicatorAbbreviations.Select<string, SentimentIndicator>(BuildSubIndicator).ToList();
 
             SubIndicators.ForEach<SentimentIndicator>(ConnectSubIndicator);
 
@@ -398,13 +398,13 @@ namespace MarketView
 
           }
 
-          if (!AISentimentData.AvailableIndicators.ContainsKey(indicator)) {
+          if (!AISentimentData.ValuesByIndicator.ContainsKey(indicator)) {
 
             return 0;
 
           }
 
-          return AISentimentData.AvailableIndicators[indicator].Last();
+          return AISentimentData.ValuesByIndicator[indicator].Last();
 
     }
 
@@ -420,7 +420,7 @@ namespace MarketView
 
             IsLicensed = (UnlicensedIndicatorList.Contains(indicatorDescription) == false),
 
-            Description = indicatorDescription.GetNiceSubindicatorName2(),
+            Description = AISentiment.GetIndicatorDescription(indicatorDescription),
 
             Contribution = GetIndicatorScore(indicatorDescription),
 

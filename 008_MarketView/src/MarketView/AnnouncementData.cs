@@ -105,6 +105,28 @@ namespace MarketView
 
         public string GetStoryHash() => story?.GetHash();
 
+        /// <summary>
+        /// Counts a user action in the log.
+        /// </summary>
+        private static void Tally(string action) => Utility.Logging.Log.Info("Tally {0}", action);
+
+        /// <summary>
+        /// A click on the announcement's badge: it is marked read, and the data service is asked
+        /// whether a newer version of the program exists, which the upgrade notice then offers. The
+        /// service has no pre-release channel, so both kinds of click ask the same.
+        /// </summary>
+        internal void CheckForNewVersion(bool includePrerelease)
+        {
+            MarkAsRead();
+            var upgrade = UpgradeNotificationViewModel.Instance;
+            // The service is asked off the UI thread, as at start.
+            System.Threading.Tasks.Task.Run(() =>
+            {
+                if (upgrade.DetermineIfNewVersionIsAvailable())
+                    UpdateNotice.Instance.SetUpdateNotice(upgrade.LocalUpdateMessage, upgrade.ServerUpdateMessage, upgrade.ForceUpdate);
+            });
+        }
+
         public string ContentLink { get => contentLink; private set => contentLink = value; }
 
         public bool IsNew { get => isNew; private set => isNew = value; }

@@ -236,12 +236,12 @@ namespace MarketView
                         {
                             MarketInfo aliasedMarket = mi;
                             // Market was selected so find its categoryname
-                            Category aliasedCategory = Market.GetList().Where(c => c.CategoryId == details).FirstOrDefault();
+                            Category aliasedCategory = BusinessServer.MarketManager.Instance.GetCategoryByName(details).FirstOrDefault();
                             if (aliasedCategory != null)
                             {
                                 // set matching properties
-                                aliasedMarket.CategoryName = aliasedCategory.CategoryName;
-                                aliasedMarket.CategoryId = aliasedCategory.CategoryId;
+                                aliasedMarket.CategoryName = aliasedCategory.Name;
+                                aliasedMarket.CategoryId = aliasedCategory.Id;
                                 aliasedMarket.GroupId = aliasedCategory.GroupId;
                                 // substitute our correct properties
                                 searchItems.Add(new AnnotatedItem(aliasedMarket, viewType, imageSource)

@@ -1,3 +1,4 @@
+using BusinessServer;
 using DataModel;
 using ModelView;
 using ModelView.Models;
@@ -53,7 +54,7 @@ namespace MarketView
 
             internal ((long, float), double) CreatePriceTuple((long, float) point)
             {
-                return (point, this.Owner.GetNumericValueForAxis(point.Item1, this.LineTemplate, AxisType.Secondary));
+                return (point, this.Owner.GetNumericValueForAxis(point.Item1, this.LineTemplate, AxisType.Right));
             }
         }
 
@@ -175,7 +176,7 @@ namespace MarketView
                         Symbol symbol = this.point?.Symbol?.Symbol;
                         // Markers apply only to continuous contracts; any other symbol yields an
                         // empty sequence.
-                        if (symbol is null || ContractTypeHelper.Invoke(symbol) != ContractType.Continuous)
+                        if (symbol is null || ContractTypeHelper.Invoke(symbol) != ContractType.FutureContinuous)
                         {
                             finished = true;
                             return false;
@@ -188,11 +189,11 @@ namespace MarketView
                             return false;
                         }
 
-                        List<Symbol> symbols = this.point.Symbol.Market.FuturesContracts()
+                        List<Symbol> symbols = this.point.Symbol.Market.GetSymbols()
                             .Where(DelegateCache.Instance.IsSpreadSymbol)
                             .OrderBy(DelegateCache.Instance.GetSymbolDate)
                             .ToList();
-                        List<ContinuousContractTransitionDateData> dates = this.point.Symbol.Symbol.ContinuousContractTransitionDates().ToList();
+                        List<ContinuousContractTransitionDateData> dates = TransitionDatesCache.GetInDescendingDateOrder(this.point.Symbol.Symbol).ToList();
 
                         holder.TransitionSymbol = symbols.FirstOrDefault();
                         // When no transition date matches the earliest spread contract, a date at
@@ -201,9 +202,9 @@ namespace MarketView
                         if (!(holder.TransitionSymbol is null) && dates.IsNone(holder.MatchesTransitionDate))
                         {
                             var firstDate = new ContinuousContractTransitionDateData();
-                            DateTime firstBarTime = this.bars.FirstOrDefault().BarTime;
-                            firstDate.ContinuousContractTransitionDate = HealthMonitor.Invoke(ref firstBarTime);
-                            firstDate.ContinuousContractID = (int)holder.TransitionSymbol.ID;
+                            DateTime firstBarTime = this.bars.FirstOrDefault().StartTime;
+                            firstDate.Date = HealthMonitor.Invoke(ref firstBarTime);
+                            firstDate.SymbolId = (int)holder.TransitionSymbol.ID;
                             dates.Add(firstDate);
                         }
 
@@ -255,7 +256,7 @@ namespace MarketView
                     {
                         ContinuousContractTransitionDateData transition = this.transitionEnumerator.Current;
                         BarDateFilter filter = new BarDateFilter();
-                        filter.BarDate = transition.ContinuousContractTransitionDate;
+                        filter.BarDate = transition.Date;
 
                         // A transition date that matches no loaded bar gives no marker, and it
                         // leaves the alternation and id counter unchanged.
@@ -272,7 +273,7 @@ namespace MarketView
                         {
                             // A contract id missing from the dictionary gives a null label. When
                             // labels are hidden, the label is an empty string rather than null.
-                            Symbol labelSymbol = this.symbolsByKey.ItemWithKeyOrDefault(transition.ContinuousContractID);
+                            Symbol labelSymbol = this.symbolsByKey.ItemWithKeyOrDefault(transition.SymbolId);
                             label = labelSymbol is null ? null : SymbolNameFormatter.Invoke(labelSymbol);
                         }
                         else
@@ -291,9 +292,9 @@ namespace MarketView
 
                         // The tooltip is set only when the contract id is present; otherwise it
                         // keeps its default.
-                        if (this.symbolsByKey.ContainsKey(transition.ContinuousContractID))
+                        if (this.symbolsByKey.ContainsKey(transition.SymbolId))
                         {
-                            Symbol tooltipSymbol = this.symbolsByKey[transition.ContinuousContractID];
+                            Symbol tooltipSymbol = this.symbolsByKey[transition.SymbolId];
                             item.Tooltip = tooltipSymbol is null ? null : SingletonHolder0084.Invoke(tooltipSymbol);
                         }
 

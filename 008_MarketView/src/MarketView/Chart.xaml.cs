@@ -22,15 +22,15 @@ namespace MarketView
     {
         public void ApplyStyling()
         {
-            this.viewModel.ChartBackgroundColorOverride = Themes.ThemeHelper.GetReportBackgroundColor().ToBrush();
+            this.viewModel.ChartBackgroundColorOverride = Brushes.White;
             Themes.ThemeHelper.SetReportTheme(this);
-            this.SetValue(TextBlock.ForegroundProperty, Themes.ThemeHelper.GetReportForegroundColor());
-            this.ChartAreaBorder.Background = Themes.ThemeHelper.GetReportBackgroundColor().ToBrush();
-            this.chartBorder.Background = Themes.ThemeHelper.GetReportBackgroundColor().ToBrush();
+            this.SetValue(TextBlock.ForegroundProperty, Brushes.Black);
+            this.ChartAreaBorder.Background = Brushes.White;
+            this.chartBorder.Background = Brushes.White;
             this.CollapseButton.Visibility = Visibility.Collapsed;
             this.CollapseToggle.Visibility = Visibility.Collapsed;
             this.DataChart.PlotAreaMargin = new Thickness(0);
-            this.DataChart.PlotAreaBackground = Themes.ThemeHelper.GetReportBackgroundColor().ToBrush();
+            this.DataChart.PlotAreaBackground = Brushes.White;
             this.CategoryAxis.LabelSettings.Visibility = Visibility.Visible;
         }
 
@@ -159,7 +159,7 @@ namespace MarketView
         private void StyleCustomSeries()
         {
             var financialPlots = this.DataChart.Series.OfType<CustomHorizontalAnchoredCategorySeriesBase>();
-            financialPlots.ForEach(p => p.MarkDirty());
+            financialPlots.ForEach(p => p.RenderSeries(false));
         }
 
         private void StylePricePaths()
@@ -183,7 +183,7 @@ namespace MarketView
 
         private void CloseButtonClick(object sender, RoutedEventArgs e)
         {
-            Log.Enter(Log.Level.Info, ResourceStrings.Lookup(153690));
+            Log.Info(ResourceStrings.Lookup(153690));
             try
             {
                 // Any exception from the reload is swallowed, so a failed reload never reaches the
@@ -192,11 +192,11 @@ namespace MarketView
             }
             catch (Exception ex)
             {
-                ex.Swallow();
+                ex.Log(null);
             }
             finally
             {
-                Log.Leave(Log.Level.Info, ResourceStrings.Lookup(153690));
+                Log.Info(ResourceStrings.Lookup(153690));
             }
         }
 
@@ -217,10 +217,9 @@ namespace MarketView
             var chartModel = this.viewModel.ChartModel.View as DataModel.Chart;
             if (chartModel != null)
             {
-                chartModel.UpdateAnnotations(newAnnotations, (int)ChartRegion);
-                // Annotation ids are patched after the update, and the portfolio is marked dirty
-                // only when the chart model is a DataModel.Chart.
-                chartModel.PatchAnnotationIds(true);
+                // The update renumbers the annotation ids, and the portfolio is marked dirty only
+                // when the chart model is a DataModel.Chart.
+                chartModel.SetRegionAnnotations(newAnnotations, (int)ChartRegion);
                 MarkPortfolioDirty();
             }
         }
@@ -337,7 +336,7 @@ namespace MarketView
                 {
                     Mouse.Capture(null);
                     // A zero width would divide by zero; in that case the old position values stay
-                    // but the criteria below still switch to Percentage.
+                    // but the criteria below still switch to Custom.
                     if (this.DrawingCanvas.ActualWidth > 0)
                     {
                         // Stored as a fraction of the canvas size, measured at the control's
@@ -348,7 +347,7 @@ namespace MarketView
                         obj.Indicator.PositionY = (Canvas.GetTop(control) + control.MinHeight / 2) / this.DrawingCanvas.ActualHeight;
                     }
 
-                    obj.Indicator.PositionCriteria = Shared.PositionCriteria.Percentage;
+                    obj.Indicator.PositionCriteria = Shared.PositionCriteria.Custom;
                 }
             }
 
@@ -388,7 +387,7 @@ namespace MarketView
         /// </summary>
         private void HandleChartRefreshCompleted(object sender, EventArgs e)
         {
-            this.ScaleColumnSeries(this.DataChart.Series[ResourceStrings.Lookup(132461)] as ColumnSeries);
+            ScaleColumnSeries(this.DataChart.Series[ResourceStrings.Lookup(132461)] as ColumnSeries);
             ColumnSeries chartSeries = null;
             foreach (var series in this.DataChart.Series)
             {
@@ -408,7 +407,7 @@ namespace MarketView
                 }
             }
 
-            this.ScaleColumnSeries(chartSeries);
+            ScaleColumnSeries(chartSeries);
         }
     }
 }

@@ -14,39 +14,39 @@ namespace MarketView
 
         static private void ApplyGridIndicators(DataModel.IntelliScanGrid IntelliScanGrid2, List<ViewIndicator> indicators)
         {
-            bool isGridEntity        = EntityHelper.IsGridEntity(IntelliScanGrid2);
-            bool isIntellispanEntity = EntityHelper.IsIntelliSpanEntity(IntelliScanGrid2);
+            bool isGridEntity        = IntelliScanGrid2 is DataModel.IGridView;
+            bool isIntellispanEntity = IntelliScanGrid2 is DataModel.IntelliScanGrid;
 
             foreach (ViewIndicator vi in indicators)
             {
                 // Only items attached to a grid and carrying a column are added; other items are
                 // skipped.
                 var columnsToAdd = (from i in vi.IndicatorItems where i.IntelliScanGrid != null select new { Column = i.Column, ItemKey = i.ItemKey } into c where c.Column != null select c).ToList();
-                bool isPremise = DataModel.IndicatorHelper.GetIsMeasurePremise(IntelliScanGrid2, vi.Indicator);
+                bool isPremise = IntelliScanGrid2.HasIndicator(vi.Indicator) || IntelliScanGrid2.AddIndicator(vi.Indicator);
 
                 // Create a Column for each indicator item and add it to the grid
                 foreach (var colItem in columnsToAdd)
                 {
                     DataModel.Column column = new DataModel.Column();
-                    DataModel.ColumnHelper.SetColumn(column, colItem.Column);
-                    DataModel.ColumnHelper.SetItemKey(column, colItem.ItemKey);
+                    column.Copy(colItem.Column);
+                    column.ItemKey = colItem.ItemKey;
 
-                    bool success = DataModel.ColumnHelper.AddColumnAndUpdateIndicatorColumnValues(IntelliScanGrid2, column);
+                    bool success = IntelliScanGrid2.AddColumn(column);
                 }
             }
         }
 
         static private void ApplyChartIndicators(DataModel.Chart chart2, List<ViewIndicator> indicators)
         {
-            bool isGridEntity        = EntityHelper.IsGridEntity(chart2);
-            bool isIntellispanEntity = EntityHelper.IsIntelliSpanEntity(chart2);
+            bool isGridEntity        = chart2 is DataModel.IGridView;
+            bool isIntellispanEntity = false;
 
             foreach (ViewIndicator vi in indicators)
             {
                 // Only chart-attached items whose entity is a Line are kept; OfType drops any
                 // other entity type.
                 var linesToAdd = (from i in vi.IndicatorItems where i.Chart != null select i.Entity).OfType<DataModel.Line>().ToList();
-                bool isPremise = DataModel.IndicatorHelper.GetIsMeasurePremise(chart2, vi.Indicator);
+                bool isPremise = chart2.HasIndicator(vi.Indicator) || chart2.AddIndicator(vi.Indicator);
 
                 // Create a Line for each indicator item and add it to the chart
                 foreach (DataModel.Line line in linesToAdd)
@@ -54,17 +54,17 @@ namespace MarketView
                     DataModel.Line dupline = new DataModel.Line();
                     // The source line's settings go onto a new Line, so the chart gets its own
                     // instance rather than the indicator item's.
-                    DataModel.ColumnHelper.SetColumn(dupline, line);
+                    dupline.Copy(line);
 
-                    bool success = DataModel.ColumnHelper.AddColumnAndUpdateIndicatorColumnValues(chart2, dupline);
+                    bool success = chart2.AddLine(dupline);
                 }
             }
         }
 
         internal void MarkDirty()
         {
-            // The current selection is re-applied as the source before the flags are set.
-            ApplySource(DataModel.SelectionHelper.CurrentSelectedObject(), true);
+            // The source is re-applied before the flags are set.
+            ApplySource(source, true);
             IsFontDirty = true;
             IsIndicatorsDirty = true;
             MarkDirtyAndNotify();
@@ -84,7 +84,7 @@ namespace MarketView
                     // The pasted indicator's copy overwrites the resolved original, so later edits
                     // to the copy never alias the original instance; the label is then carried
                     // over to match.
-                    GeneratedCode.IndicatorCopy.Assign(tempTreeViewIndicator.Indicator, GeneratedCode.IndicatorCopy.Copy(treeViewIndicator.Indicator));
+                    tempTreeViewIndicator.Indicator.Copy(new DataModel.Indicator(treeViewIndicator.Indicator));
                     tempTreeViewIndicator.Label = treeViewIndicator.Label;
                 }
 
@@ -97,7 +97,7 @@ namespace MarketView
             }
             else if (source is ChartViewModel2 || source is ModelView.ViewModels.GridViewModel)
             {
-                DataModel.Template pTempTemplate = DataModel.IntelliScanGridHelper.GetTemplate(DataModel.SelectionHelper.CurrentSelectedIntelliScanGrid(), "");
+                DataModel.Template pTempTemplate = (source as IChartTab)?.Template;
                 ApplySource(pTempTemplate, true);
             }
             else
@@ -116,7 +116,7 @@ namespace MarketView
         private bool IsExcludedName(string name)
         {
             // true when the name contains '\' or ";"
-            return name.IsInString("\\", ";");
+            return ExcludedNameHelper.Invoke(name);
         }
         #endregion
 

@@ -97,14 +97,14 @@ namespace MarketView
 				ChartViewModel2 sourceChart = this.source as ChartViewModel2;
 				if (sourceChart != null)
 				{
-					DataModel.Chart chart = (DataModel.Chart)ViewCreator.Invoke(template, ViewType.liveview);
+					DataModel.Chart chart = (DataModel.Chart)ViewCreator.Invoke(template, ViewType.Chart);
 					list = SingletonHolder1346.Invoke(chart).Select((DataModel.Indicator ii) => new ViewIndicator(ii)).ToList<ViewIndicator>();
 					this.AssignLines(list, chart, InstanceHolder116.Invoke(template));
 					barRange = InstanceHolder0332.Invoke(chart);
 					barDuration = SingletonHolder1332.Invoke(chart);
 					// Industry-range bars read their page bounds through different accessors than
 					// the other ranges, for both start and end.
-					if (barRange == BarRange.IndustryRange)
+					if (barRange == BarRange.Custom)
 					{
 						pageStart = SingletonHolder35.Invoke(chart);
 					}
@@ -112,7 +112,7 @@ namespace MarketView
 					{
 						pageStart = PrismHolder.Invoke(chart);
 					}
-					if (barRange == BarRange.IndustryRange)
+					if (barRange == BarRange.Custom)
 					{
 						pageEnd = Holder1363.Invoke(chart);
 					}
@@ -131,12 +131,12 @@ namespace MarketView
 					IntelliScanViewModel intelliScanViewModel2 = this.source as IntelliScanViewModel;
 					if (intelliScanViewModel2 != null)
 					{
-						IntelliScanGrid gv = (IntelliScanGrid)ViewCreator.Invoke(template, ViewType.table);
+						IntelliScanGrid gv = (IntelliScanGrid)ViewCreator.Invoke(template, ViewType.IntelliScanGrid);
 						// Indicators hidden in the current scan view are kept in the list but
 						// marked unavailable rather than dropped.
 						list = SingletonHolder108.Invoke(gv).Select((DataModel.Indicator ii) => new ViewIndicator(ii)
 						{
-							Available = !intelliScanViewModel2.HiddenIndicators.Contains(ii.Code)
+							Available = !intelliScanViewModel2.HiddenIndicators.Contains(ii.Abbreviation)
 						}).ToList<ViewIndicator>();
 						this.ApplyIntelliScanColumns(list, gv);
 						List<GridFilterItem> gridFilterItems = GridColumnSource.Invoke(gv).Select(DelegateCache.Instance.CreateGridFilter).WhereAssigned<GridFilterItem>().ToList<GridFilterItem>();
@@ -152,15 +152,15 @@ namespace MarketView
 						GridViewModel gridViewModel2 = this.source as GridViewModel;
 						if (gridViewModel2 != null)
 						{
-							HistoryGrid gv2 = (HistoryGrid)ViewCreator.Invoke(template, ViewType.grid);
+							HistoryGrid gv2 = (HistoryGrid)ViewCreator.Invoke(template, ViewType.HistoryGrid);
 							list = SingletonHolder1346.Invoke(gv2).Select((DataModel.Indicator ii) => new ViewIndicator(ii)
 							{
-								Available = !gridViewModel2.HiddenIndicators.Contains(ii.Code)
+								Available = !gridViewModel2.HiddenIndicators.Contains(ii.Abbreviation)
 							}).ToList<ViewIndicator>();
 							this.ApplyHistoryColumns(list, gv2);
 							barRange = InstanceHolder0332.Invoke(gv2);
 							barDuration = SingletonHolder1332.Invoke(gv2);
-							if (barRange == BarRange.IndustryRange)
+							if (barRange == BarRange.Custom)
 							{
 								pageStart = SingletonHolder35.Invoke(gv2);
 							}
@@ -168,7 +168,7 @@ namespace MarketView
 							{
 								pageStart = PrismHolder.Invoke(gv2);
 							}
-							if (barRange == BarRange.IndustryRange)
+							if (barRange == BarRange.Custom)
 							{
 								pageEnd = Holder1363.Invoke(gv2);
 							}
@@ -213,15 +213,14 @@ namespace MarketView
 			});
 		}
 		/// <summary>
-		/// Builds the font list once. The flag from FontKeyBuilder selects families whose source
-		/// names contain a comma or those that do not, and each kept name is cut at its first
-		/// comma.
+		/// Builds the font list once: the families whose source names contain no comma, each name
+		/// cut at its first comma.
 		/// </summary>
 		private void EnsureFontFamilies()
 		{
 			if (FontFamilies == null)
 			{
-				bool language = FontKeyBuilder.Invoke(FontFamilyNameResolver.Invoke(FontFamilyCollection.Invoke()));
+				bool language = false;
 				FontFamilies = Fonts.SystemFontFamilies
 					.Where(f => language ? f.Source.Contains(",") : !f.Source.Contains(","))
 					.Select(f => f.Source.Split(new char[]

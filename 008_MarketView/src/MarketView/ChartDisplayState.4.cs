@@ -17,8 +17,8 @@ namespace MarketView
         #region Chart Methods
 
         /// <summary>
-        /// Builds a new line for every indicator item, carries over IsActive from the chart line
-        /// with the same name, and stores the line on the item. Seasonality items of a primary-base
+        /// Builds a new line for every indicator item, carries over IsVisible from the chart line
+        /// with the same item key, and stores the line on the item. Seasonality items of a primary-base
         /// indicator get no line and their previous view object is cleared.
         /// </summary>
         void AssignLines(IEnumerable<ViewIndicator> indicators, DataModel.Chart chart, bool resetPropChangeHandler)
@@ -27,17 +27,10 @@ namespace MarketView
             {
                 foreach (var viewIndicatorItem in viewIndicator.IndicatorItems)
                 {
-                    if (IndicatorHelpers.IsPrimaryBase(viewIndicator) && viewIndicatorItem.Abbreviation == Constants.SEASONALITY_IND_ITEM_ABBREV) { viewIndicatorItem.ViewModelObject = null; continue; }
+                    if (IndicatorHelpers.IsPrimaryBase(viewIndicator) && viewIndicatorItem.Abbreviation == Shared.Constants.SEASONALITY_IND_ITEM_ABBREV) { viewIndicatorItem.ViewModelObject = null; continue; }
                     var line = CreateLine(viewIndicatorItem.Parent, viewIndicatorItem);
-                    var curLine = chart?.Lines?.FirstOrDefault(l => l.Name == line.Name);
-                    if (curLine != null) line.IsActive = curLine.IsActive;
-
-                    if (resetPropChangeHandler)
-                    {
-                        // A new line starts highlighted, so resetting handlers also drops that
-                        // highlight.
-                        if (line.IsHighlighted == true) line.IsHighlighted = false;
-                    }
+                    var curLine = chart?.Lines?.FirstOrDefault(l => l.ItemKey == line.ItemKey);
+                    if (curLine != null) line.IsVisible = curLine.IsVisible;
                     viewIndicatorItem.ViewModelObject = line;
                 }
             }
@@ -47,10 +40,8 @@ namespace MarketView
         {
             foreach (var vii in vi.IndicatorItems)
             {
-                var line = vii.ViewModelObject as Line;
-                if (line != null) line.IsHighlighted = false;
                 var col = vii.ViewModelObject as Column;
-                if (col != null) col.IsActive = false;
+                if (col != null) col.IsVisible = false;
             }
         }
         #endregion
@@ -68,11 +59,11 @@ namespace MarketView
                     var col = CreateColumn(viewIndicatorItem.Parent, viewIndicatorItem);
 
                     // Hiding an indicator will still retain the active status in IS Grid
-                    var gridCol = isGrid.Columns.FirstOrDefault(c => c.Description == col.Description);
+                    var gridCol = isGrid.GetColumns().FirstOrDefault(c => c.ItemKey == col.ItemKey);
                     if (gridCol != null)
                     {
-                        col.IsActive = gridCol.IsActive;
-                        viewIndicatorItem.IsActive = col.IsActive;
+                        col.IsVisible = gridCol.IsVisible;
+                        viewIndicatorItem.IsActive = col.IsVisible;
                     }
                     viewIndicatorItem.ViewModelObject = col;
                 }
@@ -95,11 +86,11 @@ namespace MarketView
                 {
                     var col = CreateColumn(viewIndicatorItem.Parent, viewIndicatorItem);
 
-                    var gridCol = hisGrid.Columns.FirstOrDefault(c => c.Description == col.Description);
+                    var gridCol = hisGrid.GetColumns().FirstOrDefault(c => c.ItemKey == col.ItemKey);
                     if (gridCol != null)
                     {
-                        col.IsActive = gridCol.IsActive;
-                        viewIndicatorItem.IsActive = col.IsActive;
+                        col.IsVisible = gridCol.IsVisible;
+                        viewIndicatorItem.IsActive = col.IsVisible;
                     }
                     viewIndicatorItem.ViewModelObject = col;
                 }
@@ -112,25 +103,18 @@ namespace MarketView
 
         Column CreateColumn(ViewIndicator vi, ViewIndicatorItem vii)
         {
-            // Columns built here are always flagged as history-grid columns, including those used
-            // for the IntelliScan grid.
-            var col = new Column() { HistoryGrid = true };
-            ComputeViewModelSettings(col);
-            col.ViewSettingItemId = Shared.CoreUtils.GetViewItemId(vi.Indicator, vii.IndicatorItem);
-            col.IsSelected = true;
-            col.DataKey = string.Empty;
-            col.BindA1Range();
+            // The column shows the item under its item key.
+            var col = new Column();
+            col.ItemKey = IndicatorItemNameBuilder.Execute(vi.Indicator, vii.IndicatorItem);
+            col.IsVisible = true;
             return col;
         }
 
         Line CreateLine(ViewIndicator vi, ViewIndicatorItem vii)
         {
             var line = new Line();
-            ComputeViewModelSettings(line);
-            line.ViewSettingItemId = CoreUtils.GetViewItemId(vi.Indicator, vii.IndicatorItem);
-            line.IsHighlighted = true;
-            line.DataKey = string.Empty;
-            line.BindA1Range();
+            line.ItemKey = IndicatorItemNameBuilder.Execute(vi.Indicator, vii.IndicatorItem);
+            line.IsVisible = true;
             return line;
         }
 
@@ -169,7 +153,7 @@ namespace MarketView
         {
             activeIndicator = null;
 
-            foreach (var item in indicators.OrderBy(i => i.IndicatorGroup).ThenBy(i => i.IndicatorId))
+            foreach (var item in indicators.OrderBy(i => i.GroupType).ThenBy(i => i.IndicatorId))
             {
                 var tempIndicator = select(item);
 
@@ -181,11 +165,11 @@ namespace MarketView
                     tempIndicator.IsRecalculate = true;
                 }
 
-                if ((tempIndicator.Indicator).DetailBindingExpressionPrefix != null)
+                if ((tempIndicator.Indicator).CopyId != null)
                 {
-                    if ((tempIndicator.Indicator).CopyLabel == null)
+                    if ((tempIndicator.Indicator).Label == null)
                     {
-                        (tempIndicator.Indicator).CopyLabel = ViewIndicator.GetIndicatorCopyLabel(tempIndicator.IndicatorId, (tempIndicator.Indicator).DetailBindingExpressionPrefix);
+                        (tempIndicator.Indicator).Label = ViewIndicator.GetIndicatorCopyLabel(tempIndicator.IndicatorId, (tempIndicator.Indicator).CopyId);
                     }
                 }
 
@@ -265,7 +249,7 @@ namespace MarketView
                     if (!anyChanged) anyChanged = true;
                     try
                     {
-                        var decimalPlaces = CoreUtils.GetDecimalPlacesFromFormatString(i.FormatString);
+                        var decimalPlaces = i.FormatString.Contains(".") ? i.FormatString.Length - i.FormatString.IndexOf('.') - 1 : 0;
                         if (decimalPlaces == 0) return;
 
                         // If ".#" is not at the end, the last two characters are cut instead,
@@ -302,7 +286,7 @@ namespace MarketView
         {
             return indicator.IndicatorItems
                 .Where(ii => ii.CanShow == true && where(ii))
-                .OrderBy(ii => ii.VisibilityLevelFlag).ThenBy(ii => ii.Number)
+                .OrderBy(ii => ii.Flags).ThenBy(ii => ii.Ordinal)
                 .Select(ii => new FormFilterEntry
                 {
                     Indicator = indicator,
@@ -350,7 +334,7 @@ namespace MarketView
             }
             catch (Exception ex)
             {
-                Utility.Helpers.Logger.Log(ex, "No glyph for specified font family:");
+                Logger.Log(ex, "No glyph for specified font family:");
                 return false;
             }
             return true;

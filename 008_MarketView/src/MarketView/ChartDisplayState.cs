@@ -348,13 +348,11 @@ namespace MarketView
 		void SendTemplateIfApplicable(TreeViewIndicator ind)
 		{
 			// If we've actually changed something...
-			var template = TemplateUtilities.CurrentWorkspaceTemplate;
-			// A template entry is added and a change message sent only when the indicator counts
-			// as unlinked for the current view kind.
-			if(ViewIndicatorFactory.IndicatorHasBeenUnlinkedForParent(ind, template, IsChart, IsGrid, IsIntelliscan))
+			var template = BusinessServer.TemplateManager.Instance.StandardTemplate;
+			// A change message is sent only when the template holds the changed indicator.
+			if(template != null && template.GetTemplateViews().Any(v => v.GetIndicators().Any(i => i.Abbreviation == ind.Indicator.Abbreviation)))
 			{
-				template.UnlinkedViewIndicators.Add(ViewIndicatorFactory.CreateUnlinkedViewIndicatorFor(saveToList(), template));
-				MessengerInstance.Send(new TemplateChangedMessage(template));
+				Utility.Messaging.Messenger.Default.Send(new TemplateChangedMessage(template));
 			}
 		}
 
@@ -403,11 +401,10 @@ namespace MarketView
 
 				foreach (var item in relevantItems)
 				{
-					var dataModelColumn = new DataModel.Column();
-					dataModelColumn.ColumnName = item.Column;
+					var dataModelColumn = new DataModel.Column(item.Column);
 					dataModelColumn.ItemKey = item.ItemKey;
 
-					view.AddIndicator(dataModelColumn);
+					view.AddColumn(dataModelColumn);
 				}
 			}
 		}

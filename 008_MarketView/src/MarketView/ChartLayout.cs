@@ -55,12 +55,12 @@ namespace MarketView
 
         public SeriesStyle(Series source)
         {
-            ActualBrush = source.GetPrimaryBrush();
-            ActualOutline = source.GetPrimaryOutline();
-            Thickness = source.GetThickness();
+            ActualBrush = source.Brush;
+            ActualOutline = source.Outline;
+            Thickness = source.Thickness;
             // Only financial series have a negative brush; for others it stays null.
             if (source is FinancialSeries)
-                NegativeBrush = ((FinancialSeries)source).GetNegativeBrush();
+                NegativeBrush = ((FinancialSeries)source).NegativeBrush;
         }
     }
 }

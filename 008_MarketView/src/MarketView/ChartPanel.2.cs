@@ -60,19 +60,19 @@ namespace MarketView {
                         // unconfirmed.
                         if (swingSeries.FindConfirmationSegments(calculatedValues, out var swingPoint).Count() < swingSeries.NumberOfConfirmationZones &&
                             swingPoint != null) {
-                            if (swingPoint.PreviousHighLowValue.HasValue) {
+                            if (!float.IsNaN(swingPoint.PreviousHighLowValue)) {
                                 if (isUpper) {
-                                    if (swingPoint.PreviousHighLowValue.Value > max) {
+                                    if (swingPoint.PreviousHighLowValue > max) {
                                         // Reaches at least the previous swing high and adds at
                                         // least 10% of the current range above max, so the level
                                         // is not drawn on the edge.
-                                        max = Math.Max(swingPoint.PreviousHighLowValue.Value, max + (max - min) * 10.0 / 100.0);
+                                        max = Math.Max(swingPoint.PreviousHighLowValue, max + (max - min) * 10.0 / 100.0);
                                     }
                                 } else {
-                                    if (swingPoint.PreviousHighLowValue.Value < min) {
+                                    if (swingPoint.PreviousHighLowValue < min) {
                                         // The same rule mirrored below min for the previous swing
                                         // low.
-                                        min = Math.Min(swingPoint.PreviousHighLowValue.Value, min - (max - min) * 10.0 / 100.0);
+                                        min = Math.Min(swingPoint.PreviousHighLowValue, min - (max - min) * 10.0 / 100.0);
                                     }
                                 }
                             }
@@ -138,8 +138,8 @@ namespace MarketView {
                 // a range of 2000, log10(200) - 0.5 is about 1.8, which rounds up to 2, giving a
                 // step of 100.
                 double numeratorForwards = Math.Log10(diff / 10.0) - 0.5;
-                numeratorForwards = numeratorForwards.Ceil();
-                numeratorForwards = 10.0.Pow(numeratorForwards);
+                numeratorForwards = Math.Ceiling(numeratorForwards);
+                numeratorForwards = Math.Pow(10.0, numeratorForwards);
 
                 // Extra steps of padding per side: a range of 2000 with a step of 100 gives 20 /
                 // 10 = 2 steps added below min and above max.
@@ -147,10 +147,10 @@ namespace MarketView {
 
                 // An override counts only when the requested bound is within 0.001 of the incoming
                 // bound. It can then widen the rounded bound but never narrow it.
-                var hasMinOverride = minOpt.HasValue() && (minOpt.Value() - minValue).Abs() < 0.001;
-                var hasMaxOverride = maxOpt.HasValue() && (maxOpt.Value() - maxValue).Abs() < 0.001;
+                var hasMinOverride = minOpt.HasValue() && Math.Abs(minOpt.Value - minValue) < 0.001;
+                var hasMaxOverride = maxOpt.HasValue() && Math.Abs(maxOpt.Value - maxValue) < 0.001;
                 // Find the number with the minimum range covering the min-max value
-                minValue = (min / numeratorForwards).Floor() * numeratorForwards;
+                minValue = Math.Floor(min / numeratorForwards) * numeratorForwards;
                 while (minValue > min) {
                     minValue -= numeratorForwards;
                 }
@@ -160,10 +160,10 @@ namespace MarketView {
                 }
 
                 if (hasMinOverride) {
-                    minValue = Math.Min(minValue, minOpt.Value());
+                    minValue = Math.Min(minValue, minOpt.Value);
                 }
 
-                maxValue = (max / numeratorForwards).Ceil() * numeratorForwards;
+                maxValue = Math.Ceiling(max / numeratorForwards) * numeratorForwards;
                 while (maxValue < max) {
                     maxValue += numeratorForwards;
                 }
@@ -173,7 +173,7 @@ namespace MarketView {
                 }
 
                 if (hasMaxOverride) {
-                    maxValue = Math.Max(maxValue, maxOpt.Value());
+                    maxValue = Math.Max(maxValue, maxOpt.Value);
                 }
 
                 if (hasPutMargin) {
@@ -219,16 +219,16 @@ namespace MarketView {
 
             private IEnumerable<float> GetIndicatorValues(AxisRangeSet a, AxisType axisType) {
                 var swingIndicators = a.Indicators.Where(x => x.IsSwingIndicator);
-                var items = swingIndicators.SelectMany(x => x.IndicatorItems).Where(x => x.WindowType == WindowType.Y1);
-                var holders = items.SelectMany(x => x.CalcValues).Where(y => y is ValueHolder);
+                var items = swingIndicators.SelectMany(x => x.IndicatorItems).Where(x => x.Axis == AxisType.Right);
+                var holders = items.SelectMany(x => viewModel.CalculatedValuesByColumn.ItemWithKeyOrDefault(x.AbbreviationHash) ?? new CalculatedValues()).Where(y => y is ValueHolder);
 
-                var points = holders.Select(w => ((float)w.AsValueHolder.Value)).ToList();
+                var points = holders.Select(w => ((float)w.Value)).ToList();
                 // When swing indicators exist, bar highs and lows are added to the swing values so
                 // the range covers the prices as well; NaN bars are skipped.
                 if (a.Indicators.IsAny(x => x.IsSwingIndicator)) {
-                    var bars = viewModel.ViewBars.Select(w => w.High).Where(z => !z.IsNaN());
+                    var bars = viewModel.ViewBars.Select(w => w.High).Where(z => !float.IsNaN(z));
                     points.AddRange(bars);
-                    var bars2 = viewModel.ViewBars.Select(w => w.Low).Where(z => !z.IsNaN());
+                    var bars2 = viewModel.ViewBars.Select(w => w.Low).Where(z => !float.IsNaN(z));
                     points.AddRange(bars2);
                 }
 
@@ -237,26 +237,26 @@ namespace MarketView {
 
             private void ConfigureYAxis(DataTemplate normal, DataTemplate hasVolume, DataTemplate dataTemplateForNormalPrices, IEnumerable<ViewIndicator> viewIndicators, CustomNumericYAxis axis, bool hasRight) {
                 IEnumerable<ViewIndicatorItem> items = viewIndicators.SelectMany(p => p.IndicatorItems).Where(q => q.IsUsed);
-                var hasItems = items.Any(x => x.WindowType == WindowType.Y2 || x.WindowType == WindowType.YY);
+                var hasItems = items.Any(x => x.Axis == AxisType.Left);
                 var displayFactor = items
-                                    .Where(p => p.WindowType == WindowType.Value)
-                                    .Select(p => p.WindowDisplayFactor)
+                                    .Where(p => p.Axis == AxisType.None)
+                                    .Select(p => p.Format)
                                     .MinMaxBy(m => (int)m, false);
 
-                var priceDisplayFactor = DataSourceConverter.GetPriceDisplayFactor(viewModel.MarketFromSymbol(viewModel.Symbol));
+                var priceDisplayFactor = viewModel.MarketFromSymbol(viewModel.Symbol)?.DisplayFactor;
                 axis.OverrideDisplayFactor = null;
-                // With only value-window items, the largest display factor is used. When Y2 or YY
+                // With only items without an axis, the largest display factor is used. When left-axis
                 // items are present, the price factor is used if its enum value is at least as
                 // large; with no price factor, the override stays null.
                 if (displayFactor.HasValue()) {
                     if (!hasItems) {
-                        axis.OverrideDisplayFactor = displayFactor.Value().maxItem;
+                        axis.OverrideDisplayFactor = displayFactor.Value.Max;
                     } else {
                         if (priceDisplayFactor.HasValue()) {
-                            if (((int)priceDisplayFactor) >= ((int)displayFactor.Value().maxItem)) {
+                            if (((int)priceDisplayFactor) >= ((int)displayFactor.Value.Max)) {
                                 axis.OverrideDisplayFactor = priceDisplayFactor;
                             } else {
-                                axis.OverrideDisplayFactor = displayFactor.Value().maxItem;
+                                axis.OverrideDisplayFactor = displayFactor.Value.Max;
                             }
                         }
                     }
@@ -277,7 +277,7 @@ namespace MarketView {
                 axis.LabelTemplate = dataTemplate;
 
                 // Use a unit interval when a one-percent scale spans only a narrow range.
-                if ((axis.OverrideDisplayFactor ?? priceDisplayFactor) == DisplayFactor.OnePercent) {
+                if ((axis.OverrideDisplayFactor ?? priceDisplayFactor) == DisplayFactor.Percent) {
                     // A one-percent scale spanning less than 7 units uses a unit interval,
                     // overriding any interval set earlier.
                     if (Math.Abs(axis.MaximumValue - axis.MinimumValue) < 7.0) {

@@ -20,7 +20,7 @@ namespace MarketView
 		{
 			try
 			{
-				var values = bubbleChart?.CalculatedValuesByColumn.Get(uppStrike.AbbreviationHash)?.WhereAssigned().Where(v => v.AllowEnd);
+				var values = bubbleChart?.CalculatedValuesByColumn.ItemWithKeyOrDefault(uppStrike.AbbreviationHash)?.WhereAssigned().Where(v => v.IsNumber);
 				// An empty or null sequence yields NaN, which the placement methods treat as
 				// unassigned.
 				if (values.IsNone()) return double.NaN;
@@ -37,7 +37,7 @@ namespace MarketView
 		{
 			try
 			{
-				var values = bubbleChart?.CalculatedValuesByColumn.Get(uppStrike.AbbreviationHash)?.WhereAssigned().Where(v => v.AllowEnd);
+				var values = bubbleChart?.CalculatedValuesByColumn.ItemWithKeyOrDefault(uppStrike.AbbreviationHash)?.WhereAssigned().Where(v => v.IsNumber);
 				if (values.IsNone()) return double.NaN;
 				return values.Last().GetExtraValue<double>("z");
 			}
@@ -52,7 +52,7 @@ namespace MarketView
 		{
 			try
 			{
-				var values = bubbleChart?.CalculatedValuesByColumn.Get(colNum)?.WhereAssigned().Where(v => v.AllowEnd);
+				var values = bubbleChart?.CalculatedValuesByColumn.ItemWithKeyOrDefault(colNum)?.WhereAssigned().Where(v => v.IsNumber);
 				if (values.IsNone()) return double.NaN;
 				// The Left axis reads the first assigned end value, and any other axis reads the
 				// last.
@@ -68,13 +68,13 @@ namespace MarketView
 		private Color GetIndicatorBrush(ViewIndicatorItem strike)
 		{
 			var line = strike.ViewModelObject as DataModel.Line;
-			var style = line != null ? line.BuildStyle(ResourceLookup.GetItemStyle(strike)) : ResourceLookup.GetItemStyle(strike);
+			var style = line != null ? line.Style.ParseStyleOrDefault(ResourceLookup.GetItemStyle(strike)) : ResourceLookup.GetItemStyle(strike);
 			return StyleExtensions.GetStyleColor(style, Series.BrushProperty);
 		}
 
 		private Color GetBullishBearishBrush(ViewIndicatorItem strike)
 		{
-			var value = viewModel?.CalculatedValuesByColumn.Get(strike.AbbreviationHash)?.WhereAssigned().Where(v => v.AllowEnd);
+			var value = viewModel?.CalculatedValuesByColumn.ItemWithKeyOrDefault(strike.AbbreviationHash)?.WhereAssigned().Where(v => v.IsNumber);
 			var style = ResourceLookup.GetItemStyle(strike);
 			if (value.IsNone()) return StyleExtensions.GetStyleColor(style, Series.BrushProperty);
 			// A false IsIncreasingColor flag selects the negative brush; otherwise, or with no
@@ -122,10 +122,10 @@ namespace MarketView
 			// translated on the axis chosen by SelectYAxis.
 			var scParams = Base.GetScalerParams(DataChart.ActualWindowRect, DataChart.WindowRect, leftYAxis);
 
-			var labelTranslation = SelectYAxis(axis).TranslateValue(value, scParams);
+			var labelTranslation = SelectYAxis(axis).GetScaledValue(value, scParams);
 			// Only a positive, assigned translation is placed; a value at or above the top edge,
 			// or NaN from the position helpers, leaves the label at its last position.
-			if (labelTranslation.IsAssigned() && labelTranslation > 0)
+			if (labelTranslation.IsReal() && labelTranslation > 0)
 			{
 				Canvas.SetTop(lbl, prev.Y + labelTranslation);
 				// Left labels sit a fixed 68 units left of the plot area; right labels start at
@@ -155,8 +155,8 @@ namespace MarketView
 			}
 			var scParams = Base.GetScalerParams(DataChart.ActualWindowRect, DataChart.WindowRect, leftYAxis);
 
-			var labelTranslation = SelectYAxis(AxisType.Right).TranslateValue(value, scParams);
-			if (labelTranslation.IsAssigned() && labelTranslation > 0)
+			var labelTranslation = SelectYAxis(AxisType.Right).GetScaledValue(value, scParams);
+			if (labelTranslation.IsReal() && labelTranslation > 0)
 			{
 				// Placement uses Canvas.Bottom, so the negated top offset (minus one unit) aligns
 				// the label's bottom with the value.
@@ -204,8 +204,8 @@ namespace MarketView
 			var prev = plotGrid.TranslatePoint(new Point(0, 0), DrawingCanvas);
 			var post = plotGrid.TranslatePoint(new Point(plotGrid.ActualWidth, plotGrid.ActualHeight), DrawingCanvas);
 			var scParams = Base.GetScalerParams(DataChart.ActualWindowRect, DataChart.WindowRect, leftYAxis);
-			var labelTranslation = SelectYAxis(AxisType.Right).TranslateValue(value, scParams);
-			if (labelTranslation.IsAssigned())
+			var labelTranslation = SelectYAxis(AxisType.Right).GetScaledValue(value, scParams);
+			if (labelTranslation.IsReal())
 			{
 				// Boxes are positioned only when LookForward is above 1; otherwise an existing box
 				// keeps its earlier position and visibility.

@@ -58,7 +58,7 @@ namespace MarketView
                     }
                 }
 
-                if (index.IsDefined())
+                if (index.IsReal())
                 {
                     var indicator = series.SeriesViewer.DataContext as ViewIndicator;
                     if (indicator != null)
@@ -80,9 +80,9 @@ namespace MarketView
                                     // The top label shows the stacked total, AMax plus AMin.
                                     // Example: AMax 3 and AMin 2 give a top label of 5 and a lower
                                     // label of 2.
-                                    labels[0].Text = Financial.InstrumentDescription(market,
+                                    labels[0].Text = MarketFormatter.ToString(market, DisplayFactor.Effective,
                                         (object)(bar.AMax.NumericValue + bar.AMin.NumericValue));
-                                    labels[1].Text = Financial.InstrumentDescription(market,
+                                    labels[1].Text = MarketFormatter.ToString(market, DisplayFactor.Effective,
                                         (object)bar.AMin.NumericValue);
                                     return;
                                 }
@@ -128,12 +128,12 @@ namespace MarketView
 
             private int? ToNullableInt(double v)
             {
-                if (!v.IsDefined())
+                if (!v.IsReal())
                     return null;
                 var num = Math.Round(v, MidpointRounding.AwayFromZero);
                 // Doubles outside the Int32 range would not fit the cast, so they become null.
                 // Example: 12.5 rounds to 13; NaN or 3e9 give null.
-                return (v.IsDefined() && (-2147483648.0 <= num && num <= 2147483647.0)
+                return (v.IsReal() && (-2147483648.0 <= num && num <= 2147483647.0)
                     ? (int?)((int)num)
                     : null);
             }
@@ -155,7 +155,7 @@ namespace MarketView
                 var text = "";
                 // Only defined indices that fit in Int32 are formatted; all others leave the label
                 // text empty.
-                if (c.IsDefined() && -2147483648.0 <= num && num <= 2147483647.0)
+                if (c.IsReal() && -2147483648.0 <= num && num <= 2147483647.0)
                 {
                     var convertNullableTo = Convert.ToInt32(num);
                     {
@@ -163,13 +163,13 @@ namespace MarketView
                         if (convertNullableTo >= 0)
                         {
                             var indicatorItem = GetIndicatorValue(viewIndicator, convertNullableTo);
-                            var factor = DisplayFactor.default0;
+                            var factor = DisplayFactor.Default;
                             var index = viewIndicator as ModelView.Models.ViewIndicatorItem;
                             if (index != null)
                             {
                                 factor = index.Format;
                             }
-                            text = Financial.InstrumentDescription(State.MarketFromSymbol(State.Symbol), factor,
+                            text = MarketFormatter.ToString(State.MarketFromSymbol(State.Symbol), factor,
                                 indicatorItem);
                             // The tooltip carries the raw value before any formatting by the
                             // display factor.
@@ -181,9 +181,9 @@ namespace MarketView
                                 // text by a format resource.
                                 if (indicatorItem2.Abbreviation.In(ResourceStrings.Lookup(213720), ResourceStrings.Lookup(97829)))
                                 {
-                                    if (indicatorItem2.IndicatorItem.Member() is string)
+                                    if (indicatorItem2.IndicatorItem.Tag is string)
                                     {
-                                        text = string.Format(ResourceStrings.Lookup(3685), indicatorItem2.IndicatorItem.Member(), text);
+                                        text = string.Format(ResourceStrings.Lookup(3685), indicatorItem2.IndicatorItem.Tag, text);
                                     }
                                 }
                             }
@@ -235,7 +235,7 @@ namespace MarketView
 
             void UpdateCurrentDateLabel(DateTime? date)
             {
-                var region = RegionView.RegionChartControl;
+                var region = (ChartPanel)RegionView.RegionChartControl;
 
                 if (region.Chart != null)
                 {
@@ -322,7 +322,7 @@ namespace MarketView
 
             private void UpdateCustomLineLabel(CustomLineControl a, double b)
             {
-                if (a.Kind != CustomLineKind.Key || a.DataContext == null)
+                if (a.Kind != CustomLineKind.Free || a.DataContext == null)
                     return;
                 var asqIzq = (a.DataContext as CustomLine2).Id;
                 var p = RegionView.Legend.GetItemLegendById(asqIzq);
@@ -330,7 +330,7 @@ namespace MarketView
                 // still being walked.
                 if (p == null)
                 {
-                    RegionView.CustomLineBehavior.RemoveCustomLines(a);
+                    RegionView.CustomLineBehavior.RemoveLine(a.Model);
                     return;
                 }
                 var g = p.VisualDescendants<TextBlock>().FirstOrDefault(LabelPredicates.Predicates.HasTextContent);
@@ -338,7 +338,7 @@ namespace MarketView
                     return;
                 // NaN from UpdateCustomLines clears the label, so lines away from the cursor show
                 // no value.
-                var nuevoTexto = b.IsDefined() ? CustomExtensions.Financial.InstrumentDescription(State.MarketFromSymbol(State.Symbol), 0, b) : "";
+                var nuevoTexto = b.IsReal() ? MarketFormatter.ToString(State.MarketFromSymbol(State.Symbol), 0, b) : "";
                 g.Text = nuevoTexto;
             }
 

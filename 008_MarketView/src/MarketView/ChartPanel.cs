@@ -155,7 +155,7 @@ namespace MarketView
             long id = line.Id;
             return (id.ToString(),
                 line.Y1,
-                AxisType.MacdOrOther,
+                AxisType.Right,
                 line.HorizontalLineValue,
                 FormatColorString(line.Stroke));
         }
@@ -204,7 +204,7 @@ namespace MarketView
         {
             // Only indicators with the "PK" base abbreviation can be strike-price indicators.
             if (HasBaseAbbreviation(viewIndicator))
-                return viewIndicator.GetViewIndicator().Indicator;
+                return viewIndicator.GetViewIndicator().IsStrikePrice();
 
             return false;
         }
@@ -237,30 +237,30 @@ namespace MarketView
                 // current ranges.
                 AxisRangeSet axisRanges = viewModel.GetRegion(regionView.Region);
 
-                UpdateAxisRange(axisRanges, AxisType.RsiOrOther, theChart);
-                UpdateAxisRange(axisRanges, AxisType.MacdOrOther, theChart);
+                UpdateAxisRange(axisRanges, AxisType.Left, theChart);
+                UpdateAxisRange(axisRanges, AxisType.Right, theChart);
 
-                var (leftIndicators, disableLeftRange, rightIndicators, disableRightRange) = SplitIndicators(axisRanges, regionView.Region.IsContext());
+                var (leftIndicators, disableLeftRange, rightIndicators, disableRightRange) = SplitIndicators(axisRanges, regionView.Region.IsRightRegion());
                 var rightYAxis = (CustomNumericYAxis)regionView.RightYAxis;
                 var leftYAxis = (CustomNumericYAxis)regionView.LeftYAxis;
 
                 // The right axis gets explicit bounds only when it is a MACD-type axis; otherwise
                 // it keeps its own range.
-                if (rightYAxis.AxisType == AxisType.MacdOrOther)
+                if (rightYAxis.AxisType == AxisType.Right)
                 {
-                    rightYAxis.Maximum = axisRanges.Right.Max;
-                    rightYAxis.Minimum = axisRanges.Right.Min;
+                    rightYAxis.MaximumValue = axisRanges.Right.Max;
+                    rightYAxis.MinimumValue = axisRanges.Right.Min;
                 }
 
-                ApplyTickInterval(axisRanges, rightYAxis, tickInterval, AxisType.MacdOrOther);
+                ApplyTickInterval(axisRanges, rightYAxis, tickInterval, AxisType.Right);
 
                 ConfigureYAxis(greekStyle, minorTickStyle, vertTickStyle, rightIndicators, rightYAxis, true);
 
                 // The left axis always takes the region's left range.
-                leftYAxis.Maximum = axisRanges.Left.Max;
-                leftYAxis.Minimum = axisRanges.Left.Min;
+                leftYAxis.MaximumValue = axisRanges.Left.Max;
+                leftYAxis.MinimumValue = axisRanges.Left.Min;
 
-                ApplyTickInterval(axisRanges, leftYAxis, tickInterval, AxisType.RsiOrOther);
+                ApplyTickInterval(axisRanges, leftYAxis, tickInterval, AxisType.Left);
 
                 ConfigureYAxis(greekStyle, minorTickStyle, vertTickStyle, leftIndicators, leftYAxis, false);
 

@@ -79,7 +79,7 @@ namespace MarketView
         public double? GetRegionPosition()
         {
             var p = Mouse.GetPosition(plotGrid);
-            if (p.X.Between(0d, plotGrid.ActualWidth))
+            if (p.X.IsBetween(0d, plotGrid.ActualWidth))
             {
                 // The scaler must use the chart's current window and viewport and the axis
                 // inversion, so the value matches what is drawn after zoom or scroll.
@@ -197,7 +197,7 @@ namespace MarketView
                 var max = annotationBars.Max<IBar>(DelegateCache.Instance.GetBarHighValue);
                 var min = annotationBars.Min<IBar>(DelegateCache.Instance.GetBarLowValue);
                 //если бары находятся ближе к верху canvas
-                if ((lastBarHigh - max).Abs() < (lastBarHigh - min).Abs())
+                if (Math.Abs(lastBarHigh - max) < Math.Abs(lastBarHigh - min))
                 {
                     // The offset is taken again for the corner actually chosen, because the value
                     // passed in was 0 for Undefined and Custom.
@@ -257,11 +257,11 @@ namespace MarketView
             // read. It applies only to top corners.
             var res = 20; // если окажется, что нет миниЧарта - нужен нормальный отступ для хедера c закрывающей кнопкой
             var indicatorItem = viewModel.Indicators
-                .SelectMany(a => a.Items)
-                .FirstOrDefault(a => a.ViewModelObject is IIndicator); // берем первый попавшийся индикатор
+                .SelectMany(a => a.IndicatorItems)
+                .FirstOrDefault(a => a.ViewModelObject is DataModel.Line || a.ViewModelObject is DataModel.Column); // берем первый попавшийся индикатор
             // Only the first indicator item found is looked at; if it is absent or not in the
-            // Bean1 region, no offset is reserved.
-            if (indicatorItem == null || indicatorItem.Parent.Region != Region.RegionSubmission.Region.Bean1)
+            // Main region, no offset is reserved.
+            if (indicatorItem == null || indicatorItem.Parent.Region != Region.Main)
                 return 0;
 
             var indicator = indicatorItem.ViewModelObject as DataModel.Line;
@@ -270,9 +270,9 @@ namespace MarketView
                 return result == PositionCriteria.RightTop || result == PositionCriteria.LeftTop ? res : 0;
 
             Style panelStyle;
-            if ((indicator.UIState.SettingsXml.IsNullOrEmpty())
+            if ((string.IsNullOrEmpty(indicator.Style))
                 || (
-                       (panelStyle = JsonConvertHelper.Deserialize<Style>(indicator.UIState.SettingsXml)) == null
+                       (panelStyle = indicator.Style.ParseStyleOrDefault(null)) == null
                    )
                 )
             {

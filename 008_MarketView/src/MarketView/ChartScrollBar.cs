@@ -45,6 +45,11 @@ namespace MarketView
             set { SetValue(SimpleChartModelProperty, value); }
         }
 
+        /// <summary>
+        /// The scrollbar's Value, an OLE Automation date, as DateTime ticks.
+        /// </summary>
+        private double ResolvedValue => DateTime.FromOADate(Value).Ticks;
+
         private void ExtendRight(object sender, ExecutedRoutedEventArgs e)
         {
 

@@ -301,7 +301,7 @@ namespace MarketView
 
                 UpdateMinorTicks();
 
-                if (ApplicationContext.Instance.IsRiskManagementLicensed)
+                if (ApplicationContext.Instance.IsRMEUser)
                 {
                     // Risk tool series are added only to the Y region, and only when the feature
                     // is licensed.

@@ -78,7 +78,7 @@ namespace MarketView
             // The existing configuration is parsed only so its PriceChart and VolumeChart elements
             // can be reused; everything is written into the fresh default document, so any other
             // stored elements are dropped on save.
-            XDocument doc = chart.UserConfiguration.IsNotEmpty() ? XDocument.Parse(chart.UserConfiguration) : defaultXDocument;
+            XDocument doc = chart.Layout.HasValue() ? XDocument.Parse(chart.Layout) : defaultXDocument;
 
            // Third, let's process the PRICE regions, but only if we really have any to save.
             if (priceRegions.IsAny())
@@ -121,7 +121,7 @@ namespace MarketView
             dashboard.Add(new XElement(nameof(DashboardView.FollowCrosshair), _userSettingsService.FollowCrosshair));
             defaultXDocument.Root.Add(dashboard);
 
-            chart.UserConfiguration = defaultXDocument.ToString();
+            chart.Layout = defaultXDocument.ToString();
         }
 
         private void WriteVolumeHeight(XElement element, List<ChartPanel> regions, bool overwrite)
@@ -206,9 +206,9 @@ namespace MarketView
                 // example 200 on a 600 high canvas.
                 var height = _canvas.Height * 0.333333;
 
-                if (chart.UserConfiguration.IsNotEmpty())
+                if (chart.Layout.HasValue())
                 {
-                    var doc = XDocument.Parse(chart.UserConfiguration);
+                    var doc = XDocument.Parse(chart.Layout);
                     XElement priceChartResizablePanelNode = doc?.Descendants("PriceChart")?.FirstOrDefault();
                     if (priceChartResizablePanelNode != null)
                     {

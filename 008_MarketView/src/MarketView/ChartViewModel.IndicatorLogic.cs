@@ -29,11 +29,11 @@ namespace MarketView
 
                 this.MarkPortfolioDirty();
 
-                // The template's view settings are copied only when no gauge is active, so an
-                // active gauge keeps the current settings.
-                if (!ChartModelView.HasActiveGauge())
+                // The template's view settings are copied only when the chart has no template of
+                // its own, so a chart's own settings are kept.
+                if (ChartModelView.IsNoneTemplate)
                 {
-                    template.ChartModelView.CopySettingTo(ChartModelView);
+                    template.ApplyTemplateToView(ChartModelView);
                     this.LoadViewSettings();
                 }
 
@@ -46,7 +46,7 @@ namespace MarketView
                 }
                 else
                 {
-                    var success = await this.LoadingStateNotifier.InitChartTaskAsync(UiStrings.ResourceManager.GetString("__Base_PreprocessData"), () => _InitData(this, null), null, UiStrings.ResourceManager.GetString("_Array_GetData"));
+                    var success = await this.LoadingStateNotifier.ExecuteActionAsync(UiStrings.ResourceManager.GetString("__Base_PreprocessData"), () => ReloadIndicators(false), null, UiStrings.ResourceManager.GetString("_Array_GetData"));
 
                     this.UpdatePageBounds();
                 }

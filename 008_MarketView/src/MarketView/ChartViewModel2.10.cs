@@ -6,7 +6,6 @@ using System.Linq;
 using Utility.Helpers;
 using ModelView.Models;
 using Shared;
-using DataModel = global::DataModel;
 using ModelView;
 using Utility;
 using DataProvider;
@@ -126,11 +125,11 @@ namespace MarketView {
 
 
 		private void SetIndicatorValue(ViewIndicator indOneBarPast, DateTime timestamp, float value) {
-			if (!Duration.IsNotNull() || !ViewIndicator.IsIndicatorLicensed(indOneBarPast.Indicator)) {
+			if (Duration == BarDuration.None || !ViewIndicator.IsIndicatorLicensed(indOneBarPast.Indicator)) {
 				return;
 			}
 
-			ViewIndicatorItem viewIndicatorItem = IndicatorHelpers.GetIndicatorItem(IndicatorHelpers.GetItemTitle(indOneBarPast, abbreviationLookup.Get(indOneBarPast.Abbreviation)));
+			ViewIndicatorItem viewIndicatorItem = IndicatorHelpers.GetIndicatorItem(IndicatorHelpers.GetItemTitle(indOneBarPast, abbreviationLookup.ItemWithKeyOrDefault(indOneBarPast.Abbreviation)));
 			if (viewIndicatorItem != null) {
 				long abbreviationHash = viewIndicatorItem.AbbreviationHash;
 				// The series must already exist under this hash, because the indexer throws on a
@@ -164,7 +163,7 @@ namespace MarketView {
 
 			if (viewIndicator.GetIsValidForView(this)) {
 				// The indicator also needs at least one item with flag B to count as addable.
-				return indicator.IndicatorItems().IsAny<DataModel.IndicatorItem>(DelegateCache.Instance.IsIndicatorItemFlagB);
+				return indicator.GetIndicatorItems().IsAny<DataModel.IndicatorItem>(DelegateCache.Instance.IsIndicatorItemFlagB);
 			}
 
 			return false;
@@ -207,19 +206,19 @@ namespace MarketView {
 		private bool TryShiftPageRange(IEnumerable<ViewIndicator> newIndicators, bool force) {
 			// The chart's own look-forward, when present, wins only if it is larger than the
 			// indicators' maximum. The settings default is used only when neither value exists.
-			int? lookForward = ChartModelView.LookForward;
+			int? lookForward = ChartModelView.LookForwardPeriods;
 			bool valueOrDefault = lookForward.HasValue;
 			IEnumerable<ViewIndicator> enumerable = Indicators.Union(newIndicators);
 			int num = Settings.Default.ChartLookForwardPeriods;
 			int? num2 = GetMaxBarCount(enumerable);
 			if (num2.HasValue & valueOrDefault) {
 				int lhs = num2.GetValueOrDefault();
-				lookForward = ChartModelView.LookForward;
+				lookForward = ChartModelView.LookForwardPeriods;
 				num = Math.Max(lhs, lookForward.GetValueOrDefault());
 			} else if (num2.HasValue) {
 				num = num2.GetValueOrDefault();
 			} else if (valueOrDefault) {
-				lookForward = ChartModelView.LookForward;
+				lookForward = ChartModelView.LookForwardPeriods;
 				num = lookForward.GetValueOrDefault();
 			}
 
@@ -244,11 +243,11 @@ namespace MarketView {
 					if (i > 0) {
 						// PageEnd steps one bar period and then snaps to a trading day, while
 						// PageStart only snaps to the next or previous trading day.
-						PageEnd = Duration.AddBarPeriods(PageEnd);
+						PageEnd = BarHelper.GetNextStartTime(Duration, PageEnd);
 						PageEnd = NextTradingDay(PageEnd);
 						PageStart = NextTradingDay(PageStart);
 					} else {
-						PageEnd = Duration.SubtractBarPeriods(PageEnd);
+						PageEnd = BarHelper.GetPreviousStartTime(Duration, PageEnd);
 						PageEnd = PreviousTradingDay(PageEnd);
 						PageStart = PreviousTradingDay(PageStart);
 					}
@@ -262,38 +261,35 @@ namespace MarketView {
 
 		private int? GetMaxBarCount(IEnumerable<ViewIndicator> indicators) {
 			int? num = indicators.Where(DelegateCache.Instance.HasRecommendedLookForward).MaxOrNull<ViewIndicator, int>(DelegateCache.Instance.GetRecommendedLookForward);
-			if (Duration.IsNotNull()) {
+			if (Duration != BarDuration.None) {
 				if (indicators.IsAny<ViewIndicator>(DelegateCache.Instance.IsPredictedTrueRange)) {
 					int num2;
 					switch (Range) {
-						case Shared.BarRange.Five:
+						case Shared.BarRange.Week1:
 							num2 = 2;
 							break;
-						case Shared.BarRange.Ten:
+						case Shared.BarRange.Week2:
 							num2 = 2;
 							break;
-						case Shared.BarRange.Fifteen:
+						case Shared.BarRange.Week3:
 							num2 = 3;
 							break;
-						case Shared.BarRange.Thirty:
+						case Shared.BarRange.Month1:
 							num2 = 3;
 							break;
-						case Shared.BarRange.Sixty:
+						case Shared.BarRange.Month2:
 							num2 = 4;
 							break;
-						case Shared.BarRange.OneHundredTwenty:
+						case Shared.BarRange.Month6:
 							num2 = 6;
 							break;
-						case Shared.BarRange.Quarter:
+						case Shared.BarRange.Month3:
 							num2 = 8;
 							break;
-						case Shared.BarRange.Year:
+						case Shared.BarRange.Year1:
 							num2 = 14;
 							break;
-						case Shared.BarRange.YearAndHalf:
-							num2 = 23;
-							break;
-						case Shared.BarRange.TwoYears:
+						case Shared.BarRange.Year2:
 							num2 = 26;
 							break;
 						default:
@@ -304,7 +300,7 @@ namespace MarketView {
 					int num3 = num2;
 					// When a predicted true range indicator is present, the per-range minimum
 					// overrides a smaller recommended look-forward and never lowers a larger one.
-					// For example, BarRange.Year turns a recommendation of 10 into 14. An unlisted
+					// For example, BarRange.Year1 turns a recommendation of 10 into 14. An unlisted
 					// range adds 0, which still turns a null result into 0.
 					if (!num.HasValue || num.GetValueOrDefault() < num3) {
 						num = num3;
@@ -317,14 +313,14 @@ namespace MarketView {
 
 
 		public int CountBarsInPage() {
-			List<IBar> list = GetBarsData(Duration)?.SourceBars;
+			List<IBar> list = GetBarsData(Duration)?.Bars;
 			if (Utility.Helpers.LinqHelper.IsAny<IBar>(list)) {
 				// These sentinel checks are the reverse of the ones in TryShiftPageRange, so a
 				// page that has only one bound set can still count here.
 				if (PageStart != DateTime.MinValue && PageEnd != DateTime.MaxValue) {
-					int indexOf = Utility.Helpers.LinqHelper.IndexOf<IBar>(list, (IBar b) => b.TimeStamp >= PageStart);
+					int indexOf = Utility.Helpers.LinqHelper.IndexOf<IBar>(list, (IBar b) => b.StartTime >= PageStart);
 					if (indexOf > -1) {
-						int num = Utility.Helpers.LinqHelper.IndexOf<IBar>(list, (IBar b) => b.TimeStamp >= PageEnd);
+						int num = Utility.Helpers.LinqHelper.IndexOf<IBar>(list, (IBar b) => b.StartTime >= PageEnd);
 						if (num == -1) {
 							num = list.Count - 1;
 						}

@@ -23,7 +23,7 @@ namespace MarketView
                 // A tree item with no matching line left is detached and its chart line dropped. A
                 // matching line is copied, so the tree item does not share the object held by the
                 // tree indicator.
-                var kvpToRemove = treeViewIndicator.EnumerateLines().FirstOrDefault(kvp => kvp.Value.Abbreviation == treeViewIndicatorItem.GetFullAbbreviation());
+                var kvpToRemove = treeViewIndicator.EnumerateLines().FirstOrDefault(kvp => kvp.Value.ItemKey == treeViewIndicatorItem.GetFullAbbreviation());
 
                 if (kvpToRemove.Value == null)
                 {
@@ -34,7 +34,7 @@ namespace MarketView
                 }
 
                 var temp = new Line();
-                temp.CopyFrom(kvpToRemove.Value);
+                temp.Copy(kvpToRemove.Value);
                 treeViewIndicatorItem.ViewModelObject = temp;
             }
         }
@@ -55,7 +55,7 @@ namespace MarketView
             // Items of active indicators other than Heikin-Ashi that sit in the region are turned
             // off rather than removed, so the indicator stays and only its lines leave this panel.
             var activeNotHAIndicator =
-                ChartModel.Indicators.Where(indicator => indicator.IsActive == true && indicator.Abbreviation != Constants.HeikinAshi);
+                ChartModel.Indicators.Where(indicator => indicator.IsActive == true && indicator.Abbreviation != Shared.IndicatorAbbreviations.Heikinashi);
             var indicatorItemsToRemove = activeNotHAIndicator.SelectMany(indicator => indicator.IndicatorItems)
                                                              .Where(item => item.Region == regionFromIndicator).ToList();
 
@@ -64,7 +64,7 @@ namespace MarketView
 
             // Data presence is captured before removal, because removing indicators can shift the
             // page range that decides where the page end goes.
-            var hasData = DataBars?.AsIBars().IsAny() ?? false;
+            var hasData = DataBars?.Bars.IsAny() ?? false;
 
             try
             {
@@ -102,11 +102,11 @@ namespace MarketView
                                                    ? Mode03.High
                                                    : Mode03.Low);
 
-            var hasData = DataBars?.AsIBars().IsAny() ?? false;
+            var hasData = DataBars?.Bars.IsAny() ?? false;
             // Activating Heikin-Ashi also affects the current alternative bar indicator, which is
             // recalculated and has its values reapplied below. Any other indicator leaves it
             // alone.
-            var removedIndicators = indicator.BaseAbbreviation == Constants.HeikinAshi ? Indicators.FirstOrDefault(i => i.Abbreviation == AlternativeBarIndicator?.Abbreviation) : null;
+            var removedIndicators = indicator.BaseAbbreviation == Shared.IndicatorAbbreviations.Heikinashi ? Indicators.FirstOrDefault(i => i.Abbreviation == BarIndicator?.Abbreviation) : null;
             IndicatorRequest removedContext = null;
             if (removedIndicators != null)
             {
@@ -159,10 +159,10 @@ namespace MarketView
             SyncHeikinAshiState();
             MarkPortfolioDirty();
 
-            OnPropertyChangedEx(nameof(time_range),
-                                nameof(time_period),
+            OnPropertyChangedEx("time_range",
+                                "time_period",
                                 nameof(CustomDateTo),
-                                nameof(CustomDateChosen),
+                                "CustomDateChosen",
                                 nameof(BarDuration),
                                 nameof(BarRange));
 
@@ -205,7 +205,7 @@ namespace MarketView
             var indicatorToRemove = ChartModel.GetIndicatorByHash(indicatorDescription.AbbreviationHash);
             if (indicatorToRemove != null)
             {
-                var wasRemoved = ChartModel.RemoveIndicator(indicatorToRemove);
+                var wasRemoved = ChartModel.RemoveIndicator(indicatorToRemove.Id, indicatorToRemove.Abbreviation);
                 // Each indicator is removed from both the chart model and its region cache, so the
                 // two stay consistent.
                 regionCache[indicatorToRemove.Region].RemoveIndicator(indicatorToRemove);
@@ -228,13 +228,13 @@ namespace MarketView
         {
             // Auction-value items never get a chart line here.
             var viewIndicatorItems =
-                indicator.IndicatorItems.Where(line => line.IndicatorItem != Constants.AuctionValue);
+                indicator.IndicatorItems.Where(line => line.Abbreviation != Shared.Constants.AuctionValue);
 
             foreach (var viewIndicatorItem in viewIndicatorItems)
             {
                 // The line name is the indicator plus the item name, the same key used for the
                 // chart lookup and for the new line's abbreviation.
-                var itemName = indicator.Indicator + viewIndicatorItem.IndicatorItem;
+                var itemName = IndicatorItemNameBuilder.Execute(indicator.Indicator, viewIndicatorItem.IndicatorItem);
 
                 var foundLine = ChartModel.FindLineByName(itemName);
 
@@ -248,16 +248,15 @@ namespace MarketView
                     if (foundLine == null)
                     {
                         foundLine = new Line();
-                        foundLine.LineFlags = (int)viewIndicatorItem.Flags;
+                        foundLine.Flags = (int)viewIndicatorItem.Flags;
                         foundLine.IsVisible = viewIndicatorItem.IsActive;
-                        foundLine.Abbreviation = itemName;
-                        foundLine.ActiveColor = "";
+                        foundLine.ItemKey = itemName;
                     }
                 }
 
                 viewIndicatorItem.ViewModelObject = foundLine;
                 ChartModel.AddOrUpdateIndicatorItem(viewIndicatorItem);
-                var viewModelLine = ChartModelView.Lines.FirstOrDefault(line => line.Abbreviation == foundLine.Abbreviation);
+                var viewModelLine = ChartModelView.Lines.FirstOrDefault(line => line.ItemKey == foundLine.ItemKey);
 
                 if (viewModelLine != null)
                 {
@@ -269,18 +268,18 @@ namespace MarketView
 
         public async Task ApplyTemplateAsync(DataModel.Template template)
         {
-            var      barRange     = Model.BarRange;
+            var      barRange     = Range;
             // The flag is false for the whole async swap and set true only after the range is
             // published.
             IsSetExecuted = false;
-            Model.ClearView();
+            ChartModel.ClearIndicatorsAndItems();
 
             // Each one-millisecond delay yields, so the view can process the cleared state and
             // then the new range before the next step.
             await Task.Delay(1);
 
-            var wasChanged = ChartModel.SetIndicators(template.Indicators);
-            ChartModelView.ApplyTemplateData(template);
+            template.ApplyTemplateToView(ChartModelView);
+            ReloadIndicators(false);
 
             time_range = Range;
 
@@ -300,9 +299,9 @@ namespace MarketView
 
                 // A view's own template is overwritten only when it has none or the caller forces
                 // it. Indicators are reloaded either way.
-                if (!ChartModelView.HasTemplate || overrideViewTemplate)
+                if (ChartModelView.IsNoneTemplate || overrideViewTemplate)
                 {
-                    template.ApplyTo(ChartModelView);
+                    template.ApplyTemplateToView(ChartModelView);
                     LoadViewSettings();
                 }
 
@@ -322,13 +321,13 @@ namespace MarketView
 
         private void SetTemplateById(Guid indicatorGuid)
         {
-            ChartModelView.TemplateGuid = indicatorGuid;
+            ChartModelView.TemplateRefID = indicatorGuid;
 
-            Template = TemplateStore.Instance.GetTemplate(indicatorGuid);
+            Template = BusinessServer.TemplateManager.Instance.GetTemplate(indicatorGuid);
 
             // The default template is shown under the fixed name "User" instead of its stored
             // name.
-            if (TemplateStore.Instance.DefaultTemplate.Guid == indicatorGuid)
+            if (BusinessServer.TemplateManager.Instance.StandardTemplate.RefID == indicatorGuid)
             {
                 TemplateName = "User";
                 return;
@@ -340,13 +339,13 @@ namespace MarketView
         internal void LoadViewSettings()
         {
             Range = ChartModelView.Range;
-            barRangeText = Range.GetEnumValueDescription();
+            barRangeText = Range.Description();
             Duration = ChartModelView.Duration;
             // The custom-date flag is derived from the range, so it must be set after the range is
             // read.
-            hasCustomDateFrom = Range == Shared.BarRange.x2CustomDatePeriod;
-            chartStart = ChartModelView.DataStart;
-            chartEnd = ChartModelView.DataEnd;
+            hasCustomDateFrom = Range == Shared.BarRange.Custom;
+            chartStart = ChartModelView.CustomDateFrom;
+            chartEnd = ChartModelView.CustomDateTo;
 
             // The page range is shifted without data before the page end is reset to the last
             // page.
@@ -359,17 +358,17 @@ namespace MarketView
         {
             Contract =              new ViewContract(chartView.Contract.Symbol);
             ChartModel =            (ChartViewModel)chartView.Model;
-            exchange =              ApplicationContext.Instance.MasterCatalog.GetExchange(MarketFromSymbol(Symbol).Name);
+            exchange =              BusinessServer.DataMgr.Instance.Exchange(MarketFromSymbol(Symbol).ExchangeId);
             InitializePeriods(chartView);
         }
 
         public bool IsLookForwardBarVisible(IBar bar)
         {
-            var isInRange = Range == Shared.BarRange.x2CustomDatePeriod && DataEnd != DateTime.MinValue
+            var isInRange = Range == Shared.BarRange.Custom && DataEnd != DateTime.MinValue
                                 ? IsCustomDateToNow
                                 : true;
             if (isInRange && bar is LookForwardBar)
-                return LookForwardBar.IsPreMarketOrPostClose(bar.Time);
+                return IsPreMarketOrPostClose(bar.StartTime);
             return false;
         }
 

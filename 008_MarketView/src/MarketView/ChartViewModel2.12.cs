@@ -40,13 +40,13 @@ namespace MarketView
                 MenuIndicators.Add(menuIndicator);
 
             }
-            OnPropertyChanged(nameof(Menu));
+            OnPropertyChanged(nameof(MenuIndicators));
 
         }
 
         private void LoadBarRanges()
         {
-            var barRanges = Shared.BarRanges.BarRangeForBarDuration(BarDuration.Daily).Select(x => x.Text());
+            var barRanges = BarHelper.GetValidBarRanges(BarDuration.Day).Select(x => x.Description());
             BarRanges = [.. barRanges];
 
             // A saved range text not offered for daily bars falls back to the second entry; this
@@ -61,24 +61,20 @@ namespace MarketView
 
             // The returned flag is treated as "same symbol"; when it is true nothing is replaced
             // or recalculated.
-            bool areSame = await SymbolIsChanged(priorSymbol, symbol);
+            bool areSame = priorSymbol?.Id == symbol?.Symbol?.Id;
             if (areSame)
                 return;
 
-            await ReplaceSymbolCommon(symbol, clearPreExisting: false);
+            await ApplySymbolAsync(symbol);
 
             // Both calculations are started without awaiting so the symbol swap returns before
             // they finish.
             _ = CalculatePredictedTrueRangeTwoMonthsDataPoints();
             _ = GetStrikePricesDeltaInformation();
-
-            IndicatorConverter.Update(symbol, ChartModel);
-
-            Sub<CloseSymbols>(o => DoReplaceSymbolTemplate(symbol.SymbolId));
         }
         public void Refresh()
         {
-            SymbolChangedInPortfolio();
+            _ = ApplySymbolAsync(Symbol);
         }
 
         public BrushHolder Series => brushHolder;
@@ -146,7 +142,7 @@ namespace MarketView
                 .SelectMany(e => e.IndicatorItems)
                 .Select(i => i.Entity);
 
-            return attributes.IsAny(a => a.IsNotNull());
+            return attributes.IsAny(a => a != null);
         }
 
         private void ApplyTemplate2(bool changeIndicator = false)
@@ -157,7 +153,7 @@ namespace MarketView
                 return;
             }
 
-            var template = Portfolio.Templates.GetTemplate(ChartModelView.TemplateId);
+            var template = BusinessServer.TemplateManager.Instance.GetTemplate(ChartModelView.TemplateRefID);
             if (template == null)
             {
                 return;
@@ -177,28 +173,16 @@ namespace MarketView
             var m_current = CloneChart(chart);
             bool trigger;
 
-            // The bars string is overwritten with the template's only when the current chart has
-            // one, so bar styling differences alone never count as a modification; a chart with no
-            // bars text keeps it empty and still compares against the template's.
-            if (!string.IsNullOrEmpty(m_current.bars)) m_current.bars = m_fromTemplate.bars;
-
-            // Any line on the chart that the template lacks, matched by parameter hash, marks the
-            // chart modified at once and skips the full comparison and the tiled-tab layout
-            // message.
-            foreach (var l in m_current.lines)
+            // Any line on the chart that the template lacks, matched by item key, marks the chart
+            // modified at once and skips the full comparison and the tiled-tab layout message.
+            foreach (var l in m_current.Lines)
             {
-                var line = m_fromTemplate.LineByHash(l.ParameterHash);
+                var line = m_fromTemplate.GetLine(l.ItemKey);
 
                 if (line == null)
                 {
                     NotifyChartChanged(true);
                     return;
-                }
-                else
-                {
-                    // As with bars, a non-empty calculate value is replaced by the template's so
-                    // only the line's parameters decide the match.
-                    if (!string.IsNullOrEmpty(l.calculate)) l.calculate = line.calculate;
                 }
             }
 
@@ -207,16 +191,16 @@ namespace MarketView
             if (changeIndicator)
                 RemoveLines(m_fromTemplate);
 
-            trigger = m_current != m_fromTemplate;
+            trigger = !m_current.MatchesTemplate(m_fromTemplate);
 
             // The change is published only when the flag actually flips, so repeated visibility
             // updates do not resend notifications or layout messages.
-            if (trigger != ChartModelView.IsModified)
+            if (trigger != ChartModelView.IsDirty)
             {
                 NotifyChartChanged(trigger);
                 if (IsPartOfTiledTab)
                 {
-                    EventAggregator.Default.Send(new LayoutMessage(this));
+                    Utility.Messaging.Messenger.Default.Send(new LayoutMessage(this));
                 }
             }
 
@@ -224,7 +208,7 @@ namespace MarketView
 
         private void NotifyChartChanged(bool trigger)
         {
-            ChartModelView.IsModified = trigger;
+            ChartModelView.IsDirty = trigger;
             Notify(ModificationPropResponse);
             ParentTileVM?.Notify(ModificationPropResponse);
         }
@@ -233,38 +217,32 @@ namespace MarketView
         {
             var m_new = new DataModel.Chart();
 
-            m_new.TemplateId = chart.TemplateId;
+            m_new.TemplateRefID = chart.TemplateRefID;
 
             chart.CopyTo(m_new);
 
-            var obj = m_new;
+            if (m_new.Range == Shared.BarRange.None)
+                m_new.Range = Shared.BarRange.Year1;
 
-            // Only characters from Char.MinValue up to '~' are kept, dropping anything above the
-            // printable ASCII range before comparison.
-            obj.bars = new string(chart.bars.Where(c => c.IsInRange(Char.MinValue, '~')).ToArray());
-
-            if (m_new.Range == Shared.BarRange.Unset)
-                m_new.Range = Shared.BarRange.OneYear;
-
-            if (m_new.Duration == BarDuration.Unset)
-                m_new.Duration = BarDuration.Daily;
+            if (m_new.Duration == BarDuration.None)
+                m_new.Duration = BarDuration.Day;
 
             if (m_new.Range != Shared.BarRange.Custom)
             {
-                m_new.StartDate = DateTime.MinValue;
-                m_new.EndDate = DateTime.MinValue;
+                m_new.CustomDateFrom = DateTime.MinValue;
+                m_new.CustomDateTo = DateTime.MinValue;
             }
 
             return m_new;
         }
         private void RemoveLines(DataModel.Chart fromTemplate)
         {
-            var lines = fromTemplate.lines;
+            var lines = fromTemplate.Lines;
             // Removing from the same collection being iterated; the Where is lazy over
             // fromTemplate.lines, so this relies on Remove not invalidating that enumeration.
-            foreach (var l in lines.Where(line => !line.IsOutdated))
+            foreach (var l in lines.Where(DelegateCache.Instance.IsLineNotOutdated))
             {
-                _ = fromTemplate.Remove(l);
+                _ = fromTemplate.RemoveLine(l);
             }
         }
 
@@ -279,17 +257,18 @@ namespace MarketView
 
         public void UpdateRiskManagement(DataModel.RiskManagement riskManagement)
         {
-            ChartModelView.UpdateRiskManagement(riskManagement);
+            if (!ChartModelView.GetRiskManagementTools().Contains(riskManagement))
+                ChartModelView.AddRiskManagementTool(riskManagement);
             ChartRefreshed?.Invoke(this, EventArgs.Empty);
         }
 
         internal void ClearRiskManagements()
         {
-            ChartModelView.RiskManagements = Enumerable.Empty<DataModel.RiskManagement>();
+            ChartModelView.SetRiskManagementTools(Enumerable.Empty<DataModel.RiskManagement>());
             ChartRefreshed?.Invoke(this, EventArgs.Empty);
         }
 
-        public bool IsRiskManagementEnabled => Duration.IsMinuteType();
+        public bool IsRiskManagementEnabled => !BarHelper.IsDayDuration(Duration);
 
         #endregion
 
@@ -298,8 +277,8 @@ namespace MarketView
         {
             var allBars = AllBars;
             var currentBars = allBars
-                .OrderBy(b => b.Date)
-                .Where(b => b.Valid)
+                .OrderBy(b => b.StartTime)
+                .Where(b => !b.IsLookForward && !float.IsNaN(b.Close))
                 .ToList();
 
             // With no valid bars there is no close price or true range to build from, so nothing
@@ -310,20 +289,20 @@ namespace MarketView
             }
 
             // Compute default values
-            var atr = currentBars.CalculateTrueRange(14).Last();
-            var decimals = ModelView.Controls.RiskManagementToolSeries.GetDecimalPoints(MarketFromSymbol(Symbol), bar.Close);
+            var atr = FastMath.AverageTrueRange(currentBars, 14).Last();
+            var decimals = MarketFormatter.DecimalPlaces(MarketFromSymbol(Symbol)?.DisplayFactor ?? DisplayFactor.None);
 
             // Create new instance of risk management settings
-            var riskManagement = CreateRiskManagement(Symbol.Symbol.Id, bar.Date, bar.Close, atr, decimals);
+            var riskManagement = CreateRiskManagement(Symbol.Symbol.Id, bar.StartTime, bar.Close, atr, decimals);
 
             // Check that is not part of the saved ones.
-            if (ChartModelView.RiskManagements.IsAny(rm => rm.Date == riskManagement.Date))
+            if (ChartModelView.GetRiskManagementTools().IsAny(rm => rm.Date == riskManagement.Date))
             {
                 return;
             }
 
             // Add and publish the new instance.
-            ChartModelView.AddRiskManagement(riskManagement);
+            ChartModelView.AddRiskManagementTool(riskManagement);
             RiskChanged?.Invoke(this, riskManagement);
         }
 
@@ -335,19 +314,16 @@ namespace MarketView
             var defaultValues = RiskDefaultsCache.GetDefaults(symbolId);
             var riskManagement = new DataModel.RiskManagement();
             riskManagement.Date = date;
-            riskManagement.DateTimeGuid = 0;
-            riskManagement.Version = 1;
             // Reward sits above the close by atr times the numerator and risk below it by atr
             // times the denominator, rounded to the symbol's decimals; for example close 100, atr
             // 2, numerator 3, denominator 1 and 2 decimals give reward 106.00 and risk 98.00.
-            riskManagement.Reward = (float)Math.Round(lastClosePrice + (atr * defaultValues.Numerator), decimalPlace);
-            riskManagement.Entry = lastClosePrice;
-            riskManagement.Risk = (float)Math.Round(lastClosePrice - (atr * defaultValues.Denominator), decimalPlace);
+            riskManagement.HighValue = (float)Math.Round(lastClosePrice + (atr * defaultValues.Numerator), decimalPlace);
+            riskManagement.BaseValue = lastClosePrice;
+            riskManagement.LowValue = (float)Math.Round(lastClosePrice - (atr * defaultValues.Denominator), decimalPlace);
             riskManagement.IsShortPosition = defaultValues.IsShortPosition;
             riskManagement.Numerator = defaultValues.Numerator;
             riskManagement.Denominator = defaultValues.Denominator;
 
-            riskManagement.Extended = true;
             riskManagement.RewardColor = DataModel.RiskManagement.DefaultRewardColor;
             riskManagement.RiskColor = DataModel.RiskManagement.DefaultRiskColor;
 
@@ -385,16 +361,16 @@ namespace MarketView
         /// the previous one.
         /// </summary>
         private void SetPrimaryMode(object obj)
-            => HandleChartChanged((bool)obj ? ChartChangedArgs.NextPage : ChartChangedArgs.PreviousPage);
+            => HandleChartChanged((bool)obj ? ChartChangedArgs.June : ChartChangedArgs.January);
         private bool IsPrimaryModeSet(object obj)
-            => CanNavigate((bool)obj ? ChartChangedArgs.NextPage : ChartChangedArgs.PreviousPage);
+            => CanNavigate((bool)obj ? ChartChangedArgs.June : ChartChangedArgs.January);
         /// <summary>
         /// Here true jumps to the last page and false to the first.
         /// </summary>
         private void SetSecondaryMode(object obj)
-            => HandleChartChanged((bool)obj ? ChartChangedArgs.LastPage : ChartChangedArgs.FirstPage);
+            => HandleChartChanged((bool)obj ? ChartChangedArgs.July : ChartChangedArgs.February);
         private bool IsSecondaryModeSet(object obj)
-            => CanNavigate((bool)obj ? ChartChangedArgs.LastPage : ChartChangedArgs.FirstPage);
+            => CanNavigate((bool)obj ? ChartChangedArgs.July : ChartChangedArgs.February);
         /// <summary>
         /// Takes no direction; the parameter is ignored.
         /// </summary>

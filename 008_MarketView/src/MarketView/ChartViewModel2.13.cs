@@ -29,11 +29,11 @@ namespace MarketView
     /// </summary>
     private double GetFieldValue(Shared.IBar a, Shared.BarField b)
     {
-      if (this.owner.ViewBars == null || a == null || b == Shared.BarField.Undefined)
+      if (this.owner.ViewBars == null || a == null || b == Shared.BarField.None)
       return double.NaN;
       // The bar is indexed by the field's integer value, so BarField values must match the bar's
       // indexer positions.
-      return a[(int) b];
+      return a[b];
     }
 
     /// <summary>
@@ -52,10 +52,10 @@ namespace MarketView
       // first use and then reused.
       foreach (Shared.IBar iBar4 in System.Linq.Enumerable.OrderBy<Shared.IBar, System.DateTime>((System.Collections.Generic.IEnumerable<Shared.IBar>) this.owner.ViewBars, BarDateSelectorCache.DateSelector ?? (BarDateSelectorCache.DateSelector = new System.Func<Shared.IBar, System.DateTime>(BarDateSelectorCache.Instance.GetBarDate))))
       {
-      if (iBar4.Date < this.owner.PageStart)
+      if (iBar4.StartTime < this.owner.PageStart)
       continue;
       // Only valid because the sequence is sorted; every later bar is also past the page.
-      if (iBar4.Date > this.owner.PageEnd)
+      if (iBar4.StartTime > this.owner.PageEnd)
       break;
       Shared.IBar iBar5 = iBar4;
       // The scan stops at the first bar with a NaN close, so no later bar is used even if it falls
@@ -64,7 +64,7 @@ namespace MarketView
       break;
       // A bar dated exactly at the date is still taken. With bars on days 1 to 4 and the date on
       // day 3, the last bar is day 3 and the previous is day 2.
-      if (iBar4.Date > a)
+      if (iBar4.StartTime > a)
       break;
       // Shifts the pair forward so that iBar always trails iBar3 by one accepted bar.
       iBar = iBar3;
@@ -92,7 +92,7 @@ namespace MarketView
 
     internal System.DateTime GetBarDate(Shared.IBar a)
     {
-      return a.Date;
+      return a.StartTime;
     }
     }
     }

@@ -51,7 +51,7 @@ namespace MarketView
                 if (indicator != null)
                 {
                     var viewIndicator = new ViewIndicator(indicator);
-                    this.AddIndicators(viewIndicator);
+                    this.AddIndicators(new[] { viewIndicator });
                 }
             }
         }
@@ -167,7 +167,7 @@ namespace MarketView
             {
                 // Price lines are always available. Any other kind needs at least one indicator in
                 // its region, so with an empty list every non-price line is unavailable.
-                if (a.Kind != Shared.CustomLineKind.Price)
+                if (a.Kind != Shared.CustomLineKind.Horizontal)
                     return HasRegionIndicator(a.Region);
 
                 return true;

@@ -59,7 +59,7 @@ namespace MarketView
                                     // Refresh is needed only when bars exist and at least one bar
                                     // is present. A null or empty series skips the page-end reset
                                     // below.
-                                    context.ShouldRefresh = bars != null && LinqHelper.IsAny<Shared.IBar>(BarsAccessor.GetBars(bars));
+                                    context.ShouldRefresh = bars != null && LinqHelper.IsAny<Shared.IBar>(bars.Bars);
                                     chart.RaiseIndicatorsChanging(request);
                                     // The page range is widened before the indicators are applied,
                                     // so the recalculation already sees the extended range.
@@ -297,7 +297,7 @@ namespace MarketView
                             string prefix = ResourceStrings.Lookup(215216);
                             // A null template is allowed and produces a null name in the log
                             // message. ApplyTemplateAsync still receives the null template.
-                            string templateName = template == null ? null : PrintLayout.GetName(template);
+                            string templateName = template == null ? null : template.Name;
                             InstanceHolder132.Write(MessageFormatter2.Concat(prefix, templateName));
                             SingletonHolder92.Set(chart.ChartModelView, false);
                             // Any failure from applying the template is logged and shown to the
@@ -319,12 +319,12 @@ namespace MarketView
                         }
                         taskAwaiter.GetResult();
                         // Menus are refreshed only after the template has applied successfully.
-                        ViewManager.UpdateMenus(Shared.ViewType.chart, true);
+                        ViewManager.UpdateMenus(Shared.ViewType.Chart, true);
                     }
                     catch (Exception ex)
                     {
                         string prefix = ResourceStrings.Lookup(215255);
-                        string templateName = template == null ? null : PrintLayout.GetName(template);
+                        string templateName = template == null ? null : template.Name;
                         ErrorLogger.Log(ex, SingletonHolder1002.Concat(prefix, templateName, ResourceStrings.Lookup(4503)));
                         new MessageService().ShowError(ResourceStrings.Lookup(215304));
                     }

@@ -20,8 +20,8 @@ namespace MarketView
             {
                 await loadSemaphore.WaitAsync();
                 Loading = true;
-                using LogTimer t1 = string.Format(ResourceStrings.Lookup(215423), Symbol).StartTimer(Log.Level.mInfo);
-                using (var t = string.Format(ResourceStrings.Lookup(215474), Symbol).StartTimer(Log.Level.mInfo)) RaiseIndicatorsChanging(IndicatorRequest.Empty);
+                using LogTimer t1 = Log.StartTimer(string.Format(ResourceStrings.Lookup(215423), Symbol), Log.Level.Info);
+                using (var t = Log.StartTimer(string.Format(ResourceStrings.Lookup(215474), Symbol), Log.Level.Info)) RaiseIndicatorsChanging(IndicatorRequest.Empty);
                 try
                 {
                     await NotifyRangeAsync();
@@ -30,7 +30,7 @@ namespace MarketView
                 {
                     // Runs even when NotifyRangeAsync throws, so every changing notice is paired
                     // with a changed notice.
-                    using (var t = string.Format(ResourceStrings.Lookup(215553), Symbol).StartTimer(Log.Level.mInfo)) OnIndicatorsChanged(IndicatorRequest.Empty);
+                    using (var t = Log.StartTimer(string.Format(ResourceStrings.Lookup(215553), Symbol), Log.Level.Info)) OnIndicatorsChanged(IndicatorRequest.Empty);
                     NeedUpdates = false;
                 }
             }
@@ -43,38 +43,38 @@ namespace MarketView
             }
         }
 
-        private async Task LoadBarsImplAsync()
+        private async Task NotifyRangeAsync()
         {
-            using LogTimer loadTimer = ResourceStrings.Lookup(215652).StartTimer(Log.Level.mInfo);
+            using LogTimer loadTimer = Log.StartTimer(ResourceStrings.Lookup(215652), Log.Level.Info);
             // Errors from the last attempt are cleared before the new load starts.
             LoadingError = "";
             DataRetrievalError = "";
             CanRetryErrorData = false;
             IsDataSubscriptionError = false;
-            using (var t = string.Format(ResourceStrings.Lookup(215711), Symbol).StartTimer(Log.Level.mInfo))
-                await LogExtensions.WithThreadName(LoadBarsDataAsync(), ResourceStrings.Lookup(215652));
+            using (var t = Log.StartTimer(string.Format(ResourceStrings.Lookup(215711), Symbol), Log.Level.Info))
+                await LoadBarsDataAsync();
 
-            using (var t = string.Format(ResourceStrings.Lookup(215738), Symbol).StartTimer(Log.Level.mInfo))
-                await LogExtensions.WithThreadName(LoadingStateNotifier.RunAsync(ResourceStrings.Lookup(215765), ApplyLoadedBars, null, ResourceStrings.Lookup(215652)));
+            using (var t = Log.StartTimer(string.Format(ResourceStrings.Lookup(215738), Symbol), Log.Level.Info))
+                await LoadingStateNotifier.ExecuteActionAsync(ResourceStrings.Lookup(215765), ApplyLoadedBars, null, ResourceStrings.Lookup(215652));
 
             var pbars = DataBars;
             if (pbars != null)
             {
                 // With no bars, both dates fall back to DateTime.MinValue.
-                DataBegin = pbars.FirstOrDefault()?.DateTime ?? DateTime.MinValue;
-                DataEnd = pbars.LastOrDefault()?.DateTime ?? DateTime.MinValue;
-                AllDates = pbars.Select(p => p.DateTime).ToList();
+                DataBegin = pbars.Bars.FirstOrDefault()?.StartTime ?? DateTime.MinValue;
+                DataEnd = pbars.Bars.LastOrDefault()?.StartTime ?? DateTime.MinValue;
+                AllDates = pbars.Bars.Select(p => p.StartTime).ToList();
             }
             IsStale = false;
             var lastPBarDate = StaleDataCheckService.Instance.GetLocalDateTimeOfLastPBar(exchange.Id);
             LastUpdateInfo = new[] { new ValueTuple<long, DateTime>(exchange.Id, lastPBarDate) };
-            LogImportant($"\"{Title}\" last P-Bar: \"{lastPBarDate}\".");
+            Log.Info("{0}", $"\"{GetTitle()}\" last P-Bar: \"{lastPBarDate}\".");
             UpdatePageBounds();
         }
 
         public async Task LoadDataCore()
         {
-            await ApplyTemplateAsync2(Template.Default);
+            await ApplyTemplateAsync2(BusinessServer.TemplateManager.Instance.StandardTemplate);
         }
 
         public async Task Retry()
@@ -82,7 +82,7 @@ namespace MarketView
             // Day bars and bars for the current duration are both needed; if either is missing,
             // the missing sets are loaded before bars are set.
             if (!(barsByDuration.ContainsKey(BarDuration.Day) && barsByDuration.ContainsKey(Duration)))
-                await LoadingStateNotifier.RunAsync(ResourceStrings.Lookup(215828), LoadMissingBars, null, ResourceStrings.Lookup(215865));
+                await LoadingStateNotifier.ExecuteActionAsync(ResourceStrings.Lookup(215828), LoadMissingBars, null, ResourceStrings.Lookup(215865));
 
             // Checked again because loading may still leave the current duration without bars.
             if (barsByDuration.ContainsKey(Duration))

@@ -30,7 +30,7 @@ namespace MarketView
             await RefreshIndicatorsAsync(checker.Indicators);
         }
 
-        private async Task RefreshIndicatorsAsync(List<ViewIndicator> indicators)
+        internal async Task RefreshIndicatorsAsync(List<ViewIndicator> indicators)
         {
             // Sort before clearing the chart so the new list is ready, then re-add indicators in
             // order of GetIndicatorOrder.

@@ -13,7 +13,7 @@ namespace MarketView
                 DataModel.IPredictiveView chartModelView;
                 if (ChartModel is ChartViewModel viewer)
                 {
-                    chartModelView = viewer.View;
+                    chartModelView = viewer.View as DataModel.IPredictiveView;
                 }
                 else
                 {
@@ -30,7 +30,7 @@ namespace MarketView
         internal System.Collections.Generic.List<DataModel.Annotation> GetAnnotationsForRegion(Shared.Region region)
         {
             var annotations = InstanceHolder68.Invoke(ChartModelView);
-            return System.Linq.Enumerable.ToList(System.Linq.Enumerable.Where(annotations, a => a.Region == region));
+            return System.Linq.Enumerable.ToList(System.Linq.Enumerable.Where(annotations, a => a.Region == (int)region));
         }
 
         /// <summary>
@@ -39,7 +39,7 @@ namespace MarketView
         /// </summary>
         internal DataModel.RiskManagement[] GetRiskManagementForRegion(Shared.Region region)
         {
-            if (region != Shared.Region.Spain)
+            if (region != Shared.Region.Price)
             {
                 return System.Array.Empty<DataModel.RiskManagement>();
             }
@@ -101,7 +101,7 @@ namespace MarketView
             // The overlap test uses the full input, including dashboard indicators, against the
             // current Indicators. Any overlap applies with Mode03.Low, otherwise Mode03.Medium.
             // The task is not awaited, so this method returns before the indicators are applied.
-            if (Utility.Helpers.LinqHelper.IsAny(System.Linq.Enumerable.Intersect(indicators, Indicators, new IndicatorEqualityComparer())))
+            if (Utility.Helpers.LinqHelper.IsAny(System.Linq.Enumerable.Intersect(indicators, Indicators, ModelView.Models.ViewIndicator.AbbreviationHashComparer)))
             {
                 var task = ApplyIndicatorsAsync(list, Mode03.Low);
                 return;
@@ -110,19 +110,12 @@ namespace MarketView
         }
 
         /// <summary>
-        /// Builds and starts the async state machine by hand. The returned task completes when the
-        /// custom line refresh for these indicators and lines finishes.
+        /// The returned task completes when the custom line refresh for these indicators and lines
+        /// finishes.
         /// </summary>
         internal System.Threading.Tasks.Task SyncIndicatorsAsync(System.Collections.Generic.List<ModelView.Models.ViewIndicator> indicators, System.Collections.Generic.List<CustomLine2> lines)
         {
-            var stateMachine = default(RefreshCustomLinesStateMachine);
-            stateMachine.builder = System.Runtime.CompilerServices.AsyncTaskMethodBuilder.Create();
-            stateMachine.owner = this;
-            stateMachine.indicators = indicators;
-            stateMachine.customLines = lines;
-            stateMachine.state = -1;
-            stateMachine.builder.Start(ref stateMachine);
-            return stateMachine.builder.Task;
+            return RefreshCustomLinesAsync(indicators, lines);
         }
 
         /// <summary>
@@ -184,17 +177,6 @@ namespace MarketView
             var task = RefreshIndicatorsAsync(indicators);
         }
 
-        internal System.Threading.Tasks.Task RefreshIndicatorsAsync(System.Collections.Generic.List<ModelView.Models.ViewIndicator> indicators)
-        {
-            var stateMachine = default(RefreshIndicatorsStateMachine);
-            stateMachine.builder = System.Runtime.CompilerServices.AsyncTaskMethodBuilder.Create();
-            stateMachine.owner = this;
-            stateMachine.indicators = indicators;
-            stateMachine.state = -1;
-            stateMachine.builder.Start(ref stateMachine);
-            return stateMachine.builder.Task;
-        }
-
         internal void SetIndicatorPlacement(string id, long epoch, string value, Shared.AxisType axis, Shared.Region region)
         {
             // The call is ignored when the id matches this chart's own Id.
@@ -202,9 +184,9 @@ namespace MarketView
             {
                 return;
             }
-            // The indicator is found by its epoch string and value; if none matches, nothing
+            // The indicator is found by its id (epoch) and copy id (value); if none matches, nothing
             // happens.
-            var indicator = System.Linq.Enumerable.FirstOrDefault(Indicators, i => i.EpochString == epoch.ToString() && i.Value == value);
+            var indicator = System.Linq.Enumerable.FirstOrDefault(Indicators, i => i.Id == epoch && i.Indicator.CopyId == value);
             if (indicator == null)
             {
                 return;

@@ -21,7 +21,7 @@ namespace MarketView
         /// The result is a snapshot list of other open charts on the same symbol, excluding this
         /// one.
         /// </summary>
-        public IEnumerable<ChartViewModel2> OpenCharts => PortfolioViewModel.Instance.OpenViews.OfType<ChartViewModel2>().Where(chart => Equals(chart.Instrument.Symbol, Instrument.Symbol) && chart != this).ToList();
+        public IEnumerable<ChartViewModel2> OpenCharts => PortfolioViewModel.Instance.OpenViews.OfType<ChartViewModel2>().Where(chart => Equals(chart.Contract.Symbol, Contract.Symbol) && chart != this).ToList();
         public ChartViewModel2 SelectedOpenChart => this;
 
         public List<MenuIndicator> MenuIndicators { get => indicatorSeries; private set => indicatorSeries = value; }
@@ -72,7 +72,7 @@ namespace MarketView
         private void ApplyBarRange(bool useCalendarEnd)
         {
             var range = barRangeText.GetEnumFromDescription<Shared.BarRange>();
-            if (range == Shared.BarRange.CustomDates)
+            if (range == Shared.BarRange.Custom)
             {
                 CustomDateFrom = PageStart;
                 CustomDateTo = PageEnd;
@@ -94,11 +94,11 @@ namespace MarketView
             // Listeners are told before the range start is computed and the reload begins.
             RangeChanged?.Invoke(this, EventArgs.Empty);
 
-            var customDates = range == Shared.BarRange.CustomDates;
-            var rangeStart = Functions.GetRangeStart(duration, range, null, rangeEnd);
+            var customDates = range == Shared.BarRange.Custom;
+            var rangeStart = BarHelper.GetRangeStartTime(duration, range, null, rangeEnd);
             // The task is discarded on purpose: the reload runs without being awaited, so any
             // exception it throws is not seen by this setter.
-            _ = SetDurationRangeAsync(duration, range, customDates, rangeStart, rangeEnd, LookForward, ChartModelView.LookForward);
+            _ = SetDurationRangeAsync(duration, range, customDates, rangeStart, rangeEnd, LookForward, ChartModelView.LookForwardPeriods);
         }
 
         public bool NeedUpdates
@@ -122,20 +122,20 @@ namespace MarketView
         {
             // Custom dates are used only when both ends are set; otherwise the stored chart start
             // and end apply even in custom mode.
-            if (Range == Shared.BarRange.CustomDates && CustomDateFrom.HasValue && CustomDateTo.HasValue)
+            if (Range == Shared.BarRange.Custom && CustomDateFrom.HasValue && CustomDateTo.HasValue)
             {
                 PageStart = CustomDateFrom.Value;
                 PageEnd = CustomDateTo.Value;
             }
             else
             {
-                PageStart = ChartModelView.StartDate;
-                PageEnd = ChartModelView.EndDate;
+                PageStart = ChartModelView.DataBegin;
+                PageEnd = ChartModelView.DataEnd;
             }
 
             // A new chart, or a page end left at MinValue or MaxValue, has no usable end date, so
             // the page is positioned by GoToNextPage instead of SetPageEnd.
-            if (ChartModelView.IsNew || PageEnd == DateTime.MinValue || PageEnd == DateTime.MaxValue)
+            if (ChartModelView.SavedState == DataModel.SavedState.New || PageEnd == DateTime.MinValue || PageEnd == DateTime.MaxValue)
             {
                 GoToNextPage();
                 return;
@@ -172,15 +172,15 @@ namespace MarketView
         private BarDuration ParseTextDuration(string pToParse)
         {
             if (pToParse == TextDurations[0])
-                return BarDuration.Monthly;
+                return BarDuration.Month;
             if (pToParse == TextDurations[1])
-                return BarDuration.Weekly;
+                return BarDuration.Week;
             if (pToParse == TextDurations[2])
-                return BarDuration.Daily;
+                return BarDuration.Day;
 
             // Any string other than the first three TextDurations entries is a contract violation;
             // a null value is reported as an empty string.
-            throw new DesignByContractException(pToParse ?? "");
+            throw new ArgumentException(pToParse ?? "");
         }
 
         /// <summary>
@@ -190,16 +190,16 @@ namespace MarketView
         {
             switch (Duration)
             {
-                case BarDuration.Monthly:
+                case BarDuration.Month:
                     return TextDurations[0];
-                case BarDuration.Weekly:
+                case BarDuration.Week:
                     return TextDurations[1];
-                case BarDuration.Daily:
+                case BarDuration.Day:
                     return TextDurations[2];
                 default:
                     // Only monthly, weekly and daily bars have a text form; any other duration
                     // throws.
-                    throw new DesignByContractException("Bar duration expected Daily(9), weekly(8), or monthly(7) but was: " + Duration);
+                    throw new InvalidOperationException("Bar duration expected Daily(9), weekly(8), or monthly(7) but was: " + Duration);
             }
         }
 
@@ -289,17 +289,17 @@ namespace MarketView
         private double ComputeDotSize()
         {
             string range = this.BarRange;
-            if (range.In(UpDownPickerOption.OneDay.ToDescription(), UpDownPickerOption.FiveDays.ToDescription(), UpDownPickerOption.TenDays.ToDescription()))
+            if (range.In(Shared.BarRange.Day1.Description(), Shared.BarRange.Week1.Description(), Shared.BarRange.Week2.Description()))
                 return 12d;
 
-            if (range.In(UpDownPickerOption.OneMonth.ToDescription(), UpDownPickerOption.TwoMonths.ToDescription(), UpDownPickerOption.ThreeMonths.ToDescription(), UpDownPickerOption.SixMonths.ToDescription()))
+            if (range.In(Shared.BarRange.Month1.Description(), Shared.BarRange.Month2.Description(), Shared.BarRange.Month3.Description(), Shared.BarRange.Month6.Description()))
                 return 8d;
 
-            if (range.In(UpDownPickerOption.OneYear.ToDescription(), UpDownPickerOption.TwoYears.ToDescription()))
+            if (range.In(Shared.BarRange.Year1.Description(), Shared.BarRange.Year2.Description()))
                 return 5d;
 
             // Any preset not listed above is treated as a long range and gets the smallest dots.
-            if (range != UpDownPickerOption.CustomDates.ToDescription())
+            if (range != Shared.BarRange.Custom.Description())
                 return 3d;
 
             // A custom range missing either end falls back to the mid size of 8, the same as a

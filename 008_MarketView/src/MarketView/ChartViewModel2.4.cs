@@ -107,10 +107,10 @@ namespace MarketView
 		}
 
 		public bool IsVolumeSupported
-			=> BusinessServices.MarketInfoManager.IsVolumeSupported(UserConfiguration.Token.Identity, Symbol.Symbol, Symbol.Market);
+			=> MarketVolume.IsVolumeSupported(Symbol.Symbol, Symbol.Market);
 
 		public bool HasPredictions
-			=> BusinessServices.PredictionService.HasPredictions(Contract.Symbol.Market);
+			=> Contract.Symbol.Market.HasPredictions;
 
 		public bool NonPriceRegionsAvailable => RegionsCount > 0;
 		public bool NonPriceRegionsRAvailable => RegionsRCount > 0;
@@ -126,7 +126,7 @@ namespace MarketView
 			{
 				if (i.HasGauge())
 				{
-					hasValidRange = i.IndicatorItems.IsAny(IsActiveChartItem);
+					hasValidRange = i.IndicatorItems.IsAny(DelegateCache.Instance.IsActiveChartItem);
 				}
 			}
 			return hasValidRange;
@@ -161,13 +161,13 @@ namespace MarketView
 
 		public IEnumerable<IBar> HistoryViewBars => bars.Select(f => f);
 
-		public IEnumerable<IBar> HeikinashiBars => BusinessServices.AnalysisService.ConvertBars(bars);
+		public IEnumerable<IBar> HeikinashiBars => TaldaDex.Code.Heikinashi.TransformIntoHABars(bars);
 
 		public IEnumerable<IBar> FutureViewBars => bars.Select(f => f);
 
-		public IBar? PBar => bars?.FirstOrDefault(b => b.Period == ActiveViewPeriod);
+		public IBar? PBar => bars?.FirstOrDefault(b => b.Duration == Duration);
 
-		public IBar? LastBar => bars?.LastOrDefault(b => b.Period == ActiveViewPeriod);
+		public IBar? LastBar => bars?.LastOrDefault(b => b.Duration == Duration);
 
 		/// <summary>
 		/// Compares the first bar of ActiveViewPeriod with the last one. It returns 0 when there is
@@ -179,8 +179,8 @@ namespace MarketView
 			{
 				var pBar = PBar;
 				if (pBar == null) return 0;
-				var pHigh = pBar!.High();
-				return pHigh.CompareTo(LastBar?.High());
+				var pHigh = pBar!.High;
+				return pHigh.CompareTo(LastBar?.High);
 			}
 		}
 
@@ -190,8 +190,8 @@ namespace MarketView
 			{
 				var pBar = PBar;
 				if (pBar == null) return 0;
-				var pLow = pBar!.Low();
-				return pLow.CompareTo(LastBar?.Low());
+				var pLow = pBar!.Low;
+				return pLow.CompareTo(LastBar?.Low);
 			}
 		}
 
@@ -215,26 +215,26 @@ namespace MarketView
 		{
 			ChartModel.UpdateView();
 
-			var template = UserConfiguration.Template;
-			TransferHelper.CopyCustomBars(template, ChartModelView, true);
+			var template = Template;
+			template.ApplyTemplateToView(ChartModelView);
 			IndicatorTreeBuilder.LoadTemplateIndicators(template, new Shared.ViewType[1]);
 
-			TransferHelper.UpdateChartModel(UserConfiguration, template);
-			SetTemplateById(template.Id);
+			LoadViewSettings();
+			SetTemplateById(template.RefID);
 
-			Messenger.Default.Send(new TemplateChangedMessage(template));
+			Utility.Messaging.Messenger.Default.Send(new TemplateChangedMessage(template));
 		}
 
 		public async Task LoadDataAsync()
 		{
-			var chartData = await BusinessServices.ChartDataReloadService.Reload(UserConfiguration, TypeOptions, Duration);
+			var chartData = await ReloadChartDataAsync(Duration);
 
 			// The first load only stores the data. Later loads rebuild the range from the previous
 			// data and apply the fresh data.
 			if (_chartData is { } oldData)
 			{
-				_chartData = UpdateDataRange(oldData, ChartModel.SelectedType);
-				ApplyChartData(chartData, TypeOptions);
+				_chartData = UpdateDataRange(oldData);
+				ApplyChartData(chartData);
 			}
 			else
 			{
@@ -249,10 +249,10 @@ namespace MarketView
 
 			await LoadDataAsync();
 
-			ClearHistorical();
+			ClearBarCache();
 
-			var data = UpdateDataRange(_chartData, ChartModel.SelectedType);
-			ApplyChartData(data, TypeOptions);
+			var data = UpdateDataRange(_chartData);
+			ApplyChartData(data);
 
 			ChartModel.UpdateView();
 		}
@@ -265,7 +265,7 @@ namespace MarketView
 
 			var caculates = IndicatorCollectionViewModel.Instance.AllIndicators.Indicators
 				.Where(i => i.PreferredName == refreshMode)
-				.Where(IsLicensedAndRelevantTree)
+				.Where(DelegateCache.Instance.IsLicensedAndRelevantTree)
 				.ToList();
 			// "all" forces a refresh of the refreshable indicators even when no indicator matches
 			// that name; the Union keeps an indicator that is both refreshable and matched from
@@ -309,7 +309,7 @@ namespace MarketView
 			}
 		}
 
-		public bool ShowCrosshair => CrosshairMode != CrosshairMode.Hidden && !crosshairDisabled;
+		public bool ShowCrosshair => CrosshairMode != CrosshairMode.None && !crosshairDisabled;
 
 		public bool ShowGridlines => ApplicationContext.Instance.ShowGridlines;
 

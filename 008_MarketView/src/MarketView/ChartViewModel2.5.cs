@@ -86,23 +86,23 @@ namespace MarketView
             BuildMenuIndicators();
             this.OnPropertyChangedEx(new[] {
                                         nameof(SelectedEarningPointDate),
-                                        nameof(ModelView.Models.ApplicationContext.Instance.CompareSources),
-                                        nameof(MovingAverageList1),
-                                        nameof(MovingAverageList2),
-                                        nameof(MovingAverageList3),
-                                        nameof(BBSource),
-                                        nameof(BBPeriod),
+                                        "CompareSources",
+                                        "MovingAverageList1",
+                                        "MovingAverageList2",
+                                        "MovingAverageList3",
+                                        "BBSource",
+                                        "BBPeriod",
                                         "BBShowUpper",
                                         "BBShowLower",
-                                        nameof(BBMultiplierUpper),
-                                        nameof(BBMultiplierLower),
+                                        "BBMultiplierUpper",
+                                        "BBMultiplierLower",
                                         "AtrPeriod",
-                                        nameof(Atr2Period),
-                                        nameof(Atr3Period),
-                                        nameof(MPhase_N),
-                                        nameof(Channel_Length),
-                                        nameof(Channel_Price_BasedOn),
-                                        nameof(Channel_Std_Dev_Mult) });
+                                        "Atr2Period",
+                                        "Atr3Period",
+                                        "MPhase_N",
+                                        "Channel_Length",
+                                        "Channel_Price_BasedOn",
+                                        "Channel_Std_Dev_Mult" });
             var h = indicatorsChangedHandler;
             if (h != null)
                 h(this, request);
@@ -196,7 +196,7 @@ namespace MarketView
         {
             // Each call flips ShowTooltips, which flips TooltipMode between None and All.
             ModelView.Models.ApplicationContext.Instance.ShowTooltips = TooltipMode == TooltipMode.None;
-            this.OnPropertyChangedEx(new[] { "TooltipMode",  nameof(ShowTooltips) });
+            this.OnPropertyChangedEx(new[] { "TooltipMode",  "ShowTooltips" });
         }
 
         public bool ShowEarnings
@@ -235,8 +235,8 @@ namespace MarketView
 
         public DateTime? SelectedEarningPointDate
         {
-            get { return ChartModelView.SelectedEarningPointDate; }
-            set { ChartModelView.SelectedEarningPointDate = value; }
+            get { return ChartModelView.SelectedEarningDate; }
+            set { ChartModelView.SelectedEarningDate = value; }
         }
 
         #endregion
@@ -281,7 +281,7 @@ namespace MarketView
             // For example, a 30 day span with PageEnd moved to the 20th gives a start near the
             // 20th minus 30 days, snapped the same way as the end. A null bound counts as
             // DateTime's default value in the subtraction.
-            if (Range == Shared.BarRange.CustomDateRange)
+            if (Range == Shared.BarRange.Custom)
             {
                 var span = CustomDateTo.GetValueOrDefault() - CustomDateFrom.GetValueOrDefault();
                 chartEnd = PageEnd;
@@ -329,22 +329,22 @@ namespace MarketView
 
         internal void GoToPreviousPage()
         {
-            MovePage(ChartChangedArgs.PreviousPage);
+            MovePage(ChartChangedArgs.January);
         }
 
         internal void GoToNextPage()
         {
-            MovePage(ChartChangedArgs.NextPage);
+            MovePage(ChartChangedArgs.June);
         }
 
         internal void GoToFirstPage()
         {
-            MovePage(ChartChangedArgs.FirstPage);
+            MovePage(ChartChangedArgs.February);
         }
 
         internal void GoToLastPage()
         {
-            MovePage(ChartChangedArgs.LastPage);
+            MovePage(ChartChangedArgs.July);
         }
 
         /// <summary>
@@ -355,26 +355,26 @@ namespace MarketView
         {
             switch (target)
             {
-                case ChartChangedArgs.PreviousPage:
-                case ChartChangedArgs.FirstPage:
-                case ChartChangedArgs.Custom:
-                case ChartChangedArgs.PreviousPageRange:
+                case ChartChangedArgs.January:
+                case ChartChangedArgs.February:
+                case ChartChangedArgs.March:
+                case ChartChangedArgs.April:
                     return !this.IsFirstPage;
-                case ChartChangedArgs.PageSpanExceedsOneDay:
+                case ChartChangedArgs.May:
                     // This needs the page to span strictly more than 24 hours.
                     return PageEnd > PageStart.AddDays(1d);
-                case ChartChangedArgs.NextPage:
-                case ChartChangedArgs.LastPage:
-                case ChartChangedArgs.NextPageBlock:
+                case ChartChangedArgs.June:
+                case ChartChangedArgs.July:
+                case ChartChangedArgs.August:
                     return !this.IsLastPage;
-                case ChartChangedArgs.NextPageZalveFen:
+                case ChartChangedArgs.September:
                     // The extra flag keeps this command enabled even on the last page.
                     return ModelView.Models.ApplicationContext.Instance.IsZalveFenPlus || !this.IsLastPage;
-                case ChartChangedArgs.PageIsNotEmpty:
+                case ChartChangedArgs.October:
                     return PageEnd > PageStart;
-                case ChartChangedArgs.CanExtendLastPage:
+                case ChartChangedArgs.November:
                     return this.IsLastPage && !this.IsDurationChanging;
-                case ChartChangedArgs.CanLookForward:
+                case ChartChangedArgs.December:
                     // The look-forward value must be at least 2, so a value of 1 or less disables
                     // this command.
                     return this.IsLastPage && !this.IsDurationChanging && LookForward > 1;
@@ -391,7 +391,7 @@ namespace MarketView
         {
             while ((count--) > 0)
             {
-                PageEnd = Duration.AddTo(PageEnd);
+                PageEnd = Shared.BarHelper.GetNextStartTime(Duration, PageEnd);
                 PageEnd = NextTradingDay(PageEnd);
                 PageStart = NextTradingDay(PageStart);
             }

@@ -87,7 +87,7 @@ namespace MarketView
             // FirstPageEnd is computed before the look-forward bars are appended, while
             // LastPageEnd is read afterwards, so the last page can reach into the look-forward
             // bars but DataEnd cannot.
-            JitterBuffer.Invoke(bars, GetLookForwardBars(bars, LookForward));
+            JitterBuffer.Invoke(bars, FilterPBars(bars, LookForward));
             LastPageEnd = SharedHolder0702.Invoke(bars[bars.Count - 1]);
             return bars;
         }
@@ -166,11 +166,11 @@ namespace MarketView
             }
             // Prices are formatted unless the Evergreen mode is on without ShowPrices, in which
             // case a fixed EvergreenPrice text is shown instead.
-            if (!ApplicationParams.Evergreen || ApplicationParams.ShowPrices)
+            if (!ModelView.Models.ApplicationContext.Instance.Evergreen || ModelView.Models.ApplicationContext.Instance.ShowPrices)
             {
                 return MarketFormatter.Invoke(MarketFromSymbol(Symbol), SingletonHolder0364.Invoke(indicatorItem), value);
             }
-            return ApplicationParams.EvergreenPrice;
+            return ModelView.Models.ApplicationContext.Instance.EvergreenPrice;
         }
 
         /// <summary>

@@ -28,7 +28,7 @@ namespace MarketView
                 }
                 catch (Exception ex)
                 {
-                    LoggingService.Exception(ex, $"Error calculating indicator {indicator.Name}, {indicator.Abbreviation}, {Range} {Duration}");
+                    ErrorLogger.LogError(ex, $"Error calculating indicator {indicator.Name}, {indicator.Abbreviation}, {Range} {Duration}");
                     // Rethrowing ends the loop, so the indicators after a failing one are not
                     // calculated in this refresh.
                     throw;
@@ -46,9 +46,9 @@ namespace MarketView
             // Gauge indicators always use S300 bars, whatever the chart's duration.
             if(indicator.HasGauge())
             {
-                if(Duration != BarDuration.S300)
+                if(Duration != BarDuration.Day)
                 {
-                    intradayBars = GetBarsForDuration(BarDuration.S300);
+                    intradayBars = GetBarsForDuration(BarDuration.Day);
                 }
             }
 
@@ -59,14 +59,14 @@ namespace MarketView
             // The look-forward bars are added only to the forwarded list. intradayBars and
             // lastIntradayBar still describe real data only.
             var intradayBarsForwarded = intradayBars
-                .Concat(LookForward.Take(lookForwardPeriods))
+                .Concat(FilterPBars(intradayBars, lookForwardPeriods))
                 .ToList();
 
             // Union drops duplicate bars, so each date appears once. The result covers the real
             // bars plus the look-forward bars.
             var intradayDates = intradayBars
                 .Union(intradayBarsForwarded)
-                .Select(o => o.Date)
+                .Select(o => o.StartTime)
                 .ToList();
 
             if(indicator.BaseAbbreviation == "SBBE")
@@ -102,7 +102,7 @@ namespace MarketView
                 // The market statistics object is built lazily, once, and then shared by every
                 // code-four indicator.
                 if(candlestickStatistics == null)
-                    candlestickStatistics = new CandlestickMarketStatistics((int)Contract.Market);
+                    candlestickStatistics = new CandlestickMarketStatistics((int)Contract.Market.MarketId);
 
                 candlestickPatterns = BuildCandlestickExtraData(indicator, candlestickStatistics);
             }
@@ -111,14 +111,14 @@ namespace MarketView
             // loadedBars. Other contracts use the S300 bars already held in barsByDuration.
             if(indicator.IsPredictedTrueRange() || indicator.BaseAbbreviation == "FUTTO")
             {
-                if (Symbol.Symbol.ContractType == ContractType.Future)
+                if (Symbol.Symbol.IsFuture)
                 {
                     if(loadedBars == null) loadedBars = LoadReferenceBars();
                     candlestickPatterns = loadedBars;
                 }
                 else
                 {
-                    candlestickPatterns = barsByDuration[BarDuration.S300].Bars;
+                    candlestickPatterns = barsByDuration[BarDuration.Day].Bars;
                 }
             }
 
@@ -146,12 +146,12 @@ namespace MarketView
                     // Any other start is used as given.
                     if(adjustedStart == DateTime.MinValue)
                     {
-                        adjustedStart = ModelView.Services.ModelView.CalendarDateAdd(adjustedStart, Duration, Symbol.Market.Calendar, indicator.LookbackPeriods, Symbol.View());
+                        adjustedStart = BarHelper.GetLookbackDate(adjustedStart, Duration, indicator.LookbackPeriods, exchange, InstanceHolder20.Invoke(Symbol.Market));
                     }
 
-                    var filteredBars = intradayBars.Where(o => o.Date >= adjustedStart).ToList();
+                    var filteredBars = intradayBars.Where(o => o.StartTime >= adjustedStart).ToList();
 
-                    var result = ModelView.Services.ModelView.GetIndicatorsCalculationResult(Symbol.Symbol, Symbol.Market, Symbol.View(), filteredBars, intradayBarsForwarded, 0, indicator.Indicator, false, FindIndicator, candlestickPatterns);
+                    var result = BusinessServer.CalculateIndicator.Calculate(filteredBars, Symbol.Symbol, InstanceHolder20.Invoke(Symbol.Market), filteredBars, intradayBarsForwarded, indicator.Indicator, false, FindIndicator, candlestickPatterns);
                     values = result.Item1;
                     nativeFormat = result.Item2;
 
@@ -171,7 +171,7 @@ namespace MarketView
                 }
                 else
                 {
-                    var result = ModelView.Services.ModelView.GetIndicatorsCalculationResult(Symbol.Symbol, Symbol.Market, Symbol.View(), intradayBars, intradayBarsForwarded, 0, indicator.Indicator, false, FindIndicator, candlestickPatterns);
+                    var result = BusinessServer.CalculateIndicator.Calculate(intradayBars, Symbol.Symbol, InstanceHolder20.Invoke(Symbol.Market), intradayBars, intradayBarsForwarded, indicator.Indicator, false, FindIndicator, candlestickPatterns);
                     values = result.Item1;
                     nativeFormat = result.Item2;
                 } 
@@ -213,33 +213,33 @@ namespace MarketView
 
         private List<IBar> LoadReferenceBars()
         {
-            var future = DataProvider.Symbols(Symbol.Market).FirstOrDefault(s => s.ContractType == ContractType.Index);
-            var (start,
-                 end,
-                 adjustedStart,
-                 data, expiration, optionHistory) = ModelView.Services.ModelView.GetAllBars(future, BarDuration.S300);
+            // The market's index (cash) symbol, through the data layer.
+            var future = BusinessServer.MarketManager.Instance.LoadSymbolsByMarketId(Symbol.MarketId).FirstOrDefault(s => s.ContractType == ContractType.FutureCash);
+            if (future == null)
+                return new List<IBar>();
+            var end = DateTime.Now;
+            var start = BarHelper.GetRangeStartTime(BarDuration.Day, Shared.BarRange.Year10, null, end);
 
-            var (response, rpcException) = ModelView.Services.ModelView.ProcessWebRequest(future, BarDuration.S300, start, end, data, expiration, optionHistory);
+            var response = BusinessServer.BusinessMgr.Instance.GetBarsForDates(future, BarDuration.Day, start, end);
 
-            // A failed request throws here, before SpWeeklyData sees the bars.
-            if (rpcException != null)
-                throw rpcException;
+            // A failed request throws here.
+            if (response.ExceptionInfo != null)
+                throw response.ExceptionInfo;
 
-            SpWeeklyData(response.Bars);
-            return response.Bars;
+            return response.Data.Bars;
         }
 
         private CandlestickPatternsCalculationExtraData BuildCandlestickExtraData(ViewIndicator indicator, CandlestickMarketStatistics candlestickMarketStatistics)
         {
             var context = new CandlestickContext2();
-            // Both confidence levels default to Strict when the parameter is not set.
-            context.HighConfidenceLevel = indicator.Indicator.GetParameterValue("candlestickPatternConfidenceLevel", CandlestickPatternConfidenceLevel.Strict);
-            context.LowConfidenceLevel = indicator.Indicator.GetParameterValue("lastCandlestickPatternConfidenceLevel", CandlestickPatternConfidenceLevel.Strict);
+            // Both confidence levels default to High when the parameter is not set.
+            context.HighConfidenceLevel = indicator.Indicator.GetParameterValue("candlestickPatternConfidenceLevel", CandlestickPatternConfidenceLevel.High);
+            context.LowConfidenceLevel = indicator.Indicator.GetParameterValue("lastCandlestickPatternConfidenceLevel", CandlestickPatternConfidenceLevel.High);
             context.PatternAccuracies = GetPatternThresholds(candlestickMarketStatistics);
 
             var candlestickPatternsCalculationExtraData = new CandlestickPatternsCalculationExtraData();
 
-            candlestickPatternsCalculationExtraData.PatternFilter = context.IsConfidentPattern;
+            candlestickPatternsCalculationExtraData.ConfidenceLevelCriteria = context.IsConfidentPattern;
 
             return candlestickPatternsCalculationExtraData;
         }
@@ -293,9 +293,9 @@ namespace MarketView
             // only for an unprefixed name that contains MMIN.
             isLookbackEnabled = false;
 
-            if (lineContainer != null && !StyleExtensions.HasStyleKeyPrefix(lineContainer.Name))
+            if (lineContainer != null && !StyleExtensions.HasStyleKeyPrefix(lineContainer.ItemKey))
             {
-                this.isLookbackEnabled = lineContainer.Name.Contains("MMIN");
+                this.isLookbackEnabled = lineContainer.ItemKey.Contains("MMIN");
             }
 
             // This is raised whenever a line container exists, including when the flag did not
@@ -309,10 +309,10 @@ namespace MarketView
             var viewIndicator = new ViewIndicator(indicatorModelObject, null);
 
             // Only active model items become view items.
-            foreach(var indicatorItem in indicatorModelObject.IndicatorItems.Where(o => o.Active))
+            foreach(var indicatorItem in indicatorModelObject.GetIndicatorItems().Where(o => o.Include != false))
             {
-                var existingKey = ModelObjectToKey(indicatorModelObject, indicatorItem);
-                var existingLine = ChartModelView.Line(existingKey);
+                var existingKey = IndicatorItemNameBuilder.Execute(indicatorModelObject, indicatorItem);
+                var existingLine = ChartModelView.GetLine(existingKey);
 
                 var existingViewIndicatorItem = CreateViewIndicatorItem(indicatorItem, existingLine, viewIndicator);
 
@@ -332,7 +332,7 @@ namespace MarketView
             var indicatorModelObject = viewIndicator.Indicator.Clone();
             var view = new ViewIndicator(indicatorModelObject, null);
             
-            foreach(var indicatorItem in indicatorModelObject.IndicatorItems)
+            foreach(var indicatorItem in indicatorModelObject.GetIndicatorItems())
             {
                 // Items are matched by name. Model items with no matching view item are logged and
                 // dropped.
@@ -347,7 +347,7 @@ namespace MarketView
                 }
                 else
                 {
-                    LoggingService.Warning(indicatorItem.Name + " is missing in " + indicatorModelObject.Abbreviation + ".");
+                    ErrorLogger.Warn(indicatorItem.Name + " is missing in " + indicatorModelObject.Abbreviation + ".");
                 }
             }
 
@@ -356,7 +356,7 @@ namespace MarketView
             view.CopyCustomData(viewIndicator);
 
             AddIndicatorToChart(view, position);
-            var isVisible = ChartModelView.CanAddIndicator(view.Indicator);
+            var isVisible = !ChartModelView.HasIndicator(view.Indicator);
 
             // The clone's lines are removed from the chart view after it has been added.
             foreach(var line in view.IndicatorItems.Select(o => o.ViewModelObject).OfType<DataModel.Line>())
@@ -381,7 +381,7 @@ namespace MarketView
             else
             {
                 viewIndicatorItem = new ViewIndicatorItem(indicatorItem, existingLine, viewIndicator);
-                viewIndicatorItem.InitActive(existingLine.Visible);
+                viewIndicatorItem.InitActive(existingLine.IsVisible);
             }
 
             return viewIndicatorItem;
@@ -391,8 +391,8 @@ namespace MarketView
         {
             // right is treated as a width. With left 100 and right 30, the range runs from 70 to
             // 100.
-            var start = CalendarDate.FromNumber(left - right);
-            var end = CalendarDate.FromNumber(left);
+            var start = BarHelper.ConvertKeyToDate((float)(left - right));
+            var end = BarHelper.ConvertKeyToDate((float)left);
             var duration = Range.ToString();
             UpdateScrollBarText(start, end, duration);
         }

@@ -43,7 +43,7 @@ namespace MarketView
 
         private void RefreshIndicators()
         {
-            RecomputeSingle();
+            RefreshIndicators(false);
         }
 
         private void ApplyStrikeLines(ViewIndicator basedIndicator, IList<DateTime> timeStamps, DataModel.OptionStrikePrices optionData, IBar period)
@@ -63,7 +63,7 @@ namespace MarketView
             // Strikes are added in ascending order, so the line list runs from lowest to highest
             // strike. Duplicate strikes produce the same key and hash, so their column entry is
             // overwritten while the line is added twice.
-            var timeProofData = optionData.OrderBy(op => op.Strike).Select(op => op.Strike);
+            var timeProofData = optionData.StrikePrices.OrderBy(op => op.Price).Select(op => op.Price);
 
             foreach (var computeStrike in timeProofData)
             {
@@ -79,7 +79,7 @@ namespace MarketView
                 var baseLine = timeStamps.Select(ts => new ComputedValueHolder { TimeStamp = ts });
                 columnValues[computeHash] = new CalculatedValues(baseLine) { HighlightedIndices = Array.Empty<int>() };
             }
-            basedIndicator.SetCustomData(ModelView.CustomSeries.OptionAnalyticsLinesSeries.OPTION_ANALYTICS_KEY_DATA, optionLines);
+            basedIndicator.SetCustomData(AtmOptionStrikePriceProvider.OPTION_ANALYTICS_KEY_DATA, optionLines);
         }
 
         private void ApplyPerformanceSeries(IList<DateTime> timeStamps, float[][] seriesValues, int memberCount, ViewIndicatorItem indicatorItem)
@@ -98,7 +98,7 @@ namespace MarketView
 
             if (average.IsAny() && call.IsAny() && put.IsAny() && strike.IsAny() && maturity.IsAny() && expiration.IsAny())
             {
-                var callAndPutAverageReqired = indicatorItem.GetViewIndicator().Region == Shared.Region.India;
+                var callAndPutAverageReqired = indicatorItem.GetViewIndicator().Region == Shared.Region.None;
                 var seriesData = new CalculatedValues(memberCount);
                 ComputedValueHolder previous = null;
 
@@ -108,7 +108,7 @@ namespace MarketView
                 {
                     var row = new ComputedValueHolder();
                     row.TimeStamp = timeStamps[i];
-                    // For India the plotted value is the maturity series; every other region plots
+                    // With no region the plotted value is the maturity series; every other region plots
                     // the put series. Call and put are still stored on every row.
                     row.Value = (callAndPutAverageReqired) ? maturity[i] : put[i];
                     row[AtmOptionStrikePriceProvider.DATA_CALL] = call[i];
@@ -117,14 +117,14 @@ namespace MarketView
                     row[AtmOptionStrikePriceProvider.DATA_STRIKE] = strike[i];
                     // Each row links to the row before it, so the first row's previous entry is
                     // null; this chain lets the maturity series look back one bar.
-                    row[AtmOptionPreviousMaturityDateSeries.DATA_PREVIOUS_MATURITY_DATE] = previous;
+                    row[AtmOptionStrikePriceProvider.DATA_PREVIOUS_MATURITY_DATE] = previous;
                     row[AtmOptionStrikePriceProvider.DATA_MATURITY] = maturity[i];
                     row[AtmOptionStrikePriceProvider.DATA_EXPIRATION] = expiration[i];
                     previous = row;
                     seriesData.Add(row);
                 }
 
-                // In India the separate call and put items are hidden, because the plotted value
+                // With no region the separate call and put items are hidden, because the plotted value
                 // already covers them there.
                 var indicator = indicatorItem.Parent?.IndicatorItems?.FirstOrDefault(ti => ti.AbbreviationHash == AtmOptionStrikePriceProvider.HASH_CALL);
                 if (indicator != null)
@@ -212,7 +212,7 @@ namespace MarketView
         {
             // Time stamps are borrowed from the call/put average item's column, so that column
             // must be computed first.
-            var call = viewIndicator.IndicatorItems.First(ii => ii.AbbreviationHash == AmtStrikePriceProvider.HASW_CALL_PUT_AVERAGE);
+            var call = viewIndicator.IndicatorItems.First(ii => ii.AbbreviationHash == AtmOptionStrikePriceProvider.HASH_CALL_PUT_AVERAGE);
             var callData = columnValues[call.AbbreviationHash];
 
             var average = seriesValues.ElementAtOrDefault(0);

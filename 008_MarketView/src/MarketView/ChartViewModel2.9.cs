@@ -48,11 +48,11 @@ namespace MarketView
                 valueHolder[ResourceStrings.Lookup(165823)] = i;
                 // Prediction extras are attached only to real primary values. A NaN or infinite
                 // point gets its index but no prediction.
-                if (FloatUtil.IsReal(allAtiValues[i]))
+                if (ValueHelper.IsNumber(allAtiValues[i]))
                 {
                     if (predictionEpoch != null)
                     {
-                        if (FloatUtil.IsReal(predictionEpoch[i]))
+                        if (ValueHelper.IsNumber(predictionEpoch[i]))
                         {
                             // Epoch and predicted value are truncated toward zero when stored, so
                             // fractional parts are lost.
@@ -61,7 +61,7 @@ namespace MarketView
                     }
                     if (predictedAtiValues != null)
                     {
-                        if (FloatUtil.IsReal(predictedAtiValues[i]))
+                        if (ValueHelper.IsNumber(predictedAtiValues[i]))
                         {
                             valueHolder[ResourceStrings.Lookup(165869)] = (int) predictedAtiValues[i];
                         }
@@ -81,10 +81,10 @@ namespace MarketView
         {
             var pair = new ItemPairFilter();
             var items = info.IndicatorItems
-                .Where(HasTripleCrossPlaceholder)
-                .OrderBy(GetTripleCrossCount)
+                .Where(DelegateCache.Instance.HasTripleCrossPlaceholder)
+                .OrderBy(DelegateCache.Instance.GetTripleCrossCount)
                 .ToList();
-            pair.FirstItem = items.Where(IsNotBaseAbbreviationK).FirstOrDefault();
+            pair.FirstItem = items.Where(DelegateCache.Instance.IsNotBaseAbbreviationK).FirstOrDefault();
             // The second item is the last match in the ascending order, so it is the higher count
             // of the pair. The first comes from the low end, which gives a min/max band.
             pair.SecondItem = items.Where(pair.IsOtherItem).LastOrDefault();
@@ -220,7 +220,7 @@ namespace MarketView
             usedAti.Last()[ResourceStrings.Lookup(153136)] = strategyStateShort;
             usedAti.Last()[ResourceStrings.Lookup(153246)] = strategyStateLong;
             usedAti.Last()[ResourceStrings.Lookup(153348)] = strategyStateIsLong;
-            var _lastIndex = timeStamps.IndexOf(bar.BarTimeStamp);
+            var _lastIndex = timeStamps.IndexOf(bar.StartTime);
             // Convert the bar's position into a count from the newest element, e.g. 100 stamps
             // with the bar at index 97 gives 100 - 97 - 1 = 2. If the bar's time stamp is absent,
             // IndexOf returns -1 and the result equals Count.
@@ -233,8 +233,8 @@ namespace MarketView
 
             // Only the last enabled step counts. With no enabled step the result is NaN scores and
             // not-long, never an exception.
-            var lastStep = strategy.Steps.LastOrDefault(IsStrategyStepEnabled);
-            return lastStep == null ? (float.NaN, float.NaN, false) : (lastStep.ShortScoreValue, lastStep.LongScoreValue, lastStep.TradeAction == TradeAction.Long);
+            var lastStep = strategy.Steps.LastOrDefault(DelegateCache.Instance.IsStrategyStepEnabled);
+            return lastStep == null ? (float.NaN, float.NaN, false) : (lastStep.Price, lastStep.StopLoss, lastStep.Action == TradeAction.Buy);
         }
 
         public void UpdateGauge(GaugeGroup panel, ViewIndicator info, DateTime? minDataTime = default)
@@ -246,7 +246,7 @@ namespace MarketView
             try
             {
                 filter.Validator.Caption = GetGaugeCaption(info);
-                filter.Validator.Shape = info.ShowArrows ? GaugeItemShape.Arrow : GaugeItemShape.None;
+                filter.Validator.Shape = info.ShowArrows ? GaugeItemShape.Arrow : GaugeItemShape.Circle;
 
                 var indicatorItems = info.IndicatorItems.Where(filter.IsChartIncluded).ToList();
                 var itemsToShow = new List<GaugeItem>();
@@ -264,14 +264,14 @@ namespace MarketView
                         itemsToShow.Add(gi);
                     }
                 }
-                // The gauge is marked unavailable when no shown item passes IsValueFlag, not only
+                // The gauge is marked unavailable when no shown item passes DelegateCache.Instance.IsValueFlag, not only
                 // when the indicator itself is unavailable.
-                filter.Validator.IsUnavailable = info.IsUnavailable || itemsToShow.IsNone(IsValueFlag);
-                filter.Validator.Items = itemsToShow.ToObservableCollection();
+                filter.Validator.IsUnavailable = info.IsUnavailable || itemsToShow.IsNone(DelegateCache.Instance.IsValueFlag);
+                filter.Validator.Items = itemsToShow.ToArray();
             }
             catch (Exception ex)
             {
-                DebugLog("BuildGaugeData", ex);
+                ErrorLogger.LogError(ex, "BuildGaugeData");
             }
         }
 
@@ -284,10 +284,10 @@ namespace MarketView
             {
                 var itemOptionsStrategy = 
                     info.IndicatorItems
-                    .FirstOrDefault(HasAbbreviationL);
+                    .FirstOrDefault(DelegateCache.Instance.HasAbbreviationL);
                 var itemScore = 
                     info.IndicatorItems
-                    .FirstOrDefault(HasAbbreviationM);
+                    .FirstOrDefault(DelegateCache.Instance.HasAbbreviationM);
                 // A null default time means the latest value is read, not one matched to
                 // minDataTime.
                 float strategy = GetIndicatorValue(itemOptionsStrategy, default(DateTime?));
@@ -300,7 +300,7 @@ namespace MarketView
             }
             catch (Exception ex)
             {
-                DebugLog(ex, "BuildGaugeData");
+                ErrorLogger.LogError(ex, "BuildGaugeData");
             }
         }
 
@@ -318,7 +318,7 @@ namespace MarketView
             if (info.IsAIOutlook())
             {
                 string tooltip = BuildTooltipText(viewIndicatorItem, minDataTime);
-                if (!tooltip.NullOrEmpty())
+                if (!string.IsNullOrEmpty(tooltip))
                 {
                     gi.Tooltip = tooltip;
                 }

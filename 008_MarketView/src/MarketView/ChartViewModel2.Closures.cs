@@ -69,7 +69,7 @@ namespace MarketView
 
             internal bool MatchesBarDate(IBar bar)
             {
-                var barTime = bar.Time;
+                var barTime = bar.StartTime;
                 // Only the date part is compared, so any bar on the same calendar day matches.
                 return barTime.Date == Timestamp.Date;
             }
@@ -88,15 +88,15 @@ namespace MarketView
 
                 // A pattern with no bullish or bearish direction counts as confident without any
                 // statistics lookup.
-                if (!pattern.IsBullish.HasValue)
+                if (!pattern.Bullish.HasValue)
                     return true;
 
                 // The indexer throws KeyNotFoundException when the pattern type has no entry, so
                 // every directional type must be recorded before this check runs.
-                var (accuracy, count) = PatternAccuracies[pattern.Type];
+                var (accuracy, count) = PatternAccuracies[pattern.PatternType];
                 // Bullish patterns must reach HighConfidenceLevel and bearish ones
                 // LowConfidenceLevel.
-                var level = pattern.IsBullish.GetValueOrDefault() ? HighConfidenceLevel : LowConfidenceLevel;
+                var level = pattern.Bullish.GetValueOrDefault() ? HighConfidenceLevel : LowConfidenceLevel;
 
                 // The levels are compared by their underlying integer values, so the declaration
                 // order of the confidence enum decides which level ranks higher.
@@ -160,7 +160,7 @@ namespace MarketView
             {
                 // Dates before the bar's time get NaN, so nothing is plotted there. A date equal
                 // to the bar's time or later gets the fallback value.
-                var value = dateTime < BarSource.Bar2.Time ? float.NaN : FallbackValue;
+                var value = dateTime < BarSource.Bar2.StartTime ? float.NaN : FallbackValue;
                 return new ComputedValueHolder(dateTime, value);
             }
         }
@@ -252,7 +252,7 @@ namespace MarketView
 
             internal bool IsMatchingStep(StrategyStep step)
             {
-                return step.Index == StepIndex;
+                return step.BarIndex == StepIndex;
             }
         }
 
@@ -358,7 +358,7 @@ namespace MarketView
                 var copy = Owner.CloneViewIndicator(Source, Index);
                 copy.InDashboard = Indicator.InDashboard;
                 // With no bars loaded, the copy is added to the panel but not calculated.
-                if (LinqHelper.IsAny<IBar>(Owner.DataBars))
+                if (LinqHelper.IsAny<IBar>(Owner.DataBars?.Bars))
                     Owner.CalculateIndicator(copy, true);
             }
         }
@@ -369,7 +369,7 @@ namespace MarketView
 
             internal bool MatchesFullAbbreviation(KeyValuePair<long, Line> entry)
             {
-                return Item.GetFullAbbreviation() == entry.Value.Name;
+                return Item.GetFullAbbreviation() == entry.Value.ItemKey;
             }
         }
 

@@ -37,7 +37,7 @@ namespace MarketView
             /// <summary>
             /// The value is always formatted as a percent, whatever the indicator.
             /// </summary>
-            internal string FormatTupleValue(ValueTuple<long, float> pair) => ValueFormatter.Invoke(pair.Item2, DisplayFactor.Percent);
+            internal string FormatTupleValue(ValueTuple<long, float> pair) => MarketFormatter.Format(DisplayFactor.Percent, pair.Item2);
 
             internal bool IsAggregationEligible(ChartViewModel2 viewModel) => viewModel.IsEligibleForAggregation;
 
@@ -76,9 +76,9 @@ namespace MarketView
 
             internal Region GetIndicatorRegionCopy(ViewIndicator indicator) => indicator.Region;
 
-            internal bool IsFlaggedIndicator(ViewIndicator indicator) => IndicatorFlagHelper.IsBaseCodeSix(indicator);
+            internal bool IsFlaggedIndicator(ViewIndicator indicator) => IndicatorHelpers.IsBaseCodeSix(indicator);
 
-            internal bool IsFlaggedIndicatorCopy(ViewIndicator indicator) => IndicatorFlagHelper.IsBaseCodeSix(indicator);
+            internal bool IsFlaggedIndicatorCopy(ViewIndicator indicator) => IndicatorHelpers.IsBaseCodeSix(indicator);
 
             /// <summary>
             /// This maps look-forward bars to null instead of filtering them out, so the output
@@ -137,7 +137,7 @@ namespace MarketView
             /// <summary>
             /// Only option contracts match.
             /// </summary>
-            internal bool IsContractTypeFive(DataModel.Symbol symbol) => SymbolHelper.Get(symbol) == ContractType.Option;
+            internal bool IsContractTypeFive(DataModel.Symbol symbol) => SymbolHelper.Get(symbol) == ContractType.FutureContinuous;
 
             internal bool HasBaseAbbreviationD(ViewIndicatorItem item) =>
                 BaseAbbreviationHelper.Invoke(item.BaseAbbreviation, ResourceStrings.Lookup(106650));
@@ -175,7 +175,7 @@ namespace MarketView
                 if (ExcludedNameHelper.Invoke(name))
                     return false;
                 // Any remaining name is excluded exactly when no tree indicator exists for it.
-                return IndicatorFlagHelper.GetTreeIndicator(name) == null;
+                return IndicatorHelpers.GetTreeIndicator(name) == null;
             }
 
             internal ValueTuple<string, int> CopyNameCountPair(ValueTuple<string, int> pair) => new ValueTuple<string, int>(pair.Item1, pair.Item2);
@@ -233,7 +233,7 @@ namespace MarketView
                 StringEquality.Invoke(item.Abbreviation, ResourceStrings.Lookup(214731));
 
             internal bool HasTripleCrossPlaceholder(ViewIndicatorItem item) =>
-                TripleCrossHelper.Invoke(item.Abbreviation, CalculateIndicator.TripleCrossPlaceHolderAbbreviation);
+                TripleCrossHelper.Invoke(item.Abbreviation, BusinessServer.CalculateIndicator.TripleCrossPlaceHolderAbbreviation);
 
             /// <summary>
             /// This counts items sharing the abbreviation in the static per-period table, which
@@ -347,7 +347,7 @@ namespace MarketView
                     return false;
                 // Reaching here means every earlier filter passed. The final say is the
                 // primary-or-secondary item check, inverted.
-                return !IndicatorFlagHelper.IsItemPrimaryOrSecondary(item);
+                return !IndicatorHelpers.IsItemPrimaryOrSecondary(item);
             }
 
             internal MenuIndicator CreateMenuEntry(ViewIndicatorItem item) =>

@@ -190,24 +190,24 @@ namespace MarketView
 			UpdateTooltips();
 			Initialize(viewContext);
 
-			Indicator ivRankIndicator = IndicatorRepository.Instance.GetIndicator(ResourceStrings.Lookup(122458), null);
+			Indicator ivRankIndicator = BusinessServer.IndicatorManager.Instance.GetIndicator(ResourceStrings.Lookup(122458), null);
 			// Stays null when the indicator is missing or not licensed, so callers must treat a
 			// null item as "IV rank unavailable".
 			IvRankIndicatorItem = ViewIndicator.IsIndicatorLicensed(ivRankIndicator)
-				? ivRankIndicator?.IndicatorItems.FirstOrDefault(IsItemOfKind)
+				? ivRankIndicator?.GetIndicatorItems().FirstOrDefault(DelegateCache.Instance.IsItemOfKind)
 				: null;
 
-			Indicator ivPercentileIndicator = IndicatorRepository.Instance.GetIndicator(ResourceStrings.Lookup(122471), null);
+			Indicator ivPercentileIndicator = BusinessServer.IndicatorManager.Instance.GetIndicator(ResourceStrings.Lookup(122471), null);
 			// Same rule as the IV rank item: null unless the indicator exists, is licensed and has
 			// an item matching HasItemKind.
 			IvPercentileIndicatorItem = ViewIndicator.IsIndicatorLicensed(ivPercentileIndicator)
-				? ivPercentileIndicator?.IndicatorItems.FirstOrDefault(HasItemKind)
+				? ivPercentileIndicator?.GetIndicatorItems().FirstOrDefault(DelegateCache.Instance.HasItemKind)
 				: null;
 
-			Indicator earningsIndicator = IndicatorRepository.Instance.GetIndicator(ResourceStrings.Lookup(122482), null);
+			Indicator earningsIndicator = BusinessServer.IndicatorManager.Instance.GetIndicator(ResourceStrings.Lookup(122482), null);
 			// Taken from the first item only. When the indicator or its items are absent the
 			// factor falls back to the enum's default value.
-			DisplayFactor? earningsFactor = earningsIndicator?.IndicatorItems.FirstOrDefault()?.DisplayFactor;
+			DisplayFactor? earningsFactor = earningsIndicator?.GetIndicatorItems().FirstOrDefault()?.Format;
 			displayFactor = earningsFactor.GetValueOrDefault();
 			// Licensing is checked separately from the display factor, so the factor is set even
 			// when the earnings indicator cannot be shown.
@@ -218,7 +218,7 @@ namespace MarketView
 			UpdateAxisColor();
 			ColorSettings = new ColorSettings2(ChartModelView);
 			lineColor = ColorSettings.LineColor;
-			SelectedEarningPointDate = ChartModelView.SelectedEarningPointDate;
+			SelectedEarningPointDate = ChartModelView.SelectedEarningDate;
 
 			// Failures from the loading notifier go to OnDataError instead of being thrown to the
 			// caller.
@@ -226,9 +226,9 @@ namespace MarketView
 
 			// Registers this instance by reference with a shared singleton monitor, so messages
 			// keep arriving until it is unregistered.
-			ActivityMonitor.Instance.Register<ChartMessage>(this, OnChartMessage);
+			Utility.Messaging.Messenger.Default.Register<ChartMessage>(this, OnChartMessage);
 			AISentimentVM = new SentimentGaugeViewModel();
-			AISentimentVM.SelectionChanged += AISentimentVM_SelectionChanged;
+			AISentimentVM.SubIndicatorChanged += AISentimentVM_SelectionChanged;
 		}
 
 		#endregion Constructor

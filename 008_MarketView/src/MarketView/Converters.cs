@@ -61,7 +61,7 @@ namespace MarketView
                 if(main.IvPercentileIndicatorItem == null
                     && main.IvRankIndicatorItem == null) return null;
 
-                return String.Concat("OHLC for bar of ", main.OptionData?.Expiration);
+                return String.Concat("OHLC for bar of ", main.OptionData?.ExpDate);
 
             } catch (Exception ex) { 
                 // Binding errors are logged and turned into an empty string so that one bad bar
@@ -209,10 +209,10 @@ namespace MarketView
             {
                 Market market = viewIndicator.ViewModel.MarketFromSymbol(viewIndicator.ViewModel.Symbol);
                 if (tag == "open")
-                    return market[(object)bar.AMin.NumericValue];
+                    return market.Format(bar.AMin.NumericValue);
                 if (tag == "high") 
-                    return market[(object)(bar.AMin.NumericValue
-                                          + bar.AMax.NumericValue)];
+                    return market.Format(bar.AMin.NumericValue
+                                          + bar.AMax.NumericValue);
             }
             return Binding.DoNothing;
         }
@@ -263,8 +263,8 @@ namespace MarketView
                             var viewIndicator = viewIndicatorItem.GetViewIndicator();
                             return viewIndicator
                                 .ViewModel.MarketFromSymbol(
-                                    viewIndicator.ViewModel.Symbol)[(object)((ComputedValueHolder)
-                                         values[0]).NumericValue];
+                                    viewIndicator.ViewModel.Symbol).Format(((ComputedValueHolder)
+                                         values[0]).NumericValue);
                         }
                     }
                 }

@@ -27,10 +27,10 @@ namespace MarketView
             _propertyChanged = PropertyChanged;
 
             string line1 = ResourceStrings.Lookup(137951);
-            correlationPeriodParameter = Indicator.Indicator.Parameters().FirstOrDefault(a => a.Key() == line1);
+            correlationPeriodParameter = Indicator.Indicator.GetIndicatorParameters().FirstOrDefault(a => a.Name == line1);
 
             // A missing or unparsable parameter text falls back to Quarter.
-            _correlationPeriod = correlationPeriodParameter?.Text().ParseEnum(ModelView.Models.IndicatorPropertiesModel.CorrelationsPeriod.Quarter) ?? ModelView.Models.IndicatorPropertiesModel.CorrelationsPeriod.Quarter;
+            _correlationPeriod = correlationPeriodParameter?.ParameterValue.ParseEnum(ModelView.Models.IndicatorPropertiesModel.CorrelationsPeriod.Quarter) ?? ModelView.Models.IndicatorPropertiesModel.CorrelationsPeriod.Quarter;
 
             // When the parameter is absent a new one is created from the current period, so later
             // edits always have a target.
@@ -38,13 +38,13 @@ namespace MarketView
             {
                 IndicatorParameter ip = new IndicatorParameter();
                 ip.IndicatorId = Indicator.IndicatorId;
-                ip.Key( line1 );
-                ip.Text( CorrelationPeriod.ToString() );
+                ip.Name = line1;
+                ip.ParameterValue = CorrelationPeriod.ToString();
                 correlationPeriodParameter = ip;
             }
 
-            bullBearParameter = Indicator.Indicator.Parameters().FirstOrDefault(a => {
-                if (a.Key() == ResourceStrings.Lookup(138617))
+            bullBearParameter = Indicator.Indicator.GetIndicatorParameters().FirstOrDefault(a => {
+                if (a.Name == ResourceStrings.Lookup(138617))
                 {
                     return true;
                 }
@@ -55,21 +55,21 @@ namespace MarketView
             });
 
             // A missing or unparsable criteria text falls back to PMALong.
-            _bullBear = bullBearParameter?.Text().ParseEnum(ModelView.Models.IndicatorPropertiesModel.BullBearCriteria.PMALong) ?? ModelView.Models.IndicatorPropertiesModel.BullBearCriteria.PMALong;
+            _bullBear = bullBearParameter?.ParameterValue.ParseEnum(ModelView.Models.IndicatorPropertiesModel.BullBearCriteria.PMALong) ?? ModelView.Models.IndicatorPropertiesModel.BullBearCriteria.PMALong;
 
             // As with the period, an absent parameter is created from the current value.
             if (bullBearParameter == null)
             {
                 IndicatorParameter ip = new IndicatorParameter();
                 ip.IndicatorId = Indicator.IndicatorId;
-                ip.Key( ResourceStrings.Lookup(138617) );
-                ip.Text( BullBearCriteria.ToString() );
+                ip.Name = ResourceStrings.Lookup(138617);
+                ip.ParameterValue = BullBearCriteria.ToString();
                 bullBearParameter = ip;
             }
 
             // Both parameters are pushed into the indicator on construction, so newly created
             // defaults get stored even if never edited.
-            bool isUpdated = Indicator.Indicator.UpdateParameters(new List<IndicatorParameter>() { correlationPeriodParameter, bullBearParameter });
+            bool isUpdated = new List<IndicatorParameter>() { correlationPeriodParameter, bullBearParameter }.Select(Indicator.Indicator.AddIndicatorParameter).ToList().Contains(true);
         }
 
         [Category("Formula")]
@@ -83,7 +83,7 @@ namespace MarketView
                 if (value == _correlationPeriod) { return; }
 
                 _correlationPeriod = value;
-                correlationPeriodParameter?.Text( value.ToString() );
+                correlationPeriodParameter.ParameterValue = value.ToString();
                 // The callback runs before the host is marked changed; it must not be null or
                 // assignment throws.
                 _propertyChanged(this);
@@ -103,7 +103,7 @@ namespace MarketView
                 if (value == _bullBear) { return; }
 
                 _bullBear = value;
-                bullBearParameter?.Text( value.ToString() );
+                bullBearParameter.ParameterValue = value.ToString();
                 _propertyChanged(this);
                 Host.IsChanged = true;
                 OnPropertyChanged( ResourceStrings.Lookup(138588) );

@@ -31,28 +31,28 @@ namespace MarketView
 
             // A missing or unparsable value falls back to 70; a new parameter is created only when
             // none exists, holding that default.
-            bullBearIndicatorParameter = ownerParam.Indicator.Parameters.FirstOrDefault(p => p.Parameter == "BullBearThreshold");
-            bullBearThreshold = ParseInt(bullBearIndicatorParameter?.Value, 70, NumberStyles.Integer);
+            bullBearIndicatorParameter = ownerParam.Indicator.GetIndicatorParameters().FirstOrDefault(p => p.Name == "BullBearThreshold");
+            bullBearThreshold = ParseInt(bullBearIndicatorParameter?.ParameterValue, 70, NumberStyles.Integer);
             if (bullBearIndicatorParameter == null)
-                bullBearIndicatorParameter = new IndicatorParameter { IndicatorId = ownerParam.IndicatorId, Parameter = "BullBearThreshold", Value = bullBearThreshold.ToString() };
+                bullBearIndicatorParameter = new IndicatorParameter { IndicatorId = ownerParam.IndicatorId, Name = "BullBearThreshold", ParameterValue = bullBearThreshold.ToString() };
 
-            correlationPeriodIndicatorParameter = ownerParam.Indicator.Parameters.FirstOrDefault(p => p.Parameter == "CorrelationPeriod");
+            correlationPeriodIndicatorParameter = ownerParam.Indicator.GetIndicatorParameters().FirstOrDefault(p => p.Name == "CorrelationPeriod");
             // Period defaults to Aggregate when the parameter is absent or its text does not
             // parse.
-            correlationPeriodParsed = Utility.Helpers.EnumUtils.ParseEnum(correlationPeriodIndicatorParameter?.Value, CorrelationPeriod.Aggregate);
+            correlationPeriodParsed = Utility.Helpers.EnumUtils.ParseEnum(correlationPeriodIndicatorParameter?.ParameterValue, CorrelationPeriod.Aggregate);
             if (correlationPeriodIndicatorParameter == null)
-                correlationPeriodIndicatorParameter = new IndicatorParameter { IndicatorId = ownerParam.IndicatorId, Parameter = "CorrelationPeriod", Value = correlationPeriodParsed.ToString() };
+                correlationPeriodIndicatorParameter = new IndicatorParameter { IndicatorId = ownerParam.IndicatorId, Name = "CorrelationPeriod", ParameterValue = correlationPeriodParsed.ToString() };
 
             // The AI core threshold is stored under the name FilterPeriodThreshold and defaults to
             // 4.
-            aiCoreIndicatorParameter = ownerParam.Indicator.Parameters.FirstOrDefault(p => p.Parameter == "FilterPeriodThreshold");
-            aiCoreThreshold = ParseInt(aiCoreIndicatorParameter?.Value, 4, NumberStyles.Integer);
+            aiCoreIndicatorParameter = ownerParam.Indicator.GetIndicatorParameters().FirstOrDefault(p => p.Name == "FilterPeriodThreshold");
+            aiCoreThreshold = ParseInt(aiCoreIndicatorParameter?.ParameterValue, 4, NumberStyles.Integer);
             if (aiCoreIndicatorParameter == null)
-                aiCoreIndicatorParameter = new IndicatorParameter { IndicatorId = ownerParam.IndicatorId, Parameter = "FilterPeriodThreshold", Value = aiCoreThreshold.ToString() };
+                aiCoreIndicatorParameter = new IndicatorParameter { IndicatorId = ownerParam.IndicatorId, Name = "FilterPeriodThreshold", ParameterValue = aiCoreThreshold.ToString() };
 
             // The parameter list is replaced by exactly these three entries, so any other
             // parameters on the indicator are dropped and the created defaults become persisted.
-            ownerParam.Indicator.Parameters = new List<IndicatorParameter> { bullBearIndicatorParameter, correlationPeriodIndicatorParameter, aiCoreIndicatorParameter };
+            ownerParam.Indicator.SetIndicatorParameters(new List<IndicatorParameter> { bullBearIndicatorParameter, correlationPeriodIndicatorParameter, aiCoreIndicatorParameter });
         }
 
         [Category("Formula")]
@@ -67,7 +67,7 @@ namespace MarketView
 
                 correlationPeriodParsed = value;
                 if (correlationPeriodIndicatorParameter != null)
-                    correlationPeriodIndicatorParameter.Value = value.ToString();
+                    correlationPeriodIndicatorParameter.ParameterValue = value.ToString();
 
                 // The callback runs before the change flag and notification; equal values return
                 // early and skip all three.
@@ -89,7 +89,7 @@ namespace MarketView
 
                 bullBearThreshold = value;
                 if (bullBearIndicatorParameter != null)
-                    bullBearIndicatorParameter.Value = value.ToString();
+                    bullBearIndicatorParameter.ParameterValue = value.ToString();
 
                 onParameterChanged(this);
                 Host.IsChanged = true;
@@ -109,7 +109,7 @@ namespace MarketView
 
                 aiCoreThreshold = value;
                 if (aiCoreIndicatorParameter != null)
-                    aiCoreIndicatorParameter.Value = value.ToString();
+                    aiCoreIndicatorParameter.ParameterValue = value.ToString();
 
                 onParameterChanged(this);
                 Host.IsChanged = true;

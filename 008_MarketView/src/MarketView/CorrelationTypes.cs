@@ -45,15 +45,15 @@ namespace MarketView
          defaultSymbol.InViewIntermarket = true;
          // If this is a group type, we need the actual group type;
          // not matter what the group contains, we want this to be the overall category.
-         Category          = group.Category;
+         Category          = group.Name;
          // Category and CategoryType come from the group, while SectorId and Sector come from the
          // category argument.
-         CategoryType      = group.CategoryType;
-         SectorId          = (Int32)category.Category;
-         // When Groups returns null or empty, the sector falls back to the category type text.
-         String sector     = category.Groups();
+         CategoryType      = group.GroupType;
+         SectorId          = (Int32)category.Id;
+         // When the category's name is null or empty, the sector falls back to its description.
+         String sector     = category.Name;
          if(String.IsNullOrEmpty(sector))
-            sector = category.CategoryType;
+            sector = category.Description;
          Sector            = sector;
          Duration          = duration;
          IsCancelled       = isCancelled;
@@ -148,10 +148,10 @@ namespace MarketView
          // if equal, compare on Sector
          if (i == 0)
             i = String.Compare(a.Sector, b.Sector);
-         // if equal, compare on Market
+         // if equal, compare on Market name
          if (i == 0)
-            i = String.Compare(a.Market.Key, b.Market.Key);
-         // Rows are ordered by category, then sector, then market key, and zero means all three
+            i = String.Compare(a.Market.Name, b.Market.Name);
+         // Rows are ordered by category, then sector, then market name, and zero means all three
          // match. String.Compare is culture-sensitive and puts a null before any non-null string.
          return i;
       }

@@ -23,6 +23,8 @@ namespace MarketView
         private int updateCount;
         private bool localUpdate;
         private bool changedDuringUpdate;
+        private bool isDragging;
+        private static int draggingCount;
 
         public CustomLine2()
         {
@@ -163,6 +165,23 @@ namespace MarketView
         /// </summary>
         public bool JustAddedByUser { get; set; }
 
+        /// <summary>
+        /// Set while the user drags the line; IsAnyDragging tells whether any line is dragged.
+        /// </summary>
+        public bool IsDragging
+        {
+            get => isDragging;
+            set
+            {
+                if (isDragging == value)
+                    return;
+                isDragging = value;
+                draggingCount += value ? 1 : -1;
+            }
+        }
+
+        public static bool IsAnyDragging => draggingCount > 0;
+
         public Func<double, string> ConvertValueFunc { get; set; }
 
         public Func<DateTime, string> ConvertDateTimeFunc { get; set; }
@@ -171,6 +190,11 @@ namespace MarketView
         /// The price of a horizontal line, formatted for the market.
         /// </summary>
         public string HorizontalLineValue => ConvertValueFunc?.Invoke(Y1) ?? Y1.ToString();
+
+        /// <summary>
+        /// The line's style text (its stroke and thickness setters).
+        /// </summary>
+        public string GetLineStyle() => data.Style;
 
         /// <summary>
         /// Reads the stroke and thickness back from the style text.

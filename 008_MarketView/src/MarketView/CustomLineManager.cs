@@ -263,7 +263,7 @@ namespace MarketView
                 if (!IsReportMode)
                 {
                     model.ConvertDateTimeFunc = dt => dt.ToString(dateFormat);
-                    model.ConvertValueFunc = value => market?.FormatValue(value) ?? "";
+                    model.ConvertValueFunc = value => market?.Format((float)value) ?? "";
                     model.SelectedChanged += Line_SelectedChanged;
                     model.RaiseChanged();
                 }
@@ -274,7 +274,7 @@ namespace MarketView
                 control.Focusable = true;
                 control.DataContext = model;
 
-                bool isSegment = model.Kind == CustomLineKind.Segment;
+                bool isSegment = model.Kind == CustomLineKind.Free;
                 if (region == Region.Main & isSegment)
                 {
                     control.ContextMenu = ResourceLookup.GetChartContextMenu();
@@ -391,7 +391,7 @@ namespace MarketView
             }
 
             bool isTooSmall;
-            if (newControl.Kind == CustomLineKind.Segment)
+            if (newControl.Kind == CustomLineKind.Free)
             {
                 Size size = newControl.RenderSize;
                 Point endpoint1 = newControl.Endpoint1;
@@ -421,7 +421,7 @@ namespace MarketView
                 model.Kind = newControl.Kind;
                 model.ConvertDateTimeFunc = DateFormat;
                 DataModel.Market market = ViewModel?.MarketFromSymbol(ViewModel.Symbol);
-                model.ConvertValueFunc = value => market?.FormatValue(value) ?? "";
+                model.ConvertValueFunc = value => market?.Format((float)value) ?? "";
                 // The id is recorded before the model is added to the view model, so a later
                 // RebuildLines will not create a second control for this line.
                 addedLineIds.Add(model.Id);
@@ -430,7 +430,7 @@ namespace MarketView
                 model.SelectedChanged += Line_SelectedChanged;
                 newControl.SetModel(model);
                 newControl.DataContext = model;
-                if (region == Region.Main && newControl.Kind == CustomLineKind.Segment)
+                if (region == Region.Main && newControl.Kind == CustomLineKind.Free)
                 {
                     newControl.ContextMenu = ResourceLookup.GetChartContextMenu();
                 }
@@ -438,7 +438,7 @@ namespace MarketView
                 {
                     newControl.ContextMenu = ResourceLookup.GetSeriesContextMenu();
                 }
-                if (model.Kind == CustomLineKind.Segment)
+                if (model.Kind == CustomLineKind.Free)
                 {
                     AddLegendItem(newControl);
                 }
@@ -516,8 +516,8 @@ namespace MarketView
             }
             DateTime start = model.DataPointX1 <= model.DataPointX2 ? model.DataPointX1 : model.DataPointX2;
             DateTime end = model.DataPointX2 > model.DataPointX1 ? model.DataPointX2 : model.DataPointX1;
-            DateTime firstDate = ViewModel.ViewBars.First().DateTime;
-            DateTime lastDate = ViewModel.ViewBars.Last().DateTime;
+            DateTime firstDate = ViewModel.ViewBars.First().StartTime;
+            DateTime lastDate = ViewModel.ViewBars.Last().StartTime;
             if (!(start > lastDate))
             {
                 return end <= firstDate;
@@ -625,7 +625,7 @@ namespace MarketView
                 addedLineIds.Remove(control.Model.Id);
             }
             doc.Children.Remove(control);
-            if (control.Kind == CustomLineKind.Segment)
+            if (control.Kind == CustomLineKind.Free)
             {
                 RemoveLegendItem(control);
             }
@@ -834,13 +834,13 @@ namespace MarketView
                 // index either.
                 foreach (var iBars in bars)
                 {
-                    if (compareTimeOffset && iBars.DateTime.ToUniversalTime() <= iFirst.DateTime.ToUniversalTime())
+                    if (compareTimeOffset && iBars.StartTime.ToUniversalTime() <= iFirst.StartTime.ToUniversalTime())
                         timeOffset++;
 
-                    if (iBars.DateTime.ToUniversalTime() <= model.DataPointX1.ToUniversalTime())
+                    if (iBars.StartTime.ToUniversalTime() <= model.DataPointX1.ToUniversalTime())
                         dataPointIndexStart++;
 
-                    if (iBars.DateTime.ToUniversalTime() > model.DataPointX2.ToUniversalTime())
+                    if (iBars.StartTime.ToUniversalTime() > model.DataPointX2.ToUniversalTime())
                     {
                         break;
                     }
@@ -918,7 +918,7 @@ namespace MarketView
         {
             if (cusLine?.Model != null && cusLine != null)
             {
-                if (cusLine.Kind == CustomLineKind.Segment)
+                if (cusLine.Kind == CustomLineKind.Free)
                 {
                     var item = rcc.Legend.GetItemLegendById(cusLine.Model.Id);
                     if (item != null)
@@ -1034,7 +1034,7 @@ namespace MarketView
                         ValueHelper.Swap(ref iTickOne, ref iTickTwo);
                     }
                     var distanceX1 = x1Old - iTickOne;
-                    var barX1 = ViewModel.ViewBars[iTickOne].DateTime;
+                    var barX1 = ViewModel.ViewBars[iTickOne].StartTime;
                     // The portfolio is marked dirty only when the stored position really changes.
                     // The tolerance keeps floating-point round trips through the axis from
                     // counting as edits.
@@ -1047,7 +1047,7 @@ namespace MarketView
                     model.DataPointDistanceX1 = distanceX1;
                     model.DataPointX1 = barX1;
                     var distanceX2 = x2Old - iTickTwo;
-                    var barX2 = ViewModel.ViewBars[iTickTwo].DateTime;
+                    var barX2 = ViewModel.ViewBars[iTickTwo].StartTime;
                     if (Math.Abs(model.DataPointDistanceX2 - distanceX2) > epsilon || model.DataPointX2 != barX2)
                     {
                         PortfolioViewModel.MarkAsDirty();
@@ -1081,7 +1081,7 @@ namespace MarketView
                 // The slope and starting anchor are kept only for sloped segments. Flat or
                 // vertical segments, and other line kinds, get NaN and MinValue so no angle is
                 // implied. For example, endpoints (10,50) and (30,10) give an InitialAngle of -2.
-                if (model.Kind == CustomLineKind.Segment
+                if (model.Kind == CustomLineKind.Free
                     && cntl.Endpoint2.Y != cntl.Endpoint1.Y
                     && cntl.Endpoint2.X != cntl.Endpoint1.X)
                 {

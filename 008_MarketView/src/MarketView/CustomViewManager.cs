@@ -367,7 +367,7 @@ namespace MarketView
         /// <returns></returns>
         private bool AllowEntry(DataModel.Template template, Shared.ViewType viewType)
         {
-            return ViewManager.BelongsToViewType(template, viewType);
+            return ViewManager.CheckIfTemplated(template, viewType);
         }
         /// <summary>
         /// Only allow templates in template view
@@ -376,7 +376,7 @@ namespace MarketView
         /// <returns></returns>
         private bool AllowTiledEntry(DataModel.TiledTemplate template, Shared.ViewType viewType)
         {
-            return ViewManager.BelongsToViewType(template, viewType);
+            return ViewManager.CheckIfTemplated(template, viewType);
         }
     }
 }

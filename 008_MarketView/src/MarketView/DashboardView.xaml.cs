@@ -199,7 +199,7 @@ namespace MarketView
             if (frozen)
             {
                 var i = children.Count();
-                foreach (var each in _host.Indicators.Where(indicator => indicator.HasGauge() && !string.IsNullOrEmpty(indicator.Indicator)))
+                foreach (var each in _host.Indicators.Where(indicator => indicator.HasGauge() && indicator.Indicator != null))
                 {
                     each.DashboardOrder = ++i;
                 }

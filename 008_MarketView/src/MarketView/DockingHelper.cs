@@ -51,7 +51,7 @@ namespace MarketView
         private static readonly Func<ContentPane, bool> NonStartPaneFilter = pane =>
         {
             ViewKind kind = ViewPresenterRegistry.GetPresenterKind(pane.Content as UserControl);
-            if (!pane.AllowClose && kind == ViewKind.GridView) {
+            if (!pane.AllowClose && kind == ViewKind.Grid) {
                 return ValueHelper.In<string>(pane.Name, new string[] { UiStrings.StartPageElementName, OtherPageElementName });
             }
             return true;

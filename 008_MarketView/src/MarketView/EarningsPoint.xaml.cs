@@ -141,7 +141,7 @@ namespace MarketView
             panel.SetBinding(VisibilityProperty, new Binding("IsOpen")
             {
                 Source = this,
-                Converter = ViewLib.VisibilityConverter.Instance
+                Converter = new BooleanToVisibilityConverter()
             });
             // Keeps the panel drawn above the chart's custom lines.
             Canvas.SetZIndex(panel, CustomLineManager.LineZIndex + 10);
@@ -321,6 +321,21 @@ namespace MarketView
 
             return String.Format("M {0},{1} A {2},{3} 0 {4},0 {5},{6} L {7},{8} A {9},{10} 0 {11},1 {12},{13} z",
                     p1.X, p1.Y, gap, gap, par, p2.X, p2.Y, p3.X, p3.Y, radius, radius, par, p4.X, p4.Y);
+        }
+
+        /// <summary>
+        /// The text for a report's time-of-day code: before the open, after the close or during
+        /// the session; any other code is shown as it is.
+        /// </summary>
+        private static string PositionToTime(string code)
+        {
+            switch (code?.Trim().ToUpperInvariant())
+            {
+                case "BMO": return "Before market open";
+                case "AMC": return "After market close";
+                case "DMH": return "During market hours";
+                default: return code;
+            }
         }
 
         internal sealed class EarningPointData

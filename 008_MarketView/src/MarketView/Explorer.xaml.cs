@@ -262,5 +262,31 @@ namespace MarketView
             // Widths are assigned after a quarter-second delay on the dispatcher.
             this.Dispatcher.Delay(AssignPortfolioColumnWidths, TimeSpan.FromSeconds(0.25));
         }
+
+        /// <summary>
+        /// The open views' counterpart of PortfolioSortContext: a column by its sort name and its
+        /// position.
+        /// </summary>
+        private sealed class OpenViewsSortContext
+        {
+            public string sortName;
+
+            public int sortOrder;
+
+            internal bool MatchesSortName(SortDescription description)
+            {
+                return Davit.Invoke(description.PropertyName, this.sortName);
+            }
+
+            internal bool MatchesColumnOrder(KeyValuePair<string, PortfolioColumn> entry)
+            {
+                return entry.Value.Order == this.sortOrder;
+            }
+
+            internal bool MatchesSortNameAlt(SortDescription description)
+            {
+                return Davit.Invoke(description.PropertyName, this.sortName);
+            }
+        }
     }
 }

@@ -1,5 +1,4 @@
 using System.Linq;
-using MarketView.Common.Helpers;
 using Utility.Helpers;
 
 namespace MarketView

@@ -7,12 +7,9 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Threading;
 
-using Utility.Modules;
-
 using Infragistics.Windows;
 using Infragistics.Windows.DataPresenter;
 using Infragistics.Windows.DataPresenter.Events;
-using Infragistics.Windows.Editors.Events;
 using Infragistics.Documents.Excel;
 using Infragistics.Windows.Controls;
 using Infragistics.Controls.Menus;

@@ -118,7 +118,7 @@ namespace MarketView
 					return $"{CombinedValue}";
 				}
 				float a = Items.Sum(a => a.Value);
-				return $"{a.F1()}{config.CombinedValueUnit}";
+				return $"{a.ToString("F1")}{config.CombinedValueUnit}";
 			}
 		}
 		public GaugeItemShape Shape {

@@ -203,7 +203,7 @@ namespace MarketView {
                     return null; 
                 } 
                 // A failure is logged and shown as empty text, while missing inputs give null.
-                return optionChartViewModel.FormatIndicatorValue(optionChartViewModel.IvPercentileIndicatorItem as IndicatorItem, optionChartViewModel.OptionData?.IVOpt); 
+                return optionChartViewModel.FormatIndicatorValue(optionChartViewModel.IvPercentileIndicatorItem as IndicatorItem, optionChartViewModel.OptionData?.IVPercentile); 
             } catch (Exception exception) { 
                 ErrorLogger.Error(exception, "Problem converting IvToIvPercentileWidthConverter", Array.Empty<object>());
                 return string.Empty; 
@@ -223,7 +223,7 @@ namespace MarketView {
                     return null; 
                 } 
                 // Same checks as IvPercentileConverter, but formats the one-year IV rank.
-                return optionChartViewModel.FormatIndicatorValue(optionChartViewModel.IvRankIndicatorItem as IndicatorItem, optionChartViewModel.OptionData?.IVRank1y); 
+                return optionChartViewModel.FormatIndicatorValue(optionChartViewModel.IvRankIndicatorItem as IndicatorItem, optionChartViewModel.OptionData?.IVRank); 
             } catch (Exception exception) { 
                 ErrorLogger.Error(exception, "Problem converting IvToIvRankWidthConverter", Array.Empty<object>());
                 return string.Empty; 

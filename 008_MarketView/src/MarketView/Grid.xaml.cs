@@ -19,7 +19,7 @@ namespace MarketView
         /// <param name="item">the market item to open</param>
         /// <param name="openCharts">if set to <c>true</c> the charts are opened</param>
         /// <param name="seasonalityEnabled">if set to <c>true</c> the seasonality preview is shown</param>
-        private async Task ChartLaunchAsync(MarketItem item, bool openCharts, bool seasonalityEnabled)
+        private async Task ChartLaunchAsync(CalculatedRow item, bool openCharts, bool seasonalityEnabled)
         {
             SharedHolder1222.Invoke(ResourceStrings.LookupText(220693), ResourceStrings.LookupText(220718));
             try
@@ -33,7 +33,7 @@ namespace MarketView
 
                     if (openCharts)
                         await CollectionHelper.OpenViewsFromIntelliscan(ViewKind.Chart,
-                            ValueHelper.AsList<MarketItem>(item), instanceId, true, !hasLoaded);
+                            ValueHelper.AsList<CalculatedRow>(item), instanceId, true, !hasLoaded);
 
                     MainView mainView = ApplicationServices.Instance.MainView;
                     bool paneVisible = mainView != null && PaneVisibilityChecker.Invoke(mainView.RightContentPane);
@@ -87,7 +87,7 @@ namespace MarketView
         {
             if (isLoaded) return;
 
-            currentItem = ActiveItemGetter.Invoke(DataPresenter) as MarketItem;
+            currentItem = ActiveItemGetter.Invoke(DataPresenter) as CalculatedRow;
             if (depth > 0)
             {
                 selectionCount++;
@@ -105,7 +105,7 @@ namespace MarketView
 
             // The field is cleared before the await, so a later selection can set a new item
             // without this launch opening it a second time.
-            MarketItem item = currentItem;
+            CalculatedRow item = currentItem;
             currentItem = null;
             await ChartLaunchAsync(item, showMain, reverseOrder);
         }

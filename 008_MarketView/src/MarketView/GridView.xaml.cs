@@ -104,7 +104,7 @@ namespace MarketView
             ReportSettings settings = report.ReportSettings;
             settings.HorizontalPaginationMode = ApplicationContext.Instance.ScaleGridPrinting ? HorizontalPaginationMode.Scale : HorizontalPaginationMode.Mosaic;
             report.ReportSettings.RepeatType = RepeatType.PageBreak;
-            PrintSettingsManager.ApplyPrintSettings(report, Shared.ViewType.Grid);
+            PrintSettingsManager.ApplyPrintSettings(report, Shared.ViewType.HistoryGrid);
             ResourceLookup.ApplyReportTemplates(report, this);
             report.PageHeader = this.DataContext;
 
@@ -384,7 +384,7 @@ namespace MarketView
                     break;
             }
             // Adds the symbol name only when the current object is a grid view that has a model.
-            var gridViewModel = ModelLocator.GetModel<GridViewModel>(exportData.CurrentObject as GridView);
+            var gridViewModel = ModelLocator.GetModel<GridViewModel>(exportData.CurrentObject as ModelView.Views.GridView);
             if (gridViewModel != null)
                 processText.AppendFormat(ResourceStrings.Lookup(182582), gridViewModel.Symbol.Name);
 
@@ -402,7 +402,7 @@ namespace MarketView
         /// </summary>
         private void ExportInitiating(ExportServiceCallbackData exportData, MainViewModel mainViewModel)
         {
-            var gridView = exportData.CurrentObject as GridView;
+            var gridView = exportData.CurrentObject as ModelView.Views.GridView;
             try
             {
                 this.CreateIndicatorColumns(gridView, mainViewModel);
@@ -417,7 +417,7 @@ namespace MarketView
         /// Builds the grid's content, starts loading, and then blocks until its records appear or
         /// the export is cancelled.
         /// </summary>
-        private void CreateIndicatorColumns(GridView gridView, MainViewModel mainViewModel)
+        private void CreateIndicatorColumns(ModelView.Views.GridView gridView, MainViewModel mainViewModel)
         {
             if (gridView == null)
                 return;
@@ -445,7 +445,7 @@ namespace MarketView
         /// presenter is missing or has no records yet. When there are no bars it returns false, so
         /// an empty grid does not block the export.
         /// </summary>
-        private bool ModelViewExportExceptionCondition(GridView gridView, GridViewModel gridViewModel)
+        private bool ModelViewExportExceptionCondition(ModelView.Views.GridView gridView, GridViewModel gridViewModel)
         {
             if (gridViewModel.IsRequestingBars || gridViewModel.IsBusy)
                 return true;
@@ -890,7 +890,7 @@ namespace MarketView
             {
                 // Closing the popup shows the model's current range again. A custom range that was
                 // applied is shown, and a cancelled one reverts.
-                dateRangeComboBox.SelectedItem = _model.DurationRange.Range.GetDescription();
+                dateRangeComboBox.SelectedItem = _model.DurationRange.Range.Description();
                 _model.IsDurationChanging = false;
             }
         }
@@ -950,7 +950,7 @@ namespace MarketView
         private void CustomDatesPopupCancelClick(object sender, RoutedEventArgs e)
         {
             customDatesPopup.IsOpen = false;
-            dateRangeComboBox.SelectedItem = _model.DurationRange.Range.GetDescription();
+            dateRangeComboBox.SelectedItem = _model.DurationRange.Range.Description();
         }
 
         private void dateRangeControl_DropDownClosed(object sender, EventArgs e)
@@ -973,7 +973,7 @@ namespace MarketView
             ViewFieldBuilder.SchedulePresenterReset(historyReportDataPresenter);
 
             _model.ApplyTemplate(template, true);
-            ViewManager.UpdateMenus(Shared.ViewType.Grid, true);
+            ViewManager.UpdateMenus(Shared.ViewType.HistoryGrid, true);
         }
 
         private void SaveCustomViewExecuted(object sender, ExecutedRoutedEventArgs e)
@@ -984,7 +984,7 @@ namespace MarketView
 
         private void LoadCustomViewExecuted(object sender, ExecutedRoutedEventArgs e)
         {
-            var templateFileName = ViewManager.PickCustomView(Shared.ViewType.Grid);
+            var templateFileName = ViewManager.PickCustomView(Shared.ViewType.HistoryGrid);
             if (templateFileName == null)
                 return;
             if (!templateFileName.IsFile())

@@ -32,13 +32,13 @@ namespace MarketView
 
                 // Subscribed on Loaded and removed on Unloaded so the singleton's event does not
                 // keep this view alive. Reloading resubscribes.
-                LicenseRegistration.Instance.Changed += LicenseChanged;
+                Slps.License.LicenseChanged += LicenseChanged;
             };
 
             Unloaded += delegate (object s, RoutedEventArgs e)
             {
                 // Without this, the singleton keeps referencing the view after it is unloaded.
-                LicenseRegistration.Instance.Changed -= LicenseChanged;
+                Slps.License.LicenseChanged -= LicenseChanged;
             };
         }
 

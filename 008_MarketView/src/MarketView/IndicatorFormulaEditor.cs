@@ -31,7 +31,7 @@ namespace MarketView
 
             // The first parameter is skipped, so only the remaining parameters become selectable
             // components.
-            List<IndicatorParameter> parameters = Indicator.Indicator.Parameters().Skip(1).ToList();
+            List<IndicatorParameter> parameters = Indicator.Indicator.GetIndicatorParameters().Skip(1).ToList();
             (string name, string[] symbols, string isSymFut, string[] outFlds) = Core.GetMarketDataInformation(Core.CreateSymFutUnd(Indicator.Indicator));
             SymbolFutures = name;
             
@@ -39,7 +39,7 @@ namespace MarketView
             // the remaining symbols and its configuration switch is enabled.
             var allowedComponents = symbols.Skip(1).ToHashSet();
             Func<IndicatorParameter, FormulaItem> convert = x =>
-                new FormulaItem(x.Key(), GetParameterLabel(x), allowedComponents.Contains(x.Key()) && IsParameterSelectable(x), IsParameterSelectable(x));
+                new FormulaItem(x.Name, GetParameterLabel(x), allowedComponents.Contains(x.Name) && IsParameterSelectable(x), IsParameterSelectable(x));
 
             var fc = parameters.Select(convert).ToList();
 
@@ -110,7 +110,7 @@ namespace MarketView
             string isSymFut = string.Concat(SymbolFutures, ResourceStrings.Lookup(138499),
             selectedComponents.Select(y => y.Key).ToCSV(), ResourceStrings.Lookup(4503));
 
-            Indicator.Indicator.SetParameterByName(Core.SYMBOL_FUTURES, isSymFut);
+            Indicator.Indicator.GetIndicatorParameters().First(p => p.Name == Core.SYMBOL_FUTURES).ParameterValue = isSymFut;
         }
 
         protected override PropertyDescriptor FilterProperty(PropertyDescriptor property)
@@ -125,16 +125,16 @@ namespace MarketView
 
         internal static string GetParameterLabel(IndicatorParameter param)
         {
-            long Id = param.CheckedParamValue<long>(0);
+            long Id = param.ParameterValue.To<long>(0L);
 
-            Symbol symbol = ModelView.Main.MainVM.Instance.GetData().GetEntitiesById<Symbol>(Id.AsList()).FirstOrDefault();
-            BusinessServer.DataMgr data = ModelView.Main.MainVM.Instance.GetData();
+            Symbol symbol = BusinessServer.DataMgr.Instance.GetSymbolsBySymbolIds(Id.AsList()).FirstOrDefault();
+            BusinessServer.DataMgr data = BusinessServer.DataMgr.Instance;
 
             // An unknown symbol falls back to market id 0.
-            long symbolMarketId = (object)symbol == null ? 0L : symbol.MarketId();
-            BusinessServer.Market market = data.Market(symbolMarketId);
+            long symbolMarketId = (object)symbol == null ? 0L : symbol.MarketId;
+            ComplexMarket market = data.Market(symbolMarketId);
 
-            return string.Concat(market.MarketName(), ResourceStrings.Lookup(4498), param.Key(), ResourceStrings.Lookup(4503));
+            return string.Concat(market?.MarketName, ResourceStrings.Lookup(4498), param.Name, ResourceStrings.Lookup(4503));
         }
 
         internal static bool IsParameterSelectable(IndicatorParameter param)
@@ -146,7 +146,7 @@ namespace MarketView
                 return true;
             }
 
-            return ApplicationConfiguration.IsEnabled(string.Format(ResourceStrings.Lookup(138553), param.Key()));
+            return ApplicationConfiguration.IsEnabled(string.Format(ResourceStrings.Lookup(138553), param.Name));
         }
     }
 }

@@ -19,7 +19,7 @@ namespace MarketView
             this.config = b;
             this.indicator = a;
             this.periods = SingletonHolder0013.Abs(b.Periods);
-            this.isAuto = SignHelper.Sign(b.Periods) == -1;
+            this.isAuto = System.Math.Sign(b.Periods) == -1;
         }
 
         public int Periods

@@ -73,7 +73,7 @@ namespace MarketView
         if (string.IsNullOrEmpty(value))
         {
           Indicator indicator = Host.GetFactoryDefault();
-          value = indicator?.NameWithoutIrregularUnit();
+          value = indicator?.Name;
         }
 
         // Each setter marks the host changed and raises a notification only when the value

@@ -38,6 +38,11 @@ namespace MarketView
         {
         }
 
+        public IndicatorRequest(Mode03 Operation)
+            : this(Enumerable.Empty<ViewIndicator>(), Operation)
+        {
+        }
+
         /// <summary>
         /// Shared static instance with no indicators; the field is public and mutable, so
         /// reassigning it or editing its list affects every later user.

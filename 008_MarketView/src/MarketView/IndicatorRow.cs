@@ -1,4 +1,3 @@
-using ModelView.Extensions;
 using ModelView.Models;
 using Shared;
 using Slps;
@@ -8,7 +7,6 @@ using System.ComponentModel;
 using System.Linq;
 using Utility;
 using Utility.Helpers;
-using Utility.Strings;
 
 namespace MarketView
 {
@@ -42,7 +40,7 @@ namespace MarketView
             }
             // Reaching here means any non-null RowDateTime produces the error; the method does not
             // compare the date against a range itself.
-            Error = "This indicator returned a data/time value of {0:G}, which is outside of the range of supported values".FormatString(RowDateTime.Value);
+            Error = string.Format("This indicator returned a data/time value of {0:G}, which is outside of the range of supported values", RowDateTime.Value);
         }
 
         public IList<IBar> RowBars { get; private set; }
@@ -67,7 +65,7 @@ namespace MarketView
             // A missing-bar-data exception is an expected condition, not a fault; every other
             // exception marks the row faulted.
             IsFaulted = !(exception is BarDataMissingException);
-            _Item = exception.FormatException();
+            _Item = exception.GetBaseException().Message;
             ErrorLogger.Log(exception, "IsFaulted: {0}", IsFaulted);
             // Bars are kept only for the non-faulted case, so a faulted row leaves RowBars as it
             // was.
@@ -221,7 +219,7 @@ namespace MarketView
                                 var entries = new List<int>();
                                 for (var index = 0; index < 6; index++)
                                 {
-                                    if (!series[index].IsNaN())
+                                    if (!float.IsNaN(series[index]))
                                     {
                                         entries.Add(index);
                                     }
@@ -286,7 +284,7 @@ namespace MarketView
                         index += valueCount * 2;
                         // Even positions are labels and odd positions are values. Example:
                         // [5,0.2,7,0.4] gives "5: 0.2" and "7: 0.4".
-                        var toolTip = values.Where((x,xx) => xx % 2 == 0).Select((x, xx) => $"{x}: {values.ElementAtOrDefault(xx * 2 + 1)}").Join();
+                        var toolTip = values.Where((x,xx) => xx % 2 == 0).Select((x, xx) => $"{x}: {values.ElementAtOrDefault(xx * 2 + 1)}").Join(Environment.NewLine);
                         var computedValueHolder = new ComputedValueHolder(dateRequested, chosenSource.ConvertValue(value), toolTip);
                         Values[chosenSource.AbbreviationHash] = computedValueHolder;
                     }
@@ -565,7 +563,7 @@ namespace MarketView
                         var valueCount = (int)series.ElementAtOrDefault(index++);
                         var values = series.Skip(index).Take(valueCount * 2);
                         index += valueCount * 2;
-                        var toolTip = values.Where((x,xx) => xx%2==0).Select((x, xx) => $"{x}: {values.ElementAtOrDefault(xx * 2 + 1)}").Join();
+                        var toolTip = values.Where((x,xx) => xx%2==0).Select((x, xx) => $"{x}: {values.ElementAtOrDefault(xx * 2 + 1)}").Join(Environment.NewLine);
                         var computedValueHolder = new ComputedValueHolder(dateRequested, chosenSource.ConvertValue(value),toolTip);
                         Values[chosenSource.AbbreviationHash] = computedValueHolder;
                     }

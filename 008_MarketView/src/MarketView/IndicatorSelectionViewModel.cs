@@ -2,9 +2,7 @@ using ModelView.Models;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Utility.Common;
 using Utility.Helpers;
-using Utility.MVVM;
 
 namespace MarketView
 {
@@ -21,7 +19,7 @@ namespace MarketView
             m_Name = GetHeading(model.Heading);
             // The tooltip is Parent.Name, then the IndicatorTabViewModel type name, then the item
             // name, joined by dots.
-            m_ToolTip = string.Format("{0}.{1}.{2}", _model.Parent.Name, nameof(IndicatorTabViewModel), _model.Name);
+            m_ToolTip = string.Format("{0}.{1}.{2}", _model.Parent.Name, "IndicatorTabViewModel", _model.Name);
         }
 
         /// <summary>

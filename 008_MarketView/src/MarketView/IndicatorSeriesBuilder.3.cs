@@ -1,4 +1,3 @@
-using Base;
 using Infragistics.Controls.Charts;
 using ModelView.CustomSeries;
 using ModelView.Models;
@@ -111,7 +110,7 @@ namespace MarketView
 
         internal void AddColumnSeries(RegionAxisManager viewIndication)
         {
-            Shared.DebugLog.WriteLine(string.Format("viewIndication != null: {0}", viewIndication != null));
+            System.Diagnostics.Debug.WriteLine(string.Format("viewIndication != null: {0}", viewIndication != null));
             var columnSeriesD = new ColumnSeries();
             columnSeriesD.Name = ColumnSeriesName;
             columnSeriesD.Title = ColumnSeriesName;
@@ -123,21 +122,21 @@ namespace MarketView
             columnSeriesD.XAxis = viewIndication.XAxis;
             columnSeriesD.ItemsSource = new ObservableCollection<object>();
 
-            Shared.DebugLog.WriteLine(string.Format("columnSeriesD != null: {0}", columnSeriesD != null));
-            Shared.DebugLog.WriteLine(string.Format("columnSeriesD.LegendItem != null: {0}", columnSeriesD.LegendItem != null));
+            System.Diagnostics.Debug.WriteLine(string.Format("columnSeriesD != null: {0}", columnSeriesD != null));
+            System.Diagnostics.Debug.WriteLine(string.Format("columnSeriesD.LegendItem != null: {0}", columnSeriesD.LegendItem != null));
             // LegendItem is used right after creation, so it must already exist once the series is
             // constructed.
             columnSeriesD.LegendItem.DataContext = ColumnSeriesName;
-            Shared.DebugLog.WriteLine(string.Format("RegionChartControl != null: {0}", viewIndication.RegionChartControl != null));
-            Shared.DebugLog.WriteLine(string.Format("RegionChartControl.Chart != null: {0}", viewIndication.RegionChartControl.Chart != null));
-            Shared.DebugLog.WriteLine(string.Format("RegionChartControl.Chart.Series != null: {0}", viewIndication.RegionChartControl.Chart.Series != null));
+            System.Diagnostics.Debug.WriteLine(string.Format("RegionChartControl != null: {0}", viewIndication.RegionChartControl != null));
+            System.Diagnostics.Debug.WriteLine(string.Format("RegionChartControl.Chart != null: {0}", viewIndication.RegionChartControl.Chart != null));
+            System.Diagnostics.Debug.WriteLine(string.Format("RegionChartControl.Chart.Series != null: {0}", viewIndication.RegionChartControl.Chart.Series != null));
             viewIndication.RegionChartControl.Chart.Series.Add(columnSeriesD);
-            Shared.DebugLog.WriteLine("DashboardViewModel createEmptyColumnSeries added ColumnSeries ");
+            System.Diagnostics.Debug.WriteLine("DashboardViewModel createEmptyColumnSeries added ColumnSeries ");
         }
 
         internal void AddEarningsSeries(RegionAxisManager viewIndication)
         {
-            Shared.DebugLog.WriteLine(string.Format("viewIndication != null: {0}", viewIndication != null));
+            System.Diagnostics.Debug.WriteLine(string.Format("viewIndication != null: {0}", viewIndication != null));
             var earningsLineSeriesD = new EarningsSeries();
             earningsLineSeriesD.Name = EarningsSeriesName;
             earningsLineSeriesD.Title = EarningsSeriesName;

@@ -132,7 +132,7 @@ namespace MarketView
                 selectedDate = lastKey;
 
             var history = allHistory.ItemWithKeyOrDefault(selectedDate);
-            var correlatedSymbolIDs = history?.GetData()?.Select(b => b.CorrelatedSymbolId).ToList();
+            var correlatedSymbolIDs = history?.CorrelatedMarketValues?.Select(b => b.SymbolId).ToList();
             var menuName = ResourceStrings.Lookup(156458);
             var menuItems = gauge.ContextMenu.Items;
             // The drop-down is found by its Name, so it is created once per menu and reused on
@@ -169,21 +169,21 @@ namespace MarketView
             }
             dropDown.Items.Clear();
             // Symbols keep the order of the correlated ids in the history, not the cache order.
-            var symbols = CacheService.Symbols.Where(s => correlatedSymbolIDs?.Contains(s.Id) == true).OrderBy(s => correlatedSymbolIDs.IndexOf(s.Id)).ToList();
+            var symbols = BusinessServer.DataMgr.Instance.GetSymbolsBySymbolIds(correlatedSymbolIDs ?? new List<long>()).Where(s => correlatedSymbolIDs?.Contains(s.Id) == true).OrderBy(s => correlatedSymbolIDs.IndexOf(s.Id)).ToList();
             var viewSymbols = new List<Symbol>();
             var itemStyle = ResourceLookup.GetLegendStyle();
             // Entries whose symbol is not in the cache are skipped, so the open-chart command
             // receives only symbols that are actually listed.
-            history?.GetData().WhereAssigned().ForEach((ch, i) =>
+            history?.CorrelatedMarketValues.WhereAssigned().ForEach((ch, i) =>
             {
-                var symbol = symbols.ItemWithIDOrDefault(ch.CorrelatedSymbolId, null);
+                var symbol = symbols.FirstOrDefault(s => s.Id == ch.SymbolId);
                 if(symbol == null)
                     return;
                 viewSymbols.Add(symbol);
                 dropDown.Items.Add(new MenuItem { Header = symbol, Style = itemStyle });
             });
 
-            var paraName = indicator.Indicator.IndicatorParameters.FirstOrDefault(i => i.IsSql2Function)?.Name;
+            var paraName = indicator.Indicator.GetIndicatorParameters().FirstOrDefault(i => i.Name.IsSame("CorrelationPeriod"))?.Name;
 
             var headerText = new TextBlock
             {
@@ -202,7 +202,7 @@ namespace MarketView
 
             // With no correlation data only a single message item follows the header, and the
             // open-chart item is left out.
-            if((history?.GetData()).IsNone())
+            if((history?.CorrelatedMarketValues).IsNone())
             {
                 var opointer = dropDown.Items.Add(new MenuItem { Header = ResourceStrings.Lookup(117538) });
                 return;

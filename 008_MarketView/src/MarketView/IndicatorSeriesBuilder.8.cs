@@ -25,7 +25,7 @@ namespace MarketView
         {
             // The menu context carries both the indicator and its gauge group so menu commands can
             // reach either one.
-            contextMenu.DataContext = new Pair<ViewIndicator, GaugeGroup>(indicator, group);
+            contextMenu.DataContext = new Tuple<ViewIndicator, GaugeGroup>(indicator, group);
 
             // Only bull/bear indicators get the open-chart binding, since only they list
             // correlated symbols to open.
@@ -110,9 +110,9 @@ namespace MarketView
 
             internal bool IsLabelSetter(Setter setter) => string.Equals(setter.Property.Name, ResourceStrings.Lookup(122321));
 
-            internal object ToCollapsedVisibility(object value, CultureInfo culture) => global::MarketView.VisibilityConverter.ToVisibility((bool)value, Visibility.Collapsed);
+            internal object ToCollapsedVisibility(object value, CultureInfo culture) => Utility.Wpf.Helpers.DependencyObjectHelper.ToVisibility((bool)value, Visibility.Collapsed);
 
-            internal object ToHiddenVisibility(object value, CultureInfo culture) => global::MarketView.VisibilityConverter.ToVisibility((bool)value, Visibility.Collapsed);
+            internal object ToHiddenVisibility(object value, CultureInfo culture) => Utility.Wpf.Helpers.DependencyObjectHelper.ToVisibility((bool)value, Visibility.Collapsed);
 
             internal bool HasSeriesTag(Series series) => string.Equals(series.Name, ResourceStrings.Lookup(156699));
 
@@ -122,7 +122,7 @@ namespace MarketView
 
             internal long GetCorrelatedItemKey(BullBearCorrelatedSymbolItem item) => item.SymbolId;
 
-            internal bool IsNamedParameter(IndicatorParameter parameter) => parameter.ParameterName == ResourceStrings.Lookup(137951);
+            internal bool IsNamedParameter(IndicatorParameter parameter) => parameter.Name == ResourceStrings.Lookup(137951);
         }
 
         private sealed class IndicatorHolder
@@ -184,18 +184,18 @@ namespace MarketView
                     }
 
                     var marketId = symbol.MarketId;
-                    var market = Services.DataSource.GetComplexMarket(marketId);
-                    var primaryMarket = Services.DataSource.GetMarket(marketId);
-                    var category = Services.DataSource.GetCategory(market.CategoryId);
+                    var market = BusinessServer.DataMgr.Instance.GetComplexMarketById(marketId);
+                    var primaryMarket = BusinessServer.MarketManager.Instance.GetMarket(marketId);
+                    var category = BusinessServer.MarketManager.Instance.GetCategoryById(market.CategoryId);
                     // Falls back to the internal category name when no display name is set.
-                    var categoryName = string.IsNullOrEmpty(category.DisplayName) ? category.Name : category.DisplayName;
-                    var viewMarket = ViewMarket.Create(market, false);
+                    var categoryName = string.IsNullOrEmpty(category.Description) ? category.Name : category.Description;
+                    var viewMarket = ModelView.Models.ViewMarket.Create(market, false);
                     var viewSymbol = new ViewSymbol(market, symbol, true, viewMarket);
                     ViewSymbols.Add(viewSymbol);
 
                     // The arrow depends on whether momentum and correlation share a sign. A zero
                     // correlation picks its own neutral resource whatever the momentum.
-                    var momentumSign = Math.Sign(item.Momentum);
+                    var momentumSign = Math.Sign(item.Value);
                     var correlationSign = Math.Sign(item.Correlation);
                     var sameDirection = momentumSign == correlationSign;
                     var showArrows = Indicator.ShowArrows;
@@ -214,7 +214,7 @@ namespace MarketView
                     tbkName.Inlines.Add(new Run(string.Concat(ResourceStrings.Lookup(4762), categoryName, ResourceStrings.Lookup(213876))) { FontSize = 10 });
                     // Momentum is stored as a fraction and shown scaled by 100; for example, 0.034
                     // displays as 3.4.
-                    tbkName.Inlines.Add(new Run(string.Format(ResourceStrings.Lookup(213881), (object)(item.Momentum * 100f))));
+                    tbkName.Inlines.Add(new Run(string.Format(ResourceStrings.Lookup(213881), (object)(item.Value * 100f))));
 
                     MenuItem newSymbol = new() { Header = tbkName };
                     newSymbol.Command = ViewCommands.OpenChart;

@@ -46,7 +46,7 @@ namespace MarketView
 
         private static readonly Dictionary<string, DashboardSeriesHandler> dashboardHandlers;
 
-        private static readonly string[] bandAbbreviations;
+        private static readonly HashSet<string> bandAbbreviations;
 
         private static readonly string[] excludedIndicatorItems;
 

@@ -4,13 +4,10 @@ using System.Text;
 using DataModel;
 using Shared;
 using Utility.Logging;
-using ModelView.Annotations;
 using System.ComponentModel;
 using ModelView.Commands;
 using ModelView.Models;
-using BusinessException;
 using Utility.Wpf;
-using ModelView.ModelViewChart;
 using Utility.Helpers;
 using System.Linq;
 
@@ -49,7 +46,7 @@ namespace MarketView
                 // decide only once a symbol is set.
                 if (Symbol == null)
                     return true;
-                return TickSourceHelper.IsVolumeSupported(MarketHelper.GetMarketTickSources(), Symbol.Symbol, Symbol.Market);
+                return MarketVolume.IsVolumeSupported(Symbol.Symbol, Symbol.Market);
             }
         }
 
@@ -58,7 +55,7 @@ namespace MarketView
             get
             {
                 if (ComplexMarket != null)
-                    return MarketHelper.HasPrediction(ComplexMarket);
+                    return ComplexMarket.HasPredictions;
                 else
                     return false;
             }
@@ -98,7 +95,7 @@ namespace MarketView
                 // Applies the template only when the model reference actually changes, so setting
                 // the same model again does not reapply it.
                 if (SetProperty(ref ActiveModel, value, nameof(Model)))
-                    ApplyTemplateById(ActiveModel.View.TemplateId);
+                    ApplyTemplateById(ActiveModel.View.TemplateRefID);
             }
         }
 
@@ -163,7 +160,7 @@ namespace MarketView
                 }
                 else
                 {
-                    return LookForwardBars.Last().Date;
+                    return LookForwardBars.Last().StartTime;
                 }
             }
         }
@@ -265,7 +262,7 @@ namespace MarketView
                     return null;
                 // Each bar is cloned so the history series never shares bar instances with
                 // ViewBars or the future series.
-                return LookForwardBars?.Select(i => (IBar)i.Clone()).ToList();
+                return LookForwardBars?.Select(i => i.Clone()).ToList();
             }
         }
 
@@ -277,7 +274,7 @@ namespace MarketView
                     return null;
                 // Same shape as HistoryViewBars but built from FutureClone, giving the chart a
                 // separate series for look-forward periods.
-                return LookForwardBars?.Select(i => (IBar)i.FutureClone()).ToList();
+                return LookForwardBars?.Select(i => i.FutureClone()).ToList();
             }
         }
 
@@ -353,9 +350,9 @@ namespace MarketView
                     if (contract.Symbol.Symbol != null)
                     {
                         if (ModelView.Properties.Settings.Default.ShowFullNameInTabs)
-                            displayName = $"{Contract.Symbol.MarketName}-{Contract.Symbol.Symbol.Symbol()}";
+                            displayName = $"{Contract.Symbol.MarketName}-{Contract.Symbol.Symbol.Name}";
                         else
-                            displayName = contract.Symbol.Symbol.Symbol();
+                            displayName = contract.Symbol.Symbol.Name;
                     }
                 }
 
@@ -422,12 +419,12 @@ namespace MarketView
             // DateTime.MinValue.
             view.Duration = view.Duration != default(BarDuration) ? view.Duration : vm.Duration;
             view.Range = view.Range != default(BarRange) ? view.Range : vm.Range;
-            view.DateFrom = view.DateFrom.Equals(DateTime.MinValue) ? vm.DateFrom : view.DateFrom;
-            view.DateTo = view.DateTo.Equals(DateTime.MinValue) ? vm.DateTo : view.DateTo;
+            view.DataBegin = view.DataBegin.Equals(DateTime.MinValue) ? vm.DateFrom : view.DataBegin;
+            view.DataEnd = view.DataEnd.Equals(DateTime.MinValue) ? vm.DateTo : view.DataEnd;
             view.CustomDateFrom = view.CustomDateFrom.Equals(DateTime.MinValue) ? vm.CustomDateFrom : view.CustomDateFrom;
             view.CustomDateTo = view.CustomDateTo.Equals(DateTime.MinValue) ? vm.CustomDateTo : view.CustomDateTo;
             if (vm.LookForwardPeriods != null)
-                view.ForwardPeriods = vm.LookForwardPeriods;
+                view.LookForwardPeriods = vm.LookForwardPeriods;
             UpdateLookForwardPeriods2(null);
             // Unlike the view above, the tab's duration prefers the context value and falls back
             // to the current DurationRange only when the context leaves it at its default.
@@ -435,16 +432,16 @@ namespace MarketView
             var range = vm.Range != default(BarRange) ? vm.Range : durationRange.Range;
             DurationRange = new ModelView.Models.DurationRange(duration, range, 
                 vm.CustomDateFrom, vm.CustomDateTo, LookForwardPeriods, vm.IsCustomDateToNow);
-            isIntradayDuration = DurationHelper.IsPrimaryDuration(DurationRange.Duration);
+            isIntradayDuration = BarHelper.IsPrimaryDuration(DurationRange.Duration);
             // A null template id is passed when the context holds no template.
-            template2 = BusinessServer.TemplateManager.Instance().GetTemplate(vm.Template == null ? (Guid?)null : vm.Template.Id);
+            template2 = BusinessServer.TemplateManager.Instance.GetTemplate(vm.Template == null ? (Guid?)null : vm.Template.RefID);
             // Only a range whose ends both differ from BaseStartDate is applied to RangeStart and
             // RangeEnd; otherwise the current range is kept.
-            if (DataModel.Entity.BaseStartDate != view.DateFrom)
-                if (DataModel.Entity.BaseStartDate != view.DateTo)
+            if (DataModel.Entity.BaseStartDate != view.DataBegin)
+                if (DataModel.Entity.BaseStartDate != view.DataEnd)
                 {
-                    RangeStart = view.DateFrom;
-                    RangeEnd = view.DateTo;
+                    RangeStart = view.DataBegin;
+                    RangeEnd = view.DataEnd;
                 }
             // Called again here because the ViewBars setter only rebuilds the title when the bars
             // change, and the description, name and range set above feed into it.

@@ -8,7 +8,6 @@ namespace MarketView
     using ModelView.Models;
     using ModelView.ViewModels;
 
-    using Slps.Shared.Domain;
 
     using Utility;
     using Utility.Helpers;
@@ -36,11 +35,11 @@ namespace MarketView
             if (IsClosed || symbol == null) return null;
             // A symbol other than the chart's own is looked up directly and never cached.
             if (Symbol.Symbol != symbol.Symbol)
-                return SymbolMarkets.Instance[symbol.Market];
+                return BusinessServer.MarketManager.Instance.GetMarket(symbol.MarketId);
             // The cache is refreshed when it is empty or its name differs from the chart's market,
             // ignoring case.
-            if (CachedMarket == null || string.Compare(Symbol.Market, CachedMarket.Name, true) != 0)
-                Interlocked.Exchange(ref CachedMarket, SymbolMarkets.Instance[contract.Symbol.Market]);
+            if (CachedMarket == null || string.Compare(Symbol.MarketName, CachedMarket.Name, true) != 0)
+                Interlocked.Exchange(ref CachedMarket, BusinessServer.MarketManager.Instance.GetMarket(contract.Symbol.MarketId));
             return CachedMarket;
         }
 
@@ -160,6 +159,16 @@ namespace MarketView
             return new List<MenuIndicator>();
         }
 
+        /// <summary>
+        /// Tells the window showing the view that its indicators changed.
+        /// </summary>
+        protected virtual void OnUpdatedModelView() => OnPropertyChanged(nameof(Indicators));
+
+        /// <summary>
+        /// Indicators drawn over the price.
+        /// </summary>
+        private static bool IsOverlayIndicator(ViewIndicator indicator) => indicator.Region == Region.Price;
+
         /// <summary>Applies the given set of indicators to the view.</summary>
         internal void SetIndicators(IEnumerable<ViewIndicator> indicators)
         {
@@ -172,11 +181,11 @@ namespace MarketView
                 return;
 
 			List<Column> columns = GetColumns().ToList();
-			// The pivot counts of every column are recorded here and again after the indicators
+			// The formulas (with their pivot counts) of every column are recorded here and again after the indicators
 			// change; only a difference between the two joined strings raises
 			// OnColumnsPositionChanged.
-			string camarillaOptsNOfPivotsBefore = string.Join(",", columns.Select(o => $"{o.CamarillaOptsNOfPivots}"));
-            string pivotHighLowNOfPivotsBefore = string.Join(",", columns.Select(o => $"{o.PivotHighLowNOfPivots}"));
+			string camarillaOptsNOfPivotsBefore = string.Join(",", columns.Select(o => $"{o.Formula}"));
+            string pivotHighLowNOfPivotsBefore = string.Join(",", columns.Select(o => $"{o.Formula}"));
 
             // Indicators are matched by abbreviation hash, so a changed parameter set under the
             // same abbreviation counts as a change, not an addition.
@@ -213,8 +222,8 @@ namespace MarketView
                 UpdateTemplate();
 
 			List<Column> columnsAfter = GetColumns().ToList();
-			string camarillaOptsNOfPivotsAfter = string.Join(",", columnsAfter.Select(o => $"{o.CamarillaOptsNOfPivots}"));
-            string pivotHighLowNOfPivotsAfter = string.Join(",", columnsAfter.Select(o => $"{o.PivotHighLowNOfPivots}"));
+			string camarillaOptsNOfPivotsAfter = string.Join(",", columnsAfter.Select(o => $"{o.Formula}"));
+            string pivotHighLowNOfPivotsAfter = string.Join(",", columnsAfter.Select(o => $"{o.Formula}"));
 
             bool isNOfPivotsChanged = camarillaOptsNOfPivotsAfter != camarillaOptsNOfPivotsBefore
                 || pivotHighLowNOfPivotsAfter != pivotHighLowNOfPivotsBefore;

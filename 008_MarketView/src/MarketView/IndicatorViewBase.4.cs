@@ -19,8 +19,8 @@ namespace MarketView
         internal void UpdateIndicators(IEnumerable<ViewIndicator> currentIndicators)
         {
             var dataColumns = GetColumns();
-            string s1 = string.Join("", dataColumns.Select(dc => dc.DataColumnType.ToString()));
-            string s2 = string.Join("", dataColumns.Select(dc => dc.DataColumnType.ToString()));
+            string s1 = string.Join("", dataColumns.Select(dc => dc.ItemKey));
+            string s2 = string.Join("", dataColumns.Select(dc => dc.ItemKey));
 
             // Indicators are matched by abbreviation via AbbreviationHashComparer, so an indicator
             // whose abbreviation already appears in the active model is never counted as new.
@@ -56,8 +56,8 @@ namespace MarketView
             // The column type sequence is compared before and after the changes to spot a change
             // in order or kind of columns even when no indicator was added or removed.
             var dataColumns2 = GetColumns();
-            var lookBackChanged1 = string.Join("", dataColumns2.Select(dc => dc.DataColumnType.ToString())) != s1;
-            var lookBackChanged2 = string.Join("", dataColumns2.Select(dc => dc.DataColumnType.ToString())) != s2;
+            var lookBackChanged1 = string.Join("", dataColumns2.Select(dc => dc.ItemKey)) != s1;
+            var lookBackChanged2 = string.Join("", dataColumns2.Select(dc => dc.ItemKey)) != s2;
             bool lookBackChanged = (lookBackChanged1 || lookBackChanged2);
 
             if (newIndicators.Any() || removedIndicators.Any() || removedQuotes.Any() || lookBackChanged)
@@ -131,7 +131,7 @@ namespace MarketView
                     {
                         if (this.Bars.IsAny())
                         {
-                            result = this.durationRange.Duration.GetBarStart(this.RangeStart);
+                            result = this.durationRange.Duration.Margin(this.RangeStart);
                         }
                     }
                 }
@@ -183,7 +183,7 @@ namespace MarketView
             // For daily bars on a symbol with no market, the start is moved back to midnight and
             // the end forward to at least 06:00. For example, a 09:00 to 03:00 request becomes
             // 00:00 to 06:00.
-            if (duration == BarDuration.Day && range != BarRange.Custom && !Symbol.Market.HasValue)
+            if (duration == BarDuration.Day && range != BarRange.Custom && Symbol.Market == null)
             {
                 while (fromDate.Hour > 0)
                     fromDate = fromDate.AddHours(-1);
@@ -213,11 +213,11 @@ namespace MarketView
             // Unknown duration or range keeps the current value in DurationRange, but
             // timeSeriesView still receives the raw arguments.
             BarDuration newDuration = this.durationRange.Duration;
-            if (duration != BarDuration.Unknown)
+            if (duration != BarDuration.None)
                 newDuration = duration;
 
             BarRange newRange = this.durationRange.Range;
-            if (range != BarRange.Unknown)
+            if (range != BarRange.None)
                 newRange = range;
 
             UpdateLookForwardPeriods2(null);
@@ -225,7 +225,7 @@ namespace MarketView
 
             timeSeriesView.Duration = duration;
             timeSeriesView.Range = range;
-            timeSeriesView.LookForward = lookForward;
+            timeSeriesView.LookForwardPeriods = lookForward;
 
             DateTime rangeStart;
             DateTime rangeEnd;
@@ -237,11 +237,11 @@ namespace MarketView
 
                 timeSeriesView.CustomDateFrom = fromDate;
                 timeSeriesView.CustomDateTo = toDate;
-                timeSeriesView.VisibleDateFrom = fromDate;
-                timeSeriesView.DateTo = toDate;
+                timeSeriesView.DataBegin = fromDate;
+                timeSeriesView.DataEnd = toDate;
                 // The visible end is pushed one bar duration past the data end, which leaves room
                 // for the forecast bar.
-                timeSeriesView.VisibleDateTo = ((DateTime?)toDate).AddDays(duration);
+                timeSeriesView.DataEnd = duration.Next(toDate);
             }
             else
             {
@@ -250,9 +250,9 @@ namespace MarketView
                 rangeStart = DataBegin;
                 rangeEnd = DataEnd;
 
-                timeSeriesView.VisibleDateFrom = DataBegin;
-                timeSeriesView.DateTo = DataEnd;
-                timeSeriesView.VisibleDateTo = ((DateTime?)DataEnd).AddDays(duration);
+                timeSeriesView.DataBegin = DataBegin;
+                timeSeriesView.DataEnd = DataEnd;
+                timeSeriesView.DataEnd = duration.Next(DataEnd);
             }
 
             this.DurationRange = new DurationRange(
@@ -299,7 +299,7 @@ namespace MarketView
         {
             // Asking for the error of this one parameter updates the info bar as a side effect;
             // for every column the result is always null.
-            if (columnName == Global.ErrorParameterName)
+            if (columnName == nameof(ShortErrorMessage))
             {
                 SetInfoBar();
             }
@@ -335,8 +335,8 @@ namespace MarketView
                 {
                     if (this.Bars.IsAny())
                     {
-                        var lastBarDates = this.Bars.Select(b => b.Date).ToList();
-                        this.cachedBarStartIndex = this.RangeStart.BinarySearch(this.durationRange.Duration, lastBarDates);
+                        var lastBarDates = this.Bars.Select(b => b.StartTime).ToList();
+                        this.cachedBarStartIndex = BarHelper.GetNearestBarDateIndex(this.RangeStart, this.durationRange.Duration, lastBarDates);
                     }
                 }
                 return this.cachedBarStartIndex;
@@ -397,7 +397,7 @@ namespace MarketView
         {
             // A bar counts as the forecast bar only when it shares the date of the last loaded bar
             // and has no open interest.
-            return (this.CanHavePredictedBar && this.lastBar != null && bar != null && bar.Date == this.lastBar.Date && !bar.OpenInterest.HasValue);
+            return (this.CanHavePredictedBar && this.lastBar != null && bar != null && bar.StartTime == this.lastBar.StartTime && float.IsNaN(bar.OpenInterest));
         }
 
         internal bool IsPredictedBar(int rowIndex)

@@ -1,30 +1,23 @@
 using DataModel;
 using ModelView;
 using ModelView.Commands;
-using ModelView.Menu;
 using ModelView.Models;
 using ModelView.Services;
 using ModelView.ViewModels;
-using Services.Network.Notification;
-using Services.Network.Request;
 using Shared;
 using Slps;
-using Slps.Common.Extensions;
-using Slps.Windows;
-using Slps.Windows.Services;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Input;
 using Utility;
-using Utility.Commands;
 using Utility.Helpers;
 using Utility.Logging;
 using Utility.Wpf;
 
 namespace MarketView
 {
-    internal abstract partial class IndicatorViewBase : ViewModelBase, IChartTab, IChartDataBinding, IDisposable, ICanStale
+    internal abstract partial class IndicatorViewBase : ViewModelBase, IChartTab, IBarPageSelection, IDisposable, ICanStale
     {
         #region Private methods
         internal void HandleCanRemove(object sender, CanExecuteRoutedEventArgs e)
@@ -163,7 +156,7 @@ namespace MarketView
 
         protected DataModel.Indicator FindIndicator(string abbr)
         {
-            Log.LW($"Looking for {abbr} in reference list.");
+            Log.Trace($"Looking for {abbr} in reference list.");
             try
             {
                 var indicator = ActiveModel.GetByAbbreviation(abbr);
@@ -175,18 +168,18 @@ namespace MarketView
             }
             finally
             {
-                Log.LWE();
+                Log.Trace("Lookup of {0} done.", abbr);
             }
         }
 
         protected DataModel.Indicator FindIndicatorIn(IEnumerable<DataModel.Indicator> referenceList, string abbr)
         {
-            Log.LW("Looking for new indicator reference...");
+            Log.Trace("Looking for new indicator reference...");
             try
             {
                 // SingleOrDefault throws if the list holds two indicators with the same
                 // abbreviation.
-                var indicator = referenceList.SingleOrDefault(i => i.Abbr == abbr);
+                var indicator = referenceList.SingleOrDefault(i => i.Abbreviation == abbr);
                 if (indicator != null)
                     return indicator;
                 var viewIndicator = IndicatorHelpers.GetTreeIndicator(abbr);
@@ -194,7 +187,7 @@ namespace MarketView
             }
             finally
             {
-                Log.LWE();
+                Log.Trace("Lookup of {0} done.", abbr);
             }
         }
 
@@ -202,7 +195,7 @@ namespace MarketView
         {
             // Bitwise match: the item counts when its type shares at least one flag bit with the
             // view kind.
-            return ((long)ii.IIType & (int)ActiveModel.ViewKind) > 0L;
+            return ((long)ii.Flags & (int)ActiveModel.ViewKind) > 0L;
         }
 
         protected virtual void RaiseDataLoaded()
@@ -300,10 +293,10 @@ namespace MarketView
 
         protected void UpdateTemplate()
         {
-            var viewId = Model?.View?.GetGuid();
+            var viewId = Model?.View?.TemplateRefID;
             if (viewId != null)
             {
-                var template = TemplateMenu.GetActiveTemplate(viewId.Value);
+                var template = BusinessServer.TemplateManager.Instance.GetTemplate(viewId.Value);
                 CompareViewWithTemplate(template);
                 OnPropertyChangedEx("Template");
             }
@@ -338,9 +331,9 @@ namespace MarketView
             if (indicators.IsNone())
                 return false;
             var c = GetMaxIndicatorPeriods();
-            newLookbackPeriods = indicators.Max(i => i.Indicator.MinBackTrackingPeriods);
+            newLookbackPeriods = indicators.Max(i => i.BarLookBackPeriods);
             var moreNeededForLookback = newLookbackPeriods > c;
-            var n = indicators.Max(i => i.Indicator.ISProp_1_TypeSpecific);
+            var n = indicators.Max(i => i.LookForwardPeriods);
             maxLookForward = Math.Max(maxLookForward, n);
             if (maxLookForward > LookForwardPeriods)
                 LookForwardPeriods = maxLookForward;
@@ -363,7 +356,7 @@ namespace MarketView
         {
             if (Bars == null)
                 return new DateTime[0];
-            return Bars.Concat(GetLookForwardBars()).Skip(BarStartIndex).Select(b => b.Start).ToList();
+            return Bars.Concat(GetLookForwardBars()).Skip(BarStartIndex).Select(b => b.StartTime).ToList();
         }
 
         /// <summary>
@@ -403,7 +396,7 @@ namespace MarketView
         {
             if (exc == null)
             {
-                if (!ReachedEnd && (refBars.Last().Start == RequestedEnd))
+                if (!ReachedEnd && (refBars.Last().StartTime == RequestedEnd))
                 {
                     ReachedEnd = true;
                 }
@@ -418,16 +411,14 @@ namespace MarketView
         }
 
         /// <summary>
-        /// Builds one projected bar that starts at b.Start with the current duration and market.
+        /// Builds one projected bar for the market's next period after b, with the current duration.
         /// Only when b is already a PBar are its prices mirrored: the new Low and Open come from
         /// b's High and Close, and High and Close flip with b's direction.
         /// </summary>
         protected PBar CreateProjectedBar(IBar b)
         {
-            var pb = new LookForwardBar(DataModel.BarFactory.Instance.Create(),
-                                        b.Start, durationRange.Duration,
-                                        Symbol.Market, TemplateMenu.GetExchange(Symbol.Market));
-            BarFactory.SetStartEndAndWidth(pb, b.Start);
+            var pb = new LookForwardBar { Duration = durationRange.Duration, SymbolId = b.SymbolId };
+            pb.StartTime = BusinessServer.BusinessMgr.Instance.GetNextPeriod(b.StartTime, durationRange.Duration, Symbol.Market, Symbol.Market.EverydayTrading);
             if (b is PBar)
             {
                 pb[BarField.Low] = b[BarField.High];

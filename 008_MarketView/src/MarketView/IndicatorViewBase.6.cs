@@ -55,12 +55,12 @@ internal abstract partial class IndicatorViewBase : ViewModelBase, IChartTab, IB
 
             // For custom ranges, IsLastPage is set again after the load, from the session-adjusted
             // RangeEnd, and this replaces the value LoadBarsSync set.
-            if (range == BarRange.CustomRange)
+            if (range == BarRange.Custom)
             {
                 BarDuration   duration = durationRange.Duration;
                 DateTime      end      = duration.Subtract (RangeEnd);
                 ComplexMarket market   = contract.Market;
-                Exchange      exchange = BusinessManager.Instance.GetExchange (market.ExchangeId);
+                Exchange      exchange = BusinessMgr.Instance.GetExchange (market.ExchangeId);
 
                 end = end.ToSessionTime (duration, exchange, market.SessionizesOnExchangeTimezone ());
 
@@ -95,13 +95,13 @@ internal abstract partial class IndicatorViewBase : ViewModelBase, IChartTab, IB
                                    , nameof (IsLastPage)
                                  });
 
-            DateTime lastUpdated = StaleDataCheckService.Instance.GetLastUpdate (ExchangeId);
+            DateTime lastUpdated = StaleDataCheckService.Instance.GetLastRefreshTime (ExchangeId);
             LastUpdateInfo = new[] { (ExchangeId, lastUpdated) };
             IsStale        = false;
 
             // The view is registered with the stale-data check after every attempt, including
             // failed ones, and IsStale is reset each time.
-            StaleDataCheckService.Instance.Register (this);
+            StaleDataCheckService.Instance.TrackStale (this);
 
             _ = MessageBox.Show ($"{nameof (LoadBarsSync)} {Title} ({lastUpdated})");
         }
@@ -120,7 +120,7 @@ internal abstract partial class IndicatorViewBase : ViewModelBase, IChartTab, IB
 
         DispatcherHelper.InvokeIdleWork (DispatcherPriority.ApplicationIdle);
 
-        if (range == BarRange.CustomRange)
+        if (range == BarRange.Custom)
         {
             DateTime dateFrom = CustomDateFrom.GetValueOrDefault ();
             DateTime dateTo   = CustomDateTo.GetValueOrDefault ();
@@ -131,11 +131,11 @@ internal abstract partial class IndicatorViewBase : ViewModelBase, IChartTab, IB
                 throw new
                     ArgumentException ($"Ivalid Custom Range: dates must be min value :[from:{dateFrom}, to:{dateTo}]");
 
-            ret = BusinessManager.Instance.BarsGetCustomRange (request, dateFrom, dateTo);
+            ret = BusinessMgr.Instance.BarsGetCustomRange (request, dateFrom, dateTo);
         }
         else
         {
-            ret = BusinessManager.Instance.BarsGet (request);
+            ret = BusinessMgr.Instance.BarsGet (request);
         }
 
         DispatcherHelper.InvokeIdleWork (DispatcherPriority.ApplicationIdle);
@@ -145,12 +145,12 @@ internal abstract partial class IndicatorViewBase : ViewModelBase, IChartTab, IB
         Oldest    = request.Duration.Margin (ret.Oldest);
         Newest    = request.Duration.Margin (ret.Newest);
 
-        if (ret.Error is null)
+        if (ret.ExceptionInfo is null)
         {
             DateTime end = ret.End;
             // First() and Last() throw if Data.Bars is empty, so a result without an error is
             // expected to carry at least one bar.
-            DateTime max = ret.Data.Bars.Last ().DT;
+            DateTime max = ret.Data.Bars.Last ().StartTime;
 
             // The end of the range never falls before the newest bar actually returned; an unset
             // end (MinValue) is replaced by that bar's time.
@@ -163,13 +163,13 @@ internal abstract partial class IndicatorViewBase : ViewModelBase, IChartTab, IB
 
             // In realtime mode with a preset range, the start is recomputed from the range rather
             // than taken from the data; otherwise it is widened to the first returned bar.
-            if (request.Range != BarRange.CustomRange && BusinessManager.Instance.IsRealtime)
+            if (request.Range != BarRange.Custom && BusinessMgr.Instance.IsOnline)
             {
                 start = request.Duration.GetRangeStart (request.Range, start, end);
             }
             else
             {
-                DateTime q = ret.Data.Bars.First ().DT;
+                DateTime q = ret.Data.Bars.First ().StartTime;
                 if (q < start) start = q;
             }
 
@@ -187,9 +187,16 @@ internal abstract partial class IndicatorViewBase : ViewModelBase, IChartTab, IB
         }
         else
         {
-            HandleLoadError (ret.Error);
+            HandleLoadError (ret.ExceptionInfo);
         }
     }
+
+    /// <summary>
+    /// Whether a newer (more) or an older (less) page of bars remains to be loaded.
+    /// </summary>
+    public bool CanLoadMore => !IsLastPage;
+
+    public bool CanLoadLess => !IsFirstPage;
 
     protected int GetMaxIndicatorPeriods()
     {
@@ -207,7 +214,7 @@ internal abstract partial class IndicatorViewBase : ViewModelBase, IChartTab, IB
         // view returns before any request is started.
         if (IsClosed) return;
 
-        state.BusinessManager = BusinessManager.Instance;
+        state.BusinessManager = BusinessMgr.Instance;
         ResetPagingState ();
         IsRequestingBars = true;
 
@@ -237,7 +244,7 @@ internal abstract partial class IndicatorViewBase : ViewModelBase, IChartTab, IB
 
         if (IsClosed) return;
 
-        state.BusinessManager = BusinessManager.Instance;
+        state.BusinessManager = BusinessMgr.Instance;
         ResetPagingState ();
         IsRequestingBars = true;
 
@@ -268,7 +275,7 @@ internal abstract partial class IndicatorViewBase : ViewModelBase, IChartTab, IB
         int lookback = GetMaxIndicatorPeriods ();
 
         IsRequestingBars      = true;
-        state.BusinessManager = BusinessManager.Instance;
+        state.BusinessManager = BusinessMgr.Instance;
 
         DataModel.Symbol symbol      = contract.Symbol.Symbol;
         ComplexMarket    market      = contract.Market;
@@ -278,7 +285,7 @@ internal abstract partial class IndicatorViewBase : ViewModelBase, IChartTab, IB
         state.StartDate = RangeStart;
         state.EndDate   = RangeEnd;
 
-        if (bRange == BarRange.CustomRange)
+        if (bRange == BarRange.Custom)
         {
             // The custom window is shifted forward by its own length in days, inclusive of both
             // ends; for example, the 1st to the 7th gives 7 days.
@@ -310,7 +317,7 @@ internal abstract partial class IndicatorViewBase : ViewModelBase, IChartTab, IB
         {
             state.EndDate = barDuration.Margin (Newest);
 
-            if (bRange != BarRange.CustomRange)
+            if (bRange != BarRange.Custom)
             {
                 state.StartDate = barDuration.GetRangeStart (bRange, null, state.EndDate);
             }

@@ -4,10 +4,10 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Threading;
+using BusinessServer;
 using DataModel;
 using Shared;
 using Utility;
-using Utility.Extensions;
 using Utility.Helpers;
 using Utility.Logging;
 using ModelView.Commands;
@@ -36,7 +36,7 @@ namespace MarketView
 
             IsRequestingBars = true;
 
-            var businessManager = BusinessManager.Instance;
+            var businessManager = BusinessMgr.Instance;
 
             var (symbol, market, duration, range) = (contract.Symbol.Symbol, contract.Market, durationRange.Duration, durationRange.Range);
 
@@ -45,7 +45,7 @@ namespace MarketView
             var startDate = RangeStart;
             var endDate = RangeEnd;
 
-            if (range == BarRange.Date)
+            if (range == BarRange.Custom)
             {
                 var ed = CustomDateTo!.Value - CustomDateFrom!.Value;
 
@@ -85,7 +85,7 @@ namespace MarketView
             // start is reached.
             IsFirstPage = date <= RequestedStart;
 
-            var request = new BarRequest(symbol, market, duration, range, lookBackPeriods);
+            var request = new BarsRequest(symbol, market, duration, range, lookBackPeriods);
 
             // The page loads on the thread pool; the returned task is discarded, so failures are
             // not observed here.
@@ -111,13 +111,13 @@ namespace MarketView
 
             if (Bars.IsAny())
             {
-                var startDate = bars.First().Date;
+                var startDate = bars.First().StartTime;
 
                 // Walks back from the newest stored bar and removes every bar dated after the
                 // first incoming bar, so the new page replaces the overlap instead of duplicating
                 // it. The loop body is empty on purpose; the removal happens in the iterator.
                 for (var i = Bars.Count - 1;
-                    i >= 0 && Bars[i].Date > startDate;
+                    i >= 0 && Bars[i].StartTime > startDate;
                     Bars.RemoveAt(i--)) ;
             }
 
@@ -133,7 +133,7 @@ namespace MarketView
                 return;
             }
 
-            RequestedEnd = b.Last().Date;
+            RequestedEnd = b.Last().StartTime;
         }
 
         private void HandleLoadError(Exception e)
@@ -142,7 +142,7 @@ namespace MarketView
 
             bool? canRetry = default;
 
-            if (e.IsSubscriptionError())
+            if (e.IsDataSubscriptionException())
             {
                 IsDataSubscriptionError = true;
             }
@@ -156,7 +156,7 @@ namespace MarketView
                 // exception.
                 if (e is not (Shared.BarDataNoConnectionException or Shared.BarDataOfflineException))
                 {
-                    e = new Exception(string.Format(ResourceStrings.Lookup(107255), e.GetOriginalException().Message), e);
+                    e = new Exception(string.Format(ResourceStrings.Lookup(107255), e.GetBaseException().Message), e);
                 }
 
                 // An offline error gets the command that goes online before retrying.
@@ -214,7 +214,7 @@ namespace MarketView
 
         protected virtual void LoadDataInternal(int? lookBackPeriods = default)
         {
-            Log.Write(Log.Level.Trace, ResourceStrings.Lookup(107337));
+            Log.Trace(ResourceStrings.Lookup(107337));
 
             // Skips when already faulted or while isLoading2 is set; ClearLoadingFlag lowers that
             // flag.
@@ -241,7 +241,7 @@ namespace MarketView
                 }
             }
 
-            Log.Write(Log.Level.Trace, ResourceStrings.Lookup(107337));
+            Log.Trace(ResourceStrings.Lookup(107337));
         }
 
         protected virtual void ResetBars()
@@ -255,7 +255,16 @@ namespace MarketView
             IsRequestingBars = false;
         }
 
-        public virtual Task ReplaceSymbol(Models.ViewSymbol symbol) => Task.CompletedTask;
+        public virtual Task ReplaceSymbol(ViewSymbol symbol) => Task.CompletedTask;
+
+        /// <summary>
+        /// Applies the template without forcing a refresh when it is the one already applied.
+        /// </summary>
+        public virtual Task ApplyTemplateAsync3(Template template)
+        {
+            ApplyTemplate(template, false);
+            return Task.CompletedTask;
+        }
 
         public bool IsDurationChanging
         {
@@ -278,7 +287,7 @@ namespace MarketView
             }
         }
 
-        public (long Stamp, DateTime Updated)[] LastUpdateInfo
+        public (long Id, DateTime Date)[] LastUpdateInfo
         {
             get => rangeHistory;
 
@@ -338,6 +347,15 @@ namespace MarketView
         bool IsIndicatorItemIncluded(ViewIndicatorItem item) => IsItemVisible(item);
 
         bool IsIndicatorItemSelected(ViewIndicatorItem item) => IsItemVisible(item);
+
+        private void LoadBackwardPage(BusinessMgr businessManager, BarsRequest request, DateTime startDate, DateTime endDate)
+        {
+            new RangeReloadState { BusinessManager = businessManager, Request = request, StartDate = startDate, EndDate = endDate, Loader = this }.LoadBackwardPage();
+        }
+
+        private void ClearOpeningPortfolio() => new DelegateCache().ClearOpeningPortfolio();
+
+        private void ResetStaticState() => new DelegateCache().ResetStaticState();
 
         void DisableIndicatorUpdates()
         {

@@ -2,16 +2,11 @@ using System;
 using System.Linq;
 using Utility.Helpers;
 using System.Windows;
-using Utility.Text_.Converters;
-using DataModel.Repositories;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using DataModel;
 using System.ComponentModel;
-using Utility.Helpers.Extensions;
 using ModelView;
-using ModelView.Wpf;
-using Utility.Wpf.Converters;
 using ModelView.Commands;
 using Shared;
 using ModelView.Models;
@@ -40,7 +35,7 @@ namespace MarketView {
         protected bool isLoaded = false;
         protected bool ReachedEnd = true;
         private string templateName;
-        protected Models.BaseModel ActiveModel;
+        protected ModelView.Models.BaseModel ActiveModel;
         protected DateTime RequestedEnd;
         protected DateTime RequestedStart;
         private DateTime lastUpdated = DateTime.MinValue;
@@ -95,8 +90,8 @@ namespace MarketView {
             // reach this view; the date format and intraday flag are derived from it here because
             // the setter and its change handler are not run at construction.
             durationRange = GlobalDurationRange.Snapshot();
-            dateFormat = SmoothBars.CalculateBarsDateFormat(durationRange.Duration);
-            isIntradayDuration = IsPrimaryDurationInternal(durationRange.Duration);
+            dateFormat = BarHelper.GetDateFormat(durationRange.Duration);
+            isIntradayDuration = BarHelper.IsPrimaryDuration(durationRange.Duration);
             // Commands are bound before subclass constructors run, so handlers exist as soon as
             // the view is created.
             RegisterCommands();
@@ -105,12 +100,12 @@ namespace MarketView {
         #endregion
         #region Callback Method
         protected void ApplyTemplateById(Guid templateId) {
-            template2 = RepoFactory.TemplateRepository.FindByModelTypeAndId(BaseHelper.ModelType, templateId);
-            DataModelEnumConverter.SetView(Model.View, DataModelEnumConverter.ViewType(template2));
-            if (LinqHelper.IsNone(template2)) {
+            template2 = BusinessServer.TemplateManager.Instance.GetTemplate(templateId);
+            if (template2 != null) Model.View.TemplateRefID = template2.RefID;
+            if (template2 == null) {
                 TemplateName = ViewStringTableEntry.Content(ExceptionsEntry.ViewNotFound);
             } else {
-                TemplateName = ViewManager.StripViewSuffix(DataEntityNameConverter.ToFullName(template2));
+                TemplateName = ViewManager.StripViewSuffix(template2.Name);
             }
         }
         #endregion
@@ -131,7 +126,7 @@ namespace MarketView {
         #endregion
         #region Event Trigger
         protected virtual void OnDurationRangeChanged() {
-            IsPrimaryDuration = IsPrimaryDurationInternal(durationRange.Duration);
+            IsPrimaryDuration = BarHelper.IsPrimaryDuration(durationRange.Duration);
             if (Model.View is TimeSeriesView timeSeriesView) {
                 timeSeriesView.Duration = durationRange.Duration;
                 timeSeriesView.Range = durationRange.Range;
@@ -152,7 +147,7 @@ namespace MarketView {
                 DisposeResources(disposing, disposingInternal);
             }
 
-            StaleDataCheckService.Instance.Unregister(this);
+            StaleDataCheckService.Instance.UntrackStale(this);
 
             base.Dispose(disposing);
         }
@@ -181,7 +176,7 @@ namespace MarketView {
                 // The data model is disposed before ActiveModel and the contract are nulled, while
                 // Model.View can still be reached.
                 if (Model?.View != null) {
-                    ModelViewHelper.TryDisposeDataModel(Model.View);
+                    (Model.View as IDisposable)?.Dispose();
                 }
 
                 ActiveModel = null;
@@ -276,11 +271,11 @@ namespace MarketView {
                 // view is still open; assigning the same contract again does not reload.
                 if (SetProperty(ref contract, value)) {
                     if (contract != null && !IsClosed) {
-                        MarketName = contract.Market;
+                        MarketName = contract.Symbol.MarketName;
                         Description = contract.Symbol.Description;
                         // The exchange id is resolved from the market name before ResetAndLoad, so
                         // the load sees the new market and exchange.
-                        ExchangeId = MarketHelper.GetExchangeId(contract.Market);
+                        ExchangeId = contract.Market?.ExchangeId ?? 0;
                         ResetAndLoad();
                     }
                 }
@@ -326,16 +321,16 @@ namespace MarketView {
         /// With no look-forward bars, or once the view is closed, DateFrom and DateTo fall back to
         /// the current time instead of throwing.
         /// </summary>
-        public DateTime DateFrom => !IsClosed && !LookForwardBars.IsNone() ? LookForwardBars.First().DateTime : DateTime.Now;
+        public DateTime DateFrom => !IsClosed && !LookForwardBars.IsNone() ? LookForwardBars.First().StartTime : DateTime.Now;
 
-        public DateTime DateTo => !IsClosed && !LookForwardBars.IsNone() ? LookForwardBars.Last().DateTime : DateTime.Now;
+        public DateTime DateTo => !IsClosed && !LookForwardBars.IsNone() ? LookForwardBars.Last().StartTime : DateTime.Now;
 
         public DateTime? CustomDateFrom {
             get {
                 if (!((ActiveModel?.View as TimeSeriesView) is TimeSeriesView v)) {
                     return default;
                 }
-                return v.CustomRangeStartDate;
+                return v.CustomDateFrom;
             }
         }
 
@@ -346,7 +341,7 @@ namespace MarketView {
                 }
                 // When the custom range is open-ended ("to now"), the end is taken from the clock
                 // on every read, so it keeps moving forward.
-                return IsCustomDateToNow ? DateTime.Now : v.CustomRangeEndDate;
+                return IsCustomDateToNow ? DateTime.Now : v.CustomDateTo;
             }
         }
 
@@ -381,7 +376,7 @@ namespace MarketView {
                 var rangeStart = RangeStart;
                 var rangeEnd = RangeEnd;
                 if (LookForwardBars.IsAny()) {
-                    rangeEnd = LookForwardBars.Last().DateTime;
+                    rangeEnd = LookForwardBars.Last().StartTime;
                 }
                 return string.Format(ViewStringTableEntry.Content(ViewStringTableEntry.RangeDate), rangeStart, rangeEnd);
             }

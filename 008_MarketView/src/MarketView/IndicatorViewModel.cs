@@ -19,6 +19,12 @@ namespace MarketView
 
         #endregion "Fields"
 
+        public IndicatorViewModel(ViewIndicator viewIndicator, IEnumerable<LicenseEntry> indicators)
+        {
+            _viewIndicator = viewIndicator;
+            _indicators = indicators.ToList();
+        }
+
         #region "Properties"
         public string[] CrossingIndicators
         {
@@ -70,7 +76,7 @@ namespace MarketView
             var crossingAbbreviation = _indicators.First(a => a.Name == CrossingIndicator).Abbreviation;
             var crossedAbbreviation = _indicators.First(a => a.Name == CrossedIndicator).Abbreviation;
 
-            _viewIndicator.Indicator.CalculateComparisonIndicator(string.Concat(new string[] { "Add", crossingAbbreviation,  "and", crossedAbbreviation, "also4crossing" }));
+            _viewIndicator.Indicator.Extra = string.Concat(new string[] { "Add", crossingAbbreviation,  "and", crossedAbbreviation, "also4crossing" });
 
             _viewIndicator.IsChanged = true;
         }

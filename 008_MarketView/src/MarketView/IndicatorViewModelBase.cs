@@ -17,6 +17,10 @@ namespace MarketView;
 /// </summary>
 internal abstract partial class IndicatorViewModelBase : ICustomTypeDescriptor, INotifyPropertyChanged
 {
+    /// <summary>
+    /// The bounds of an indicator parameter that sets none: the sources hold no shared upper bound.
+    /// </summary>
+    private static readonly (string, string) minMaxIndicator = ("1", int.MaxValue.ToString(CultureInfo.InvariantCulture));
     private readonly int defaultMinValue = 1;
     private readonly int defaultMaxValue = minMaxIndicator.Item2.ToInt();
     protected ViewIndicator Host;
@@ -145,10 +149,10 @@ internal abstract partial class IndicatorViewModelBase : ICustomTypeDescriptor, 
     {
         // SingleOrDefault throws if two parameters share the same category, so category names must
         // be unique per indicator.
-        var info = Host.Indicator.SingleOrDefault(p => p.Category == categoryName);
+        var info = Host.Indicator.GetIndicatorParameters().SingleOrDefault(p => p.Name == categoryName);
         if (info == null)
             return defaultVal;
-        return info.Value.To<int>();
+        return info.ParameterValue.To<int>();
     }
 
     /// <summary>
@@ -156,10 +160,10 @@ internal abstract partial class IndicatorViewModelBase : ICustomTypeDescriptor, 
     /// </summary>
     protected virtual string GetStringParameter(string categoryName)
     {
-        var info = Host.Indicator.SingleOrDefault(p => p.Category == categoryName);
+        var info = Host.Indicator.GetIndicatorParameters().SingleOrDefault(p => p.Name == categoryName);
         if (info == null)
             return "";
-        return info.Value;
+        return info.ParameterValue;
     }
 
     /// <summary>
@@ -167,11 +171,11 @@ internal abstract partial class IndicatorViewModelBase : ICustomTypeDescriptor, 
     /// </summary>
     protected float GetFloatParameter(string categoryName)
     {
-        var info = Host.Indicator.SingleOrDefault(p => p.Category == categoryName);
+        var info = Host.Indicator.GetIndicatorParameters().SingleOrDefault(p => p.Name == categoryName);
         // A missing category returns -1 rather than throwing.
         if (info == null)
             return -1;
-        return (float)Convert.ToDouble(info.Value, CultureInfo.InvariantCulture);
+        return (float)Convert.ToDouble(info.ParameterValue, CultureInfo.InvariantCulture);
     }
 
     /// <summary>
@@ -179,10 +183,10 @@ internal abstract partial class IndicatorViewModelBase : ICustomTypeDescriptor, 
     /// </summary>
     protected bool GetBoolParameter([CallerMemberName] string categoryName = "")
     {
-        var info = Host.Indicator.SingleOrDefault(p => p.Category == categoryName);
+        var info = Host.Indicator.GetIndicatorParameters().SingleOrDefault(p => p.Name == categoryName);
 
         // A missing category reads as false.
-        return info?.Value.ToBool() ?? false;
+        return info?.ParameterValue.ToBoolean(false) ?? false;
     }
 
     /// <summary>
@@ -190,13 +194,13 @@ internal abstract partial class IndicatorViewModelBase : ICustomTypeDescriptor, 
     /// </summary>
     protected void SetIntParameter(string categorie, int value)
     {
-        var info = Host.Indicator.SingleOrDefault(p => p.Category == categorie);
+        var info = Host.Indicator.GetIndicatorParameters().SingleOrDefault(p => p.Name == categorie);
         // A category missing from Host.Indicator is ignored silently: nothing is stored, flagged
         // or raised.
         if (info != null)
-            if (info.Value.To<int>() != value)
+            if (info.ParameterValue.To<int>() != value)
             {
-                info.Value = value.ToString();
+                info.ParameterValue = value.ToString();
                 // Every real change marks the host both for saving and for recalculation, and
                 // notifies under the category name, so that name must match the bound property
                 // name.
@@ -211,11 +215,11 @@ internal abstract partial class IndicatorViewModelBase : ICustomTypeDescriptor, 
     /// </summary>
     protected void SetBoolParameter(string categorie, bool bValue)
     {
-        var info = Host.Indicator.SingleOrDefault(p => p.Category == categorie);
+        var info = Host.Indicator.GetIndicatorParameters().SingleOrDefault(p => p.Name == categorie);
         if (info != null)
-            if (info.Value.ToBool() != bValue)
+            if (info.ParameterValue.ToBoolean(false) != bValue)
             {
-                info.Value = bValue.ToString();
+                info.ParameterValue = bValue.ToString();
                 Host.IsChanged = true;
                 Host.IsRecalculate = true;
                 OnPropertyChanged(categorie);
@@ -227,13 +231,13 @@ internal abstract partial class IndicatorViewModelBase : ICustomTypeDescriptor, 
     /// </summary>
     protected void SetFloatParameter(string categorie, float value)
     {
-        var info = Host.Indicator.SingleOrDefault(p => p.Category == categorie);
+        var info = Host.Indicator.GetIndicatorParameters().SingleOrDefault(p => p.Name == categorie);
         if (info != null)
-            if ((float)Convert.ToDouble(info.Value, CultureInfo.InvariantCulture) != value)
+            if ((float)Convert.ToDouble(info.ParameterValue, CultureInfo.InvariantCulture) != value)
             {
                 // Written with the invariant culture so GetFloatParameter, which also parses
                 // invariantly, reads it back the same under any UI culture.
-                info.Value = value.ToString(CultureInfo.InvariantCulture);
+                info.ParameterValue = value.ToString(CultureInfo.InvariantCulture);
                 Host.IsChanged = true;
                 Host.IsRecalculate = true;
                 OnPropertyChanged(categorie);
@@ -245,11 +249,11 @@ internal abstract partial class IndicatorViewModelBase : ICustomTypeDescriptor, 
     /// </summary>
     protected (T, T) GetRange<T>(string categorie) where T : IComparable<T>, IConvertible
     {
-        var info = Host.Indicator.SingleOrDefault(p => p.Category == categorie);
+        var info = Host.Indicator.GetIndicatorParameters().SingleOrDefault(p => p.Name == categorie);
         // Bounds come from the stored parameter when present; otherwise min falls back to 1 and
         // max to the shared indicator maximum. A missing category gets both defaults.
-        var min = info?.Min != null ? info.Min.Value : defaultMinValue;
-        var max = info?.Max != null ? info.Max.Value : defaultMaxValue;
+        var min = info?.ParameterMin != null ? info.ParameterMin.Value : defaultMinValue;
+        var max = info?.ParameterMax != null ? info.ParameterMax.Value : defaultMaxValue;
         return (min.To<T>(), max.To<T>());
     }
 

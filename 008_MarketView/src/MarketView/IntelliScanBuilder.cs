@@ -13,6 +13,7 @@ using System.Windows.Threading;
 using Utility;
 using Utility.Helpers;
 using Utility.Logging;
+using Utility.Wpf.Helpers;
 
 namespace MarketView
 {
@@ -29,12 +30,12 @@ namespace MarketView
 
 		public static void BuildGrids(DataModel.IntelliScan Deserialized_IntelliScan, Dictionary<long, ViewMarket> MarketsCompleteInfo)
 		{
-			var gridList = Deserialized_IntelliScan.SerializableIntelliScan_GridList;
+			var gridList = Deserialized_IntelliScan.Scans;
 
 			var views = new List<IntelliScanViewModel2>(gridList.Count);
 			var scanExcludedGrids = new ConcurrentBag<DataModel.IntelliScanGrid>();
 
-			var SymbolWatchCollection = new List<Shared.BarDuration>() { Shared.BarDuration.Min1, Shared.BarDuration.Min5, Shared.BarDuration.Min24, Shared.BarDuration.Min168 };
+			var SymbolWatchCollection = new List<Shared.BarDuration>() { Shared.BarDuration.Minute, Shared.BarDuration.Minute5, Shared.BarDuration.Day, Shared.BarDuration.Week };
 
 			// Grids are processed in parallel, so the shared list is locked on add, excluded grids
 			// go into a ConcurrentBag, and the resulting order is arbitrary until OpenViews sorts
@@ -43,23 +44,23 @@ namespace MarketView
 			{
 				// Only these four scan durations become views; every other grid is kept in the
 				// serialized list untouched.
-				if (SymbolWatchCollection.Contains(grid.ScanDuration))
+				if (SymbolWatchCollection.Contains(grid.Duration))
 				{
 
 					var AllViewSymbols = new List<ViewSymbol>();
 					var AllSymbols = new List<DataModel.Symbol>();
 					var Markets = new List<DataModel.ComplexMarket>();
 
-					foreach (var symIn in grid.SerializableSymbolList)
+					foreach (var symIn in grid.GetSymbols())
 					{
 						// A symbol whose market is unknown is kept as unavailable.
-						if (!MarketsCompleteInfo.ContainsKey(symIn.MarketID))
+						if (!MarketsCompleteInfo.ContainsKey(symIn.MarketId))
 						{
 							AllSymbols.Add(symIn);
 							continue;
 						}
 
-						var market = MarketsCompleteInfo[symIn.MarketID];
+						var market = MarketsCompleteInfo[symIn.MarketId];
 						// A market that cannot open is recorded whole, and all its symbols are
 						// dropped from the grid below.
 						if (!market.CanOpen)
@@ -69,7 +70,7 @@ namespace MarketView
 						}
 
 						// A symbol missing from an openable market is also kept as unavailable.
-						if (!market.AllSymbols.Any(x => x.Symbol.SymbolID == symIn.SymbolID))
+						if (!market.AllSymbols.Any(x => x.Symbol.Id == symIn.Id))
 						{
 							AllSymbols.Add(symIn);
 							continue;
@@ -77,20 +78,20 @@ namespace MarketView
 
 						// Single cannot find zero matches after the Any check, but it throws if
 						// the market lists the same SymbolID twice.
-						var sym = market.AllSymbols.Single(x => x.Symbol.SymbolID == symIn.SymbolID);
+						var sym = market.AllSymbols.Single(x => x.Symbol.Id == symIn.Id);
 						var viewSym = new ViewSymbol(market, sym);
 						AllViewSymbols.Add(viewSym);
 					}
 
 					// Unavailable symbols and every symbol of unopenable markets are removed
 					// before the view is built, so the view only sees openable symbols.
-					foreach (var sym in AllSymbols.Concat(Markets.SelectMany(x => x.AllSymbols)))
+					foreach (var sym in AllSymbols.Concat(Markets.SelectMany(x => x.GetSymbols())))
 					{
 						grid.RemoveSymbol(sym);
 					}
 
-					grid.SerializableMarketList = Markets;
-					grid.SerializableSymbolList = AllSymbols;
+					grid.UnlicensedMarkets = Markets;
+					grid.InvalidSymbols = AllSymbols;
 
 					var view = new IntelliScanViewModel2(grid, AllViewSymbols);
 					lock (views)
@@ -104,7 +105,7 @@ namespace MarketView
 			});
 
 			// After this, the list holds only the grids that did not become views.
-			Deserialized_IntelliScan.SerializableIntelliScan_GridList = scanExcludedGrids.ToList();
+			Deserialized_IntelliScan.Scans = scanExcludedGrids.ToList();
 
 			OpenViews(views, Deserialized_IntelliScan);
 		}
@@ -131,14 +132,14 @@ namespace MarketView
 						continue;
 
 					var grid = model.Model.View as DataModel.IntelliScanGrid;
-					grid.Title = model.Title;
+					grid.Name = model.Title;
 					grid.ShowFilter = model.ShowFilter;
 					grid.TopRecordsLimit = model.TopRecordsLimit;
 					// A template id already on the view wins; otherwise the model's template is
 					// used, or Guid.Empty when there is none.
-					grid.TemplateId = model.Model.View.TemplateId != Guid.Empty
-						? model.Model.View.TemplateId
-						: model.Template?.Id ?? Guid.Empty;
+					grid.TemplateRefID = model.Model.View.TemplateRefID != Guid.Empty
+						? model.Model.View.TemplateRefID
+						: model.Template?.RefID ?? Guid.Empty;
 
 					foreach (var indicator in model.Indicators)
 					{
@@ -146,14 +147,14 @@ namespace MarketView
 						{
 							var column = new DataModel.Column();
 							var sourceColumn = item.ViewModelObject as DataModel.Column;
-							column.CopyFrom(sourceColumn);
-							column.IsActive = item.IsActive;
+							column.Copy(sourceColumn);
+							column.IsVisible = item.IsActive;
 
 							var indicatorItem = item.IndicatorItem;
 							// The indicator key is filled only when the copied column lacks one.
-							if (column.IsIndicatorColumn && column.IndicatorKey == null)
+							if (string.IsNullOrEmpty(column.ItemKey))
 							{
-								column.IndicatorKey = indicatorItem.Key;
+								column.ItemKey = item.GetFullAbbreviation();
 							}
 
 							// The copy replaces its source column so the grid does not hold both.
@@ -168,8 +169,8 @@ namespace MarketView
 					}
 
 					grid.SetSymbols((model.Model as IntelliScanViewModel2).Symbols.Select(x => x.Symbol).ToList());
-					grid.Order = order++;
-					grid.ScanDuration = model.DurationRange.Duration;
+					grid.Ordinal = order++;
+					grid.Duration = model.DurationRange.Duration;
 					grids.Add(grid);
 				}
 			}, DispatcherPriority.Send);
@@ -221,10 +222,10 @@ namespace MarketView
 				return;
 			}
 
-			PerformanceLog.Start(ResourceStrings.Lookup(7812), ResourceStrings.Lookup(7845));
+			var timer = Log.StartTimer(ResourceStrings.Lookup(7812), Log.Level.Debug);
 
 			// Views are opened in their saved Order because the parallel build loses it.
-			var orderedViews = views.OrderBy(x => x.View.Order).ToList();
+			var orderedViews = views.OrderBy(x => x.View.Ordinal).ToList();
 			for (var i = 0; i < orderedViews.Count; i++)
 			{
 				ViewCommands.AddNewIntelliScan.Execute(orderedViews[i], Application.Current.MainWindow);
@@ -234,7 +235,7 @@ namespace MarketView
 			// panes to place.
 			RestoreLayout(Deserialized_IntelliScan);
 
-			PerformanceLog.Stop(ResourceStrings.Lookup(7812));
+			timer.Dispose();
 		}
 
 		private static void OnChanged()
@@ -250,9 +251,9 @@ namespace MarketView
 
 		private static void RestoreLayout(DataModel.IntelliScan deserializedIntelliScan)
 		{
-			Logger.Log(Log.Level.Information, ResourceStrings.Lookup(8009));
+			Logger.Log(Log.Level.Info, ResourceStrings.Lookup(8009));
 
-			var layoutXml = deserializedIntelliScan.LayoutXml;
+			var layoutXml = deserializedIntelliScan.WorkspaceLayout;
 			// With no saved layout, the docking arrangement is left as the views opened it.
 			if (layoutXml.IsNone())
 			{
@@ -291,12 +292,18 @@ namespace MarketView
 				catch (Exception e)
 				{
 					Logger.Exception(e, string.Format(ResourceStrings.Lookup(203053), layoutXml));
-					deserializedIntelliScan.IsDirty = true;
+					deserializedIntelliScan.LayoutLoadError = true;
 				}
 			}, DispatcherPriority.ApplicationIdle);
 
-			Logger.Log(Log.Level.Information, ResourceStrings.Lookup(8009));
+			Logger.Log(Log.Level.Info, ResourceStrings.Lookup(8009));
 		}
+
+		/// <summary>
+		/// The first element below root (in the visual tree) with the given name; null when none.
+		/// </summary>
+		internal static FrameworkElement FindDescendantByName(this DependencyObject root, string name) =>
+			root.VisualDescendants<FrameworkElement>().FirstOrDefault(e => e.Name == name);
 
 		private static void SubscribeToDirtyChanged(object obj)
 		{

@@ -66,7 +66,7 @@ internal sealed partial class IntelliScanFilterModel : ObservableViewModel
     {
       // This filters on Heading but sorts by Name, and it is rebuilt on every read. The SearchText
       // setter raises DisplayIndicators so the list refreshes.
-      return this.coDisplayIndicators.Where<ViewIndicatorItem>((Func<ViewIndicatorItem, bool>) (r => StringHelper.ContainText(r.Heading, this.coSearchText))).Select<ViewIndicatorItem, IndicatorItemView>((Func<ViewIndicatorItem, IndicatorItemView>) (r => new IndicatorItemView(r))).OrderBy<IndicatorItemView, string>((Func<IndicatorItemView, string>) (r => r.Name));
+      return this.coDisplayIndicators.Where<ViewIndicatorItem>((Func<ViewIndicatorItem, bool>) (r => StringHelper.Has(r.Heading, this.coSearchText))).Select<ViewIndicatorItem, IndicatorItemView>((Func<ViewIndicatorItem, IndicatorItemView>) (r => new IndicatorItemView(r))).OrderBy<IndicatorItemView, string>((Func<IndicatorItemView, string>) (r => r.Name));
     }
   }
 
@@ -170,7 +170,7 @@ internal sealed partial class IntelliScanFilterModel : ObservableViewModel
     // Union skips selectors that equal ones already in the list, so adding a field twice leaves
     // one entry. The last item is returned, which is the new entry when one was appended.
     IEnumerable<IndicatorSelector> items = this.Filters.Union<IndicatorSelector>(aoFields.Select<IndicatorItemView, IndicatorSelector>((Func<IndicatorItemView, IndicatorSelector>) (r => new IndicatorSelector(this, r, this.coDisplayIndicators))));
-    this.Filters = DataHelper.ToList<IndicatorSelector>(items);
+    this.Filters = items.ToList();
     this.OnPropertyChangedEx("HasTables", "HasFields", "Fields");
     this.NotifyResultsChanged();
     return this.Filters.LastOrDefault<IndicatorSelector>();
@@ -182,7 +182,7 @@ internal sealed partial class IntelliScanFilterModel : ObservableViewModel
     this.Filters.Remove(aoTable);
     // Reassigning a fresh list gives bindings a new reference rather than the same list mutated in
     // place.
-    this.Filters = DataHelper.ToList<IndicatorSelector>(this.Filters);
+    this.Filters = this.Filters.ToList();
     this.OnPropertyChangedEx("HasTables", "HasFields", "Fields");
     this.NotifyResultsChanged();
     int num2 = this.Filters.Count<IndicatorSelector>();
@@ -196,7 +196,7 @@ internal sealed partial class IntelliScanFilterModel : ObservableViewModel
   internal ActiveOrder AddOrders(IEnumerable<IndicatorItemView> aoFields)
   {
     IEnumerable<ActiveOrder> items = this.Orders.Union<ActiveOrder>(aoFields.Select<IndicatorItemView, ActiveOrder>((Func<IndicatorItemView, ActiveOrder>) (r => new ActiveOrder(r))));
-    this.Orders = DataHelper.ToList<ActiveOrder>(items);
+    this.Orders = items.ToList();
     this.OnPropertyChangedEx("HasTableOrders", "NoTableOrders", "TableOrders");
     this.NotifyResultsChanged();
     return this.Orders.LastOrDefault<ActiveOrder>();
@@ -206,7 +206,7 @@ internal sealed partial class IntelliScanFilterModel : ObservableViewModel
   {
     int index = this.Orders.IndexOf(aoOrder);
     this.Orders.Remove(aoOrder);
-    this.Orders = DataHelper.ToList<ActiveOrder>(this.Orders);
+    this.Orders = this.Orders.ToList();
     this.OnPropertyChangedEx("HasTableOrders", "NoTableOrders", "TableOrders");
     this.NotifyResultsChanged();
     int num2 = this.Orders.Count<ActiveOrder>();
@@ -220,55 +220,112 @@ internal sealed partial class IntelliScanFilterModel : ObservableViewModel
     Shared.FormFilter define = new Shared.FormFilter();
     // The selected caption is compared by value with the first caption: the first means And and
     // any other means Or. cFormFilter maps it back the same way.
-    define.CombineGroupOperator = this.Condition == this.Conditions[0] ? Shared.CombineGroupOperator.And : Shared.CombineGroupOperator.Or;
-    define.ResultLimitation = this.coDefineAllResults ? Shared.ResultLimitation.Top : Shared.ResultLimitation.All;
-    define.TopValue = this.TopValue;
+    define.CombineGroupOperator = this.Condition == this.Conditions[0] ? Shared.CombineGroupOperator.GroupsByOrConditionsByAnd : Shared.CombineGroupOperator.GroupsByAndConditionsByOr;
+    define.LimitResults = this.coDefineAllResults ? Shared.ResultLimitation.Top : Shared.ResultLimitation.All;
+    define.LimitResultValue = this.TopValue;
     // OrderDirection is true only when the direction equals the second entry of Directions.
     // coFilterOrder_Order reverses this mapping.
-    define.Orders = this.Orders.Select<ActiveOrder, Shared.ResultOrder>((Func<ActiveOrder, Shared.ResultOrder>) (r => new Shared.ResultOrder()
+    define.OrderResults = this.Orders.Select<ActiveOrder, Shared.ResultOrder>((Func<ActiveOrder, Shared.ResultOrder>) (r => new Shared.ResultOrder()
     {
-      Abbreviation = r.Item.FullAbbreviation,
-      OrderDirection = r.Direction == r.Directions[1]
+      IndicatorItemAbbreviation = r.Item.FullAbbreviation,
+      IsDescending = r.Direction == r.Directions[1]
     })).ToList<Shared.ResultOrder>();
-    define.Filters = new();
     IEnumerable<Shared.FormFilterItem> filters = this.Filters.Select<IndicatorSelector, Shared.FormFilterItem>(new Func<IndicatorSelector, Shared.FormFilterItem>(this.ToFormFilterItem));
     // All filters are saved as a single group in FilterItems[0]. Loading reads only that first
     // group.
-    define.Filters.FilterItems.Add(filters.ToArray<Shared.FormFilterItem>());
+    define.FilterGroups.Add(new Shared.FormFilterItemGroup(filters));
     return define;
   }
 
   private void cFormFilter(Shared.FormFilter model)
   {
-    this.csCondition = model.CombineGroupOperator != Shared.CombineGroupOperator.And ? this.csConditions[1] : this.csConditions[0];
-    this.coDefineAllResults = model.ResultLimitation == Shared.ResultLimitation.Top;
-    this.ciTopValue = model.TopValue;
+    this.csCondition = model.CombineGroupOperator != Shared.CombineGroupOperator.GroupsByOrConditionsByAnd ? this.csConditions[1] : this.csConditions[0];
+    this.coDefineAllResults = model.LimitResults == Shared.ResultLimitation.Top;
+    this.ciTopValue = model.LimitResultValue;
     // Saved orders whose abbreviation no longer matches a displayed indicator come back as null
     // and are removed by WhereAssigned.
-    this.Orders = model.Orders.Select<Shared.ResultOrder, ActiveOrder>(new Func<Shared.ResultOrder, ActiveOrder>(this.coFilterOrder_Order)).WhereAssigned<ActiveOrder>().ToList<ActiveOrder>();
-    if (model.Filters.FilterItems.Count <= 0)
+    this.Orders = model.OrderResults.Select<Shared.ResultOrder, ActiveOrder>(new Func<Shared.ResultOrder, ActiveOrder>(this.coFilterOrder_Order)).WhereAssigned<ActiveOrder>().ToList<ActiveOrder>();
+    if (model.FilterGroups.Count <= 0)
     {
       this.Filters = new List<IndicatorSelector>();
     }
     else
     {
       // Filters that cFormFilter_Filter cannot rebuild are dropped in the same way.
-      this.Filters = model.Filters.FilterItems[0].Select<Shared.FormFilterItem, IndicatorSelector>(new Func<Shared.FormFilterItem, IndicatorSelector>(this.cFormFilter_Filter)).WhereAssigned<IndicatorSelector>().ToList<IndicatorSelector>();
+      this.Filters = model.FilterGroups[0].Select<Shared.FormFilterItem, IndicatorSelector>(new Func<Shared.FormFilterItem, IndicatorSelector>(this.cFormFilter_Filter)).WhereAssigned<IndicatorSelector>().ToList<IndicatorSelector>();
     }
   }
 
   private ActiveOrder coFilterOrder_Order(Shared.ResultOrder r)
   {
-    ViewIndicatorItem viewIndicatorItem = this.coDisplayIndicators.FirstOrDefault<ViewIndicatorItem>((Func<ViewIndicatorItem, bool>) (s => s.GetFullAbbreviation() == r.Abbreviation));
+    ViewIndicatorItem viewIndicatorItem = this.coDisplayIndicators.FirstOrDefault<ViewIndicatorItem>((Func<ViewIndicatorItem, bool>) (s => s.GetFullAbbreviation() == r.IndicatorItemAbbreviation));
     if (viewIndicatorItem == null)
       return (ActiveOrder) null;
     ActiveOrder order = new ActiveOrder(new IndicatorItemView(viewIndicatorItem));
-    order.Direction = r.OrderDirection ? order.Directions[1] : order.Directions[0];
+    order.Direction = r.IsDescending ? order.Directions[1] : order.Directions[0];
     return order;
   }
 
   public void NotifyResultsChanged()
   {
     this.OnPropertyChangedEx("Orders", "HasOrderItems", "NoOrderItems");
+  }
+
+  /// <summary>
+  /// A filter as the form filter stores it: a choice list gives its selected values, a numeric
+  /// condition its operator and either its typed value or the item it compares with.
+  /// </summary>
+  private Shared.FormFilterItem ToFormFilterItem(IndicatorSelector selector)
+  {
+    Shared.FormFilterItem item = new Shared.FormFilterItem() { IndicatorItemAbbreviation = selector.Item.FullAbbreviation };
+    object value = selector.Value is ItemListValue list ? list.Value : selector.Value;
+    switch (value)
+    {
+      case RawFilterError raw:
+        item.Operator = raw.Operator;
+        item.ValueType = Shared.FormFilterValueType.NumberList;
+        item.Value = raw.Text;
+        break;
+      case FilterError compare:
+        item.Operator = compare.Operator;
+        item.ValueType = Shared.FormFilterValueType.DoubleStrings;
+        item.Value = compare.Target?.FullAbbreviation;
+        break;
+      default:
+        item.Operator = Shared.FormFilterOperator.StringInListIsEqual;
+        item.ValueType = Shared.FormFilterValueType.StringList;
+        item.Value = selector.GetSelectedValueText();
+        break;
+    }
+    return item;
+  }
+
+  /// <summary>
+  /// The filter for a stored form filter item; null when its indicator item is not displayed.
+  /// </summary>
+  private IndicatorSelector cFormFilter_Filter(Shared.FormFilterItem item)
+  {
+    ViewIndicatorItem viewIndicatorItem = this.coDisplayIndicators.FirstOrDefault<ViewIndicatorItem>((Func<ViewIndicatorItem, bool>) (s => s.GetFullAbbreviation() == item.IndicatorItemAbbreviation));
+    if (viewIndicatorItem == null)
+      return (IndicatorSelector) null;
+    IndicatorSelector selector = new IndicatorSelector(this, new IndicatorItemView(viewIndicatorItem), this.coDisplayIndicators);
+    switch (item.ValueType)
+    {
+      case Shared.FormFilterValueType.NumberList when selector.Value is ItemListValue list:
+        list.Value = new RawFilterError() { Operator = item.Operator, Text = item.Value };
+        break;
+      case Shared.FormFilterValueType.DoubleStrings when selector.Value is ItemListValue list:
+        list.Value = new FilterError() { Operator = item.Operator, Target = list.Items.FirstOrDefault<IndicatorItemView>(i => i.FullAbbreviation == item.Value) };
+        break;
+      default:
+        if (selector.Value is ErrorState choice)
+        {
+          string[] selected = (item.Value ?? string.Empty).Split(',');
+          foreach (var option in choice.Options)
+            option.IsSelected = selected.Contains(option.Name);
+        }
+        break;
+    }
+    return selector;
   }
 }

@@ -5,11 +5,8 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Infragistics.Windows.DataPresenter;
-using Infragistics.Windows.Editors.Events;
-using ModelView.DragDrop;
 using ModelView.Models;
 using ModelView.ViewModels;
-using Utility.Objects.DragDrop;
 using Utility.Wpf;
 using Infragistics.Windows.Editors;
 using Infragistics.Windows.DataPresenter.Events;
@@ -21,9 +18,7 @@ namespace MarketView
     using System.Windows.Input;
     using System.Windows.Threading;
     using Infragistics.Windows.Controls;
-    using Infragistics.Windows.DataVisualization.Primitives;
     using ModelView.Services;
-    using Utility.Objects;
     using Utility.Wpf.Helpers;
 
     /// <summary>
@@ -111,7 +106,7 @@ namespace MarketView
             }
             catch
             {
-                this.Log().Debug($"BUG: Filter with Value {filter.FieldName} has unknown type!");
+                Utility.Logging.Log.Diagnostics($"BUG: Filter with Value {filter.FieldName} has unknown type!");
 
                 return null;
             }
@@ -131,7 +126,7 @@ namespace MarketView
             var s = new List<ITreeNode>();
             // Only the records in the visible scrolling range are taken, in their display order.
             // Rows filtered out or outside that range are not added.
-            foreach (DataRecord r in this.DataPresenter.Records.VisibleScrollingRecords())
+            foreach (DataRecord r in this.DataPresenter.ViewableRecords)
             {
                 s.Add( (r.DataItem as CalculatedRow).Symbol);
             }
@@ -149,7 +144,7 @@ namespace MarketView
             // A null DataPresenter yields an empty array, so the view model's rollover is still
             // called, just with no symbols. Records that are not CalculatedRow data items are
             // skipped by OfType.
-            ViewSymbol[] symbols = this.DataPresenter?.Records.VisibleScrollingRecords().OfType<DataRecord>().Select(x => x.DataItem).OfType<CalculatedRow>().Select(x => x.Symbol).ToArray() ?? Array.Empty<ViewSymbol>();
+            ViewSymbol[] symbols = this.DataPresenter?.ViewableRecords.OfType<DataRecord>().Select(x => x.DataItem).OfType<CalculatedRow>().Select(x => x.Symbol).ToArray() ?? Array.Empty<ViewSymbol>();
 
             viewModel.RolloverSymbols(symbols);
         }
@@ -190,6 +185,12 @@ namespace MarketView
             return c;
         }
         #endregion // CreateContextMenu*
+
+        /// <summary>
+        /// A cross indicator item carries its symbol as its header and puts it into the filter text
+        /// box like a filter item.
+        /// </summary>
+        private void CrossIndicatorClick(object sender, RoutedEventArgs e) => HandleFilterMenuItemClick(sender, e);
 
         /// <summary>
         /// Filter menu item clicked:
@@ -236,9 +237,8 @@ namespace MarketView
                                          // This is queued at Normal priority rather than run
                                          // inline, so the presenter sees the enabled state before
                                          // it is cleared again.
-                                         Utility.Wpf.DP.HelperMethods
-                                            .InvokeActionOnDispatcher( this.Dispatcher,
-                                            delegate { parentFilterPresenter.IsFilteringEnabled = false; }, System.Windows.Threading.DispatcherPriority.Normal);
+                                         this.Dispatcher.BeginInvoke(
+                                            new Action(delegate { parentFilterPresenter.IsFilteringEnabled = false; }), System.Windows.Threading.DispatcherPriority.Normal);
                                     }
                                 }
                             }

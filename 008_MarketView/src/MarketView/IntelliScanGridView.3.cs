@@ -9,11 +9,9 @@ namespace MarketView
     using System.Windows.Markup;
     using Infragistics.Windows.DataPresenter;
     using ModelView;
-    using ModelView.Helper;
     using ModelView.Services;
     using ModelView.ViewModels;
     using ModelView.Views;
-    using ModelView.Views.OrderReviewDocs;
     using Utility;
 
     internal sealed partial class IntelliScanGridView : System.Windows.Controls.UserControl, ModelView.Services.IExportableGrid, IContentView, System.IDisposable, System.Windows.Markup.IComponentConnector

@@ -31,8 +31,8 @@ namespace MarketView {
         /// maps to a current symbol. A null presenter disables it.
         /// </summary>
         private void CanRolloverIntelliscanMarketCommand(object sender, CanExecuteRoutedEventArgs e) {
-            e.CanExecute = DataPresenter?.DataRecordsFromLastViewableRecordIncludingRecordsInGroupBy().OfType<DataRecord>()
-                .Select(l => l?.GetItemAssigned())
+            e.CanExecute = DataPresenter?.RecordManager.GetFilteredInDataRecords().OfType<DataRecord>()
+                .Select(l => l?.DataItem)
                 .OfType<CalculatedRow>()
                 .WhereAssigned()
                 .Select(c => c.Symbol)
@@ -77,7 +77,7 @@ namespace MarketView {
                     // The row and grid model are taken only from the first record, so a display
                     // factor looked up by symbol applies that row's market to every copied row.
                     var record = e.GetSourceRecord(0);
-                    var cr = (CalculatedRow)record?.GetItemAssigned();
+                    var cr = (CalculatedRow)record?.DataItem;
                     // The DataContext may be the view model itself or an ObjectDataProvider that
                     // wraps it; both forms are tried.
                     var gvm = record?.DataPresenter.DataContext as GridViewModel ??
@@ -96,7 +96,7 @@ namespace MarketView {
                                 // one can be found.
                                 var df = f?.Format ?? 0;
                                 if(df == 0 && cr != null && gvm != null) {
-                                    df = gvm.MarketFromSymbol(cr.Symbol).DisplayFactor();
+                                    df = gvm.MarketFromSymbol(cr.Symbol).DisplayFactor;
                                 }
                                 v = CellValueFormatConverter.FormatValue(df.ToString(), v);
                             }
@@ -205,7 +205,7 @@ namespace MarketView {
         }
 
         private void ClearFilter_Click(object sender, MouseButtonEventArgs e) {
-            this.viewModel.ApplyFormFilter(AdvancedFilterView.DefaultFilterExpression, this.viewModel.UseFormFilter);
+            this.viewModel.ApplyFormFilter(Shared.FormFilter.CreateEmpty(), this.viewModel.UseFormFilter);
         }
 
         /// <summary>
@@ -214,7 +214,7 @@ namespace MarketView {
         /// </summary>
         private void ApplyAdvancedFilter() {
             var filterMemento = new IntelliScanFilterModel(this.viewModel);
-            var filterRes = AdvancedFilterView.ConfigureAdvancedFilter(filterMemento);
+            var filterRes = AdvancedFilterView.ShowDialog(filterMemento);
             if(filterRes == true) {
                 var filterCond = filterMemento.ToFormFilter();
                 this.viewModel.ApplyFormFilter(filterCond, this.viewModel.UseFormFilter);
@@ -256,7 +256,7 @@ namespace MarketView {
                 this.viewModel.MarkChangeTemplateFromIntelliscan(true);
                 // apply it to the current view.
                 this.viewModel.ApplyTemplate(iT, true);
-                ViewManager.UpdateMenus(Shared.ViewType.IntelliScan, true);
+                ViewManager.UpdateMenus(Shared.ViewType.IntelliScanGrid, true);
             }
         }
 
@@ -268,18 +268,18 @@ namespace MarketView {
         }
 
         private void LoadCustomViewExecuted(object sender, ExecutedRoutedEventArgs e) {
-            var view = ViewManager.PickCustomView(Shared.ViewType.IntelliScan);
+            var view = ViewManager.PickCustomView(Shared.ViewType.IntelliScanGrid);
             if(view is null) {
                 return;
             }
             // A name that is picked but not in the recent collection is reported to the user, not
             // loaded.
-            if(!ModelView.Core.RecentTemplateCollection.ContainsName(view)) {
+            if(!BusinessServer.TemplateManager.Instance.Templates.Any(t => t.Name == view)) {
                 new MessageService().ShowError(ResourceStrings.Lookup(182716) + view + ResourceStrings.Lookup(182751));
                 return;
             }
 
-            DataModel.Template iT = ModelView.Core.RecentTemplateCollection.GetTemplateByName(view);
+            DataModel.Template iT = BusinessServer.TemplateManager.Instance.Templates.FirstOrDefault(t => t.Name == view);
 
             this.ApplyCustomView(iT);
         }

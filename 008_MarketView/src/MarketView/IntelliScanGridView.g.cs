@@ -11,7 +11,7 @@ namespace MarketView {
             }
             
             var record = this.DataPresenter.SelectedItems.Records[0] as Infragistics.Windows.DataPresenter.DataRecord;
-            var item = (record?.DataItem) as MarketItem;
+            var item = (record?.DataItem) as ModelView.Models.CalculatedRow;
             
             if (this.autoOpenChartCheckBox.IsChecked.GetValueOrDefault())
             {
@@ -53,7 +53,7 @@ namespace MarketView {
         
         private async System.Threading.Tasks.Task InitializeViewAsync(ModelView.ViewModels.ViewKind viewKind) {
             var items = System.Linq.Enumerable.ToList(
-                System.Linq.Enumerable.OfType<MarketItem>(
+                System.Linq.Enumerable.OfType<ModelView.Models.CalculatedRow>(
                     System.Linq.Enumerable.Select(
                         System.Linq.Enumerable.OfType<Infragistics.Windows.DataPresenter.DataRecord>(this.DataPresenter.SelectedItems.Records),
                         record => record.DataItem)));

@@ -24,8 +24,6 @@ using Infragistics.Windows.DataPresenter.ExcelExporter;
 using ModelView.Services;
 using ModelView.ViewModels;
 
-using Services;
-
 using Utility.Logging;
 
 namespace MarketView
@@ -42,9 +40,9 @@ namespace MarketView
             // holds filters that name both a column and a value. An empty filter list gives empty
             // filter data, not null.
             var filters = ((IEnumerable<RecordFilter>)this.DataPresenter.DefaultFieldLayout.RecordFilters).Select(ToGridFilterItem)
-                .Where(a => !(string.IsNullOrWhiteSpace(a.Column) || string.IsNullOrWhiteSpace(a.FilterOperand)))
+                .Where(a => !(string.IsNullOrWhiteSpace(a.FieldName) || string.IsNullOrWhiteSpace(Convert.ToString(a.Operand))))
                 .ToList();
-            filterData.Filters.AddRange(filters);
+            filterData.GridFilters.AddRange(filters);
             return filterData;
         }
 
@@ -360,11 +358,8 @@ namespace MarketView
 
         private void UserControl_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
-            Log.StartTiming(Log.Level.Timing, nameof(IntelliScanGridView) + "Initialize");
-
-            InitializeViewModel();
-
-            Log.StopTiming(Log.Level.Timing, nameof(IntelliScanGridView) + "Initialize");
+            using (Log.StartTimer(nameof(IntelliScanGridView) + "Initialize", Log.Level.Debug))
+                InitializeViewModel();
         }
 
         public string GetViewLayout()

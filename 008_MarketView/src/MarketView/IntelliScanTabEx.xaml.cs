@@ -6,8 +6,6 @@ using System.Collections.Generic;
 using System.Windows.Controls;
 using Infragistics.Windows.DataPresenter;
 using ModelView;
-using ModelView.Common.DataBinding;
-using ModelView.Common.Helper;
 using ModelView.Commands;
 using ModelView.ViewModels;
 using ModelView.Views;
@@ -74,11 +72,11 @@ namespace MarketView
 		private void Ivm_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
 		{
 			var propertyName = e.PropertyName;
-			if (propertyName == ModelView.ViewModels.ViewModelBase.GetPropertyName(() => viewModel.DisplayFormula))
+			if (propertyName == nameof(ModelView.Models.ViewIndicator.Label))
 			{
 				ApplyIndicator(sender as ModelView.Models.ViewIndicator);
 			}
-			else if (propertyName == ModelView.ViewModels.ViewModelBase.GetPropertyName(() => viewModel.FormulaFilter))
+			else if (propertyName == nameof(IntelliScanViewModel.FormFilter))
 			{
 				// Column filters are dropped only when neither the form filter nor the filter row
 				// is in use, so the view model and the grid stay in step.
@@ -88,7 +86,7 @@ namespace MarketView
 					DataPresenter.DefaultFieldLayout.RecordFilters.Clear();
 				}
 			}
-			else if (propertyName == ModelView.ViewModels.ViewModelBase.GetPropertyName(() => viewModel.ShowDuration))
+			else if (propertyName == nameof(IntelliScanViewModel.HasDataError))
 			{
 				// Queued on the dispatcher so the record selector moves after the layout has
 				// reacted to the duration change.
@@ -136,11 +134,11 @@ namespace MarketView
 		/// <param name="e">Event arguments.</param>
 		private void ObjectDataProvider_DataChanged(object sender, EventArgs e)
 		{
-			IntelliScanGridView.Logger(Utility.Logging.Log.Level.DEBUG, GetMethodName());
+			Utility.Logging.Log.Diagnostics(nameof(ObjectDataProvider_DataChanged));
 
 			InitializeViewModel();
 
-			IntelliScanGridView.Logger(Utility.Logging.Log.Level.DEBUG, GetMethodName());
+			Utility.Logging.Log.Diagnostics(nameof(ObjectDataProvider_DataChanged));
 		}
 		private void InitializeViewModel()
 		{
@@ -232,17 +230,14 @@ namespace MarketView
 			{
 				if (DataPresenter.ActiveRecord == null) return;
 
-				var view = new GraphicalView(await IntelliScanViewModel.CreateIntelliScanChartAsync(DataPresenter.ActiveRecord));
-
-				// The record's view index gives the dock key, zero-padded to eight digits, e.g.
-				// index 42 becomes "00000042".
-				ApplicationServices.Instance.AddViewToDockManager(view, DataPresenter.ActiveRecord.IndexInView.ToString("00000000"), null);
+				// The record's market opens as a chart pane of the main window.
+				await ModelView.Views.Helpers.CollectionHelper.OpenViewsFromIntelliscan(ViewKind.Chart, GetRows(DataPresenter.ActiveRecord), null, null, null);
 			}
 			catch (Exception ex)
 			{
 				// This is an async void handler, so an exception not caught here would reach the
 				// dispatcher and could end the application.
-				SystemHelper.EatException(ex);
+				Utility.Logging.Log.Error(ex);
 			}
 		}
 		/// <summary>
@@ -254,20 +249,24 @@ namespace MarketView
 		{
 			try
 			{
-				if (!(await IntelliScanViewModel.CanCreateIntelliScanChartFromActiveRecordAsync(DataPresenter.ActiveRecord))) return;
+				if (DataPresenter.ActiveRecord == null) return;
 
-				var co = await viewModel.CreateIntelliScanChartObject(DataPresenter.ActiveRecord);
-
-				var view = new DataRecordView(viewModel, null, co);
-
-				ApplicationServices.Instance.AddViewToDockManager(view, DataPresenter.ActiveRecord.IndexInView.ToString("00000000"), null);
+				await ModelView.Views.Helpers.CollectionHelper.OpenViewsFromIntelliscan(ViewKind.Grid, GetRows(DataPresenter.ActiveRecord), null, null, null);
 			}
 			catch (Exception ex)
 			{
-				SystemHelper.EatException(ex);
+				Utility.Logging.Log.Error(ex);
 			}
 
 		}
+
+		private static IEnumerable<CalculatedRow> GetRows(params Record[] records) =>
+			records.OfType<DataRecord>().Select(d => d.DataItem).OfType<CalculatedRow>();
+
+		/// <summary>
+		/// The view model an ObjectDataProvider supplies as its data.
+		/// </summary>
+		private static object GetParameterViewModel(ObjectDataProvider provider) => provider?.Data;
 
 		internal IEnumerable<IndicatorRow> GetSelectedRows()
 		{
@@ -336,20 +335,13 @@ namespace MarketView
 		{
 			try
 			{
-				if (!(await IntelliScanViewModel.CanCreateIntelliScanChartsFromActiveRecordsAsync(DataPresenter.SelectedItems.Records))) return;
-
-				// Charts are created one after another; if one fails the rest are skipped and the
+				// Charts are opened one after another; if one fails the rest are skipped and the
 				// views already opened stay.
-				foreach (DataRecord activeRecord in DataPresenter.SelectedItems.Records)
-				{
-					var view = new GraphicalView(await IntelliScanViewModel.CreateIntelliScanChartAsync(activeRecord));
-
-					ApplicationServices.Instance.AddViewToDockManager(view, activeRecord.IndexInView.ToString("00000000"), null);
-				}
+				await ModelView.Views.Helpers.CollectionHelper.OpenViewsFromIntelliscan(ViewKind.Chart, GetRows(DataPresenter.SelectedItems.Records.ToArray()), null, null, null);
 			}
 			catch (Exception ex)
 			{
-				SystemHelper.EatException(ex);
+				Utility.Logging.Log.Error(ex);
 			}
 
 		}
@@ -422,9 +414,9 @@ namespace MarketView
 		private GridFilterItem BuildGridFilterItem(RecordFilter recordFilter)
 		{
 			var cnd = recordFilter.Conditions.OfType<ComparisonCondition>().FirstOrDefault();
-			// A missing condition or value yields an Undefined item, so the column still has an
+			// A missing condition or value yields an item with no operator (None), so the column still has an
 			// entry with no effect.
-			if (cnd == null || cnd.Value == null) return recordFilter.FieldName.CreateDtIntelliScanGridFilterItem(GridFilterOperator.Undefined);
+			if (cnd == null || cnd.Value == null) return new GridFilterItem(recordFilter.FieldName, GridFilterOperator.None, null);
 
 			cnd = NormalizeCondition(cnd);
 
@@ -433,8 +425,8 @@ namespace MarketView
 			if (IsSupportedOperator(cnd.ComparisonOperator))
 			{
 				// For supported operators an empty string means no value was entered; it becomes
-				// Undefined rather than failing conversion to int.
-				if (cnd.Value as string == "") return recordFilter.FieldName.CreateDtIntelliScanGridFilterItem(GridFilterOperator.Undefined);
+				// an item with no operator rather than failing conversion to int.
+				if (cnd.Value as string == "") return new GridFilterItem(recordFilter.FieldName, GridFilterOperator.None, null);
 				// Values for supported operators are always converted to int, whatever the field's
 				// own data type.
 				targetType = typeof(int);
@@ -448,13 +440,13 @@ namespace MarketView
 			{
 				GridFilterOperator gridFilterOperator = ConvertComparisonOperator(cnd);
 				// Values that are not IConvertible become null; a value that cannot be converted
-				// throws and falls back to Undefined below.
+				// throws and falls back to no operator below.
 				object value = cnd.Value is IConvertible ? Convert.ChangeType(cnd.Value, targetType) : null;
-				return recordFilter.FieldName.CreateDtIntelliScanGridFilterItem(gridFilterOperator, value);
+				return new GridFilterItem(recordFilter.FieldName, gridFilterOperator, value);
 			}
 			catch
 			{
-				return recordFilter.FieldName.CreateDtIntelliScanGridFilterItem(GridFilterOperator.Undefined);
+				return new GridFilterItem(recordFilter.FieldName, GridFilterOperator.None, null);
 			}
 		}
 		private ComparisonCondition NormalizeCondition(ComparisonCondition condition)

@@ -51,7 +51,7 @@ namespace MarketView
         /// <summary>
         /// The indicators helper
         /// </summary>
-        private EventSubscriptions indicatorsHelper;
+        private ModelLocator indicatorsHelper;
         /// <summary>
         /// The symbols
         /// </summary>
@@ -60,10 +60,10 @@ namespace MarketView
         /// <summary>
         /// The deleted records
         /// </summary>
-        private IEnumerable<MarketItem> deletedRecords;
+        private IEnumerable<CalculatedRow> deletedRecords;
         private ContentControl reportHost;
         private Guid instanceId;
-        private MarketItem currentItem;
+        private CalculatedRow currentItem;
 
         private readonly ComparisonOperator[] comparisonOperators;
 
@@ -89,6 +89,19 @@ namespace MarketView
         private bool hasUnknownComponent;
 
         #endregion Fields 
+
+        public IntelliScanGridView()
+        {
+            InitializeComponent();
+            dataContext = new object();
+            symbols = new List<ViewSymbol>();
+            instanceId = Guid.NewGuid();
+            // The operators that a saved filter can hold (ConvertComparisonOperator); the grid's
+            // own drop-down entries are all kept.
+            comparisonOperators = Enum.GetValues(typeof(ComparisonOperator)).Cast<ComparisonOperator>().ToArray();
+            operatorLabels = new string[0];
+            columnNames = new string[0];
+        }
 
         #region Disposal 
 
@@ -140,7 +153,7 @@ namespace MarketView
             // width.
             settings.HorizontalPaginationMode = ApplicationContext.Instance.ScaleGridPrinting ? HorizontalPaginationMode.Mosaic : HorizontalPaginationMode.Scale;
             report.ReportSettings.RepeatType = RepeatType.PageBreak;
-            PrintSettingsManager.ApplyPrintSettings(report, Shared.ViewType.IntelliScan);
+            PrintSettingsManager.ApplyPrintSettings(report, Shared.ViewType.IntelliScanGrid);
             ResourceLookup.ApplyReportTemplates(report, this);
             report.PageHeader = DataContext;
             var copyright = (AssemblyCopyrightAttribute)Attribute.GetCustomAttribute(Assembly.GetExecutingAssembly(), typeof(AssemblyCopyrightAttribute));

@@ -20,7 +20,6 @@ using Utility.Helpers;
 using Utility.Logging;
 using Utility.Wpf;
 using Utility.Wpf.Helpers;
-using Utility.Wpf.Views;
 using ViewSymbol = ModelView.Models.ViewSymbol;
 
 namespace MarketView
@@ -69,10 +68,10 @@ namespace MarketView
                 return;
             }
 
-            Log.Debug(Util.GetMethodBase(), $"Adding intelliscan");
+            Log.Diagnostics("Adding intelliscan");
             var trimmedTitle = GetUntitledName();
             AddIntelliScanTab(symbols, trimmedTitle);
-            Log.Debug(Util.GetMethodBase(), $"Intelliscan added");
+            Log.Diagnostics("Intelliscan added");
         }
 
         private string GetUntitledName()
@@ -98,9 +97,9 @@ namespace MarketView
                 return;
             }
 
-            Log.Debug(Util.GetMethodBase(), $"Adding intelliscan");
+            Log.Diagnostics("Adding intelliscan");
             AddIntelliScanTab(request);
-            Log.Debug(Util.GetMethodBase(), $"Intelliscan added");
+            Log.Diagnostics("Intelliscan added");
         }
 
         private void CanExecuteRenameIntelliScan(object sender, CanExecuteRoutedEventArgs e)
@@ -318,7 +317,7 @@ namespace MarketView
 
             // The separator is added only when the menu already has items, so the menu never
             // starts with one.
-            if (!contextMenu.IsEmpty)
+            if (contextMenu.Count > 0)
             {
                 contextMenu.Add(new Separator());
             }
@@ -338,12 +337,12 @@ namespace MarketView
         {
             if (command == ViewCommands.AddToIntelliScan)
             {
-                return this.GetStringResource(@"IntelliScanMenuItemHeaderAddToIntelliscan");
+                return this.TryFindResource(@"IntelliScanMenuItemHeaderAddToIntelliscan");
             }
 
             if (command == ViewCommands.AddToPortfolio)
             {
-                return this.GetStringResource(@"IntelliScanMenuItemHeaderAddToPortfolio");
+                return this.TryFindResource(@"IntelliScanMenuItemHeaderAddToPortfolio");
             }
 
             return null;
@@ -378,13 +377,12 @@ namespace MarketView
 
         private void AddIntelliScanTab(IEnumerable<ViewSymbol> symbols, string title)
         {
-            Log.Debug(Util.GetMethodBase(), $"AddIntelliScanTab");
-            var intelliScanGrid = new IntelliScanGrid(GridKind.IntelliScan, false);
-            intelliScanGrid.Title = title;
+            Log.Diagnostics("AddIntelliScanTab");
+            // A new scan takes its columns from the standard template's IntelliScan grid.
+            var intelliScanGrid = BusinessServer.DataMgr.StandardTemplate.NewIntelliScanGrid();
+            intelliScanGrid.Name = title;
             var baseModel = new IntelliScanViewModel2(intelliScanGrid, null);
-            baseModel.View.CopyPropertiesForIntelliscanColumns(ApplicationServices.Instance.SymbolGrid);
-            // With null symbols the scan starts empty. The column properties are still copied from
-            // the main symbol grid.
+            // With null symbols the scan starts empty.
             if (symbols != null)
             {
                 baseModel.Symbols.AddRange(symbols);
@@ -393,25 +391,25 @@ namespace MarketView
             var viewKind = ViewKind.IntelliScan;
             var uc = ViewFactory.CreateView(viewKind, baseModel, out var tabTitle);
             AddToIntelliScan(uc, tabTitle);
-            Log.Debug(Util.GetMethodBase(), $"AddIntelliScanTab");
+            Log.Diagnostics("AddIntelliScanTab");
         }
 
         private void AddIntelliScanTab(IntelliScanViewModel2 request)
         {
-            Log.Debug(Util.GetMethodBase(), $"AddIntelliScanTab");
+            Log.Diagnostics("AddIntelliScanTab");
             var viewKind = ViewKind.IntelliScan;
 
             // A request whose view is not an IntelliScanGrid is logged and dropped, so no tab is
             // created.
             if (!(request.View is IntelliScanGrid))
             {
-                Log.Debug("view in request is not of type IntelliScanGrid");
+                Log.Diagnostics("view in request is not of type IntelliScanGrid");
                 return;
             }
             var uc = ViewFactory.CreateView(viewKind, request, out var tabTitle);
             IntelliScanBuilder.TrackDirtyState(uc);
             AddToIntelliScan(request, uc, tabTitle);
-            Log.Debug(Util.GetMethodBase(), $"AddIntelliScanTab");
+            Log.Diagnostics("AddIntelliScanTab");
         }
 
         private void AddToIntelliScan(IntelliScanViewModel2 request, UserControl uc, string title)
@@ -468,7 +466,7 @@ namespace MarketView
         {
             if (view.DataContext == null)
             {
-                Log.Debug(@"IntelliscanView view.GetModel<IntelliScanViewModel>() == null");
+                Log.Diagnostics(@"IntelliscanView view.GetModel<IntelliScanViewModel>() == null");
             }
 
             // Falls back to a new view model whenever DataContext is not an IntelliScanViewModel,
@@ -511,15 +509,11 @@ namespace MarketView
         private static void InitIntelliScan(IntelliScanViewModel vm, IntelliScanViewModel2 request, string title)
         {
             var view = request?.View as IntelliScanGrid;
-            // A scan counts as empty when there is no request or the request's view is not an
-            // IntelliScanGrid. The title argument sets the layout creator, not the tab title,
-            // which comes from the grid.
-            var isEmptyIntelliscan = view == null;
+            // The tab title comes from the grid's name, and the form filter from the one the grid
+            // saved.
             vm.Model = request;
-            vm.SetTitle(view?.Title);
-            vm.SetFormFilter(request?.View.GetModel<SymbolGridFormFilterPaneViewModel>());
-            view?.SetCreatorOfCurrentGridlayout(title);
-            view?.SetIfEmptyGrid(isEmptyIntelliscan);
+            vm.SetTitle(view?.Name);
+            vm.SetFormFilter(Shared.FormFilter.Deserialize(view?.FormFilter ?? ""));
         }
 
         private void RenameIntelliscanTab(string newTitle)

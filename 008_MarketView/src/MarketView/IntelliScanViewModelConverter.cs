@@ -20,7 +20,7 @@ namespace MarketView
             // A value that is not an IList of IntelliScanViewModel is passed through unchanged.
             return
                 (value as System.Collections.Generic.IList<ModelView.ViewModels.IntelliScanViewModel>)
-                    ?.Where(a => a.IntelliScanModel.Results.Count() > 0)
+                    ?.Where(a => a.IntelliScanModel.Symbols.Count() > 0)
                     .OrderBy(a => a.Title)
                     ??
                     value;

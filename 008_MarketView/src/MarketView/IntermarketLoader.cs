@@ -180,7 +180,7 @@ namespace MarketView
 					}
 					// Forex markets load minute bars, all others daily bars; every symbol's
 					// Duration is set to match before descriptors are built.
-					Duration = ((!market2.IsForex) ? Shared.BarDuration.Daily : Shared.BarDuration.Minute1);
+					Duration = ((!market2.IsForex) ? Shared.BarDuration.Day : Shared.BarDuration.Minute);
 					location = "Contract: " + contractType;
 					List<SymbolDescriptor> list = new List<SymbolDescriptor>();
 					IEnumerator<ModelView.Models.ViewSymbol> enumerator = LinqHelper.WhereAssigned<ModelView.Models.ViewSymbol>(market2.Symbols).GetEnumerator();
@@ -250,7 +250,7 @@ namespace MarketView
 					// correlation symbol; statistics are always read at daily bars even when
 					// Duration is minute.
 					DataModel.Symbol historySymbol = market2.Symbols.Select((ModelView.Models.ViewSymbol s) => s.Symbol).FirstOrDefault((DataModel.Symbol s) => s.ExchangeSymbol == ExchangeSymbol) ?? symbol;
-					(Oldest, Newest, _, _, _, _) = ModelView.Models.ApplicationContext.Instance.DataService.GetHistoricalStatistics(historySymbol, Shared.BarDuration.Daily);
+					(Oldest, Newest, _, _, _, _) = ModelView.Models.ApplicationContext.Instance.DataService.GetHistoricalStatistics(historySymbol, Shared.BarDuration.Day);
 					// The footnote is added only when the history symbol is a Custom contract.
 					string str = ((historySymbol != null && historySymbol.Type == Shared.ContractType.Custom) ? "* Relevant historical data are taken from the futures continuous contract." : "");
 					HistoricalInfo = string.Format(ResourceStrings.Lookup(116133), Oldest, str);

@@ -4,7 +4,6 @@ using DataModel;
 using System.Windows.Media;
 using System.Windows;
 using System.ComponentModel;
-using Utility.ModelHelpers;
 using System.Linq;
 using Utility.Helpers;
 using ModelView.Models;
@@ -55,9 +54,9 @@ namespace MarketView
         {
             Style newStyle;
 
-            if (StyleExtensions.IsRawStyleText(line.ColorSchemeVal))
+            if (StyleExtensions.IsRawStyleText(line.Style))
             {
-                newStyle = StyleExtensions.ParseStyleText(line.ColorSchemeVal, _defaultStyle);
+                newStyle = StyleExtensions.ParseStyleText(line.Style, _defaultStyle);
             }
             else
             {
@@ -90,7 +89,7 @@ namespace MarketView
        
             // The serialized text is what persists; without this line an edit would only live in
             // memory.
-            legacyLine.ColorSchemeVal = StyleExtensions.SerializeStyle(style);
+            legacyLine.Style = StyleExtensions.SerializeStyle(style);
         }
 
         private void CheckIndex(int index)

@@ -7,7 +7,6 @@ namespace MarketView
     using System.Windows;
     using System.Windows.Controls.Primitives;
     using ModelView.Models;
-    using Services;
     using DataModel;
     using Infragistics.Windows.DataPresenter;
     using DataProvider;
@@ -30,10 +29,10 @@ namespace MarketView
             Item = item;
             Line = line;
 
-            // A line whose DashStyle holds raw style text keeps its own saved style; any other
+            // A line whose Style holds raw style text keeps its own saved style; any other
             // line starts from the style passed in.
-            if (StyleExtensions.IsRawStyleText(Line.DashStyle))
-                MarkerStyle = StyleExtensions.ParseStyleText(Line.DashStyle, targetStyle);
+            if (StyleExtensions.IsRawStyleText(Line.Style))
+                MarkerStyle = StyleExtensions.ParseStyleText(Line.Style, targetStyle);
             else
                 MarkerStyle = targetStyle;
 
@@ -64,7 +63,7 @@ namespace MarketView
 
             // Storing the serialized text on the line is what makes the edit persist; the next
             // constructor reads it back through ParseStyleText.
-            Line.DashStyle = StyleExtensions.SerializeStyle(MarkerStyle);
+            Line.Style = StyleExtensions.SerializeStyle(MarkerStyle);
 
             // Tells the view the style changed; each setter then raises its own property
             // notification.

@@ -26,8 +26,16 @@ namespace MarketView
 {
     internal sealed partial class PortfolioControl : UserControl
     {
+        private System.Windows.Threading.DispatcherTimer layoutTimer;
+
+        /// <summary>
+        /// The column widths are assigned 0.25 s after the last of several quick calls.
+        /// </summary>
         private void UpdateLayoutDebounced() {
-            this.Dispatcher.DelayedAction(this.AssignOpenViewsColumnWidths, TimeSpan.FromSeconds(0.25));
+            this.layoutTimer ??= new System.Windows.Threading.DispatcherTimer(TimeSpan.FromSeconds(0.25), System.Windows.Threading.DispatcherPriority.Background,
+                (s, e) => { this.layoutTimer.Stop(); this.AssignOpenViewsColumnWidths(); }, this.Dispatcher);
+            this.layoutTimer.Stop();
+            this.layoutTimer.Start();
         } // UpdateLayoutDebounced
 
         /// <summary>
@@ -39,7 +47,7 @@ namespace MarketView
             try {
                 this.dragItems.Clear();
                 string groupName = (((sender as DragSource).DataContext as Expander).Header as Grid).Tag.ToString();
-                if(!groupName.IsNullOrWhiteSpace()) {
+                if(!string.IsNullOrWhiteSpace(groupName)) {
                     var selectedOpenViewsItems = this.portfolioList.Items.Cast<ITreeNode>().ToList();
                     for(int i = 0; i < this.portfolioList.Items.Count; i++) {
                         var viewSymbol = (ViewSymbol)this.portfolioList.Items[i];
@@ -103,7 +111,7 @@ namespace MarketView
                     // ContainerFromIndex returns null for rows with no generated container, as
                     // with virtualised rows, so those rows are skipped.
                     var listBoxItem = this.portfolioList.ItemContainerGenerator.ContainerFromIndex(i) as ListViewItem;
-                    if(listBoxItem.NotNull()) {
+                    if(listBoxItem != null) {
                         ViewSymbol viewSymbol = this.portfolioList.Items[i] as ViewSymbol;
                         if(viewSymbol != null) {
                             if(!listBoxItem.IsSelected) {
@@ -157,14 +165,14 @@ namespace MarketView
             if(!nextNodes.Contains(treeNode))
                 nextNodes = ValueHelper.AsArray(treeNode);
             // The node list is converted before it is set as the drag payload.
-            e.Data = nextNodes.Convert();
+            e.Data = nextNodes.Cast<object>().ToList();
         } // MarketTreeDragSource_DragStart
 
         private ITreeNode GetTreeNodeFromSource(DragSource dragSource) {
             // The DragSource's DataContext is the tree row element, whose own DataContext wraps
             // the node. A null is returned when either step does not match.
             var fe = (dragSource != null ? dragSource.DataContext : null) as FrameworkElement;
-            if(fe.NotNull() && fe.DataContext is XamDataTreeNodeDataContext treeNodeDataContext && treeNodeDataContext.Data is ITreeNode retValue)
+            if(fe != null && fe.DataContext is XamDataTreeNodeDataContext treeNodeDataContext && treeNodeDataContext.Data is ITreeNode retValue)
                 return retValue;
             return null;
         } // GetTreeNodeFromSource
@@ -253,23 +261,23 @@ namespace MarketView
                 // while the user works elsewhere.
                 if(this.IsMainViewActive()) {
                     ListBoxItem listBoxItem = this.openViewsList.ItemContainerGenerator.ContainerFromItem(viewItemModel) as ListBoxItem;
-                    if(listBoxItem.NotNull()) {
+                    if(listBoxItem != null) {
                         this.Dispatcher.Invoke(() => {
-                            this.openViewsList.BringIntoView(listBoxItem);
+                            listBoxItem.BringIntoView();
                         }, System.Windows.Threading.DispatcherPriority.Background);
                     } // if
                 } // if
                 this.activeContextMenu = viewItemModel;
                 return;
             } catch (Exception ex) {
-                ErrorLogger.Log(ex, ModelView.Resources.KeyMessages.MODELVIEW_MSG_187423);
+                ErrorLogger.Log(ex, ResourceStrings.Lookup(187423));
             } finally {
                 this.isHandlingSelection = false;
             } // try
         } // HandleSelectionChanged
 
         private void TrySelectItem(IChartTab newValue) {
-            if(newValue.NotNull()) {
+            if(newValue != null) {
                 if(!ModelView.ViewModels.PortfolioViewModel.Instance.SkipHandlingOpenViews &&
                    !ModelView.ViewModels.PortfolioViewModel.Instance.IsOpeningPortfolio) {
                     this.SelectItem(newValue);
@@ -300,7 +308,7 @@ namespace MarketView
         /// </summary>
         private bool IsMainViewActive() {
             var mainViewModel = Application.Current.MainWindow as MainView;
-            if(mainViewModel.IsNull()) {
+            if(mainViewModel == null) {
                 return false;
             } // if
             return mainViewModel.LeftContentPane.IsActivePane;
@@ -332,7 +340,7 @@ namespace MarketView
             bool bModified = false;
             foreach(var selectedItem in selectedItems) {
                 var selectedItemModel = openViewItems.FirstOrDefault(o => o == selectedItem);
-                if(selectedItemModel.NotNull()) {
+                if(selectedItemModel != null) {
                     int selectedIndex = this.portfolioList.Items.IndexOf(selectedItemModel);
                     if(selectedIndex != topIndex) {
                         this.ReorderPortfolioItems(selectedIndex, topIndex);

@@ -155,7 +155,7 @@ namespace MarketView
             string sortKey;
             switch (mi.SymbolType)
             {
-                case Shared.ContractType.Future:
+                case Shared.ContractType.FutureContract:
                     sortKey = ResourceStrings.Lookup(105393);
                     break;
                 case Shared.ContractType.Strip:

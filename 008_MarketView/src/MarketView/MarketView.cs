@@ -31,7 +31,7 @@ namespace MarketView {
     }
     public async Task SetDurationRangeAsync(BarDuration duration, BarRange range, bool customDateRange, DateTime customDateFrom, DateTime customDateTo, int lookForwardPeriods, int? maxBars) {
       var methodLog = $"Set SDR for {Symbol} to: {duration}, {range}, {customDateRange}, {customDateFrom}, {customDateTo}, {lookForwardPeriods}";
-      Log.W(methodLog);
+      Log.Write(methodLog);
 
       bool durationChanged = Duration != duration;
       // Compared against the stored state before it is overwritten below, so this must run before
@@ -45,7 +45,7 @@ namespace MarketView {
       ChartModelView.Duration = Duration = duration;
       SyncHeikinAshiState();
       ChartModelView.Range = Range = range;
-      barRangeText = EnumHelper.GetDescription(range);
+      barRangeText = range.Description();
       LookForward = lookForwardPeriods;
 
       if (customDateRange) {
@@ -64,7 +64,7 @@ namespace MarketView {
           // after the data end, no paging forward is done.
           while (end < customDateTo) {
             ++lookForward;
-            end = BusinessServer.BusinessMgr.Shared.ChartFrameEnd(end, duration, Symbol.Market, Symbol.Market.SupportsMillis);
+            end = BusinessServer.BusinessMgr.Instance.GetNextPeriod(end, duration, Symbol.Market, Symbol.Market.EverydayTrading);
           }
 
           LookForward = lookForward;
@@ -75,7 +75,7 @@ namespace MarketView {
       }
 
       // update chart model view with valid data now in self
-      ChartModelView.MaxBars = maxBars;
+      if (maxBars.HasValue) ChartModelView.Periods = maxBars.Value;
       hasCustomDateFrom = customDateRange;
       if (hasCustomDateFrom) {
         CustomDateFrom = customDateFrom;
@@ -84,9 +84,8 @@ namespace MarketView {
         ChartModelView.CustomDateFrom = customDateFrom;
         ChartModelView.CustomDateTo = customDateTo;
 
-        // Adding the duration to both sides leaves the test as customDateTo >= DateTime.Now. The
-        // custom range counts as running to now only if its end is not in the past.
-        IsCustomDateToNow = ChartModelView.IsCustomDateToNow = customDateTo + duration >= DateTime.Now + duration;
+        // The custom range counts as running to now only if its end is not in the past.
+        IsCustomDateToNow = ChartModelView.IsCustomDateToNow = customDateTo >= DateTime.Now;
       }
 
       // if there's no chart, then these never finish and then nothing happens
@@ -119,7 +118,7 @@ namespace MarketView {
 
       RefreshViewState();
       UpdateTooltips();
-      NotifyDurationChanged();
+      OnPropertyChanged(nameof(Duration));
     }
 
     private struct BarHolder {

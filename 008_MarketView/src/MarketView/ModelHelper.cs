@@ -119,8 +119,8 @@ namespace MarketView
                var allSeries = data.ViewIndicator.IndicatorItems.Where(i => i.IsChart)
                    .SelectMany(i => data.SourceChart.Series.Where(s => IsSeriesMatch(s, i)));
                data.Items = allSeries.Select(s => new LegendItemEntry {
-                   BadgeTemplate = s.GetBadgeTemplate(),
-                   Name = Utility.StringName.GetName(s),
+                   BadgeTemplate = s.LegendItemBadgeTemplate,
+                   Name = s.Title?.ToString(),
                    Series = new SeriesStyle(s),
                })
                .ToList();
@@ -135,7 +135,7 @@ namespace MarketView
                if (targetRegion != Region.None) {
                    data.Message.TargetRegion = targetRegion;
                    data.Message.TargetAxis = GetTargetAxis(e.DropTarget, data.ViewIndicator.Axis);
-                   Communicator.GetInstance().Send(data.Message);
+                   Utility.Messaging.Messenger.Default.Send(data.Message);
                }
            };
            source.DragEnd += (s, e) => {
@@ -232,10 +232,10 @@ namespace MarketView
            // visibility. Otherwise the tag must equal the qualified abbreviation and the series
            // must be visible.
            if (indicatorItem.SeriesIndex == -1) {
-               return series.Tag.CastTo<string>() == indicatorItem.AbbreviationHash.ToString();
+               return series.Tag as string == indicatorItem.AbbreviationHash.ToString();
            }
 
-           return series.Tag.CastTo<string>() == IndicatorHelpers.GetQualifiedAbbreviation(indicatorItem) && series.IsVisible;
+           return series.Tag as string == IndicatorHelpers.GetQualifiedAbbreviation(indicatorItem) && series.IsVisible;
        }
    }
 }

@@ -153,5 +153,11 @@ namespace MarketView
         /// The element's model of type T, as ModelLocator.GetModel finds it.
         /// </summary>
         public static T GetModel<T>(this FrameworkElement element) where T : class => ModelLocator.GetModel<T>(element);
+
+        /// <summary>
+        /// The view's model: its DataContext when that is one, else the model of its view model.
+        /// </summary>
+        public static BaseModel GetBaseModel(this FrameworkElement element) =>
+            element?.DataContext as BaseModel ?? ModelLocator.GetModel<IndicatorViewBase>(element)?.Model;
     }
 }

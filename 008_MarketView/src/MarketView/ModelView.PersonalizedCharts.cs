@@ -17,9 +17,9 @@ using Utility;
 using Utility.Helpers;
 using TaldaDex;
 using TaldaDex.Code;
-using TaldaDex.Code.ChartPatterns;
+using static TaldaDex.Code.ChartPatterns;
 using TaldaDex.Code.Predictive;
-using TaldaDex.Code.ZigZagHarmonicPatterns;
+using static TaldaDex.Code.ZigZagHarmonicPatterns;
 
 namespace MarketView
 {
@@ -112,7 +112,7 @@ namespace MarketView
                     // The last value of row 0 is stored as the current price for this bar's time
                     // in the item's column values.
                     var currentPrice = values[0][firstLength - 1];
-                    var computed = new ComputedValueHolder(bar.Time, currentPrice);
+                    var computed = new ComputedValueHolder(bar.StartTime, currentPrice);
                     columnValues[item.AbbreviationHash].Add(computed);
                 }
                 else if (!indicator.IsStrikePrice())
@@ -179,7 +179,7 @@ namespace MarketView
                 if (values[0].IsAny())
                 {
                     var last = values[0].Last();
-                    SetIndicatorValue(indicator, bar.Time, last);
+                    SetIndicatorValue(indicator, bar.StartTime, last);
                 }
             }
 
@@ -193,7 +193,7 @@ namespace MarketView
                 BuildDifferenceSeries(firstLength, indicator);
             }
 
-            if (indicator.BaseAbbreviation == nameof(ABBR.OHLCV))
+            if (indicator.BaseAbbreviation == "OHLCV")
             {
                 BuildRangeSeries(firstLength, indicator);
             }
@@ -247,8 +247,8 @@ namespace MarketView
             {
                 var lastConfidence = values[1].LastOrDefault();
 
-                var aiOutlookConfidenceParameter = indicator?.Indicator?.IndicatorParameters.FirstOrDefault(p => p.Name == $"MinConfidenceTo{Strings.Show}");
-                var minConfidence = StringHelper.To(aiOutlookConfidenceParameter?.Value, 0.6f);
+                var aiOutlookConfidenceParameter = indicator?.Indicator?.GetIndicatorParameters().FirstOrDefault(p => p.Name == $"MinConfidenceTo{Strings.Show}");
+                var minConfidence = StringHelper.To(aiOutlookConfidenceParameter?.ParameterValue, 0.6f);
                 indicator!.IsUnavailable = lastConfidence < minConfidence;
             }
 
@@ -299,7 +299,7 @@ namespace MarketView
             AISentimentVM.Visible = AISentimentIndicator?.IndicatorItems?.FirstOrDefault()?.IsActive == true;
         }
 
-        public ViewIndicator? AISentimentIndicator => Indicators.FirstOrDefault(i => i.Indicator.BaseAbbreviation == Strings.AI_SENTIMENT);
+        public ViewIndicator? AISentimentIndicator => Indicators.FirstOrDefault(i => i.BaseAbbreviation == Strings.AI_SENTIMENT);
 
         private void ApplyAISentimentData(ViewIndicator indicator, AISentimentSpecificData? customData)
         {
@@ -375,7 +375,7 @@ namespace MarketView
             {
                 // When the delay completes, the method returns with IsBusy still true. Only a
                 // cancellation, from a newer refresh, reaches the reset below.
-                await Task.Delay(5000, token).BaseConfigureAwait(false);
+                await Task.Delay(5000, token).ConfigureAwait(false);
                 return;
             }
             catch (OperationCanceledException)
@@ -407,7 +407,7 @@ namespace MarketView
                 // seconds. Without data, it is cleared at once.
                 if (CandlestickPatternData.HasData)
                 {
-                    await Task.Delay(5000, token).BaseConfigureAwait(false);
+                    await Task.Delay(5000, token).ConfigureAwait(false);
                     return;
                 }
             }

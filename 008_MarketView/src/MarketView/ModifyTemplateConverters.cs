@@ -90,7 +90,7 @@ namespace MarketView
     }
     /// <summary>
     /// Visible only when the first value is true and the remaining values, passed to
-    /// VisibilityValueConverter, give Visible. Any unset value collapses the element.
+    /// FlagVisibilityConverter, give Visible. Any unset value collapses the element.
     /// </summary>
     internal sealed class VisibilityAnyConverter : System.Windows.Data.IMultiValueConverter
     {
@@ -104,7 +104,7 @@ namespace MarketView
             if (result == Visibility.Visible)
             {
                 if (!(bool)values[0] ||
-                    (Visibility)VisibilityValueConverter.Default.Convert(values.Skip(1).ToArray(), targetType, parameter, culture) != Visibility.Visible)
+                    (Visibility)FlagVisibilityConverter.Default.Convert(values.Skip(1).ToArray(), targetType, parameter, culture) != Visibility.Visible)
                 {
                     return Visibility.Collapsed;
                 }

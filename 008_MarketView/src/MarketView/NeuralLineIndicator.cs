@@ -287,7 +287,7 @@ namespace MarketView
             // The category given by the attributes is replaced by a formatted name built from the
             // prefix and the item name, so each line's properties are grouped under their own
             // heading.
-            PropertyDescriptor propertyDescriptorMode = new PropertyDescriptorMode(TypeDescriptor.GetProperties(this), propertyDescriptor, new Attribute[] { new CategoryAttribute(string.Format(ResourceStrings.Lookup(94949), s, ViewItem.Name)) });
+            PropertyDescriptor propertyDescriptorMode = TypeDescriptor.CreateProperty(GetType(), propertyDescriptor, new Attribute[] { new CategoryAttribute(string.Format(ResourceStrings.Lookup(94949), s, ViewItem.Name)) });
 
             return base.FilterProperty(propertyDescriptorMode);
         }

@@ -32,8 +32,8 @@ namespace MarketView {
             // Both blocks test the same string; a Guid found among tiled templates wins, and only
             // on a miss is it looked up as a blank template.
             if (e.Parameter is string deleteTemplateTreeItem) {
-                if (deleteTemplateTreeItem.TryAsGuid(out var deleteTemplateGuid)) {
-                    var deleteTemplateInfoViewItem = ApplicationContext.GetTiledTemplate(deleteTemplateGuid);
+                if (Guid.TryParse(deleteTemplateTreeItem, out var deleteTemplateGuid)) {
+                    var deleteTemplateInfoViewItem = BusinessServer.TemplateManager.Instance.GetTiledTemplate(deleteTemplateGuid);
                     if (deleteTemplateInfoViewItem != null) {
                         await ActivateViewAsync(ViewKind.Chart, deleteTemplateInfoViewItem);
                         return;
@@ -42,8 +42,8 @@ namespace MarketView {
             }
 
             if (e.Parameter is string templateTreeItemId) {
-                if (templateTreeItemId.TryAsGuid(out var templateGuid)) {
-                    var templateInfoViewItem = ApplicationContext.GetBlankTemplate(templateGuid);
+                if (Guid.TryParse(templateTreeItemId, out var templateGuid)) {
+                    var templateInfoViewItem = BusinessServer.TemplateManager.Instance.GetTemplate(templateGuid);
                     if (templateInfoViewItem != null) {
                         await ActivateViewAsync(ViewKind.Chart, templateInfoViewItem);
                         return;

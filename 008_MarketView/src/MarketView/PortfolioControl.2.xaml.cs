@@ -9,6 +9,7 @@ using System.Threading.Tasks;
 using System.Windows.Controls;
 using System.Windows.Data;
 using Utility.Helpers;
+using ViewMarket = ModelView.Models.ViewMarket;
 
 namespace MarketView
 {

@@ -43,19 +43,19 @@ namespace MarketView
 
 				// Captures which of the selected symbols already have a chart or grid view; these
 				// lists are what the user can choose to carry into the rollover.
-				var openedCharts = ModelView.ViewModels.PortfolioViewModel.Instance.OpenChartsForSymbols(symbols).Select(n => n.ViewSymbol).ToList();
-				var openedGrids = ModelView.ViewModels.PortfolioViewModel.Instance.OpenGridsForSymbols(symbols).Select(n => n.ViewSymbol).ToList();
+				var openedCharts = ModelView.ViewModels.PortfolioViewModel.Instance.OpenChartsForSymbols(symbols).Select(n => n.Symbol).ToList();
+				var openedGrids = ModelView.ViewModels.PortfolioViewModel.Instance.OpenGridsForSymbols(symbols).Select(n => n.Symbol).ToList();
 
                 int chartsOpened = MarketSymbolExtensions.SelectCurrentSymbols(openedCharts).Count();
                 int gridsOpened = MarketSymbolExtensions.SelectCurrentSymbols(openedGrids).Count();
                 int symbolsCount = MarketSymbolExtensions.SelectCurrentSymbols(symbols).Count();
 
-				ModelView.Models.ApplicationLogger.Info("Symbols Selected[{0}] Symbols Already Open[g:{1} c:{2}]".F(symbolsCount, chartsOpened, gridsOpened));
+				Utility.Logging.Log.Info("Symbols Selected[{0}] Symbols Already Open[g:{1} c:{2}]", symbolsCount, chartsOpened, gridsOpened);
 
                 // Queried a second time to count views that exist but are not open; any such view
                 // makes allClosed true, which changes the prompt wording.
-                int closedViewsCount = ModelView.ViewModels.PortfolioViewModel.Instance.OpenChartsForSymbols(symbols).Count((n) => !n.IsOpen)
-                    + ModelView.ViewModels.PortfolioViewModel.Instance.OpenGridsForSymbols(symbols).Count((n) => !n.IsOpen);
+                int closedViewsCount = ModelView.ViewModels.PortfolioViewModel.Instance.OpenChartsForSymbols(symbols).Count((n) => !ModelView.ViewModels.PortfolioViewModel.Instance.OpenViews.Contains(n))
+                    + ModelView.ViewModels.PortfolioViewModel.Instance.OpenGridsForSymbols(symbols).Count((n) => !ModelView.ViewModels.PortfolioViewModel.Instance.OpenViews.Contains(n));
 
                 bool allClosed = closedViewsCount > 0;
                 if (gridsOpened > 0 || chartsOpened > 0)

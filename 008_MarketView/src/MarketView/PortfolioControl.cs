@@ -43,30 +43,7 @@ namespace MarketView
         private ViewSymbol currentSymbol;
         private Popup hoverPopup;
 
-        internal Grid RootGrid;
-        internal XamTabControl MainTabControl;
-        internal TabItemEx marketTab;
-        internal SearchBox MarketSearchBox;
-        internal MarketDataTree MarketTree;
-        internal TabItemEx PortfolioTab;
-        internal Grid OpenViewsGrid2;
-        internal SearchBox PortfolioSearchBox;
-        internal Border PortfolioBorder;
-        internal ListView portfolioList;
-        internal DropTarget PortfolioDropTarget;
-        internal GridViewColumn PortfolioFirstColumn;
-        internal GridViewColumn PortfolioSecondColumn;
-        internal GridViewColumn PortfolioThirdColumn;
-        internal TabItemEx OpenViewsTab;
-        internal Grid OpenViewsGrid;
-        internal SearchBox OpenViewsSearchBox;
-        internal Border OpenViewsBorder;
-        internal ListView openViewsList;
-        internal DropTarget MarketDropTarget;
-        internal GridViewColumn OpenViewsFirstColumn;
-        internal GridViewColumn OpenViewsSecondColumn;
-        internal GridViewColumn OpenViewsThirdColumn;
-        internal GridViewColumn OpenViewsFourthColumn;
+        // The named elements (RootGrid, MarketTree, portfolioList, ...) are declared by PortfolioControl.xaml.
 
         private bool connectionUnmatched;
 
@@ -96,7 +73,7 @@ namespace MarketView
             DataContext = marketViewModel = MarketCollectionViewModel.Instance;
 
             marketSearchBox = new SymbolSearchViewModel2();
-            marketSearchBox.Completed += HandleMarketSearchComplete;
+            marketSearchBox.OnTaskFinished += HandleMarketSearchComplete;
 
             searchResultsHandler = new MarketSearchProvider(marketSearchBox);
 
@@ -110,7 +87,7 @@ namespace MarketView
             MarketSearchBox.SetupHistory(marketViewModel.SearchHistory);
 
             portfolioSearchNotifier = new SymbolSearchViewModel2();
-            portfolioSearchNotifier.Completed += HandlePortfolioSearchComplete;
+            portfolioSearchNotifier.OnTaskFinished += HandlePortfolioSearchComplete;
             // The searcher works over the ListView's own Items collection, so it searches what is
             // displayed, including any current view filter.
             marketSearchTab = new SymbolSearcher(portfolioList.Items, portfolioSearchNotifier);
@@ -129,7 +106,7 @@ namespace MarketView
             DataObject.AddPastingHandler(PortfolioSearchBox.TextBox, HandlePortfolioSearchPaste);
 
             codeFilter = new SymbolSearchViewModel2();
-            codeFilter.Completed += HandleOpenViewsSearchComplete;
+            codeFilter.OnTaskFinished += HandleOpenViewsSearchComplete;
             openViewsSelectionBinder = new SymbolSearcher(openViewsList.Items, codeFilter);
 
             OpenViewsSearchBox.OnFillSearchResults += PopulateSearchResults;
@@ -279,7 +256,7 @@ namespace MarketView
             // An empty list is skipped, so the portfolio is never asked to add an empty batch.
             if (Utility.Helpers.LinqHelper.IsAny(listViewCategories))
             {
-                var symbols = listViewCategories.Select(cat => cat.CategoryNode).ToList();
+                var symbols = listViewCategories.Select(cat => (ITreeNode)cat.Symbol).ToList();
                 marketViewModel.AddSymbolsToPortfolio(symbols);
             }
         }
@@ -301,13 +278,6 @@ namespace MarketView
 
         #endregion
 
-        private async Task AddNodesToIntelliScanAsync(IEnumerable<ITreeNode> nodes)
-        {
-            // The sequence is made concrete once, before the await, so the tree receives a fixed
-            // snapshot even if the source changes while the call is pending.
-            await MarketTree.ResetCheckboxesNew(nodes.ToList());
-        }
-
         /// <summary>
         /// Add to Intelliscan command.
         /// </summary>
@@ -319,14 +289,14 @@ namespace MarketView
         {
             try
             {
-                await MarketTree.AddAllNodesToIntelliscanNewAndPaste();
+                await AddNodesToIntelliScanAsync(GetSelectedTreeNodes().ToList());
             }
             catch (Exception ex)
             {
                 // This is an async void handler, so an exception escaping it would be raised on
                 // the dispatcher and could end the application. Failures are routed to the central
-                // handler instead, and its returned task is deliberately discarded.
-                _ = ExceptionHelper.Instance.HandleException(this.Name, ex);
+                // handler instead.
+                ErrorReport.HandleError(ex, ErrorReportType.NonCriticalError, this.Name, false);
             }
         }
 
@@ -338,11 +308,11 @@ namespace MarketView
             {
                 // Passes the command arguments through, which is what sets this variant apart from
                 // the one above.
-                await MarketTree.AddAllNodesToIntelliscanNewAndPaste(args: e);
+                await AddNodesToIntelliScanAsync(e.Parameter is ITreeNode node ? new[] { node } : GetSelectedTreeNodes().ToList());
             }
             catch (Exception ex)
             {
-                _ = ExceptionHelper.Instance.HandleException(this.Name, ex);
+                ErrorReport.HandleError(ex, ErrorReportType.NonCriticalError, this.Name, false);
             }
         }
 
@@ -356,8 +326,8 @@ namespace MarketView
             {
                 // Starts from the tree's multi-selection and keeps only items whose data is an
                 // ITreeNode.
-                var result = MarketTree.GetSelectedItems().Select(node => node.Data).OfType<ITreeNode>().ToList();
-                var market = MarketTree.CurrentNode?.Data as ITreeNode;
+                var result = MarketTree.SelectionSettings.SelectedNodes.Select(node => node.Data).OfType<ITreeNode>().ToList();
+                var market = MarketTree.ActiveNode?.Data as ITreeNode;
                 // The current node is added even when it is not part of the multi-selection. A
                 // right-clicked or focused market still counts without being selected, and the
                 // Contains check stops it being listed twice.
@@ -391,7 +361,7 @@ namespace MarketView
         {
             if (marketTab.IsSelected)
             {
-                var item = MarketTree.CurrentNode?.Data;
+                var item = MarketTree.ActiveNode?.Data;
                 if (item is ViewMarket || item is ViewSymbol)
                 {
                     MarketPropertiesView.CreateAndOpenMarketPropertiesWindow(item);

@@ -16,7 +16,6 @@ using Utility.Wpf.Helpers;
 using Utility;
 using Utility.Wpf;
 using System.Collections;
-using static ModelView.Views.PortfolioDockView;
 using System.Windows.Input;
 using System.Windows.Data;
 using ModelView.Messages;
@@ -169,8 +168,7 @@ namespace MarketView
             // currentTreeNode follows keyboard focus.
             currentTreeNode = e.CurrentSelectedNodes.FirstOrDefault() ?? MarketTree.ActiveNode;
 
-            var controller = Locator.Controller as ControllerEg;
-            controller?.Send(new MarketViewSelectedItemsChangedMessage());
+            Utility.Messaging.Messenger.Default.Send(new MarketViewSelectedItemsChangedMessage());
         }
 
         async void OpenChartCommand_Executed(object sender, ExecutedRoutedEventArgs e)
@@ -313,7 +311,7 @@ namespace MarketView
             }
             catch (Exception ex)
             {
-                Locator.MessageService.PopupFatal("returnSymbolsInDragDropDataObject", e.Data);
+                new MessageService().ShowError(ex);
             }
         }
 

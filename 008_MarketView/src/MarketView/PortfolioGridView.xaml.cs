@@ -1,5 +1,4 @@
 using BusinessServer;
-using Common;
 using DataModel;
 using ModelView.Models;
 using ModelView.ViewModels;
@@ -413,7 +412,7 @@ namespace MarketView
 			cIDs.Add(new IdName(StudyCurrent.GroupId, StudyCurrent.CategoryId, StudyCurrent.CategoryName));
 			cIDs.AddRange(StudyCurrent.ExtraCategories);
 
-			var markets = DatabaseCache.Instance.GetMarkets();
+			var markets = MarketManager.Instance.GetAllComplexMarkets();
 			var market = markets.FirstOrDefault(mkt => mkt.MarketId == StudyCurrent.MarketId);
 
 			// The primary category comes from the single value when the market has no list,

@@ -182,7 +182,7 @@ namespace MarketView
                     // The numbers 400 and 600 are passed as window size values.
                     InstanceHolder38.Invoke(window, 400d);
                     Easel.Invoke(window, 600d);
-                    SharedHolder114.Invoke(window, WindowSystemButtonsConfiguration.CancelClosePrint).ShowDialog();
+                    SharedHolder114.Invoke(window, WindowSystemButtonsConfiguration.NoMinimizeAndMaximizeButtons).ShowDialog();
                 }
             }
             finally

@@ -8,6 +8,7 @@ using Newtonsoft.Json.Linq;
 
 using Utility;
 using Utility.Helpers;
+using Utility.Logging;
 
 
 namespace MarketView
@@ -31,7 +32,7 @@ namespace MarketView
             // Deleting the file and installing an empty dictionary discards every stored
             // deviation, and the later load skips the file because the dictionary is no longer
             // null.
-            if (FileName.FileExists()) { System.IO.File.Delete(FileName); }
+            if (File.Exists(FileName)) { System.IO.File.Delete(FileName); }
 
             DeviationParams = new System.Collections.Generic.Dictionary<long, (decimal, String)>();
         }
@@ -43,11 +44,11 @@ namespace MarketView
                 LoadDeviationParams();
                 if (DeviationParams.ContainsKey(futureId)) { return DeviationParams[futureId]; }
             }
-            catch (Exception ex) { ex.LogError("Error load Deviations from file"); }
+            catch (Exception ex) { ex.Log("Error load Deviations from file"); }
 
             // A missing id, or any load failure, yields the market default amount as the percent
             // with an empty note.
-            return (GetProfitCalcAmount(market).AsDecimal(), "");
+            return ((decimal)GetProfitCalcAmount(market), "");
         }
 
         internal static void SetEntry(          long futureId, Shared.MarketType market, decimal percent, String note)
@@ -60,7 +61,7 @@ namespace MarketView
             {
                 DeviationParams[futureId] = (percent, note);
             }
-            else if (GetProfitCalcAmount(market).AsDecimal() != percent || note != null)
+            else if ((decimal)GetProfitCalcAmount(market) != percent || note != null)
             {
                 DeviationParams.Add(futureId, (percent, note));
             }
@@ -75,7 +76,7 @@ namespace MarketView
         public static int GetProfitCalcAmount(Shared.MarketType market)
         {
             return
-                market.In(Shared.MarketType.MarginFob, Shared.MarketType.MarginFut)
+                market.In(Shared.MarketType.Future, Shared.MarketType.FuturesOnly)
                     ? ModelView.Models.ApplicationContext.Instance.NumberOfProfitCalcContracts
                     : ModelView.Models.ApplicationContext.Instance.NumberOfProfitCalcShares
             ;
@@ -90,9 +91,9 @@ namespace MarketView
                     return
                         new JObject
                         {
-                            "Id".PoN(entry.Key),
-                            "V".PoN(entry.Value.Percent),
-                            "N".PoN(entry.Value.Note ?? String.Empty),
+                            new JProperty("Id", entry.Key),
+                            new JProperty("V", entry.Value.Percent),
+                            new JProperty("N", entry.Value.Note ?? String.Empty),
                         }
                     ;
                 })
@@ -107,7 +108,7 @@ namespace MarketView
                     File.WriteAllText(FileName, jArray.To<string>());
                     return;
                 }
-                catch (Exception ex) { ex.LogError("Error serialize Profit Calc Deveiation Params to {0} json, tryNo#{1}".I(tryNo, FileName)); }
+                catch (Exception ex) { ex.Log(string.Format("Error serialize Profit Calc Deveiation Params to {0} json, tryNo#{1}", tryNo, FileName)); }
             }
         }
 
@@ -116,7 +117,7 @@ namespace MarketView
             if (DeviationParams == null)
             {
                 String fileName = FileName;
-                if (fileName.FileExists())
+                if (File.Exists(fileName))
                 {
                     using (var sr = new StreamReader(fileName))
                     using (var jsonTextReader = new JsonTextReader(sr))

@@ -220,12 +220,12 @@ namespace MarketView
                     parent.ObjectProperties.Add(newProp);
                     // Only types that pass IsBitFlag get a drop-down. All others stay with the
                     // text template, because PossibleValues stays null.
-                    if (Shared.Functions.IsBitFlag(origProp.PropertyType))
+                    if (Utility.Helpers.Functions.IsBitFlag(origProp.PropertyType))
                     {
                         List<PossibleValue> pvs = new List<PossibleValue>();
                         if (newProp.DataType == typeof(LineType))
                         {
-                            foreach (KeyValuePair<long, string> pair in Shared.Functions.GetEnumAsDictionary<LineType>())
+                            foreach (KeyValuePair<long, string> pair in Utility.Helpers.Functions.GetEnumAsDictionary<LineType>())
                             {
                                 DoubleCollection dc = StyleExtensions.CreateDashArray((LineType)pair.Key);
                                 PossibleValue pv;
@@ -252,8 +252,8 @@ namespace MarketView
                         else
                         {
 
-                            Dictionary<long, string> possibleValues1 = Shared.Functions.GetEnumAsDictionary(origProp.PropertyType, true);
-                            Type t = Functions.GetTypeWithoutChildName(origProp.PropertyType);
+                            Dictionary<long, string> possibleValues1 = Utility.Helpers.Functions.GetEnumAsDictionary(origProp.PropertyType, true);
+                            Type t = Utility.Helpers.Functions.GetTypeWithoutChildName(origProp.PropertyType);
                             foreach (KeyValuePair<long, string> pair in possibleValues1)
                             {
                                 // Exclusions are keyed by property Name but compared against the

@@ -5,7 +5,7 @@ using System.Windows.Data;
 namespace MarketView
 {
     /// <summary>
-    /// True only for a CustomLine whose ToolbarState is non-zero. An unset value leaves the target
+    /// True only for a CustomLine that shows its profit calculator or target shooter toolbar. An unset value leaves the target
     /// untouched.
     /// </summary>
     internal sealed class CustomLineVisibilityConverter : System.Windows.Data.IValueConverter
@@ -21,7 +21,7 @@ namespace MarketView
             {
                 var line = value as DataModel.CustomLine;
                 // A non-CustomLine value yields false, not DoNothing.
-                returnValue = line != null && (int)line.ToolbarState != 0;
+                returnValue = line != null && (line.ShowProfitCalc || line.ShowTargetShooter);
             }
             return returnValue;
         }

@@ -293,9 +293,9 @@ namespace MarketView
             return FindResource<DataTemplate>(ResourceStrings.Lookup(14613));
         }
 
-        internal static DataTemplate GetPanelTemplate()
+        internal static ControlTemplate GetPanelTemplate()
         {
-            return FindResource<DataTemplate>(ResourceStrings.Lookup(14679));
+            return FindResource<ControlTemplate>(ResourceStrings.Lookup(14679));
         }
 
         /// <summary>

@@ -19,10 +19,10 @@ namespace MarketView
             if (filter is null || filter.IsEmpty)
                 return filteredRows;
 
-            if (!ValueHelper._IsNull(filter.FormFilterItemGroups))
+            if (filter.FilterGroups != null)
                 filteredRows = ApplyFilterItemGroups(rows: filteredRows, filter: filter);
 
-            if (filter.ResultOrders.IsAny<ResultOrder>())
+            if (filter.OrderResults.IsAny<ResultOrder>())
                 filteredRows = ApplyResultOrders(rows: filteredRows, filter: filter);
 
             // This runs after sorting, so first and last N refer to the sorted order.
@@ -35,15 +35,15 @@ namespace MarketView
         // private
         private static List<IndicatorRow> ApplyResultLimitation(List<IndicatorRow> rows, FormFilter filter)
         {
-            switch (filter.ResultLimitation)
+            switch (filter.LimitResults)
             {
                 case ResultLimitation.FirstNRows:
                     // Take returns every row when TopValue exceeds the count, and none when
                     // TopValue is zero or negative.
-                    rows = rows.Take(filter.TopValue).ToList<IndicatorRow>();
+                    rows = rows.Take(filter.LimitResultValue).ToList<IndicatorRow>();
                     break;
                 case ResultLimitation.LastNRows:
-                    rows = rows.TakeLast(filter.TopValue).ToList<IndicatorRow>();
+                    rows = rows.TakeLast(filter.LimitResultValue).ToList<IndicatorRow>();
                     break;
             }
 
@@ -54,20 +54,20 @@ namespace MarketView
         // private
         private static List<IndicatorRow> ApplyResultOrders(List<IndicatorRow> rows, FormFilter filter)
         {
-            var firstResultOrder = filter.ResultOrders.First();
+            var firstResultOrder = filter.OrderResults.First();
 
             // OrderBy followed by ThenBy sorts by the first ResultOrder and breaks ties with each
             // later one in list order. Rows that tie on every key keep their input order because
             // the sort is stable.
             var orderedRows = rows.OrderBy(
                 keySelector: row => row,
-                comparer: GetComparer(rowIndex: firstResultOrder.Abbreviation, firstResultOrder.Descending)
+                comparer: GetComparer(rowIndex: firstResultOrder.IndicatorItemAbbreviation, firstResultOrder.IsDescending)
                 );
 
-            foreach (var resultOrder in filter.ResultOrders.Skip(1)) 
+            foreach (var resultOrder in filter.OrderResults.Skip(1)) 
                 orderedRows = orderedRows.ThenBy(
                     keySelector: row => row,
-                    comparer: GetComparer(rowIndex: resultOrder.Abbreviation, resultOrder.Descending)
+                    comparer: GetComparer(rowIndex: resultOrder.IndicatorItemAbbreviation, resultOrder.IsDescending)
                     );
 
             rows = orderedRows.ToList<IndicatorRow>();
@@ -91,38 +91,38 @@ namespace MarketView
                     textValue = null,
                 }).ToList();
 
-                var filterItems = filter.FormFilterItemGroups.SelectMany(filterItemGroup => filterItemGroup).ToList();
+                var filterItems = filter.FilterGroups.SelectMany(filterItemGroup => filterItemGroup).ToList();
 
 
-                if (filter.FilterItemCombinationOperator == CombineGroupOperator.And)
+                if (filter.CombineGroupOperator == CombineGroupOperator.GroupsByAndConditionsByOr)
                 {
                     // In AND mode every symbol starts as kept, and each group removes the rows it
                     // does not catch, so a row survives only if every group catches it. A group
                     // made with isAccumulating false catches a row when any of its items matches.
-                    resultRows = new HashSet<long>(rows.Select<IndicatorRow, long>(row => row.Symbol.Symbol));
+                    resultRows = new HashSet<long>(rows.Select<IndicatorRow, long>(row => row.Symbol.Id));
 
-                    foreach (var filterItemGroup in filter.FormFilterItemGroups)
+                    foreach (var filterItemGroup in filter.FilterGroups)
                         foreach (var rowIndex in GetFilteredIndices_(rows, _Symbols_Strings_Singles_Arrays, filterItemGroup, isAccumulating: false, inverted: true))
                             resultRows.Remove(rowIndex);
                 }
-                else if (filter.FilterItemCombinationOperator == CombineGroupOperator.Or)
+                else if (filter.CombineGroupOperator == CombineGroupOperator.GroupsByOrConditionsByAnd)
                 {
                     // In OR mode the set starts empty and each group adds the rows it catches, so
                     // a row is kept if any group catches it. A group made with isAccumulating true
                     // catches a row only when all of its items match.
                     resultRows = new();
 
-                    foreach (var filterItemGroup in filter.FormFilterItemGroups)
+                    foreach (var filterItemGroup in filter.FilterGroups)
                         foreach (var rowIndex in GetFilteredIndices_(rows, _Symbols_Strings_Singles_Arrays, filterItemGroup, isAccumulating: true, inverted: false))
                             resultRows.Add(rowIndex);
                 }
 
                 // return remaining rows
-                return rows.Where(row => resultRows.Contains(row.Symbol.Symbol)).ToList();
+                return rows.Where(row => resultRows.Contains(row.Symbol.Id)).ToList();
             }
             catch (Exception ex)
             {
-                Log.Exception(ex);
+                Utility.Logging.Log.Error(ex);
                 // If any step throws, the rows come back unfiltered and not partly filtered.
                 // Ordering and limiting still run on them afterwards.
                 return rows;
@@ -153,7 +153,7 @@ namespace MarketView
                     GetRowValues(
                         rows,
                         _Symbols_Strings_Singles_Arrays.row,
-                        filterItem.FormItemName,
+                        filterItem.IndicatorItemAbbreviation,
                         out value11,
                         out value13
                         );
@@ -166,16 +166,16 @@ namespace MarketView
                     Single? value12 = null;
                     string? value12_ = null;
 
-                    switch (filterItem.Value12Type)
+                    switch (filterItem.ValueType)
                     {
-                        // Here Value12 names a second column, and its numeric value from the same
+                        // Here Value names a second column, and its numeric value from the same
                         // row is the comparison value.
                         case FormFilterValueType.DoubleStrings:
 
                             GetRowValues(
                                 rows,
                                 _Symbols_Strings_Singles_Arrays.row,
-                                filterItem.Value12,
+                                filterItem.Value,
                                 out value12,
                                 out value12_
                                 );
@@ -186,20 +186,20 @@ namespace MarketView
 
                         case FormFilterValueType.NumberList:
 
-                            // The whole Value12 must parse as one number. Otherwise the item is
+                            // The whole Value must parse as one number. Otherwise the item is
                             // treated as not relevant.
-                            value12 = GetSingleFromString(value: filterItem.Value12);
+                            value12 = GetSingleFromString(value: filterItem.Value);
                             filterItemIsRelevant = value12.HasValue;
                             break;
 
                         case FormFilterValueType.StringList:
 
-                            var _Values12_4_5s = filterItem.Value12?.Split(',');
+                            var _Values12_4_5s = filterItem.Value?.Split(',');
                             filterItemIsRelevant = _Values12_4_5s.IsAny<string>();
 
                             // possibility to limit number items depending on the selected FilterItemOperator
                             // because they are not needed for comparison
-                            if (filterItemIsRelevant && filterItem.Value15.In(
+                            if (filterItemIsRelevant && filterItem.Operator.In(
                                 FormFilterOperator.SingleValueInRange,
                                 FormFilterOperator.NumberIsNotInRange
                                 )
@@ -232,7 +232,7 @@ namespace MarketView
                     var filterItemIsAMatch = false;
 
                     // one "equal" "greater than", "less than" etc. criterion
-                    switch (filterItem.Value15)
+                    switch (filterItem.Operator)
                     {
                         case FormFilterOperator.StringInListIsEqual:           // 0
                             // A text list compares the row's text cell. A single parsed number
@@ -295,7 +295,7 @@ namespace MarketView
                 // rows the group did not catch, which is what the AND pass removes. With inverted
                 // false it returns the caught rows.
                 if (!thisRowIsACatch == inverted)
-                    filteredIndices.Add(_Symbols_Strings_Singles_Arrays.row.Symbol.Symbol);
+                    filteredIndices.Add(_Symbols_Strings_Singles_Arrays.row.Symbol.Id);
             }
 
             return filteredIndices;

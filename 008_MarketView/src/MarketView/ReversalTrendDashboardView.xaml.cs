@@ -80,7 +80,7 @@ namespace MarketView {
                 // Matching needs an exact date; if no bar has that date the index is negative and
                 // the last value stays in use.
                 int num2 = chartViewModel.AllBars.IndexOf((Shared.IBar i) => 
-                    i.Date == crosshairDate
+                    i.StartTime == crosshairDate
                 );   
                 
                 // Bar index and trend row index are assumed aligned; an index beyond the row keeps

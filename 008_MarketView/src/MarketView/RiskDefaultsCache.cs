@@ -13,7 +13,7 @@ namespace MarketView
     {
         static Dictionary<long, RiskManagementDefaults> cachedDefaults;
 
-        static readonly string FileName = Path.Combine(Helpers.GetSlpsDatabaseDirectory(), "risk_management_defaults.json");
+        static readonly string FileName = Path.Combine(Shared.PathManager.Instance.DatabaseDirectory, "risk_management_defaults.json");
 
         /// <summary>
         /// Deletes the JSON file and starts with an empty cache.
@@ -98,7 +98,7 @@ namespace MarketView
             {
                 try
                 {
-                    File.WriteAllText(FileName, JSonConvertUtil.SerializeObjectAsCamelCase(defaults));
+                    File.WriteAllText(FileName, JsonConvert.SerializeObject(defaults));
                     break;
                 }
                 catch (Exception exc)
@@ -126,10 +126,10 @@ namespace MarketView
                             var parsed = JToken.ReadFrom(jsonReader);
                             // Entries missing IsShortPosition, Numerator or Denominator fall back
                             // to the helpers' defaults, while ProgramCode is read with LongValue.
-                            var defaults = ((JArray)parsed).Select(d => (ProgramCode: d["ProgramCode"].LongValue(),
-                                                   defaults: new RiskManagementDefaults(d["IsShortPosition"].BoolWithDefault(),
-                                                                                        d["Numerator"].IntWithDefault(),
-                                                                                        d["Denominator"].IntWithDefault())));
+                            var defaults = ((JArray)parsed).Select(d => (ProgramCode: (long)d["ProgramCode"],
+                                                   defaults: new RiskManagementDefaults(((bool?)d["IsShortPosition"]) ?? false,
+                                                                                        ((int?)d["Numerator"]) ?? 0,
+                                                                                        ((int?)d["Denominator"]) ?? 0)));
 
                             // A repeated ProgramCode in the file makes ToDictionary throw and
                             // leaves the cache null, so every read retries the load and falls

@@ -7,7 +7,6 @@ namespace MarketView
     using System.Windows;
     using System.Windows.Controls.Primitives;
     using ModelView.Models;
-    using Services;
     using DataModel;
     using Infragistics.Windows.DataPresenter;
     using DataProvider;
@@ -33,10 +32,10 @@ namespace MarketView
             Item = item;
             Line = line;
 
-            // A line whose DashStyle holds raw style text keeps its own saved style; any other
+            // A line whose Style holds raw style text keeps its own saved style; any other
             // line starts from the supplied style.
-            if (StyleExtensions.IsRawStyleText(Line.DashStyle))
-                MarkerStyle = StyleExtensions.ParseStyleText(Line.DashStyle, targetStyle);
+            if (StyleExtensions.IsRawStyleText(Line.Style))
+                MarkerStyle = StyleExtensions.ParseStyleText(Line.Style, targetStyle);
             else
                 MarkerStyle = targetStyle;
 
@@ -78,7 +77,7 @@ namespace MarketView
 
             // The serialized text on the line is the saved form; the constructor parses it back
             // when the editor opens again.
-            Line.DashStyle = StyleExtensions.SerializeStyle(MarkerStyle);
+            Line.Style = StyleExtensions.SerializeStyle(MarkerStyle);
 
             // Raises the style notification before the setter raises its own property
             // notification.

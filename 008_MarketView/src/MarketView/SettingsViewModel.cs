@@ -102,20 +102,20 @@ namespace MarketView
             var item = a as PinnedFile;
             var documentType = FileInformation.GetFileType(item.FileName);
 
-            // Files that are neither views nor templates are ignored without any change to the
+            // Files that are neither portfolios nor IntelliScans are ignored without any change to the
             // startup items.
-            if (documentType == DocumentFileType.Unknown)
+            if (documentType == DocumentFileType.Invalid)
             {
                 return;
             }
-            else if (documentType == DocumentFileType.View)
+            else if (documentType == DocumentFileType.Portfolio)
             {
                 // An unpinned file passes null rather than its name.
-                _applicationContext.StartupItems.OpenAtStartup(DocumentFileType.View, item.IsPinned ? item.FileName : null);
+                _applicationContext.StartupItems.OpenAtStartup(DocumentFileType.Portfolio, item.IsPinned ? item.FileName : null);
             }
-            else if (documentType == DocumentFileType.Template)
+            else if (documentType == DocumentFileType.IntelliScan)
             {
-                _applicationContext.StartupItems.OpenAtStartup(DocumentFileType.Template, item.IsPinned ? item.FileName : null);
+                _applicationContext.StartupItems.OpenAtStartup(DocumentFileType.IntelliScan, item.IsPinned ? item.FileName : null);
             }
             return;
         }

@@ -3,8 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using ModelView.Commands;
-using ModelView.DTO.Analytics;
-using ModelView.Helpers.HelperClasses;
 using ModelView.Models;
 
 namespace MarketView {

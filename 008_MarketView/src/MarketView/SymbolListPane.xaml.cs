@@ -24,7 +24,7 @@ namespace MarketView
             if (!tabs.IsAny())
                 return;
 
-            var symbols = tabs.Select(GetSymbol).ToList();
+            var symbols = tabs.Select(DelegateCache.Instance.GetSymbol).ToList();
             await marketViewModel.AddToIntelliScan(symbols);
         }
 
@@ -34,7 +34,7 @@ namespace MarketView
             {
                 // Lookup(221744) supplies the timer label; the using block ends the timer when the
                 // await completes or throws.
-                using (Log.Instance.StartTimer(ResourceStrings.Lookup(221744), Log.Level.Debug))
+                using (Log.StartTimer(ResourceStrings.Lookup(221744), Log.Level.Debug))
                 {
                     await marketViewModel.AddToIntelliScan(nodes);
                 }

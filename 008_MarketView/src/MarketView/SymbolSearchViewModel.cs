@@ -6,11 +6,13 @@ using System.ServiceModel;
 using System.Diagnostics;
 
 using DataModel;
+using ModelView;
 using ModelView.Models;
 using ModelView.ViewModels;
 using Shared.TODataService;
 using Utility;
 using Utility.Helpers;
+using ViewMarket = ModelView.Models.ViewMarket;
 
 namespace MarketView
 {
@@ -67,7 +69,7 @@ namespace MarketView
         {
             // A FaultException gets a fixed message. Any other exception uses the text that
             // ResilientInvoker builds.
-            SNLog.Error(exception, "SymbolSuggestionDataGridModelView Delay Runner Faulted");
+            LogHelper.Error(exception, "SymbolSuggestionDataGridModelView Delay Runner Faulted");
 
             if (exception is System.ServiceModel.FaultException)
                 this.ErrorMessage = $"Server no longer exist. Contact your system support.";
@@ -157,22 +159,22 @@ namespace MarketView
             
             if (m1 != null || s1 != null)
             {
-                SNLog.Info($"SymbolSuggestionDataGridModelView {symbolName} found in loaded symbols!");
+                LogHelper.Info($"SymbolSuggestionDataGridModelView {symbolName} found in loaded symbols!");
 
                 // For these statuses the loaded item is still returned. The status request is only
                 // sent to the server as a side effect.
-                var marketStatus = m1?.ComplexMarket.MarketStatus;
+                var marketStatus = m1?.ComplexMarket.LicenseCode;
 
                 if (StockClubMarkets.IsStockClubName(marketStatus))
-                    ServiceCall().RequestSymbolStatus(m1.Name, s1.Symbol.Name);
+                    BusinessServer.BusinessMgr.Instance.RecordStockClubCandidateRequest(m1.Name, s1.Symbol.Name);
                 else if (IsTradeableSymbol(marketStatus) == false)
-                    ServiceCall().RequestSymbolStatus(m1.Name, s1.Symbol.Name);
+                    BusinessServer.BusinessMgr.Instance.RecordStockClubCandidateRequest(m1.Name, s1.Symbol.Name);
                 else if (StockClubMarkets.IsStockClubPath(marketStatus))
                 {
                     // A stale UI tick clock drops the local match so that server data is used
                     // instead. If the last update was 40 s ago, 40 >= 35, so the lookup falls
                     // through to SymbolAvailabilityInfo.
-                    if (UTCDateTime.Now - TickRunnerViewModel.Instance.CurrentUIUpdateTime >=
+                    if (DateTime.UtcNow - StaleDataCheckService.Instance.GetLastRefreshTime(m1.ComplexMarket.ExchangeId).ToUniversalTime() >=
                                 TimeSpan.FromSeconds(35))
                         (m1, s1) = (null, null);
                 }
@@ -181,8 +183,8 @@ namespace MarketView
                     return CreateItem(m1, s1);
             }
 
-            var info = ServiceCall()
-                            .SymbolAvailabilityInfo(symbolName);
+            var info = BusinessServer.BusinessMgr.Instance
+                            .GetSymbolAvailability(symbolName);
 
             // The server may report a different main symbol. That main symbol is looked up locally
             // before a result is built from the server info alone.
@@ -194,22 +196,22 @@ namespace MarketView
 
                     if (m1 != null || s1 != null)
                     {
-                        SNLog.Info($"SymbolSuggestionDataGridModelView {symbolName} changed to main {info.MainSymbol} and found {info.MainSymbol} in loaded symbols!");
+                        LogHelper.Info($"SymbolSuggestionDataGridModelView {symbolName} changed to main {info.MainSymbol} and found {info.MainSymbol} in loaded symbols!");
 
                         return CreateItem(m1, s1);
                     }
                     else
-                        SNLog.Info($"SymbolSuggestionDataGridModelView {symbolName} changed to main {info.MainSymbol} but not found in loaded symbols!");
+                        LogHelper.Info($"SymbolSuggestionDataGridModelView {symbolName} changed to main {info.MainSymbol} but not found in loaded symbols!");
 
                     return CreateItemBySymbolAvailabilityInfo(info);
                 }
                 else
-                    SNLog.Info($"SymbolSuggestionDataGridModelView {symbolName} changed to main {info.MainSymbol} but not found in loaded symbols!");
+                    LogHelper.Info($"SymbolSuggestionDataGridModelView {symbolName} changed to main {info.MainSymbol} but not found in loaded symbols!");
 
                 return CreateItemBySymbolAvailabilityInfo(info);
             }
             else
-                SNLog.Info($"SymbolSuggestionDataGridModelView {symbolName} is not main! info.MainSymbol none");
+                LogHelper.Info($"SymbolSuggestionDataGridModelView {symbolName} is not main! info.MainSymbol none");
 
             // Reached when info is null or has no main symbol. The result keeps the name the user
             // typed.
@@ -223,7 +225,7 @@ namespace MarketView
         private bool IsTradeableSymbol(string marketStatus)
         {
             if (StockClubMarkets.IsSocialPack(marketStatus))
-                return RuleViewModel.HasRight("TRADE");
+                return Slps.License.IsFeatureValid("TRADE");
 
             return true;
         }
@@ -261,33 +263,29 @@ namespace MarketView
             var cm = market.ComplexMarket;
 
             var marketMemberGroups = ViewCategory.HasLookupMatch(
-                                                    cm.MarketMemberGroups,
-                                                    cm.MarketInformation,
-                                                    cm.MarketGroupCode
+                                                    cm.GroupName,
+                                                    cm.GroupType,
+                                                    cm.CategoryName
                                                 );
 
             ruleInfoList
-                .Add(($"GroupCode: {cm.MarketGroupCode}; MemberGroups: {cm.MarketMemberGroups};",
+                .Add(($"GroupCode: {cm.CategoryName}; MemberGroups: {cm.GroupName};",
                     marketMemberGroups));
 
             foreach (var i in market.ExtraCategories)
             {
                 var extraCategory = i;
 
-                var extraCm = CategoryExtension
-                                .GetCategory(
-                                    CachedDataViewModel.Instance.CategoryDictionary,
-                                    extraCategory.Id,
-                                    false);
+                var extraCm = BusinessServer.MarketManager.Instance.GetGroupByCategoryId(extraCategory.Id, false);
 
                 if (extraCm != null)
                 {
-                    var text = $"GroupCode: {extraCategory.Name}; MemberGroups: {extraCm.MarketMemberGroups};";
+                    var text = $"GroupCode: {extraCategory.Name}; MemberGroups: {extraCm.Name};";
 
                     var extraCategoryMemberGroups =
                         ViewCategory.HasLookupMatch(
-                                        extraCm.MarketMemberGroups,
-                                        extraCm.MarketInformation,
+                                        extraCm.Name,
+                                        extraCm.GroupType,
                                         extraCategory.Name
                                     );
 
@@ -328,17 +326,17 @@ namespace MarketView
 
             // The order of these checks matches CreateItem(string), so a loaded symbol that
             // triggered a status request shows "Checking...".
-            if(StockClubMarkets.IsStockClubName(cm.MarketStatus) == true)
+            if(StockClubMarkets.IsStockClubName(cm.LicenseCode) == true)
                 res.Info = $"Checking...";
-            else if (IsTradeableSymbol(cm.MarketStatus) == false)
+            else if (IsTradeableSymbol(cm.LicenseCode) == false)
                 res.Info = $"Checking...";
-            else if (StockClubMarkets.IsStockClubPath(cm.MarketStatus) == true)
+            else if (StockClubMarkets.IsStockClubPath(cm.LicenseCode) == true)
             {
-                var halt = StockClubMarkets.ParseStockPackMonth(cm.MarketStatus);
+                var halt = StockClubMarkets.ParseStockPackMonth(cm.LicenseCode);
 
                 // A missing halt month, or one still in the future in EST, counts as pending. Only
                 // a past month gives the holiday text.
-                if(halt == null || halt.Value.ToEst() > DateTime.UtcNow.ToEst())
+                if(halt == null || halt.Value > DateTime.Now)
                     res.Info = $"Checking...";
                 else
                     res.Info = $"Status: {zone} Delta holiday status Checking...";
@@ -379,7 +377,7 @@ namespace MarketView
 
             if (info != null)
             {
-                var marketRefeshTime = info.GetUTCAllMarketsRefreshTime();
+                var marketRefeshTime = info.UTCAllMarketsRefreshTime;
 
                 // A refresh time from the server means the market data is outdated, so a warning
                 // is added next to the status.
@@ -398,16 +396,16 @@ namespace MarketView
                     new SearchResult
                     {
                         Name = info.MainSymbol,
-                        MarketName = info.ProductType(),
+                        MarketName = info.ProductType,
                     };
 
             // The server's "same as when available" flag takes precedence over the available-since
             // date.
-            if (info.SamePerWhenAvailable())
+            if (info.SamePerWhenAvailable)
                 item.Info = "Status: Same as when Available";
             else
             {
-                var marketAvailableSinceDate = info.GetUTCAllMarketsAvailableDate();
+                var marketAvailableSinceDate = info.UTCAllMarketsAvailableDate;
 
                 if(marketAvailableSinceDate != null)
                     item.Info = $"Status: Available since {marketAvailableSinceDate}";
@@ -415,7 +413,7 @@ namespace MarketView
                     item.Info = $"Checking...";
             }
 
-            var marketRefeshTime = info.GetUTCAllMarketsRefreshTime();
+            var marketRefeshTime = info.UTCAllMarketsRefreshTime;
 
             if(marketRefeshTime != null)
                 item.RepeatedRequest = $"Expired data! Unable to reach certain guaranteed market( vDataCenter latest data received before {marketRefeshTime}) Check mass messages.";

@@ -121,5 +121,107 @@ namespace MarketView {
                 return ResourceManager.GetString("MarketTypeRoot", resourceCulture);
             }
         }
+        
+        internal static string DuplicateViewName {
+            get {
+                return ResourceManager.GetString("DuplicateViewName", resourceCulture);
+            }
+        }
+        
+        internal static string UPDATE_BUTTON_TEXT {
+            get {
+                return ResourceManager.GetString("UPDATE_BUTTON_TEXT", resourceCulture);
+            }
+        }
+        
+        internal static string EXCEPTION_LINE_DISPLAY {
+            get {
+                return ResourceManager.GetString("EXCEPTION_LINE_DISPLAY", resourceCulture);
+            }
+        }
+        
+        internal static string EXCEPTION_RESTORE_DEFAULT_ACTION {
+            get {
+                return ResourceManager.GetString("EXCEPTION_RESTORE_DEFAULT_ACTION", resourceCulture);
+            }
+        }
+        
+        internal static string GridIcon {
+            get {
+                return ResourceManager.GetString("GridIcon", resourceCulture);
+            }
+        }
+        
+        internal static string IndIcon {
+            get {
+                return ResourceManager.GetString("IndIcon", resourceCulture);
+            }
+        }
+        
+        internal static string IntelliScanIcon {
+            get {
+                return ResourceManager.GetString("IntelliScanIcon", resourceCulture);
+            }
+        }
+        
+        internal static string OverwrittenMessage {
+            get {
+                return ResourceManager.GetString("OverwrittenMessage", resourceCulture);
+            }
+        }
+        
+        internal static string SaveDefaultSettings {
+            get {
+                return ResourceManager.GetString("SaveDefaultSettings", resourceCulture);
+            }
+        }
+        
+        internal static string TreeViewIcon {
+            get {
+                return ResourceManager.GetString("TreeViewIcon", resourceCulture);
+            }
+        }
+        
+        internal static string TreeView_IndicatorTree_IndicatorTree {
+            get {
+                return ResourceManager.GetString("TreeView_IndicatorTree_IndicatorTree", resourceCulture);
+            }
+        }
+        
+        internal static string TreeView_Indicator_Indicator {
+            get {
+                return ResourceManager.GetString("TreeView_Indicator_Indicator", resourceCulture);
+            }
+        }
+        
+        internal static string TreeView_Indicator_IntelliScan {
+            get {
+                return ResourceManager.GetString("TreeView_Indicator_IntelliScan", resourceCulture);
+            }
+        }
+        
+        internal static string SearchBoxTooManyResults {
+            get {
+                return ResourceManager.GetString("SearchBoxTooManyResults", resourceCulture);
+            }
+        }
+        
+        internal static string CORE_UKNOWN_FORMULA_EXCEPTION {
+            get {
+                return ResourceManager.GetString("CORE_UKNOWN_FORMULA_EXCEPTION", resourceCulture);
+            }
+        }
+        
+        internal static string CORE_UPDATE_VIEW_EXCEPTION {
+            get {
+                return ResourceManager.GetString("CORE_UPDATE_VIEW_EXCEPTION", resourceCulture);
+            }
+        }
+        
+        internal static string LONG_VIEW_NAME {
+            get {
+                return ResourceManager.GetString("LONG_VIEW_NAME", resourceCulture);
+            }
+        }
     }
 }

@@ -1,5 +1,4 @@
 using System.Windows.Input;
-using static ModelView.Commands.ViewCommands;
 namespace MarketView
 {
     internal sealed class UpdateNotice : ObservableViewModel

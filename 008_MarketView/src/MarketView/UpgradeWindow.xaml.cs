@@ -99,7 +99,7 @@ namespace MarketView
 				}
 				catch (Exception ex)
 				{
-					Logger.Log (ex, ResourceStrings.Lookup (189588), UpgradeNotificationViewModel.Instance.InstallerPath);
+					Logger.Error (ex, ResourceStrings.Lookup (189588), UpgradeNotificationViewModel.Instance.InstallerPath);
 
 					UpgradeNotificationViewModel.Instance.ChangeInstallerPath (NotificationWindow.CreateNewInstallerPath (UpgradeNotificationViewModel.Instance.InstallerPath));
 				}
@@ -156,7 +156,7 @@ namespace MarketView
 
 					if (Process.Start (localInstallerPath, commandArgument).WaitForExit (10000) == false)
 					{
-						Logger.Log (ResourceStrings.Lookup (190130));
+						Logger.Info (ResourceStrings.Lookup (190130));
 					}
 				}
 				catch (Exception ex)
@@ -167,7 +167,7 @@ namespace MarketView
 			else
 			{
 				UpdateDisplayForDownloadFailure (string.Concat (ResourceStrings.Lookup (190320), localInstallerPath));
-				Logger.Log (string.Concat (ResourceStrings.Lookup (190320), localInstallerPath));
+				Logger.Info (string.Concat (ResourceStrings.Lookup (190320), localInstallerPath));
 			}
 
 			if (!disablePostShutdownAttempt)

@@ -15,7 +15,6 @@ using Infragistics.Windows.DataPresenter;
 using ModelView.Models;
 using ModelView.ViewModels;
 using Utility.Helpers;
-using Character = Utility.Helpers.Character;
 
 namespace MarketView
 {
@@ -76,9 +75,9 @@ namespace MarketView
                             // A column hidden in the grid loses its stored filter here. Step 3
                             // then finds an empty name and adds no filter, so the field ends up
                             // unfiltered.
-                            if (!column.IsVisibleInGrid())
+                            if (!column.IsVisible)
                             {
-                                column.SetNameForColumn(string.Empty);
+                                column.Heading = string.Empty;
                             }
                             // 2 - filters
                             {
@@ -91,7 +90,7 @@ namespace MarketView
                             {
                                 // The column keeps its serialized filter XML as its name; an empty
                                 // value means there is no filter to restore.
-                                var name = column.GetNameForColumn();
+                                var name = column.Heading;
                                 if (!string.IsNullOrEmpty(name))
                                 {
                                     // This is nested inside the outer BeginUpdate, so it must stay
@@ -114,16 +113,16 @@ namespace MarketView
 
         internal static void ScheduleIndicatorSnapshot(XamDataPresenter xamDataPresenter, IEnumerable<ViewIndicatorItem> items, ViewKind viewKind)
         {
-            // Only columns with a SortIndex other than -1 take part. They are ordered by SortIndex
+            // Only columns with a SortOrder other than -1 take part. They are ordered by SortOrder
             // so the first entry becomes the primary sort key.
             var vis = items
-                .Where(x => x.ViewModelObject is Column column && column.SortIndex != -1)
-                .OrderBy(x => ((Column)x.ViewModelObject).SortIndex)
+                .Where(x => x.ViewModelObject is Column column && column.SortOrder != -1)
+                .OrderBy(x => ((Column)x.ViewModelObject).SortOrder)
                 .Select(x => new IndicatorRow2<string, int, long, bool>(
                     IndicatorHelpers.GetItemTitle(x.Parent, x.IndicatorItem),
-                    ((Column)x.ViewModelObject).SortIndex,
+                    ((Column)x.ViewModelObject).SortOrder,
                     x.Flags,
-                    ((Column)x.ViewModelObject).IsSortDescending))
+                    ((Column)x.ViewModelObject).IsDescending))
                 .ToList();
             // With no sorted columns the existing sort is left as it is rather than cleared.
             if (vis.IsAny())
@@ -279,7 +278,7 @@ namespace MarketView
                 {
                     // An empty string here is the value SetColumnVisibility treats as "no stored
                     // filter".
-                    column.SetNameForColumn("");
+                    column.Heading = "";
                 }
             }
         }
@@ -547,9 +546,9 @@ namespace MarketView
                     {
                         // A WidthInGrid of -1 means auto width, and is kept so the column stays
                         // auto-sized.
-                        if (column.WidthInGrid != -1)
+                        if (column.Width != -1)
                         {
-                            column.SetWidthInGrid((int)field.DefaultLabelWidth);
+                            column.Width = (int)field.DefaultLabelWidth;
                         }
                     }
                 }
@@ -635,7 +634,7 @@ namespace MarketView
                 int GetColumnIndex(ViewIndicatorItem x)
                 {
                     var column = x.ViewModelObject as Column;
-                    var index = column == null ? -1 : column.IndexInGrid;
+                    var index = column == null ? -1 : column.Ordinal;
                     if (index == -1)
                     {
                         index = items.Count();
@@ -656,11 +655,11 @@ namespace MarketView
                 var fields = xamDataPresenter.FieldLayouts[0].Fields.ToList();
                 foreach (var vi in displayableIndicatorItems)
                 {
-                    if (vi.ViewModelObject is Column { IndexInGrid: -1 } c)
+                    if (vi.ViewModelObject is Column { Ordinal: -1 } c)
                     {
                         // A column without an index takes the current maximum. NumberFields
                         // renumbers everything afterwards anyway.
-                        c.SetIndexInGrid(displayableIndicatorItems.Select(x => x.ViewModelObject).OfType<Column>().MaxOrDefault(x => x.IndexInGrid));
+                        c.Ordinal = displayableIndicatorItems.Select(x => x.ViewModelObject).OfType<Column>().MaxOrDefault(x => x.Ordinal);
                     }
 
                     var abbreviation = vi.GetFullAbbreviation();
@@ -800,13 +799,13 @@ namespace MarketView
                             fg.Children.Add(ccm);
                             if (ccm.Tag is ViewIndicatorItem { ViewModelObject: Column mc } item)
                             {
-                                if (mc.WidthInGrid > 0)
+                                if (mc.Width > 0)
                                 {
                                     if (item.IsActive)
                                     {
                                         // Only active columns with a positive stored width add to
                                         // the group's width.
-                                        total += mc.WidthInGrid;
+                                        total += mc.Width;
                                     }
                                 }
                             }
@@ -876,7 +875,7 @@ namespace MarketView
             {
                 index += 1;
                 item.Column = index;
-                ((Column)((ViewIndicatorItem)item.Tag).ViewModelObject).SetIndexInGrid(index);
+                ((Column)((ViewIndicatorItem)item.Tag).ViewModelObject).Ordinal = index;
             }
         }
 
@@ -900,17 +899,17 @@ namespace MarketView
                 // build the binding path.
                 var bd = new Binding { ValidatesOnNotifyDataErrors = false, Mode = BindingMode.OneWay, Path = new PropertyPath(string.Format(pathFormat, vi.AbbreviationHash)), };
                 var width = new FieldLength(1d, FieldLengthUnitType.Auto);
-                if (ViewModeledObject.WidthInGrid != -1) width = new FieldLength(ViewModeledObject.WidthInGrid);
+                if (ViewModeledObject.Width != -1) width = new FieldLength(ViewModeledObject.Width);
                 var isFlagged = IsViewFlagSet(vi);
                 var fi = new Field
                 {
                     Label = vi.GetHeading(),
-                    Column = ViewModeledObject.IndexInGrid,
+                    Column = ViewModeledObject.Ordinal,
                     Name = name,
                     BindingType = BindingType.UseAlternateBinding,
                     AlternateBinding = bd,
                     AlternateBindingRetentionMode = BindingRetentionMode.Retain,
-                    FixedLocation = isFlagged || ViewModeledObject.IsReadOnly() ? FixedFieldLocation.FixedToNearEdge : FixedFieldLocation.Scrollable,
+                    FixedLocation = isFlagged || ViewModeledObject.IsPinned ? FixedFieldLocation.FixedToNearEdge : FixedFieldLocation.Scrollable,
                     Tag = vi,
                     Width = width,
                     TextWrapping = TextWrapping.WrapWithOverflow
@@ -918,7 +917,7 @@ namespace MarketView
                 fi.Settings.AllowResize = true;
                 // Operator precedence makes this (!isFlagged && IsReadOnly), so only unflagged
                 // read-only columns can be fixed by the user.
-                fi.Settings.AllowFixing = !isFlagged && ViewModeledObject.IsReadOnly() ? AllowFieldFixing.Near : AllowFieldFixing.No;
+                fi.Settings.AllowFixing = !isFlagged && ViewModeledObject.IsPinned ? AllowFieldFixing.Near : AllowFieldFixing.No;
                 fi.Settings.AllowRecordFiltering = true;
                 fi.Settings.CellValuePresenterStyle = cellStyle;
                 fi.Settings.LabelPresenterStyle = labelStyle;

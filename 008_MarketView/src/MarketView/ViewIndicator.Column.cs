@@ -40,20 +40,20 @@ namespace MarketView
             {
                 if (_column == null) return false;
 
-                return _column.GetVisible();
+                return _column.IsVisible;
             }
             set
             {
                 // With no column, setting visibility is ignored and no change is raised.
                 if (_column != null)
                 {
-                    _column.SetVisible(value);
+                    _column.IsVisible = value;
                     // Keeps the indicator's active flag in step with the column, so both save the
                     // same state.
                     _viewIndicator.IsActive = value;
                     Host.IsChanged = true;
 
-                    OnPropertyChanged(PropertyNames.Visible);
+                    OnPropertyChanged(nameof(ColumnIsVisible));
                 }
             }
         }
@@ -106,10 +106,10 @@ namespace MarketView
                     // the default. The column below gets the same text without it.
                     _viewIndicator.Heading = isReset ? _viewIndicator.GetDefaultHeading() : XpsScope.Cumulative + displayValue;
 
-                    _column.SetHeading(isReset ? _viewIndicator.GetDefaultHeading() : displayValue);
+                    _column.Heading = isReset ? _viewIndicator.GetDefaultHeading() : displayValue;
                     Host.IsChanged = true;
 
-                    OnPropertyChanged(PropertyNames.ColumnHeading);
+                    OnPropertyChanged(nameof(ColumnHeading));
                 }
 
             }
@@ -123,7 +123,7 @@ namespace MarketView
         {
             get
             {
-                return _column.GetOrdinal();
+                return _column.Ordinal;
             }
         }
 
@@ -135,7 +135,7 @@ namespace MarketView
         {
             get
             {
-                return _column.GetFilter();
+                return _column.Filter;
             }
         }
 
@@ -147,7 +147,7 @@ namespace MarketView
         {
             get
             {
-                return _column.GetSortOrder();
+                return _column.SortOrder;
             }
         }
 
@@ -159,7 +159,7 @@ namespace MarketView
         {
             get
             {
-                return _column.GetPinned();
+                return _column.IsPinned;
             }
         }
 
@@ -172,7 +172,7 @@ namespace MarketView
         {
             get
             {
-                return _column.GetDescending();
+                return _column.IsDescending;
             }
         }
 
@@ -220,7 +220,7 @@ namespace MarketView
                 // sub-group.
                 subGroupName = XpsScope.ModelNavigator;
             }
-            else if (pd.Name == Column.PropertyItemHeading || pd.Name == Column.PropertyItemIsVisible)
+            else if (pd.Name == nameof(ColumnHeading) || pd.Name == nameof(ColumnIsVisible))
                 return null;
 
             // The category becomes "subgroup/name". For indicators that are not tree indicators
@@ -233,7 +233,7 @@ namespace MarketView
 
         public override bool? IsPropertyReadOnly(PropertyDescriptor pd)
         {
-            if (pd.Name == PropertyNames.ColumnHeading)
+            if (pd.Name == nameof(ColumnHeading))
             {
                 // Headings of quick-view categories cannot be edited. All other cases use the base
                 // rule.

@@ -13,7 +13,9 @@ using ModelView.Models;
 using ModelView.Services;
 using ModelView.ViewModels;
 using Shared;
+using BusinessServer;
 using Utility.Helpers;
+using Utility.Messaging;
 
 namespace MarketView
 {
@@ -87,14 +89,14 @@ namespace MarketView
             if (view == null)
                 return;
 
-            if (ValueHelper.In(v, new[] { ViewType.Chart, ViewType.History }))
+            if (ValueHelper.In(v, new[] { ViewType.Chart, ViewType.HistoryGrid }))
             {
                 // Chart and History both insert into the same menu. Both of their earlier sections
                 // are removed before either is rebuilt, so items from the other type never stay
                 // behind.
                 var menuItem = view.aboutMenuItem;
                 RemoveMenuControls(menuItem, ViewType.Chart);
-                RemoveMenuControls(menuItem, ViewType.History);
+                RemoveMenuControls(menuItem, ViewType.HistoryGrid);
                 _controls[index] = BuildMenuSection(menuItem.Items, v, ResourceStrings.Lookup(142842), ResourceStrings.Lookup(142887), view.registrationMenuItem);
                 _menuUpdateVersions[index] = m_LibraryVersion;
                 s_customViewType = v;
@@ -103,7 +105,7 @@ namespace MarketView
             }
 
             var scanMenuItem = view.viewMenuItem;
-            RemoveMenuControls(scanMenuItem, ViewType.IntelliScan);
+            RemoveMenuControls(scanMenuItem, ViewType.IntelliScanGrid);
             _controls[index] = BuildMenuSection(scanMenuItem.Items, v, ResourceStrings.Lookup(149411), ResourceStrings.Lookup(149460), view.exitMenuItem);
             _menuUpdateVersions[index] = m_LibraryVersion;
             s_customViewType = v;
@@ -117,13 +119,13 @@ namespace MarketView
         internal static IEnumerable<Template> GetSortedTemplates()
         {
             LoadChangedTemplates();
-            return TemplateStore.Instance.Templates.Where(x => x.IsValid).OrderBy(x => x.Name);
+            return TemplateManager.Instance.Templates.Where(x => x.IsValid).OrderBy(x => x.Name);
         }
 
         internal static IEnumerable<TiledTemplate> GetSortedTiledTemplates()
         {
             LoadChangedTiledTemplates();
-            return TemplateStore.Instance.TiledTemplates.OrderBy(x => x.Name);
+            return TemplateManager.Instance.TiledTemplates.OrderBy(x => x.Name);
         }
 
         internal static void ReloadAll()
@@ -143,9 +145,9 @@ namespace MarketView
             if (view is Chart)
                 viewType = ViewType.Chart;
             else if (view is IntelliScanGrid)
-                viewType = ViewType.IntelliScan;
+                viewType = ViewType.IntelliScanGrid;
             else if (view is HistoryGrid)
-                viewType = ViewType.History;
+                viewType = ViewType.HistoryGrid;
             else
                 throw new ArgumentException(ResourceStrings.Lookup(149641));
 
@@ -179,44 +181,41 @@ namespace MarketView
                 if (target == null)
                 {
                     target = new Template();
-                    target.Id = Guid.NewGuid();
+                    target.RefID = Guid.NewGuid();
                 }
                 entry.WriteTo(target);
 
                 // If the template has no view of this type yet, a default one is created. Either
-                // way the view is tied back to the template through TemplateId.
-                var persistedView = target.GetView(viewType) ?? CreateDefaultView(viewType);
-                persistedView.TemplateId = target.Id;
+                // way the view is tied back to the template through TemplateRefID.
+                var persistedView = target.GetTemplateViewFor(viewType) ?? CreateDefaultView(viewType);
+                persistedView.TemplateRefID = target.RefID;
                 ChartDisplayState.AddIndicatorColumns(persistedView, indicators.ToList());
 
                 // Only the settings of the same concrete type are copied. A mismatched pair keeps
                 // the defaults of the persisted view.
                 if (persistedView is TimeSeriesView targetSeries && view is TimeSeriesView sourceSeries)
                 {
-                    targetSeries.BarDuration = sourceSeries.BarDuration;
-                    targetSeries.BarRange = sourceSeries.BarRange;
-                    targetSeries.StartDate = sourceSeries.StartDate;
-                    targetSeries.EndDate = sourceSeries.EndDate;
-                    targetSeries.Filter = sourceSeries.Filter;
-                    targetSeries.Period = sourceSeries.Period;
+                    targetSeries.Duration = sourceSeries.Duration;
+                    targetSeries.Range = sourceSeries.Range;
+                    targetSeries.DataBegin = sourceSeries.DataBegin;
+                    targetSeries.DataEnd = sourceSeries.DataEnd;
+                    targetSeries.Periods = sourceSeries.Periods;
                 }
 
-                persistedView.PagingOptions = view.PagingOptions;
-
                 if (persistedView is Chart targetChart && view is Chart sourceChart)
-                    targetChart.ChartSettings = sourceChart.ChartSettings;
+                    targetChart.UISettings = sourceChart.UISettings;
 
                 if (persistedView is IntelliScanGrid targetScan && view is IntelliScanGrid sourceScan)
-                    targetScan.ScanSettings = sourceScan.ScanSettings;
+                    targetScan.FormFilter = sourceScan.FormFilter;
 
                 if (persistedView is HistoryGrid targetGrid && view is HistoryGrid sourceGrid)
-                    targetGrid.GridSettings = sourceGrid.GridSettings;
+                    targetGrid.FontDescriptor = sourceGrid.FontDescriptor;
 
                 // The modified stamp and the view are set before Save, so the stored file contains
                 // both.
-                target.UpdateModified();
-                target.SetView(persistedView);
-                TemplateStore.Instance.Save(target);
+                target.Updated = DateTime.Now;
+                target.AddOrReplaceTemplateView(persistedView);
+                TemplateManager.Instance.SaveTemplate(target);
                 Messenger.Default.Send(new TemplateChangedMessage(target));
                 // True bumps the library version, so every menu slot rebuilds, not only this
                 // type's.
@@ -231,7 +230,7 @@ namespace MarketView
 
         internal static Template FindTemplateForView(IView view)
         {
-            return GetSortedTemplates().FirstOrDefault(x => x.Id == view.TemplateId);
+            return GetSortedTemplates().FirstOrDefault(x => x.RefID == view.TemplateRefID);
         }
 
         /// <summary>
@@ -251,12 +250,12 @@ namespace MarketView
                     if (item.Command == ViewCommands.SelectCustomView)
                     {
                         if (item.Tag is Template template)
-                            item.IsChecked = view.TemplateId == template.Id;
+                            item.IsChecked = view.TemplateRefID == template.RefID;
 
                         if (item.Tag is TiledTemplate tiled && activeViewModel is ChartViewModel2 chartViewModel)
                         {
-                            var parentId = chartViewModel.ParentTileVM?.TiledTemplate?.Id;
-                            item.IsChecked = parentId == tiled.Id;
+                            var parentId = chartViewModel.ParentTileVM?.TiledTemplate?.RefID;
+                            item.IsChecked = parentId == tiled.RefID;
                         }
                     }
                     else
@@ -271,7 +270,7 @@ namespace MarketView
                 {
                     if (item.Command == ViewCommands.SelectCustomView && item.Tag is TiledTemplate tiled)
                     {
-                        item.IsChecked = tab.TiledTemplate.Id == tiled.Id;
+                        item.IsChecked = tab.TiledTemplate.RefID == tiled.RefID;
                         continue;
                     }
                     item.IsChecked = false;
@@ -307,7 +306,7 @@ namespace MarketView
 
                 var template = GetCurrentTemplates(name, type);
                 if (template != null)
-                    TemplateStore.Instance.Delete(template);
+                    TemplateManager.Instance.DeleteTemplate(template);
                 return true;
             }
             catch (Exception ex)
@@ -327,7 +326,7 @@ namespace MarketView
 
                 var tiledTemplate = GetCurrentTiledTemplates(name, type);
                 if (tiledTemplate != null)
-                    TemplateStore.Instance.Delete(tiledTemplate);
+                    TemplateManager.Instance.DeleteTiledTemplate(tiledTemplate);
                 return true;
             }
             catch (Exception ex)
@@ -379,7 +378,7 @@ namespace MarketView
             if (template != null)
             {
                 e.WriteTo(template);
-                TemplateStore.Instance.Save(template);
+                TemplateManager.Instance.SaveTemplate(template);
                 Messenger.Default.Send(new TemplateChangedMessage(template));
                 model.ApplyEntryFilter(e.Name);
             }
@@ -391,7 +390,7 @@ namespace MarketView
             if (tiledTemplate != null)
             {
                 e.SaveTo(tiledTemplate);
-                TemplateStore.Instance.Save(tiledTemplate);
+                TemplateManager.Instance.SaveTiledTemplate(tiledTemplate);
                 Messenger.Default.Send(new TemplateChangedMessage(tiledTemplate));
                 model.ApplyTiledEntryFilter(e.Name);
             }
@@ -413,7 +412,7 @@ namespace MarketView
                 {
                     var tiledTemplate = new TiledTemplate();
                     item.SaveTo(tiledTemplate);
-                    TemplateStore.Instance.Save(tiledTemplate);
+                    TemplateManager.Instance.SaveTiledTemplate(tiledTemplate);
                     parentWindow.ViewModel.ApplyTiledEntryFilter(tiledTemplate.Name);
                 }
             }
@@ -425,7 +424,7 @@ namespace MarketView
         /// </summary>
         internal static bool CheckIfTemplated(Template template, ViewType type)
         {
-            return template.GetView(type) != null;
+            return template.HasViewFor(type);
         }
 
         internal static bool CheckIfTemplated(TiledTemplate template, ViewType type)
@@ -439,9 +438,9 @@ namespace MarketView
             {
                 case ViewType.Chart:
                     return string.Concat(name, ResourceStrings.Lookup(120641));
-                case ViewType.History:
+                case ViewType.HistoryGrid:
                     return string.Concat(name, ResourceStrings.Lookup(120656));
-                case ViewType.IntelliScan:
+                case ViewType.IntelliScanGrid:
                     return string.Concat(name, ResourceStrings.Lookup(120669));
                 default:
                     throw new ArgumentException(ResourceStrings.Lookup(149706));
@@ -466,9 +465,9 @@ namespace MarketView
         {
             if (name.EndsWith(ResourceStrings.Lookup(120641)) && type == ViewType.Chart)
                 return true;
-            if (name.EndsWith(ResourceStrings.Lookup(120669)) && type == ViewType.IntelliScan)
+            if (name.EndsWith(ResourceStrings.Lookup(120669)) && type == ViewType.IntelliScanGrid)
                 return true;
-            if (name.EndsWith(ResourceStrings.Lookup(120656)) && type == ViewType.History)
+            if (name.EndsWith(ResourceStrings.Lookup(120656)) && type == ViewType.HistoryGrid)
                 return true;
             return false;
         }
@@ -482,7 +481,7 @@ namespace MarketView
         {
             var separator = items.OfType<Separator>().First(x => Equals(x.Tag, labelTag));
 
-            var isHistory = v == ViewType.History;
+            var isHistory = v == ViewType.HistoryGrid;
 
             foreach (var x in items.OfType<MenuItem>().Where(x => x.Command == ViewCommands.SelectTrend))
             {
@@ -536,12 +535,12 @@ namespace MarketView
         /// </summary>
         internal static void LoadFavorites()
         {
-            var templates = TemplateStore.Instance.Templates.Where(x => x.IsValid && x.IsFavorite);
-            var tiledTemplates = TemplateStore.Instance.TiledTemplates.Where(x => x.IsFavorite);
+            var templates = TemplateManager.Instance.Templates.Where(x => x.IsValid && x.IsFavorite);
+            var tiledTemplates = TemplateManager.Instance.TiledTemplates.Where(x => x.IsFavorite);
             var addSeparator = templates.IsAny() && tiledTemplates.IsAny();
 
             ModelView.ApplicationServices.Instance.ChartFavoriteCustomViews.Clear();
-            foreach (var x in templates.Where(x => x.CheckType(ViewType.Chart)))
+            foreach (var x in templates.Where(x => x.HasViewFor(ViewType.Chart)))
             {
                 ModelView.ApplicationServices.Instance.ChartFavoriteCustomViews.Add(CreateMenuDescriptor(x));
             }
@@ -555,13 +554,13 @@ namespace MarketView
             }
 
             ModelView.ApplicationServices.Instance.GridFavoriteCustomViews.Clear();
-            foreach (var x in templates.Where(x => x.CheckType(ViewType.History)))
+            foreach (var x in templates.Where(x => x.HasViewFor(ViewType.HistoryGrid)))
             {
                 ModelView.ApplicationServices.Instance.GridFavoriteCustomViews.Add(CreateMenuDescriptor(x));
             }
 
             ModelView.ApplicationServices.Instance.IScanFavoriteCustomViews.Clear();
-            foreach (var x in templates.Where(x => x.CheckType(ViewType.IntelliScan)))
+            foreach (var x in templates.Where(x => x.HasViewFor(ViewType.IntelliScanGrid)))
             {
                 ModelView.ApplicationServices.Instance.IScanFavoriteCustomViews.Add(CreateMenuDescriptor(x));
             }
@@ -586,11 +585,11 @@ namespace MarketView
             if (template is Template normal)
                 header = StripViewSuffix(normal.Name);
             else if (template is TiledTemplate tiled)
-                header = string.Format(ResourceStrings.Lookup(150025), StripViewSuffix(tiled.Name), tiled.Layout.Rows, tiled.Layout.Columns);
+                header = string.Format(ResourceStrings.Lookup(150025), StripViewSuffix(tiled.Name), tiled.Layout.Rows(), tiled.Layout.Cols());
             else
                 header = null;
             custom.Header = header;
-            custom.CommandParameter = template.Id.ToString();
+            custom.CommandParameter = template.RefID.ToString();
             return custom;
         }
 
@@ -645,7 +644,7 @@ namespace MarketView
                 m_Watcher.Renamed -= OnFileChanged;
             }
 
-            var folder = CustomViewFolders.Instance.RootFolder;
+            var folder = PathManager.Instance.UserTemplatesDirectory;
             if (Directory.Exists(folder))
             {
                 m_Watcher = new FileSystemWatcher(folder);
@@ -690,7 +689,7 @@ namespace MarketView
         /// <summary>
         /// Any type other than Chart or History maps to slot 2.
         /// </summary>
-        static int IndexOfViewType(ViewType v) { return v == ViewType.Chart ? 0 : v == ViewType.History ? 1 : 2; }
+        static int IndexOfViewType(ViewType v) { return v == ViewType.Chart ? 0 : v == ViewType.HistoryGrid ? 1 : 2; }
 
         /// <summary>
         /// Each file is handled on its own, so one file that fails to load is logged and does not
@@ -703,9 +702,9 @@ namespace MarketView
                 try
                 {
                     if (File.Exists(file))
-                        TemplateStore.Instance.LoadTemplate(file);
+                        TemplateManager.Instance.LoadUserTemplate(file);
                     else
-                        TemplateStore.Instance.UnloadTemplate(file);
+                        TemplateManager.Instance.RemoveTemplate(file);
                 }
                 catch (Exception ex)
                 {
@@ -721,9 +720,9 @@ namespace MarketView
                 try
                 {
                     if (File.Exists(file))
-                        TemplateStore.Instance.LoadTiledTemplate(file);
+                        TemplateManager.Instance.LoadTileTemplate(file);
                     else
-                        TemplateStore.Instance.UnloadTiledTemplate(file);
+                        TemplateManager.Instance.RemoveTileTemplate(file);
                 }
                 catch (Exception ex)
                 {
@@ -741,7 +740,7 @@ namespace MarketView
         {
             lock (s_watcherSyncRoot)
             {
-                var extension = tiled ? CustomViewFolders.Instance.TiledTemplateExtension : CustomViewFolders.Instance.TemplateExtension;
+                var extension = tiled ? PathManager.Instance.TileTemplateExtension : PathManager.Instance.TemplateExtension;
                 var files = s_pendingCustomViewsFilesToCreate.Where(x => string.Equals(Path.GetExtension(x), extension, StringComparison.OrdinalIgnoreCase)).ToList();
                 foreach (var file in files)
                 {
@@ -796,9 +795,9 @@ namespace MarketView
             {
                 case ViewType.Chart:
                     return new Chart();
-                case ViewType.History:
+                case ViewType.HistoryGrid:
                     return new HistoryGrid();
-                case ViewType.IntelliScan:
+                case ViewType.IntelliScanGrid:
                     return new IntelliScanGrid();
                 default:
                     throw new ArgumentException(ResourceStrings.Lookup(149706));
@@ -807,12 +806,12 @@ namespace MarketView
 
         static Template GetCurrentTemplates(string template, ViewType viewType)
         {
-            return TemplateStore.Instance.Templates.Where(x => CheckIfTemplated(x, viewType)).FirstOrDefault(x => x.Name == template);
+            return TemplateManager.Instance.Templates.Where(x => CheckIfTemplated(x, viewType)).FirstOrDefault(x => x.Name == template);
         }
 
         static TiledTemplate GetCurrentTiledTemplates(string template, ViewType viewType)
         {
-            return TemplateStore.Instance.TiledTemplates.Where(x => CheckIfTemplated(x, viewType)).FirstOrDefault(x => x.Name == template);
+            return TemplateManager.Instance.TiledTemplates.Where(x => CheckIfTemplated(x, viewType)).FirstOrDefault(x => x.Name == template);
         }
 
         static string HistoryItemsMenuHeader(int count)
@@ -830,7 +829,7 @@ namespace MarketView
         /// </summary>
         static List<Control> LoadCustomViewsMenuItems(ViewType viewType, string tag, out int totalCount)
         {
-            var displayTemplates = GetSortedTemplates().Where(x => !x.IsDefaultCustomView() && CheckIfTemplated(x, viewType)).OrderBy(x => ToMenuItemHeader(x)).ToList();
+            var displayTemplates = GetSortedTemplates().Where(x => !x.IsStandardTemplate && CheckIfTemplated(x, viewType)).OrderBy(x => ToMenuItemHeader(x)).ToList();
             var displayTiledTemplates = GetSortedTiledTemplates().Where(x => CheckIfTemplated(x, viewType)).ToList();
 
             totalCount = displayTemplates.Count + displayTiledTemplates.Count;

@@ -32,7 +32,7 @@ namespace MarketView {
             // Chart
             ChartViewModel2 context = source as ChartViewModel2;
             if (context != null) {
-                Chart chart = refreshMode.SelectedTemplate.Load(ViewType.Chart) as Chart;
+                Chart chart = refreshMode.SelectedTemplate.GetTemplateViewFor(ViewType.Chart) as Chart;
                 // Clearing first makes the refresh replace the template's contents rather than
                 // append to them.
                 chart.ClearIndicators();
@@ -56,7 +56,7 @@ namespace MarketView {
                         // A copy is added so that the chart does not share Line instances with the
                         // indicator items.
                         Line copy = new Line();
-                        copy.CopyFrom(line);
+                        copy.Copy(line);
                         chart.AddLine(copy);
                     }
                 }
@@ -68,7 +68,7 @@ namespace MarketView {
                 chart.CustomDateFrom = context.CustomDateFrom.HasValue ? context.CustomDateFrom.Value : System.DateTime.MinValue;
                 chart.CustomDateTo = context.CustomDateTo.HasValue ? context.CustomDateTo.Value : System.DateTime.MinValue;
                 chart.IsCustomDateToNow = context.IsCustomDateToNow;
-                chart.LookForward = context.LookForward;
+                chart.LookForwardPeriods = context.LookForward;
                 // Auto-update comes from the chart model view, not from the context itself.
                 chart.AutoUpdate = context.ChartModelView.AutoUpdate;
                 chart.Layout = context.Layout;
@@ -77,9 +77,9 @@ namespace MarketView {
                 refreshMode.ViewKind = ViewType.Chart;
             }
             else if (source is IntelliScanViewModel) {
-                IntelliScanGrid scanGrid = refreshMode.SelectedTemplate.Load(ViewType.IntelliScan) as IntelliScanGrid;
+                IntelliScanGrid scanGrid = refreshMode.SelectedTemplate.GetTemplateViewFor(ViewType.IntelliScanGrid) as IntelliScanGrid;
                 scanGrid.BackgroundColor = backgroundColorText;
-                scanGrid.Font = fontDescriptorText;
+                scanGrid.FontDescriptor = fontDescriptorText;
                 scanGrid.ClearIndicators();
                 scanGrid.ClearColumns();
 
@@ -97,22 +97,22 @@ namespace MarketView {
 
                     foreach (ColumnLabelPair<Column, string> item in columns) {
                         Column column = new Column();
-                        column.CopyFrom(item.Column);
+                        column.Copy(item.Column);
                         // The column name is taken from the item key, overriding whatever name the
                         // copied column had.
-                        column.ColumnName = item.ItemKey;
+                        column.ItemKey = item.ItemKey;
                         scanGrid.AddColumn(column);
                     }
                 }
 
-                refreshMode.ViewKind = ViewType.IntelliScan;
+                refreshMode.ViewKind = ViewType.IntelliScanGrid;
             }
             else {
                 GridViewModel gridViewModel = source as GridViewModel;
                 if (gridViewModel != null) {
-                    HistoryGrid historyGrid = refreshMode.SelectedTemplate.Load(ViewType.Grid) as HistoryGrid;
+                    HistoryGrid historyGrid = refreshMode.SelectedTemplate.GetTemplateViewFor(ViewType.HistoryGrid) as HistoryGrid;
                     historyGrid.BackgroundColor = backgroundColorText;
-                    historyGrid.Font = fontDescriptorText;
+                    historyGrid.FontDescriptor = fontDescriptorText;
                     historyGrid.ClearIndicators();
                     historyGrid.ClearColumns();
 
@@ -128,8 +128,8 @@ namespace MarketView {
 
                         foreach (ColumnLabelPair<Column, string> item in columns) {
                             Column column = new Column();
-                            column.CopyFrom(item.Column);
-                            column.ColumnName = item.ItemKey;
+                            column.Copy(item.Column);
+                            column.ItemKey = item.ItemKey;
                             historyGrid.AddColumn(column);
                         }
                     }
@@ -139,10 +139,10 @@ namespace MarketView {
                     historyGrid.CustomDateFrom = gridViewModel.DurationRange.CustomDateFrom;
                     historyGrid.CustomDateTo = gridViewModel.DurationRange.CustomDateTo;
                     historyGrid.IsCustomDateToNow = gridViewModel.DurationRange.IsCustomDateToNow;
-                    historyGrid.LookForward = gridViewModel.DurationRange.LookForward;
+                    historyGrid.LookForwardPeriods = gridViewModel.DurationRange.LookForward;
                     historyGrid.AutoUpdate = gridViewModel.Model.View.AutoUpdate;
 
-                    refreshMode.ViewKind = ViewType.Grid;
+                    refreshMode.ViewKind = ViewType.HistoryGrid;
                 }
             }
 

@@ -145,7 +145,7 @@ namespace MarketView
             }
             catch (Exception ex)
             {
-                GlobalDefaults.Logger.HandleException(ex);
+                ErrorLogger.Log(ex);
             }
         }
 
@@ -236,8 +236,8 @@ namespace MarketView
             }
             catch (Exception x)
             {
-                GlobalDefaults.Logger.HandleException(x,
-                                                      $"ViewPane: Row0Value for curveInformation: {curveInformation} / viewPane: {chartViewModel} / displayFactor: {axisType}");
+                ErrorLogger.LogError(x,
+                                     $"ViewPane: Row0Value for curveInformation: {curveInformation} / viewPane: {chartViewModel} / displayFactor: {axisType}");
 
                 return double.NaN;
             }

@@ -95,7 +95,7 @@ namespace MarketView
         {
             if (item == null) return;
 
-            if (item.IsGroupBy())
+            if (item.DataContext is CollectionViewGroup)
             {
                 if (item.ItemsSource != null)
                 {

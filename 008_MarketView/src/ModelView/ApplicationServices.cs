@@ -109,7 +109,7 @@ namespace ModelView
                     optionsTabItem.Visibility = Visibility.Visible;
                     mainView.feedbackMenuItem.Visibility = ApplicationContext.Instance.IsZalveFenPlus && kind == OptionsTabKind.Chart ? Visibility.Visible : Visibility.Collapsed;
                     mainView.aboutMenuItem.Visibility = ApplicationContext.Instance.IsZalveFenPlus ? Visibility.Visible : Visibility.Collapsed;
-                    ViewManager.UpdateMenus(kind == OptionsTabKind.Chart ? ViewType.Chart : ViewType.Grid, false);
+                    ViewManager.UpdateMenus(kind == OptionsTabKind.Chart ? ViewType.Chart : ViewType.HistoryGrid, false);
                 }
             }
         }
@@ -665,6 +665,12 @@ namespace ModelView
         /// Get Favorite IScan settings
         /// </summary>
         public ObservableCollection<MenuItemDescriptor> IScanFavoriteCustomViews => favoritesMenuDescriptorsIScan;
+
+        /// <summary>
+        /// The brush that marks a favourite custom view in the menus: the application's resource of
+        /// this name.
+        /// </summary>
+        public System.Windows.Media.Brush FavoriteCustomViewDecoration => Application.Current?.TryFindResource(nameof(FavoriteCustomViewDecoration)) as System.Windows.Media.Brush;
 
         public static void Startup()
         {

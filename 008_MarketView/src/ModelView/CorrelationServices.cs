@@ -38,6 +38,11 @@ namespace ModelView
 
 		internal bool IsCorrelationsPlaceholderConfigured => _correlationsPlaceholder != null;
 
+		/// <summary>
+		/// True while a correlation window is open and holds its symbols.
+		/// </summary>
+		internal bool HasSavedAssets => IsCorrelationsPlaceholderConfigured;
+
 		internal bool HasCorrelatedSymbols(IEnumerable<ViewMarket> viewMarkets) =>
 			GetSymbols(viewMarkets).IsAny();
 
@@ -71,9 +76,7 @@ namespace ModelView
 			_correlationsPlaceholder = dialog;
 			dialog.Closed += OnCorrelationsPlaceholderClosed;
 
-			dialog.ClearButtonsForOwnedWindow(
-				Utility.Wpf.Helpers.WindowSystemButtonsConfiguration.Minimize |
-				Utility.Wpf.Helpers.WindowSystemButtonsConfiguration.Maximize).Show();
+			dialog.RemoveButtons(Utility.Wpf.Helpers.WindowSystemButtonsConfiguration.NoMinimizeAndMaximizeButtons).Show();
 		}
 
 		private void OnCorrelationsPlaceholderClosed(object sender, EventArgs e)
@@ -87,7 +90,7 @@ namespace ModelView
 		private List<ViewSymbol> GetSymbols(IEnumerable<ViewMarket> viewMarkets)
 		{
 			// Single-symbol markets contribute their symbol, and multi-symbol markets contribute
-			// only currency symbols. Union drops duplicates, so a symbol found both ways appears
+			// only currency (Forex) symbols. Union drops duplicates, so a symbol found both ways appears
 			// once.
 			var filteredByGroup = viewMarkets
 				.Where(vm => vm.Symbols.Count() == 1)
@@ -96,7 +99,7 @@ namespace ModelView
 			var filteredByComposite = viewMarkets
 				.Where(vm => vm.Symbols.Count() > 1)
 				.SelectMany(_ => _.Symbols)
-				.Where(s => s.Symbol.ContractType == ContractType.Currency);
+				.Where(s => s.Symbol.ContractType == ContractType.Forex);
 
 			return filteredByGroup.Union(filteredByComposite).ToList();
 		}

@@ -109,12 +109,12 @@ public partial class StrikePriceInfoControl
         strikePriceInfoWindow.ShowInTaskbar = false;
         strikePriceInfoWindow.ResizeMode = ResizeMode.CanResizeWithGrip;
         strikePriceInfoWindow.InfoControl = this;
-        strikePriceInfoWindow.Title = string.Concat("Option contracts of ", title, $"{CultureInfoHelper.EnUs}");
+        strikePriceInfoWindow.Title = string.Concat("Option contracts of ", title, $"{System.Globalization.CultureInfo.GetCultureInfo("en-US")}");
         ThreeControlsScrollViewer.SetMouseWheelValueChangeSupported(strikePriceInfoWindow, false);
         // Set before CreateStrikePriceInfo and AdjustWindowPosition, both of which work through
         // myInfoWindow.
         This.myInfoWindow = strikePriceInfoWindow;
-        var windowButtonStyle = strikePriceInfoWindow.GetStyle(WindowSystemButtonsConfiguration.Hideable);
+        var windowButtonStyle = strikePriceInfoWindow.RemoveButtons(WindowSystemButtonsConfiguration.NoMinimizeButton);
         // SetData must have run first; these fields are null until then.
         myInfoWindow.CreateStrikePriceInfo(myInfo!, myTotalDaysAfter, myInstrumentPriceFactor!, myStrikePriceFactor!, myDaysAfterFactor!);
         AdjustWindowPosition();
@@ -140,7 +140,7 @@ public partial class StrikePriceInfoControl
         }
         if (myInfoWindow != null)
         {
-            if (myWindowRect.IsNotNull())
+            if (myWindowRect.HasValue)
             {
                 //// If there is a previous location of the window, it is restored.
                 myInfoWindow.SizeToContent = SizeToContent.Manual;
@@ -214,7 +214,7 @@ public partial class StrikePriceInfoControl
     internal void SetActive(bool nowIsOptionsView)
     {
         // The button is hidden whenever the options view is active.
-        Visibility = nowIsOptionsView.Then(Visibility.Collapsed);
+        Visibility = nowIsOptionsView ? Visibility.Collapsed : Visibility.Visible;
         if(myInfoWindow != null)
         {
             if(nowIsOptionsView)

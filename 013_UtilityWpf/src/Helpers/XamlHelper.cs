@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Windows.Markup;
+using System.Windows.Media;
 using System.Xml;
 using Utility.Logging;
 
@@ -33,6 +34,11 @@ namespace Utility.Wpf.Helpers
 	        }
 
         }
+
+        /// <summary>
+        /// The font family at a font URI such as "pack://application:,,,/fonts/#Name".
+        /// </summary>
+        public static FontFamily CreateFontFamily(string source) => new FontFamily(source);
 
 
     }

@@ -1,4 +1,4 @@
-// Call proxies waiting for the first year of SeasonalityData (data contract, package B).
+// Call proxies for the first and last years of a SeasonalityData set; only IntermarketLoader calls them.
 using Shared.TODataService;
 
 namespace MarketView
@@ -7,4 +7,7 @@ namespace MarketView
     {
         internal static int Call(SeasonalityData d) => d.StartYear;
     }
+
+    // Last year of the seasonality data set.
+    internal static class SingletonHolder0223 { internal static int Call(SeasonalityData data) => data.EndYear; }
 }

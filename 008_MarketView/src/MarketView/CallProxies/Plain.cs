@@ -445,6 +445,8 @@ namespace MarketView
 
     internal static class DownBrushSource { internal static SolidColorBrush GetDefaultBrush() => Brushes.Red; }
 
+    internal static class BorderStyle { internal static Brush c70d591113923c0909dd60fc40278639d(Brush brush, double opacity) => ModelView.CustomSeries.SeriesExtensions.WithOpacity(brush, opacity); }
+
     internal static class SolidBrushFactory
     {
         internal static SolidColorBrush Invoke(Color c) => new SolidColorBrush(c);
@@ -493,8 +495,8 @@ namespace MarketView
 
     internal static class GridColors
     {
-        internal static UIElement Apply(object series) => ((Series)series).LegendItem;
-        internal static UIElement Invoke(object series) => ((Series)series).LegendItem;
+        internal static ContentControl Apply(object series) => ((Series)series).LegendItem;
+        internal static ContentControl Invoke(object series) => ((Series)series).LegendItem;
     }
 
     internal static class SeriesKeySetter { internal static void Apply(object series, string title) => ((Series)series).Title = title; }
@@ -695,7 +697,7 @@ namespace MarketView
         internal static TilesLayout Get(int count) => TilesLayoutUtils.FromCount(count);
     }
 
-    internal static class GridColumnSource { internal static IEnumerable<GridFilterItem> Invoke(IntelliScanGrid grid) => grid.GetRecordFilters(); }
+    internal static class GridColumnSource { internal static IEnumerable<Column> Invoke(IntelliScanGrid grid) => grid.GetColumns(); }
 
     internal static class GridFilterSource { internal static string Invoke(IntelliScanGrid grid) => grid.FormFilter; }
 
@@ -755,7 +757,7 @@ namespace MarketView
         internal static long c70d591113923c0909dd60fc40278639d(ComplexMarket market) => market.MarketId;
     }
 
-    internal static class DataModes { internal static long Invoke(ComplexMarket market) => market.ExchangeId; }
+    internal static class DataModes { internal static long Invoke(ComplexMarket market) => market.ExchangeId; internal static long Invoke(Market market) => market.ExchangeId; }
 
     internal static class ZoomController { internal static string Invoke(ref IdName idName) => idName.Name; }
 
@@ -786,6 +788,8 @@ namespace MarketView
     internal static class BarsDataHelper { internal static List<IBar> Invoke(BarsData data) => data.Bars; }
 
     internal static class BarTimeReader { internal static BarsData Get(BarsResult result) => result.Data; }
+
+    internal static class BarsLoader { internal static BarsResult Get(BusinessMgr manager, BarsRequest request, DateTime start, DateTime end) => manager.GetBarsForDates(request.Symbol, request.Duration, start, end); }
 
     internal static class BarValueConverter { internal static List<IBar> Get(BarsData data) => data.Bars; }
 
@@ -842,4 +846,6 @@ namespace MarketView
     }
 
     internal static class CredentialVerifier { internal static bool Invoke(string userName, string password) => DownloadTODS.IsValid(userName, password); }
+
+    internal static class ViewFlagGetter { internal static bool Invoke(View view) => view.CompositeRowsFirst; }
 }

@@ -133,6 +133,7 @@ namespace MarketView
     {
         internal static void Apply(DependencyObject element, Infragistics.DragDrop.DropTarget target) => Infragistics.DragDrop.DragDropManager.SetDropTarget(element, target);
         internal static void Invoke(DependencyObject element, Infragistics.DragDrop.DropTarget target) => Infragistics.DragDrop.DragDropManager.SetDropTarget(element, target);
+        internal static void Apply(FrameworkElement element, System.Windows.Input.Cursor cursor) => element.Cursor = cursor;
     }
 
     internal static class SingletonHolder110 { internal static Type Invoke(Style style) => style.TargetType; }
@@ -248,6 +249,12 @@ namespace MarketView
     {
         internal static Color Get() => Colors.Red;
         internal static Color Invoke() => Colors.Red;
+    }
+
+    internal static class SingletonHolder642
+    {
+        internal static void Invoke(Infragistics.Windows.Reporting.ReportSettings settings, bool fitToPage) =>
+            settings.HorizontalPaginationMode = fitToPage ? Infragistics.Windows.Reporting.HorizontalPaginationMode.Scale : Infragistics.Windows.Reporting.HorizontalPaginationMode.Mosaic;
     }
 
     internal static class SingletonHolder773

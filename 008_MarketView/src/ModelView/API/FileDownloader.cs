@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using BusinessServer;
 
 namespace ModelView.API
@@ -13,17 +12,15 @@ namespace ModelView.API
     /// </summary>
     internal static class FileDownloader
     {
-        private static Assembly Product => Assembly.GetEntryAssembly() ?? typeof(FileDownloader).Assembly;
+        /// <summary>
+        /// The licensed product, under whose name the data service keeps the version information.
+        /// </summary>
+        public static string VersionInfoPath => Slps.ProductInfo.TargetProductName;
 
         /// <summary>
-        /// The product whose version information the data service keeps: the program's name.
+        /// The licensed product's version, which the service compares with its latest one.
         /// </summary>
-        public static string VersionInfoPath => Product.GetName().Name;
-
-        /// <summary>
-        /// The running version, which the service compares with its latest one.
-        /// </summary>
-        public static string AccessToken => Product.GetName().Version.ToString();
+        public static string AccessToken => Slps.ProductInfo.TargetProductVersion;
 
         /// <summary>
         /// True when any of the files, relative to the program's folder, is missing.

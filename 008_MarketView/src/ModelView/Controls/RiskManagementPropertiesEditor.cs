@@ -61,7 +61,7 @@ namespace ModelView.Controls
                 db.MaxValue = minMax.Value.Item2.BaseVol * 1.1f;
 
                 // Assign ValueMask and DecimalPoints
-                var (valueMask, decimalPoints) = GetValueMask(db.Market.FormatValue(db.Market.GetDescription(), (object)db.MaxValue));
+                var (valueMask, decimalPoints) = GetValueMask(db.Market.Format(db.MaxValue));
                 db.ValueMask = valueMask;
                 db.DecimalPoints = decimalPoints;
 

@@ -5,6 +5,7 @@ namespace ModelView.Controls
     using System.Windows.Controls.Primitives;
     using System.Globalization;
     using System.Windows.Input;
+    using Utility.Wpf.Helpers;
 
     /// <summary>
     /// Provides the capability of displaying and editing a single decimal value.
@@ -251,7 +252,7 @@ namespace ModelView.Controls
             // This walks up from the clicked element to the enclosing TextBox.
             while (element != null && !(element is TextBox))
             {
-                element = element.GetParent_();
+                element = System.Windows.Media.VisualTreeHelper.GetParent(element);
             };
             if (element is TextBox textBox)
             {
@@ -289,7 +290,7 @@ namespace ModelView.Controls
         {
             if (source is TextBox textBox)
             {
-                textBox.SelectAll_();
+                textBox.SelectAll();
             };
         }
         #endregion

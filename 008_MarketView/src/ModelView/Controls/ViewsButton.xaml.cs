@@ -15,7 +15,7 @@ namespace ModelView.Controls
     {
         readonly ContextMenu _contextMenu;
         readonly MenuItem _defaultItem;
-        public static readonly DependencyProperty ViewTypeProperty = DependencyProperty.Register("ViewType", typeof(ViewType), typeof(ViewsButton), new PropertyMetadata(ViewType.Default));
+        public static readonly DependencyProperty ViewTypeProperty = DependencyProperty.Register("ViewType", typeof(ViewType), typeof(ViewsButton), new PropertyMetadata(ViewType.None));
         List<Control> _menuItems = new List<Control>();
         /// <summary>
         /// Starts at -1 so the first click always counts as a changed revision and builds the menu.

@@ -1,5 +1,6 @@
 using System;
 using Utility;
+using Utility.Helpers;
 using ModelView.Models;
 using System.Windows.Data;
 using System.Globalization;

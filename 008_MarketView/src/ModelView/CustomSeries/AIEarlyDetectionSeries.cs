@@ -290,15 +290,15 @@ namespace ModelView.CustomSeries
         }
 
         /// <summary>
-        /// CloudCover shows lines for both directions. LittleBabyUp shows them only for the Up
-        /// series, and LittleBabyDown only for the down series.
+        /// Both shows lines for both directions. Bullish shows them only for the Up
+        /// series, and Bearish only for the down series.
         /// </summary>
         bool CheckViewIndicatorIsLBT()
         {
-            if (this.ConfirmationLines == ConfirmationLines.CloudCover)
+            if (this.ConfirmationLines == ConfirmationLines.Both)
                 return true;
 
-            if ((this.Up == true && this.ConfirmationLines == ConfirmationLines.LittleBabyUp) || (this.Up == false && this.ConfirmationLines == ConfirmationLines.LittleBabyDown))
+            if ((this.Up == true && this.ConfirmationLines == ConfirmationLines.Bullish) || (this.Up == false && this.ConfirmationLines == ConfirmationLines.Bearish))
                 return true;
 
             return false;

@@ -81,7 +81,7 @@ namespace ModelView.CustomSeries
             {
                 var item = values.ElementAt(i);
 
-                if (!item.NumericValue.HasValue)
+                if (float.IsNaN(item.NumericValue))
                     continue;
 
                 // Items without the UpDownKey extra value get no arrow.
@@ -91,7 +91,7 @@ namespace ModelView.CustomSeries
                 // i counts every item, including the ones skipped above, so each arrow stays in
                 // its own category slot. Adding 0.5 centres it, so item 3 is drawn at 3.5.
                 var x = xAxis.GetScaledValue(i + 0.5f, axisBreaksParameters);
-                var y = yAxis.GetScaledValue(item.NumericValue.Value, p);
+                var y = yAxis.GetScaledValue(item.NumericValue, p);
 
                 // Only a negative flag gives an up arrow below the point. Zero and positive flags
                 // give a down arrow above it.

@@ -131,7 +131,7 @@ namespace ModelView.CustomSeries
             foreach (var e in value.OrderBy(a => a.TimeStamp))
             {
                 index++;
-                if (e == null || e.Value == null || e.NumericValue.IsNull()) continue;
+                if (e == null || e.Value == null || float.IsNaN(e.NumericValue)) continue;
                 float ti = e.NumericValue;
 
                 double xx = XAxis.GetScaledValue(index, yScaler);

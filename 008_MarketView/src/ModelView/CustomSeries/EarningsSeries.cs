@@ -67,7 +67,7 @@ namespace ModelView.CustomSeries
                 // Start and End are both the bar's calendar date, so a match means the earnings
                 // date equals the bar's date; the first matching bar wins.
                 var barIndexesPositions = viewModel.ViewBars
-                    .Select((bar, i) => new { Start = bar.Date.Date, End = bar.Date.Date, Index = i })
+                    .Select((bar, i) => new { Start = bar.StartTime.Date, End = bar.StartTime.Date, Index = i })
                     .FirstOrDefault(b => b.Start <= earning.Date.Date && earning.Date.Date <= b.End);
 
                 var viewBarIndex = barIndexesPositions?.Index ?? -1;
@@ -86,11 +86,11 @@ namespace ModelView.CustomSeries
             // Uses only the first earnings record dated between the look-forward bar's date and
             // one week from construction.
             if (viewModel.ViewBars.LastOrDefault() is LookForwardBar lfBar &&
-                earnings.FirstOrDefault((e) => e.Date >= lfBar.Date && e.Date <= _oneWeekAhead) is EarningsRecord forwardEarning)
+                earnings.FirstOrDefault((e) => e.Date >= lfBar.StartTime && e.Date <= _oneWeekAhead) is EarningsRecord forwardEarning)
             {
                 var barIndexsOfLfBar = XAxis.GetScaledValue(viewModel.ViewBars.Count - 1 + 0.5, xScalerParams);
                 yield return CreateEarningsCallout(barIndexsOfLfBar, ViewportRect.Top, viewModel, forwardEarning,
-                    lfBar.Date.Date == forwardEarning.Date);
+                    lfBar.StartTime.Date == forwardEarning.Date);
             }
         }
 

@@ -62,7 +62,7 @@ namespace ModelView.CustomSeries
         /// </summary>
         protected override IEnumerable<UIElement> CreateUIElements()
         {
-            IEnumerable<ComputedValueHolder> dataPoints = DataPointsCollection as IEnumerable<ComputedValueHolder>;
+            IEnumerable<ComputedValueHolder> dataPoints = ItemsSource as IEnumerable<ComputedValueHolder>;
 
             if (LinqHelper.IsNone(dataPoints))
                 yield break;
@@ -72,7 +72,7 @@ namespace ModelView.CustomSeries
             if (YAxis == null || YAxis.ComputedMaximumValue == 0 || double.IsNaN(YAxis.ComputedMaximumValue))
                 yield break;
 
-            var allPoints = dataPoints.Select((hold, i) => new IndexedDataPoint<ComputedValueHolder, int>(hold, i));
+            var allPoints = dataPoints.Select((hold, i) => new { DataPoint = hold, Index = i });
 
             var hasValuePoints = allPoints.Where(a =>
             {
@@ -80,13 +80,13 @@ namespace ModelView.CustomSeries
                     return false;
 
                 var steps = a.DataPoint[IndicatorPropertyNames.STRATEGY_STEPS] as IEnumerable<StrategyStep>;
-                return steps != null && steps.IsAny(t => t.IsActionStep());
+                return steps != null && steps.IsAny(t => IsActionStep(t));
             });
             if (LinqHelper.IsNone(hasValuePoints))
                 yield break;
 
             //Limit to the amount being displayed
-            if (!ViewIndicator.Indicator.IsPeakIndicator())
+            if (!ViewIndicator.Indicator.ShowHistoricalTrends)
             {
                 var lastVal = hasValuePoints.Last();
                 hasValuePoints = lastVal.AsList();
@@ -115,7 +115,7 @@ namespace ModelView.CustomSeries
 
                 steps.ForEach(step =>
                 {
-                    if (!step.IsActionStep())
+                    if (!IsActionStep(step))
                         return;
 
                     // Every action step on a candle is drawn, so one candle can carry several
@@ -143,10 +143,18 @@ namespace ModelView.CustomSeries
         {
             // Returns null for non-action steps; the caller checks the result with IsAny before
             // adding it.
-            if (!actionStep.IsActionStep())
+            if (!IsActionStep(actionStep))
                 return null;
 
             return currentPoint(dataPoint, index, count, offset, actionStep);
+        }
+
+        /// <summary>
+        /// Opening steps (buy or short) are the action steps; each is drawn up to its closing step.
+        /// </summary>
+        private static bool IsActionStep(StrategyStep step)
+        {
+            return TradingStrategy.IsOpeningAction(step.Action);
         }
 
         private Brush getBrushFromPredicate(bool isBuyStep)
@@ -164,16 +172,16 @@ namespace ModelView.CustomSeries
         /// <returns></returns>
         private List<UIElement> currentPoint(ComputedValueHolder dataPoint, int index, int count, int offset, StrategyStep actionStep)
         {
-            bool isBuyStep = actionStep.ActionTaken == TradeAction.Buy;
+            bool isBuyStep = actionStep.Action == TradeAction.Buy;
 
             var uiElements = new List<UIElement>();
 
-            StrategyStep nextStep = actionStep.NextStep;
+            StrategyStep nextStep = actionStep.GetCorrespondingClosingStep();
             // The line runs to the next step's bar, found by shifting this bar's index by the
-            // global-index gap between the two steps; e.g. index 40, step at global 100, next at
+            // bar-index gap between the two steps; e.g. index 40, step at bar 100, next at
             // 112 gives 52. With no next step it runs to count + offset, past the last bar.
             int ind = (nextStep == null) ? 
-                count + offset : (index + (nextStep.GlobalIndex - actionStep.GlobalIndex));
+                count + offset : (index + (nextStep.BarIndex - actionStep.BarIndex));
 
             //Add the active market markers
             uiElements.Add(arrowData.CreateArrowShape(new BarPointData
@@ -189,7 +197,7 @@ namespace ModelView.CustomSeries
             uiElements.Add(arrowData.CreateBarLine(new BarPointData
             {
                 BarIndex = index,
-                YValue = actionStep.RangePoint,
+                YValue = actionStep.Price,
                 Fill = getBrushFromPredicate(isBuyStep),
                 Stroke = getBrushFromPredicate(isBuyStep),
                 StrokeThickness = StrokeThickness,
@@ -197,13 +205,13 @@ namespace ModelView.CustomSeries
             }, ind, dashedLineStroke));
 
 
-            if (ViewIndicator.Indicator.IsDiagnosticIndicator())
+            if (ViewIndicator.Indicator.ShowStopLevel)
             {
                 //Add the extra active market markers
                 uiElements.Add(arrowData.CreateBarLine(new BarPointData
                 {
-                    BarIndex = index - (actionStep.GlobalIndex - actionStep.GlobalActiveIndex),
-                    YValue = actionStep.ActiveMarketPrice,
+                    BarIndex = index - (actionStep.BarIndex - actionStep.StopLossBarIndex),
+                    YValue = actionStep.StopLoss,
                     Fill = getBrushFromPredicate(isBuyStep),
                     Stroke = getBrushFromPredicate(isBuyStep),
                     StrokeThickness = StrokeThickness,

@@ -4,6 +4,7 @@ using MarketView;
 using ModelView.Models;
 using Shared;
 using Utility.Helpers;
+using Utility.Logging;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -32,8 +33,8 @@ namespace ModelView.CustomSeries
             for (int j = bars.Count - 1; j >= start; j--)
             {
                 var bar = bars[j];
-                min = Math.Min(min, bar.PredictedTrueLowValue);
-                max = Math.Max(max, bar.PredictedTrueHighValue);
+                min = Math.Min(min, bar.PLow ?? float.NaN);
+                max = Math.Max(max, bar.PHigh ?? float.NaN);
             }
             return (min, max);
         }
@@ -68,10 +69,10 @@ namespace ModelView.CustomSeries
                     continue;
                 // NaN levels are skipped, so a bar with only one predicted side still adds that
                 // side.
-                if (!float.IsNaN(bar.PredictedTrueHighValue))
-                    top = Math.Min(top, yAxis.GetScaledValue(bar.PredictedTrueHighValue, t2));
-                if (!float.IsNaN(bar.PredictedTrueLowValue))
-                    lo = Math.Max(lo, yAxis.GetScaledValue(bar.PredictedTrueLowValue, t2));
+                if (!float.IsNaN(bar.PHigh ?? float.NaN))
+                    top = Math.Min(top, yAxis.GetScaledValue(bar.PHigh.Value, t2));
+                if (!float.IsNaN(bar.PLow ?? float.NaN))
+                    lo = Math.Max(lo, yAxis.GetScaledValue(bar.PLow.Value, t2));
             }
             if (blocking.IsAny())
             {
@@ -193,11 +194,11 @@ namespace ModelView.CustomSeries
             // (-1, -1) means no bars in the move, including for an empty input.
             if (bars.IsNone())
                 return (-1, -1);
-            switch (bars.ElementAt(0).BarDuration)
+            switch (bars.ElementAt(0).Duration)
             {
-                case BarDuration.Year:
+                case BarDuration.Day:
                 {
-                    // For year bars, returns the indexes of the matching bars with the lowest low
+                    // For daily bars, returns the indexes of the matching bars with the lowest low
                     // price and the highest high price. Those two may come in either order.
                     var range = bars.WhereAssigned().Where(filter.MatchesMove).MinMaxBy(DelegateCache.Instance.ReadLowPrice, DelegateCache.Instance.ReadHighPrice, false);
                     if (range.HasValue)
@@ -209,7 +210,7 @@ namespace ModelView.CustomSeries
                     }
                     return (-1, -1);
                 }
-                case BarDuration.IndexYear:
+                case BarDuration.Week:
                 {
                     var range = bars.WhereAssigned().Where(filter.MatchesMoveAlt).MinMaxBy(DelegateCache.Instance.ReadLowValue, DelegateCache.Instance.ReadHighValue, false);
                     if (range.HasValue)
@@ -221,9 +222,9 @@ namespace ModelView.CustomSeries
                     return (-1, -1);
                 }
                 // 只有一个
-                case BarDuration.DateRange:
+                case BarDuration.Month:
                 {
-                    // For a date range, the index is taken within the assigned bars only. It may
+                    // For monthly bars, the index is taken within the assigned bars only. It may
                     // differ from the index in bars when some bars are unassigned.
                     var num5 = bars.WhereAssigned().IndexOf(filter.IsSameDayAsMove);
                     return (num5, num5);
@@ -236,19 +237,19 @@ namespace ModelView.CustomSeries
         {
             if (predictedTrueRangeResult_ is not null)
             {
-                var dateTime = bar.DateTime;
+                var dateTime = bar.StartTime;
                 // The date check is implied by full equality. A match needs the exact DateTime,
                 // including the time of day.
-                if (dateTime.Date == predictedTrueRangeResult_.DateFieldInDT.Date
-                    && dateTime == predictedTrueRangeResult_.DateFieldInDT)
+                if (dateTime.Date == predictedTrueRangeResult_.StartDate.Date
+                    && dateTime == predictedTrueRangeResult_.StartDate)
                 {
                     return true;
                 }
-                // A bar also matches on its integrated time, so a bar whose own stamp differs can
+                // A bar also matches on its end time, so a bar whose own stamp differs can
                 // still match the result.
-                dateTime = bar.IntegratedDateTime;
-                if (dateTime.Date == predictedTrueRangeResult_.DateFieldInDT.Date
-                    && dateTime == predictedTrueRangeResult_.DateFieldInDT)
+                dateTime = bar.EndTime;
+                if (dateTime.Date == predictedTrueRangeResult_.StartDate.Date
+                    && dateTime == predictedTrueRangeResult_.StartDate)
                 {
                     return true;
                 }
@@ -265,7 +266,7 @@ namespace ModelView.CustomSeries
         private Binding CreateIndicatorBinding(ViewIndicator a)
         {
             Binding binding = new(nameof(ViewIndicator.DisplayAsVisibility));
-            binding.Converter = new BooleanVisibilityConverter();
+            binding.Converter = new BooleanToVisibilityConverter();
             binding.Mode = BindingMode.OneWay;
             binding.Source = a;
             return binding;
@@ -276,7 +277,7 @@ namespace ModelView.CustomSeries
             // The path names a ViewIndicator property but binds to a ViewIndicatorItem. It
             // resolves by name at runtime on the item.
             Binding binding = new(nameof(ViewIndicator.DisplayAsVisibility));
-            binding.Converter = new BooleanVisibilityConverter();
+            binding.Converter = new BooleanToVisibilityConverter();
             binding.Mode = BindingMode.OneWay;
             binding.Source = a;
             return binding;
@@ -315,20 +316,20 @@ namespace ModelView.CustomSeries
 
         public override object GetItem(Point worldPoint)
         {
-            if (MasterCanvas is null)
+            if (RootCanvas is null)
                 return null;
             try
             {
                 // worldPoint is ignored. The element under the current mouse position on
-                // MasterCanvas is used, and only a PredictionRow data context is returned.
-                var canvasPoint = Mouse.GetPosition(MasterCanvas);
-                var hitTestResult_ = VisualTreeHelper.HitTest(MasterCanvas, canvasPoint);
+                // RootCanvas is used, and only a PredictionRow data context is returned.
+                var canvasPoint = Mouse.GetPosition(RootCanvas);
+                var hitTestResult_ = VisualTreeHelper.HitTest(RootCanvas, canvasPoint);
                 return ((hitTestResult_?.VisualHit as FrameworkElement)?.DataContext) as PredictionRow;
             }
             catch (Exception a)
             {
                 // Hit-test errors are logged, and the call then returns null instead of throwing.
-                a.Catch(Resources.MsgInPredictedTrueRangeSeries);
+                a.Log(Properties.Resources.MsgInPredictedTrueRangeSeries);
             }
             return null;
         }

@@ -83,23 +83,23 @@ namespace ModelView.CustomSeries
 			if (chart == null || item == null)
 				return null;
 
-			var row = new PredictionRow { Years = item.Years };
+			var row = new PredictionRow { Years = item.YearsAnalyzed };
 			PredictionRow result;
-			row.MonthYear = new DateTime(item.CenturyYear, item.Month, 1).ToString(ResourceStrings.Lookup(166341));
+			row.MonthYear = new DateTime(item.Year, item.Month, 1).ToString(ResourceStrings.Lookup(166341));
 			row.Move = item.Move.ToString();
 			row.Confidence = item.Confidence;
-			row.MaximumHigh = string.Format(ResourceStrings.Lookup(167394), item.MaximumHighPercent);
-			row.MaximumHighValue = FormatValue(yAxis, chart, item.MaximumHigh);
-			row.AverageHigh = string.Format(ResourceStrings.Lookup(167394), item.AverageHighPercent);
-			row.AverageHighValue = FormatValue(yAxis, chart, item.AverageHigh);
-			row.AverageLow = string.Format(ResourceStrings.Lookup(167394), item.AverageLowPercent);
-			row.AverageLowValue = FormatValue(yAxis, chart, item.AverageLow);
-			row.MaximumLow = string.Format(ResourceStrings.Lookup(167394), item.MaximumLowPercent);
-			row.MaximumLowValue = FormatValue(yAxis, chart, item.MaximumLow);
-			row.MidPointHigh = string.Format(ResourceStrings.Lookup(167394), item.MidPointHighPercent);
-			row.MidPointHighValue = FormatValue(yAxis, chart, item.MidPointHigh);
-			row.MidPointLow = string.Format(ResourceStrings.Lookup(167394), item.MidPointLowPercent);
-			row.MidPointLowValue = FormatValue(yAxis, chart, item.MidPointLow);
+			row.MaximumHigh = string.Format(ResourceStrings.Lookup(167394), item.MaximumHigh);
+			row.MaximumHighValue = FormatValue(yAxis, chart, item.MaximumHighValue);
+			row.AverageHigh = string.Format(ResourceStrings.Lookup(167394), item.AverageHigh);
+			row.AverageHighValue = FormatValue(yAxis, chart, item.AverageHighValue);
+			row.AverageLow = string.Format(ResourceStrings.Lookup(167394), item.AverageLow);
+			row.AverageLowValue = FormatValue(yAxis, chart, item.AverageLowValue);
+			row.MaximumLow = string.Format(ResourceStrings.Lookup(167394), item.MaximumLow);
+			row.MaximumLowValue = FormatValue(yAxis, chart, item.MaximumLowValue);
+			row.MidPointHigh = string.Format(ResourceStrings.Lookup(167394), item.MiddleHigh);
+			row.MidPointHighValue = FormatValue(yAxis, chart, item.MiddleHighValue);
+			row.MidPointLow = string.Format(ResourceStrings.Lookup(167394), item.MiddleLow);
+			row.MidPointLowValue = FormatValue(yAxis, chart, item.MiddleLowValue);
 			result = row;
 
 			if (first == null)
@@ -110,13 +110,13 @@ namespace ModelView.CustomSeries
 			{
 				// A tick marks that the latest bar has reached the average high; the low test uses
 				// the average low the same way.
-				if (first.High >= item.AverageHigh)
+				if (first.High >= item.AverageHighValue)
 					result.PredictedHightTest = "✓";
 			}
 
 			if (!float.IsNaN(first.Low))
 			{
-				if (first.Low <= item.AverageLow)
+				if (first.Low <= item.AverageLowValue)
 					result.PredictedLowTest = "✓";
 			}
 

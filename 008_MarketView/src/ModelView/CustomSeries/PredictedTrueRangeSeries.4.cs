@@ -37,7 +37,7 @@ namespace ModelView.CustomSeries
                     // ElementAt walks the sequence for non-list inputs, so each move can cost a
                     // scan of the bars.
                     var bar = bars.ElementAt(lastIndex);
-                    var txt = CreateTextBlock(string.Format("{0:0.#####}", e.TrueRange), renderContext.ApplyFirstStyle);
+                    var txt = CreateTextBlock(string.Format("{0:0.#####}", e.High), renderContext.ApplyFirstStyle);
                     txt.SetBinding(UIElement.VisibilityProperty, CreateIndicatorBinding(indicator));
                     // Adding 0.5 centres the label on the bar slot rather than on its left edge.
                     var x = XAxis.GetScaledValue(lastIndex + 0.5, scaler);
@@ -69,7 +69,7 @@ namespace ModelView.CustomSeries
                 if (infoIndex != -1)
                 {
                     var bar = bars.ElementAt(infoIndex);
-                    var txt = CreateTextBlock(string.Format("{0:0.#####}", e.TrueRangeMultiplier_ATR), renderContext.ApplySecondStyle);
+                    var txt = CreateTextBlock(string.Format("{0:0.#####}", e.Low), renderContext.ApplySecondStyle);
                     txt.SetBinding(UIElement.VisibilityProperty, CreateIndicatorBinding(indicator));
                     var x = XAxis.GetScaledValue(infoIndex + 0.5, scaler);
                     var left = x - txt.DesiredSize.Width / 2 + 4;

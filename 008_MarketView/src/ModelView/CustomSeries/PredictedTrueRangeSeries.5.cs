@@ -20,7 +20,7 @@ public partial class PredictedTrueRangeSeries : CustomHorizontalAnchoredCategory
     {
         var style = new LabelStyle();
         var scaler = new ScalerParams(SeriesViewer.WindowRect, Viewport, XAxis.IsInverted);
-        style.Foreground = trueRangeResult.Type != PredictedTrueRangeResultType.Up ? DownBrush : UpBrush;
+        style.Foreground = trueRangeResult.Move != PredictedTrueRangeResultType.Bullish ? DownBrush : UpBrush;
 
         // Main marker size is plotHeight - 2 clamped to 15..25, e.g. plotHeight 20 gives 18 and
         // plotHeight 40 gives 25.
@@ -33,7 +33,7 @@ public partial class PredictedTrueRangeSeries : CustomHorizontalAnchoredCategory
         foo.Stroke = style.Foreground;
         foo.Fill = Brushes.Transparent;
         foo.StrokeThickness = 3;
-        if (trueRangeResult.Type == PredictedTrueRangeResultType.Down)
+        if (trueRangeResult.Move == PredictedTrueRangeResultType.Bearish)
         {
             // Rotation is about the top-left corner, so a Down triangle is drawn up and to the
             // left of its Canvas position.
@@ -41,10 +41,10 @@ public partial class PredictedTrueRangeSeries : CustomHorizontalAnchoredCategory
         }
 
         Shape footTop = CreateTriangleMarker(footWidth);
-        footTop.Stroke = trueRangeResult.TrendType == PredictedTrueRangeResultType.Up ? UpBrush : DownBrush;
+        footTop.Stroke = trueRangeResult.LastMove == PredictedTrueRangeResultType.Bullish ? UpBrush : DownBrush;
         footTop.Fill = Brushes.Transparent;
         footTop.StrokeThickness = 1;
-        if (trueRangeResult.TrendType == PredictedTrueRangeResultType.Down)
+        if (trueRangeResult.LastMove == PredictedTrueRangeResultType.Bearish)
         {
             footTop.RenderTransform = new RotateTransform(180.0, 0, 0);
         }
@@ -65,9 +65,9 @@ public partial class PredictedTrueRangeSeries : CustomHorizontalAnchoredCategory
         }
         Canvas.SetTop(foo, foodTopTop);
         Canvas.SetLeft(foo, availableForText);
-        if (trueRangeResult.Type == PredictedTrueRangeResultType.Up)
+        if (trueRangeResult.Move == PredictedTrueRangeResultType.Bullish)
         {
-            if (trueRangeResult.TrendType == PredictedTrueRangeResultType.Up)
+            if (trueRangeResult.LastMove == PredictedTrueRangeResultType.Bullish)
             {
                 Canvas.SetTop(footTop, foodTopTop + postSize);
                 Canvas.SetLeft(footTop, availableForText);
@@ -79,7 +79,7 @@ public partial class PredictedTrueRangeSeries : CustomHorizontalAnchoredCategory
         }
         else
         {
-            if (trueRangeResult.TrendType == PredictedTrueRangeResultType.Up)
+            if (trueRangeResult.LastMove == PredictedTrueRangeResultType.Bullish)
             {
                 Canvas.SetTop(footTop, foodTopTop + postSize);
                 // Under a Down marker the trend triangle is shifted right so its right edge lines
@@ -92,7 +92,7 @@ public partial class PredictedTrueRangeSeries : CustomHorizontalAnchoredCategory
                 Canvas.SetLeft(footTop, availableForText + postSize - footWidth);
             }
         }
-        TextBlock textProperty = CreateTextBlock(string.Format(nameof(PredictedTrueRangeResult) + ": {0}: {1}", trueRangeResult.Type, trueRangeResult.IsHigh), style.ApplyValueStyle);
+        TextBlock textProperty = CreateTextBlock(string.Format(nameof(PredictedTrueRangeResult) + ": {0}: {1}", trueRangeResult.Move, trueRangeResult.Confidence), style.ApplyValueStyle);
 
         var bAriance = foodTopTop;
         var textBlockSize = textProperty.DesiredSize;

@@ -3,7 +3,9 @@ namespace ModelView.CustomSeries
     using System;
     using System.Collections;
     using System.Collections.Generic;
+    using System.Linq;
     using System.Windows;
+    using System.Windows.Controls;
     using System.Windows.Media;
     using BusinessServer;
     using Infragistics.Controls.Charts;
@@ -13,6 +15,124 @@ namespace ModelView.CustomSeries
 
     public partial class PredictedTrueRangeSeries : CustomHorizontalAnchoredCategorySeriesBase
     {
+        /// <summary>
+        /// This is the colour of the upward lines and marks, the counterpart of DownBrush.
+        /// </summary>
+        public static readonly DependencyProperty UpBrushProperty = DependencyProperty.Register(nameof(UpBrush), typeof(Brush), typeof(PredictedTrueRangeSeries), new PropertyMetadata(Brushes.Green));
+
+        public Brush UpBrush
+        {
+            get { return (Brush)GetValue(UpBrushProperty); }
+            set { SetValue(UpBrushProperty, value); }
+        }
+
+        /// <summary>
+        /// Level labels: the given size and brush, bold or not.
+        /// </summary>
+        private sealed class BoldableLabelFormatter
+        {
+            public double FontSize { get; set; } = 12;
+            public bool IsBold { get; set; }
+            public Brush Foreground { get; set; }
+
+            public void ApplyBoldableStyle(TextBlock text)
+            {
+                text.FontSize = FontSize;
+                text.FontWeight = IsBold ? FontWeights.Bold : FontWeights.Normal;
+                text.Foreground = Foreground;
+            }
+        }
+
+        /// <summary>
+        /// Move labels: the label over a move's high is bold, the one under its low is not.
+        /// </summary>
+        private sealed class AlternatingLabelFormatter
+        {
+            public Brush Foreground { get; set; }
+
+            public void ApplyFirstStyle(TextBlock text)
+            {
+                text.Foreground = Foreground;
+                text.FontWeight = FontWeights.Bold;
+            }
+
+            public void ApplySecondStyle(TextBlock text)
+            {
+                text.Foreground = Foreground;
+                text.FontWeight = FontWeights.Normal;
+            }
+        }
+
+        /// <summary>
+        /// The bubble on the last bar: its caption in the bubble's brush, the value inside the
+        /// bubble in white.
+        /// </summary>
+        private sealed class BrushLabelFormatter
+        {
+            public Brush Foreground { get; set; }
+            public double FontSize { get; set; } = 12;
+            public double AltFontSize { get; set; } = 12;
+
+            public void ApplyBrushStyle(TextBlock text)
+            {
+                text.Foreground = Foreground;
+                text.FontSize = FontSize;
+            }
+
+            public void ApplyAltStyle(TextBlock text)
+            {
+                text.Foreground = Brushes.White;
+                text.FontSize = AltFontSize;
+                text.FontWeight = FontWeights.Bold;
+            }
+        }
+
+        /// <summary>
+        /// The result label beside a bar's markers.
+        /// </summary>
+        private sealed class LabelStyle
+        {
+            public Brush Foreground { get; set; }
+            public double FontSize { get; set; } = 12;
+
+            public void ApplyValueStyle(TextBlock text)
+            {
+                text.Foreground = Foreground;
+                text.FontSize = FontSize;
+            }
+        }
+
+        /// <summary>
+        /// Tests a bar against one past year's move: it belongs to the move's month, or falls on the
+        /// move's first day.
+        /// </summary>
+        private sealed class MoveFilter
+        {
+            public PredictedTrueRangeSeries Series;
+            public PredictedTrueRangeMove Move;
+
+            internal bool MatchesMove(IBar bar) => bar.StartTime >= Move.StartDate && bar.StartTime < Move.StartDate.AddMonths(1);
+
+            internal bool MatchesMoveAlt(IBar bar) => bar.EndTime > Move.StartDate && bar.StartTime < Move.StartDate.AddMonths(1);
+
+            internal bool IsSameDayAsMove(IBar bar) => bar.StartTime.Date == Move.StartDate.Date;
+        }
+
+        /// <summary>
+        /// Bar readers shared by the queries of this series.
+        /// </summary>
+        private sealed class DelegateCache
+        {
+            public static readonly DelegateCache Instance = new DelegateCache();
+
+            internal float ReadLowPrice(IBar bar) => bar.LowPrice;
+            internal float ReadHighPrice(IBar bar) => bar.HighPrice;
+            internal float ReadLowValue(IBar bar) => bar.Low;
+            internal float ReadHighValue(IBar bar) => bar.High;
+            internal bool HasNonNullCloseFlag(IBar bar) => bar != null && !float.IsNaN(bar.Close);
+            internal bool IsNotNullBar(IBar bar) => bar != null;
+        }
+
         /// <summary>
         /// State of the level-line sequence that MoveNext (PredictedTrueRangeSeries.7) steps through.
         /// </summary>

@@ -210,7 +210,7 @@ namespace ModelView.CustomSeries
         {
             float min = float.NaN;
             float max = float.NaN;
-            ViewIndicator viewIndicator = ComposerRoot.GetViewNode(base.ViewNodeID) as ViewIndicator;
+            ViewIndicator viewIndicator = indicator;
             if (viewIndicator != null)
             {
                 if (base.DataContext is ChartViewModel2 chartViewModel)
@@ -220,9 +220,9 @@ namespace ModelView.CustomSeries
                     // prediction.
                     if (predictedTrueRangeTwoMonthsResult != null && viewIndicator.IsActive != false)
                     {
-                        // The computed extremes are used only when both points are missing. If one
-                        // point is present, only that point sets the range.
-                        if (predictedTrueRangeTwoMonthsResult.BestPoint == null && predictedTrueRangeTwoMonthsResult.WorstPoint == null)
+                        // The computed extremes are used only when both months are missing. If one
+                        // month is present, only that month sets the range.
+                        if (predictedTrueRangeTwoMonthsResult.CurrentMonth == null && predictedTrueRangeTwoMonthsResult.PreviousMonth == null)
                         {
                             ValueTuple<float, float> val = ComputeExtremes(chartViewModel);
                             min = val.Item1;
@@ -230,20 +230,20 @@ namespace ModelView.CustomSeries
                         }
                         else
                         {
-                            if (predictedTrueRangeTwoMonthsResult.BestPoint != null)
+                            if (predictedTrueRangeTwoMonthsResult.CurrentMonth != null)
                             {
-                                max = predictedTrueRangeTwoMonthsResult.BestPoint.High;
-                                min = predictedTrueRangeTwoMonthsResult.BestPoint.Low;
+                                max = predictedTrueRangeTwoMonthsResult.CurrentMonth.MaximumHighValue;
+                                min = predictedTrueRangeTwoMonthsResult.CurrentMonth.MaximumLowValue;
                             }
-                            // The worst point only widens the range when the indicator parameter
+                            // The previous month only widens the range when the indicator parameter
                             // named by this lookup is true. Each bound is merged on its own, so a
-                            // NaN left over from a missing best point is replaced rather than
+                            // NaN left over from a missing current month is replaced rather than
                             // passed into Math.Max or Math.Min.
-                            if (predictedTrueRangeTwoMonthsResult.WorstPoint != null && viewIndicator.Indicator.GetParameterValue<bool>(ResourceStrings.Lookup(130252), false))
+                            if (predictedTrueRangeTwoMonthsResult.PreviousMonth != null && viewIndicator.Indicator.GetParameterValue<bool>(ResourceStrings.Lookup(130252), false))
                             {
-                                float num = predictedTrueRangeTwoMonthsResult.WorstPoint.High;
+                                float num = predictedTrueRangeTwoMonthsResult.PreviousMonth.MaximumHighValue;
                                 max = (float.IsNaN(max) ? num : Math.Max(num, max));
-                                float num2 = predictedTrueRangeTwoMonthsResult.WorstPoint.Low;
+                                float num2 = predictedTrueRangeTwoMonthsResult.PreviousMonth.MaximumLowValue;
                                 min = (float.IsNaN(min) ? num2 : Math.Min(num2, min));
                             }
                         }
@@ -279,9 +279,8 @@ namespace ModelView.CustomSeries
 
         private Ellipse CreateEllipse(double diameter)
         {
-            // The ellipse is leased from ReusableObjectManager rather than created new, and its
-            // size is reset on every lease.
-            Ellipse val = ReusableObjectManager.LeaseObject<Ellipse>();
+            // A new ellipse, sized to the diameter.
+            Ellipse val = new Ellipse();
             val.Width = diameter;
             val.Height = diameter;
             return val;
@@ -324,20 +323,20 @@ namespace ModelView.CustomSeries
         {
             ScalerParams xParams = new ScalerParams(base.SeriesViewer.ActualWindowRect, base.Viewport, base.XAxis.IsInverted);
             ScalerParams yParams = new ScalerParams(base.SeriesViewer.ActualWindowRect, base.Viewport, yAxis.IsInverted);
-            // Exposure results mark the bar high only when it reaches the upper bound. The bool is
+            // Bullish results mark the bar high only when it reaches the average high. The bool is
             // false for these marks, which are placed above the point.
-            if (result.ResultType == BusinessServer.PredictedTrueRangeResultType.Exposure && bar != null)
+            if (result.Move == BusinessServer.PredictedTrueRangeResultType.Bullish && bar != null)
             {
-                if (!double.IsNaN(bar.High) && bar.High >= result.UpperBound)
+                if (!double.IsNaN(bar.High) && bar.High >= result.AverageHighValue)
                 {
                     return new ValueTuple<bool, Point>(false, new Point(base.XAxis.GetScaledValue(barIndex, xParams), yAxis.GetScaledValue(bar.High, yParams)));
                 }
             }
-            // Risk results mark the bar low only when it reaches the lower bound. The bool is true
+            // Bearish results mark the bar low only when it reaches the average low. The bool is true
             // for these marks, which are placed below the point.
-            if (result.ResultType == BusinessServer.PredictedTrueRangeResultType.Risk && bar != null)
+            if (result.Move == BusinessServer.PredictedTrueRangeResultType.Bearish && bar != null)
             {
-                if (!double.IsNaN(bar.Low) && bar.Low <= result.LowerBound)
+                if (!double.IsNaN(bar.Low) && bar.Low <= result.AverageLowValue)
                 {
                     return new ValueTuple<bool, Point>(true, new Point(base.XAxis.GetScaledValue(barIndex, xParams), yAxis.GetScaledValue(bar.Low, yParams)));
                 }

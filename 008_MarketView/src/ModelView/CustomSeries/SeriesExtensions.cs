@@ -1,5 +1,6 @@
 using System.Windows;
 using System.Windows.Data;
+using System.Windows.Media;
 using Infragistics.Controls.Charts;
 
 namespace ModelView.CustomSeries
@@ -23,6 +24,16 @@ namespace ModelView.CustomSeries
         {
             point.X = x;
             point.Y = y;
+        }
+
+        /// <summary>
+        /// A copy of the brush at the given opacity; the brush itself is left as it is.
+        /// </summary>
+        public static T WithOpacity<T>(this T brush, double opacity) where T : Brush
+        {
+            var copy = (T)brush.Clone();
+            copy.Opacity = opacity;
+            return copy;
         }
 
         /// <summary>

@@ -249,6 +249,14 @@ namespace ModelView.CustomSeries
 
 
     /// <summary>
+    /// The axis position of value in whole pixels, so neighbouring polygons share their edges.
+    /// </summary>
+    private static double GetRoundingValue(Axis axis, double value, ScalerParams scalerParams)
+    {
+        return System.Math.Round(axis.GetScaledValue(value, scalerParams));
+    }
+
+    /// <summary>
     /// The shaded band exposes no item for hit-testing.
     /// </summary>
     public override object GetItem(Point worldPoint)

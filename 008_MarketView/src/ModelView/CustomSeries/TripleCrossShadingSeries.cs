@@ -231,7 +231,7 @@ namespace ModelView.CustomSeries
             points.Add(new Point(a.RightX, a.RightTop));
             points.Add(new Point(a.LeftX, a.LeftTop));
             polygon.Points = points;
-            Canvas.SetZIndex(polygon, ZIndex);
+            Canvas.SetZIndex(polygon, Canvas.GetZIndex(this));
             polygon.Stroke = Brushes.Transparent;
             polygon.StrokeThickness = 0;
             polygon.Fill = b;

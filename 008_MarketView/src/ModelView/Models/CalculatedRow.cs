@@ -1,4 +1,3 @@
-using Infragistics.Collections;
 using ModelView;
 using ModelView.Models;
 using MarketView;

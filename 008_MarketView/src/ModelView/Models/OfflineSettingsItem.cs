@@ -1,4 +1,5 @@
 using System;
+using MarketView;
 using System.Xml.Serialization;
 using static Utility.Helpers.ValueHelper;
 

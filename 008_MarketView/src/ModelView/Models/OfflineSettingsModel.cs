@@ -52,9 +52,9 @@ namespace ModelView.Models
             StartTimer();
         }
 
-        private static string GetFilePath() => Path.Combine(ApplicationFolders.Instance.DataFolder, _filePath);
+        private static string GetFilePath() => Path.Combine(BusinessServer.DataMgr.Paths.AppDataDirectory, _filePath);
 
-        private static string GetLegacyFilePath() => Path.Combine(ApplicationFolders.Instance.ApplicationFolder, _filePath);
+        private static string GetLegacyFilePath() => Path.Combine(AppDomain.CurrentDomain.BaseDirectory, _filePath);
 
         /// <summary>Delete the settings file of the old location once the new one exists</summary>
         private void RemoveLegacyFile()
@@ -81,7 +81,7 @@ namespace ModelView.Models
 
         private void OnTimer(object? state)
         {
-            using var _ = Log.Event("Expire offline");
+            using var _ = Log.StartTimer("Expire offline");
             ExpireOffline();
         }
 
@@ -107,7 +107,7 @@ namespace ModelView.Models
         }
 
         /// <summary>Replace item of given type that has same key or add it</summary>
-        internal void UpsertItem<A>(OfflineSettingsItem? offlinePortfolio) where A : OfflineSettingsItem
+        internal void UpsertItem<A>(A? offlinePortfolio) where A : OfflineSettingsItem
         {
             if (offlinePortfolio is null)
                 return;
@@ -151,7 +151,7 @@ namespace ModelView.Models
                 doc.Root.Add(new XAttribute("SavedAt", DateTime.UtcNow));
 
                 var path = GetFilePath();
-                FileHelper.EnsureDirectory(path);
+                Directory.CreateDirectory(Path.GetDirectoryName(path));
                 doc.Save(path);
             }
             catch (Exception e)
@@ -164,7 +164,7 @@ namespace ModelView.Models
         {
             Log.Info("Reading offline settings file...");
             var path = GetFilePath();
-            Log.Info("Checking if exists {Path}", path);
+            Log.Info("Checking if exists {0}", path);
 
             if (File.Exists(path))
             {
@@ -176,7 +176,7 @@ namespace ModelView.Models
                     var allItems = (List<OfflineSettingsItem>)serializer.Deserialize(textReader);
                     Log.Info("Done deserializing...");
                     // Fix wrong statuses
-                    var isDownloadingOnExit = ApplicationArguments.ContainsAny(new[] { "-offlineonexit", "/offlineonexit" });
+                    var isDownloadingOnExit = Utility.CommandLine.Has("offlineonexit");
                     // Runs before the list is published under _sync, so no other thread sees the
                     // statuses before they are reset.
                     allItems.ForEach(item =>
@@ -190,7 +190,7 @@ namespace ModelView.Models
                             if (DatafeedClient.Instance.IsTimeMarketClosed)
                                 item.Status = OfflineStatus.Unknown;
 
-                        Log.Info("Reset item {Name} with status {Status} ", item.ItemName, item.Status);
+                        Log.Info("Reset item {0} with status {1} ", item.ItemName, item.Status);
                     });
 
                     // Swapping the whole reference keeps readers from seeing a list that is still
@@ -202,7 +202,7 @@ namespace ModelView.Models
                 {
                     // A corrupt or unreadable file is not fatal: it leaves an empty list, and the
                     // next save replaces the file.
-                    Log.Warning(e, "Sentry serialization of {path} error.", path);
+                    Log.Warning(e, "Sentry serialization of {0} error.", path);
                     lock (_sync)
                         _allItems = [];
                 }
@@ -246,6 +246,12 @@ namespace ModelView.Models
             else
                 _loadingTask = _loadingTask.ContinueWith(_ => DownloadCategoryOffline(vc));
         }
+
+        /// <summary>
+        /// Offline use needs a valid licence whose registration period has not run out; the
+        /// licensing code decides.
+        /// </summary>
+        internal bool IsValidUnconversionBatchRegistrationPeriod() => Slps.License.IsValid && !Slps.License.IsExpiredRegistrationLicense;
 
         /// <summary>Disable offline download of a single item</summary>
         internal void DisableItem(OfflineSettingsItem should)
@@ -296,7 +302,7 @@ namespace ModelView.Models
                 int progressPct = 0;
                 // Go over UNIQUE exchanges and find where local data of each starts
                 var exchanges = symbols
-                    .Select(s => (marketId: s.Market.Id, isDelayed: s.Market.IsDelayed))
+                    .Select(s => (marketId: s.Market.Id, isDelayed: s.Market.IsEODOnly))
                     .Distinct();
                 // One local-data lookup per distinct market and delay pair, not one per symbol.
                 Dictionary<(long marketId, bool isDelayed), DateTime> minStartTimeDictionary = exchanges
@@ -311,7 +317,7 @@ namespace ModelView.Models
                     var fromDate = minStartTimeDictionary[exchange];
                     // Symbols are matched on market id only, so delayed and real-time symbols of
                     // one market share the same start date.
-                    symbols.Where(s => s.Market.Id == exchange.marketId).Select(s => s.Symbol).ParallelBatchBy(count, callerMemberPath: nameof(DownloadCategoryOffline), action: batch =>
+                    symbols.Where(s => s.Market.Id == exchange.marketId).Select(s => s.Symbol).ParallelBatchBy(count, threadName: nameof(DownloadCategoryOffline), action: batch =>
                     {
                         // Checked per batch, so disabling the item or shutting down stops further
                         // batches without failing the download.
@@ -334,7 +340,7 @@ namespace ModelView.Models
                 should.LastErrorMessage = ex.GetFullMessage();
                 should.ProgressPct = 0;
                 should.Status = OfflineStatus.UpdateFailed;
-                Log.Error(ex, "DownloadCategoryOffline error in category {name}", vc);
+                Log.Error(ex, "DownloadCategoryOffline error in category {0}", vc);
             }
             finally
             {
@@ -393,7 +399,7 @@ namespace ModelView.Models
                 should.Status = OfflineStatus.UpdateFailed;
                 should.LastErrorMessage = ex.GetFullMessage();
                 should.ProgressPct = 0;
-                Log.Error(ex, "DownloadOfflineSingle error {name}", portfolio.Name);
+                Log.Error(ex, "DownloadOfflineSingle error {0}", portfolio.Name);
             }
             finally
             {

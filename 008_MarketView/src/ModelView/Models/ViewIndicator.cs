@@ -8,6 +8,7 @@ using System.Windows;
 using BusinessServer;
 using DataModel;
 using MarketView;
+using ModelView.ViewModels;
 using Shared;
 using Utility.Helpers;
 
@@ -209,6 +210,73 @@ namespace ModelView.Models
 
         public bool IsTTMSqueeze => BaseAbbreviation.IsSame(IndicatorAbbreviations.TTMSqueeze);
 
+        /// <summary>
+        /// The relative-performance indicator, which compares the market with an index.
+        /// </summary>
+        public bool IsIndexCompare => BaseAbbreviation.IsSame("PriceGainCmp");
+
+        /// <summary>
+        /// Swing indicators draw the swing highs (upper) or swing lows (lower) of their formula.
+        /// </summary>
+        public bool IsSwingIndicator => FormulaFunction.IsSame("SwingHighs");
+
+        public bool IsSwingLowerIndicator => FormulaFunction.IsSame("SwingLows");
+
+        private string FormulaFunction => _indicator.Formula.Split('(')[0].Trim();
+
+        /// <summary>
+        /// The name refresh requests and feature checks refer to the indicator by.
+        /// </summary>
+        public string PreferredName => _indicator.Name;
+
+        /// <summary>
+        /// Indicators whose values come from the data service, which a refresh calculates again.
+        /// </summary>
+        public bool Refreshable => _indicator.IsOnlineOnly || IsStrikePrice();
+
+        public IndicatorType IndicatorType =>
+            (IsIndexCompare ? IndicatorType.IsQuote : IndicatorType.None)
+            | (_indicator.IsPredictive ? IndicatorType.IsPrediction : IndicatorType.None)
+            | (BaseAbbreviation.IsSame(IndicatorAbbreviations.VolumeMomentumMeasure) ? IndicatorType.MagicVolumeIndicator : IndicatorType.None)
+            | (IsStrikePrice() ? IndicatorType.StrikePriceCalculator : IndicatorType.None);
+
+        /// <summary>
+        /// The trend cross lines the indicator's parameters switch on.
+        /// </summary>
+        public bool ShowTrendCrossOver1 => _indicator.GetBooleanParameterValue(nameof(ShowTrendCrossOver1));
+
+        public bool ShowTrendCrossOver2 => _indicator.GetBooleanParameterValue(nameof(ShowTrendCrossOver2));
+
+        /// <summary>
+        /// True while any item is included.
+        /// </summary>
+        public bool Include => IndicatorItems.Any(i => i.Include);
+
+        /// <summary>
+        /// The list results of the last calculation (signals, patterns), by key.
+        /// </summary>
+        public IReadOnlyDictionary<string, System.Collections.IList> SignalIndicatorItem =>
+            _customData.Where(d => d.Value is System.Collections.IList).ToDictionary(d => d.Key, d => (System.Collections.IList)d.Value);
+
+        /// <summary>
+        /// A series' calculated values, attached to the series.
+        /// </summary>
+        public static readonly DependencyProperty CalculatedValuesProperty =
+            DependencyProperty.RegisterAttached("CalculatedValues", typeof(object), typeof(ViewIndicator));
+
+        /// <summary>
+        /// Sets the include state of the items by series index (geometry 0, options 1, modifier 2,
+        /// history 3, automation output 4, automation unit 5); option changes mark the indicator changed.
+        /// </summary>
+        public void Init(bool geometry, bool options, bool modifier, bool hasOptionChanges, bool history, bool automationOutput, bool automationUnit)
+        {
+            var includes = new[] { geometry, options, modifier, history, automationOutput, automationUnit };
+            foreach (var item in IndicatorItems.Where(i => i.SeriesIndex >= 0 && i.SeriesIndex < includes.Length))
+                item.Include = includes[item.SeriesIndex];
+            if (hasOptionChanges)
+                IsChanged = true;
+        }
+
         public bool IsAICore() => _indicator.IsAICore();
 
         public bool IsAIMomentum() => _indicator.IsAIMomentum();
@@ -333,6 +401,11 @@ namespace ModelView.Models
         }
 
         public bool DisplayAsVisibility => IsActive != false;
+
+        /// <summary>
+        /// Shown while any of its items is active.
+        /// </summary>
+        public bool IsVisible => IsActive != false;
 
         public void AssignIsActiveChangedHandler(EventHandler handler)
         {
@@ -531,6 +604,44 @@ namespace ModelView.Models
         }
 
         public static bool IsIndicatorLicensed(ViewIndicator indicator) => IsIndicatorLicensed(indicator?.Indicator);
+
+        /// <summary>
+        /// The key that adds the indicator in a view of the kind: its abbreviation, when the catalogue
+        /// indicator has items for that kind; else null.
+        /// </summary>
+        public static string GetHotKey(string abbreviation, ViewKind kind)
+        {
+            var indicator = IndicatorManager.Instance.GetIndicators().FirstOrDefault(i => i.FullAbbreviation() == abbreviation);
+            return indicator != null && indicator.GetIndicatorItems().Any(i => (i.Flags & (long)kind) != 0) ? indicator.Abbreviation : null;
+        }
+
+        /// <summary>
+        /// The name with the number of the catalogue's copies of the indicator, when it has copies.
+        /// </summary>
+        public static string GetIndicatorCopyLabel(long indicatorId, string name)
+        {
+            var copies = IndicatorManager.Instance.GetIndicators().Count(i => i.Id == indicatorId && !string.IsNullOrEmpty(i.CopyId));
+            return copies == 0 ? name : $"{name} ({copies})";
+        }
+
+        /// <summary>
+        /// Why the indicator cannot be shown for the market and duration: the data it needs (predictions,
+        /// volume, open interest) or a duration it is not valid for; empty when it can.
+        /// </summary>
+        public static string GetIsValidErrorMessage(Indicator indicator, ComplexMarket market, BarDuration duration, bool hasPredictions, bool isOpenInterestSupported, bool isVolumeSupported)
+        {
+            var reasons = new List<string>();
+            if (indicator.IsPredictive && !hasPredictions)
+                reasons.Add(nameof(Indicator.IsPredictive));
+            if (indicator.RequiresVolume && !isVolumeSupported)
+                reasons.Add(nameof(Indicator.RequiresVolume));
+            if (indicator.RequiresOpenInterest && !isOpenInterestSupported)
+                reasons.Add(nameof(Indicator.RequiresOpenInterest));
+            var durations = indicator.GetValidDurations();
+            if (durations.Count > 0 && !durations.Contains(duration))
+                reasons.Add(duration.ToString());
+            return string.Join(", ", reasons);
+        }
 
         /// <summary>
         /// A group is licensed when the catalogue holds a licensed indicator of that group.

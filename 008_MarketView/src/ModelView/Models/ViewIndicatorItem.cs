@@ -144,6 +144,11 @@ namespace ModelView.Models
 
         public AxisType Axis => Parent.Axis;
 
+        /// <summary>
+        /// The chart region the item is drawn in: its indicator's.
+        /// </summary>
+        public Region Region => Parent?.Region ?? Region.None;
+
         #region IsActive (SelectedState)
 
         public bool IsActive
@@ -235,6 +240,96 @@ namespace ModelView.Models
 
         public ViewIndicator Parent => GetParent();
         public Entity ViewModelObject { get; set; }
+
+        /// <summary>
+        /// The item's line or column.
+        /// </summary>
+        public Entity Entity => ViewModelObject;
+
+        /// <summary>
+        /// The item's line while it is a chart item; null otherwise.
+        /// </summary>
+        public Line Chart => IsChart ? ViewModelObject as Line : null;
+
+        /// <summary>
+        /// The item's column while it is an IntelliScan item; null otherwise.
+        /// </summary>
+        public Column IntelliScanGrid => IsIntelliscan ? ViewModelObject as Column : null;
+
+        public Column Column => ViewModelObject as Column;
+
+        /// <summary>
+        /// The key of the item's line and columns.
+        /// </summary>
+        public string ItemKey => GetIndicatorItemKey();
+
+        /// <summary>
+        /// The line holds the item's chart style; other items are plain values.
+        /// </summary>
+        public DataModel.IndicatorItemType Type => ViewModelObject is Line ? DataModel.IndicatorItemType.LineContainer : DataModel.IndicatorItemType.Value;
+
+        /// <summary>
+        /// The stored item type (EditAsType).
+        /// </summary>
+        public string IndicatorType => IndicatorItem.EditAsType;
+
+        /// <summary>
+        /// The name the item's values are known by outside the view.
+        /// </summary>
+        public string APIName => IndicatorItem.Name;
+
+        /// <summary>
+        /// The first letter of the abbreviation, which tells the X and Y curves of an item pair apart.
+        /// </summary>
+        public string CurvePrefix => string.IsNullOrEmpty(Abbreviation) ? string.Empty : Abbreviation.Substring(0, 1);
+
+        public bool IsChecked => IsActive;
+
+        /// <summary>
+        /// An active chart item, which the price axis has to make room for.
+        /// </summary>
+        public bool IsUsed => IsActive && IsChart;
+
+        public bool? CanShow => Include;
+
+        /// <summary>
+        /// An included history-grid item, which gets a column.
+        /// </summary>
+        public bool IsShow => Include && IsHistoryGrid;
+
+        /// <summary>
+        /// The call side of an options pair.
+        /// </summary>
+        public bool? IsCall => Abbreviation?.IndexOf("Call", StringComparison.OrdinalIgnoreCase) >= 0;
+
+        /// <summary>
+        /// An item with a constant value draws a level line at that value.
+        /// </summary>
+        public bool IsReferencingCustomLevels => !float.IsNaN(ConstantValue) && ConstantValue != 0f;
+
+        public bool IsCustomLineReferencing => IsReferencingCustomLevels;
+
+        /// <summary>
+        /// The summary lines the item's grid column shows (the indicator's MaxLines parameter); NaN for none.
+        /// </summary>
+        public double MaxLines => Parent?.Indicator.GetParameterValue("MaxLines", double.NaN) ?? double.NaN;
+
+        private string _formatString;
+
+        /// <summary>
+        /// The number format of the item's values; by default as many decimals as its display factor.
+        /// </summary>
+        public string FormatString
+        {
+            get { return _formatString ?? DefaultFormatString(Format); }
+            set { _formatString = value; }
+        }
+
+        private static string DefaultFormatString(DisplayFactor format)
+        {
+            var decimals = format.IsComparableByPrecision() ? format.Precision() - 3 : 2;
+            return decimals > 0 ? "0." + new string('#', decimals) : "0";
+        }
 
         public long AbbreviationHash {
             get {

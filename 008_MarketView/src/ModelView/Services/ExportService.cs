@@ -12,8 +12,6 @@ using MarketView;
 using ModelView.Views;
 using ModelView.Views.Helpers;
 using Utility.Helpers;
-using Utility.Licensing;
-using Utility.Services;
 
 namespace ModelView.Services
 {
@@ -120,7 +118,7 @@ namespace ModelView.Services
             // Cancellation is signalled by throwing, so every report point can end the export; the
             // catch in Export returns quietly when Cancel is set, without logging or showing an
             // error.
-            if (callbackData.Cancel) { throw new CancelException(ResourceStrings.Lookup(118285)); }
+            if (callbackData.Cancel) { throw new OperationCanceledException(ResourceStrings.Lookup(118285)); }
         }
 
         void UpdateCallbackData(ExportServiceCallbackData data,int stage,object gridObject,int stageTotal,int stageCounter)
@@ -136,7 +134,7 @@ namespace ModelView.Services
             FileFilter excelFormat = new FileFilter(UiStrings.MicrosoftExcel972003Files,UiStrings.MicrosoftExcel97_2003FileExtension);
             List<FileFilter> fileFormats = new List<FileFilter>();
             fileFormats.Add(excelFormat);
-            return new FileDialogPresenter().ShowSaveFileDialog(fileFormats,excelFormat,msg,FileDialogHelper.GetCustomPlace(InitialDirectoryProvider.Default.InitialDirectory));
+            return new FileDialogPresenter().ShowSaveDialog(fileFormats,excelFormat,msg,FileDialogHelper.GetCustomPlace(BusinessServer.DataMgr.Paths.UserDocumentsDirectory));
         }
 
         void ExportToExcel(Action<ExportServiceCallbackData> callerCallback,ExportServiceCallbackData callbackData,List<IExportableGrid> selectedViews,
@@ -181,11 +179,11 @@ namespace ModelView.Services
                     int fieldCount = dp.DefaultFieldLayout.Fields.Count(f => f.Visibility == Visibility.Visible);
                     try{
                         // A failure whose message matches the looked-up text becomes a
-                        // CancelException naming the sheet and its visible field count, so the
+                        // OperationCanceledException naming the sheet and its visible field count, so the
                         // user sees which grid failed; any other failure is rethrown unchanged.
                         exporter.Export(dp,w);} catch (Exception ame) {
                         if (ame.Message.Contains(ResourceStrings.Lookup(118346)))
-                        { throw new CancelException(string.Format(ResourceStrings.Lookup(118385),worksheetName,fieldCount)); }
+                        { throw new OperationCanceledException(string.Format(ResourceStrings.Lookup(118385),worksheetName,fieldCount)); }
                         else{ throw; }
                     }
                 }
@@ -218,7 +216,7 @@ namespace ModelView.Services
             List<FileFilter> fileFormats = new List<FileFilter>();
             fileFormats.Add(xmlFormat);
             fileFormats.Add(allFormat);
-            return new FileDialogPresenter().ShowSaveFileDialog(fileFormats,xmlFormat,msg,FileDialogHelper.GetCustomPlace(InitialDirectoryProvider.Default.InitialDirectory));
+            return new FileDialogPresenter().ShowSaveDialog(fileFormats,xmlFormat,msg,FileDialogHelper.GetCustomPlace(BusinessServer.DataMgr.Paths.UserDocumentsDirectory));
         }
 
         void ExportToData(Action<ExportServiceCallbackData> callerCallback,ExportServiceCallbackData callbackData,List<IExportableGrid> selectedViews,
@@ -334,14 +332,14 @@ namespace ModelView.Services
         }
 
         /// <summary>
-        /// A cancelled export inside the library is turned into a CancelException that carries the
+        /// A cancelled export inside the library is turned into an OperationCanceledException that carries the
         /// inner exception's message, or the reason name otherwise.
         /// </summary>
         void Exporter_ExportEnded(object sender, ExportEndedEventArgs e)
         {
             if (e.Canceled)
             {
-                throw new CancelException(e.CancelInfo.Reason == RecordExportCancellationReason.Exception ? e.CancelInfo.Exception.Message : e.CancelInfo.Reason.ToString());
+                throw new OperationCanceledException(e.CancelInfo.Reason == RecordExportCancellationReason.Exception ? e.CancelInfo.Exception.Message : e.CancelInfo.Reason.ToString());
             }
         }
 

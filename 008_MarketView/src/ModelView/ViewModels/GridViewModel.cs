@@ -37,7 +37,7 @@ namespace ModelView.ViewModels
         /// </summary>
         public GridViewModel()
         {
-            Log.Register(Log.Level.Debug, "Started new GridViewModel");
+            Log.Diagnostics("Started new GridViewModel");
 
             ActiveModel = new GridViewModel2(new DataModel.HistoryGrid(), ViewKind.Grid);
             RegisterCommands();
@@ -115,7 +115,7 @@ namespace ModelView.ViewModels
 
         public string[] TextDurations { get; } = new string[] { ResourceStrings.Lookup(110287), ResourceStrings.Lookup(110298), ResourceStrings.Lookup(110311) };
 
-        public BarDuration Duration { get; private set; } = BarDuration.OneMinute;
+        public BarDuration Duration { get; private set; } = BarDuration.Minute;
 
         public int LookForward { get; private set; } = Settings.Default.GridLookForwardPeriods;
 
@@ -235,15 +235,15 @@ namespace ModelView.ViewModels
         {
             if (value == TextDurations[0])
             {
-                return BarDuration.OneMinute;
+                return BarDuration.Minute;
             }
             if (value == TextDurations[1])
             {
-                return BarDuration.FiveMinute;
+                return BarDuration.Minute5;
             }
             if (value == TextDurations[2])
             {
-                return BarDuration.FifteenMinute;
+                return BarDuration.Minute15;
             }
             // Any text other than the three known labels is rejected with the text as message.
             // Null is reported as an empty message.
@@ -254,11 +254,11 @@ namespace ModelView.ViewModels
         {
             switch (Duration)
             {
-                case BarDuration.OneMinute:
+                case BarDuration.Minute:
                     return TextDurations[0];
-                case BarDuration.FiveMinute:
+                case BarDuration.Minute5:
                     return TextDurations[1];
-                case BarDuration.FifteenMinute:
+                case BarDuration.Minute15:
                     return TextDurations[2];
                 default:
                     throw new NotSupportedException("Duration: " + Duration);
@@ -370,7 +370,7 @@ namespace ModelView.ViewModels
             LookForward = durationRange.LookForward;
             // The backing field is set directly, so setting BarRange does not start a second
             // reload.
-            _barRange = DurationRange.Range.GetDescription();
+            _barRange = DurationRange.Range.Description();
             OnPropertyChangedEx(nameof(BarRange), nameof(LookForward));
             SetInfoBar();
         }
@@ -434,12 +434,12 @@ namespace ModelView.ViewModels
             {
                 // The font is parsed lazily and cached. Setting _font to null anywhere forces the
                 // next read to parse the view's current font again.
-                return _font ?? (_font = FontDescriptor.Parse(((IGridView)ActiveModel?.View)?.Font, _inReport));
+                return _font ?? (_font = FontDescriptor.Parse(((IGridView)ActiveModel?.View)?.FontDescriptor, _inReport));
             }
         }
         public void UpdateFont(string fontDescriptor)
         {
-            ((IGridView)ActiveModel.View).Font = fontDescriptor;
+            ((IGridView)ActiveModel.View).FontDescriptor = fontDescriptor;
             _font = null;
             OnPropertyChanged(nameof(Font));           
             Reset();
@@ -462,12 +462,12 @@ namespace ModelView.ViewModels
                     // The user's font is set aside while in report mode and put back when report
                     // mode ends. This relies on report mode being switched on before it is
                     // switched off.
-                    _savedFont = view.Font;
-                    view.Font = "";
+                    _savedFont = view.FontDescriptor;
+                    view.FontDescriptor = "";
                 }
                 else
                 {
-                    view.Font = _savedFont;
+                    view.FontDescriptor = _savedFont;
                 }
             }
             OnPropertyChangedEx(nameof(Font), nameof(BackgroundColor));
@@ -486,7 +486,7 @@ namespace ModelView.ViewModels
         /// <param name="newIndicators">Индикаторы, которые необходимо добавить в модель.</param>
         public override void AddIndicators(IEnumerable<ViewIndicator> newIndicators)
         {
-            Log.Register(Log.Level.Debug, "Новые индикаторы для добавления: {0}", newIndicators?.Select(i => i.Abbreviation).ToCSV());
+            Log.Diagnostics("Новые индикаторы для добавления: {0}", newIndicators?.Select(i => i.Abbreviation).ToCSV());
 
             IsRequestingBars = true;
             IsBusy = true;
@@ -656,7 +656,7 @@ namespace ModelView.ViewModels
             {
                 var rvi = indicatorItem;
                 var column = rvi.ViewModelObject as Column;
-                rvi.InitActive(column == null || column.IsActive);
+                rvi.InitActive(column == null || column.IsVisible);
             }
         }
 
@@ -685,13 +685,13 @@ namespace ModelView.ViewModels
             IsBusy = true;
             try
             {
-                ApplyTemplateById(template.UID);
+                ApplyTemplateById(template.RefID);
 
                 ApplyViewTemplate(forceRefresh);
             }
             catch (Exception ex)
             {
-                Log.ReportExceptionStatic(ex);
+                Log.Error(ex);
             }
             finally
             {
@@ -718,13 +718,13 @@ namespace ModelView.ViewModels
 
             try
             {
-                ApplyTemplateById(template.UID);
+                ApplyTemplateById(template.RefID);
 
                 await ApplyViewTemplateAsync(forceRefresh);
             }
             catch (Exception ex)
             {
-                Log.ReportExceptionStatic(ex);
+                Log.Error(ex);
             }
             finally
             {
@@ -771,8 +771,8 @@ namespace ModelView.ViewModels
                 {
                     var duration = currentView.Duration;
                     var range = currentView.Range;
-                    var rangeStart = currentView.RangeStart;
-                    var rangeEnd = currentView.RangeEnd;
+                    var rangeStart = currentView.DataBegin;
+                    var rangeEnd = currentView.DataEnd;
                     var lookForwardPeriods = currentView.LookForwardPeriods;
 
                     // This marker makes the next LoadBarsSync build the presentation fields once
@@ -832,8 +832,8 @@ namespace ModelView.ViewModels
                 {
                     var duration = currentView.Duration;
                     var range = currentView.Range;
-                    var rangeStart = currentView.RangeStart;
-                    var rangeEnd = currentView.RangeEnd;
+                    var rangeStart = currentView.DataBegin;
+                    var rangeEnd = currentView.DataEnd;
                     var lookForwardPeriods = currentView.LookForwardPeriods;
 
                     _fromApplyTemplate = true;
@@ -861,7 +861,7 @@ namespace ModelView.ViewModels
         private void InitIndicators()
         {
             DataModel.View view = ActiveModel.View as DataModel.View;
-            var indicators = (ActiveModel.View as DataModel.IGridView).Indicators;
+            var indicators = (ActiveModel.View as DataModel.IGridView).GetIndicators();
             var newIndicators = indicators.Where(x => ViewIndicator.IsIndicatorRelevant(x));
             if (!view.IsReadOnly)
             {
@@ -903,7 +903,7 @@ namespace ModelView.ViewModels
             // A template counts as used when the factory template is forced or the view refers to
             // a template UID. Only then is _isApplyingTemplate cleared. Otherwise it stays set,
             // and DataLoaded stays suppressed.
-            var updated = forceFactoryTemplate || ActiveModel.View.TemplateUID != Guid.Empty;
+            var updated = forceFactoryTemplate || ActiveModel.View.TemplateRefID != Guid.Empty;
             if (updated)
             {
                 var template = Template;
@@ -911,7 +911,7 @@ namespace ModelView.ViewModels
                 // Read-only views are never overwritten by the template.
                 if (!view.IsReadOnly)
                 {
-                    template.UpdateView(view);
+                    template.ApplyTemplateToView(view);
                 }
                 _isApplyingTemplate = false;
             }
@@ -1012,7 +1012,7 @@ namespace ModelView.ViewModels
         {
             if (Model?.View is HistoryGrid view)
             {
-                _barRange = view.Range.GetDescription();
+                _barRange = view.Range.Description();
                 OnPropertyChangedEx(nameof(BarRange));
             }
         }
@@ -1022,7 +1022,7 @@ namespace ModelView.ViewModels
             var menuIndicators = new List<MenuIndicator>();
             var indicators = Indicators
                 .Where(x => !x.BaseAbbreviation.In(ResourceStrings.Lookup(97005), ResourceStrings.Lookup(96562)))
-                .OrderBy(x => x.Indicator.Ordinal);
+                .OrderBy(x => x.Indicator.GroupOrdinal);
 
             foreach (var indicator in indicators)
             {
@@ -1077,7 +1077,7 @@ namespace ModelView.ViewModels
             bool? isEmpty = ActiveModel?.IndicatorItems?.IsNone();
             if (isEmpty ?? true)
             {
-                Log.Register(Log.Level.Debug, string.Format(ResourceStrings.Lookup(109107), Symbol));
+                Log.Diagnostics(string.Format(ResourceStrings.Lookup(109107), Symbol));
                 return;
             }
 
@@ -1092,17 +1092,17 @@ namespace ModelView.ViewModels
                         // Columns not named in the list lose their sort, with -1 meaning unsorted,
                         // so the saved template matches the grid's current sort.
                         column.SortOrder = -1;
-                        column.SortDescending = false;
+                        column.IsDescending = false;
                     }
                     else
                     {
                         column.SortOrder = descriptor.SortOrder;
-                        column.SortDescending = descriptor.Sorting == ListSortDirection.Descending;
+                        column.IsDescending = descriptor.Sorting == ListSortDirection.Descending;
                     }
                 }
                 else
                 {
-                    Log.Register(Log.Level.Debug, string.Format(ResourceStrings.Lookup(109198), item, Symbol));
+                    Log.Diagnostics(string.Format(ResourceStrings.Lookup(109198), item, Symbol));
                 }
             }
             MarkAsDirty();
@@ -1241,7 +1241,7 @@ namespace ModelView.ViewModels
             Mouse.OverrideCursor = Cursors.Wait;
             try
             {
-                ViewType viewType = isIntelliScan ? ViewType.IntelliScan : ViewType.HistoryGrid;
+                ViewType viewType = isIntelliScan ? ViewType.IntelliScanGrid : ViewType.HistoryGrid;
                 // Only this view's part of the template is reset to factory settings, and its
                 // indicators are reloaded before the template is applied.
                 TemplateStore.Instance.RestoreFactoryTemplate(TemplateStore.ActiveTemplate, new ViewType[] { viewType });
@@ -1270,7 +1270,7 @@ namespace ModelView.ViewModels
             if (ivm.Model?.View is IntelliScanGrid grid)
             {
                 // A missing form filter is parsed as an empty one.
-                FormFilter filter = FormFilter.Parse(grid.FormFilter ?? "");
+                FormFilter filter = FormFilter.Deserialize(grid.FormFilter ?? "");
                 ivm.ApplyFormFilter(filter, ivm.UseFormFilter);
                 ivm.ShowFilter = grid.ShowFilter;
             }
@@ -1326,7 +1326,7 @@ namespace ModelView.ViewModels
 
         private void ChartPropertiesCommand(object sender, ExecutedRoutedEventArgs e)
         {
-            ChartPropertiesService.Instance.ShowProperties(this, null);
+            ModelView.Features.PropertyView.PropertiesView.ShowPropertiesDialog(this);
         }
 
         private void RegisterCommands()
@@ -1375,9 +1375,9 @@ namespace ModelView.ViewModels
             {
                 return;
             }
-            column.IsActive = item.IsActive;
+            column.IsVisible = item.IsActive;
             // Hiding a column also clears its filter, so hidden columns never narrow the rows.
-            if (!column.IsActive)
+            if (!column.IsVisible)
             {
                 column.Filter = string.Empty;
                 RaiseColumnFilterRemoved(item);
@@ -1412,7 +1412,7 @@ namespace ModelView.ViewModels
                 if (!(item.ViewModelObject is Column))
                 {
                     bool isActive = item.IsActive;
-                    string fullAbbreviation = indicator.Indicator.GetFullAbbreviation(item.IndicatorItem);
+                    string fullAbbreviation = indicator.Indicator.FullAbbreviation(item.IndicatorItem);
                     // Items with these abbreviations start hidden when their column is first
                     // created. Any other new column takes the item's current activity.
                     if (fullAbbreviation == ResourceStrings.Lookup(109521) || fullAbbreviation == ResourceStrings.Lookup(109554) || fullAbbreviation == ResourceStrings.Lookup(109587))
@@ -1439,12 +1439,12 @@ namespace ModelView.ViewModels
                     {
                         isActive = false;
                     }
-                    var newColumn = DataModel.Column.Create();
-                    newColumn.IsActive = isActive;
+                    var newColumn = new DataModel.Column();
+                    newColumn.IsVisible = isActive;
                     item.ViewModelObject = newColumn;
                 }
                 column = item.ViewModelObject as Column;
-                column.SortDescending = false;
+                column.IsDescending = false;
                 int ordinal = 0;
                 if (ActiveModel.IndicatorItems.IsAny())
                 {
@@ -1480,7 +1480,7 @@ namespace ModelView.ViewModels
             foreach (var item in items)
             {
                 var column = item.ViewModelObject as Column;
-                item.InitActive(column == null || column.IsActive);
+                item.InitActive(column == null || column.IsVisible);
             }
             // The indicator's tri-state follows its items: false if none are active, true if all
             // are, null if mixed. With no items of this view kind it becomes false.
@@ -1674,7 +1674,7 @@ namespace ModelView.ViewModels
                 // a mismatch between item and result never throws here.
                 if (seriesIndex < 0 || seriesIndex >= values.Length)
                 {
-                    Log.Register(Log.Level.Warning, string.Format(ResourceStrings.Lookup(109929), item, seriesIndex, values.Length));
+                    Log.Warning(string.Format(ResourceStrings.Lookup(109929), item, seriesIndex, values.Length));
                     continue;
                 }
 
@@ -1981,11 +1981,11 @@ namespace ModelView.ViewModels
                 indicator.NotifyUIOnVisibilityChanged();
             }
 
-            var notifications1 = ActiveModel.View.Indicators.Where(x => ViewIndicator.IsIndicatorRelevant(x) && !ViewIndicator.IsIndicatorLicensed(x))
-                .Select(x => new NotificationInfo { Kind = NotificationType.Info, Title = x.Abbreviation + x.FormName, Message = ResourceStrings.Lookup(209078) });
+            var notifications1 = ((IPredictiveView)ActiveModel.View).GetIndicators().Where(x => ViewIndicator.IsIndicatorRelevant(x) && !ViewIndicator.IsIndicatorLicensed(x))
+                .Select(x => new NotificationInfo { Kind = NotificationType.Info, Title = x.Abbreviation + x.TranslatedName, Message = ResourceStrings.Lookup(209078) });
 
             var notifications2 = ActiveModel.Indicators.Where(x => !x.GetIsValidForView(this))
-                .Select(x => new NotificationInfo { Kind = NotificationType.Info, Title = x.Indicator.Abbreviation + x.Indicator.FormName, Message = ViewIndicator.GetIsValidErrorMessage(x.Indicator, ComplexMarket, DurationRange.Duration, HasPredictions, IsOpenInterestSupported, IsVolumeSupported) });
+                .Select(x => new NotificationInfo { Kind = NotificationType.Info, Title = x.Indicator.Abbreviation + x.Indicator.TranslatedName, Message = ViewIndicator.GetIsValidErrorMessage(x.Indicator, ComplexMarket, DurationRange.Duration, HasPredictions, IsOpenInterestSupported, IsVolumeSupported) });
 
             // Unlicensed indicators and indicators not valid for the current market or duration
             // are merged into one list. Union drops entries that compare equal.
@@ -2033,20 +2033,20 @@ namespace ModelView.ViewModels
                 viewIndicators = new List<ViewIndicator>();
                 // Only indicators that are both licensed and relevant are rebuilt from the
                 // template. Unlicensed ones surface instead as notifications in SetInfoBar.
-                var indicators = ActiveModel.View.Indicators.Where(x => ViewIndicator.IsIndicatorLicensed(x) && ViewIndicator.IsIndicatorRelevant(x)).ToList();
+                var indicators = ((IPredictiveView)ActiveModel.View).GetIndicators().Where(x => ViewIndicator.IsIndicatorLicensed(x) && ViewIndicator.IsIndicatorRelevant(x)).ToList();
                 foreach (var indicator in indicators)
                 {
                     var viewIndicator = new ViewIndicator(indicator, null);
 
                     var viewIndicatorItems = new List<ViewIndicatorItem>();
 
-                    var indicatorItems = indicator.IndicatorItems.Where(x => IsItemOfKind(x));
+                    var indicatorItems = indicator.GetIndicatorItems().Where(x => IsItemOfKind(x));
 
                     foreach (var indicatorItem in indicatorItems)
                     {
                         var vi = new ViewIndicatorItem(indicatorItem, viewIndicator);
 
-                        string fullAbbr = indicator.GetFullAbbreviation(indicatorItem);
+                        string fullAbbr = indicator.FullAbbreviation(indicatorItem);
                         Column column = (ActiveModel.View as DataModel.IGridView).GetColumn(fullAbbr);
 
                         // A template indicator whose column is missing gets a new visible,
@@ -2054,26 +2054,26 @@ namespace ModelView.ViewModels
                         // applied as one change.
                         if (column == null)
                         {
-                            column = DataModel.Column.Create();
-                            column.BeginUpdate();
-                            column.IsActive = true;
+                            column = new DataModel.Column();
+                            column.BeginConstructing();
+                            column.IsVisible = true;
                             column.SeriesIndex = -1;
-                            column.SortDescending = false;
+                            column.IsDescending = false;
                             column.OnlyAsSupplimentary = false;
                             column.SortOrder = -1;
-                            column.FullAbbreviation = indicator.GetFullAbbreviation(indicatorItem);
+                            column.ItemKey = indicator.FullAbbreviation(indicatorItem);
                             // The new column goes after the highest ordinal among the columns
                             // built so far for this indicator. With no columns yet, MaxOrDefault
                             // presumably gives 0, so the first one gets ordinal 1.
                             column.Ordinal = viewIndicatorItems.MaxOrDefault(x => ((Column)x.ViewModelObject).Ordinal) + 1;
-                            column.EndUpdate();
+                            column.EndConstructing();
                         }
                         if (column != null)
                         {
                             vi.ViewModelObject = column;
                             // Item activity follows the stored column, so hidden columns stay
                             // hidden after reload.
-                            vi.InitActive(column.IsActive);
+                            vi.InitActive(column.IsVisible);
                         }
 
                         viewIndicatorItems.Add(vi);
@@ -2159,7 +2159,7 @@ namespace ModelView.ViewModels
             base.OnDurationRangeChanged();
             LookForward = LookForwardPeriods;
             Duration = DurationRange.Duration;
-            _barRange = DurationRange.Range.GetDescription();
+            _barRange = DurationRange.Range.Description();
             // The backing field is set directly, so range changes coming from the model do not
             // start another reload through the BarRange setter.
             OnPropertyChangedEx(nameof(LookForward), nameof(TextDuration), nameof(BarRange));
@@ -2167,9 +2167,9 @@ namespace ModelView.ViewModels
 
         internal void UpdateRanges()
         {
-            List<BarRange> ranges = Functions.GetBarRanges(BarDuration.OneMinute);
-            BarRanges = ranges.Select(x => x.GetDescription()).ToArray();
-            _barRange = DurationRange.Range.GetDescription();
+            List<BarRange> ranges = BarHelper.GetValidBarRanges(BarDuration.Minute);
+            BarRanges = ranges.Select(x => x.Description()).ToArray();
+            _barRange = DurationRange.Range.Description();
             if (!BarRanges.Contains(_barRange))
             {
                 // A range not offered for one-minute bars falls back to the second entry in the
@@ -2193,14 +2193,13 @@ namespace ModelView.ViewModels
                 PrepareModelView(modelView);
                 // The view counts as modified when its resolved copy differs from the template's.
                 // Views of any other type are left untouched.
-                historyView.IsModified = !modelView.Equals(templateView);
+                historyView.IsDirty = !modelView.Equals(templateView);
             }
         }
 
         private DataModel.HistoryGrid CreateResolvedView(DataModel.HistoryGrid source)
         {
             DataModel.HistoryGrid retval = new DataModel.HistoryGrid();
-            retval.ViewKind = source.ViewKind;
             source.CopyTo(retval);
 
             var lookForward = retval.LookForwardPeriods;
@@ -2210,20 +2209,20 @@ namespace ModelView.ViewModels
             {
                 retval.LookForwardPeriods = ModelView.Properties.Settings.Default.GridLookForwardPeriods;
             }
-            if (retval.Range == Shared.BarRange.Undefined)
+            if (retval.Range == Shared.BarRange.None)
             {
-                retval.Range = Shared.BarRange.Days;
+                retval.Range = Shared.BarRange.Day1;
             }
             if (retval.Duration == BarDuration.None)
             {
-                retval.Duration = BarDuration.OneMinute;
+                retval.Duration = BarDuration.Minute;
             }
             // Dates matter only for custom ranges. Other ranges have their dates cleared, so a
             // different current time does not count as a change.
             if (retval.Range != Shared.BarRange.Custom)
             {
-                retval.RangeStart = DateTime.MinValue;
-                retval.RangeEnd = DateTime.MinValue;
+                retval.DataBegin = DateTime.MinValue;
+                retval.DataEnd = DateTime.MinValue;
             }
             return retval;
         }
@@ -2235,15 +2234,15 @@ namespace ModelView.ViewModels
                 return false;
             }
 
-            return item.IsValidFor(ViewKind.Grid);
+            return item.IsValidFor(ItemView.History);
         }
 
         private void RemoveIncorrectColumns(DataModel.IGridView view)
         {
             //Id колонок должно присутствовать в template.Id, иначе считаем индикатор удалённым со всеми его колонками
-            var incorrectColumns = view.Columns.Where(x =>
+            var incorrectColumns = view.GetColumns().Where(x =>
             {
-                var found = IndicatorRepository.Instance.FindByFullAbbreviation(x.FullAbbreviation);
+                var found = IndicatorRepository.Instance.FindByFullAbbreviation(x.ItemKey);
                 return !IsValidItem(found?.Item2);
             });
             foreach (var incorrectColumn in incorrectColumns)
@@ -2256,7 +2255,7 @@ namespace ModelView.ViewModels
         {
             RemoveIncorrectColumns(view);
 
-            var originalColumns = view.Columns
+            var originalColumns = view.GetColumns()
                        .OrderBy(x => x.Ordinal)
                        .ToList();
 
@@ -2278,7 +2277,7 @@ namespace ModelView.ViewModels
             // ordinal. The rest are left as they are.
             foreach (var modelColumn in modelColumns)
             {
-                var column = view.GetColumn(modelColumn.FullAbbreviation);
+                var column = view.GetColumn(modelColumn.ItemKey);
                 if (column != null)
                 {
                     column.SeriesIndex = modelColumn.SeriesIndex;
@@ -2291,5 +2290,10 @@ namespace ModelView.ViewModels
         #endregion
 
         public bool IsDisposed => IsClosed;
+
+        /// <summary>
+        /// Futures carry open interest; other markets do not.
+        /// </summary>
+        private bool IsOpenInterestSupported => Symbol?.Market?.MarketType == MarketType.Future;
     }
 }

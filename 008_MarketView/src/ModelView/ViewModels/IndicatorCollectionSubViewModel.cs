@@ -60,9 +60,8 @@ namespace ModelView.ViewModels
         {
             get
             {
-                // Only groups of type Indicators contribute; gauges and seasonal groups are left
-                // out.
-                return IndicatorGroups.Where(p => p.GroupType == TreeViewIndicatorGroupType.Indicators).SelectMany(p => p.Indicators);
+                // Only indicator groups contribute; the gauges and seasonal groups are left out.
+                return IndicatorGroups.Where(p => p != GaugesGroup && p != SeasonalGroup).SelectMany(p => p.Indicators);
             }
         }
 
@@ -81,7 +80,7 @@ namespace ModelView.ViewModels
             {
                 // Indicators whose subgroup type is None are never shown, even when the filter
                 // matches them.
-                var ret = Indicators.Where(p => p.GroupType != TreeViewIndicatorSubGroupType.None);
+                var ret = Indicators.Where(p => p.GroupType != Shared.IndicatorGroupType.None);
                 if (!String.IsNullOrEmpty(this.mFilter))
                 {
                     // Matching is a case-insensitive substring test: a filter of "rsi" matches the
@@ -188,7 +187,7 @@ namespace ModelView.ViewModels
 
         private void IndicatorPropertiesCommand_Executed(object sender, ExecutedRoutedEventArgs e)
         {
-            ViewProperties.IndicatorInformation.Execute(this, null);
+            Features.PropertyView.PropertiesView.ShowPropertiesDialog(DisplayIndicatorsSelection?.OfType<TreeViewIndicator>().FirstOrDefault());
         }
 
         #region DisplayIndicatorsSelection Logic

@@ -254,9 +254,10 @@ namespace ModelView.ViewModels
             // Add to the indicators dictionary too
             this.indicatorsByAbbreviation[viewIndicator.Abbreviation] = indicatorViewModelCopy;
 
-            // Keyed by the indicator id and item pair, so a copy that repeats a pair already in
-            // the lookup replaces that entry.
-            this.indicatorsByIds[(viewIndicator.Indicator.Indicator, viewIndicator.Indicator.IndicatorItem)] = indicatorViewModelCopy;
+            // Keyed by the indicator id and each item's abbreviation, so a copy that repeats a pair
+            // already in the lookup replaces that entry.
+            foreach (var item in indicatorViewModelCopy.IndicatorItems)
+                this.indicatorsByIds[(indicatorViewModelCopy.Id, item.Abbreviation)] = indicatorViewModelCopy;
 
             // Ensure the copy is 'accepted'
             indicatorViewModelCopy.AcceptChanges();
@@ -323,16 +324,16 @@ namespace ModelView.ViewModels
 
                     if (line != null)
                     {
-                        // CreateNew is called before Copy, so the new line starts as a new record
-                        // and then takes the source's settings.
+                        // The new line is marked as a new record before Copy, and then takes the
+                        // source's settings.
                         var newLine = new Line();
-                        newLine.CreateNew();
+                        newLine.SavedState = SavedState.New;
 
                         newLine.Copy(line);
 
                         // The copied item link still points to the source indicator, so it is
                         // pointed at the copy's indicator instead.
-                        newLine.IndicatorItem = new IndicatorItem(indicatorModelCopy.Indicator, viewModel.IndicatorItem);
+                        newLine.ItemKey = IndicatorAbbreviationsHelper.FullAbbreviation(indicatorModelCopy.Indicator, viewModel.IndicatorItem);
 
                         newLine.AcceptChanges();
 
@@ -348,11 +349,11 @@ namespace ModelView.ViewModels
                     if (column != null)
                     {
                         var newColumn = new Column();
-                        newColumn.CreateNew();
+                        newColumn.SavedState = SavedState.New;
 
                         newColumn.Copy(column);
 
-                        newColumn.IndicatorItem = new IndicatorItem(indicatorModelCopy.Indicator, viewModel.IndicatorItem);
+                        newColumn.ItemKey = IndicatorAbbreviationsHelper.FullAbbreviation(indicatorModelCopy.Indicator, viewModel.IndicatorItem);
                         
                         newColumn.AcceptChanges();
 
@@ -402,7 +403,8 @@ namespace ModelView.ViewModels
             // effect comes from code not shown here.
             this.FavoriteIndicators.AddIndicator(abbreviation);
             this.indicatorsByAbbreviation.Remove(abbreviation);
-            this.indicatorsByIds.Remove((indicatorModel.Indicator, indicatorModel.IndicatorItem));
+            foreach (var item in indicatorModel.GetIndicatorItems())
+                this.indicatorsByIds.Remove((indicatorModel.Id, item.Abbreviation));
 
             IndicatorTreeBuilder.RemoveIndicatorCopy(indicator);
 
@@ -444,17 +446,17 @@ namespace ModelView.ViewModels
 
             this.FindAndSetDefaultChartLicense();
 
-            // ToDictionary throws if two indicators share an abbreviation or an id pair, which
-            // would stop the population from finishing.
+            // ToDictionary throws if two indicators share an abbreviation or an id and item pair,
+            // which would stop the population from finishing.
             this.indicatorsByAbbreviation = this.AllIndicators.Indicators.ToDictionary(a => a.Abbreviation);
-            this.indicatorsByIds = this.AllIndicators.Indicators.ToDictionary(a => (a.Indicator.Indicator, a.Indicator.IndicatorItem));
+            this.indicatorsByIds = this.AllIndicators.Indicators.SelectMany(a => a.IndicatorItems.Select(i => (key: (a.Id, i.Abbreviation), indicator: a))).ToDictionary(x => x.key, x => x.indicator);
 
             // The gauge group goes at this index and the seasonal group right after it. The
             // post-increment keeps them in that order.
             int mostCapableListIndex = this.GetMostCapableIndicatorListIndex();
 
             // Setup gauge and seasonal groups
-            var gaugeItems = this.CreateLimitedGroup(Shared.IndicatorGroupType.Gauge, a => a.HasGauge());
+            var gaugeItems = this.CreateLimitedGroup(Shared.IndicatorGroupType.Gauges, a => a.HasGauge());
 
             if (gaugeItems != null)
             {
@@ -574,7 +576,7 @@ namespace ModelView.ViewModels
         {
             // The default item counts as licensed only when the source indicator is found and is
             // licensed.
-            var source = Indicator.FindIndicator(InstrumentIndicator.Indicator, type, itemType);
+            var source = BusinessServer.IndicatorManager.Instance.GetIndicatorsByGroupType(type).FirstOrDefault(i => i.Abbreviation == itemType || i.GetIndicatorItems().Any(x => x.Abbreviation == itemType));
 
             // Check the default chart indicator is licensed
             item.IncludeDefault = source != null && ViewIndicator.IsIndicatorLicensed(source);
@@ -582,21 +584,21 @@ namespace ModelView.ViewModels
             if (item.IncludeDefault == false)
             {
                 // If the default chart indicator is selected
-                if (item.IndicatorItem.IsSelected == true)
+                if (item.IndicatorItem.Include == true)
                 {
-                    // The IsSelected == true test already means HasValue is true, so this nested
+                    // The Include == true test already means HasValue is true, so this nested
                     // check always passes.
-                    if (item.IndicatorItem.IsSelected.HasValue)
+                    if (item.IndicatorItem.Include.HasValue)
                     {
                         // Ensure it's not shown in Chart Setup, indicator Manager
-                        item.IndicatorItem.Visible = null;
+                        item.IndicatorItem.Include = null;
                     }
                 }
             }
             else
             {
                 // If indicator is not currently shaded, shade it.
-                if (item.IndicatorItem.IsSelected != true)
+                if (item.IndicatorItem.Include != true)
                 {
                     this.ShadeIndicator(indicator);
                 }

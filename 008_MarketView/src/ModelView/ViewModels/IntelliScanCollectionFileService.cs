@@ -1,3 +1,4 @@
+using BusinessServer;
 using MarketView;
 using System;
 using System.Collections.Generic;
@@ -26,30 +27,30 @@ namespace ModelView.ViewModels
 
         internal static ModelView.Services.FileDialogResult ShowFileOpenDialog()
         {
-            // Only the scan filter carries the directory and the *.iscan pattern; the all-files
-            // filter matches everything.
-            FileFilter intelliScanFileDialogFilter = new FileFilter(UiStrings.IntelliScanFiles, GlobalSettings.UserIntelliScanDefinitionsDirectory.Trim(), "*.iscan", Global.GetCustomPlace(GlobalSettings.UserClimateDefinitionsDirectory.Trim()));
-            FileFilter allFilesFileDialogFilter = new FileFilter(UiStrings.AllFiles, "*.*");
+            // Only the scan filter carries the scan extension; the all-files filter matches
+            // everything.
+            FileFilter intelliScanFileDialogFilter = new FileFilter(UiStrings.IntelliScanFiles, DataMgr.Paths.IntelliScanExtension);
+            FileFilter allFilesFileDialogFilter = new FileFilter(UiStrings.AllFiles, ".*");
             List<FileFilter> fileDialogFilters = new List<FileFilter>();
             fileDialogFilters.Add(intelliScanFileDialogFilter);
             fileDialogFilters.Add(allFilesFileDialogFilter);
             // The dialog opens on the scan filter, with no initial file name.
-            return new FileDialogPresenter().GetFileToOpen(fileDialogFilters, intelliScanFileDialogFilter, null, ModelView.Services.FileDialogHelper.GetCustomPlace(GlobalSettings.UserClimateDefinitionsDirectory.Trim()));
+            return new FileDialogPresenter().ShowOpenDialog(fileDialogFilters, intelliScanFileDialogFilter, null, ModelView.Services.FileDialogHelper.GetCustomPlace(DataMgr.Paths.IntelliscansDefaultDirectory.Trim()));
         }
 
         internal static ModelView.Services.FileDialogResult ShowFileSaveDialog(String name)
         {
-            // The directory is trimmed here, so it must not be null when this runs.
-            FileFilter intelliScanFileDialogFilter = new FileFilter(UiStrings.IntelliScanFiles, GlobalSettings.UserIntelliScanDefinitionsDirectory.Trim() ?? "");
-            FileFilter allFilesFileDialogFilter = new FileFilter(UiStrings.AllFiles, "*.*");
+            FileFilter intelliScanFileDialogFilter = new FileFilter(UiStrings.IntelliScanFiles, DataMgr.Paths.IntelliScanExtension);
+            FileFilter allFilesFileDialogFilter = new FileFilter(UiStrings.AllFiles, ".*");
             List<FileFilter> fileDialogFilters = new List<FileFilter>();
             fileDialogFilters.Add(intelliScanFileDialogFilter);
             fileDialogFilters.Add(allFilesFileDialogFilter);
 
             // The default save location comes from the same custom-place lookup used by the open
             // dialog.
-            var intelliScanDefaultSavePath = ModelView.Services.FileDialogHelper.GetCustomPlace(GlobalSettings.UserClimateDefinitionsDirectory.Trim());
-            return new FileDialogPresenter().GetFileToSave(fileDialogFilters, intelliScanFileDialogFilter, name, intelliScanDefaultSavePath);
+            // The directory is trimmed here, so it must not be null when this runs.
+            var intelliScanDefaultSavePath = ModelView.Services.FileDialogHelper.GetCustomPlace(DataMgr.Paths.IntelliscansDefaultDirectory.Trim());
+            return new FileDialogPresenter().ShowSaveDialog(fileDialogFilters, intelliScanFileDialogFilter, name, intelliScanDefaultSavePath);
         }
     }
 }

@@ -25,13 +25,13 @@ using ModelView.Models;
 using ModelView.Services;
 using ModelView.Views;
 using ModelView.Views.Helpers;
-using MVM;
 using Shared.TODataService;
 using Slps.ProtectionAttributes;
 using Utility;
 using Utility.Helpers;
 using Utility.Wpf.Helpers;
 using MessageService = ModelView.Services.MessageService;
+using ViewMarket = ModelView.Models.ViewMarket;
 
 namespace ModelView.ViewModels
 {
@@ -316,10 +316,9 @@ namespace ModelView.ViewModels
 				List<UserData> userDataList = uploaded?.Select(delegate(ValueTuple<int, string, string, DateTime, UserDataTypes> x)
 				{
 					UserData userData = new UserData();
-					userData.UserDataItemId = x.Item1;
-					userData.UserDataItemDescription = x.Item2;
-					userData.UserDataItemFileName = x.Item3;
-					userData.Time = x.Item4;
+					userData.ID = x.Item1;
+					userData.Name = x.Item2;
+					userData.LastModified = x.Item4;
 					DataModel.UserDataType userDataType;
 					switch (x.Item5)
 					{
@@ -336,13 +335,13 @@ namespace ModelView.ViewModels
 						userDataType = DataModel.UserDataType.PersonalAnalysisFile;
 						break;
 					}
-					userData.UserDataType = userDataType;
+					userData.Type = userDataType;
 					return userData;
 				}).ToList() ?? new List<UserData>();
 				// If no subscription has this name, subscription is null and the next line throws.
 				// The catch below reports that as a failed open.
-				UserData subscription = userDataList.FirstOrDefault((UserData x) => x.UserDataType == DataModel.UserDataType.SubscriptionIntelliScanFile && string.Equals(x.UserDataItemDescription, subscriptionName));
-				await DownloadAndOpenIntelliScan(subscription.UserDataItemId);
+				UserData subscription = userDataList.FirstOrDefault((UserData x) => x.Type == DataModel.UserDataType.SubscriptionIntelliScanFile && string.Equals(x.Name, subscriptionName));
+				await DownloadAndOpenIntelliScan(subscription.ID);
 			}
 			catch (Exception ex)
 			{
@@ -357,7 +356,7 @@ namespace ModelView.ViewModels
 			// The startup choice is kept in two places, the recent-files list and the application
 			// startup items, and both must be updated together. Save persists the choice
 			// immediately.
-			ApplicationContext.Instance.StartupItems.SetStartupFile(DocumentFileType.PreferenceFile, FileName);
+			ApplicationContext.Instance.StartupItems.OpenAtStartup(DocumentFileType.IntelliScan, FileName);
 			NotifyOnStartupProperties();
 			ApplicationContext.Instance.StartupItems.Save();
 		}
@@ -365,7 +364,7 @@ namespace ModelView.ViewModels
 		private void ClearStartup(object parameter)
 		{
 			IntelliScanRecentFilesViewModel.Instance.SetStartupFile(null);
-			ApplicationContext.Instance.StartupItems.SetStartupFile(DocumentFileType.PreferenceFile, null);
+			ApplicationContext.Instance.StartupItems.OpenAtStartup(DocumentFileType.IntelliScan, null);
 			NotifyOnStartupProperties();
 			ApplicationContext.Instance.StartupItems.Save();
 		}
@@ -713,13 +712,13 @@ namespace ModelView.ViewModels
 						if (intelliScan.IntelliScanModel.View is IntelliScanGrid grid)
 						{
 							GridFilterData dataToSerialize = new GridFilterData();
-							IEnumerable<GridFilterItem> alt = from x in (IEnumerable<GridFilterItem>)intelliScan.RecordFilter.Items
-							select new GridFilterItem(IndicatorHelpers.FormatParsedKey(x.FieldName), x.Operator, x.Value);
-							dataToSerialize.SetFilters(alt, intelliScan.FormFilter, intelliScan.UseFormFilter);
-							grid.FilterData = dataToSerialize;
+							IEnumerable<GridFilterItem> alt = from x in (IEnumerable<GridFilterItem>)intelliScan.RecordFilter.GridFilters
+							select new GridFilterItem(IndicatorHelpers.FormatParsedKey(x.FieldName), x.Operator, x.Operand);
+							GridFilterData.SetupFilter(dataToSerialize, alt, intelliScan.FormFilter, intelliScan.UseFormFilter);
+							grid.RecordFilter = dataToSerialize;
 						}
 					}
-					List<IntelliScanGrid> scans = IntelliScanPersistenceManager.Instance.CurrentIntelliScan.Scans;
+					List<IntelliScanGrid> scans = IntelliScanManager.Instance.Current.Scans;
 					// The file on disk is uploaded as-is, so the save above is what makes it match
 					// the current state.
 					string sourceFileToUpload = File.ReadAllText(FileName);
@@ -770,12 +769,12 @@ namespace ModelView.ViewModels
 				}
 				// This loads the file into the shared persistence manager and replaces its
 				// CurrentIntelliScan, even though the file is not opened on screen.
-				IntelliScanPersistenceManager.Instance.Load(filename, false);
+				IntelliScanManager.Instance.Open(filename, false);
 				IEnumerable<TreeViewIndicator> allIndicators = IndicatorCollectionViewModel.Instance.AllIndicators.Indicators;
-				RemoveObsoleteIndicators(IntelliScanPersistenceManager.Instance.CurrentIntelliScan, allIndicators);
+				RemoveObsoleteIndicators(IntelliScanManager.Instance.Current, allIndicators);
 				string name = Path.GetFileNameWithoutExtension(filename);
 				string sourceFileToUpload = File.ReadAllText(filename);
-				List<IntelliScanGrid> scans = IntelliScanPersistenceManager.Instance.CurrentIntelliScan.Scans;
+				List<IntelliScanGrid> scans = IntelliScanManager.Instance.Current.Scans;
 				bool useFormFilters = !ApplicationContext.Instance.LegacyIntellisScanFilters;
 				UserDataTypes todsUserDataType;
 				switch (userDataType)
@@ -829,7 +828,7 @@ namespace ModelView.ViewModels
 					{
 						throw new Exception(ResourceStrings.Lookup(204906));
 					}
-					string desiredFilename = Path.Combine(DocumentTypes.IntelliScan.Folder, data.Name + DocumentTypes.IntelliScan.Extension);
+					string desiredFilename = Path.Combine(DataMgr.Paths.IntelliscansDefaultDirectory, data.Name + DataMgr.Paths.IntelliScanExtension);
 					// A prompt is shown only when no local file with that name exists or its
 					// content differs; an identical copy is opened directly.
 					if (!(File.Exists(desiredFilename) && string.Equals(File.ReadAllText(desiredFilename), data.Content)))
@@ -859,7 +858,7 @@ namespace ModelView.ViewModels
 		{
 			if (ConfirmSaveChanges())
 			{
-				bool? flag = NetworkControlDialogHelper.ShowAppDialog(WindowHelper.SetSystemButtons(new MobileIntelliScanDialog(), WindowSystemButtonsConfiguration.AllButtons));
+				bool? flag = NetworkControlDialogHelper.ShowAppDialog(new MobileIntelliScanDialog().RemoveButtons(WindowSystemButtonsConfiguration.Standard));
 			}
 		}
 
@@ -904,13 +903,13 @@ namespace ModelView.ViewModels
 		public IEnumerable<ViewSymbol> GetViewSymbols(IEnumerable<ITreeNode> nodes)
 		{
 			return from vs in LinqHelper.Traverse(nodes, CollectionHelper.GetChildCollectionByType).OfType<ViewSymbol>()
-			where vs.Market.IsPermissioned
+			where CategoryHelper.IsLicensed(vs.Market.LicenseCode)
 			select vs;
 		}
 
 		private void WarnUnpermissionedScans(DataModel.IntelliScan intelliScan)
 		{
-			if (LinqHelper.IsNone(intelliScan.UnpermissionedScans))
+			if (LinqHelper.IsNone(intelliScan.InvalidScans))
 			{
 				return;
 			}
@@ -923,12 +922,12 @@ namespace ModelView.ViewModels
 			List<IntelliScanGrid> list = intelliScan.Scans;
 			// This is the total number of unresolved server symbols across all tabs; it is used
 			// for the "more" count when the list is cut off.
-			int num = list.SelectMany((IntelliScanGrid s) => s.ServerSymbolList).Count();
+			int num = list.SelectMany((IntelliScanGrid s) => s.InvalidSymbols).Count();
 			if (num == 0)
 			{
 				return false;
 			}
-			List<IntelliScanGrid> tabList = intelliScan.Scans.Where((IntelliScanGrid x) => LinqHelper.IsAny(x.ServerSymbolList)).ToList();
+			List<IntelliScanGrid> tabList = intelliScan.Scans.Where((IntelliScanGrid x) => LinqHelper.IsAny(x.InvalidSymbols)).ToList();
 			int tabsToPrintCount = tabList.Count;
 			// Tab headings are printed only when more than one tab has missing symbols.
 			bool printTabsInfo = tabsToPrintCount > 1;
@@ -949,11 +948,11 @@ namespace ModelView.ViewModels
 			// returns true, so the opened collection is marked dirty.
 			foreach (IntelliScanGrid item2 in intelliScan.Scans)
 			{
-				foreach (Symbol symbol in item2.ServerSymbolList)
+				foreach (Symbol symbol in item2.InvalidSymbols)
 				{
 					item2.RemoveSymbol(symbol);
 				}
-				item2.ServerSymbolList.Clear();
+				item2.InvalidSymbols.Clear();
 			}
 			return true;
 
@@ -964,7 +963,7 @@ namespace ModelView.ViewModels
 					msg.Append(string.Concat(tab.Name, ResourceStrings.Lookup(100154)));
 				}
 				tabsToPrintCount--;
-				foreach (Symbol symbol in tab.ServerSymbolList)
+				foreach (Symbol symbol in tab.InvalidSymbols)
 				{
 					string marketName = "";
 					if (allMarkets.ContainsKey(symbol.MarketId))
@@ -972,7 +971,7 @@ namespace ModelView.ViewModels
 						ComplexMarket complexMarket = allMarkets[symbol.MarketId].ComplexMarket;
 						if (complexMarket != null)
 						{
-							marketName = complexMarket.Name;
+							marketName = complexMarket.MarketName;
 						}
 					}
 					if (string.IsNullOrEmpty(marketName))
@@ -997,12 +996,12 @@ namespace ModelView.ViewModels
 
 		private static void ReportExpiredMarkets(DataModel.IntelliScan intelliScan)
 		{
-			IEnumerable<ComplexMarket> source = intelliScan.Scans.SelectMany((IntelliScanGrid s) => s.ExpiredMarkets);
+			IEnumerable<ComplexMarket> source = intelliScan.Scans.SelectMany((IntelliScanGrid s) => s.UnlicensedMarkets);
 			if (LinqHelper.IsNone(source))
 			{
 				return;
 			}
-			IEnumerable<string> source2 = source.Select((ComplexMarket cm) => cm.Name);
+			IEnumerable<string> source2 = source.Select((ComplexMarket cm) => cm.MarketName);
 			StringBuilder stringBuilder = new StringBuilder(ResourceStrings.Lookup(99763));
 			// Up to 15 market names are listed. With 18 expired markets, 15 are listed and 3 are
 			// counted as extra.
@@ -1017,7 +1016,7 @@ namespace ModelView.ViewModels
 			}
 			// The renewal message is used only when a subscription exists and at least one expired
 			// market comes from its data path. Otherwise a plain warning is shown.
-			if (StockClubMarkets.HasValidSubscription() && source.Any((ComplexMarket m) => StockClubMarkets.IsStockClubPath(m.DataPath)))
+			if (StockClubMarkets.HasValidSubscription() && source.Any((ComplexMarket m) => StockClubMarkets.IsStockClubPath(m.LicenseCode)))
 			{
 				stringBuilder.Append(ResourceStrings.Lookup(99944));
 				if (StockClubMarkets.IsLatestPackDue())
@@ -1231,9 +1230,9 @@ namespace ModelView.ViewModels
 			}
 			using (new WaitCursor())
 			{
-				IntelliScanPersistenceManager.Instance.Load(fileToOpen, false);
+				IntelliScanManager.Instance.Open(fileToOpen, false);
 			}
-			DataModel.IntelliScan intelliScan = IntelliScanPersistenceManager.Instance.CurrentIntelliScan;
+			DataModel.IntelliScan intelliScan = IntelliScanManager.Instance.Current;
 			// A failed load leaves CurrentIntelliScan null, and the current collection stays as it
 			// is.
 			if (intelliScan == null)
@@ -1253,7 +1252,7 @@ namespace ModelView.ViewModels
 		private void RemoveObsoleteIndicators(DataModel.IntelliScan intelliScan, IEnumerable<TreeViewIndicator> available)
 		{
 			IEnumerable<DataModel.Indicator> avail = available.Select((TreeViewIndicator x) => x.Indicator);
-			var list = intelliScan.Scans.SelectMany((IntelliScanGrid scan) => scan.Indicators.Select((DataModel.Indicator ind) => new
+			var list = intelliScan.Scans.SelectMany((IntelliScanGrid scan) => scan.GetIndicators().Select((DataModel.Indicator ind) => new
 			{
 				Indicator = ind,
 				Scan = scan
@@ -1261,13 +1260,13 @@ namespace ModelView.ViewModels
 			{
 				if (test.Indicator.Id == a.Id)
 				{
-					return Equals(test.Indicator.Parameters, a.Parameters);
+					return Equals(test.Indicator.GetIndicatorParameters(), a.GetIndicatorParameters());
 				}
 				return false;
 			})).ToList();
 			foreach (var item in list)
 			{
-				intelliScan.RemoveIndicator(item.Scan, item.Indicator);
+				intelliScan.RemoveIndicatorFromGrid(item.Scan, item.Indicator);
 			}
 		}
 
@@ -1329,14 +1328,14 @@ namespace ModelView.ViewModels
 					}
 					current.Model.UpdateView();
 				}
-				DataModel.IntelliScan intelliScan = IntelliScanPersistenceManager.Instance.CreateIntelliScan(Path.GetFileNameWithoutExtension(FileName));
+				DataModel.IntelliScan intelliScan = IntelliScanManager.Instance.New(Path.GetFileNameWithoutExtension(FileName));
 				intelliScan.Scans = IntelliScanBuilder.CollectGrids();
-				intelliScan.Layout = IntelliScanBuilder.CaptureLayout();
+				intelliScan.WorkspaceLayout = IntelliScanBuilder.CaptureLayout();
 				// The extension is replaced before saving, so a file opened under another
 				// extension is written to a new file.
-				FileName = Path.ChangeExtension(FileName, DocumentTypes.IntelliScanCollection.Extension);
+				FileName = Path.ChangeExtension(FileName, DataMgr.Paths.IntelliScanExtension);
 				Trace.WriteLine(string.Concat(ResourceStrings.Lookup(100055), FileName));
-				IntelliScanPersistenceManager.Instance.Save(FileName);
+				IntelliScanManager.Instance.SaveAs(FileName);
 				IsDirty = false;
 				HasBeenSaved = true;
 				IntelliScanRecentFilesViewModel.Instance.AddRecentFile(FileName);

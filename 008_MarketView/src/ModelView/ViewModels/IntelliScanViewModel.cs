@@ -36,21 +36,11 @@ namespace ModelView.ViewModels
         }
 
         /// <summary>
-        /// The scan: its IntelliScanGrid view and its symbols.
+        /// The scan: its IntelliScanGrid view and its symbols (the model that Model holds).
         /// </summary>
-        public IntelliScanViewModel2 Model
-        {
-            get => ActiveModel as IntelliScanViewModel2;
-            set
-            {
-                ActiveModel = value;
-                OnPropertyChangedEx(nameof(Model), nameof(IntelliScanModel), nameof(ShowFilter), nameof(TopRecordsLimit));
-            }
-        }
+        public IntelliScanViewModel2 IntelliScanModel => Model as IntelliScanViewModel2;
 
-        public IntelliScanViewModel2 IntelliScanModel => Model;
-
-        private IntelliScanGrid Grid => Model?.View as IntelliScanGrid;
+        private IntelliScanGrid Grid => IntelliScanModel?.View as IntelliScanGrid;
 
         /// <summary>
         /// The tab's title: the name given to the scan, else the market title.
@@ -188,13 +178,13 @@ namespace ModelView.ViewModels
         /// </summary>
         public async Task AddSymbolsAsync(IEnumerable<ViewSymbol> symbols, bool replace)
         {
-            if (Model == null)
+            if (IntelliScanModel == null)
                 return;
             if (replace)
-                Model.Symbols.Clear();
-            var added = symbols.Where(s => Model.Symbols.All(x => x.Id != s.Id)).ToList();
-            Model.Symbols.AddRange(added);
-            Grid?.SetSymbols(Model.Symbols.Select(s => s.Symbol).ToList());
+                IntelliScanModel.Symbols.Clear();
+            var added = symbols.Where(s => IntelliScanModel.Symbols.All(x => x.Id != s.Id)).ToList();
+            IntelliScanModel.Symbols.AddRange(added);
+            Grid?.SetSymbols(IntelliScanModel.Symbols.Select(s => s.Symbol).ToList());
             IsDirty = true;
             await PerformLoadTaskAsync();
         }
@@ -204,11 +194,11 @@ namespace ModelView.ViewModels
         /// </summary>
         public Task RemoveIntelliScanModelsAsync(IEnumerable<CalculatedRow> rows)
         {
-            if (Model == null || rows == null)
+            if (IntelliScanModel == null || rows == null)
                 return Task.CompletedTask;
             var removed = rows.ToList();
-            Model.Symbols.RemoveAll(s => removed.Any(r => r.Symbol?.Id == s.Id));
-            Grid?.SetSymbols(Model.Symbols.Select(s => s.Symbol).ToList());
+            IntelliScanModel.Symbols.RemoveAll(s => removed.Any(r => r.Symbol?.Id == s.Id));
+            Grid?.SetSymbols(IntelliScanModel.Symbols.Select(s => s.Symbol).ToList());
             CalculatedValues.RemoveAll(r => removed.Contains(r));
             CalculatedValues.NotifyReset();
             IsDirty = true;
@@ -220,40 +210,40 @@ namespace ModelView.ViewModels
         /// </summary>
         public void RolloverSymbols(IEnumerable<ViewSymbol> symbols)
         {
-            if (Model == null)
+            if (IntelliScanModel == null)
                 return;
             var changed = false;
             foreach (var symbol in symbols.ToList())
             {
-                var current = (symbol.Parent as ViewMarket)?.Symbols.FirstOrDefault(x => x.IsCurrent);
-                var index = Model.Symbols.IndexOf(symbol);
+                var current = (symbol.Parent as Models.ViewMarket)?.Symbols.FirstOrDefault(x => x.IsCurrent);
+                var index = IntelliScanModel.Symbols.IndexOf(symbol);
                 if (current == null || index < 0 || ReferenceEquals(current, symbol))
                     continue;
-                Model.Symbols[index] = current;
+                IntelliScanModel.Symbols[index] = current;
                 changed = true;
             }
             if (!changed)
                 return;
-            Grid?.SetSymbols(Model.Symbols.Select(s => s.Symbol).ToList());
+            Grid?.SetSymbols(IntelliScanModel.Symbols.Select(s => s.Symbol).ToList());
             IsDirty = true;
             _ = PerformLoadTaskAsync();
         }
 
         /// <summary>
-        /// Loads the bars of every symbol of the scan and calculates one row per symbol.
+        /// Asks the data layer (BusinessMgr) for the scan's values of every symbol and builds one
+        /// row per symbol; a symbol the service returns nothing for gets a row without values.
         /// </summary>
         public async Task PerformLoadTaskAsync()
         {
-            var symbols = Model?.Symbols.ToList();
+            var symbols = IntelliScanModel?.Symbols.ToList();
             if (symbols == null)
                 return;
-            var indicators = Indicators.ToList();
             var token = GetCancellationToken();
             IsRequestingBars = true;
             IsBusy = true;
             try
             {
-                var rows = await Task.Run(() => symbols.Select(s => ScanSymbol(s, indicators, token)).ToList(), token);
+                var rows = await Task.Run(() => Scan(symbols, token), token);
                 CalculatedValues.Clear();
                 CalculatedValues.AddRange(rows);
                 HasDataError = rows.Any(r => r.IsFaulted);
@@ -275,46 +265,29 @@ namespace ModelView.ViewModels
             }
         }
 
-        private IndicatorRow ScanSymbol(ViewSymbol symbol, List<ViewIndicator> indicators, CancellationToken token)
+        private List<IndicatorRow> Scan(List<ViewSymbol> symbols, CancellationToken token)
         {
+            var indicators = Indicators.ToList();
+            var values = BusinessMgr.Instance.GetIntelliscanData(symbols.Select(s => s.Id), indicators.Select(i => i.Indicator), null, RecordFilter);
             token.ThrowIfCancellationRequested();
-            var range = DurationRange;
-            var result = BusinessMgr.Instance.GetBarsForDates(symbol.Symbol, range.Duration, range.DataBegin, range.DataEnd);
-            if (result.ExceptionInfo != null || result.Data == null)
+            return symbols.Select(symbol =>
             {
-                var faulted = new IndicatorRow(this, symbol);
-                faulted.ApplyResult(null, result.ExceptionInfo ?? new BarDataMissingException(symbol.Name));
-                return faulted;
-            }
-            var bars = result.Data.Bars;
-            var rowResults = indicators.Select(i => LastValues(CalculateValues(symbol, i, bars))).ToArray();
-            return new IndicatorRow(this, symbol, indicators, rowResults, DateTime.Now);
+                if (values.TryGetValue(symbol.Id, out var rowResults) && rowResults != null)
+                    return new IndicatorRow(this, symbol, indicators, rowResults, DateTime.Now);
+                var missing = new IndicatorRow(this, symbol);
+                missing.ApplyResult(null, new BarDataMissingException(symbol.Name));
+                return missing;
+            }).ToList();
         }
 
         /// <summary>
-        /// The indicator's series over the bars, as the history grid calculates them.
-        /// </summary>
-        private float[][] CalculateValues(ViewSymbol symbol, ViewIndicator indicator, IList<IBar> bars) =>
-            Service.GetCurrentOrDataStoredCalculatedIndicatorValues(
-                symbol.Symbol, symbol.Market, symbol.Market.IsCash, bars, bars, 0,
-                indicator.Indicator, skipCheckingPredictObjectForOptions: false, getIndicatorDelegate: FindIndicator, rvCycleData: null).Item1;
-
-        /// <summary>
-        /// Each series' value at the last bar; an empty series gives NaN.
-        /// </summary>
-        private static float[] LastValues(float[][] series) =>
-            series?.Select(s => s != null && s.Length > 0 ? s[s.Length - 1] : float.NaN).ToArray() ?? new float[0];
-
-        /// <summary>
-        /// Recalculates a row whose bars were reloaded.
+        /// Scans the row's symbol again after its bars were reloaded.
         /// </summary>
         public void Calculate(IndicatorRow row)
         {
-            var indicators = Indicators.ToList();
-            var rowResults = indicators.Select(i => LastValues(CalculateValues(row.Symbol, i, row.RowBars))).ToArray();
             var index = CalculatedValues.IndexOf(row);
             if (index >= 0)
-                CalculatedValues[index] = new IndicatorRow(this, row.Symbol, indicators, rowResults, DateTime.Now);
+                CalculatedValues[index] = Scan(new List<ViewSymbol> { row.Symbol }, CancellationToken.None)[0];
         }
 
         public void CancelOperation() => ResetCancellation();
@@ -361,7 +334,7 @@ namespace ModelView.ViewModels
         /// </summary>
         public void HandleCopyCommand()
         {
-            var symbols = Model?.Symbols.ToList() ?? new List<ViewSymbol>();
+            var symbols = IntelliScanModel?.Symbols.ToList() ?? new List<ViewSymbol>();
             var data = new DataObject(typeof(List<ViewSymbol>), symbols);
             data.SetText(string.Join(Environment.NewLine, symbols.Select(s => s.Name)));
             Clipboard.SetDataObject(data, false);

@@ -26,11 +26,11 @@ namespace ModelView.ViewModels
         {
             // The active window is looked up even when the file is clean, but it is only used when
             // a prompt is needed.
-            var window = Application.Current?.GetActiveWindow();
+            var window = Application.Current?.Windows.OfType<Window>().FirstOrDefault(w => w.IsActive) ?? Application.Current?.MainWindow;
             // A clean file returns true with no prompt. Only a Yes answer allows reopening, so No
             // or a dismissed box gives false. The name fills both placeholders of the prompt text.
             return isDirty
-                ? window.ShouldProceed(string.Format(UiStrings.ReopenPortfolioPrompt, name, name),
+                ? MessageBox.Show(window, string.Format(UiStrings.ReopenPortfolioPrompt, name, name),
                                name,
                                MessageBoxButton.YesNo,
                                MessageBoxImage.Exclamation) == MessageBoxResult.Yes
@@ -45,17 +45,17 @@ namespace ModelView.ViewModels
             // The open filter pattern joins the saved publish location, a looked-up resource
             // string and the portfolio extension. A null part adds nothing to the joined string.
             var portfolioFilter = new FileFilter(UiStrings.PortfolioFiles,
-                                                 DataAccess.ConnectionSetting.PortfolioPublishSaveLocation
+                                                 BusinessServer.PortfolioManager.Instance.Directory
                                                  + ResourceStrings.Lookup(9344)
-                                                 + DataAccess.ConnectionSetting.PortfolioFileExtension);
+                                                 + Shared.PathManager.Instance.PortfolioExtension);
             var allFilter = new FileFilter(UiStrings.AllFiles, ResourceStrings.Lookup(95925));
             // The portfolio filter comes first and is also passed as the default, so it is the one
             // preselected.
             var filters = new List<FileFilter> { portfolioFilter, allFilter };
             // Adds the configured custom directory as an extra place in the dialog.
-            var place = FileDialogHelper.GetCustomPlace(DataAccess.ConnectionSetting.CustomDirectory);
+            var place = FileDialogHelper.GetCustomPlace(Shared.PathManager.Instance.UserDocumentsDirectory);
             var presenter = new FileDialogPresenter();
-            return presenter.GetFileOpen(filters, portfolioFilter, null, place);
+            return presenter.ShowOpenDialog(filters, portfolioFilter, null, place);
         }
 
         /// <summary>
@@ -66,13 +66,13 @@ namespace ModelView.ViewModels
             // The save filter uses the publish location alone. A null location becomes empty, so
             // the filter never receives a null pattern.
             var portfolioFilter = new FileFilter(UiStrings.PortfolioFiles,
-                                                 DataAccess.ConnectionSetting.PortfolioPublishSaveLocation ?? string.Empty);
+                                                 BusinessServer.PortfolioManager.Instance.Directory ?? string.Empty);
             var allFilter = new FileFilter(UiStrings.AllFiles, ResourceStrings.Lookup(95925));
             var filters = new List<FileFilter> { portfolioFilter, allFilter };
-            var place = FileDialogHelper.GetCustomPlace(DataAccess.ConnectionSetting.CustomDirectory);
+            var place = FileDialogHelper.GetCustomPlace(Shared.PathManager.Instance.UserDocumentsDirectory);
             var presenter = new FileDialogPresenter();
             // The name given is offered as the suggested file name.
-            return presenter.GetFileSave(filters, portfolioFilter, name, place);
+            return presenter.ShowSaveDialog(filters, portfolioFilter, name, place);
         }
 
         #endregion

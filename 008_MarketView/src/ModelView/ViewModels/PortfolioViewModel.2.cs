@@ -9,6 +9,7 @@ using System.Windows;
 using System.Windows.Input;
 using System.Windows.Threading;
 using Infragistics.Windows.DataPresenter;
+using BusinessServer;
 using MarketView;
 using ModelView.Commands;
 using ModelView.Models;
@@ -31,7 +32,7 @@ namespace ModelView.ViewModels
     {
       var enabled = a.Where( cm => !ViewMarket.CanOpenMarket( cm ) );
       if ( LinqHelper.IsNone( enabled ) ) return;
-      IEnumerable<string> invalidSymbols = enabled .Select( cm => cm.GetCqgSymbol() );
+      IEnumerable<string> invalidSymbols = enabled .Select( cm => cm.ExchangeSymbol );
       StringBuilder sb = new StringBuilder( ResourceStrings.Lookup( 103662 ) );
       sb.AppendLine();
       sb.AppendLine();
@@ -46,26 +47,26 @@ namespace ModelView.ViewModels
         sb.AppendLine();
         sb.Append( string.Format( ResourceStrings.Lookup( 103812 ), remainingMarkets.Count() ) );
       }
-      if ( StockClubMarkets.HasValidSubscription() && enabled.Any( m => StockClubMarkets.IsStockClubPath( m.GetDataPath() ) ) )
+      if ( StockClubMarkets.HasValidSubscription() && enabled.Any( m => StockClubMarkets.IsStockClubPath( m.LicenseCode ) ) )
       {
         sb .Append( ResourceStrings.Lookup( 99944 ) );
         if ( StockClubMarkets.IsLatestPackDue() )
         {
           sb .Append( ResourceStrings.Lookup( 100011 ) );
-          DateTime? expirationDate = StockClubMarkets.ExpirationDate;
+          DateTime? expirationDate = StockClubMarkets.EndOfPeriod;
           if ( expirationDate.HasValue )
           {
-            sb .Append( string.Format( ResourceStrings.Lookup( 100046 ), StockClubMarkets.ExpirationDate.Value.ToShortDateString() ) );
+            sb .Append( string.Format( ResourceStrings.Lookup( 100046 ), StockClubMarkets.EndOfPeriod.Value.ToShortDateString() ) );
           }
         }
         // The message box is queued on the UI dispatcher and not awaited, so this method returns
         // before the user dismisses it and may be called off the UI thread.
-        var splash = Dispatchers.DispatchAsync( Dispatchers.UIDispatcher, () =>
+        var splash = Application.Current.Dispatcher.InvokeAsync( () =>
           System.Windows.MessageBox.Show( Application.Current.MainWindow, sb.ToString() ) );
       }
       else
       {
-        var memssageBox = Dispatchers.DispatchAsync( Dispatchers.UIDispatcher, () =>
+        var memssageBox = Application.Current.Dispatcher.InvokeAsync( () =>
           System.Windows.MessageBox.Show( Application.Current.MainWindow, sb.ToString() ) );
       }
     }
@@ -75,8 +76,8 @@ namespace ModelView.ViewModels
       _symbols = new SortableObservableCollection<ViewSymbol>();
       foreach (var symbol in a.GetSymbols())
       {
-        // Symbols whose contract code matches no complete market in the portfolio are skipped.
-        CompleteMarket market = a.GetCompleteMarkets().FirstOrDefault(cm => cm.ContractCode().SequenceEqual(symbol.GetContractCode()));
+        // Symbols whose market is not found are skipped.
+        CompleteMarket market = GetComplexMarkets(a).FirstOrDefault(cm => cm.MarketId == symbol.MarketId);
         if (market == null)
           continue;
 
@@ -95,20 +96,20 @@ namespace ModelView.ViewModels
       ConcurrentBag<ViewSymbol> list = new ConcurrentBag<ViewSymbol>();
       List<DataModel.ISingleMarketView> views = new List<DataModel.ISingleMarketView>();
 
-      views.AddRange(a.GetSingleMarketViews());
-      views.AddRange(a.GetEventViews());
+      views.AddRange(a.GetCharts());
+      views.AddRange(a.GetHistoryGrids());
 
       foreach (var view in views)
       {
-        // SingleOrDefault throws when two complete markets share the view's contract code.
-        DataModel.ComplexMarket market = a.GetCompleteMarkets().Where(cm => cm.ContractCode().SequenceEqual(view.GetContractCode())).SingleOrDefault();
+        // Each market is listed once, so at most one matches the view's symbol.
+        DataModel.ComplexMarket market = GetComplexMarkets(a).Where(cm => cm.MarketId == view.Symbol.MarketId).SingleOrDefault();
         if (market != null)
         {
           // Views on markets that cannot be opened are left out of the result.
           if (ModelView.Models.ViewMarket.CanOpenMarket(market))
           {
             ModelView.Models.ViewMarket cm = ModelView.Models.ViewMarket.Create(market, false);
-            ViewSymbol vm = new ViewSymbol(cm, cm.AllSymbols.Single(s => s.Name.Equals(view.GetSymbol())));
+            ViewSymbol vm = new ViewSymbol(cm, cm.AllSymbols.Single(s => s.Name.Equals(view.Symbol.Name)));
             list.Add(vm);
           }
         }
@@ -189,8 +190,9 @@ namespace ModelView.ViewModels
           // Name is set before the store creates the portfolio, so the new portfolio is created
           // under the requested name.
           Name = name;
-          DataModel.Portfolio portfolio = DataModel.PortfolioStore.Current.CreatePortfolio( Name );
-          portfolio.SetSymbols( _symbols.Select( ss => ss.Symbol ).ToList() );
+          DataModel.Portfolio portfolio = PortfolioManager.Instance.New( Name );
+          foreach (var symbol in _symbols.Select( ss => ss.Symbol ))
+            portfolio.AddSymbol( symbol );
           /*
            * These are all the views.
            */
@@ -212,39 +214,37 @@ namespace ModelView.ViewModels
                 // pane or presenter cannot be found, the existing positions are kept.
                 if ( dataPresenter != null )
                   ViewFieldBuilder.ApplyFieldPositions( dataPresenter );
-                view.SetDuration( gvm.DurationRange.Duration );
+                view.Duration = gvm.DurationRange.Duration;
               }
               if ( iov is ChartViewModel2 cvm )
               {
-                view.SetDuration( cvm.Duration );
+                view.Duration = cvm.Duration;
                 // Open view count is 0 by default and 2 only for the chart selected in its parent
                 // tile.
-                view.SetOpenViewCount( 0 );
+                view.CompositeState = 0;
                 if ( cvm.ParentTileVM != null )
                 {
-                  view.SetHostTileId( cvm.ParentTileVM.SerializationId );
-                  view.SetRowsFirst( cvm.ParentTileVM.RowsFirst );
+                  view.CompositeViewId = cvm.ParentTileVM.SerializationId;
+                  view.CompositeRowsFirst = cvm.ParentTileVM.RowsFirst;
                   if ( ReferenceEquals( cvm.ParentTileVM.SelectedView, cvm ) )
-                    view.SetOpenViewCount( 2 );
+                    view.CompositeState = 2;
                   if (view is DataModel.Chart chartView )
                   {
                     if ( cvm.ParentTileVM.TiledTemplate != null )
                     {
-                      // Stores the tile template's item count as a string, e.g. a template of 4
-                      // views is saved as "4".
-                      chartView.SetTiledViewIndexNumber( cvm.ParentTileVM.TiledTemplate.Count().ToString() );
+                      // Stores the tile template the chart belongs to.
+                      chartView.CompositeTemplateRefId = cvm.ParentTileVM.TiledTemplate.RefID.ToString();
                     }
                   }
                 }
               }
               if ( model.View is DataModel.TimeSeriesView tsv )
               {
-                tsv.SetScrollPosition( iov.SortIndex );
+                tsv.SortIndex = iov.SortIndex;
               }
               // Serialization order follows the OpenViews enumeration, counting only tabs that
               // have a model, so the numbers run 0, 1, 2 without gaps.
-              view.SetSerializationOrder( index++ );
-              view.ApplyRangeFilters();
+              view.Ordinal = index++;
               // Add the chart configuration.
               if (model.View is DataModel.Chart cv)
               {
@@ -252,18 +252,16 @@ namespace ModelView.ViewModels
               }
               if (model.View is DataModel.HistoryGrid wd)
               {
-                portfolio.AddDataWindow( wd );
+                portfolio.AddHistoryGrid( wd );
               }
             }
           }
-          portfolio.SetStartPage( DockingHelper.HasPaneNamed( UiStrings.StartPageElementName ) );
-          portfolio.SetIovType( DockingHelper.HasPaneNamed( DockingHelper.OtherPageElementName ) );
-          portfolio.SetLayout( ViewManager2.GetCurrentLayout( true ) );
+          portfolio.WorkspaceLayout = ViewManager2.GetCurrentLayout( true );
           portfolio.SetMarkets( _marketPropertiesViews.Select( x => x.GetModel() ).WhereAssigned() );
           // The file name is resolved against the initial directory before writing, and the
           // resolved path is what goes into the recent files list.
-          FileName = PathHelper.ResolveFileName( FileName, PathHelper.GetInitialDirectory().FullName );
-          DataModel.PortfolioStore.Current.SaveToFile( FileName );
+          FileName = Path.IsPathRooted( FileName ) ? FileName : Path.Combine( PortfolioManager.Instance.Directory, FileName );
+          PortfolioManager.Instance.SaveAs( FileName );
           // Dirty, read-only and saved flags change only after SaveToFile returns; if it throws
           // they keep their previous values.
           ChangeIsDirty( false );

@@ -11,11 +11,13 @@ using ModelView.ViewModels;
 using ModelView.Models;
 using ModelView.Views;
 using ModelView.Services;
+using BusinessServer;
 using DataModel;
 using Utility.Helpers;
 using System.IO;
 using ModelView.Views.Helpers;
 using Utility.Logging;
+using ViewMarket = ModelView.Models.ViewMarket;
 
 #endregion // Using Directives
 
@@ -26,7 +28,7 @@ internal sealed partial class PortfolioViewModel : ObservableViewModel
   //METHOD: Subscribe to the events necessary to run the Portfolio View Model
   private void SubscribeToEvents()
   {
-    Log.Logger.Instance.Log(Log.Level.Debug, ResourceStrings.Lookup(103915));
+    Log.Diagnostics(ResourceStrings.Lookup(103915));
     // Desc: Subscribe to the 'BeginOpenViews' event.
     CollectionHelper.BeginOpenViews += (s, e) =>
     {
@@ -35,24 +37,14 @@ internal sealed partial class PortfolioViewModel : ObservableViewModel
       // as non-IntelliScan windows, thereby losing track of them until they are reactivated.
       IntelliScanCollectionViewModel.Instance.RestoreViews(this);
 
-      Symbols.ForEach(symbol => PortfolioRecentSymbolViewModel.Instance.ActivateSymbol(symbol));
+      foreach (var symbol in Symbols)
+        RecentMarketsStore.Instance.UpdateRecentMarkets(symbol, symbol.IsGrid ? ViewKind.Grid : ViewKind.Chart);
     };
     //HACK to prevent BeginBusy/EndBusy as long as this is being called from the busy block of CollectionHelper.EndOpenViews
     CollectionHelper.EndOpenViews += (s, e) =>
     {
-      var mainWindow = Application.Current.MainWindow as ModelView.Views.MainWindow;
-      if (mainWindow != null)
-      {
-        mainWindow.FloatingContainerManager.ActivateViews(this);
-      }
-      MarketViewViewModel.CreateEmptyViews(this);
-      foreach (PortfolioItem item in Items)
-      {
-        if (item.IsWatchList)
-        {
-          item.MarketView.ViewModel.FocusCurrentMarket();
-        }
-      }
+      // The panes refresh their list of open views.
+      OnEndUpdateOpenViews();
     };
 
     Portfolios.Instance.BeginNamedPortfolioChange += (s, e) => MarkAsDirty();
@@ -211,13 +203,13 @@ internal sealed partial class PortfolioViewModel : ObservableViewModel
     // Group the symbols into the market
     var marketRolls = from s in portfolioSymbols
                       where s.IsCurrent
-                      let m = s.Symbol.Market
+                      let m = s.Parent as ViewMarket
                       group s by m into g
                       let rollover = FindSymbolsInMarketToRollover(g, out var oldSymbols, out var currentSymbol)
                         ? new { OldSymbols = oldSymbols, CurrentSymbol = currentSymbol }
                         : null
                       where rollover != null
-                      let newSymbols = rollover.CurrentSymbol.Symbol.GetOtherSymbols().Where(x => !x.IsCurrent).Select(x => new ViewSymbol(x)).ToArray()
+                      let newSymbols = rollover.CurrentSymbol == null ? new ViewSymbol[0] : new[] { new ViewSymbol(g.Key, rollover.CurrentSymbol) }
                       select new
                       {
                         Market = g.Key,
@@ -236,48 +228,26 @@ internal sealed partial class PortfolioViewModel : ObservableViewModel
 
     // Figure out which charts will change
     var changedCharts = charts.Where(cs => symbolsToRemove.Contains(cs)).ToList();
-    // The old views are captured before the markets are changed, because after the symbols are
-    // swapped the views can no longer be matched to the expiring symbols by Guid.
+    // The old views are captured before the symbols are swapped, because afterwards the views can
+    // no longer be matched to the expiring symbols.
     var oldChartSymbols = OpenChartsForSymbols(changedCharts);
-    // A new symbol is opened as a chart only when its Guid already belongs to a chart symbol in
-    // the portfolio.
-    var newChartSymbols = symbolsToAdd.Where(s => portfolioSymbols.Where(p => p.IsChart).Select(p => p.Symbol.Guid).Contains(s.Symbol.Guid)).ToList();
+    // A new symbol is charted only when its market already has a chart symbol in the portfolio.
+    var newChartSymbols = symbolsToAdd.Where(s => portfolioSymbols.Where(p => p.IsChart).Select(p => p.MarketId).Contains(s.MarketId)).ToList();
 
     // Figure out which grids will change
     var changedGrids = grids.Where(cs => symbolsToRemove.Contains(cs)).ToList();
     var oldGridSymbols = OpenGridsForSymbols(changedGrids);
-    var newGridSymbols = symbolsToAdd.Where(s => portfolioSymbols.Where(p => p.IsGrid).Select(p => p.Symbol.Guid).Contains(s.Symbol.Guid)).ToList();
-
-    // Update the symbols, hide the symbols that shouldn't be shown
-    foreach (var marketRoll in marketRolls)
-    {
-      // New contracts are added to the market before the old ones are removed, so the market is
-      // never left without symbols in between.
-      await marketRoll.Market.AddSymbolsCollectionAsync(marketRoll.NewSymbols.Select(s => s.Symbol));
-      marketRoll.Market.RemoveSymbolsCollection(marketRoll.OldSymbols.Select(s => s.Symbol));
-
-      foreach (var item in Items)
-      {
-        if (!item.IsWatchList)
-        {
-          await item.MarketView.ViewModel.ChangeMarketTitle(marketRoll.Market, item.Pane.Title);
-        }
-      }
-    }
+    var newGridSymbols = symbolsToAdd.Where(s => portfolioSymbols.Where(p => p.IsGrid).Select(p => p.MarketId).Contains(s.MarketId)).ToList();
 
     // Finish opening all views for the current portfolio
     this.EndBusy();
 
-    // Close old charts
-    foreach (var oldChart in oldChartSymbols)
+    // Old charts and grids switch to their market's new contract
+    foreach (var oldView in oldChartSymbols.Concat(oldGridSymbols))
     {
-      oldChart.ViewModel.RemoveMeFromPortfolio(true);
-    }
-
-    // Close old grids
-    foreach (var oldGrid in oldGridSymbols)
-    {
-      oldGrid.ViewModel.RemoveMeFromPortfolio(true);
+      var newSymbol = symbolsToAdd.FirstOrDefault(s => s.MarketId == oldView.Symbol?.MarketId);
+      if (newSymbol != null)
+        await oldView.ReplaceSymbol(newSymbol);
     }
 
     // Open new charts
@@ -287,7 +257,7 @@ internal sealed partial class PortfolioViewModel : ObservableViewModel
       Symbols.Add(newChartSymbol);
       if (newChartSymbol.IsChart)
       {
-        newChartSymbol.ShowInChart((ChartView) null, false);
+        CollectionHelper.OpenViewsForSymbol(ViewKind.Chart, newChartSymbol);
       }
     }
 
@@ -298,7 +268,7 @@ internal sealed partial class PortfolioViewModel : ObservableViewModel
       Symbols.Add(newGridSymbol);
       if (newGridSymbol.IsGrid)
       {
-        newGridSymbol.ShowInGrid(null, false);
+        CollectionHelper.OpenViewsForSymbol(ViewKind.Grid, newGridSymbol);
       }
     }
 
@@ -335,7 +305,7 @@ internal sealed partial class PortfolioViewModel : ObservableViewModel
   IEnumerable<IChartTab> OpenViewForSymbols(IEnumerable<ViewSymbol> symbols)
   {
     return (from view in OpenViews
-            where view.PortfolioItem.Symbols.Any(s => symbols.Any(ss => ss.Symbol.Guid == s.Guid))
+            where view.Symbol != null && symbols.Any(ss => ss.Symbol.Name == view.Symbol.Symbol.Name)
             select view);
   }
 
@@ -377,28 +347,15 @@ internal sealed partial class PortfolioViewModel : ObservableViewModel
     bool result = false;
     try
     {
-      _background.BeginUploadPortfolioToTODS();
-
-      var fileMemoryStream = new MemoryStream();
-      _listSymbolFile.Save(fileMemoryStream);
-      var serializationDto = fileMemoryStream.ToSerializationDto();
-
-      // The client uses _loadedUri; the location argument is not used for the upload.
-      using (var restClient = new ModelView.Services.RESTClient(_loadedUri))
-      {
-        result = await restClient.UploadAsync(serializationDto)
-          .WithCancellation(_background.CancellationTokenSource.Token)
-          .WithProgress(_background.ProgressIndicator);
-      }
+      // The current portfolio goes to the data service as a mobile portfolio; the location is not
+      // used for the upload.
+      var mobilePortfolio = PortfolioHelper.Instance.LoadCurrentPortfolioIntoMobilePortfolio();
+      result = await _background.ExecuteFuncAsync(nameof(UploadPortfolioFileDirect), () => DownloadTODS.UploadMobilePortfoliosToTODS(mobilePortfolio));
     }
     catch (Exception ex)
     {
       result = false;
-      _background.InvokeAsync(() => new MessageService().ShowError(string.Format(ResourceStrings.Lookup(207650), ex.Message)));
-    }
-    finally
-    {
-      _background.EndUploadPortfolioToTODS(null, HandleOnFaulted);
+      new MessageService().ShowError(string.Format(ResourceStrings.Lookup(207650), ex.Message));
     }
 
     return result;
@@ -461,7 +418,7 @@ internal sealed partial class PortfolioViewModel : ObservableViewModel
     {
       var views =
         (from view in OpenViews
-         where view.PortfolioItem.TemplateGuid == template.Guid
+         where view.Template != null && string.Equals(view.Template.Name, template.Name)
          select view).ToList();
       foreach (var view in views)
       {
@@ -471,9 +428,9 @@ internal sealed partial class PortfolioViewModel : ObservableViewModel
 
     if (templateBase is DataModel.TiledTemplate tempLo)
     {
-      foreach (Guid guid in tempLo.GetTemplateGuids())
+      foreach (Guid guid in tempLo.GetChildTemplateRefIds())
       {
-        var temp = TemplateRepository.Instance.OptionalGetTemplateByGuid(guid);
+        var temp = TemplateManager.Instance.GetTemplate(guid);
         if (temp != null)
         {
           CheckIfOpenViewsDirty(temp);

@@ -11,6 +11,7 @@ using ModelView.Models;
 using ModelView.Services;
 using ModelView.Views.Helpers;
 using Utility.Helpers;
+using ViewMarket = ModelView.Models.ViewMarket;
 
 namespace ModelView.ViewModels
 {
@@ -81,7 +82,7 @@ namespace ModelView.ViewModels
             /// </summary>
             internal bool MatchesGaugeLine(Line line)
             {
-                return string.Equals(line.Name, IndicatorItemNameBuilder.Build(aiCoreIndicator, gaugeItem));
+                return string.Equals(line.ItemKey, IndicatorAbbreviationsHelper.FullAbbreviation(aiCoreIndicator, gaugeItem));
             }
         }
 
@@ -116,7 +117,7 @@ namespace ModelView.ViewModels
             /// </summary>
             internal bool MatchesMarket(ComplexMarket market)
             {
-                if (market.ContainsSymbol(symbol.Name))
+                if (market.GetSymbols().Any(s => s.Name == symbol.Name))
                 {
                     return ViewMarket.CanOpenMarket(market);
                 }
@@ -139,7 +140,7 @@ namespace ModelView.ViewModels
             /// </summary>
             internal bool MatchesViewMarket(ComplexMarket cm)
             {
-                return cm.ContainsSymbol(view.Symbol.Name);
+                return cm.GetSymbols().Any(s => s.Name == view.Symbol.Name);
             }
 
             internal bool MatchesViewSymbolOfView(ViewSymbol viewSymbol)

@@ -10,6 +10,7 @@ using ModelView.Services;
 using ModelView.Views;
 using Utility.Helpers;
 using ViewSymbol = ModelView.Models.ViewSymbol;
+using ViewMarket = ModelView.Models.ViewMarket;
 
 namespace ModelView.ViewModels
 {
@@ -42,10 +43,10 @@ namespace ModelView.ViewModels
             if ((mustReopen ?? SaveIfDirty()) == false)
                 return;
             
-            MessageService.Instance.ShowMessage($"Opening {fileToOpen}\r\n", BusinessServer.EventLogEntryType.SuccessAudit);
+            Utility.Logging.Log.Info($"Opening {fileToOpen}");
             try
             {
-                GlobalCommands.OpenPortfolio.Execute(fileToOpen, false);                
+                PortfolioManager.Instance.Open(fileToOpen);                
             }
             catch (Exception ex)
             {
@@ -53,10 +54,10 @@ namespace ModelView.ViewModels
                 new MessageService().ShowMessage(string.Format(UiStrings.UnableToOpenPortfolioFile, fileToOpen));
                 return;
             }
-            var portfolio = GlobalCommands.OpenPortfolio.GetPortfolio(null);
+            var portfolio = PortfolioManager.Instance.Current;
             if (portfolio == null)
             {
-                MessageService.Instance.ShowMessage($"Failed to open portfolio {fileToOpen} - Attempt to open the file returned null portfolio\r\n", BusinessServer.EventLogEntryType.SuccessAudit);
+                Utility.Logging.Log.Warning($"Failed to open portfolio {fileToOpen} - Attempt to open the file returned null portfolio");
                 new MessageService().ShowMessage(string.Format(UiStrings.UnableToOpenPortfolioFile, fileToOpen));
                 return;
             }
@@ -67,21 +68,21 @@ namespace ModelView.ViewModels
             // portfolio, so a failed open leaves the current workspace intact.
             CloseAllViews();
             
-            FileName = GlobalCommands.OpenPortfolio.GetFileName(null);
+            FileName = PortfolioManager.Instance.Path;
             // A file with no stored offline settings gets a fresh settings item keyed by its file
             // name.
             OfflineSettings = OfflineSettingsModel.Instance.FindByKey<PortfolioOfflineSettingsItem>(FileName) ?? new PortfolioOfflineSettingsItem(FileName);
-            Name = GlobalCommands.OpenPortfolio.GetName(null);
+            Name = PortfolioManager.Instance.Name;
             HasBeenSaved = true;
 
             // Symbols referenced only by charts or history views are added too, so the repository
             // binds every symbol a restored view needs; duplicates are removed before binding.
-            var allSymbolIds = portfolio.Symbols.Select(s => s.Id).Distinct().ToList();
-            var chartSymbolIds = portfolio.Charts.Select(c => c.Symbol.Id).Distinct();
-            var gridSymbolIds = portfolio.History.Select(g => g.Symbol.Id).Distinct();
+            var allSymbolIds = portfolio.GetSymbols().Select(s => s.Id).Distinct().ToList();
+            var chartSymbolIds = portfolio.GetCharts().Select(c => c.Symbol.Id).Distinct();
+            var gridSymbolIds = portfolio.GetHistoryGrids().Select(g => g.Symbol.Id).Distinct();
             allSymbolIds.AddRange(chartSymbolIds);
             allSymbolIds.AddRange(gridSymbolIds);
-            GlobalCommands.InitializeRepository.Execute(portfolio, ApplicationContext.GetSymbolBindingOptions().Also(llc => llc.AddRange(allSymbolIds.Distinct().ToList())));
+            DataMgr.Instance.GetSymbols(allSymbolIds.Distinct().ToList());
             await ProcessPortfolioAsync(portfolio);
             // Added to recent files only after the views have been processed.
             PortfolioRecentFilesViewModel.Instance.AddItem(_fileName);
@@ -99,16 +100,16 @@ namespace ModelView.ViewModels
                 if (symbolId != 0 && marketId != 0)
                     market = new MarketInfo {SymbolId = symbolId, MarketId = marketId};
                 else if (symbolId != 0)
-                    market = MarketCollectionViewModel.Instance.SearchBySymbol(symbolId);
+                    market = ViewMarket.Create(DataMgr.Instance.GetSymbols(new List<long> { symbolId }).First().MarketId, false);
                 else if (marketId != 0)
                     market = ViewMarket.Create(marketId, false);
                 else 
                 {
-                    DebugLog.Log($"ERROR: can't open market, waiting for data from market data dalamanager. Portfolio: {_fileName}, symbolId = {marketDetails.SymbolId}, marketId = {marketDetails.MarketId}");
+                    Utility.Logging.Log.Error($"ERROR: can't open market, waiting for data from market data dalamanager. Portfolio: {_fileName}, symbolId = {marketDetails.SymbolId}, marketId = {marketDetails.MarketId}");
                     continue;
                 }
                                  
-                var tab = (UserSettingsManager.MarketPropertiesTabKind)marketDetails.TabKind;
+                var tab = (UserSettingsManager.MarketPropertiesTabKind)marketDetails.SelectedIndex;
                 var window = MarketPropertiesView.ShowInstance(market, tab, marketDetails);
             }
         }
@@ -143,35 +144,35 @@ namespace ModelView.ViewModels
                 
                 // Chart and history views are merged and ordered by TabIndex so tabs are recreated
                 // in their saved order; only single-market views are handed to the view manager.
-                var orderedViews = portfolio.Charts.OfType<IView>().Concat(portfolio.History.OfType<IView>()).OrderBy(x => x.TabIndex);
+                var orderedViews = portfolio.GetCharts().OfType<IView>().Concat(portfolio.GetHistoryGrids().OfType<IView>()).OrderBy(x => x.Ordinal);
                 var singleMarketQuery = from x in orderedViews where x is ISingleMarketView select x as ISingleMarketView; 
                 var singleMarketViews = singleMarketQuery.ToList();
 
                 // The start page is shown when the portfolio has no original file path.
-                if (portfolio.OriginalFilePath.IsEmptyOrWhiteSpace())
+                if (string.IsNullOrWhiteSpace(PortfolioManager.Instance.Path))
                 {
-                    ApplicationContext.ShowStartPage();
+                    DockingHelper.ShowStartPage(true);
                 }
 
                 var viewSymbols = BuildViewSymbols(portfolio);
-                var skippedMarkets = await ViewManager2.OpenViewsAsync(singleMarketViews, viewSymbols, portfolio.OriginalFilePath);
+                var skippedMarkets = await ViewManager2.OpenViewsAsync(singleMarketViews, viewSymbols, portfolio.WorkspaceLayout);
                 
                 // Complex markets with no symbols at all are added to the skipped list so they are
                 // reported with the markets the view manager could not open.
-                var missingSymbolViews = from x in portfolio.GetComplexMarkets()                                        
-                                        where x.GetSymbols<DataModel.Symbol>().IsNone()
-                                        select Tuple.Create(x.PanelName, x.MarketName);                
+                var missingSymbolViews = from x in GetComplexMarkets(portfolio)
+                                        where x.GetSymbols().IsNone()
+                                        select Tuple.Create(x.CategoryName, x.MarketName);                
                 skippedMarkets.AddRange(missingSymbolViews);
 
                 AddViews(skippedMarkets);
 
                 try
                 {
-                    ShowSkippedMarkets(portfolio.GetComplexMarkets());
+                    ShowSkippedMarkets(GetComplexMarkets(portfolio));
                 }
                 catch (InvalidOperationException)
                 {
-                    ShowSkippedMarkets(portfolio.GetComplexMarkets());
+                    ShowSkippedMarkets(GetComplexMarkets(portfolio));
                 }
             }
             finally

@@ -85,7 +85,7 @@ namespace ModelView.ViewModels
         /// <returns>True if successful, false if an error occurred</returns>
         private async Task<bool> LoadPortfolioFile(Uri location)
         {
-            var file = FileHelper.GetLocalFileNameFromUri(location);
+            var file = location != null && location.IsFile ? location.LocalPath : null;
             // On an empty result the message names nothing, since the file name is what could not
             // be obtained.
             if (string.IsNullOrEmpty(file))
@@ -97,28 +97,26 @@ namespace ModelView.ViewModels
             {
                 // Opening the file first inside a try turns a missing or unreadable file into a
                 // message and a false result.
+                DataModel.Portfolio portfolio;
                 try
                 {
-                    BrowseFileIO.OpenTextFile(file, false);
+                    portfolio = PortfolioManager.Instance.Serializer.Deserialize(file);
                 }
                 catch
                 {
                     MessageBox.Show($"Unable to find portfolio file {file}");
                     return false;
                 }
-                BrowseFileIO.OpenTextFile(file, false);
-                var portfolioText = BrowseFileIO.SaveBrowseFileSettingsOutputText();
-                var portfolio = ViewBrowseFileIO.ReadDataModelPortfolio(BrowseFileIO.ReadPortfolioIDs());
-                var symbols = ViewBrowseFileIO.ReadPortfolioSymbols(ViewBrowseFileIO.ReadDataModelPortfolio(BrowseFileIO.ReadPortfolioIDs()));
+                var symbols = portfolio.GetSymbols();
                 var indicatorDescriptions = IndicatorCollectionViewModel.Instance.AllIndicators.Indicators;
                 
                 PortfolioViewModel.Instance.FixPortfolioIndicators(portfolio, indicatorDescriptions);
-                var mobilePortfolio = PortfolioHelper.CreateMobilePortfolio(portfolioText, symbols);
-                return await _background.DoWork("Loading Portfolio...", () =>
+                var mobilePortfolio = PortfolioHelper.CreateMobilePortfolio(System.IO.Path.GetFileNameWithoutExtension(file), symbols);
+                return await _background.ExecuteFuncAsync("Loading Portfolio...", () =>
                 {
                     // The background work only reports whether portfolio text was produced; the
                     // file has already been read on the calling thread.
-                    return !string.IsNullOrEmpty(mobilePortfolio.PortfolioText);
+                    return !string.IsNullOrEmpty(mobilePortfolio.ToXML());
                 });
             }
         }
@@ -134,7 +132,7 @@ namespace ModelView.ViewModels
             {
                 success = await UploadPortfolioFileDirect(location);
             }
-            var name = FileHelper.GetFileNameFromUri(location);
+            var name = System.IO.Path.GetFileName(location?.LocalPath);
             if (success)
             {
                 new MessageService().ShowMessage("File " + name + " successfully uploaded");
@@ -175,9 +173,9 @@ namespace ModelView.ViewModels
             var newPortfolio = PortfolioHelper.Instance.LoadCurrentPortfolioIntoMobilePortfolio();
             // The result reflects whether the background work completed, and the message reports
             // success or failure accordingly.
-            var ok =  await _background.DoWork("Importing Portfolio...", () =>
+            var ok =  await _background.ExecuteActionAsync("Importing Portfolio...", () =>
             {
-                OpenPortfolio(newPortfolio, true);
+                DownloadTODS.UploadMobilePortfoliosToTODS(newPortfolio);
             });
             if (ok)
             {

@@ -1,6 +1,8 @@
+using BusinessServer;
 using DataModel;
 using ModelView.Models;
 using ModelView.Services;
+using ModelView.Views.Helpers;
 using MV = ModelView;
 using System;
 using System.Collections;
@@ -10,7 +12,6 @@ using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
 using Infragistics.Windows.DockManager;
-using Base = Shared.MarketTimeBase;
 using Utility;
 using Utility.Helpers;
 using Utility.Logging;
@@ -18,6 +19,7 @@ using Common;
 using Shared;
 using Slps;
 using MarketView;
+using ViewMarket = ModelView.Models.ViewMarket;
 
 namespace ModelView.ViewModels {
     /// <summary>
@@ -29,12 +31,12 @@ namespace ModelView.ViewModels {
         // private functions
         // ====================================================================
         private void ValidatePortfolio(Portfolio portfolio) {
-            var licensedMarkets = portfolio.GetMarkets().Where(cm => ViewMarket.CanOpenMarket(cm)).ToList();
+            var licensedMarkets = GetComplexMarkets(portfolio).Where(cm => ViewMarket.CanOpenMarket(cm)).ToList();
 
 			var problems = portfolio.GetSymbols()
-				.Where(symbol => symbol.Market.IsNullOrEmpty())
+				.Where(symbol => symbol.MarketId != 0)
 				.ToList()
-				.Where(symbol => licensedMarkets.Without(cm => cm.Name == symbol.Market));
+				.Where(symbol => licensedMarkets.IsNone(cm => cm.MarketId == symbol.MarketId));
 
 			// Nothing is changed or shown when no symbol is found.
 			if (problems.IsNone()) return;
@@ -44,13 +46,13 @@ namespace ModelView.ViewModels {
 			IsReadOnly = true;
 
 			var builder = new StringBuilder(Strings.Message1918);
-			builder.AppendBlankAfter();
+			builder.AppendLine().AppendLine();
 			foreach (var problem in problems) {
-				// The market code is read before SetDefaultMarketFor resets the symbol, so the
-				// warning shows the market it had.
-				var market = Markets.ToCode(problem.Market);
-				builder.AppendFormat(Strings.Message1919, problem.Ticker, market);
-				portfolio.SetDefaultMarketFor(problem);
+				// The market name is read before the symbol is taken out of the read-only portfolio,
+				// so the warning shows the market it had.
+				var market = DataMgr.Instance.GetMarket(problem.MarketId)?.MarketName;
+				builder.AppendFormat(Strings.Message1919, problem.Name, market);
+				portfolio.GetSymbols().Remove(problem);
 			}
 			new MessageService().ShowWarning(builder.ToString());
 		}
@@ -67,7 +69,7 @@ namespace ModelView.ViewModels {
 		}
 
 		private string BuildFileName() {
-			return Path.Combine(Portfolio.FileDirectory(), Name + Portfolio.FileDialogFilter);
+			return Path.Combine(PortfolioManager.Instance.Directory, Name + PortfolioManager.Instance.Serializer.FileExtension);
 		}
 
 		/// <summary>
@@ -88,13 +90,12 @@ namespace ModelView.ViewModels {
         //========================================================================
 
         /// <summary>
-        /// Loads a <see cref="Portfolio"/> <see cref="Portfolio"/>. 
-        /// Not allowed if currently has a <see cref="Portfolio"/>
+        /// Opens the portfolio's symbols in views of the given kind.
         /// </summary>
         private async Task OpenViewAsync(ViewKind viewKind) {
 
-            using (WindowLogic.ShowWaitCursor()) {
-                await OpenFileAsync(viewKind);
+            using (new Views.Helpers.WaitCursor()) {
+                await CollectionHelper.OpenViewsAsync(viewKind, _symbols, null);
             }
         }
 
@@ -104,22 +105,19 @@ namespace ModelView.ViewModels {
 		public async Task OpenFileDirectAsync(string fileToOpen, bool forceOpen) {
 			// Reopening the already open file is skipped unless forceOpen is set.
 			if (FileName != fileToOpen || forceOpen) {
-				using (WindowLogic.ShowWaitCursor())
-				using (Log.DebugRunTime("{0}.OpenFileDirectAsync(fileToOpen={1},forceOpen={2})", Name, fileToOpen, forceOpen)) {
+				using (new Views.Helpers.WaitCursor())
+				using (Log.StartTimer("{0}.OpenFileDirectAsync(fileToOpen={1},forceOpen={2})", Name, fileToOpen, forceOpen)) {
 					// Clearing the name lets the newly opened file supply the displayed name.
 					_name = null; //reset so the new name will be displayed
 					FileName = fileToOpen;
 					HasBeenSaved = true;
 					try {
-						// Valid regions are cleared before opening, so they are rebuilt for the
-						// file being loaded.
-						ApplicationContext.Instance.ValidRegions.Clear(); //reset - sick way to do it piggy backed. Called first time, after it doesnt matter
-						await OpenViewAsync(ViewKind.Main);
+						await OpenFileAsync(fileToOpen, true);
 					}
 					catch (Exception e) {
 						// Any failure while opening is logged and the workspace is cleared rather
 						// than the exception reaching the caller.
-						Log.Warn("Couldn't CreateFromFileAsync() - {0}", e.PrintFullMessage());
+						Log.Warning(e, "Couldn't CreateFromFileAsync()");
 						Clear();
 					}
 				}
@@ -135,48 +133,45 @@ namespace ModelView.ViewModels {
         /// <param name="available"></param>
         public void FixPortfolioIndicators(Portfolio portfolio,
             IEnumerable<TreeViewIndicator> available) {
-            // Available indicators are keyed by Id; two available indicators sharing an Id make
-            // ToDictionary throw, and every later lookup assumes the key exists.
-            var avail = available.Select(x => x.Indicator).ToDictionary(x => x.Id());
+            // Available indicators are keyed by name; of two available indicators with the same
+            // name the first counts.
+            var avail = available.Select(x => x.Indicator).GroupBy(x => x.Name).ToDictionary(g => g.Key, g => g.First());
 
             // The pairs are copied into a list first because RemoveIndicator changes the grid's
             // indicators, and removing while still enumerating them would break the loop.
-            foreach (var tuple in portfolio.GetGrids().SelectMany(grid => grid.GetIndicators().Select(indicator => new { Grid = grid, Indicator = indicator })).Where(pair => !avail.ContainsKey(pair.Indicator.Id())).ToList()) {
-                portfolio.RemoveIndicator(tuple.Grid, tuple.Indicator);
+            foreach (var tuple in portfolio.GetHistoryGrids().SelectMany(grid => grid.GetIndicators().Select(indicator => new IndicatorHistoryPair<Indicator, HistoryGrid>(indicator, grid))).Where(pair => !avail.ContainsKey(pair.Indicator.Name)).ToList()) {
+                tuple.Grid.RemoveIndicator(tuple.Indicator);
             }
             // Charts get the same treatment as grids, again copying the pairs before removing so
             // enumeration is not disturbed.
-            foreach (var tuple in portfolio.GetCharts().SelectMany(chart => chart.GetIndicators().Select(indicator => new { Chart = chart, Indicator = indicator })).Where(pair => !avail.ContainsKey(pair.Indicator.Id())).ToList()) {
-                portfolio.RemoveIndicator(tuple.Chart, tuple.Indicator);
+            foreach (var tuple in portfolio.GetCharts().SelectMany(chart => chart.GetIndicators().Select(indicator => new IndicatorChartPair<Indicator, Chart>(indicator, chart))).Where(pair => !avail.ContainsKey(pair.Indicator.Name)).ToList()) {
+                tuple.Chart.RemoveIndicator(tuple.Indicator);
             }
 
-            // By now only indicators still available remain, but the Id check is kept before each
+            // By now only indicators still available remain, but the name check is kept before each
             // dictionary lookup.
             foreach (var chart in portfolio.GetCharts()) {
                 var indicators = chart.GetIndicators();
                 foreach (var indicator in indicators) {
-                    if (avail.ContainsKey(indicator.Id())) {
-                        // Styles are merged only for indicators with no menu that allow nulls, and
-                        // only for items whose IDName matches an available item and whose style
-                        // differs.
-                        if (indicator.Menu == null) {
-                            if (indicator.AllowNulls) {
-                                var aIndicator = avail[indicator.Id()];
-                                foreach (var item in indicator.GetItems()) {
-                                    var active = aIndicator.GetItems().FirstOrDefault(x => x.IDName() == item.IDName());
+                    if (avail.ContainsKey(indicator.Name)) {
+                        // Item flags are merged only for optional indicators, and only for items
+                        // whose name matches an available item and whose flags differ.
+                        if (indicator.IsOptional) {
+                                var aIndicator = avail[indicator.Name];
+                                foreach (var item in indicator.GetIndicatorItems()) {
+                                    var active = aIndicator.GetIndicatorItems().FirstOrDefault(x => x.Name == item.Name);
                                     if (active != null) {
-                                        if (item.Style != active.Style) {
-                                            item.Style = StyleHelper.Merge((uint)item.Style, 0x200u, active.Style);
+                                        if (item.Flags != active.Flags) {
+                                            item.Flags = StyleHelper.Merge(item.Flags, 0x200, active.Flags);
                                         }
                                     }
                                 }   
-                            }
                         }
                         // A stored region not in the current valid regions is replaced by the
                         // region of the matching available indicator.
-                        if (!indicator.Region().In(ApplicationContext.Instance.ValidRegions)) {
-                            var active = avail[indicator.Id()];
-                            indicator.SetRegion(active.Region());
+                        if (!indicator.Region.In(ApplicationContext.Instance.ValidRegions)) {
+                            var active = avail[indicator.Name];
+                            indicator.Region = active.Region;
                         }
                     }
                 }
@@ -187,24 +182,18 @@ namespace ModelView.ViewModels {
         private static void CheckCoreGaugeTransitionToIndicatorItem(Portfolio portfolio, Chart chart, IEnumerable<Indicator> indicators) {
             // This adjustment applies only to the portfolio with exactly this name; every other
             // portfolio is left untouched.
-            if (portfolio.Name != "aaaCoreSetLineTransition") return;
+            if (PortfolioManager.Instance.Name != "aaaCoreSetLineTransition") return;
 
-            var aiCoreIndicator = indicators.FirstOrDefault(i => i.AccessType == IndicatorAccessType.AITraining);
+            var aiCoreIndicator = indicators.FirstOrDefault(i => i.GroupType == IndicatorGroupType.AICore);
             // ReSharper disable once JoinNullCheckWithUsage
             if (aiCoreIndicator == null) return;
-            var gaugeItem=aiCoreIndicator.GetItems()?.FirstOrDefault(i => i.ColumnName()== "aiVolatilityHist");
+            var gaugeItem=aiCoreIndicator.GetIndicatorItems()?.FirstOrDefault(i => i.Abbreviation== "aiVolatilityHist");
             // ReSharper disable once JoinNullCheckWithUsage
             if (gaugeItem == null) return;
 
-            var sts = chart.GetLines().FirstOrDefault(l => l.StandardLine == StandardLines.STS);
-            if (sts != null) sts.Visible = true;
+            var sts = chart.GetLines().FirstOrDefault(l => l.ItemKey == IndicatorAbbreviationsHelper.FullAbbreviation(aiCoreIndicator, gaugeItem));
+            if (sts != null) sts.IsVisible = true;
         }
 
-        private async Task ProcessPortfolioAsync(Portfolio portfolio) {
-            var newViewModel = new PortfolioViewModel();
-            await ApplicationViewModel.Instance.OpenViewModelAsync(newViewModel, ViewKind.None);
-            // The portfolio is assigned only after the view model has been opened.
-            newViewModel.Portfolio = portfolio;
-        }
     }
 }

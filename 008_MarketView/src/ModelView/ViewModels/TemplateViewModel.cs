@@ -2,6 +2,7 @@ using DataModel;
 using MarketView;
 using Shared;
 using System.Collections.Generic;
+using Utility.Messaging;
 
 namespace ModelView.ViewModels
 {
@@ -13,7 +14,7 @@ namespace ModelView.ViewModels
 
         public TemplateViewModel() { }
 
-        public IEnumerable<DataModel.Template> Templates => DataModel.Template.LoadAll();
+        public IEnumerable<DataModel.Template> Templates => BusinessServer.TemplateManager.Instance.Templates;
 
         public DataModel.Template Template
         {
@@ -48,7 +49,7 @@ namespace ModelView.ViewModels
         public long SaveTemplate()
         {
             CheckTemplate(_tp);
-            DataModel.Template.Save(DataModel.Template.LoadAll(), _tp);
+            BusinessServer.TemplateManager.Instance.SaveTemplate(_tp);
             // Other views learn of the change only through this message, sent after the save.
             Messenger.Default.Send(new TemplateChangedMessage(_tp));
             return _tp.Id;
@@ -58,16 +59,16 @@ namespace ModelView.ViewModels
         {
             // Copies the current view settings into the template before its indicators are loaded;
             // ViewModel must be set first or this throws.
-            Plan.Update(tp, ViewModel.Model.View, false);
+            tp.ApplyFrom(ViewModel.Model.View, false);
 
-            // IntelliScan grids load RSV indicators, all other grids OBJ.
+            // IntelliScan grids load IntelliScan-grid indicators, all other grids history-grid ones.
             if (ViewModel is IntelliScanViewModel)
             {
-                IndicatorTreeBuilder.LoadTemplateIndicators(tp, ViewType.RSV);
+                IndicatorTreeBuilder.LoadTemplateIndicators(tp, ViewType.IntelliScanGrid);
             }
             else if (ViewModel != null)
             {
-                IndicatorTreeBuilder.LoadTemplateIndicators(tp, ViewType.OBJ);
+                IndicatorTreeBuilder.LoadTemplateIndicators(tp, ViewType.HistoryGrid);
             }
         }
     }

@@ -19,11 +19,11 @@ namespace ModelView.ViewModels
             switch (viewKind)
             {
                 case ViewKind.Chart:
-                    return ViewType.ChartView;
+                    return ViewType.Chart;
                 case ViewKind.Grid:
-                    return ViewType.GridView;
+                    return ViewType.HistoryGrid;
                 case ViewKind.IntelliScan:
-                    return ViewType.ScanView;
+                    return ViewType.IntelliScanGrid;
                 default:
                     return null;
             }

@@ -1,4 +1,5 @@
 using System;
+using MarketView;
 
 namespace ModelView.ViewModels
 {

@@ -153,7 +153,7 @@ namespace ModelView.Views
 
         private void HandleDrop2( object sender, DragEventArgs e )
         {
-            QueryOrder queryOrder = null;
+            ActiveOrder queryOrder = null;
             if( e.Data.GetDataPresent( typeof( IndicatorItemView ) ) )
             {
                 
@@ -202,8 +202,8 @@ namespace ModelView.Views
 
         private void RemoveOrder( object sender, RoutedEventArgs e )
         {
-            QueryOrder queryOrder = (QueryOrder)((Button)sender).DataContext;
-            QueryOrder itemRemoved = ViewModel.RemoveOrder( queryOrder );
+            ActiveOrder queryOrder = (ActiveOrder)((Button)sender).DataContext;
+            ActiveOrder itemRemoved = ViewModel.RemoveOrder( queryOrder );
             BringItemIntoView( this.listOrder, itemRemoved );
         }
 

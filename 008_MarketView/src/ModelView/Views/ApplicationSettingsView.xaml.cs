@@ -20,6 +20,8 @@ using ModelView.Commands;
 using ModelView.Views.Helpers;
 using MarketView;
 using Shared;
+using Utility.Logging;
+using StrongReferenceMessenger = Utility.Messaging.Messenger;
 
 namespace ModelView.Views
 {
@@ -131,10 +133,10 @@ namespace ModelView.Views
             this.CustomLineWidthEditor.GetBindingExpression(ValueEditor.ValueProperty)?.UpdateSource();
             this.ShowCrosshairCheckBox.GetBindingExpression(ToggleButton.IsCheckedProperty)?.UpdateSource();
             this.ShowIndicatorsCheckBox.GetBindingExpression(ToggleButton.IsCheckedProperty)?.UpdateSource();
-            this.ProfitUnitsEditor.GetBindingExpression(Controls.UpDownEditor.ValueProperty)?.UpdateSource();
-            this.ProfitPriceEditor.GetBindingExpression(Controls.UpDownEditor.ValueProperty)?.UpdateSource();
-            this.RiskPercentEditor.GetBindingExpression(Controls.UpDownEditor.ValueProperty)?.UpdateSource();
-            this.RiskAmountEditor.GetBindingExpression(Controls.UpDownEditor.ValueProperty)?.UpdateSource();
+            this.ProfitUnitsEditor.GetBindingExpression(ModelView.Controls.UpDownEditor.ValueProperty)?.UpdateSource();
+            this.ProfitPriceEditor.GetBindingExpression(ModelView.Controls.UpDownEditor.ValueProperty)?.UpdateSource();
+            this.RiskPercentEditor.GetBindingExpression(ModelView.Controls.UpDownEditor.ValueProperty)?.UpdateSource();
+            this.RiskAmountEditor.GetBindingExpression(ModelView.Controls.UpDownEditor.ValueProperty)?.UpdateSource();
 
             // Settings are written only when the default view actually changed, which avoids a
             // save on every OK.
@@ -205,11 +207,11 @@ namespace ModelView.Views
             foreach (var indicator in viewModel.Indicators)
             {
                 // Indicators with base abbreviation "N" have their columns rebuilt in both the
-                // grid and the crosshair grid views.
+                // history grid and the IntelliScan grid views.
                 if (indicator.BaseAbbreviation == "N")
                 {
-                    UpdateNameColumnsInGridView(indicator.Indicator, template, ViewType.Grid);
-                    UpdateNameColumnsInGridView(indicator.Indicator, template, ViewType.CrosshairGrid);
+                    UpdateNameColumnsInGridView(indicator.Indicator, template, ViewType.HistoryGrid);
+                    UpdateNameColumnsInGridView(indicator.Indicator, template, ViewType.IntelliScanGrid);
                 }
 
                 restored |= RestoreDefaultColumns(indicator, template, true, true, true);
@@ -231,9 +233,9 @@ namespace ModelView.Views
         /// </summary>
         private static void UpdateNameColumnsInGridView(Indicator indicator, Template template, ViewType viewType)
         {
-            var gridView = template.GetView(viewType) as IGridView;
+            var gridView = template.GetTemplateViewFor(viewType) as IGridView;
             // ToList copies the matches, so removing columns does not disturb the enumeration.
-            var columns = gridView.Columns.Where(column => column.BelongsTo(indicator)).ToList();
+            var columns = gridView.GetColumns().Where(column => column.BelongsTo(indicator)).ToList();
 
             if (columns.Count > 0)
             {
@@ -244,9 +246,9 @@ namespace ModelView.Views
 
                 // Reads the Index values captured before removal, so the new block starts where
                 // the lowest old column was.
-                int index = columns.Min(column => column.Index);
+                int index = columns.Min(column => column.Ordinal);
 
-                foreach (var item in indicator.Items.OrderBy(item => item.Order))
+                foreach (var item in indicator.GetIndicatorItems().OrderBy(item => item.Ordinal))
                 {
                     gridView.AddColumn(CreateIndicatorColumn(indicator, item, index++));
                 }
@@ -254,24 +256,21 @@ namespace ModelView.Views
         }
 
         /// <summary>
-        /// Builds a column for one indicator item between BeginInit and EndInit, so the properties
+        /// Builds a column for one indicator item between BeginConstructing and EndConstructing, so the properties
         /// are applied as one initialisation.
         /// </summary>
         internal static Column CreateIndicatorColumn(Indicator indicator, IndicatorItem item, int index)
         {
             var column = new Column();
-            column.BeginInit();
-            column.Format = "";
-            column.Version = 1;
-            column.Caption = "";
-            column.ItemId = item.Id;
-            column.FieldName = indicator.GetFieldName(item.Name);
-            column.Index = index;
+            column.BeginConstructing();
+            column.Heading = "";
+            column.ItemKey = indicator.FullKey(item.Abbreviation);
+            column.Ordinal = index;
             column.Width = -1;
-            column.Expression = "";
-            column.Modified = DateTime.Now;
-            column.SortIndex = -1;
-            column.EndInit();
+            column.Formula = "";
+            column.Updated = DateTime.Now;
+            column.SortOrder = -1;
+            column.EndConstructing();
             return column;
         }
 
@@ -282,6 +281,35 @@ namespace ModelView.Views
         {
             return Utility.Helpers.ServerTimerHelper.WaitAsync(() => RestoreIndicatorDefaultsOnUIThread());
         }
+
+        /// <summary>
+        /// Folders are browsed on Windows only.
+        /// </summary>
+        private static bool IsFileSystemSupportedPlatform() => Environment.OSVersion.Platform == PlatformID.Win32NT;
+
+        /// <summary>
+        /// Rebuilds the indicator's columns in the template's grid views that show them (the history grid,
+        /// the IntelliScan grid, or both, as the flags choose); true when a view had such columns.
+        /// </summary>
+        private static bool RestoreDefaultColumns(TreeViewIndicator indicator, Template template, bool grid, bool crosshairGrid, bool byItemOrder)
+        {
+            var restored = false;
+            foreach (var viewType in new[] { grid ? ViewType.HistoryGrid : ViewType.None, crosshairGrid ? ViewType.IntelliScanGrid : ViewType.None }.Where(v => v != ViewType.None))
+            {
+                if (template.GetTemplateViewFor(viewType) is IGridView gridView && gridView.GetColumns().Any(column => column.BelongsTo(indicator.Indicator)))
+                {
+                    if (byItemOrder)
+                        UpdateNameColumnsInGridView(indicator.Indicator, template, viewType);
+                    restored = true;
+                }
+            }
+            return restored;
+        }
+
+        /// <summary>
+        /// Gives the template's indicators the flags of the catalogue's indicators again.
+        /// </summary>
+        private static void RequestInitializeIndicators(BusinessServer.DataMgr broker, Template template) => broker.FixTemplateIndicators(template);
 
         private void SetDialogResult(bool isOK)
         {

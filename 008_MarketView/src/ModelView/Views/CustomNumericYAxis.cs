@@ -118,8 +118,8 @@ namespace ModelView.Views
                 // An override factor takes precedence over the market's own display factors,
                 // letting this axis match another axis's scaling.
                 if (OverrideDisplayFactor != null)
-                    return DataProvider.NumberFormatByDisplayFactorField(mkt, (DisplayFactor)OverrideDisplayFactor, dataItem);
-                return DataProvider.NumberFormatResultsWithMarketFactors(mkt, dataItem);
+                    return MarketFormatter.ToString(mkt, (DisplayFactor)OverrideDisplayFactor, dataItem);
+                return MarketFormatter.ToString(mkt, DisplayFactor.Effective, dataItem);
             }
             #endregion
             var valueFromResult = dataItem.ToString();

@@ -14,7 +14,6 @@ using MarketView;
 using ModelView.Services;
 using ModelView.Views.Helpers;
 using Shared;
-using Shared.Extensions;
 using Shared.TODataService;
 
 namespace ModelView.Views

@@ -21,8 +21,8 @@ namespace ModelView.Views
 
             // Exporting multiple views is only offered when more than one grid exists.
             this.MultipleViewRadio.IsEnabled = settings.GridCount > 1;
-            this.FullNameCheckBox.IsEnabled = settings.FullNameOption;
-            if (!settings.FullNameOption)
+            this.FullNameCheckBox.IsEnabled = !string.IsNullOrEmpty(settings.FullNameOption);
+            if (string.IsNullOrEmpty(settings.FullNameOption))
             {
                 this.FullNameCheckBox.Visibility = Visibility.Collapsed;
             }

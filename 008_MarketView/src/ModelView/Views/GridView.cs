@@ -30,7 +30,7 @@ namespace ModelView.Views
 
         public GridView()
         {
-            Utility.Logging.Log.NewMessage(Utility.Logging.Log.Level.Debug, $"Create Grid View");
+            Utility.Logging.Log.Diagnostics("Create Grid View");
             InitializeComponent();
             this.IsVisibleChanged += this.GridView_IsVisibleChanged;
             Messenger.Default.Register<MarkerKindChangedMessage>(this, this.MarkerKindChanged);

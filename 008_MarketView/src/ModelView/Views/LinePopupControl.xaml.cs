@@ -30,7 +30,7 @@ namespace ModelView.Views
 	/// Draggable profit calculator popup tied to a CustomLineControl. It keeps itself inside its
 	/// own bounds and writes its position back to the line's model.
 	/// </summary>
-	public class LinePopupControl : System.Windows.Controls.UserControl, System.Windows.Markup.IComponentConnector
+	public partial class LinePopupControl : System.Windows.Controls.UserControl
 	{
 		private readonly CustomLineControl m_Parent;
 		private bool _mInternalUpdate;
@@ -49,9 +49,6 @@ namespace ModelView.Views
 		public static readonly System.Windows.DependencyProperty TrendPercentProperty;
 		public static readonly System.Windows.DependencyProperty MarketTrendTextProperty;
 		public static readonly System.Windows.DependencyProperty NumberOfTradingPeriodsProperty;
-		internal System.Windows.Controls.Primitives.Thumb DragThumb;
-		internal System.Windows.Controls.Grid PopupContentGrid;
-		private bool _contentLoaded;
 		public LinePopupControl(CustomLineControl parent)
 		{
 			// Set the parent before InitializeComponent, since property callbacks raised while the
@@ -665,53 +662,6 @@ namespace ModelView.Views
 		internal Point GetCenterPoint()
 		{
 			return new Point(X + DragThumb.ActualWidth / 2d, Y + DragThumb.ActualHeight / 2d);
-		}
-		[
-			GeneratedCode(
-				"PresentationBuildTasks", "4.0.0.0"), DebuggerNonUserCode]
-		public void InitializeComponent()
-		{
-			if (this._contentLoaded)
-			{
-				return;
-			}
-			this._contentLoaded = true;
-			System.Uri resourceLocator = new System.Uri("", global::System.UriKind.Relative);
-			global::System
-			.Windows
-			.Application
-			.LoadComponent(this, resourceLocator);
-		}
-		[
-			GeneratedCode(
-				"PresentationBuildTasks", "4.0.0.0"), DebuggerNonUserCode]
-		internal global::System.Delegate CreateEventDelegate(global::System.Type delegateType, string handler)
-		{
-			return global::System
-				.Delegate
-				.CreateDelegate(delegateType, this, handler);
-		}
-		[
-			GeneratedCode(
-				"PresentationBuildTasks", "4.0.0.0"), EditorBrowsable(EditorBrowsableState.Never), DebuggerNonUserCode]
-		void global::System.Windows.Markup.IComponentConnector.Connect(int connectionId, object target)
-		{
-			switch (connectionId)
-			{
-			case 1:
-				DragThumb = (System.Windows.Controls.Primitives.Thumb)target;
-				this.DragThumb
-				.DragDelta += new System.Windows.Controls.Primitives.DragDeltaEventHandler(this.HandleThumbDragDelta);
-				this.DragThumb
-				.DragCompleted += new System.Windows.Controls.Primitives.DragCompletedEventHandler(this.HandleThumbDragCompleted);
-				return;
-			case 2:
-				PopupContentGrid = (System.Windows.Controls.Grid)target;
-				PopupContentGrid
-					.SizeChanged += new System.Windows.SizeChangedEventHandler(this.HandlePopupContentSizeChanged);
-				return;
-			}
-			this._contentLoaded = true;
 		}
 	}
 }

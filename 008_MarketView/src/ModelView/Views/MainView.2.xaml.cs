@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -7,6 +8,8 @@ using ModelView.Commands;
 using ModelView.Features.ChartSimple;
 using ModelView.Models;
 using ModelView.ViewModels;
+using Infragistics.Windows.DockManager;
+using Utility.Helpers;
 
 namespace ModelView.Views;
 
@@ -78,15 +81,9 @@ public partial class MainView : Window, ISupportLayouts
             new CommandBinding(ViewCommands.SelectTrend, SelectTrendCommandHandler, CanExecuteChartCommand),
             new CommandBinding(ViewCommands.MainViewArrangeTabGroup, async (_, e) =>
             {
-                // A SymbolRecord passed as the parameter is used directly. Otherwise the user
-                // picks from GetCandidates(), and a string parameter is forwarded to that
-                // selection. A null result means no symbol was chosen, so the tab groups are left
-                // as they are.
-                var symbolRecord = e.Parameter as SymbolRecord ?? await _viewModel.SelectRecordAsync(GetCandidates(), e.Parameter as string);
-                if (symbolRecord is not null)
-                {
-                    await ArrangeMainGroupAsync(symbolRecord.Symbol);
-                }
+                // The parameter names the tiles layout (TilesLayout), as the CanExecute check reads
+                // it; ActivateView loads it.
+                await ActivateView(e.Parameter as string);
             }, MainViewArrangeTabGroup_CanExecute),
             new CommandBinding(SharedHolder0682.Get(), (_, _) => { }),
             new CommandBinding(ViewCommands.NextTab, NavigateNextTab, CheckCanNavigateNext),
@@ -152,7 +149,7 @@ public partial class MainView : Window, ISupportLayouts
     {
         // Whether a new IntelliScan tab may be opened is decided per tab type, not by the current
         // selection.
-        e.CanExecute = SingletonHolder1224.Invoke(Tabs.IntelliScanTab);
+        e.CanExecute = SingletonHolder1224.Invoke(Tabs);
     }
 
     private void SelectTrendCommandHandler(object sender, ExecutedRoutedEventArgs e)
@@ -174,4 +171,188 @@ public partial class MainView : Window, ISupportLayouts
         // A parameter that is not a string reaches ApplyIndicatorSearch as null.
         chart.ApplyIndicatorSearch(e.Parameter as string);
     }
+
+    #region Command handlers of the window's bindings
+
+    // The market tree (ViewTree) handles the commands about its selection; the window forwards
+    // those raised elsewhere to it.
+    private void AddToIntelliScanCommand_Executed(object sender, ExecutedRoutedEventArgs e) => ViewTree.AddToIntelliScanCommand_Executed(sender, e);
+
+    private void CanExecuteAddToIntelliScanCommand(object sender, CanExecuteRoutedEventArgs e) => ViewTree.CanExecuteAddToIntelliScanCommand(sender, e);
+
+    private void CanExecuteCloseAllRelatedCommand(object sender, CanExecuteRoutedEventArgs e) => ViewTree.CanExecuteCloseAllRelatedCommand(sender, e);
+
+    private void MarketPropertiesCommand_Executed(object sender, ExecutedRoutedEventArgs e) => ViewTree.PropertiesCommand_Executed(sender, e);
+
+    private void CanExecuteMarketPropertiesCommand(object sender, CanExecuteRoutedEventArgs e) => e.CanExecute = ViewTree.GetSelectedTreeNodes().IsAny();
+
+    private void CanExecuteOpenCommand(object sender, CanExecuteRoutedEventArgs e) => e.CanExecute = ViewTree.GetSelectedTreeNodes().IsAny();
+
+    private async void OpenAllCommand_Executed(object sender, ExecutedRoutedEventArgs e) => await ShowViewAsync(ViewKind.Chart | ViewKind.Grid);
+
+    private async void OpenChartCommand_Executed(object sender, ExecutedRoutedEventArgs e) => await ShowViewAsync(ViewKind.Chart);
+
+    private async void OpenGridCommand_Executed(object sender, ExecutedRoutedEventArgs e) => await ShowViewAsync(ViewKind.Grid);
+
+    private void CloseAllRelatedCommand_Executed(object sender, ExecutedRoutedEventArgs e)
+    {
+        // Closes the open views whose market node is among the tree's selected nodes.
+        var nodes = ViewTree.GetSelectedTreeNodes().ToList();
+        foreach (var pane in DockingHelper.GetClosablePanes(DockManager).ToList())
+        {
+            var tab = ModelLocator.GetModel<IChartTab>(pane.Content as FrameworkElement);
+            if (tab != null && nodes.Contains(tab.CategoryNode))
+                pane.ExecuteCommand(ContentPaneCommands.Close);
+        }
+    }
+
+    /// <summary>
+    /// The symbols a command acts on: its parameter's (a symbol or a list of them), else the active
+    /// view's.
+    /// </summary>
+    private IEnumerable<ViewSymbol> GetCommandSymbols(object parameter)
+    {
+        if (parameter is ViewSymbol symbol)
+            return new[] { symbol };
+        if (parameter is IEnumerable<ViewSymbol> symbols)
+            return symbols;
+        var tab = ModelLocator.GetModel<MainViewModel>(this)?.ActiveViewModel as IChartTab;
+        return tab?.Symbol != null ? new[] { tab.Symbol } : Enumerable.Empty<ViewSymbol>();
+    }
+
+    private void AddToPortfolioCommand_Executed(object sender, ExecutedRoutedEventArgs e) => PortfolioViewModel.Instance.AddToPortfolio(GetCommandSymbols(e.Parameter));
+
+    private void CanExecuteAddToPortfolioCommand(object sender, CanExecuteRoutedEventArgs e) => e.CanExecute = GetCommandSymbols(e.Parameter).IsAny();
+
+    private IEnumerable<ViewSymbol> GetOpenViewSymbols() => PortfolioViewModel.Instance.OpenViews.Select(v => v.Symbol).WhereAssigned().Distinct();
+
+    private async void AddSymbolsFromTabsToIntelliScanCommandHandler(object sender, ExecutedRoutedEventArgs e) => await applicationServices.AddSymbolsToIntelliScanAsync(GetOpenViewSymbols().ToList());
+
+    private void CanExecuteAddSymbolsFromTabsToIntelliScanCommand(object sender, CanExecuteRoutedEventArgs e) => e.CanExecute = GetOpenViewSymbols().IsAny();
+
+    private void AddSymbolsFromTabsToPortfolioCommandHandler(object sender, ExecutedRoutedEventArgs e) => PortfolioViewModel.Instance.AddToPortfolio(GetOpenViewSymbols());
+
+    private void CanExecuteAddSymbolsFromTabsToPortfolioCommand(object sender, CanExecuteRoutedEventArgs e) => e.CanExecute = GetOpenViewSymbols().IsAny();
+
+    /// <summary>
+    /// A new IntelliScan opens in the IntelliScan pane.
+    /// </summary>
+    private void AddNewIntelliScan_Executed(object sender, ExecutedRoutedEventArgs e)
+    {
+        applicationServices.ShowIntelliscanPanel();
+        IntelliScanCollectionViewModel.Instance.New();
+    }
+
+    // The tab groups of the document area: the active pane moves.
+    private void ExecuteNewHorizontalTab(object sender, ExecutedRoutedEventArgs e) => DockManager.ActivePane?.ExecuteCommand(ContentPaneCommands.MoveToNewHorizontalGroup);
+
+    private void CanExecuteNewHorizontalTab(object sender, CanExecuteRoutedEventArgs e) => e.CanExecute = ContentPaneCommands.MoveToNewHorizontalGroup.CanExecute(null, DockManager.ActivePane);
+
+    private void ExecuteNewVerticalTab(object sender, ExecutedRoutedEventArgs e) => DockManager.ActivePane?.ExecuteCommand(ContentPaneCommands.MoveToNewVerticalGroup);
+
+    private void CanExecuteNewVerticalTab(object sender, CanExecuteRoutedEventArgs e) => e.CanExecute = ContentPaneCommands.MoveToNewVerticalGroup.CanExecute(null, DockManager.ActivePane);
+
+    private void ExecuteMoveToNextGroup(object sender, ExecutedRoutedEventArgs e) => DockManager.ActivePane?.ExecuteCommand(ContentPaneCommands.MoveToNextGroup);
+
+    private void CanExecuteMoveToNextGroup(object sender, CanExecuteRoutedEventArgs e) => e.CanExecute = ContentPaneCommands.MoveToNextGroup.CanExecute(null, DockManager.ActivePane);
+
+    private void ExecuteMoveToPreviousGroup(object sender, ExecutedRoutedEventArgs e) => DockManager.ActivePane?.ExecuteCommand(ContentPaneCommands.MoveToPreviousGroup);
+
+    private void CanExecuteMoveToPreviousGroup(object sender, CanExecuteRoutedEventArgs e) => e.CanExecute = ContentPaneCommands.MoveToPreviousGroup.CanExecute(null, DockManager.ActivePane);
+
+    // The next and previous tab: the neighbours of the active pane among the open panes.
+    private ContentPane GetNeighbourPane(int step)
+    {
+        var panes = DockingHelper.GetActivePanes(DockManager, PaneNavigationOrder.VisibleOrder)?.ToList();
+        var index = panes?.IndexOf(DockManager.ActivePane) ?? -1;
+        return index < 0 || index + step < 0 || index + step >= panes.Count ? null : panes[index + step];
+    }
+
+    private void NavigateNextTab(object sender, ExecutedRoutedEventArgs e) => GetNeighbourPane(1)?.Activate();
+
+    private void CheckCanNavigateNext(object sender, CanExecuteRoutedEventArgs e) => e.CanExecute = GetNeighbourPane(1) != null;
+
+    private void NavigatePreviousTab(object sender, ExecutedRoutedEventArgs e) => GetNeighbourPane(-1)?.Activate();
+
+    private void CheckCanNavigatePrevious(object sender, CanExecuteRoutedEventArgs e) => e.CanExecute = GetNeighbourPane(-1) != null;
+
+    private void CloseAllCommandHandler(object sender, ExecutedRoutedEventArgs e) => DockingHelper.CloseAllOpenViews(DockManager);
+
+    private void CanExecuteCloseAllCommand(object sender, CanExecuteRoutedEventArgs e) => e.CanExecute = !DockingHelper.HasNoClosablePanes(DockManager);
+
+    /// <summary>
+    /// Cancels the views being opened and hides the progress.
+    /// </summary>
+    private void CancelProcessCommandHandler(object sender, ExecutedRoutedEventArgs e)
+    {
+        DockingHelper.ScheduleCancelOpenViews();
+        CollapseProcessVisibility();
+    }
+
+    private void CanExecuteCancelProcess(object sender, CanExecuteRoutedEventArgs e) => e.CanExecute = ModelLocator.GetModel<MainViewModel>(this)?.ProcessVisibility == Visibility.Visible;
+
+    private void DisplayStartPage_Executed(object sender, ExecutedRoutedEventArgs e) => DockingHelper.ShowStartPage(true);
+
+    private void CanExecuteOpenAsChartCommand(object sender, CanExecuteRoutedEventArgs e) => e.CanExecute = DockManager?.ActivePane?.Content is GridView;
+
+    private void CanExecuteChartCommand(object sender, CanExecuteRoutedEventArgs e) =>
+        e.CanExecute = DockManager?.ActivePane?.Content is UserControl control && ModelLocator.GetModel<ChartViewModel2>(control) != null;
+
+    // Offline data: the portfolio's markets are downloaded for offline use while offline mode is
+    // available.
+    private void MakePortfolioAvailableOfflineCommand_Executed(object sender, ExecutedRoutedEventArgs e) => OfflineSettingsModel.Instance.QueuePortfolioUpdate(PortfolioViewModel.Instance);
+
+    private void CanExecuteMakePortfolioAvailableOfflineCommand(object sender, CanExecuteRoutedEventArgs e) => e.CanExecute = IsOfflineModeEnabled() && PortfolioViewModel.Instance.Symbols.IsAny();
+
+    private void OfflineOptionsCommand_Executed(object sender, ExecutedRoutedEventArgs e) => ToggleOfflineMode();
+
+    private void CanExecuteOfflineOptionsCommand(object sender, CanExecuteRoutedEventArgs e) => e.CanExecute = IsOfflineModeEnabled();
+
+    // The portfolio on the data service (mobile): upload and list, shown with the mobile feature.
+    private void UploadPortfolioToTODSCommand_Executed(object sender, ExecutedRoutedEventArgs e) => UploadButtonMenuItemClickAsync();
+
+    private void CanExecuteUploadPortfolioToTODSCommand(object sender, CanExecuteRoutedEventArgs e)
+    {
+        e.CanExecute = PortfolioViewModel.Instance.Symbols.IsAny();
+
+        if (e.Parameter is ViewCommand viewCommand)
+        {
+            viewCommand.Visible = MobileFeaturesEnabled;
+        }
+    }
+
+    /// <summary>
+    /// Stops the download of the portfolio's data for offline use.
+    /// </summary>
+    private void CancelDownloadCommand_Executed(object sender, ExecutedRoutedEventArgs e) => OfflineSettingsModel.Instance.DisableItem(PortfolioViewModel.Instance.OfflineSettings);
+
+    private void CanExecuteCancelDownloadCommand(object sender, CanExecuteRoutedEventArgs e) => e.CanExecute = PortfolioViewModel.Instance.OfflineSettings?.Status == OfflineStatus.DownloadInProgress;
+
+    /// <summary>
+    /// The open grids are exported: the export of a grid covers every exportable grid.
+    /// </summary>
+    private void ExportFxDataCommand_Executed(object sender, ExecutedRoutedEventArgs e) => ViewCommands.Export.Execute(null, DockingHelper.GetExportableGrids().FirstOrDefault() as IInputElement);
+
+    private void CanExecuteExportFxDataCommand(object sender, CanExecuteRoutedEventArgs e) => e.CanExecute = DockingHelper.GetExportableGrids().Any();
+
+    /// <summary>
+    /// As with the IntelliScans' list, unsaved portfolio changes are offered for saving first.
+    /// </summary>
+    private void ListOfMobilePortfolioInTODSCommand_Executed(object sender, ExecutedRoutedEventArgs e)
+    {
+        if (ConfirmPortfolioSave())
+            NetworkControlDialogHelper.ShowAppDialog(new MobileIntelliScanDialog());
+    }
+
+    private void CanExecuteListOfMobilePortfolioInTODSCommand(object sender, CanExecuteRoutedEventArgs e)
+    {
+        e.CanExecute = true;
+
+        if (e.Parameter is ViewCommand viewCommand)
+        {
+            viewCommand.Visible = MobileFeaturesEnabled;
+        }
+    }
+
+    #endregion
 }

@@ -15,7 +15,7 @@ using ModelView.Models;
 using ModelView.ViewModels;
 using ModelView.Views.Helpers;
 using Utility.Helpers;
-using Data = ModelView.Main.Data;
+using BusinessServer;
 
 
 namespace ModelView.Views
@@ -176,29 +176,26 @@ namespace ModelView.Views
 
         private void OpenGridAsChart(GridView grid)
         {
-            // The new chart takes the grid's symbol, duration, range and dates. It is not a
-            // factual chart and uses the default bar description.
+            // The new chart takes the grid's symbol, duration, range and dates, and the standard
+            // template's chart settings.
             var context = CreateChartViewContext(grid, ViewKind.Chart);
-            var chart = new DataModel.Chart { Symbol = context.Contract.Symbol.Symbol };
-            chart.SetBarDescription(ChartDefaultsProvider.GetDefaultBarDescription());
-            chart.SetIsFactual(false);
+            var chart = DataMgr.Chart();
+            chart.Symbol = context.Contract.Symbol.Symbol;
 
             var source = chart;
-            Data.Charts.Attach(source);
             source.Duration = context.Duration;
-            source.Range1 = context.Range;
+            source.Range = context.Range;
             source.LookForwardPeriods = context.LookForwardPeriods;
             source.CustomDateFrom = context.CustomDateFrom;
             source.CustomDateTo = context.CustomDateTo;
             source.IsCustomDateToNow = context.IsCustomDateToNow;
-            source.StartDate = context.DateFrom;
-            source.EndDate = context.DateTo;
+            source.DataBegin = context.DateFrom;
+            source.DataEnd = context.DateTo;
 
             var info = new ChartViewModel(source);
             var pane = ApplicationServices.Instance.CreateChartPaneForTemplate(context, info, null);
 
-            // No pane may be created for the context. In that case nothing is activated, although
-            // the chart stays attached to Data.Charts.
+            // No pane may be created for the context. In that case nothing is activated.
             if (pane == null)
                 return;
 

@@ -1,11 +1,16 @@
 using System;
+using System.ComponentModel;
 using System.Globalization;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
+using System.Windows.Interop;
 using System.Windows.Threading;
+using System.Threading.Tasks;
+using Slps;
+using UserDataTypes = Shared.TODataService.UserDataTypes;
 using Infragistics.Windows.DockManager;
 using MarketView;
 using ModelView.Commands;
@@ -97,7 +102,7 @@ namespace ModelView.Views
                 return;
             popup.PlacementTarget = ActivationElement;
             popup.Placement = PlacementMode.Bottom;
-            isClosing = licenseStatus != 0 || FeatureSwitches.IsEnabled(ResourceStrings.Lookup(186065));
+            isClosing = licenseStatus != 0 || License.IsFeatureLicensed(ResourceStrings.Lookup(186065));
             UpdateMarketDataPopupContent(popup, isClosing);
             // StaysOpen follows the current open state, so a popup that is already open stays open
             // while a closed one will close on an outside click.
@@ -392,6 +397,191 @@ namespace ModelView.Views
         {
             PortfolioViewModel.Instance.AddAllToIntelliScanCommand_Executed(sender, e);
         }
+
+        #endregion
+
+        #region Window
+
+        private void appMainWindow_Activated(object sender, EventArgs e)
+        {
+            UpdateIntelliScanColumnSizing();
+            // The keyboard goes back to the pane of the view that was active when the window lost
+            // it.
+            var target = FindFirstContentPane();
+            if (target != null)
+            {
+                Keyboard.Focus(target);
+            }
+        }
+
+        private void appMainWindow_Deactivated(object sender, EventArgs e)
+        {
+            UpdateIntelliScanColumnSizing();
+            keyboardTarget = ModelLocator.GetModel<MainViewModel>(this)?.ActiveViewModel as IChartTab;
+        }
+
+        private void appMainWindow_StateChanged(object sender, EventArgs e)
+        {
+            // The state before minimizing is the one SaveApplicationState keeps for a minimized
+            // window; a minimized window closes the upgrade popup, which reopens on the next render.
+            if (WindowState != WindowState.Minimized)
+            {
+                previousWindowState = WindowState;
+            }
+            else
+            {
+                CloseUpgradePopup();
+            }
+        }
+
+        /// <summary>
+        /// A popup does not follow its window, so the upgrade popup closes when the window moves.
+        /// </summary>
+        private void appMainWindow_LocationChanged(object sender, EventArgs e)
+        {
+            CloseUpgradePopup();
+        }
+
+        private void appMainWindow_Closing(object sender, CancelEventArgs e)
+        {
+            // Unsaved portfolio and IntelliScan changes are offered for saving; Cancel keeps the
+            // window open.
+            if (!ConfirmPortfolioSave() || !DockingHelper.ConfirmSaveIntelliScan())
+            {
+                e.Cancel = true;
+                return;
+            }
+
+            // An upgrade the user chose to run on exit (ApplyStartupCheckResult) runs now.
+            if (isDragging)
+            {
+                applicationServices.ShowWaitDialog(true);
+            }
+
+            ReleaseResources();
+        }
+
+        /// <summary>
+        /// Another modal dialog is up.
+        /// </summary>
+        private bool IsAlreadyModal => ComponentDispatcher.IsThreadModal;
+
+        private bool IsOneOfViewsOpen => !DockingHelper.HasNoClosablePanes(DockManager);
+
+        private bool FullscreenMode => WindowStyle == WindowStyle.None && WindowState == WindowState.Maximized;
+
+        private void License_LicenseChanged(object sender, EventArgs e)
+        {
+            // The licence may change on another thread.
+            Dispatcher.BeginInvoke(new Action(UpdateViewState));
+        }
+
+        /// <summary>
+        /// The data service is used only under a valid licence: without one the data layer goes off
+        /// line.
+        /// </summary>
+        private void RegisteredDataConnections()
+        {
+            var viewModel = ModelLocator.GetModel<MainViewModel>(this);
+            if (viewModel != null && viewModel.IsOnline && !License.IsValid)
+            {
+                viewModel.IsOnline = false;
+            }
+        }
+
+        private void ApplyTheme()
+        {
+            Themes.ThemeHelper.SetTheme(Themes.ThemeHelper.CurrentTheme);
+            Themes.ThemeHelper.UpdateThemeCrosshairStyle();
+        }
+
+        private void InitializeStatus()
+        {
+            CollapseProcessVisibility();
+        }
+
+        /// <summary>
+        /// The popup opens over the middle of the window.
+        /// </summary>
+        private void AttachPopup(Popup popup)
+        {
+            popup.PlacementTarget = ContentGrid;
+            popup.Placement = PlacementMode.Center;
+        }
+
+        /// <summary>
+        /// The announcements open below their button, right-aligned with it.
+        /// </summary>
+        private CustomPopupPlacement[] PlacePopup(Size popupSize, Size targetSize, Point offset)
+        {
+            return new[] { new CustomPopupPlacement(new Point(targetSize.Width - popupSize.Width, targetSize.Height), PopupPrimaryAxis.Horizontal) };
+        }
+
+        /// <summary>
+        /// A click outside the activation popup closes it when it stays open by itself.
+        /// </summary>
+        private void MainView_PreviewMouseDown(object sender, MouseButtonEventArgs e)
+        {
+            var popup = ActivationPopup;
+            if (popup != null && popup.IsOpen && popup.StaysOpen && !popup.IsMouseOver)
+            {
+                popup.IsOpen = false;
+            }
+        }
+
+        /// <summary>
+        /// The selection changed, so the commands that act on it are asked again.
+        /// </summary>
+        private void GridView_SelectedItemsChanged()
+        {
+            CommandManager.InvalidateRequerySuggested();
+        }
+
+        /// <summary>
+        /// The main window lets go of a view that closes.
+        /// </summary>
+        internal void ReleaseView(IChartTab chartTab)
+        {
+            if (ReferenceEquals(keyboardTarget, chartTab))
+            {
+                keyboardTarget = null;
+            }
+
+            ViewTree.ReleaseContextMenu(chartTab);
+        }
+
+        /// <summary>
+        /// Opens a view in a document pane of the main window.
+        /// </summary>
+        internal ContentPane AddControlToMarket(UserControl view, string title) => OpenContentPane(view, title);
+
+        #endregion
+
+        /// <summary>
+        /// The activation popup shows the licence status of the main window's model; it closes when
+        /// the status asks for it.
+        /// </summary>
+        private void UpdateMarketDataPopupContent(Popup popup, bool closing)
+        {
+            popup.DataContext = ModelLocator.GetModel<MainViewModel>(this);
+            if (closing)
+            {
+                popup.IsOpen = false;
+            }
+        }
+
+        #region IntelliScans on the data service
+
+        /// <summary>
+        /// The IntelliScan private beta is the licence's experimental feature.
+        /// </summary>
+        private static bool IsInIntelliScanPrivateBeta() => ApplicationContext.Instance.Experimental;
+
+        private static Task UploadIntellisToTODS() => IntelliScanCollectionViewModel.Instance.UploadIntelliScansAsync(UserDataTypes.PersonalIntelliScanFile);
+
+        private static Task UploadIASToTODS() => IntelliScanCollectionViewModel.Instance.UploadIntelliScansAsync(UserDataTypes.FirmwideIntelliScanFile);
+
+        private static Task UploadIASForSubscription() => IntelliScanCollectionViewModel.Instance.UploadIntelliScansAsync(UserDataTypes.SubscriptionIntelliScanFile);
 
         #endregion
     }

@@ -4,7 +4,6 @@ using MarketView;
 using ModelView.Models;
 using ModelView.ViewModels;
 using ModelView.Views.Helpers;
-using ModelView.Views.Layout;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -120,7 +119,7 @@ namespace ModelView.Views
             {
                 // A rejected or failing layout is traced and the current docking arrangement is
                 // kept unchanged.
-                CrashHandler.TraceException(e);
+                ErrorLogger.Log(e);
             }
         }
 
@@ -215,7 +214,7 @@ namespace ModelView.Views
                         {
                             // The pane list is copied first because each close changes the
                             // manager's pane collection.
-                            foreach (var contentPane in paneContent.Manager.GetPanes(PaneNavigationOrder.ActivationOrder).ToList())
+                            foreach (var contentPane in paneContent.DockManager.GetPanes(PaneNavigationOrder.ActivationOrder).ToList())
                             {
                                 bool has_closed = contentPane.ExecuteCommand(ContentPaneCommands.Close);
                             }
@@ -295,10 +294,10 @@ namespace ModelView.Views
             var isvm = fe?.DataContext as IntelliScanViewModel;
             if (isvm != null)
             {
-                // Matches the pane whose bottom-pane content is this exact view model instance; a
+                // Matches the pane whose IntelliScan grid shows this exact view model instance; a
                 // tab with no pane is ignored and does not change the active scan.
-                var cp = DockingHelper.GetActivePanes(Tabs.Manager, PaneNavigationOrder.ActivationOrder)
-                    .FirstOrDefault(p => p.Content is BottomEdgeDockViewModel.BottomPane bp && ReferenceEquals(bp.Content, isvm));
+                var cp = DockingHelper.GetActivePanes(Tabs.DockManager, PaneNavigationOrder.ActivationOrder)
+                    .FirstOrDefault(p => p.Content is IntelliScanGridView view && ReferenceEquals(view.DataContext, isvm));
                 if (cp == null)
                     return;
 
@@ -312,8 +311,8 @@ namespace ModelView.Views
             var isvm = fe?.DataContext as IntelliScanViewModel;
             if (isvm != null)
             {
-                var cp = DockingHelper.GetActivePanes(Tabs.Manager, PaneNavigationOrder.ActivationOrder)
-                    .FirstOrDefault(p => p.Content is BottomEdgeDockViewModel.BottomPane bp && ReferenceEquals(bp.Content, isvm));
+                var cp = DockingHelper.GetActivePanes(Tabs.DockManager, PaneNavigationOrder.ActivationOrder)
+                    .FirstOrDefault(p => p.Content is IntelliScanGridView view && ReferenceEquals(view.DataContext, isvm));
                 if (cp != null)
                 {
                     cp.ExecuteCommand(ContentPaneCommands.Close);
@@ -327,7 +326,7 @@ namespace ModelView.Views
             var paneContent = DependencyObjectHelper.FindFirstChild<FloatingPaneContent>(this, null);
             if (paneContent == null)
                 return;
-            paneContent.RefreshIntelliScanPanel();
+            paneContent.UpdateDockPanelLayout();
         }
 
         private void HandleAnnouncementPopupClosed(object sender, EventArgs e)

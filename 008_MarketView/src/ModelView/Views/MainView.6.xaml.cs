@@ -8,16 +8,11 @@ using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Shell;
 using System.Windows.Threading;
-using Infragistics.Windows.Helpers;
 
 using MarketView;
 using ModelView.Controls;
 using ModelView.Helpers;
-using ModelView.Helpers.Authentication;
-using ModelView.Helpers.Net;
-using ModelView.Helpers.Security;
 using ModelView.Messages;
-using ModelView.Portfolios;
 using ModelView.ViewModels;
 using ModelView.Views.Activation;
 using Shared;
@@ -152,17 +147,17 @@ namespace ModelView.Views
 
         private void HandleLoadCustomViewForCharts(object sender, RoutedEventArgs e)
         {
-            string theFile = ViewManager.PickCustomView(Shared.ViewType.Charts);
+            string theFile = ViewManager.PickCustomView(Shared.ViewType.Chart);
         }
 
         private void HandleLoadCustomViewForGrids(object sender, RoutedEventArgs e)
         {
-            string theFile = ViewManager.PickCustomView(Shared.ViewType.Grids);
+            string theFile = ViewManager.PickCustomView(Shared.ViewType.HistoryGrid);
         }
 
         private void HandleLoadCustomViewForIScans(object sender, RoutedEventArgs e)
         {
-            string theFile = ViewManager.PickCustomView(Shared.ViewType.IScans);
+            string theFile = ViewManager.PickCustomView(Shared.ViewType.IntelliScanGrid);
         }
 
         [System.Diagnostics.DebuggerNonUserCodeAttribute()]
@@ -256,6 +251,19 @@ namespace ModelView.Views
         {
             public IsPinnedConverter()
             {
+            }
+
+            /// <summary>
+            /// A pinned pane (true) shows the element, an unpinned one collapses it.
+            /// </summary>
+            public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+            {
+                return value is bool isPinned && isPinned ? Visibility.Visible : Visibility.Collapsed;
+            }
+
+            public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+            {
+                throw new System.NotSupportedException();
             }
         }
     }

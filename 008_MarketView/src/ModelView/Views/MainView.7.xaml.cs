@@ -232,5 +232,10 @@ namespace ModelView.Views
                     break;
             }
         }
+
+        /// <summary>
+        /// The font size keys act unless a text box has the keyboard, where they are typed.
+        /// </summary>
+        private static bool CanChangeFontSize() => !(Keyboard.FocusedElement is TextBox);
     }
 }

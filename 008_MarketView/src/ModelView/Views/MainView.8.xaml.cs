@@ -7,6 +7,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
+using System.Windows.Media;
+using Infragistics.Windows.Reporting;
+using ModelView.Features.ChartSimple;
 using Utility.Helpers;
 
 namespace ModelView.Views
@@ -141,6 +144,49 @@ namespace ModelView.Views
             {
                 ErrorReport.HandleError(ex, ErrorReportType.NonCriticalError, ResourceStrings.Lookup(221707), false);
             }
+        }
+
+        // The parts of the rollover: the portfolio's symbols, the symbols of the open charts and
+        // those of the other open views (the grids), and the tiled charts.
+        private static string GetSymbolName(ViewSymbol symbol) => symbol?.Name;
+
+        private static bool IsChartItem(IChartTab tab) => tab is ChartViewModel2;
+
+        private static bool IsNotChartItem(IChartTab tab) => !IsChartItem(tab);
+
+        private static ViewSymbol GetTreeSymbol(IChartTab tab) => tab.Symbol;
+
+        private static string GetTreeSymbolName(ViewSymbol symbol) => GetSymbolName(symbol);
+
+        private static ViewSymbol GetTableSymbol(IChartTab tab) => tab.Symbol;
+
+        private static string GetTableSymbolName(ViewSymbol symbol) => GetSymbolName(symbol);
+
+        private static bool IsTiledItem(IChartTab tab) => (tab as ChartViewModel2)?.ParentTileVM != null;
+
+        /// <summary>
+        /// One report of the open views of the given kinds, printed with the print dialog: the
+        /// grids' own report sections and a section for each chart.
+        /// </summary>
+        private Task CreateChartReport(ViewKind kinds)
+        {
+            var report = new Report();
+            foreach (var content in DockingHelper.GetClosablePanes(DockManager).Select(pane => pane.Content))
+            {
+                if (kinds.HasFlag(ViewKind.Grid) && content is GridView grid)
+                {
+                    foreach (var section in grid.GenerateReport().Sections)
+                        report.Sections.Add(section);
+                }
+                else if (kinds.HasFlag(ViewKind.Chart) && content is ChartSimpleContainer chart && chart.Content is Visual visual)
+                {
+                    report.Sections.Add(new EmbeddedVisualReportSection(visual));
+                }
+            }
+
+            if (report.Sections.Count > 0)
+                report.Print(true, true);
+            return Task.CompletedTask;
         }
     }
 }

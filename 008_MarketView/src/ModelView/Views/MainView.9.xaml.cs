@@ -13,17 +13,11 @@ using Infragistics.Windows.DockManager;
 using Infragistics.Windows.DockManager.Events;
 using MarketView;
 using ModelView.Models;
-using ModelView.Models.Stores;
 using ModelView.ViewModels;
 using ModelView.Views.Helpers;
-using Services;
 using System.Collections.Generic;
 using System.Linq;
-using ModelView.Views.DockManager;
-using ModelView.Views.Windows;
 using Shared;
-using ComponentHost.Printing;
-using ComponentHost.Publishing;
 using ModelView.Views.Controls;
 using UserDataTypes = Shared.TODataService.UserDataTypes;
 

@@ -7,27 +7,22 @@ using System.Windows.Controls;
 using System.Windows.Media.Animation;
 using System.Windows.Controls.Primitives;
 using Utility.Helpers;
+using ModelView.Models;
 using ModelView.ViewModels;
 using ModelView.Views.Activation;
 using ModelView.Views.Helpers;
 using Infragistics.Windows.DockManager;
 using Infragistics.Windows.DockManager.Events;
-using ModelView.Utilities;
 using System.Windows.Data;
 using Utility;
 using System.Windows.Input;
-using ModelView.Controller;
-using ModelView.Database;
-using ModelView.Database.TimeSeriesProviders;
 using ModelView.Properties;
 using ModelView.Services;
 using ModelView.Commands;
-using Controls;
 using DataModel;
 using DataProvider;
 using Infragistics.Controls.Interactions;
 using MarketView;
-using Services;
 using Slps;
 
 #endregion // Using Directives
@@ -105,9 +100,9 @@ namespace ModelView.Views
             {
                 var message = "";
                 var licStatus = LicenseStatusCode.NoLicense;
-                if (LicenseUtilities.IsExpired())
+                if (License.IsExpired)
                 {
-                    message = string.Format(UiStrings.FmtContactCustomerSupport, string.Format(UiStrings.MsgLicenseExpired, LicenseUtilities.ExpiredDate), UiStrings.MsgPleaseContactCustomerSupport);
+                    message = string.Format(UiStrings.FmtContactCustomerSupport, string.Format(UiStrings.MsgLicenseExpired, License.ExpirationDate), UiStrings.MsgPleaseContactCustomerSupport);
                     licStatus = LicenseStatusCode.LicenseExpired;
                 }
                 else
@@ -265,7 +260,7 @@ namespace ModelView.Views
                 // A negative remaining day count takes the modal registration window instead of
                 // the animated dialog, unless no R&D parameter is set and the guard allows
                 // skipping.
-                if (License.GetRemainingDays() < 0)
+                if (License.DaysUntilExpiration < 0)
                 {
                     var response = License.GetRnDParameter<int>(ResourceStrings.Lookup(185095));
                     if (!response.HasValue && RegistrationPeriodGuard.CanSkipRegistration(true))
@@ -283,7 +278,7 @@ namespace ModelView.Views
 
                     // The request counter grows each time the modal window is shown, whatever its
                     // result.
-                    ++SharedContext.NumOfLicenseRequest;
+                    ++ApplicationContext.NumOfLicenseRequest;
                     return;
                 }
 

@@ -24,6 +24,7 @@ using ModelView.Properties;
 using ModelView.Features.ChartSimple;
 using ModelView.Features.TiledCharts;
 using MarketView;
+using Slps;
 
 namespace ModelView.Views
 {
@@ -67,7 +68,7 @@ namespace ModelView.Views
 
 			RegisterCommandBindings();
 
-			Messenger.Default.Register<MarketViewSelectedItemsChangedMessage>(this, (m) => GridView_SelectedItemsChanged(m.Value));
+			Messenger.Default.Register<MarketViewSelectedItemsChangedMessage>(this, (m) => GridView_SelectedItemsChanged());
 			Messenger.Default.Register<Themes.ThemeChangedMessage>(this, OnThemeChanged);
 
 			PreviewKeyDown += new KeyEventHandler(HandleKeyDown);
@@ -121,7 +122,7 @@ namespace ModelView.Views
 				// the post-registration period, measured by the configured reminder days, has not
 				// yet begun.
 				return
-					!LicenseHelper.IsSoftwareFunctional() &&
+					!License.IsValid &&
 					!App.IsPostRegistrationPeriod(ModelView.Properties.Settings.Default.ActivationReminderDays);
 			}
 		}
@@ -326,7 +327,7 @@ namespace ModelView.Views
 
             if (e.TappedKey() == Key.RightCtrl)
             {
-                if (License.IsInDebugMode())
+                if (License.DebugDaysUntilExpiration.HasValue)
 				{
 					// The count only grows while debug mode is on, and any key other than a tapped
 					// right Ctrl resets it to zero, so 101 consecutive right Ctrl taps are needed
@@ -335,7 +336,7 @@ namespace ModelView.Views
 
 					if (rightCtrlPressCount > 100)
 					{
-						String errorLogFile = Path.Combine(App.ReleaseProductDataFolder, @"errors\errors.log");
+						String errorLogFile = Path.Combine(PathManager.Instance.AppDataDirectory, @"errors\errors.log");
 
 						if (File.Exists(errorLogFile))
 						{
@@ -448,7 +449,7 @@ namespace ModelView.Views
             // IntelliScan layout are sent to it; if no grid is found, the later checks still run.
             if (activePane?.Content is FloatingPaneContent floating &&
                 source is DataModel.Template scanTemplate &&
-                scanTemplate.GetLayout(Shared.ViewType.IntelliScan) != null)
+                scanTemplate.HasViewFor(Shared.ViewType.IntelliScanGrid))
             {
                 IntelliScanGridView scanGrid = DependencyObjectHelper.FindFirstChild<IntelliScanGridView>(floating, null);
 
@@ -462,7 +463,7 @@ namespace ModelView.Views
             // A docked grid accepts only templates that support the Grid view type.
             if (activePane?.Content is GridView gridView &&
                 source is DataModel.Template template &&
-                template.SupportsViewType(Shared.ViewType.Grid))
+                template.HasViewFor(Shared.ViewType.HistoryGrid))
             {
                 ViewCommands.SelectCustomView.Execute(template, gridView);
                 return true;
@@ -487,7 +488,7 @@ namespace ModelView.Views
             // is always passed on.
             if (source is DataModel.Template chartTemplate)
             {
-                if (chartTemplate.SupportsViewType(Shared.ViewType.Plots))
+                if (chartTemplate.HasViewFor(Shared.ViewType.Chart))
                 {
                     ViewCommands.SelectCustomView.Execute(chartTemplate, chart);
                     return true;

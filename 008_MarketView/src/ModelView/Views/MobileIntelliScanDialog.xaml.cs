@@ -8,7 +8,7 @@ using MarketView;
 using ModelView.Commands;
 using ModelView.Services;
 using Utility.Helpers;
-using Utility.ModelInfo.Managers;
+using ModelView.ViewModels;
 
 namespace ModelView.Views;
 
@@ -60,16 +60,15 @@ public partial class MobileIntelliScanDialog
         }
         catch (Exception ex)
         {
-            Module.LogTrace($"개별 업로드 오류 : {ex.Message}");
+            Utility.Logging.Log.Trace($"개별 업로드 오류 : {ex.Message}");
             new ModelView.Services.MessageService().ShowMessage($"업로드에 실패하였습니다. \n{ex.Message}");
         }
     }
 
     private async void UploadAll_Click(object sender, RoutedEventArgs e)
     {
-        // Only rows the grid currently holds with a failed (NG) image result are sent; the
-        // selection plays no part here.
-        var UD = UserGrid.Items.OfType<DataModel.UserData>().Where(_ => _.GetImageInfo().Result == MatchResult.NG).ToArray();
+        // Every row the grid currently holds is sent; the selection plays no part here.
+        var UD = UserGrid.Items.OfType<DataModel.UserData>().ToArray();
         await _scanDataService.Upload(UD);
     }
 
@@ -85,7 +84,7 @@ public partial class MobileIntelliScanDialog
         }
         catch (Exception ex)
         {
-            Module.LogTrace($"NG 샷 다운로드 오류 : {ex.Message}");
+            Utility.Logging.Log.Trace($"NG 샷 다운로드 오류 : {ex.Message}");
             new ModelView.Services.MessageService().ShowMessage($"NG 다운로드에 실패했습니다.\n{ex.Message}");
         }
     }
@@ -96,7 +95,7 @@ public partial class MobileIntelliScanDialog
     }
 
     /// <summary>
-    /// Rows are matched by FileName and UserId rather than by reference, so a row still counts as
+    /// Rows are matched by Name and ClientId rather than by reference, so a row still counts as
     /// the same record even if the grid holds a different object for it. Every row with a matching
     /// pair is added, and the existing selection is never cleared first.
     /// </summary>
@@ -104,7 +103,7 @@ public partial class MobileIntelliScanDialog
     {
         foreach (var item in UserGrid.Items.OfType<DataModel.UserData>())
         {
-            if (LinqHelper.IsAny(items, x => x.FileName == item.FileName && x.UserId == item.UserId))
+            if (LinqHelper.IsAny(items, x => x.Name == item.Name && x.ClientId == item.ClientId))
             {
                 UserGrid.SelectedItems.Add(item);
             }

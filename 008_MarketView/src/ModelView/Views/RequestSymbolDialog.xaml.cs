@@ -38,7 +38,7 @@ namespace ModelView.Views
             // main window.
             network.Owner = Application.Current.MainWindow;
 
-            NetworkControlDialogHelper.ShowAppDialog(network.WithSystemButtons(WindowSystemButtonsConfiguration.CloseOnly));
+            NetworkControlDialogHelper.ShowAppDialog(network.RemoveButtons(WindowSystemButtonsConfiguration.NoMinimizeAndMaximizeButtons));
         }
 
         /// <summary>

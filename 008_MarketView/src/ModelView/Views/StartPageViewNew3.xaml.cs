@@ -13,6 +13,7 @@ using MarketView;
 using ModelView.Services;
 using ModelView.ViewModels;
 using Slps;
+using Utility;
 using Utility.Wpf.Helpers;
 
 namespace ModelView.Views
@@ -102,12 +103,12 @@ namespace ModelView.Views
 				// Only the server entry whose LocalFile equals NewsFileName counts. With no match,
 				// or if the check throws (which is logged in the catch), the result is false, so
 				// the caller goes on as if the server copy were not newer.
-				var fd = (await new BusinessServer.DownloadTODS(null).GetLatestNews(true)).FirstOrDefault(_ => _.LocalFile.Equals(StartPageViewModel.Instance.NewsFileName));
+				var fd = (await new BusinessServer.DownloadTODS(null).CreateDownloadList(true)).FirstOrDefault(_ => _.LocalFile.Equals(StartPageViewModel.Instance.NewsFileName));
 				if (fd != null)
 				{
 					// The server copy counts as newer only when its LastModified is later than the
 					// local file's last write time.
-					return File.GetLastWriteTime(StartPageViewModel.Instance.NewsFileName) < fd.LastModified;
+					return File.GetLastWriteTime(StartPageViewModel.Instance.NewsFileName) < fd.TimeStamp;
 				}
 			}
 			catch (Exception ex)
@@ -132,7 +133,7 @@ namespace ModelView.Views
 
 			window.Content = editor;
 			window.SizeToContent = SizeToContent.WidthAndHeight;
-			window.Owner = Slps.ApplicationServices.Instance.MainView;
+			window.Owner = ApplicationServices.Instance.MainView;
 			window.WindowStartupLocation = WindowStartupLocation.CenterOwner;
 			window.ResizeMode = ResizeMode.NoResize;
 			window.Focusable = false;
@@ -159,11 +160,11 @@ namespace ModelView.Views
 			try
 			{
 				var sd = new BusinessServer.DownloadTODS(null);
-				var fd = (await sd.GetLatestNews(true)).FirstOrDefault(_ => _.LocalFile.Equals(StartPageViewModel.Instance.NewsFileName));
+				var fd = (await sd.CreateDownloadList(true)).FirstOrDefault(_ => _.LocalFile.Equals(StartPageViewModel.Instance.NewsFileName));
 				if (fd != null)
 				{
 					// The download runs on the thread pool so the UI stays responsive.
-					await Task.Run(() => sd.DownloadFile(fd));
+					await Task.Run(() => sd.DownloadFileData(fd));
 				}
 
 				// The home page is reloaded even when no matching server file was found.
@@ -194,7 +195,7 @@ namespace ModelView.Views
 			{
 				// OfType<string> keeps only the selected values that are strings.
 				var permissions = StartPageViewModel.Instance.AnnouncementPermissionOptions.Where(x => x.Selected).Select(x => x.Value).OfType<string>();
-				StartPageViewModel.Instance.Announcements.ApplyPermissions(permissions);
+				StartPageViewModel.Instance.Announcements.SetUserPermissions(permissions);
 			}
 			StartPageViewModel.Instance.RefreshAnnouncements();
 		}

@@ -1,3 +1,4 @@
+using BusinessServer;
 using MarketView;
 using ModelView.Models;
 using System;
@@ -75,7 +76,7 @@ namespace ModelView.Views
 
             url = url
 
-                .AddQueryParameter("ZENLALIO-Settings", Utility.Helpers.LinqHelper.Join(safeSettings))
+                .AddQueryParameter("ZENLALIO-Settings", Utility.Helpers.LinqHelper.Join(safeSettings, ","))
 
                 .AddQueryParameter("ZENLALIO-Definition", ApplicationContext.Instance.Definition)
 

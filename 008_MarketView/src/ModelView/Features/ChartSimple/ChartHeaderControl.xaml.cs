@@ -33,7 +33,8 @@ namespace ModelView.Features.ChartSimple {
         /// Text that does not parse to a BarRange changes nothing.
         /// </summary>
         private void dateRangeControl_DropDownClosed( object sender, EventArgs e ) {
-            if (Functions.TryGetEnumFromDescription<BarRange>( RangeComboBox.SelectedItem as string, out var br )) {
+            var br = (RangeComboBox.SelectedItem as string).GetEnumFromDescription<BarRange>();
+            if (br != BarRange.None) {
                 CustomDatesPopup.IsOpen = br == BarRange.Custom;
                 _chartModelViewParent?.UpdateFirstRegionVisibility();
             }
@@ -47,7 +48,7 @@ namespace ModelView.Features.ChartSimple {
             var vm = ViewModel;
 
             if (vm != null) {
-                RangeComboBox.SelectedItem = vm.Range.ToDescription();
+                RangeComboBox.SelectedItem = vm.Range.Description();
                 vm.IsDurationChanging = false;
                 _chartModelViewParent?.UpdateFirstRegionVisibility();
             }
@@ -73,7 +74,7 @@ namespace ModelView.Features.ChartSimple {
             DateTime? startDateSelected = StartDatePicker.Value as DateTime?;
             DateTime? endDateSelected = EndDatePicker.Value as DateTime?;
             int lookForward = ViewModel!.LookForward;
-            int? initialBarCount = ViewModel!.ChartModelView;
+            int? initialBarCount = ViewModel!.ChartModelView?.LookForwardPeriods;
 
             // When the chosen end equals the data end, the look-forward is dropped to 0.
             if (endDateSelected == ViewModel.DataEnd) {
@@ -82,14 +83,14 @@ namespace ModelView.Features.ChartSimple {
 
             // The task is not awaited. The popup closes right away while the range is rebuilt.
             var task = ViewModel!.SetDurationRangeAsync( ViewModel.Duration, BarRange.Custom, true,
-                customDatesStart: startDateSelected.GetValueOrDefault(), customDatesEnd: endDateSelected.GetValueOrDefault(), lookforward: lookForward, initialBarCount );
+                startDateSelected.GetValueOrDefault(), endDateSelected.GetValueOrDefault(), lookForward, initialBarCount );
 
             CustomDatesPopup.IsOpen = false;
         }
 
         private void CustomDatesPopupCancelClick( object sender, RoutedEventArgs e ) {
             CustomDatesPopup.IsOpen = false;
-            RangeComboBox.SelectedItem = ViewModel!.Range.ToDescription();
+            RangeComboBox.SelectedItem = ViewModel!.Range.Description();
         }
 
         private void duration_DropDownClosed( object sender, EventArgs e ) => _chartModelViewParent?.UpdateFirstRegionVisibility();

@@ -11,6 +11,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Threading;
+using Utility.Messaging;
 using Utility.Wpf.Helpers;
 
 namespace ModelView.Features.ChartSimple
@@ -38,19 +39,19 @@ namespace ModelView.Features.ChartSimple
 
                 viewModel?.SetVisible(isVisible);
 
-                InfoMessage.WriteInTrace($"Executing ChartSimpleContainer.HandleIsVisibleChangedAsync. {viewModel?.GetTitle()} {isVisible}");
+                System.Diagnostics.Trace.WriteLine($"Executing ChartSimpleContainer.HandleIsVisibleChangedAsync. {viewModel?.GetTitle()} {isVisible}");
 
                 if (isVisible)
                 {
                     // Unregisters first so that showing the pane repeatedly does not register the
                     // handlers twice.
-                    WeakReferenceMessenger.Instance.UnregisterAll(this);
-                    WeakReferenceMessenger.Instance.Register<IndicatorSelectionMessage>(this, m => viewModel?.SetIndicatorPlacement(m.SyncChannel, m.IndicatorId, m.CopyId, m.TargetAxis, m.TargetRegion));
-                    WeakReferenceMessenger.Instance.Register<MarkerKindChangedMessage>(this, onMarkerKindChanged);
-                    WeakReferenceMessenger.Instance.Register<Themes.ThemeChangedMessage>(this, onThemeChanged);
+                    Messenger.Default.Unregister(this);
+                    Messenger.Default.Register<IndicatorSelectionMessage>(this, m => viewModel?.SetIndicatorPlacement(m.SyncChannel, m.IndicatorId, m.CopyId, m.TargetAxis, m.TargetRegion));
+                    Messenger.Default.Register<MarkerKindChangedMessage>(this, onMarkerKindChanged);
+                    Messenger.Default.Register<Themes.ThemeChangedMessage>(this, onThemeChanged);
                     // Computed only once, using the tab name of the view model present on the
                     // first show.
-                    _ViewName ??= string.Format(Languages.Translate("LONG_VIEW_NAME"), viewModel?.TabDisplayName);
+                    _ViewName ??= string.Format(UiStrings.LONG_VIEW_NAME, viewModel?.TabDisplayName);
                     ChartRegistry.Instance.RegisterSuspendableUpdatesObject(this);
 
                     viewModel?.UpdateVisibility();
@@ -66,13 +67,13 @@ namespace ModelView.Features.ChartSimple
             }
             catch (Exception ex)
             {
-                ErrorReport.HandleError(ex, $"ChartSimpleContainer.HandleIsVisibleChangedAsync {e.NewValue}");
+                ErrorReport.HandleError(ex, ErrorReportType.NonCriticalError, $"ChartSimpleContainer.HandleIsVisibleChangedAsync {e.NewValue}");
             }
         }
 
         public void Release()
         {
-            WeakReferenceMessenger.Instance.UnregisterAll(this);
+            Messenger.Default.Unregister(this);
             ChartRegistry.Instance.UnregisterSuspendableUpdatesObject(this);
         }
 
@@ -128,12 +129,12 @@ namespace ModelView.Features.ChartSimple
             }
             catch (UnknownFormulaException ex)
             {
-                ErrorReport.HandleError(ex, Errors.CORE_UKNOWN_FORMULA_EXCEPTION);
+                ErrorReport.HandleError(ex, ErrorReportType.NonCriticalError, UiStrings.CORE_UKNOWN_FORMULA_EXCEPTION);
                 new MessageService().ShowError(ex.ToString());
             }
             catch (Exception ex)
             {
-                ErrorReport.HandleError(ex, ErrorReportType.NonCriticalError, Errors.CORE_UPDATE_VIEW_EXCEPTION, false);
+                ErrorReport.HandleError(ex, ErrorReportType.NonCriticalError, UiStrings.CORE_UPDATE_VIEW_EXCEPTION, false);
             }
             finally
             {

@@ -59,7 +59,7 @@ namespace ModelView.Features.ChartSimple
             // printing empty pages.
             if (indicators.IsNone())
             {
-                throw new ErrorException(ResourceStrings.Lookup(214322));
+                throw new InvalidOperationException(ResourceStrings.Lookup(214322));
             }
 
             var regions = new RegionIndicatorMap();

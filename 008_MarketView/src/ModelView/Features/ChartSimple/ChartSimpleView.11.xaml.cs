@@ -55,7 +55,7 @@ namespace ModelView.Features.ChartSimple
                     new MessageService().ShowError(ResourceStrings.Lookup(182716) + path + ResourceStrings.Lookup(182751));
                     return;
                 }
-                var template = TemplateLoader.Load(SingletonMarker048.Instance, path);
+                var template = SingletonMarker048.Instance.LoadUserTemplate(path);
                 await viewModel.ApplyTemplateAsync2(template);
             }
             catch (Exception ex)
@@ -153,5 +153,14 @@ namespace MarketView
             // first, so the rejected value is never linked.
             value.AllRegions = this;
         }
+
+        public bool Contains(Shared.Region key) => ContainsKey(key);
+
+        public RegionAxisManager GetRegion(Shared.Region key) => TryGetValue(key, out var value) ? value : null;
+
+        /// <summary>
+        /// True when the region has a chart panel and the panel is collapsed.
+        /// </summary>
+        public bool IsCollapsed(Shared.Region key) => GetRegion(key)?.RegionChartControl is ChartPanel panel && panel.IsCollapsed;
     }
 }

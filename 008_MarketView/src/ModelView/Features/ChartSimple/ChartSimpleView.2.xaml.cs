@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using Utility.Wpf.Helpers;
 
 namespace ModelView.Features.ChartSimple {
 	public partial class ChartSimpleView : UserControl {
@@ -17,12 +18,12 @@ namespace ModelView.Features.ChartSimple {
 			}
 
 			var holders = regionCharts.Values.ToList();
-			// A null argument refreshes every region chart; otherwise only charts whose Region_id
+			// A null argument refreshes every region chart; otherwise only charts whose Region
 			// is in the list.
 			if (regions != null) {
-				holders = holders.Where(item => regions.Any(r => item.Model.Model.Region_id == r.Region_id)).ToList();
+				holders = holders.Where(item => regions.Any(r => item.Region == r)).ToList();
 			}
-			var chartPanels = holders.Select(item => item.ViewModel).OfType<ChartPanel>().ToList();
+			var chartPanels = holders.Select(item => item.RegionChartControl).OfType<ChartPanel>().ToList();
 			foreach (var chartPanel in chartPanels) {
 				chartPanel.RebuildChart(false);
 				chartPanel.SetCrosshairMode(viewModel.CrosshairMode);
@@ -58,7 +59,7 @@ namespace ModelView.Features.ChartSimple {
 			if (HasCurtain)
 				return;
 			viewModel.Detach();
-			LoadingImage.Source = ChartGrid.RenderToImage(new Thickness(0, 0, 0, 0), null);
+			LoadingImage.Source = ChartGrid.GetImageFromVisual(new Thickness(0, 0, 0, 0), null);
 			LoadingImage.Width = ChartGrid.ActualWidth;
 			LoadingImage.Height = ChartGrid.ActualHeight;
 			ChartGrid2.Visibility = Visibility.Hidden;

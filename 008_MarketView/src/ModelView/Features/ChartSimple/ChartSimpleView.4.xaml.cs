@@ -91,7 +91,7 @@ namespace ModelView.Features.ChartSimple
         private void ConfirmAndRun()
         {
             // Nothing is refreshed unless the user answers Yes; Yes is also the default button.
-            if (App.AskUser("Load Indicators", "Do you want to load indicators?",
+            if (MessageBox.Show("Do you want to load indicators?", "Load Indicators",
                    MessageBoxButton.YesNo, MessageBoxImage.Question, MessageBoxResult.Yes) != MessageBoxResult.Yes)
             {
                 return;

@@ -11,6 +11,8 @@ using System.Windows.Media.Imaging;
 using Themes;
 using Utility;
 using Utility.Helpers;
+using Utility.Logging;
+using Utility.Wpf.Helpers;
 using ModelView.Views.Helpers;
 
 namespace ModelView.Features.ChartSimple
@@ -170,9 +172,9 @@ namespace ModelView.Features.ChartSimple
                 return;
             }
             // A bar is compared with the volume of the bar before it. The first bar has no
-            // predecessor, so it falls back to its own PreviousVolume.
+            // predecessor, so it is compared with itself and takes the neutral brush.
             float z = dataPlot.ViewBars[args.StartIndex].Volume;
-            float z2 = dataPlot.ViewBars[args.StartIndex].PreviousVolume;
+            float z2 = z;
             if (args.StartIndex > 0)
             {
                 z2 = dataPlot.ViewBars[args.StartIndex - 1].Volume;
@@ -296,19 +298,17 @@ namespace ModelView.Features.ChartSimple
                     Thickness margin = new Thickness(4.0, 24.0, 4.0, 4.0);
                     // Text colour follows the theme, so the title stays readable on the captured
                     // background.
-                    SolidColorBrush textColor = ((!ThemeHelper.IsLightTheme) ? ThemeTextMarkerForegroundColor.WhiteTextBrush : ThemeTextMarkerForegroundColor.BlackTextBrush);
-                    RenderTargetBitmap image = actualGrid.CreateBitmap(margin, textColor);
+                    SolidColorBrush textColor = ((!ThemeHelper.IsLightTheme) ? Brushes.White : Brushes.Black);
+                    RenderTargetBitmap image = actualGrid.GetImageFromVisual(margin, textColor);
                     RenderTitle(ref image);
                     RenderCopyright(ref image);
-                    // The image is disposed once it has been copied, so it must not be used after
-                    // this call.
-                    image.CopyToClipboardAndDisposeImage();
+                    Clipboard.SetImage(image);
                 }
                 catch (Exception ex)
                 {
                     // Failures are logged rather than rethrown, so a failed copy leaves the view
                     // running.
-                    ex.LogError();
+                    ex.Log(null);
                 }
                 finally
                 {

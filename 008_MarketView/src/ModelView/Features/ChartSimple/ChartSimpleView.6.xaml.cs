@@ -114,7 +114,7 @@ namespace ModelView.Features.ChartSimple
                 // while it is being enumerated.
                 foreach (var lRegion in regionCharts.Values.ToList())
                 {
-                    lRegion.CustomLineBehavior.ClearSelection();
+                    lRegion.CustomLineBehavior.SelectLine(null);
                 }
 
                 viewModel.NoOpRefresh();

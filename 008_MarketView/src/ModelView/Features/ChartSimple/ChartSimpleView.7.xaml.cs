@@ -46,11 +46,11 @@ public partial class ChartSimpleView : UserControl
             {
                 var canvas = BusyScope.DrawingCanvas;
                 // Dashboard gauges are stored as Viewbox children of the busy canvas and are
-                // matched by the value attached under RiskGaugeIndicatorKey.
+                // matched by the indicator of the gauge they hold.
                 var gauge = canvas.Children
                     .OfType<Viewbox>()
                     .FirstOrDefault(v =>
-                        v.GetValue(ChartGaugeEntryView.RiskGaugeIndicatorKey) == indicator
+                        (v.Child as IIndicatorHost)?.Indicator == indicator
                     );
                 if (gauge is not null)
                 {
@@ -66,7 +66,7 @@ public partial class ChartSimpleView : UserControl
                 var gauge = canvas
                     ?.Children.OfType<UserControl>()
                     .FirstOrDefault(view =>
-                        view.GetValue(ChartGaugeEntryView.RiskGaugeIndicatorKey) == indicator
+                        (view as IIndicatorHost)?.Indicator == indicator
                     );
                 if (gauge is not null)
                 {
@@ -77,7 +77,7 @@ public partial class ChartSimpleView : UserControl
         catch (Exception e)
         {
             // A failure is logged and swallowed, so the drawing pass continues.
-            e.LogError($"Error erasing gauge for {indicator}");
+            e.Log($"Error erasing gauge for {indicator}");
         }
     }
 
@@ -96,7 +96,7 @@ public partial class ChartSimpleView : UserControl
         bool show
     )
     {
-        busyIndicator.Visibility = show.AsVisibility(Visibility.Collapsed);
+        busyIndicator.Visibility = show ? Visibility.Visible : Visibility.Collapsed;
     }
 
     #region A10 Annotations
@@ -133,7 +133,7 @@ public partial class ChartSimpleView : UserControl
         chartRegion.RegionChartControl.Chart.Series.Add(animationSeries);
 
         // The charts are flagged for update and the portfolio marked dirty before S2 is redrawn.
-        viewModel.ChartModelView.NeedToUpdateCharts = true;
+        viewModel.ChartModelView.IsDirty = true;
         PortfolioViewModel.MarkAsDirty();
         UpdateRegions(new[] { Region.S2 });
     }
@@ -143,7 +143,7 @@ public partial class ChartSimpleView : UserControl
         EventArgs e
     )
     {
-        viewModel.ChartModelView.NeedToUpdateCharts = true;
+        viewModel.ChartModelView.IsDirty = true;
         PortfolioViewModel.MarkAsDirty();
         UpdateRegions(new[] { Region.S2 });
     }
@@ -230,8 +230,8 @@ public partial class ChartSimpleView : UserControl
     )
     {
         using var _ = new LogTimer(
-            Log.Templates.Method.Text,
-            Log.Level.DEBUG
+            nameof(UpdateIndicators),
+            Log.Level.Debug
         );
 
         List<Region>? regionsToUpdate = null;
@@ -362,11 +362,11 @@ public partial class ChartSimpleView : UserControl
                         legend.RemoveChild(aSeries.LegendItem);
                         if (IndicatorHelpers.IsPrimaryOrSecondaryBase(indicator))
                         {
-                            AddImageItem(aSeries);
+                            DetachVolumeStyleHandler(aSeries);
                         }
                         if (indicator.IsSmartMoneyFinder())
                         {
-                            MarkReversalItem(aSeries);
+                            DetachSmfSeriesStyleHandler(aSeries);
                         }
                         AttachCategoryStyleHandlers(aSeries);
                         AttachVolumeMomentumStyleHandler(aSeries);
@@ -419,11 +419,11 @@ public partial class ChartSimpleView : UserControl
             seriesItems.Items.Clear();
             DashboardItems.Items.Clear();
 
-            // The CustomLineChanged handler is detached before the behavior is disposed, so a
+            // The SelectedLineChanged handler is detached before the behavior is disposed, so a
             // disposed behavior is no longer wired to UpdateButtonLabel.
             foreach (var chartRegion in regionCharts.Values.ToList())
             {
-                chartRegion.CustomLineBehavior.CustomLineChanged -= UpdateButtonLabel;
+                chartRegion.CustomLineBehavior.SelectedLineChanged -= UpdateButtonLabel;
                 chartRegion.CustomLineBehavior.Dispose();
             }
 

@@ -102,14 +102,14 @@ namespace ModelView.Features.ChartSimple
             var dashboardIndex = parent.Children.Add(view);
 
             // The main region fills the border directly. Other regions are stacked into the
-            // dashboard list if they are price regions and into the series list if not.
+            // dashboard list if they are right regions and into the series list if not.
             if (region == Region.Main)
             {
                 ChartBorder.Child = parent;
             }
             else
             {
-                AddRegionPanel(region, parent, region.IsPrice() ? DashboardItems : seriesItems);
+                AddRegionPanel(region, parent, region.IsRightRegion() ? DashboardItems : seriesItems);
             }
 
             var chartRegionModel = view.ChartRegionModel;
@@ -118,7 +118,7 @@ namespace ModelView.Features.ChartSimple
             // Each region gets its own line manager; its selection changes update the shared
             // toolbar tooltip.
             chartRegionModel.CustomLineBehavior = new CustomLineManager(this, chartRegionModel, HandleMouseMove, HandleMouseLeftButtonClick, false);
-            chartRegionModel.CustomLineBehavior.SelectionChanged += UpdateButtonLabel;
+            chartRegionModel.CustomLineBehavior.SelectedLineChanged += UpdateButtonLabel;
 
             return chartRegionModel;
         }
@@ -131,7 +131,7 @@ namespace ModelView.Features.ChartSimple
             // A panel's index is the position of the first existing panel with a higher Region.
             // Items without a ChartPanel become null and are never matched, so panels stay in
             // ascending Region order.
-            var index = panels.IndexOf(a => a != null && a.Region > region);
+            var index = panels.IndexOf(a => a != null && a.ChartRegion > region);
 
             // No higher region exists, or the container is empty, so the new panel goes at the
             // end.

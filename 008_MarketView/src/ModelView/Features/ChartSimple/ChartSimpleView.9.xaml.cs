@@ -83,11 +83,11 @@ namespace ModelView.Features.ChartSimple
         {
             // Enabled only when a zoom tooltip has visible text; a missing view model counts as
             // empty.
-            e.CanExecute = !(viewModel?.ZoomInTooltip.IsNullEmptyOrWhite() ?? true);
+            e.CanExecute = !string.IsNullOrWhiteSpace(viewModel?.ZoomInTooltip);
         }
         private void CanExecuteZoomOut(object s, CanExecuteRoutedEventArgs e)
         {
-            e.CanExecute = !(viewModel?.ZoomOutTooltip.IsNullEmptyOrWhite() ?? true);
+            e.CanExecute = !string.IsNullOrWhiteSpace(viewModel?.ZoomOutTooltip);
         }
         private void CanExecuteViewIndicatorActive(object s, CanExecuteRoutedEventArgs e)
         {

@@ -99,7 +99,7 @@ namespace ModelView.Features.ChartSimple
             this.viewModel?.RefreshChartData();
             foreach (var chartView in this.regionCharts.Values)
             {
-                chartView.CustomLineBehavior.UpdateCustomLines();
+                chartView.CustomLineBehavior.ReapplyLineStyles();
                 chartView.RegionChartControl.RefreshRegions(true, false);
             }
         }
@@ -122,7 +122,7 @@ namespace ModelView.Features.ChartSimple
         {
             foreach (var chartView in this.regionCharts.Values)
             {
-                chartView.CustomLineBehavior.UpdateCustomLinesThickness();
+                chartView.CustomLineBehavior.RefreshLineThickness();
             }
         }
 
@@ -156,7 +156,7 @@ namespace ModelView.Features.ChartSimple
             this.SubscribeIndicatorHandlers(viewModel.Indicators);
 
             // The model is registered for stale data checks until it is unbound.
-            StaleDataCheckService.Instance.AddToService(viewModel);
+            StaleDataCheckService.Instance.TrackStale(viewModel);
         }
 
         /// <summary>
@@ -201,7 +201,7 @@ namespace ModelView.Features.ChartSimple
                 viewModel.RiskChanged -= this.AddRiskManagementSeries;
                 viewModel.ChartRefreshed -= this.HandleRiskManagementModelsUpdated;
 
-                StaleDataCheckService.Instance.RemoveFromService(viewModel);
+                StaleDataCheckService.Instance.UntrackStale(viewModel);
             }
 
             // The info bar is cleaned up even when no model was bound.
@@ -278,7 +278,7 @@ namespace ModelView.Features.ChartSimple
             // fixed snapshot even if the map changes meanwhile.
             foreach (var view in this.regionCharts.Values.Where(filter.IsNotRegion).ToList())
             {
-                view.CustomLineBehavior.RefreshCustomLines();
+                view.CustomLineBehavior.SyncAllLinesFromModel();
             }
         }
 
@@ -295,7 +295,7 @@ namespace ModelView.Features.ChartSimple
             // the line is not applied to it twice.
             foreach (var view in this.regionCharts.Values.Where(filter.IsNotRegion).ToList())
             {
-                view.CustomLineBehavior.ApplyCustomLine(customLine);
+                view.CustomLineBehavior.PositionLine(customLine);
             }
         }
 
@@ -311,7 +311,7 @@ namespace ModelView.Features.ChartSimple
 
             foreach (var view in this.regionCharts.Values.Where(filter.IsNotRegion).ToList())
             {
-                view.CustomLineBehavior.ScaleCustomLine(customLine, scale);
+                view.CustomLineBehavior.MoveLineVertically(customLine, scale);
             }
         }
 
@@ -323,7 +323,7 @@ namespace ModelView.Features.ChartSimple
         {
             foreach (var view in this.regionCharts.Values)
             {
-                view.CustomLineBehavior.ResetCustomLines(customLine);
+                view.CustomLineBehavior.RemoveLine(customLine);
             }
         }
 

@@ -286,7 +286,7 @@ namespace ModelView.Features.ChartSimple
             }
 
             // Recursion ends at the visual tree root, where null is returned.
-            return GetSubChartRegionsPanel(d.VisualParent());
+            return GetSubChartRegionsPanel(System.Windows.Media.VisualTreeHelper.GetParent(d));
         }
 
         /// <summary>

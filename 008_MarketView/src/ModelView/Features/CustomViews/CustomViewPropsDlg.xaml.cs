@@ -82,7 +82,7 @@ namespace ModelView.Features.CustomViews
                 if (_viewModel.IsDuplicateName)
                 {
                     return new MessageService().ConfirmYesNo(
-                        string.Format(Properties.Resources.DuplicateViewName, _viewModel.DisplayNameTrimmed, Properties.Resources.UPDATE_BUTTON_TEXT));
+                        string.Format(UiStrings.DuplicateViewName, _viewModel.DisplayNameTrimmed, UiStrings.UPDATE_BUTTON_TEXT));
                 }
                 else if (_viewModel.IsNameError)
                 {
@@ -98,7 +98,7 @@ namespace ModelView.Features.CustomViews
                 if (_viewModelModel.IsDuplicateName)
                 {
                     return new MessageService().ConfirmYesNo(
-                        string.Format(Properties.Resources.DuplicateViewName, _viewModelModel.DisplayNameTrimmed, Properties.Resources.UPDATE_BUTTON_TEXT));
+                        string.Format(UiStrings.DuplicateViewName, _viewModelModel.DisplayNameTrimmed, UiStrings.UPDATE_BUTTON_TEXT));
                 }
                 else if (_viewModelModel.IsNameError)
                 {

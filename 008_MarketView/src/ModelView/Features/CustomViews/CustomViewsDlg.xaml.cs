@@ -11,7 +11,6 @@ using Shared;
 using Infragistics.Windows.Controls;
 
 using ModelView.Views;
-using UI = Utilities.MessageUtils;
 
 public partial class CustomViewsDlg : Window
 {
@@ -25,7 +24,7 @@ public partial class CustomViewsDlg : Window
         DataContext = m_viewModel = viewModel;
         // The Tiled Usage tab is collapsed for global layouts. SetViewModel must run before the
         // tabs can raise SelectionChanged, since that handler dereferences m_viewModel.
-        customViewsTab.Visibility = viewModel.CustomViewsType == ViewType.Global ? Visibility.Collapsed : Visibility.Visible;
+        customViewsTab.Visibility = viewModel.CustomViewsType == ViewType.None ? Visibility.Collapsed : Visibility.Visible;
     }
 
     internal CustomViewManager ViewModel => m_viewModel;

@@ -19,136 +19,8 @@ namespace ModelView.Features.PropertyView
 {
     using MV = ModelView;
     
-    public sealed class PropertiesView : System.Windows.Window, System.Windows.Markup.IComponentConnector
+    public sealed partial class PropertiesView : System.Windows.Window
     {
-
-        
-        #pragma warning disable 1591
-    
-        internal ModelView.Features.PropertyView.PropertiesView rootView;
-        
-        internal Infragistics.Windows.Controls.TabItemEx DetailsTab;
-        
-        internal System.Windows.Controls.StackPanel HeaderPanel;
-        
-        internal System.Windows.Controls.StackPanel OptionsPanel;
-        
-        internal Infragistics.Windows.Controls.TabItemEx SelectionTab;
-        
-        internal ModelView.Features.PropertyView.PropertiesControl IndicatorSelector;
-        
-        internal Infragistics.Windows.Controls.TabItemEx CustomLinesTab;
-        
-        internal ModelView.Features.PropertyView.PropertiesControl CustomLineSelector;
-        
-        internal System.Windows.Controls.Button RestoreButton;
-        
-        internal System.Windows.Controls.Primitives.ToggleButton PopupToggle;
-        
-        internal System.Windows.Controls.Button ApplyAllButton;
-        
-        internal System.Windows.Controls.Button OkButton;
-        
-        private bool _contentLoaded;
-        
-        #pragma warning restore 1591
-
-        /// <summary>
-        /// InitializeComponent
-        /// </summary>
-        [System.Diagnostics.DebuggerNonUserCode()]
-        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
-        public void InitializeComponent()
-        {
-            if (_contentLoaded)
-            {
-                return;
-            }
-            _contentLoaded = true;
-            System.Uri resourceLocater = new System.Uri(((string)(ModelView.Literals.Urls.PROPERTIES_VIEW_XAML)), System.UriKind.Relative);
-            System.Windows.Application.LoadComponent(this, resourceLocater);
-        }
-        
-        /// <summary>
-        /// CreateEventDelegate
-        /// </summary>
-        [System.Diagnostics.DebuggerNonUserCode()]
-        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
-        internal System.Delegate CreateEventDelegate(System.Type delegateType, string handler) {
-            return System.Delegate.CreateDelegate(delegateType, this, handler);
-        }
-        
-        [System.Diagnostics.DebuggerNonUserCode()]
-        [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
-        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
-        void System.Windows.Markup.IComponentConnector.Connect(int connectionId, object target)
-        {
-            switch (connectionId)
-            {
-            case 1:
-                this.rootView = ((ModelView.Features.PropertyView.PropertiesView)(target));
-                return;
-            case 2:
-                this.DetailsTab = ((Infragistics.Windows.Controls.TabItemEx)(target));
-                return;
-            case 3:
-                this.HeaderPanel = ((System.Windows.Controls.StackPanel)(target));
-                return;
-            case 4:
-                ((System.Windows.Controls.Button)(target)).Click += new System.Windows.RoutedEventHandler(this.BackgroundColorReset);
-                return;
-            case 5:
-                this.OptionsPanel = ((System.Windows.Controls.StackPanel)(target));
-                return;
-            case 6:
-                this.SelectionTab = ((Infragistics.Windows.Controls.TabItemEx)(target));
-                return;
-            case 7:
-                this.IndicatorSelector = ((ModelView.Features.PropertyView.PropertiesControl)(target));
-                return;
-            case 8:
-                this.CustomLinesTab = ((Infragistics.Windows.Controls.TabItemEx)(target));
-                return;
-            case 9:
-                this.CustomLineSelector = ((ModelView.Features.PropertyView.PropertiesControl)(target));
-                return;
-            case 10:
-                this.RestoreButton = ((System.Windows.Controls.Button)(target));
-                this.RestoreButton.Click += new System.Windows.RoutedEventHandler(this.RestoreDefault_Click);
-                return;
-            case 11:
-                this.PopupToggle = ((System.Windows.Controls.Primitives.ToggleButton)(target));
-                return;
-            case 12:
-                ((System.Windows.Controls.Primitives.Popup)(target)).Closed += new System.EventHandler(this.HandlePopupClosed);
-                return;
-            case 13:
-                ((System.Windows.Controls.Button)(target)).Click += new System.Windows.RoutedEventHandler(this.SaveDefault_Click);
-                return;
-            case 14:
-                ((System.Windows.Controls.Button)(target)).Click += new System.Windows.RoutedEventHandler(this.LoadDefault_Click);
-                return;
-            case 15:
-                ((System.Windows.Controls.Button)(target)).Click += new System.Windows.RoutedEventHandler(this.RestoreDefault_Click);
-                return;
-            case 16:
-                ((System.Windows.Controls.Button)(target)).Click += new System.Windows.RoutedEventHandler(this.ApplyButton_Click);
-                return;
-            case 17:
-                this.ApplyAllButton = ((System.Windows.Controls.Button)(target));
-                this.ApplyAllButton.Click += new System.Windows.RoutedEventHandler(this.ApplyAllButton_Click);
-                return;
-            case 18:
-                this.OkButton = ((System.Windows.Controls.Button)(target));
-                this.OkButton.Click += new System.Windows.RoutedEventHandler(this.OKButton_Click);
-                return;
-            case 19:
-                ((System.Windows.Controls.Button)(target)).Click += new System.Windows.RoutedEventHandler(this.CancelButton_Click);
-                return;
-            }
-            this._contentLoaded = true;
-        }
-
         private readonly ChartDisplayState _viewModel;
 
         internal PropertiesView(IChartTab view)
@@ -180,10 +52,10 @@ namespace ModelView.Features.PropertyView
         {
             if (viewModel is ChartViewModel2)
             {
-                this.Title = MV.Application.LanguageResources.TreeView_Indicator_Indicator;
-                this.SetBinding(Window.IconProperty, new Binding { Source = FindResource(MV.Application.CommonResources.IndIcon) });
+                this.Title = UiStrings.TreeView_Indicator_Indicator;
+                this.SetBinding(Window.IconProperty, new Binding { Source = FindResource(UiStrings.IndIcon) });
                 this.Uid = ResourceStrings.Lookup(143500);
-                this.ToolTip = MV.Application.LanguageResources.TreeView_Indicator_Indicator;
+                this.ToolTip = UiStrings.TreeView_Indicator_Indicator;
                 ApplyAllButton.Visibility = Visibility.Visible;
                 CustomLinesTab.Visibility = Visibility.Visible;
                 DetailsTab.Visibility = Visibility.Visible;
@@ -193,8 +65,8 @@ namespace ModelView.Features.PropertyView
             }
             else if (viewModel is IntelliScanViewModel)
             {
-                this.Title = MV.Application.LanguageResources.TreeView_Indicator_IntelliScan;
-                this.SetBinding(Window.IconProperty, new Binding { Source = FindResource(MV.Application.CommonResources.IntelliScanIcon) });
+                this.Title = UiStrings.TreeView_Indicator_IntelliScan;
+                this.SetBinding(Window.IconProperty, new Binding { Source = FindResource(UiStrings.IntelliScanIcon) });
                 this.Uid = ResourceStrings.Lookup(143500);
                 this.ToolTip = ResourceStrings.Lookup(143631);
                 ApplyAllButton.Visibility = Visibility.Visible;
@@ -207,7 +79,7 @@ namespace ModelView.Features.PropertyView
             else if (viewModel is GridViewModel)
             {
                 this.Title = ResourceStrings.Lookup(143676);
-                this.SetBinding(Window.IconProperty, new Binding { Source = FindResource(MV.Application.CommonResources.GridIcon) });
+                this.SetBinding(Window.IconProperty, new Binding { Source = FindResource(UiStrings.GridIcon) });
                 this.Uid = ResourceStrings.Lookup(143500);
                 this.ToolTip = ResourceStrings.Lookup(143707);
                 ApplyAllButton.Visibility = Visibility.Visible;
@@ -219,8 +91,8 @@ namespace ModelView.Features.PropertyView
             }
             else if (viewModel is TreeViewIndicator)
             {
-                this.Title = MV.Application.LanguageResources.TreeView_IndicatorTree_IndicatorTree;
-                this.SetBinding(Window.IconProperty, new Binding { Source = FindResource(MV.Application.CommonResources.TreeViewIcon) });
+                this.Title = UiStrings.TreeView_IndicatorTree_IndicatorTree;
+                this.SetBinding(Window.IconProperty, new Binding { Source = FindResource(UiStrings.TreeViewIcon) });
                 this.Uid = ResourceStrings.Lookup(143500);
                 this.ToolTip = ResourceStrings.Lookup(143856);
                 ApplyAllButton.Visibility = Visibility.Collapsed;
@@ -260,7 +132,7 @@ namespace ModelView.Features.PropertyView
             }
             catch (Exception ex)
             {
-                Slps.ErrorManager.ReportError(ex, $"{Slps.Messages.Errors.EXCEPTION_LINE_DISPLAY} { line?.Id}");
+                ErrorLogger.LogError(ex, $"{UiStrings.EXCEPTION_LINE_DISPLAY} { line?.Id}");
             }
             CustomLineSelector.InitialSelection(customLine);
 
@@ -331,8 +203,8 @@ namespace ModelView.Features.PropertyView
 
         private async void SaveDefault_Click(object sender, RoutedEventArgs e)
         {
-            if (MessageBox.Show(MV.Maintenance.Resources.LanguageResources.SaveDefaultSettings + _viewModel.GetViewKind() + MV.Maintenance.Resources.LanguageResources.OverwrittenMessage,
-                MV.Maintenance.Resources.LanguageResources.SaveDefaultSettings, MessageBoxButton.YesNo, MessageBoxImage.Question,
+            if (MessageBox.Show(UiStrings.SaveDefaultSettings + _viewModel.GetViewKind() + UiStrings.OverwrittenMessage,
+                UiStrings.SaveDefaultSettings, MessageBoxButton.YesNo, MessageBoxImage.Question,
                 MessageBoxResult.Yes) == MessageBoxResult.Yes)
             {
                 Mouse.OverrideCursor = Cursors.Wait;
@@ -343,7 +215,7 @@ namespace ModelView.Features.PropertyView
                 }
                 catch (Exception ex)
                 {
-                    Slps.ErrorManager.ReportError(ex);
+                    ErrorLogger.Log(ex);
                 }
                 finally
                 {
@@ -363,7 +235,7 @@ namespace ModelView.Features.PropertyView
             }
             catch (Exception ex)
             {
-                Slps.ErrorManager.ReportError(ex);
+                ErrorLogger.Log(ex);
             }
             finally
             {
@@ -384,7 +256,7 @@ namespace ModelView.Features.PropertyView
             }
             catch (Exception ex)
             {
-                ErrorReport.HandleError(ex, Views.ErrorReportType.NonCriticalError, Slps.Messages.Errors.EXCEPTION_RESTORE_DEFAULT_ACTION, false);
+                ErrorReport.HandleError(ex, Views.ErrorReportType.NonCriticalError, UiStrings.EXCEPTION_RESTORE_DEFAULT_ACTION, false);
             }
             finally
             {

@@ -17,6 +17,7 @@ namespace ModelView.Features.TiledCharts
     using ModelView.Views.Helpers;
     using Utility;
     using Utility.Helpers;
+    using Utility.Logging;
     using Utility.Messaging;
     using Utility.Wpf.Helpers;
     using Themes;
@@ -249,7 +250,7 @@ namespace ModelView.Features.TiledCharts
                         var tv = allViews.ElementAtOrDefault(index);
                         if (tv == null)
                         {
-                            Logging.Debug($"Failed to load tvm with index {r}:{c} view panel");
+                            Log.Diagnostics($"Failed to load tvm with index {r}:{c} view panel");
                             continue;
                         }
 
@@ -285,7 +286,7 @@ namespace ModelView.Features.TiledCharts
             }
             catch (Shared.UnknownFormulaException ex)
             {
-                Logging.Error(ex, "Unknown formula while loading tiled charts");
+                Log.Error(ex, "Unknown formula while loading tiled charts");
                 new MessageService().ShowError(ex.Message);
             }
             catch (Exception ex)

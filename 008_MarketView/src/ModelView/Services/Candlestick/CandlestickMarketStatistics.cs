@@ -175,6 +175,18 @@ public class CandlestickMarketStatistics
         return (null, null);
     }
 
+    /// <summary>
+    /// The pattern's accuracy and count on this market; false when the market has none.
+    /// </summary>
+    public bool TryGetStatisticsByPattern(CandlestickPatternType patternType, out float? accuracy, out int? count)
+    {
+        (accuracy, count) = GetMarketAccuracyAndCountForPattern(patternType);
+        return accuracy.HasValue;
+    }
+
+    public static Shared.CandlestickPatternConfidenceLevel GetConfidenceLevel(float? accuracy, int? count) =>
+        CandlestickPatterns.GetPatternAccuracyLevel(accuracy, count);
+
     #endregion
 
     #region Private methods and functions
@@ -208,7 +220,7 @@ public class CandlestickMarketStatistics
         _patternMarketAccuracyPercentages = new Dictionary<CandlestickPatternType, float>();
         _patternGlobalAccuracyPercentages = new Dictionary<CandlestickPatternType, float>();
         _patternMarketCounts = new Dictionary<CandlestickPatternType, int>();
-        _marketAccuracyInfo = CandlestickAccuracyInformation.GetMarketAccuracyInformation(_marketId);
+        _marketAccuracyInfo = BusinessServer.BusinessMgr.Instance.GetCandlestickPatternsAccuracyForMarket(_marketId);
 
         // With no accuracy information the dictionaries stay empty but non-null, so the early
         // return above stops any retry.

@@ -2,6 +2,7 @@ using Infragistics.Controls.Menus;
 using Infragistics.Controls.Menus.Primitives;
 using ModelView.Models;
 using Utility.Helpers;
+using Utility.Wpf.Helpers;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
@@ -43,7 +44,7 @@ namespace ModelView.Views.Controls
                 if (tree.IsVerticallyScrolled)
                 {
                     visibleNodes.AddRange(this.VisibleNodes);
-                    var verticalScrollBar = this.FindAllChildrenByType<ScrollBar>().FirstOrDefault();
+                    var verticalScrollBar = this.VisualDescendants<ScrollBar>().FirstOrDefault();
                     var verticalOffset = verticalScrollBar == null ? 0.0 : verticalScrollBar.Value;
                     var fixedHeaderTotal = 0.0;
 

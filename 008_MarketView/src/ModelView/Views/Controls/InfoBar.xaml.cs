@@ -9,7 +9,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
 using Utility.Helpers;
-using Utility.ExtensionMethods;
 using Utility.Messaging;
 
 namespace ModelView.Views.Controls
@@ -43,7 +42,7 @@ namespace ModelView.Views.Controls
                 {
                     // Closes the bar before the dialog opens, so the bar is already collapsed
                     // while the dialog blocks.
-                    this.ActualDispatcher()
+                    this.Dispatcher
                         .Invoke(CloseInfoBar, DispatcherPriority.Normal);
                     ShowNotificationsDetails();
                 };

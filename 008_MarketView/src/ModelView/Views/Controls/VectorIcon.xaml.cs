@@ -1,5 +1,6 @@
 namespace ModelView.Views.Controls
 {
+    using MarketView;
     using ModelView.ViewModels;
     using System.Windows;
     using System.Windows.Controls;
@@ -28,7 +29,7 @@ namespace ModelView.Views.Controls
         public VectorIcon()
         {
             // A found resource replaces the LightGray default; otherwise the default stays.
-            Brush disabled = (Brush)StyleSource.GetOrFindResource("foldingDisabledBackgroundBrush");
+            Brush disabled = (Brush)this.GetResource("foldingDisabledBackgroundBrush");
             if (disabled != null)
                 DisabledColor = disabled;
 

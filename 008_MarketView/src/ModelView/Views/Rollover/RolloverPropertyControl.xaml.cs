@@ -8,6 +8,7 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
 using Utility.Helpers;
+using ViewMarket = ModelView.Models.ViewMarket;
 
 namespace ModelView.Views.Rollover
 {
@@ -124,11 +125,11 @@ namespace ModelView.Views.Rollover
             options.Add(new RolloverParamsFirstDayOfExpirationMonth());
 
             RolloverParamsDaysBeforeExpration newDaysBeforeExpiration = new RolloverParamsDaysBeforeExpration();
-            newDaysBeforeExpiration.DaysBeforeExpiration = daysBeforeExpiration == null ? 1 : daysBeforeExpiration.DaysBeforeExpiration;
+            newDaysBeforeExpiration.Days = daysBeforeExpiration == null ? 1 : daysBeforeExpiration.Days;
             options.Add(newDaysBeforeExpiration);
 
             RolloverParamsDayOfPreviousMonth newDayOfPreviousMonth = new RolloverParamsDayOfPreviousMonth();
-            newDayOfPreviousMonth.BusinessDay = dayOfPreviousMonth == null ? 20 : dayOfPreviousMonth.BusinessDay;
+            newDayOfPreviousMonth.Day = dayOfPreviousMonth == null ? 20 : dayOfPreviousMonth.Day;
             options.Add(newDayOfPreviousMonth);
 
             return options;
@@ -268,9 +269,9 @@ namespace ModelView.Views.Rollover
             if (first != null)
                 return "First Business Day of Expiration Month";
             if (dayOfPreviousMonth != null)
-                return string.Format("Business Day {0} Previous Month", dayOfPreviousMonth.BusinessDay);
+                return string.Format("Business Day {0} Previous Month", dayOfPreviousMonth.Day);
             if (daysBeforeExpiration != null)
-                return string.Format("{0} Day(s) or Less Before Expiration", daysBeforeExpiration.DaysBeforeExpiration);
+                return string.Format("{0} Day(s) or Less Before Expiration", daysBeforeExpiration.Days);
 
             return "Unknown";
         }
@@ -287,8 +288,15 @@ namespace ModelView.Views.Rollover
 
             RolloverParamsDaysBeforeExpration daysBeforeExpiration = new RolloverParamsDaysBeforeExpration();
             // The seed takes its day count from the application-wide futures setting.
-            daysBeforeExpiration.DaysBeforeExpiration = ApplicationContext.Instance.FuturesNumberOfDaysPriorToContractExpirationBeforeSwitching;
+            daysBeforeExpiration.Days = ApplicationContext.Instance.FuturesNumberOfDaysPriorToContractExpirationBeforeSwitching;
             Overrides.Add(node, daysBeforeExpiration );
+        }
+
+        private void HandleOptionSelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            // The rule picked in the list becomes the node's own rule.
+            if (e.AddedItems.Count > 0)
+                CurrentOption = e.AddedItems[0].GetType();
         }
 
         private void ResetToParent_Click(object sender, RoutedEventArgs e)

@@ -62,7 +62,7 @@ namespace ModelView.Views.VP9Upgrade
 
 				this.AdvanceProgressBar(95, AppMessages.MigratingStartupItems);
 				PortfolioRecentFilesViewModel.Instance.RestoreLastPosition(lastPortfolioPath);
-				ApplicationContext.Instance.StartupItems.ForFileType(DocumentFileType.RptPortfolio, lastPortfolioPath);
+				ApplicationContext.Instance.StartupItems.OpenAtStartup(DocumentFileType.Portfolio, lastPortfolioPath);
 
 				this.AdvanceProgressBar(98, AppMessages.MigratingItemRecentFilesForVP9);
 
@@ -72,7 +72,7 @@ namespace ModelView.Views.VP9Upgrade
 				}
 
 				IntelliScanRecentFilesViewModel.Instance.RestoreLastPosition(lastItemFilePath);
-				ApplicationContext.Instance.StartupItems.ForFileType(DocumentFileType.CategoryTree, lastItemFilePath);
+				ApplicationContext.Instance.StartupItems.OpenAtStartup(DocumentFileType.IntelliScan, lastItemFilePath);
 
 				this.AdvanceProgressBar(100, AppMessages.B2CUpgradeMigratedRecentFilesOutOf
 					.FormatInvariant(portfolioPaths.Count(), portfolioPaths.Select(path => AppMessages.RecentFileListItem.FormatInvariant(Path.GetFileName(path))).Join(Strings.CommaSpaceSeparator)));

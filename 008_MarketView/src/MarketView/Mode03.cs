@@ -1,0 +1,14 @@
+namespace MarketView
+{
+    /// <summary>
+    /// What an indicator request does on a chart: Low updates indicators already shown, Medium adds
+    /// indicators, High removes them, Retry rebuilds the chart after a failed load.
+    /// </summary>
+    internal enum Mode03
+    {
+        Low,
+        Medium,
+        High,
+        Retry,
+    }
+}

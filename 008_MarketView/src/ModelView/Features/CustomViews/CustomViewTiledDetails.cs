@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+
+namespace ModelView.Features.CustomViews
+{
+    /// <summary>
+    /// The tiled-template part of the custom view properties dialog; it shows the tiled template item
+    /// that the dialog's DataContext holds.
+    /// </summary>
+    public class CustomViewTiledDetails : UserControl
+    {
+    }
+}

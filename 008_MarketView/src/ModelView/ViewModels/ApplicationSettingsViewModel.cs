@@ -1,0 +1,123 @@
+using System.Collections.Generic;
+using System.Linq;
+using BusinessServer;
+using ModelView.Models;
+using Settings = ModelView.Properties.Settings;
+
+namespace ModelView.ViewModels
+{
+	/// <summary>
+	/// The settings dialog's values, read from the user's settings when it opens. The crosshair
+	/// style is kept as it was, so that Cancel can put back what the dialog changed live.
+	/// </summary>
+	internal sealed class ApplicationSettingsViewModel : ObservableModelBase
+	{
+		private readonly string initialCrosshairColors;
+		private readonly int initialCrosshairThickness;
+		private readonly int initialCrosshairLineType;
+		private List<TreeViewIndicator> indicators;
+		private string webSearchTemplate;
+		private string customViewLocation;
+		private bool isCustomFontSize;
+		private int customLineThickness;
+
+		public ApplicationSettingsViewModel()
+		{
+			var settings = Settings.Default;
+			initialCrosshairColors = settings.CrosshairThemeColors;
+			initialCrosshairThickness = settings.CrosshairThickness;
+			initialCrosshairLineType = settings.CrosshairLineType;
+			DefaultView = (ViewKind)settings.DefaultViewToOpen;
+			HideUnlicensedMarket = ApplicationContext.Instance.HideUnlicensedMarket;
+			webSearchTemplate = ApplicationContext.Instance.WebSearchTemplate;
+			customViewLocation = ApplicationSettings.Instance.TemplateLocation;
+			isCustomFontSize = ApplicationContext.Instance.FontSizeKind != ApplicationContext.Instance.DefaultFontSizeKind;
+		}
+
+		public ViewKind DefaultView { get; set; }
+
+		public bool HideUnlicensedMarket { get; set; }
+
+		public string WebSearchTemplate
+		{
+			get => webSearchTemplate;
+			set
+			{
+				if (SetProperty(ref webSearchTemplate, value))
+					OnPropertyChangedEx(nameof(WebSearchTemplateExpanded), nameof(WebSearchExample));
+			}
+		}
+
+		/// <summary>
+		/// The web search template as it is stored: without surrounding blanks.
+		/// </summary>
+		public string WebSearchTemplateExpanded => WebSearchTemplate?.Trim() ?? string.Empty;
+
+		/// <summary>
+		/// The web search for the first market of the catalogue; the template itself without one.
+		/// </summary>
+		public string WebSearchExample
+		{
+			get
+			{
+				var market = MarketManager.Instance.GetAllComplexMarkets().FirstOrDefault();
+				return market == null
+					? WebSearchTemplateExpanded
+					: ApplicationContext.ComposeWebSearchTerm(WebSearchTemplateExpanded, market.ExchangeSymbol, market.MarketName, DataMgr.Instance.Exchange(market.ExchangeId)?.Name, market.CategoryName);
+			}
+		}
+
+		public int CrosshairThickness => Settings.Default.CrosshairThickness;
+
+		public int CrosshairLineType => Settings.Default.CrosshairLineType;
+
+		/// <summary>
+		/// 0 means the line style's own thickness.
+		/// </summary>
+		public int CustomLineThickness
+		{
+			get => customLineThickness;
+			set => SetProperty(ref customLineThickness, value);
+		}
+
+		public bool IsCustomFontSize
+		{
+			get => isCustomFontSize;
+			set => SetProperty(ref isCustomFontSize, value);
+		}
+
+		public string CustomViewLocation
+		{
+			get => customViewLocation;
+			set => SetProperty(ref customViewLocation, value);
+		}
+
+		/// <summary>
+		/// The catalogue's indicators as the product database defines them, read once.
+		/// </summary>
+		public IEnumerable<TreeViewIndicator> Indicators =>
+			indicators ??= IndicatorManager.Instance.GetIndicators()
+				.Select(indicator => (Indicator: indicator, Default: IndicatorManager.Instance.LoadFactoryDefaultIndicator(indicator)))
+				.Where(pair => pair.Default != null)
+				.Select(pair =>
+				{
+					pair.Default.CopyId = pair.Indicator.CopyId;
+					return new TreeViewIndicator(new ViewIndicator(pair.Default), null);
+				})
+				.ToList();
+
+		/// <summary>
+		/// Saves the web search template and the font size choice.
+		/// </summary>
+		public void SaveUserSettings()
+		{
+			ApplicationContext.Instance.WebSearchTemplate = WebSearchTemplateExpanded;
+			if (!IsCustomFontSize)
+				ApplicationContext.Instance.FontSizeKind = ApplicationContext.Instance.DefaultFontSizeKind;
+			ApplicationContext.Instance.SaveState();
+		}
+
+		public void RestoreCrosshairState() =>
+			Themes.ThemeHelper.SaveCrosshairStyle(initialCrosshairColors, initialCrosshairThickness, initialCrosshairLineType);
+	}
+}
