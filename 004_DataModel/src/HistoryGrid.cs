@@ -109,5 +109,11 @@ namespace DataModel
 				}
 			}
 		}
+
+		/// <summary>
+		/// The template whose history grid settings this grid took when it was set up; null until
+		/// then. Not saved.
+		/// </summary>
+		public Guid? History { get; set; }
 	}
 }

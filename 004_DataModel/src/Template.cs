@@ -225,6 +225,12 @@ namespace DataModel
 
 		public bool CanHideTemplate => !IsStandardTemplate;
 
+		/// <summary>
+		/// The template whose history grid settings a new history grid of this template takes;
+		/// null for its own. Not saved.
+		/// </summary>
+		public Guid? History { get; set; }
+
 		public bool IsVisible => !this.IsHidden;
 
 		/// <summary>

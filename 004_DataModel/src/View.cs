@@ -360,6 +360,11 @@ namespace DataModel
         /// </summary>
         public bool HasPreferences { get; set; }
 
+        /// <summary>
+        /// The view takes new bars as they arrive; a template refreshed from the view keeps it.
+        /// </summary>
+        public bool AutoUpdate { get; set; }
+
         #endregion
 
     }

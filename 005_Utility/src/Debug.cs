@@ -15,5 +15,7 @@ namespace Utility
                 Log.SetLogLevel(level);
             }
         }
+
+        public static void Error(System.Exception exception, string message) => Log.Error(exception, message);
     }
 }

@@ -112,7 +112,7 @@ namespace Infragistics.Windows.DockManager.Dragging
 
 namespace Infragistics.Windows.DockManager.Events
 {
-    public class PaneOptionsMenuOpeningEventArgs : RoutedEventArgs { public ObservableCollection<object> Items { get; } = new ObservableCollection<object>(); }
+    public class PaneOptionsMenuOpeningEventArgs : RoutedEventArgs { public ItemCollection Items { get; set; } }
     public class FilesMenuOpeningEventArgs : RoutedEventArgs { public ObservableCollection<object> MenuItems { get; } = new ObservableCollection<object>(); }
     public class PaneClosedEventArgs : RoutedEventArgs { }
     public class PaneClosingEventArgs : RoutedEventArgs { public bool Cancel { get; set; } }

@@ -22,7 +22,7 @@ namespace Infragistics.Controls.Menus
     }
 
     public class XamDataTreeNodesCollection : ObservableCollection<XamDataTreeNode> { }
-    public class XamDataTreeNodeControl : ContentControl { }
+    public class XamDataTreeNodeControl : ContentControl { public XamDataTreeNode Node { get; set; } }
     public class XamDataTreeNodeDataContext { public object Data { get; set; } }
     public class SelectedNodesCollection : ObservableCollection<XamDataTreeNode> { }
     public class TreeSelectionSettings { public SelectedNodesCollection SelectedNodes { get; } = new SelectedNodesCollection(); }

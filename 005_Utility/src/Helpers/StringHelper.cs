@@ -74,6 +74,8 @@ namespace Utility.Helpers
          return String.IsNullOrWhiteSpace(str);
       }
 
+      public static bool IsDefined(this string str) => !str.IsEmpty();
+
       public static string EmptyIfNull(this string str)
       {
          return str == null ? String.Empty : str;

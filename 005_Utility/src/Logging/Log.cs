@@ -82,6 +82,8 @@ namespace Utility.Logging
         public static void Warning(Exception exception, string format = null, params object[] args) => Entry(Level.Warning, exception, format, args);
         public static void Error(string format, params object[] args) => Entry(Level.Error, null, format, args);
         public static void Error(Exception exception, string format = null, params object[] args) => Entry(Level.Error, exception, format, args);
+        public static void Message(string format, params object[] args) => Info(format, args);
+        public static void Exception(Exception exception) => Error(exception);
 
         /// <summary>
         /// Writes the message whatever the level.

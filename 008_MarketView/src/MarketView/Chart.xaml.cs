@@ -22,7 +22,7 @@ namespace MarketView
     {
         public void ApplyStyling()
         {
-            this.viewModel.ChartBackgroundColorOverride = Brushes.White;
+            this.viewModel.ChartBackgroundColorOverride = Colors.White.ToString();
             Themes.ThemeHelper.SetReportTheme(this);
             this.SetValue(TextBlock.ForegroundProperty, Brushes.Black);
             this.ChartAreaBorder.Background = Brushes.White;

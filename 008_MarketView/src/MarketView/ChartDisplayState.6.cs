@@ -144,5 +144,50 @@ namespace MarketView {
 			IsDirty = false;
 			OnPropertyChanged(ResourceStrings.Lookup(103981));
 		}
+
+		/// <summary>
+		/// The properties dialog brackets Apply with BeginApply and SaveIndicatorProperties; the
+		/// state is busy in between.
+		/// </summary>
+		public void BeginApply() => BeginBusy();
+
+		public Task ApplyStateAsync(bool forceReload) => ApplyAsync(forceReload);
+
+		/// <summary>
+		/// Ends the apply; the portfolio holding the view is marked for saving.
+		/// </summary>
+		public void SaveIndicatorProperties() {
+			EndBusy();
+			PortfolioViewModel.MarkAsDirty();
+		}
+
+		/// <summary>
+		/// "Save default": the settings are applied, then written into the standard template for
+		/// the view's kind, which is saved and announced; a chart host is reset.
+		/// </summary>
+		public async Task RefreshStateAsync() {
+			await ApplyAsync(false);
+			RefreshMode mode = new RefreshMode { Owner = this, SelectedTemplate = BusinessServer.TemplateManager.Instance.StandardTemplate };
+			DataModel.IView view = null;
+			switch (source) {
+				case ChartViewModel2 chart:
+					view = chart.ChartModelView;
+					mode.ViewKind = Shared.ViewType.Chart;
+					break;
+				case IntelliScanViewModel scan:
+					view = scan.Model?.View;
+					mode.ViewKind = Shared.ViewType.IntelliScanGrid;
+					break;
+				case GridViewModel grid:
+					view = grid.Model?.View;
+					mode.ViewKind = Shared.ViewType.HistoryGrid;
+					break;
+			}
+			if (view == null || mode.SelectedTemplate == null) {
+				return;
+			}
+			mode.SelectedTemplate.ApplyFrom(view);
+			mode.ApplyTemplate();
+		}
 	}
 }

@@ -66,7 +66,7 @@ namespace MarketView
                 AllDates = pbars.Bars.Select(p => p.StartTime).ToList();
             }
             IsStale = false;
-            var lastPBarDate = StaleDataCheckService.Instance.GetLocalDateTimeOfLastPBar(exchange.Id);
+            var lastPBarDate = StaleDataCheckService.Instance.GetLastRefreshTime(exchange.Id);
             LastUpdateInfo = new[] { new ValueTuple<long, DateTime>(exchange.Id, lastPBarDate) };
             Log.Info("{0}", $"\"{GetTitle()}\" last P-Bar: \"{lastPBarDate}\".");
             UpdatePageBounds();

@@ -166,6 +166,12 @@ namespace MarketView
         public bool JustAddedByUser { get; set; }
 
         /// <summary>
+        /// Whether the chart shows the line (and its price on the axis); a line is shown until
+        /// hidden.
+        /// </summary>
+        public bool IsVisible { get; set; } = true;
+
+        /// <summary>
         /// Set while the user drags the line; IsAnyDragging tells whether any line is dragged.
         /// </summary>
         public bool IsDragging

@@ -509,7 +509,7 @@ namespace MarketView
             return !GetActivePanes(docManager, PaneNavigationOrder.ActivationOrder).Any();
         }
 
-        internal static void CleanupMenuSeparators(ItemCollection items)
+        internal static void CleanupMenuSeparators(System.Collections.IList items)
         {
             foreach (MenuItem menuItem in items.OfType<MenuItem>().ToList()) {
                 if (ValueHelper.In<string>(menuItem.Header as string, new string[] { ResourceStrings.Lookup(197627), ResourceStrings.Lookup(197636), ResourceStrings.Lookup(197655) })) {

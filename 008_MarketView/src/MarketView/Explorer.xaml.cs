@@ -9,6 +9,7 @@ using Infragistics.Controls.Menus;
 using Infragistics.Windows.Controls;
 using ModelView.Helpers;
 using ModelView.Models;
+using Utility.Wpf.Helpers;
 
 namespace MarketView
 {
@@ -260,7 +261,7 @@ namespace MarketView
         void DeferInitialization()
         {
             // Widths are assigned after a quarter-second delay on the dispatcher.
-            this.Dispatcher.Delay(AssignPortfolioColumnWidths, TimeSpan.FromSeconds(0.25));
+            this.Dispatcher.BeginInvokeOnceWithDelay(AssignPortfolioColumnWidths, TimeSpan.FromSeconds(0.25));
         }
 
         /// <summary>

@@ -29,7 +29,7 @@ namespace MarketView
                     bool hasLoaded = InstanceHolder50.Invoke(SeriesIndicatorGetter.Invoke(DataPresenter));
 
                     if (seasonalityEnabled && ApplicationContext.Instance.IsSeasonalityLicensed)
-                        await ShowSeasonalityAsync(item.Symbol, hasLoaded);
+                        await ShowMarketPropertiesAsync(item.Symbol, hasLoaded);
 
                     if (openCharts)
                         await CollectionHelper.OpenViewsFromIntelliscan(ViewKind.Chart,
@@ -40,7 +40,7 @@ namespace MarketView
                     // The right pane is refreshed only when the data had not loaded and the pane
                     // is visible; the non-short-circuit & evaluates both sides.
                     if (!hasLoaded & paneVisible)
-                        await RefreshRightPaneAsync();
+                        await DispatchYieldAsync();
                 }
                 catch (Exception e)
                 {

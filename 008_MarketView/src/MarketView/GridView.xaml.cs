@@ -25,6 +25,7 @@ using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 using Themes;
 using Utility.Helpers;
+using Utility.Logging;
 using Utility.Wpf.Helpers;
 
 namespace MarketView
@@ -752,7 +753,7 @@ namespace MarketView
                     var market = viewModel.MarketFromSymbol(row.Symbol);
                     // Uses the format of the indicator item behind the source field. The result is
                     // empty when the symbol has no market.
-                    cellValue.Value = market == null ? "" : market.FormatValue(indicatorItem.Format, cellValue.Value);
+                    cellValue.Value = market == null ? "" : MarketFormatter.ToString(market, indicatorItem.Format, cellValue.Value);
                 }
             }
         }
@@ -955,7 +956,7 @@ namespace MarketView
 
         private void dateRangeControl_DropDownClosed(object sender, EventArgs e)
         {
-            var range = Functions.GetEnumFromDescription<BarRange>(dateRangeComboBox.SelectedItem as string);
+            var range = EnumUtils.GetEnumFromDescription<BarRange>(dateRangeComboBox.SelectedItem as string);
             // Only the Custom range opens the popup. Other ranges are applied through the combo
             // box's binding.
             customDatesPopup.IsOpen = (range == BarRange.Custom);
@@ -966,7 +967,7 @@ namespace MarketView
             if (template == null)
                 return;
 
-            Log.Message(string.Format(ResourceStrings.Lookup(182679), template.Key));
+            Log.Message(string.Format(ResourceStrings.Lookup(182679), template.Name));
 
             // The presenter is reset before the template is applied, so fields from the previous
             // view are rebuilt and not merged.

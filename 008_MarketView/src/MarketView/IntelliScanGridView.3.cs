@@ -68,7 +68,7 @@ namespace MarketView
 
             if (e.Source == DataPresenter)
             {
-                await ReloadAsync();
+                await WaitForPortfolioAsync();
             }
         }
 
@@ -78,18 +78,18 @@ namespace MarketView
             {
                 // Refreshes only when the seasonality preview box is checked; an unset state
                 // counts as unchecked.
-                await RefreshAsync(false, true, 0);
+                await ProcessItemsAsync(false, true, 0);
             }
         }
 
         private async void OnRefresh(object sender, RoutedEventArgs e)
         {
-            await RefreshAsync(false, true, 0);
+            await ProcessItemsAsync(false, true, 0);
         }
 
         private async void OnReload(object sender, RoutedEventArgs e)
         {
-            await ReloadAsync();
+            await WaitForPortfolioAsync();
         }
 
         private async void OnOpenAll(object sender, RoutedEventArgs e)

@@ -35,7 +35,7 @@ namespace MarketView {
         private async System.Threading.Tasks.Task ShowMarketPropertiesAsync(ModelView.Models.ViewSymbol viewSymbol, bool wasOpen) {
             if (this.propertiesView != null)
             {
-                await this.propertiesView.ca9078998ea2ec59bfa36c059a283b256(viewSymbol, BusinessServer.UserSettingsManager.MarketPropertiesTabKind.IotManager);
+                await this.propertiesView.ca9078998ea2ec59bfa36c059a283b256(viewSymbol, BusinessServer.UserSettingsManager.MarketPropertiesTabKind.Seasonality);
                 return;
             }
             
@@ -44,7 +44,7 @@ namespace MarketView {
                 Holder0722.cf74c20d2d15aa6583d86c62ec355a958(SeriesIndicatorGetter.cf74c20d2d15aa6583d86c62ec355a958(this.DataPresenter), false);
             }
             
-            this.propertiesView = ModelView.Views.MarketPropertiesView.c1745a27bae4f73c6c7905faab9668924(viewSymbol, BusinessServer.UserSettingsManager.MarketPropertiesTabKind.IotManager, null);
+            this.propertiesView = ModelView.Views.MarketPropertiesView.c1745a27bae4f73c6c7905faab9668924(viewSymbol, BusinessServer.UserSettingsManager.MarketPropertiesTabKind.Seasonality, null);
             
             this.propertiesView.Closing += new System.ComponentModel.CancelEventHandler(this.HandleCurrentMarketPropertyViewClosing);
             

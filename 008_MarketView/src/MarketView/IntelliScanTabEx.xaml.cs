@@ -288,7 +288,7 @@ namespace MarketView
 				null :
 				selectedChartObject.Symbol;
 
-			var marketProperties = ModelView.Views.MarketPropertiesView.GetMarketPropertiesDuplicate(selectedSymbol, null, null);
+			var marketProperties = ModelView.Views.MarketPropertiesView.ShowMarketPropertiesView(selectedSymbol, null, null);
 		}
 		/// <summary>
 		/// Handles web search command execution.

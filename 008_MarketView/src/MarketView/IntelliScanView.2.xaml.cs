@@ -111,10 +111,10 @@ namespace MarketView
         {
             // Unsubscribes the license, dispatcher and message handlers so this view no longer
             // receives them after disposal.
-            propertiesView?.SafeDispose();
-            LicenseManagement.LicenseChanged -= LicenseChanged;
+            propertiesView?.CloseView();
+            Slps.License.LicenseChanged -= LicenseChanged;
             Dispatcher.UnhandledException -= Dispatcher_UnhandledException;
-            MessageAggregator.Default.Unregister(this);
+            Utility.Messaging.Messenger.Default.Unregister(this);
             indicatorsHelper?.Dispose();
             viewModel?.Dispose();
             infoBar.Cleanup();
@@ -207,7 +207,7 @@ namespace MarketView
 
             // Print colours stay on until ReportCompleted switches them off, so every
             // GenerateReport call must be followed by ReportCompleted.
-            viewModel.UpdateColorsForPrint(on: true);
+            viewModel.UpdateColorsForPrint(inReport: true);
             var embeddedVisualReport = new EmbeddedVisualReportSection(datapresenter);
             report.Sections.Add(embeddedVisualReport);
             return report;
@@ -221,7 +221,7 @@ namespace MarketView
             // cell, record and selection, then filtering and the snapshot image.
             ThemeHelper.ClearReportTheme(GetDataPresenter());
 
-            viewModel.UpdateColorsForPrint(on: false);
+            viewModel.UpdateColorsForPrint(inReport: false);
             GetDataPresenter().ActiveCell = savedCellState.cell;
             GetDataPresenter().ActiveDataItem = savedCellState.dataItem;
             GetDataPresenter().ActiveRecord = savedCellState.record;
@@ -542,7 +542,7 @@ namespace MarketView
             }
             catch (Exception exc)
             {
-                MessageBoxService.ShowReport(exc);
+                new MessageService().ShowError(exc);
             }
         }
 

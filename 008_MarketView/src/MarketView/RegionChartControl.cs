@@ -18,6 +18,16 @@ namespace MarketView
         /// </summary>
         FrameworkElement Catcher { get; }
 
+        /// <summary>
+        /// The elements that catch the mouse under and beside the right axis, and over the price
+        /// axis.
+        /// </summary>
+        FrameworkElement RightCatcherBottom { get; }
+
+        FrameworkElement RightCatcherRight { get; }
+
+        FrameworkElement PriceCatcher { get; }
+
         AnnotationsCanvas AnnotationCanvas { get; }
 
         bool IsVisible { get; }

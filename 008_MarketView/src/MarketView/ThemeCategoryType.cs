@@ -22,7 +22,7 @@ namespace MarketView
         public override bool Matches(ViewSymbol a)
         {
             // A symbol with no market is checked with group key -1.
-            return MarketCatalog.HasMarketForGroup((a?.Market?.GetBriefKey()) ?? -1);
+            return MarketCatalog.HasMarketForGroup((a?.Market?.GroupId) ?? -1);
         }
         #endregion
 
@@ -32,7 +32,7 @@ namespace MarketView
             if (null != childCategories) return;
 
             // Only themes registered by themselves are kept; each brief key is narrowed to short.
-            var subtype = from key in MarketCatalog.Themes.Select(c => new MarketViewCategory(this, c.GetOriginalKey(), (short)c.GetBriefKey())) where key.IsRegisteredByItself select key;
+            var subtype = from key in MarketCatalog.Themes.Select(c => new MarketViewCategory(this, c.Name, (short)c.Id)) where key.IsRegisteredByItself select key;
 
             childCategories = new SortableObservableCollection<ViewCategory>(subtype);
         }

@@ -40,7 +40,7 @@ namespace MarketView
         {
             // Runs once, before the first CreateView, so the Grid and IntelliScan presenters are
             // registered before any view of those kinds is requested.
-            ViewPresenterRegistry.RegisterPresenter(ViewKind.Grid, typeof(GridView), typeof(HistoryReportControl));
+            ViewPresenterRegistry.RegisterPresenter(ViewKind.Grid, typeof(ModelView.Views.GridView), typeof(HistoryReportControl));
             ViewPresenterRegistry.RegisterPresenter(ViewKind.IntelliScan, typeof(IntelliScanGridView));
         }
 
@@ -89,7 +89,7 @@ namespace MarketView
             {
                 // The stored caption serves as a format string, so any brace in it other than a
                 // placeholder makes Format throw.
-                return (String.Format(((DataModel.View)Context.Model.View).Caption, caption));
+                return (String.Format(((DataModel.ISerializableView)Context.Model.View).Name, caption));
             }
 
             // Throws KeyNotFoundException for kinds other than Chart and Grid, such as
@@ -102,7 +102,7 @@ namespace MarketView
             // The view model type needs a constructor that takes the data model as its only
             // argument.
             Context.Model = Activator.CreateInstance(ViewFactory._viewModelAssociation[Context.Kind], model) as BaseModel;
-            ((DataModel.View)Context.Model.View).Caption = caption;
+            ((DataModel.ISerializableView)Context.Model.View).Name = caption;
             return (caption);
         }
 
@@ -119,15 +119,15 @@ namespace MarketView
                 // A non-null model whose view is not an IntelliScanGrid gives a null caption but
                 // keeps its model.
                 if (i == null) return null;
-                return (String.Format(i.Caption, Strings.Quotes()));
+                return (String.Format(i.Name, Strings.Quotes()));
             }
             else
             {
                 // With no model given, a new scanner view model is created and handed back to the
                 // caller through ref.
-                Model = new IntelliScanViewModel2(true, null);
+                Model = new IntelliScanViewModel2(BusinessServer.DataMgr.StandardTemplate.NewIntelliScanGrid(), null);
                 String caption = Strings.Quotes();
-                ((DataModel.IntelliScanGrid)Model.View).Caption = caption;
+                ((DataModel.IntelliScanGrid)Model.View).Name = caption;
                 return (caption);
             }
         }

@@ -15,6 +15,7 @@ using Infragistics.Windows.DataPresenter;
 using ModelView.Models;
 using ModelView.ViewModels;
 using Utility.Helpers;
+using Utility.Logging;
 
 namespace MarketView
 {

@@ -753,11 +753,11 @@ namespace MarketView
         static IPredictiveView GetPredictiveView(object viewModel)
         {
             if (viewModel is ChartViewModel2 chartViewModel)
-                return chartViewModel.ChartModel?.View;
+                return chartViewModel.ChartModel?.View as IPredictiveView;
             if (viewModel is IntelliScanViewModel scanViewModel)
-                return scanViewModel.Model?.View;
+                return scanViewModel.Model?.View as IPredictiveView;
             if (viewModel is GridViewModel gridViewModel)
-                return gridViewModel.Model?.View;
+                return gridViewModel.Model?.View as IPredictiveView;
             // Unwraps a data provider and checks the object it wraps.
             if (viewModel is ObjectDataProvider provider)
                 return GetPredictiveView(provider.ObjectInstance);

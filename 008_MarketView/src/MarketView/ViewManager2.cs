@@ -108,7 +108,7 @@ namespace MarketView
 			{
 				return null;
 			}
-			return supportLayouts.GetLayout(isMaximized ? ModelView.Views.ViewLayoutKind.Maximized : ModelView.Views.ViewLayoutKind.Normal);
+			return supportLayouts.GetLayout(isMaximized ? ModelView.Views.ViewLayoutKind.Application : ModelView.Views.ViewLayoutKind.Documents);
 		}
 
 		internal static void ApplyLayout(string layout)

@@ -101,14 +101,14 @@ namespace MarketView
                         // The X and Y items are kept from the first indicator that has them. Later
                         // indicators reuse these items for visibility and format instead of
                         // looking up their own.
-                        x444 = x444 ?? viewIndicator.IndicatorItems.FirstOrDefault(x => x.CurvePrefix.IsEqualTo("X"));
-                        y444 = y444 ?? viewIndicator.IndicatorItems.FirstOrDefault(x => x.CurvePrefix.IsEqualTo("Y"));
+                        x444 = x444 ?? viewIndicator.IndicatorItems.FirstOrDefault(x => x.CurvePrefix.IsSame("X"));
+                        y444 = y444 ?? viewIndicator.IndicatorItems.FirstOrDefault(x => x.CurvePrefix.IsSame("Y"));
 
                         if (x444?.IsVisible != true && y444?.IsVisible != true)
                             continue;
                     
                         // Get from values
-                        if (viewIndicator.CustomData.Get("TCRData") is not LineData customDataObj)
+                        if (viewIndicator.GetCustomData(AtmOptionStrikePriceProvider.OPTION_ANALYTICS_KEY_DATA) is not ThresholdLineState customDataObj)
                             continue;
 
                         // Lines are ranked by their second field, widened to double. On a tie,

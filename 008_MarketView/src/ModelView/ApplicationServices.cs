@@ -216,13 +216,12 @@ namespace ModelView
                     chart.Symbol = viewContext.Contract.Symbol.Symbol;
                     //set window's title
                     chart.Name = title;
-                    chart.Choice = false;
 
-                    (viewContext.Template ?? Template.Default()).ExtractApplicableOptions(chart);
+                    (viewContext.Template ?? DataMgr.StandardTemplate).ApplyTemplateToView(chart);
 
                     var chartModelView = new ChartViewModel(chart);
                     // A new ViewContext is built because the caller's context has no chart model.
-                    // The chart id comes from the template or Template.Default().
+                    // The chart id comes from the template or the standard template.
                     viewContext = new ViewContext(viewContext.Contract, viewContext.Kind, chartModelView, viewContext.Duration, viewContext.Range, viewContext.LookForwardPeriods, viewContext.Template);
                 }
 
@@ -289,9 +288,7 @@ namespace ModelView
                             oldViewModel.ChartModelView.CopyTo(chart);
                             chart.Symbol = viewContract.Symbol.Symbol;
                             chart.Name = oldViewModel.ChartModelView.Name;
-                            chart.Choice = oldViewModel.ChartModelView.Choice;
-                            chart.Validate();
-                            chart.RefreshOptions();
+                            _ = chart.IsValid;
 
                             var chartModelView = new ChartViewModel(chart);
                             // With keepViewModel, the new model is reattached into the same pane
@@ -309,10 +306,10 @@ namespace ModelView
                             }
                             else
                             {
-                                chartModelView.View.Name = Properties.Resources.Factory_Html_Default_NewTemplate;
+                                ((Chart)chartModelView.View).Name = Properties.Resources.Factory_Html_Default_NewTemplate;
                                 var viewContext = new ViewContext(viewContract, ViewKind.Chart, chartModelView,
                                     oldViewModel.Duration, oldViewModel.Range, chart.LookForwardPeriods, oldViewModel.Template);
-                                oldPane = CreateChartPane(viewContext, chartModelView.View.Name, null);
+                                oldPane = CreateChartPane(viewContext, ((Chart)chartModelView.View).Name, null);
                             }
                         }
 
@@ -337,9 +334,8 @@ namespace ModelView
                 newChart.Symbol = viewContract.Symbol.Symbol;
                 //set window's title
                 newChart.Name = title;
-                newChart.Choice = false;
 
-                Template.Default().ExtractApplicableOptions(newChart);
+                DataMgr.StandardTemplate.ApplyTemplateToView(newChart);
 
                 var newChartModelView = new ChartViewModel(newChart);
                 var newViewContext = new ViewContext(viewContract, ViewKind.Chart, newChartModelView, timeDuration, timeRange, lookForwardPeriods, null);
@@ -400,13 +396,12 @@ namespace ModelView
             chart.Symbol = viewContract.Symbol.Symbol;
             //set window's title
             chart.Name = Properties.Resources.Factory_Html_Default_NewTemplate;
-            chart.Choice = false;
 
-            template.ExtractApplicableOptions(chart);
+            template.ApplyTemplateToView(chart);
 
             var chartModelView = new ChartViewModel(chart);
             var viewContext = new ViewContext(viewContract, ViewKind.Chart, chartModelView,
-                            chart.GetDuration(), chart.GetRange(), chart.LookForwardPeriods, template);
+                            chart.Duration, chart.Range, chart.LookForwardPeriods, template);
             return viewContext;
         }
 
@@ -422,7 +417,7 @@ namespace ModelView
                     new Binding { Source = string.Concat(defaultActiveModelView.Contract.Market.ToString(), Properties.Resources.String_ChartSector_Tooltip_InstrumentName, defaultActiveModelView.Contract.Symbol.Description) });
 
                 // add new sector to MainView
-                var title = defaultActiveModelView.ChartModel.View.Name;
+                var title = ((Chart)defaultActiveModelView.ChartModel.View).Name;
 
                 ContentPane contentPane = DockingHelper.CreateContentPane(MainView.DockManager, symbolChartContainer, title, OnChartSectorClosed, MainView.tab_OptionsMenuOpening, false, viewPosition);
                 contentPane.SetBinding(HeaderedContentControl.HeaderProperty, new Binding(Properties.Resources.String_ChartSector_Tooltip_HeaderTitle) { Source = defaultActiveModelView });
@@ -536,7 +531,7 @@ namespace ModelView
             var ui = (FrameworkElement)pane.Content;
             // Panes with any other content type leave the active view model and the options tab
             // unchanged.
-            if (ui is IntelliScanGridView || ui is StartPageViewNew3 || ui is GridView || ui is TileChartsContainer || ui is ChartSimpleContainer)
+            if (ui is IntelliScanGridView || ui is StartPageViewNew3 || ui is Views.GridView || ui is TileChartsContainer || ui is ChartSimpleContainer)
             {
                 // The previous value is read from the portfolio while the new one is written to
                 // MainViewModel. The portfolio is marked dirty only if its active view model
@@ -546,7 +541,7 @@ namespace ModelView
                 {
                     MainViewModel.Instance.ActiveViewModel = null;
                 }
-                else if (ui is GridView)
+                else if (ui is Views.GridView)
                 {
                     MainViewModel.Instance.ActiveViewModel = ui.GetModel<GridViewModel>();
                 }
@@ -620,7 +615,7 @@ namespace ModelView
             if (viewmodel != null)
             {
                 var results = MainView.DockManager.GetPanes(PaneNavigationOrder.ActivationOrder).Select(pane => pane.Content)
-                    .OfType<GridView>().FirstOrDefault(control =>
+                    .OfType<Views.GridView>().FirstOrDefault(control =>
                     {
                         var dataSource = control.DataContext as ObjectDataProvider;
                         if (dataSource != null)
@@ -675,6 +670,18 @@ namespace ModelView
         public static void Startup()
         {
             ViewManager.Reload();
+        }
+
+        /// <summary>
+        /// Keeps the main window's current layout as the one the next start applies.
+        /// </summary>
+        public void SaveAsAutoLayout()
+        {
+            var layout = MainView?.GetLayout(ViewLayoutKind.Application);
+            if (!string.IsNullOrEmpty(layout))
+            {
+                Properties.Settings.Default.ApplicationLayout = layout;
+            }
         }
 
         /// <summary>
@@ -853,8 +860,8 @@ namespace ModelView
             var exchange = DataMgr.Instance.Exchange(market.ExchangeId);
 
             // An empty or null template falls back to the application-wide web search template.
-            var searchTerm = ApplicationContext.ComposeWebSearchTerm(String.IsNullOrEmpty(template) ? ApplicationContext.Instance.WebSearchTemplate : template, market.AlternateExchangeSymbol,
-                    market.ShortSymName,
+            var searchTerm = ApplicationContext.ComposeWebSearchTerm(String.IsNullOrEmpty(template) ? ApplicationContext.Instance.WebSearchTemplate : template, market.ExchangeSymbol,
+                    viewSymbol.Name,
                     exchange?.Name,
                     market.MarketName);
             OpenInBrowser(searchTerm);

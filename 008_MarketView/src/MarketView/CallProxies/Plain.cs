@@ -343,6 +343,8 @@ namespace MarketView
 
     internal static class PaneVisibilityChecker { internal static bool Invoke(UIElement e) => e.IsVisible; }
 
+    internal static class ActiveWindowChecker { internal static bool Invoke(DependencyObject e) => Window.GetWindow(e)?.Activate() ?? false; }
+
     internal static class CheckStateGetter { internal static bool? Invoke(ToggleButton b) => b.IsChecked; }
 
     internal static class SingletonMarker109 { internal static object Invoke(Selector s) => s.SelectedItem; }

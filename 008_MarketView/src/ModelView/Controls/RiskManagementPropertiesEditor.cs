@@ -49,16 +49,16 @@ namespace ModelView.Controls
                 db.Market = chartViewModel.MarketFromSymbol(chartViewModel.Symbol);
 
                 // Assign MinValue and MaxValue
-                var minMax = Utility.Helpers.LinqHelper.MinMaxBy(chartViewModel.AllBars, bar => bar.BaseVol, false);
-                int startIndex = Utility.Helpers.LinqHelper.IndexOf(chartViewModel.AllBars, (bar) => bar.StartDate == db.StartDate);
+                var minMax = Utility.Helpers.LinqHelper.MinMaxBy(chartViewModel.AllBars, bar => bar.Close, false);
+                int startIndex = Utility.Helpers.LinqHelper.IndexOf(chartViewModel.AllBars, (bar) => bar.StartTime == db.StartDate);
 
                 // With no bars, nothing after the Market is assigned.
                 if (!minMax.HasValue) return;
 
-                // Bounds are widened by 10% on each side. For example, a BaseVol range of 100..200
+                // Bounds are widened by 10% on each side. For example, a Close range of 100..200
                 // becomes 90..220.
-                db.MinValue = minMax.Value.Item1.BaseVol * 0.9f;
-                db.MaxValue = minMax.Value.Item2.BaseVol * 1.1f;
+                db.MinValue = minMax.Value.Item1.Close * 0.9f;
+                db.MaxValue = minMax.Value.Item2.Close * 1.1f;
 
                 // Assign ValueMask and DecimalPoints
                 var (valueMask, decimalPoints) = GetValueMask(db.Market.Format(db.MaxValue));
@@ -66,10 +66,10 @@ namespace ModelView.Controls
                 db.DecimalPoints = decimalPoints;
 
                 // Assign Date limits
-                db.MinDate = chartViewModel.AllBars.First().StartDate;
-                // Last with a predicate throws if every bar has SkipLevel set.
-                db.HistoryMaxDate = chartViewModel.AllBars.Last(bar => !bar.SkipLevel).StartDate;
-                db.AvailableDates = chartViewModel.AllBars.Select(bar => bar.StartDate).ToList();
+                db.MinDate = chartViewModel.AllBars.First().StartTime;
+                // Last with a predicate throws if every bar is a look-forward bar.
+                db.HistoryMaxDate = chartViewModel.AllBars.Last(bar => !bar.IsLookForward).StartTime;
+                db.AvailableDates = chartViewModel.AllBars.Select(bar => bar.StartTime).ToList();
 
                 // Reset Ad Hoc Model
                 db.ResetAdHocModel();

@@ -129,13 +129,13 @@ namespace ModelView.CustomSeries
 
         private SetterBaseCollection GetLineSetters(ChartViewModel2 a, Style b, long c)
         {
-            var line = a.ChartModel.GetViewIndicators(c);
-            var colorText = line?.IndicatorColorText ?? "";
+            var line = a.ChartModel.GetLineByHash(c);
+            var colorText = line?.Style ?? "";
             // A blank indicator color falls back to the series style. Otherwise the color text is
             // parsed into its own setters.
             if (string.IsNullOrWhiteSpace(colorText))
                 return b.Setters;
-            return StyleExtensions.ParseSetters(line.IndicatorColorText);
+            return StyleExtensions.ParseSetters(line.Style);
         }
 
         private FrameworkElement CreateLegendItem(string text, double a, bool isLeft = true)

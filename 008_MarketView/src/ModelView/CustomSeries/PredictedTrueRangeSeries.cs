@@ -270,7 +270,7 @@ namespace ModelView.CustomSeries
             int background = indicator.Indicator.GetParameterValue("MaxBackLookBars", 5);
             // A blank symbol gets a label without the look-back count. Otherwise the
             // MaxBackLookBars parameter, which defaults to 5, is appended to the label.
-            if (string.IsNullOrWhiteSpace(chartViewModel.Symbol.Symbol))
+            if (string.IsNullOrWhiteSpace(chartViewModel.Symbol.Name))
             {
                 return "Exposure";
             }

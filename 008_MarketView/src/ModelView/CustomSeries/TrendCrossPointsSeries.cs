@@ -79,7 +79,7 @@ namespace ModelView.CustomSeries
 
             if (baseViewIndicator == null
                 || !(this.DataContext as ChartViewModel2 is ChartViewModel2 categoryChart)
-                || categoryChart.Series.Count == 0)
+                || SeriesViewer.Series.Count == 0)
             {
                 return elements;
             }

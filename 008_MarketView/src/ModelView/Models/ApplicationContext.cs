@@ -9,7 +9,7 @@ namespace ModelView.Models
     /// The application's shared state, created once by the start (ApplicationHost) and shut down
     /// when the application exits.
     /// </summary>
-    public sealed class ApplicationContext
+    public sealed partial class ApplicationContext
     {
         private ApplicationContext()
         {
@@ -157,6 +157,8 @@ namespace ModelView.Models
         public bool IsAnnotationsLicensed => Slps.License.IsFeatureValid(@"feature\Annotations");
 
         public bool IsEarningsLicensed => Slps.License.IsFeatureValid(@"feature\Earnings");
+
+        public bool IsSeasonalityLicensed => Slps.License.IsFeatureValid(@"feature\Seasonality");
 
         /// <summary>
         /// The neural index in two states (up, down) rather than three; the calculation reads it.

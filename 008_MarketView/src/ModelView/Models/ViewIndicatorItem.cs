@@ -310,6 +310,11 @@ namespace ModelView.Models
         public bool IsCustomLineReferencing => IsReferencingCustomLevels;
 
         /// <summary>
+        /// An item of a pivot indicator: its values are pivot levels, labelled on the price axis.
+        /// </summary>
+        public bool IsReferencingPivotLevels => Parent?.GroupType == IndicatorGroupType.Pivots;
+
+        /// <summary>
         /// The summary lines the item's grid column shows (the indicator's MaxLines parameter); NaN for none.
         /// </summary>
         public double MaxLines => Parent?.Indicator.GetParameterValue("MaxLines", double.NaN) ?? double.NaN;

@@ -17,6 +17,7 @@ using System.Windows.Media;
 using System.Windows.Threading;
 using Utility.Helpers;
 using Utility.Logging;
+using Utility.Messaging;
 using Utility.Wpf.Helpers;
 
 namespace ModelView.ViewModels

@@ -29,6 +29,7 @@ using Shared.TODataService;
 using Slps.ProtectionAttributes;
 using Utility;
 using Utility.Helpers;
+using Utility.Messaging;
 using Utility.Wpf.Helpers;
 using MessageService = ModelView.Services.MessageService;
 using ViewMarket = ModelView.Models.ViewMarket;
@@ -608,7 +609,7 @@ namespace ModelView.ViewModels
 			DockingHelper.CloseIntelliScanPane();
 			if (LinqHelper.IsNone(Instance.IntelliScans))
 			{
-				ApplicationServices.Instance.MainView.Tabs.AddIntelliScan(Enumerable.Empty<ViewSymbol>());
+				ApplicationServices.Instance.MainView.Tabs.AddIntelliScansFromSymbols(Enumerable.Empty<ViewSymbol>());
 				ShowIntelliScanPanel();
 			}
 		}

@@ -12,6 +12,7 @@ using System.Windows;
 using System.Windows.Input;
 using System.Windows.Controls;
 using System.Windows.Threading;
+using Utility.Messaging;
 
 namespace ModelView.Views
 {
@@ -135,7 +136,7 @@ namespace ModelView.Views
             // receives marker or theme messages, since they are only registered in the
             // constructor.
             Messenger.Default.Unregister(this);
-            Zephyr.Release(this);
+            ChartRegistry.Instance.UnRegisterAll(this);
             return true;
         }
 
@@ -212,12 +213,12 @@ namespace ModelView.Views
                         if (this.viewContext?.Template?.History is Guid view_history)
                         {
                             v.History = view_history;
-                            HistoryPerformanceSummaryGridViewModel.FromModel(DataModelFactory.Instance.GetModelView(view_history).GetTemplateView<DataModel.HistoryGrid>(), v);
+                            BusinessServer.TemplateManager.Instance.GetTemplate(view_history).GetTemplateView<DataModel.HistoryGrid>()?.CopyTo(v);
                             // Look-forward periods from the context are applied only when the
                             // source mode is Disabled.
                             if (this.viewContext.Source == Mode02.Disabled)
                             {
-                                v.SetLookForwardPeriods(this.viewContext.LookForwardPeriods);
+                                v.LookForwardPeriods = this.viewContext.LookForwardPeriods;
                             }
                         }
                         break;
@@ -286,7 +287,7 @@ namespace ModelView.Views
                 {
                     return null;
                 }
-                return gridViewModel.Symbol.Symbol;
+                return gridViewModel.Symbol.Name;
             }
             return this.viewModel?.MarketName;
         }

@@ -154,15 +154,15 @@ namespace ModelView.Views
                 .Where(p => p.Visibility == Visibility.Visible) ?? Enumerable.Empty<ChartViewModel2>();
             var activeViews = views.Where(p => p.IsActive);
 
-            // AllTabs needs at least one active visible chart.
-            if (layout == TilesLayout.AllTabs)
+            // No tiles (all charts as tabs) needs at least one active visible chart.
+            if (layout == TilesLayout.None)
                 return activeViews.Count() > 0;
 
-            // For the other layouts, the enum value is read as the number of tiles. Example: with
-            // a value of 4, 5 visible charts and 3 active, this returns true. With exactly 4
+            // For the other layouts, the layout's tile count is the number of charts. Example: with
+            // 4 tiles, 5 visible charts and 3 active, this returns true. With exactly 4
             // active it returns false, because that arrangement already exists. With only 3
             // visible it also returns false.
-            var count = (int) layout;
+            var count = layout.Count();
             if (count <= views.Count())
                 return count != activeViews.Count();
             return false;
@@ -284,7 +284,7 @@ namespace ModelView.Views
                 {
                     // The selection is removed from the open views before it is disposed. That way
                     // the open-view list never holds a disposed model.
-                    PortfolioViewModel.Instance.RemoveViewModelFromOpenViews(selection);
+                    PortfolioViewModel.Instance.RemoveViewModelFromOpenViews(viewModel);
 
                     selection.Dispose();
                 }

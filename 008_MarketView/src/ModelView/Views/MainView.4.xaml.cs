@@ -1,5 +1,5 @@
 using System;
-using System.ComponentModel;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Windows;
@@ -16,6 +16,7 @@ using MarketView;
 using ModelView.Commands;
 using ModelView.Models;
 using ModelView.ViewModels;
+using ModelView.Views.Helpers;
 using Utility.Helpers;
 using Utility.Wpf.Helpers;
 
@@ -442,7 +443,7 @@ namespace ModelView.Views
             CloseUpgradePopup();
         }
 
-        private void appMainWindow_Closing(object sender, CancelEventArgs e)
+        private void appMainWindow_Closing(object sender, System.ComponentModel.CancelEventArgs e)
         {
             // Unsaved portfolio and IntelliScan changes are offered for saving; Cancel keeps the
             // window open.
@@ -535,6 +536,35 @@ namespace ModelView.Views
         private void GridView_SelectedItemsChanged()
         {
             CommandManager.InvalidateRequerySuggested();
+        }
+
+        /// <summary>
+        /// The views the tree has selected.
+        /// </summary>
+        private IEnumerable<ViewSymbol> GetSelectedSymbolsAll() => ViewTree.GetSelectedTreeNodes().OfType<ViewSymbol>();
+
+        // Opening views: the progress shows in the main window's model while views open.
+        private void CollectionHelper_OpenViewsProcessing(object sender, ProcessingEventArgs e)
+        {
+            var viewModel = ModelLocator.GetModel<MainViewModel>(this);
+            if (viewModel == null)
+                return;
+            viewModel.ProcessText = e.ProcessText;
+            viewModel.ProcessMaximum = e.Count;
+            viewModel.ProcessProgress = e.Progress;
+            viewModel.CancelVisibility = e.CanCancel ? Visibility.Visible : Visibility.Collapsed;
+            viewModel.ProcessVisibility = Visibility.Visible;
+        }
+
+        private void CollectionHelper_EndOpenViews(object sender, EventArgs e)
+        {
+            CollapseProcessVisibility();
+            UpdateIntelliScanMenuVisibility();
+        }
+
+        private void dockManager_ActivePaneChanged(object sender, RoutedPropertyChangedEventArgs<ContentPane> e)
+        {
+            UpdateIntelliScanMenuVisibility();
         }
 
         /// <summary>

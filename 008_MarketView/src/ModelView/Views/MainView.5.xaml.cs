@@ -28,7 +28,7 @@ namespace ModelView.Views
 
         private async void OpenAllChartsCommand_Executed(object sender, ExecutedRoutedEventArgs e)
         {
-            await PortfolioViewModel.Instance.OpenAllChartsCommand_Executed(sender, e);
+            PortfolioViewModel.Instance.OpenAllChartsCommand_Executed(sender, e);
         }
 
         private void CanExecuteOpenAllGridsCommand(object sender, CanExecuteRoutedEventArgs e)
@@ -142,7 +142,7 @@ namespace ModelView.Views
 
         private async void RolloverAllPortfolioMarketCommand_Executed(object sender, ExecutedRoutedEventArgs e)
         {
-            await PortfolioViewModel.Instance.RolloverAllPortfolioMarketCommand_Executed(sender, e);
+            PortfolioViewModel.Instance.RolloverAllPortfolioMarketCommand_Executed(sender, e);
         }
 
         private void ClearLayoutCommand_Executed(object sender, ExecutedRoutedEventArgs e)
@@ -223,7 +223,7 @@ namespace ModelView.Views
                     }
                     // Command states are requeried after a delay so buttons update once the closes
                     // have settled.
-                    Dispatcher.RunAsync(() => CommandManager.InvalidateRequerySuggested(), TimeSpan.FromMilliseconds(500));
+                    Dispatcher.BeginInvokeOnceWithDelay(() => CommandManager.InvalidateRequerySuggested(), TimeSpan.FromMilliseconds(500));
                     return;
                 }
                 // Reached only when the save and clear reports failure; the close is cancelled and

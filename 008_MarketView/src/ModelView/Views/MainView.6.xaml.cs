@@ -42,7 +42,7 @@ namespace ModelView.Views
                         SettingsExtensions.SaveWithRetry(ModelView.Properties.Settings.Default);
                         return;
                     case UpgradeChoice.UpgradeNow:
-                        PortfolioViewModel.Instance.Close(true);
+                        PortfolioViewModel.Instance.Close();
                         if (PortfolioViewModel.Instance.OpenViews.IsNone()) {
                             DockingHelper.CloseIntelliScanPane();
                             if (IntelliScanCollectionViewModel.Instance.IntelliScans.IsNone()) {
@@ -72,7 +72,7 @@ namespace ModelView.Views
             if (vm == null) {
                 return;
             }
-            vm.TemporallySkipIntelliscanColumnSizeHandling(IsActive);
+            vm.TemporallySkipIntelliscanColumnSizeHandling(Dispatcher);
         }
 
 		/// <summary>

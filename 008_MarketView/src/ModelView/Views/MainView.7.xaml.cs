@@ -5,6 +5,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Threading;
+using BusinessServer;
 using DataModel;
 using MarketView;
 using ModelView.Services;
@@ -212,7 +213,7 @@ namespace ModelView.Views
                         }
                     }
                     if (!e.Handled)
-                        e.Handled = TryAddOrRemoveIndicatorByHotKey(vm, key);
+                        e.Handled = TryAddOrRemoveIndicatorByHotKey(vm as IChartTab, key);
 
                     if (!e.Handled)
                     {

@@ -25,6 +25,7 @@ using ModelView.Features.ChartSimple;
 using ModelView.Features.TiledCharts;
 using MarketView;
 using Slps;
+using Utility.Logging;
 
 namespace ModelView.Views
 {

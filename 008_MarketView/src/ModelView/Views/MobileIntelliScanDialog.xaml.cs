@@ -67,8 +67,9 @@ public partial class MobileIntelliScanDialog
 
     private async void UploadAll_Click(object sender, RoutedEventArgs e)
     {
-        // Every row the grid currently holds is sent; the selection plays no part here.
-        var UD = UserGrid.Items.OfType<DataModel.UserData>().ToArray();
+        // Only rows the grid currently holds with a failed (NG) image result are sent; the
+        // selection plays no part here.
+        var UD = UserGrid.Items.OfType<DataModel.UserData>().Where(_ => _.GetImageInfo().Result == MatchResult.NG).ToArray();
         await _scanDataService.Upload(UD);
     }
 

@@ -135,7 +135,7 @@ namespace ModelView.Features.ChartSimple
 
         private async Task<Report> CreateReportAsync(double width, double height)
         {
-            return await this.viewModel.CreateReport(width, height);
+            return await this.GenerateReport(width, height);
         }
 
         private void AddPerformanceGauge(RegionIndicatorMap region, DockPanel chartDockable,

@@ -17,6 +17,7 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Threading;
+using Utility;
 using Utility.Helpers;
 using Utility.Wpf.Helpers;
 using Point = System.Windows.Point;

@@ -1,6 +1,7 @@
 namespace ModelView.Views.VP9Upgrade
 {
 	using BusinessServer;
+	using MarketView;
 	using ModelView.Models;
 	using ModelView.ViewModels;
 	using System;
@@ -79,7 +80,7 @@ namespace ModelView.Views.VP9Upgrade
 			}
 			catch (Exception ex)
 			{
-				ex.LogError(AppMessages.VP9UpgradeFailedMigratingRecentFiles);
+				ex.Log(AppMessages.VP9UpgradeFailedMigratingRecentFiles);
 				// A failure still drives the bar to 100% so the user gets the Close button and is
 				// not left on a stalled dialog.
 				this.AdvanceProgressBar(100, AppMessages.VP9UpgradeCompleted);
