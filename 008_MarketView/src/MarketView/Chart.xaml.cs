@@ -102,9 +102,9 @@ namespace MarketView
 
             // With Evergreen on and ShowPrices off, every label shows the fixed EvergreenPrice
             // text and real values are hidden.
-            if (ApplicationParams.Evergreen && !ApplicationParams.ShowPrices)
+            if (ModelView.Models.ApplicationContext.Instance.Evergreen && !ModelView.Models.ApplicationContext.Instance.ShowPrices)
             {
-                return ApplicationParams.EvergreenPrice;
+                return ModelView.Models.ApplicationContext.Instance.EvergreenPrice;
             }
 
             return yAxis.FormatValue(value);

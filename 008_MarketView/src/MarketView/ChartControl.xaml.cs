@@ -99,7 +99,7 @@ namespace MarketView
                     Canvas.SetTop(HeaderBorder, bottomRight.Y);
                 }
 
-                dateLabel.Text = viewModel.CrosshairDate.HasValue && !ModelView.ApplicationParams.Evergreen
+                dateLabel.Text = viewModel.CrosshairDate.HasValue && !ModelView.Models.ApplicationContext.Instance.Evergreen
                     ? viewModel.CrosshairDate.Value.ToString(viewModel.DateFormat)
                     : "";
                 dateLabel.Visibility = !string.IsNullOrEmpty(dateLabel.Text) ? Visibility.Visible : Visibility.Collapsed;

@@ -265,7 +265,7 @@ namespace MarketView {
                 DataTemplate dataTemplate = dataTemplateForNormalPrices;
                 // Label templates switch only when prices may be shown and indicators exist; the
                 // volume template is used when there is a right scale.
-                if (!(ApplicationParams.Evergreen && !ApplicationParams.ShowPrices)) {
+                if (!(ApplicationContext.Instance.Evergreen && !ApplicationContext.Instance.ShowPrices)) {
                     if (viewIndicators.IsAny()) {
                         if (hasRight) {
                             dataTemplate = hasVolume;

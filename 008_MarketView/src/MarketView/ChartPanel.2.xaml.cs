@@ -120,7 +120,7 @@ namespace MarketView
 			}
 			// Scaler parameters are always built against leftYAxis, even when the value is then
 			// translated on the axis chosen by SelectYAxis.
-			var scParams = Base.GetScalerParams(DataChart.ActualWindowRect, DataChart.WindowRect, leftYAxis);
+			var scParams = new ScalerParams(DataChart.ActualWindowRect, DataChart.ViewportRect, leftYAxis.IsInverted);
 
 			var labelTranslation = SelectYAxis(axis).GetScaledValue(value, scParams);
 			// Only a positive, assigned translation is placed; a value at or above the top edge,
@@ -153,7 +153,7 @@ namespace MarketView
 			{
 				return;
 			}
-			var scParams = Base.GetScalerParams(DataChart.ActualWindowRect, DataChart.WindowRect, leftYAxis);
+			var scParams = new ScalerParams(DataChart.ActualWindowRect, DataChart.ViewportRect, leftYAxis.IsInverted);
 
 			var labelTranslation = SelectYAxis(AxisType.Right).GetScaledValue(value, scParams);
 			if (labelTranslation.IsReal() && labelTranslation > 0)
@@ -203,7 +203,7 @@ namespace MarketView
 			}
 			var prev = plotGrid.TranslatePoint(new Point(0, 0), DrawingCanvas);
 			var post = plotGrid.TranslatePoint(new Point(plotGrid.ActualWidth, plotGrid.ActualHeight), DrawingCanvas);
-			var scParams = Base.GetScalerParams(DataChart.ActualWindowRect, DataChart.WindowRect, leftYAxis);
+			var scParams = new ScalerParams(DataChart.ActualWindowRect, DataChart.ViewportRect, leftYAxis.IsInverted);
 			var labelTranslation = SelectYAxis(AxisType.Right).GetScaledValue(value, scParams);
 			if (labelTranslation.IsReal())
 			{

@@ -48,12 +48,12 @@ namespace MarketView
 
                 // With prices hidden, both labels get the placeholder, even when the cursor is off
                 // the data.
-                if (ApplicationParams.Evergreen)
+                if (ApplicationContext.Instance.Evergreen)
                 {
-                    if (!ApplicationParams.ShowPrices)
+                    if (!ApplicationContext.Instance.ShowPrices)
                     {
-                        labels[0].Text = ApplicationParams.EvergreenPrice;
-                        labels[1].Text = ApplicationParams.EvergreenPrice;
+                        labels[0].Text = ApplicationContext.Instance.EvergreenPrice;
+                        labels[1].Text = ApplicationContext.Instance.EvergreenPrice;
                         return;
                     }
                 }
@@ -140,11 +140,11 @@ namespace MarketView
 
             private void SetLabelText(TextBlock a, Infragistics.Controls.Charts.Series b, double c)
             {
-                if (ApplicationParams.Evergreen)
+                if (ApplicationContext.Instance.Evergreen)
                 {
-                    if (!ApplicationParams.ShowPrices)
+                    if (!ApplicationContext.Instance.ShowPrices)
                     {
-                        a.Text = ApplicationParams.EvergreenPrice;
+                        a.Text = ApplicationContext.Instance.EvergreenPrice;
                         return;
                     }
                 }

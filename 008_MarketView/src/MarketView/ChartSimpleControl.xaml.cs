@@ -139,7 +139,7 @@ namespace MarketView
 
             // X axis labels show only when the axis is shown and Evergreen is off. The same flag
             // also tells the sub-region panel whether to keep the X axis offset.
-            var v = k && !ApplicationParams.Evergreen;
+            var v = k && !ApplicationContext.Instance.Evergreen;
             CategoryAxis.LabelSettings.Visibility = v ? Visibility.Visible : Visibility.Collapsed;
             SubChartRegionsPanel.SetIsXAxisOffsetPreserved(this, v);
 

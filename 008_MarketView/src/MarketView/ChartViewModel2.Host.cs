@@ -15,6 +15,7 @@ namespace MarketView
         private double? crosshairX;
         private bool isSelectedTile;
         private bool showRelativePerformance;
+        private bool isDetached;
 
         public string Title => GetTitle();
 
@@ -126,6 +127,11 @@ namespace MarketView
         public Task RefreshDataAsync() => RefreshAsync();
 
         /// <summary>
+        /// The data layer has no alternate (box) bars, so the chart's own bars are loaded again.
+        /// </summary>
+        public Task RefreshAlternateAsync() => RefreshAsync();
+
+        /// <summary>
         /// Restores the chart to the standard template.
         /// </summary>
         public Task DrawChart() => ReloadTemplateAsync();
@@ -143,9 +149,16 @@ namespace MarketView
         public void NoOpRefresh() => OnPropertyChanged(nameof(CustomLines));
 
         /// <summary>
-        /// The views take the page range of the chart again (after the loading curtain).
+        /// While the loading curtain is up the views are not told of page changes;
+        /// SetHorizontalRangeRectFromViewModel ends that and gives them the chart's page range once.
         /// </summary>
-        public void SetHorizontalRangeRectFromViewModel() => RaisePageChanged();
+        public void Detach() => isDetached = true;
+
+        public void SetHorizontalRangeRectFromViewModel()
+        {
+            isDetached = false;
+            RaisePageChanged();
+        }
 
         /// <summary>
         /// A chart template chosen as the custom view is applied to the chart's view.

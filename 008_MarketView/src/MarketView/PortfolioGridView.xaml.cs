@@ -106,12 +106,12 @@ namespace MarketView
 					portfolioSearchNotifier.SetItemsProvider(new ObjectSequenceProvider(marketSearchTab.Search));
 					// Unsubscribing before subscribing keeps the handler attached once, however
 					// often the tab changes.
-					portfolioSearchNotifier.SearchStarted -= SearchStarted;
-					portfolioSearchNotifier.SearchStarted += SearchStarted;
+					portfolioSearchNotifier.TaskReady -= SearchStarted;
+					portfolioSearchNotifier.TaskReady += SearchStarted;
 
 					codeFilter.SetItemsProvider(new ObjectSequenceProvider(openViewsSelectionBinder.Search));
-					codeFilter.SearchStarted -= SearchStarted;
-					codeFilter.SearchStarted += SearchStarted;
+					codeFilter.TaskReady -= SearchStarted;
+					codeFilter.TaskReady += SearchStarted;
 				}
 			}
 		}
@@ -438,7 +438,7 @@ namespace MarketView
 		{
 			var SymbolId = searchFor == Shared.SearchFor.Symbols ? StudyCurrent.SymbolId : default(long?);
 
-			return FindTreeNode(StockClubMarkets.Instance.GroupId, StudyCurrent.CategoryId, StudyCurrent.MarketId, SymbolId);
+			return FindTreeNode(StockClubMarkets.GetCurrentIC.Id, StudyCurrent.CategoryId, StudyCurrent.MarketId, SymbolId);
 		}
 		#endregion
 	}

@@ -871,7 +871,7 @@ namespace ModelView.ViewModels
                 // from the template.
                 if (newIndicators.IsNone() || ActiveModel.Indicators.IsNone())
                 {
-                    TemplateStore.ActiveTemplate.UpdateView(view);
+                    BusinessServer.TemplateManager.Instance.GetTemplate(view.TemplateRefID).ApplyTemplateToView(view);
                 }
             }
         }
@@ -1203,7 +1203,7 @@ namespace ModelView.ViewModels
             Mouse.OverrideCursor = Cursors.Wait;
             try
             {
-                var template = TemplateStore.ActiveTemplate;
+                var template = BusinessServer.TemplateManager.Instance.GetTemplate(Model.View.TemplateRefID);
                 MarkChangeTemplateFromIntelliscan(this is IntelliScanViewModel);
                 // The Intelliscan flag is set just before applying, so the one-shot filter in
                 // ApplyTemplateAsync lets this view model through.
@@ -1245,10 +1245,10 @@ namespace ModelView.ViewModels
                 ViewType viewType = isIntelliScan ? ViewType.IntelliScanGrid : ViewType.HistoryGrid;
                 // Only this view's part of the template is reset to factory settings, and its
                 // indicators are reloaded before the template is applied.
-                TemplateStore.Instance.RestoreFactoryTemplate(TemplateStore.ActiveTemplate, new ViewType[] { viewType });
-                IndicatorTreeBuilder.LoadTemplateIndicators(TemplateStore.ActiveTemplate, new ViewType[] { viewType });
+                BusinessServer.TemplateManager.Instance.ResetTemplate(BusinessServer.TemplateManager.Instance.GetTemplate(Model.View.TemplateRefID), new ViewType[] { viewType });
+                IndicatorTreeBuilder.LoadTemplateIndicators(BusinessServer.TemplateManager.Instance.GetTemplate(Model.View.TemplateRefID), new ViewType[] { viewType });
                 MarkChangeTemplateFromIntelliscan(this is IntelliScanViewModel);
-                await ApplyTemplateAsync(TemplateStore.ActiveTemplate, true);
+                await ApplyTemplateAsync(BusinessServer.TemplateManager.Instance.GetTemplate(Model.View.TemplateRefID), true);
                 if (this is IntelliScanViewModel intelliScanViewModel)
                 {
                     ApplyTemplateToFormFilter(intelliScanViewModel);
@@ -1285,7 +1285,7 @@ namespace ModelView.ViewModels
 
         internal void SaveAsStandardTemplate()
         {
-            TemplateViewModel templateViewModel = new TemplateViewModel { Template = TemplateStore.Instance.Template, ViewModel = this };
+            TemplateViewModel templateViewModel = new TemplateViewModel { Template = BusinessServer.TemplateManager.Instance.StandardTemplate, ViewModel = this };
             templateViewModel.ViewModel.Model.UpdateView();
 
             // Series indexes are taken from the live columns, keyed by abbreviation hash, so
@@ -1306,7 +1306,7 @@ namespace ModelView.ViewModels
             templateViewModel.SaveTemplate();
             // After saving, the view points to the saved template, so it is no longer reported as
             // modified.
-            ApplyTemplateById(TemplateStore.Current.Template.UID);
+            ApplyTemplateById(BusinessServer.TemplateManager.Instance.StandardTemplate.RefID);
             UpdateTemplate();
         }
 
@@ -1593,9 +1593,9 @@ namespace ModelView.ViewModels
                 rvCycleData = _rvCycleData;
             }
 
-            var calculatedValues = Service.GetCurrentOrDataStoredCalculatedIndicatorValues(
-                Symbol.Symbol, Symbol.Market, Symbol.Market.IsCash, bars, complexBars, barStartIndex,
-                viewIndicator.Indicator, skipCheckingPredictObjectForOptions: false, getIndicatorDelegate: FindIndicator, rvCycleData: rvCycleData);
+            var calculatedValues = BusinessServer.CalculateIndicator.Calculate(
+                bars, Symbol.Symbol, Symbol.Market.EverydayTrading, bars, complexBars,
+                viewIndicator.Indicator, false, FindIndicator, rvCycleData);
             var values = calculatedValues.Item1;
             _hasUpdatedCalculatedValues = true;
             // A null result removes the indicator's old values from every row instead of leaving
@@ -2243,7 +2243,7 @@ namespace ModelView.ViewModels
             //Id колонок должно присутствовать в template.Id, иначе считаем индикатор удалённым со всеми его колонками
             var incorrectColumns = view.GetColumns().Where(x =>
             {
-                var found = IndicatorRepository.Instance.FindByFullAbbreviation(x.ItemKey);
+                var found = BusinessServer.IndicatorManager.Instance.GetIndicatorByKey(x.ItemKey);
                 return !IsValidItem(found?.Item2);
             });
             foreach (var incorrectColumn in incorrectColumns)

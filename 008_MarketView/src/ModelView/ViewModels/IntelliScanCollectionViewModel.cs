@@ -598,7 +598,7 @@ namespace ModelView.ViewModels
 			}
 			catch (Exception ex)
 			{
-				ErrorLogger2.Log(ex);
+				ErrorLogger.Log(ex);
 				new MessageService().ShowError(string.Concat(ResourceStrings.Lookup(205002), ex.GetBaseException().Message));
 			}
 		}
@@ -645,7 +645,7 @@ namespace ModelView.ViewModels
 			}
 			catch (Exception ex)
 			{
-				ErrorLogger2.Log(ex);
+				ErrorLogger.Log(ex);
 				new MessageService().ShowError(string.Concat(ResourceStrings.Lookup(99315), ex.GetBaseException().Message));
 			}
 		}
@@ -1023,7 +1023,7 @@ namespace ModelView.ViewModels
 				if (StockClubMarkets.IsLatestPackDue())
 				{
 					stringBuilder.Append(ResourceStrings.Lookup(100011));
-					DateTime? endDate = StockClubMarkets.SubscriptionEndDate;
+					DateTime? endDate = StockClubMarkets.EndOfPeriod;
 					if (endDate.HasValue)
 					{
 						DateTime value = endDate.GetValueOrDefault();
@@ -1162,7 +1162,7 @@ namespace ModelView.ViewModels
 			}
 			catch (Exception ex)
 			{
-				ErrorLogger2.Log(ex);
+				ErrorLogger.Log(ex);
 				new MessageService().ShowError(string.Concat(ResourceStrings.Lookup(205002), ex.GetBaseException().Message));
 			}
 		}

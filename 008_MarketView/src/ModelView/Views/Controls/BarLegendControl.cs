@@ -1,6 +1,7 @@
 using DataModel;
 using Infragistics.Controls.Charts;
 using MarketView;
+using ModelView.Models;
 using Shared;
 using System;
 using System.Windows;
@@ -55,11 +56,11 @@ namespace ModelView.Views.Controls
         /// </summary>
         private string Fstr(ChartViewModel2 viewModel, float? value)
         {
-            if (!ApplicationParams.Evergreen || ApplicationParams.ShowPrices)
+            if (!ApplicationContext.Instance.Evergreen || ApplicationContext.Instance.ShowPrices)
             {
                 return viewModel.MarketFromSymbol(viewModel.Symbol).ToPriceString(Shared.DisplayFactor.Default, value);
             }
-            return ApplicationParams.EvergreenPrice;
+            return ApplicationContext.Instance.EvergreenPrice;
         }
         /// <summary>
         /// A null bar collapses all four grids and leaves ShowValues false. The same happens for a
