@@ -14,5 +14,15 @@ namespace Shared {
     // Indicator item abbreviations the chart treats specially.
     public const string AuctionValue = "AuctionValue";
     public const string SEASONALITY_IND_ITEM_ABBREV = "Seasonality";
+    /// <summary>
+    /// The indicators the AI sentiment combines, in the order of their selection bits (TaldaDex's
+    /// AISentiment), then the chart pattern recognizers.
+    /// </summary>
+    public static readonly string[] IndicatorNamesPlusPatternRecognizers = {
+      "XTShort", "XTMedium", "XTLong", "TripleCross", "NeuralX", "NeuralXStrength",
+      "XTShortDiff", "XTMediumDiff", "XTLongDiff", "PTypical", "VerifiedSNRZone",
+      "MACD", "RSI", "PercentR", "STOCH", "NasdaqSentiment", "DowJonesSentiment", "SP500Sentiment",
+      IndicatorAbbreviations.CandlestickPatterns, IndicatorAbbreviations.HarmonicPatterns, IndicatorAbbreviations.CupAndHandle,
+    };
   }
 }

@@ -86,5 +86,33 @@ namespace BusinessServer
                 }
             }
         }
+
+        /// <summary>
+        /// Hash codes (string.GetHashCode) of the item keys of the catalogue's side-data items,
+        /// the form in which the views key indicator items; the chart keeps these items' values
+        /// beside its series instead of plotting them. 0 when the catalogue has no such item.
+        /// </summary>
+        public long DamagePercentHash => ItemKeyHash("DamagePercent");
+
+        public long GainPercentHash => ItemKeyHash("GainPercent");
+
+        public long TopRangeHash => ItemKeyHash("TopRange");
+
+        public long BottomRangeHash => ItemKeyHash("BottomRange");
+
+        public long MaxIVHash => ItemKeyHash("MaxIV");
+
+        public long MinIVHash => ItemKeyHash("MinIV");
+
+        private static long ItemKeyHash(string itemAbbreviation)
+        {
+            foreach (var indicator in IndicatorManager.Instance.GetIndicators())
+            {
+                var item = indicator.GetIndicatorItems().FirstOrDefault(i => i.Abbreviation == itemAbbreviation);
+                if (item != null)
+                    return indicator.FullAbbreviation(item).GetHashCode();
+            }
+            return 0;
+        }
     }
 }

@@ -20,6 +20,8 @@ namespace DataModel
 			public List<Chart> Charts;
 			public List<HistoryGrid> HistoryGrids;
 			public List<MarketDetails> OpenMarkets;
+			public bool StartPage;
+			public bool IovType;
 		}
 
 		MyData? backup;
@@ -34,6 +36,8 @@ namespace DataModel
 		{
 			base.DoReadXml(element);
 			current.WorkspaceLayout = XmlHelper.GetStringValue(element, "WorkspaceLayout");
+			current.StartPage = element.GetBoolValue("StartPage");
+			current.IovType = element.GetBoolValue("IovType");
 
 			XmlHelper.ForEachItem(element, "Symbols", "Symbol", itemElement =>
 			{
@@ -65,6 +69,8 @@ namespace DataModel
 		{
 			base.DoWriteXml(writer);
 			XmlHelper.WriteCDataElement(writer, "WorkspaceLayout", current.WorkspaceLayout);
+			writer.WriteElementBool("StartPage", current.StartPage);
+			writer.WriteElementBool("IovType", current.IovType);
 			WriteItems(writer, "Symbols", "Symbol", current.Symbols);
 			WriteItems(writer, "Charts", "Chart", current.Charts);
 			WriteItems(writer, "HistoryGrids", "HistoryGrid", current.HistoryGrids);
@@ -144,6 +150,27 @@ namespace DataModel
 		{
 			get { return current.WorkspaceLayout ?? string.Empty; }
 			set { SetWithNotification(ref current.WorkspaceLayout, value ?? string.Empty); }
+		}
+
+		/// <summary>
+		/// Whether the start page was open when the portfolio was saved.
+		/// </summary>
+		public bool StartPage => current.StartPage;
+
+		public void SetStartPage(bool open)
+		{
+			SetWithNotification(ref current.StartPage, open, nameof(StartPage));
+		}
+
+		/// <summary>
+		/// Whether the other page (the pane beside the start page) was open when the portfolio
+		/// was saved.
+		/// </summary>
+		public bool IovType => current.IovType;
+
+		public void SetIovType(bool open)
+		{
+			SetWithNotification(ref current.IovType, open, nameof(IovType));
 		}
 
 		public List<Symbol> GetSymbols()

@@ -193,6 +193,17 @@ namespace DataModel
         /// </summary>
         public virtual Boolean IsCustomDateToNow { get { return current.IsCustomDateToNow == true; } set { SetWithNotification(ref current.IsCustomDateToNow, value); } }
         public BarRange Range { get { return current.Range; } set { SetWithNotification(ref current.Range, value); } }
+
+        /// <summary>
+        /// A range the bar duration does not offer (for example Hour1 on daily bars) becomes the
+        /// longest range the duration offers.
+        /// </summary>
+        public override void ApplyRangeFilters()
+        {
+            var ranges = BarHelper.GetValidBarRanges(Duration);
+            if (ranges.Count > 0 && !ranges.Contains(Range))
+                Range = ranges[ranges.Count - 1];
+        }
         public virtual int? LookForwardPeriods { get { return current.LookForwardPeriods; } set { SetWithNotification(ref current.LookForwardPeriods, value); } }
         public virtual int? SortIndex { get { return current.SortIndex; } set { SetWithNotification(ref current.SortIndex, value); } }
 

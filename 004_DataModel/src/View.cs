@@ -94,6 +94,14 @@ namespace DataModel
         }
 
         /// <summary>
+        /// Brings the view's data range within what its bar duration allows; a view without a
+        /// data range has nothing to change.
+        /// </summary>
+        public virtual void ApplyRangeFilters()
+        {
+        }
+
+        /// <summary>
         /// Apply compare logic to a store template.
         /// </summary>
         public virtual bool MatchesTemplate(View templateView)

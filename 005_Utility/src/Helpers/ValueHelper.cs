@@ -12,6 +12,8 @@ namespace Utility.Helpers
 
         public static bool In<T>(this T value, params T[] values) => values.Contains(value);
 
+        public static bool In<T>(this T value, IEnumerable<T> values) => values.Contains(value);
+
         /// <summary>
         /// False for NaN and for the infinities.
         /// </summary>

@@ -48,7 +48,7 @@ namespace MarketView
                             ;
                         if (mvs.IsNone())
                         {
-                            ms.ShowMessage(UiStrings.SearchTextNotFound.Fmt(searchString));
+                            ms.ShowMessage(UiStrings.SearchTextNotFound.FormatWith(searchString));
                             return;
                         }
 
@@ -135,7 +135,7 @@ namespace MarketView
             else
             {
                 MessageService ms = new MessageService();
-                ms.ShowMessage(UiStrings.SearchTextNotFound.Fmt(codeFilter.SearchQuery));
+                ms.ShowMessage(UiStrings.SearchTextNotFound.FormatWith(codeFilter.SearchQuery));
             }
         }
 
@@ -201,18 +201,18 @@ namespace MarketView
                     if (queryString.EndsWith("\""))
                         queryString = queryString.Remove(queryString.Length - 1, 1);
 
-                    String text = "{0}, {1}".Fmt(firstField, symbol);
+                    String text = "{0}, {1}".FormatWith(firstField, symbol);
                     String annotatedText = "";
 
                     if (searchString.StartsWith("\""))
                     {
-                        annotatedText = "{0}, {1}".Fmt(firstField, AnnotatedItem.DiffText(queryString, symbol, searchModel.SearchStartsWith));
+                        annotatedText = "{0}, {1}".FormatWith(firstField, AnnotatedItem.DiffText(queryString, symbol, searchModel.SearchStartsWith));
                     }
                     else
                     {
                         String annotatedFirstField = AnnotatedItem.DiffText(queryString, firstField, searchModel.SearchStartsWith);
                         String annotatedSymbol = AnnotatedItem.DiffText(queryString, symbol, searchModel.SearchStartsWith);
-                        annotatedText = "{0}, {1}".Fmt(annotatedFirstField, annotatedSymbol);
+                        annotatedText = "{0}, {1}".FormatWith(annotatedFirstField, annotatedSymbol);
                     }
 
                     // Past MaxItems a single summary row with the remaining count is added and the
@@ -222,7 +222,7 @@ namespace MarketView
                         searchItems.Add(new AnnotatedItem(null, null, null)
                         {
                             Text = SearchBox.TooManyResults,
-                            AnnotatedText = "and {0} more".Fmt(totalMatches - MaxItems),
+                            AnnotatedText = "and {0} more".FormatWith(totalMatches - MaxItems),
                         });
                         break;
                     }

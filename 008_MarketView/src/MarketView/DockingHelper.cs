@@ -371,7 +371,7 @@ namespace MarketView
                 tabGroup.Items.Insert(0, pane);
                 pane.Image = ResourceLookup.GetLogoImage();
                 pane.OptionsMenuOpening += OnPaneOptionsMenuOpening;
-                pane.Closed += (sender, e) => startPage.OnPaneClosed();
+                pane.Closed += (sender, e) => startPage.CleanUp();
                 pane.Name = UiStrings.StartPageElementName;
                 pane.AllowClose = true;
                 pane.CloseAction = PaneCloseAction.RemovePane;

@@ -31,6 +31,23 @@ namespace MarketView
             }
         }
 
+        internal static int ThemeGroupId = -3;
+
+        /// <summary>
+        /// The group the market themes are listed under (ThemeCategoryType); like BasicGroup, a
+        /// group of its own, built on every read.
+        /// </summary>
+        internal static DataModel.Group ThemeCategoryName
+        {
+            get
+            {
+                DataModel.Group themeGroup = GroupFactory.Create();
+                SingletonHolder78.Invoke(themeGroup, ThemeGroupId);
+                GroupTypeSetter.Invoke(themeGroup, Shared.GroupType.Generic);
+                return themeGroup;
+            }
+        }
+
         internal static List<DataModel.Theme> Themes
         {
             get

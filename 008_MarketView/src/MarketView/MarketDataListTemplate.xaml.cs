@@ -75,7 +75,7 @@ namespace MarketView
             bool cancelDrag = false;
             this.cachedNodes.Clear();
             if(this.PortfolioTab.IsSelected) {
-                bool isRadioChecked = ModelView.Models.PortfolioOptionsModel.Instance.ViewAsListUserDefined;
+                bool isRadioChecked = PortfolioOptionsModel.Instance.ViewAsListUserDefined;
                 if(!isRadioChecked) {
                     cancelDrag = true;
                 } else {
@@ -85,7 +85,7 @@ namespace MarketView
                     } // if
                 } // if
             } else if(this.OpenViewsTab.IsSelected) {
-                bool isRadioChecked = ModelView.Models.OpenViewsOptionsModel.Instance.ViewAsListUserDefined;
+                bool isRadioChecked = OpenViewsOptionsModel.Instance.ViewAsListUserDefined;
                 if(!isRadioChecked) {
                     cancelDrag = true;
                 } else {
@@ -319,7 +319,7 @@ namespace MarketView
         /// zero selections. The command is hidden whenever it cannot run.
         /// </summary>
         private void CanExecuteMovePortfolioItemToTopCommand(object sender, CanExecuteRoutedEventArgs e) {
-            e.CanExecute = ModelView.Models.PortfolioOptionsModel.Instance.ViewAsListUserDefined ? 
+            e.CanExecute = PortfolioOptionsModel.Instance.ViewAsListUserDefined ? 
                            (this.portfolioList?.SelectedItems.Count ?? 0) > 0 : false;
             if(e.Command is ViewCommand command)
                 command.Visible = e.CanExecute;
@@ -361,7 +361,7 @@ namespace MarketView
         } // MovePortfolioItemToTopCommand_Executed
 
         private void CanExecuteMovePortfolioItemToBottomCommand(object sender, CanExecuteRoutedEventArgs e) {
-            e.CanExecute = ModelView.Models.PortfolioOptionsModel.Instance.ViewAsListUserDefined ? 
+            e.CanExecute = PortfolioOptionsModel.Instance.ViewAsListUserDefined ? 
                            (this.portfolioList?.SelectedItems.Count ?? 0) > 0 : false;
             if(e.Command is ViewCommand command)
                 command.Visible = e.CanExecute;

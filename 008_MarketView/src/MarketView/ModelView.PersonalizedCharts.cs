@@ -20,6 +20,7 @@ using TaldaDex.Code;
 using static TaldaDex.Code.ChartPatterns;
 using TaldaDex.Code.Predictive;
 using static TaldaDex.Code.ZigZagHarmonicPatterns;
+using DataManager = BusinessServer.DataMgr;
 
 namespace MarketView
 {
@@ -272,7 +273,9 @@ namespace MarketView
                 ApplyStrikeLines(indicator, dates, optionStrikePrices, bar);
             }
 
-            if (indicator.Indicator.IsAnyOptionsIVSkew())
+            // The options strategy finder is the indicator whose custom data is the options
+            // (implied volatility) strategy data.
+            if (indicator.Indicator.IsOptionsStrategyFinder())
             {
                 ApplyOptionsStrategyData(indicator, values, customData as OptionsStrategyData);
             }

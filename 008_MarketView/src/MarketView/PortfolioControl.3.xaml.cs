@@ -39,7 +39,7 @@ namespace MarketView
                 // Clears the active portfolio and switches to the user-defined list before any
                 // prompt is shown.
                 ModelView.ViewModels.PortfolioViewModel.Instance.ActivePortfolio = null;
-                ModelView.Models.PortfolioOptionsModel.Instance.ViewAsListUserDefined = true;
+                PortfolioOptionsModel.Instance.ViewAsListUserDefined = true;
 
 				// Captures which of the selected symbols already have a chart or grid view; these
 				// lists are what the user can choose to carry into the rollover.

@@ -117,6 +117,8 @@ namespace MarketView
 
             SearchMediator.Instance.AddSearchControl(OpenViewsSearchBox, codeFilter);
             OpenViewsSearchBox.SetupHistory(marketViewModel.SearchHistory);
+
+            RegisterMarketPanes();
         }
 
         private static readonly List<string> EmptyStringList = new List<string>();

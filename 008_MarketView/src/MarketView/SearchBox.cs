@@ -44,6 +44,9 @@ namespace MarketView
         public event EventHandler<AnnotatedItem> OnDetailsClick;
         public event EventHandler<string> OnSelectionUndefined;
 
+        /// <summary>Raised first for each typed term, before the other handlers run (SearchMediator).</summary>
+        public event EventHandler<string> TermChanged;
+
         public TextBox TextBox { get; } = new TextBox();
 
         public string TermInput => TextBox.Text;
@@ -79,8 +82,7 @@ namespace MarketView
 
         private void HandleTermChanged()
         {
-            if (DataContext is SymbolSearchViewModel2 search)
-                search.SearchQuery = TermInput;
+            TermChanged?.Invoke(this, TermInput);
             OnSelectionUndefined?.Invoke(this, TermInput);
             var found = new List<AnnotatedItem>();
             OnFillSearchResults?.Invoke(this, found);
@@ -127,24 +129,5 @@ namespace MarketView
             }
             handler?.Invoke(this, item);
         }
-    }
-
-    /// <summary>
-    /// Joins each search box to the search view model that runs its searches: the model becomes the
-    /// box's DataContext, and the box's term its query.
-    /// </summary>
-    internal sealed class SearchMediator
-    {
-        public static SearchMediator Instance { get; } = new SearchMediator();
-
-        private readonly Dictionary<SearchBox, SymbolSearchViewModel2> searches = new Dictionary<SearchBox, SymbolSearchViewModel2>();
-
-        public void AddSearchControl(SearchBox box, SymbolSearchViewModel2 search)
-        {
-            searches[box] = search;
-            box.DataContext = search;
-        }
-
-        public SymbolSearchViewModel2 GetSearch(SearchBox box) => searches.TryGetValue(box, out var search) ? search : null;
     }
 }

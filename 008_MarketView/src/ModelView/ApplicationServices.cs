@@ -667,9 +667,19 @@ namespace ModelView
         /// </summary>
         public System.Windows.Media.Brush FavoriteCustomViewDecoration => Application.Current?.TryFindResource(nameof(FavoriteCustomViewDecoration)) as System.Windows.Media.Brush;
 
+        /// <summary>
+        /// Raised when Startup has run, so that the views fill their lists.
+        /// </summary>
+        public static event EventHandler InitialiseCompleted;
+
+        /// <summary>
+        /// Run by the start once the main window exists: the custom views and favourites load, then
+        /// the views are told.
+        /// </summary>
         public static void Startup()
         {
             ViewManager.Reload();
+            InitialiseCompleted?.Invoke(Instance, EventArgs.Empty);
         }
 
         /// <summary>

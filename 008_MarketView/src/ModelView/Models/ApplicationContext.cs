@@ -121,10 +121,21 @@ namespace ModelView.Models
 
         public bool ShowAIEarningsIndex { get => Settings.Default.ShowAIEarningsIndex; set => Settings.Default.ShowAIEarningsIndex = value; }
 
+        private readonly System.Collections.Generic.List<Shared.Region> validRegions = new System.Collections.Generic.List<Shared.Region>();
+
         /// <summary>
-        /// The chart regions an indicator can be placed in (every region but None).
+        /// The chart regions an indicator can be placed in (every region but None). Cleared, the
+        /// list is filled again on the next read.
         /// </summary>
-        public Shared.Region[] ValidRegions { get; } = ((Shared.Region[])Enum.GetValues(typeof(Shared.Region))).Where(r => r != Shared.Region.None).ToArray();
+        public System.Collections.Generic.List<Shared.Region> ValidRegions
+        {
+            get
+            {
+                if (validRegions.Count == 0)
+                    validRegions.AddRange(((Shared.Region[])Enum.GetValues(typeof(Shared.Region))).Where(r => r != Shared.Region.None));
+                return validRegions;
+            }
+        }
 
         public bool ShowContracts
         {

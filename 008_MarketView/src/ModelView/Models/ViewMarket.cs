@@ -190,6 +190,31 @@ internal sealed class ViewMarket : ObservableViewModel, ITreeNode, INotifyProper
     /// <value>All symbols.</value>
     public SortableObservableCollection<ViewSymbol> AllSymbols { get => allSymbols; set => SetProperty(ref allSymbols, value); }
 
+    /// <summary>
+    /// Adds contracts that the market's lists do not hold yet (Symbols takes those with data).
+    /// </summary>
+    public System.Threading.Tasks.Task AddSymbolsCollectionAsync(IEnumerable<Symbol> newSymbols)
+    {
+        InitSymbols();
+        foreach (var symbol in newSymbols.Where(x => x != null && allSymbols.All(s => s.Id != x.Id)).ToList())
+        {
+            allSymbols.Add(new ViewSymbol(ComplexMarket, symbol, false, this));
+            if (ViewSymbol.HasData(symbol))
+                symbols.Add(new ViewSymbol(ComplexMarket, symbol, false, this));
+        }
+        return System.Threading.Tasks.Task.CompletedTask;
+    }
+
+    /// <summary>
+    /// Hides contracts: they leave the market's shown Symbols (AllSymbols keeps them).
+    /// </summary>
+    public void RemoveSymbolsCollection(IEnumerable<Symbol> oldSymbols)
+    {
+        var ids = new HashSet<long>(oldSymbols.Where(x => x != null).Select(x => x.Id));
+        foreach (var symbol in symbols?.Where(s => ids.Contains(s.Id)).ToList() ?? new List<ViewSymbol>())
+            symbols.Remove(symbol);
+    }
+
     internal static bool CanOpenMarket(ComplexMarket marketObj)
     {
         if (!ViewCategoryType.MatchesLookupNames(marketObj.OriginalGroupName, marketObj.GroupName)) return false;

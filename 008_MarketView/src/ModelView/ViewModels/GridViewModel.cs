@@ -27,6 +27,11 @@ namespace ModelView.ViewModels
     /// </summary>
     internal class GridViewModel : IndicatorViewBase
     {
+        /// <summary>
+        /// Abbreviations of the indicator items the view hides.
+        /// </summary>
+        public ICollection<string> HiddenIndicators { get; } = new List<string>();
+
         #region Notifications Cache
         List<NotificationInfo> _notifications = new List<NotificationInfo>();
         #endregion

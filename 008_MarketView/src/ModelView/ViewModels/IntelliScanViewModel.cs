@@ -29,7 +29,6 @@ namespace ModelView.ViewModels
         private GridFilterData recordFilter = new GridFilterData();
         private bool isActive;
         private bool hasDataError;
-        private readonly List<string> hiddenIndicators = new List<string>();
 
         public IntelliScanViewModel() : base(ViewKind.IntelliScan)
         {
@@ -97,11 +96,6 @@ namespace ModelView.ViewModels
         /// The grid's column filters, as the grid last reported them.
         /// </summary>
         public GridFilterData RecordFilter => recordFilter;
-
-        /// <summary>
-        /// Abbreviations of the indicator items the scan hides.
-        /// </summary>
-        public ICollection<string> HiddenIndicators => hiddenIndicators;
 
         public bool HasDataError { get => hasDataError; private set => SetProperty(ref hasDataError, value); }
 

@@ -245,6 +245,7 @@ namespace ModelView.ViewModels
               // Serialization order follows the OpenViews enumeration, counting only tabs that
               // have a model, so the numbers run 0, 1, 2 without gaps.
               view.Ordinal = index++;
+              view.ApplyRangeFilters();
               // Add the chart configuration.
               if (model.View is DataModel.Chart cv)
               {
@@ -256,6 +257,8 @@ namespace ModelView.ViewModels
               }
             }
           }
+          portfolio.SetStartPage( DockingHelper.HasPaneNamed( UiStrings.StartPageElementName ) );
+          portfolio.SetIovType( DockingHelper.HasPaneNamed( DockingHelper.OtherPageElementName ) );
           portfolio.WorkspaceLayout = ViewManager2.GetCurrentLayout( true );
           portfolio.SetMarkets( _marketPropertiesViews.Select( x => x.GetModel() ).WhereAssigned() );
           // The file name is resolved against the initial directory before writing, and the

@@ -43,8 +43,21 @@ internal sealed partial class PortfolioViewModel : ObservableViewModel
     //HACK to prevent BeginBusy/EndBusy as long as this is being called from the busy block of CollectionHelper.EndOpenViews
     CollectionHelper.EndOpenViews += (s, e) =>
     {
-      // The panes refresh their list of open views.
-      OnEndUpdateOpenViews();
+      // The main window is MainView; its floating windows that hold views of this portfolio are
+      // activated.
+      var mainWindow = Application.Current.MainWindow as ModelView.Views.MainView;
+      if (mainWindow != null)
+      {
+        FloatingContainerManager.ActivateViews(mainWindow, this);
+      }
+      MarketViewViewModel.CreateEmptyViews(this);
+      foreach (PortfolioItem item in Items)
+      {
+        if (item.IsWatchList)
+        {
+          item.MarketView.ViewModel.FocusCurrentMarket();
+        }
+      }
     };
 
     Portfolios.Instance.BeginNamedPortfolioChange += (s, e) => MarkAsDirty();
@@ -239,15 +252,36 @@ internal sealed partial class PortfolioViewModel : ObservableViewModel
     var oldGridSymbols = OpenGridsForSymbols(changedGrids);
     var newGridSymbols = symbolsToAdd.Where(s => portfolioSymbols.Where(p => p.IsGrid).Select(p => p.MarketId).Contains(s.MarketId)).ToList();
 
+    // Update the symbols, hide the symbols that shouldn't be shown
+    foreach (var marketRoll in marketRolls)
+    {
+      // New contracts are added to the market before the old ones are removed, so the market is
+      // never left without symbols in between.
+      await marketRoll.Market.AddSymbolsCollectionAsync(marketRoll.NewSymbols.Select(s => s.Symbol));
+      marketRoll.Market.RemoveSymbolsCollection(marketRoll.OldSymbols.Select(s => s.Symbol));
+
+      foreach (var item in Items)
+      {
+        if (!item.IsWatchList)
+        {
+          await item.MarketView.ViewModel.ChangeMarketTitle(marketRoll.Market, item.Pane.Title);
+        }
+      }
+    }
+
     // Finish opening all views for the current portfolio
     this.EndBusy();
 
-    // Old charts and grids switch to their market's new contract
-    foreach (var oldView in oldChartSymbols.Concat(oldGridSymbols))
+    // Close old charts
+    foreach (var oldChart in oldChartSymbols)
     {
-      var newSymbol = symbolsToAdd.FirstOrDefault(s => s.MarketId == oldView.Symbol?.MarketId);
-      if (newSymbol != null)
-        await oldView.ReplaceSymbol(newSymbol);
+      RemoveMeFromPortfolio(oldChart, true);
+    }
+
+    // Close old grids
+    foreach (var oldGrid in oldGridSymbols)
+    {
+      RemoveMeFromPortfolio(oldGrid, true);
     }
 
     // Open new charts

@@ -76,6 +76,9 @@ namespace ModelView.ViewModels
         /// <summary>The chart and grid tabs open for this portfolio, in the order they were opened.</summary>
         public ObservableCollection<IChartTab> OpenViews => openViews;
 
+        /// <summary>The market panes of the portfolio panel (PortfolioControl registers them).</summary>
+        public List<PortfolioItem> Items { get; } = new List<PortfolioItem>();
+
         public string Name
         {
             get => _name;
@@ -197,6 +200,16 @@ namespace ModelView.ViewModels
                 ActiveViewModel = null;
             OnEndUpdateOpenViews();
             MarkAsDirty();
+        }
+
+        /// <summary>
+        /// Takes the view out of the portfolio's open views; with closePane its pane is closed too.
+        /// </summary>
+        private void RemoveMeFromPortfolio(IChartTab view, bool closePane)
+        {
+            if (closePane)
+                DockingHelper.CloseViewsExcept(view, false);
+            RemoveViewModelFromOpenViews(view);
         }
 
         public void ReplaceOpenView(IChartTab oldView, IChartTab newView)
@@ -415,6 +428,22 @@ namespace ModelView.ViewModels
 
 namespace ModelView.ViewModels
 {
+    internal static class PortfolioMarkets
+    {
+        /// <summary>
+        /// Gives a symbol of the portfolio that has no market the market that the market data
+        /// lists it under.
+        /// </summary>
+        internal static void SetDefaultMarketFor(this DataModel.Portfolio portfolio, DataModel.Symbol symbol)
+        {
+            if (!portfolio.GetSymbols().Contains(symbol))
+                return;
+            var listed = DataMgr.Instance.GetSymbols(new List<long> { symbol.Id }).FirstOrDefault();
+            if (listed != null && listed.MarketId != 0)
+                symbol.MarketId = listed.MarketId;
+        }
+    }
+
     internal sealed partial class PortfolioViewModel
     {
         /// <summary>

@@ -34,7 +34,7 @@ namespace ModelView.ViewModels {
             var licensedMarkets = GetComplexMarkets(portfolio).Where(cm => ViewMarket.CanOpenMarket(cm)).ToList();
 
 			var problems = portfolio.GetSymbols()
-				.Where(symbol => symbol.MarketId != 0)
+				.Where(symbol => symbol.MarketId == 0)
 				.ToList()
 				.Where(symbol => licensedMarkets.IsNone(cm => cm.MarketId == symbol.MarketId));
 
@@ -48,11 +48,11 @@ namespace ModelView.ViewModels {
 			var builder = new StringBuilder(Strings.Message1918);
 			builder.AppendLine().AppendLine();
 			foreach (var problem in problems) {
-				// The market name is read before the symbol is taken out of the read-only portfolio,
-				// so the warning shows the market it had.
+				// The market name is read before SetDefaultMarketFor resets the symbol, so the
+				// warning shows the market it had.
 				var market = DataMgr.Instance.GetMarket(problem.MarketId)?.MarketName;
 				builder.AppendFormat(Strings.Message1919, problem.Name, market);
-				portfolio.GetSymbols().Remove(problem);
+				portfolio.SetDefaultMarketFor(problem);
 			}
 			new MessageService().ShowWarning(builder.ToString());
 		}
@@ -112,6 +112,9 @@ namespace ModelView.ViewModels {
 					FileName = fileToOpen;
 					HasBeenSaved = true;
 					try {
+						// Valid regions are cleared before opening, so they are rebuilt for the
+						// file being loaded.
+						ApplicationContext.Instance.ValidRegions.Clear(); //reset - sick way to do it piggy backed. Called first time, after it doesnt matter
 						await OpenFileAsync(fileToOpen, true);
 					}
 					catch (Exception e) {

@@ -3,7 +3,9 @@ namespace ModelView.Views
     public enum ErrorReportType
     {
         CriticalError,
-        NonCriticalError
+        NonCriticalError,
+        Fatal,
+        AppHang
     }
 
     public enum ViewLayoutKind

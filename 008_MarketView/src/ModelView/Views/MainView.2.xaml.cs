@@ -8,6 +8,7 @@ using ModelView.Commands;
 using ModelView.Features.ChartSimple;
 using ModelView.Models;
 using ModelView.ViewModels;
+using ModelView.Views.Helpers;
 using Infragistics.Windows.DockManager;
 using Utility.Helpers;
 
@@ -196,12 +197,13 @@ public partial class MainView : Window, ISupportLayouts
 
     private void CloseAllRelatedCommand_Executed(object sender, ExecutedRoutedEventArgs e)
     {
-        // Closes the open views whose market node is among the tree's selected nodes.
-        var nodes = ViewTree.GetSelectedTreeNodes().ToList();
+        // Closes the open charts and grids that show a market of the tree's selected nodes, the
+        // views the command's CanExecute (ModelLocator.AnythingOpenToCloseAll) finds.
+        var symbols = CollectionHelper.GetViewSymbols(ViewTree.GetSelectedTreeNodes()).Select(symbol => symbol.Symbol).ToList();
         foreach (var pane in DockingHelper.GetClosablePanes(DockManager).ToList())
         {
             var tab = ModelLocator.GetModel<IChartTab>(pane.Content as FrameworkElement);
-            if (tab != null && nodes.Contains(tab.CategoryNode))
+            if (tab?.Symbol != null && symbols.Contains(tab.Symbol.Symbol))
                 pane.ExecuteCommand(ContentPaneCommands.Close);
         }
     }
