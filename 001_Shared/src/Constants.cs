@@ -14,6 +14,12 @@ namespace Shared {
     // Indicator item abbreviations the chart treats specially.
     public const string AuctionValue = "AuctionValue";
     public const string SEASONALITY_IND_ITEM_ABBREV = "Seasonality";
+    // Market search markers: the symbol marker starts a symbol query, the word marker wraps a
+    // query at both ends for an exact match.
+    public const string SEARCH_BySymbol = "[";
+    public const string SEARCH_ByWord = "\"";
+    // The portfolio pane's open-views list: the ordinal column, which is never a sort key.
+    public const string COLUMN_OpenedNo = "OpenedNo";
     /// <summary>
     /// The indicators the AI sentiment combines, in the order of their selection bits (TaldaDex's
     /// AISentiment), then the chart pattern recognizers.

@@ -64,6 +64,12 @@ namespace Shared {
     public float AcquisitionsPerShare { get; set; } = float.NaN;
     public float DebtCashRatio { get; set; } = float.NaN;
 
+    /// <summary>
+    /// The bar's arbitrage basis as a percent change: above zero a premium, below zero a
+    /// discount; NaN where the bar has none.
+    /// </summary>
+    public float PChArbBasis { get; set; } = float.NaN;
+
     public float this[BarField field] {
       get => this.GetValue(field);
       set => SetBarFloatField(field, value);

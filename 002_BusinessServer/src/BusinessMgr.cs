@@ -17,6 +17,11 @@ namespace BusinessServer
         private readonly BarsDataProvider provider = new BarsDataProvider();
         private readonly COTMgr cot;
 
+        /// <summary>
+        /// The registry value under which the product's key holds the device id.
+        /// </summary>
+        public const string DeviceIdValueName = "DeviceId";
+
         private BusinessMgr()
         {
             if (!provider.Startup())

@@ -283,6 +283,18 @@ namespace DataModel
     }
 
     public long[] ExtraCategoryIds { get; private set; } = new long[0];
+
+    /// <summary>
+    /// The market's primary category: its own category (its extra categories come after it).
+    /// </summary>
+    public long PrimaryCategory => CategoryId;
+
+    /// <summary>
+    /// The primary categories of a market that has several; the schema gives each market one
+    /// (PrimaryCategory), so there is no list.
+    /// </summary>
+    public long[] PrimaryCategories => null;
+
     public bool IsCancelled => HasFlag(MarketFlags.Cancelled);
     public bool IsEODOnly => HasFlag(MarketFlags.EODOnly);
     public bool IsIntermarket => HasFlag(MarketFlags.Intermarket);

@@ -23,6 +23,11 @@ namespace Utility.Helpers
 
         public static float? IfNaN(this float value, float? replacement) => float.IsNaN(value) ? replacement : value;
 
+        /// <summary>
+        /// Below zero; false for NaN.
+        /// </summary>
+        public static bool IsNegative(this float value) => value < 0;
+
         public static bool IsNaN(this double value) => double.IsNaN(value);
 
         public static bool IsInfinite(this double value) => double.IsPositiveInfinity(value);

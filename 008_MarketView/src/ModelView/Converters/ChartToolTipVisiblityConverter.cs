@@ -5,6 +5,7 @@ using System.Windows.Data;
 using System.Runtime.CompilerServices;
 using DataModel;
 using Shared;
+using Utility.Helpers;
 
 namespace ModelView.Converters
 {

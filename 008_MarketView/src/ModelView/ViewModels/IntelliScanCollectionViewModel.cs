@@ -901,6 +901,27 @@ namespace ModelView.ViewModels
 			_intelliscanShown = true;
 		}
 
+		/// <summary>
+		/// Runs before a portfolio's views open: IntelliScan tabs found among the portfolio's open
+		/// views go back to this collection (they are never portfolio views), and the IntelliScan
+		/// pane is shown again when it was shown and holds tabs.
+		/// </summary>
+		internal void RestoreViews(PortfolioViewModel portfolio)
+		{
+			foreach (IntelliScanViewModel scan in portfolio.OpenViews.OfType<IntelliScanViewModel>().ToList())
+			{
+				portfolio.OpenViews.Remove(scan);
+				if (!IntelliScans.Contains(scan))
+				{
+					IntelliScans.Add(scan);
+				}
+			}
+			if (_intelliscanShown && LinqHelper.IsAny(IntelliScans))
+			{
+				ShowIntelliScanPanel();
+			}
+		}
+
 		public IEnumerable<ViewSymbol> GetViewSymbols(IEnumerable<ITreeNode> nodes)
 		{
 			return from vs in LinqHelper.Traverse(nodes, CollectionHelper.GetChildCollectionByType).OfType<ViewSymbol>()
