@@ -11,7 +11,7 @@ namespace Licensing
 {
     /// <summary>
     /// Runs the application: the splash, the licence, the data layer and the application context,
-    /// then the application's message loop.
+    /// then the main window and the application's message loop.
     /// </summary>
     internal sealed class ApplicationHost
     {
@@ -53,12 +53,13 @@ namespace Licensing
             _ = ModelView.Models.ApplicationContext.Instance;
             IsStarted = true;
 
-            // The main window, ModelView.Views.MainView, is created and shown here once the UI
-            // parts compile; it does not yet, so the start stops short of it. Until then the
-            // splash closes when the message loop starts, and with no window left the application
-            // exits through its exit handlers.
+            // The main window is the application's; the splash closes when the message loop starts,
+            // and the application exits when the main window closes.
+            var mainView = new ModelView.Views.MainView();
+            application.MainWindow = mainView;
+            ModelView.ApplicationServices.Startup();
             application.Dispatcher.BeginInvoke(new Action(splash.Close));
-            application.Run();
+            application.Run(mainView);
         }
 
         public void OnApplicationExit() => Log.ApplicationEnded();
