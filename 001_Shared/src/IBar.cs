@@ -16,6 +16,10 @@ namespace Shared {
     float Close { get; set; }
     float Typical { get; }
     float Volume { get; set; }
+    /// <summary>
+    /// Volume of the bar before this one; NaN where the bar does not carry it.
+    /// </summary>
+    float PreviousVolume { get; }
     float OpenInterest { get; set; }
 
     DateTime StartTime { get; set; }

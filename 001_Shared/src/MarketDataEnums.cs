@@ -541,6 +541,15 @@ namespace Shared {
     Portfolio,
     AllWeekDates,
     Cancelled,
+    // The group types ThemeHelper's palette names; no market of the product database has them.
+    Tanker,
+    ProductTanker,
+    IsoTanker,
+    POLATanker,
+    Bulker,
+    HaulBulker,
+    SoloBulker,
+    Containership,
   }
 
   /// <summary>

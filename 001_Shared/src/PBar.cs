@@ -34,6 +34,7 @@ namespace Shared {
     public float Close { get => ClosePrice; set => ClosePrice = value; }
     public float Typical => (HighPrice + LowPrice + ClosePrice) / 3;
     public float Volume { get; set; }
+    public float PreviousVolume { get; set; } = float.NaN;
     public float OpenInterest { get; set; }
 
     public int Key { get; set; }

@@ -12,6 +12,12 @@ namespace Shared {
     /// NaN stands for no stop loss, which is also the default in AppendStep.
     /// </summary>
     public float StopLoss { get; set; } = float.NaN;
+    /// <summary>
+    /// The step's short and long scores, which the chart shows with the strategy's state; NaN
+    /// when the strategy gives none.
+    /// </summary>
+    public float ShortScoreValue { get; set; } = float.NaN;
+    public float LongScoreValue { get; set; } = float.NaN;
     public TradingStrategy Strategy { get; set; }
 
     /// <summary>

@@ -448,6 +448,15 @@ namespace DataModel
 			current.RiskManagementTools = new List<RiskManagement>(tools);
 		}
 
+		/// <summary>
+		/// Keeps an edited tool: one the chart holds is already up to date; any other is added.
+		/// </summary>
+		public void UpdateRiskManagement(RiskManagement tool)
+		{
+			if (!current.RiskManagementTools.Contains(tool))
+				AddRiskManagementTool(tool);
+		}
+
 		public void AddRiskManagementTool(RiskManagement tool)
 		{
 			var id =
@@ -480,6 +489,37 @@ namespace DataModel
 				NotifyPropertyChanged("TitleFlags");
 			}
 		}
+
+		/// <summary>
+		/// The chart's own display settings, those CopyTo takes besides the lines, as one value a
+		/// template takes from the chart it is saved from.
+		/// </summary>
+		public (int TitleFlags, string UISettings, string Layout, string CustomLinesColor) ChartSettings
+		{
+			get => (TitleFlags, UISettings, Layout, CustomLinesColor);
+			set { TitleFlags = value.TitleFlags; UISettings = value.UISettings; Layout = value.Layout; CustomLinesColor = value.CustomLinesColor; }
+		}
+
+		/// <summary>
+		/// Flags the UI sets on a chart it builds: Choice (false for a new chart, carried over when
+		/// a chart is rebuilt from another) and IsFactual (false for a chart opened from a grid).
+		/// Neither is saved.
+		/// </summary>
+		public bool Choice { get; set; }
+
+		public bool IsFactual { get; private set; }
+
+		public void SetIsFactual(bool isFactual) => IsFactual = isFactual;
+
+		/// <summary>
+		/// Takes the bar description (the display settings of a template's chart) onto this chart.
+		/// </summary>
+		public void SetBarDescription(Chart description) => description?.CopyTo(this);
+
+		/// <summary>
+		/// Tells the chart's listeners that any of its options may have changed.
+		/// </summary>
+		public void RefreshOptions() => NotifyPropertyChanged(string.Empty);
 
 		public string Name
 		{

@@ -378,6 +378,14 @@ public class Column
 
 	public long ViewId { get; set; } = -1;
 
+	/// <summary>
+	/// View state the display settings keep on a column they build (not saved): whether it is a
+	/// history-grid column, and its data key.
+	/// </summary>
+	public bool HistoryGrid { get; set; }
+
+	public string DataKey { get; set; }
+
 	#region Flags related convenience properties
 
 	/// <summary>

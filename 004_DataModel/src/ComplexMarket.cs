@@ -408,13 +408,13 @@ namespace DataModel
     }
 
     /// <summary>
-    /// Market types not listed here, including Cancelled, give ContractType.None.
-    /// </summary>
-    /// <summary>
     /// A cash market (stock, index, currency) trades one continuous contract.
     /// </summary>
     public bool IsCash => GetContractType() == ContractType.FutureCash;
 
+    /// <summary>
+    /// Market types not listed here, including Cancelled, give ContractType.None.
+    /// </summary>
     public ContractType GetContractType()
     {
       var contractType = ContractType.None;

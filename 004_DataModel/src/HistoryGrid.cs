@@ -115,5 +115,15 @@ namespace DataModel
 		/// then. Not saved.
 		/// </summary>
 		public Guid? History { get; set; }
+
+		/// <summary>
+		/// The grid's own settings, those CopyTo takes besides the columns, as one value a template
+		/// takes from the grid it is saved from.
+		/// </summary>
+		public (bool ShowFilter, string FontDescriptor) GridSettings
+		{
+			get => (ShowFilter, FontDescriptor);
+			set { ShowFilter = value.ShowFilter; FontDescriptor = value.FontDescriptor; }
+		}
 	}
 }

@@ -35,5 +35,11 @@ namespace DataModel
         bool IsDirty { get; set; }
 
         string BackgroundColor { get; set; }
+
+        /// <summary>
+        /// The view's paging: the bars it shows (Periods) and, for a time series, the bars it
+        /// looks forward. A template takes them from the view it is saved from.
+        /// </summary>
+        (int Periods, int? LookForwardPeriods) PagingOptions { get; set; }
     }
 }

@@ -1614,13 +1614,15 @@ namespace DataModel
 
 		/// <summary>
 		/// Takes over the source's settings (parameters, formula, display and detection settings),
-		/// keeping this indicator's identity and its own items.
+		/// keeping this indicator's identity, its licence code and signature, and its own items.
 		/// </summary>
 		public void CopySettings(Indicator source)
 		{
 			var items = current.IndicatorItems;
+			var (licenseCode, signature) = (current.LicenseCode, current.Signature);
 			current = new Indicator(source).current;
 			current.IndicatorItems = items;
+			(current.LicenseCode, current.Signature) = (licenseCode, signature);
 			NotifyPropertyChanged(string.Empty);
 		}
 

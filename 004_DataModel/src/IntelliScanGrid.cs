@@ -175,6 +175,16 @@ namespace DataModel
 			}
 		}
 
+		/// <summary>
+		/// The scan's own settings, those CopyTo takes besides the columns, as one value a template
+		/// takes from the scan it is saved from.
+		/// </summary>
+		public (bool ShowFilter, string FormFilter, string FontDescriptor) ScanSettings
+		{
+			get => (ShowFilter, FormFilter, FontDescriptor);
+			set { ShowFilter = value.ShowFilter; FormFilter = value.FormFilter; FontDescriptor = value.FontDescriptor; }
+		}
+
 		public string FormFilter
 		{
 			get { return current.FormFilter ?? ""; }
@@ -358,6 +368,20 @@ namespace DataModel
 		public List<Symbol> InvalidSymbols { get; set; } = new List<Symbol>();
 
 		#endregion IIntellScanGridTemplateView
+
+		/// <summary>
+		/// The name the grid's layout was set up under (the IntelliScan tab's title); not saved.
+		/// </summary>
+		public string LayoutCreator { get; private set; }
+
+		public void SetCreatorOfCurrentGridlayout(string creator) => LayoutCreator = creator;
+
+		/// <summary>
+		/// Whether the grid was set up as an empty IntelliScan (without a scan); not saved.
+		/// </summary>
+		public bool IsEmptyGrid { get; private set; }
+
+		public void SetIfEmptyGrid(bool isEmpty) => IsEmptyGrid = isEmpty;
 
 		public GridFilterData RecordFilter { get; set; }
 

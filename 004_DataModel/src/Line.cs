@@ -231,6 +231,16 @@ namespace DataModel
 				}
 			}
 		}
+
+		/// <summary>
+		/// View state the chart's display settings keep on a line they build (not saved): a new
+		/// line starts highlighted; its active colour and data key.
+		/// </summary>
+		public bool IsHighlighted { get; set; }
+
+		public string ActiveColor { get; set; }
+
+		public string DataKey { get; set; }
 		#endregion
 		#region Update from SICS
 		/// <summary>

@@ -149,5 +149,15 @@ namespace DataModel
         public bool RatioLocked { get { return _current.RatioLocked; } set { _current.RatioLocked = value; } }
         public string RiskColor { get { return _current.RiskColor; } set { _current.RiskColor = value; } }
         public string RewardColor { get { return _current.RewardColor; } set { _current.RewardColor = value; } }
+
+        /// <summary>
+        /// Set by the chart on a tool it creates (not saved): its date stamp, version and whether it
+        /// extends past the last bar.
+        /// </summary>
+        public long DateTimeGuid { get; set; }
+
+        public int Version { get; set; }
+
+        public bool Extended { get; set; }
     }
 }

@@ -205,6 +205,30 @@ namespace DataModel
                 Range = ranges[ranges.Count - 1];
         }
         public virtual int? LookForwardPeriods { get { return current.LookForwardPeriods; } set { SetWithNotification(ref current.LookForwardPeriods, value); } }
+
+        /// <summary>
+        /// The window the view shows (not saved): from the data's start to one bar past its end,
+        /// which leaves room for the forecast bar.
+        /// </summary>
+        public DateTime VisibleDateFrom { get; set; }
+
+        public DateTime VisibleDateTo { get; set; }
+
+        public override (int Periods, int? LookForwardPeriods) PagingOptions
+        {
+            get => (Periods, LookForwardPeriods);
+            set { Periods = value.Periods; LookForwardPeriods = value.LookForwardPeriods; }
+        }
+
+        /// <summary>
+        /// The view's custom date filter: the custom from and to dates and whether the range runs
+        /// to now, as one value.
+        /// </summary>
+        public (DateTime From, DateTime To, bool ToNow) Filter
+        {
+            get => (CustomDateFrom, CustomDateTo, IsCustomDateToNow);
+            set { CustomDateFrom = value.From; CustomDateTo = value.To; IsCustomDateToNow = value.ToNow; }
+        }
         public virtual int? SortIndex { get { return current.SortIndex; } set { SetWithNotification(ref current.SortIndex, value); } }
 
         #region Indicators

@@ -101,6 +101,12 @@ namespace DataModel
         {
         }
 
+        public virtual (int Periods, int? LookForwardPeriods) PagingOptions
+        {
+            get => (Periods, null);
+            set => Periods = value.Periods;
+        }
+
         /// <summary>
         /// Apply compare logic to a store template.
         /// </summary>

@@ -42,5 +42,23 @@ namespace Utility.Helpers
         /// The type itself, or for a nullable type the type it wraps.
         /// </summary>
         public static Type GetTypeWithoutChildName(Type type) => Nullable.GetUnderlyingType(type) ?? type;
+
+        /// <summary>
+        /// The member of TEnum whose Description is the text; false, with the default value, when
+        /// none is.
+        /// </summary>
+        public static bool TryGetEnumFromDescription<TEnum>(string description, out TEnum value) where TEnum : struct
+        {
+            foreach (Enum item in Enum.GetValues(typeof(TEnum)))
+            {
+                if (item.Description() == description)
+                {
+                    value = (TEnum)(object)item;
+                    return true;
+                }
+            }
+            value = default(TEnum);
+            return false;
+        }
     }
 }

@@ -282,6 +282,14 @@ namespace Utility.Helpers
          using (var md5 = System.Security.Cryptography.MD5.Create())
             return string.Concat(md5.ComputeHash(Encoding.UTF8.GetBytes(text ?? "")).Select(b => b.ToString("x2")));
       }
+      /// <summary>
+      /// The text with its "##" macro replaced by the number.
+      /// </summary>
+      public static string ReplaceMacros(this string text, int number) => text.Replace("##", number.ToString(CultureInfo.InvariantCulture));
+      /// <summary>
+      /// The text qualified with a parameter, as "text:parameter".
+      /// </summary>
+      public static string AddParameter(this string text, string parameter) => string.Concat(text, ":", parameter);
       public static string Prepend(this string text, string prefix)
       {
          // Blank text is returned unchanged without the prefix.

@@ -97,6 +97,18 @@ namespace Utility.Logging
             Entry(Level.Debug, null, "Start {0}.{1}", method.DeclaringType?.Name, method.Name);
         }
 
+        /// <summary>
+        /// A trace entry that opens a logged step; LWE closes it with the calling method's name.
+        /// </summary>
+        public static void LW(string message) => Entry(Level.Trace, null, message);
+
+        public static void LWE()
+        {
+            if (Level.Trace < AppLevel) return;
+            var method = Reflection.CallingMethod(Reflection.CallerOption.Logging);
+            Entry(Level.Trace, null, "End {0}.{1}", method.DeclaringType?.Name, method.Name);
+        }
+
         public static void ApplicationStarted() => Write($"{AppName} {Reflection.GetApplicationVersion()} started");
 
         public static void ApplicationEnded() => Write($"{AppName} ended");

@@ -13,7 +13,8 @@ namespace MarketView
         public const string DATA_MATURITY = "AtmMaturity";
         public const string DATA_EXPIRATION = "AtmExpiration";
         public const string DATA_PREVIOUS_MATURITY_DATE = "AtmPreviousMaturityDate";
-        public const string OPTION_ANALYTICS_KEY_DATA = "OptionAnalyticsLines";
+        // The strike lines' custom data: ViewPane reads it under this key.
+        public const string OPTION_ANALYTICS_KEY_DATA = "TCRData";
 
         public static readonly long HASH_CALL = DATA_CALL.GetHashCode();
         public static readonly long HASH_PUT = DATA_PUT.GetHashCode();

@@ -236,7 +236,7 @@ namespace MarketView
                         {
                             MarketInfo aliasedMarket = mi;
                             // Market was selected so find its categoryname
-                            Category aliasedCategory = BusinessServer.MarketManager.Instance.GetCategoryByName(details).FirstOrDefault();
+                            Category aliasedCategory = long.TryParse(details, out var categoryId) && categoryId != 0 ? BusinessServer.MarketManager.Instance.GetCategoryById(categoryId) : null;
                             if (aliasedCategory != null)
                             {
                                 // set matching properties

@@ -1,8 +1,9 @@
 namespace MarketView
 {
     /// <summary>
-    /// The base abbreviations of the price items that every grid row carries (the bar's own
-    /// values), which the indicator columns leave out.
+    /// The base abbreviations whose grid columns keep their full labels (ViewFieldBuilder). The
+    /// first commit names them from Utility.Helpers.Character, which is not in the sources, so
+    /// their values are not known: each constant holds its own name.
     /// </summary>
     internal static class Character
     {

@@ -31,6 +31,13 @@ namespace MarketView
                     var line = CreateLine(viewIndicatorItem.Parent, viewIndicatorItem);
                     var curLine = chart?.Lines?.FirstOrDefault(l => l.ItemKey == line.ItemKey);
                     if (curLine != null) line.IsVisible = curLine.IsVisible;
+
+                    if (resetPropChangeHandler)
+                    {
+                        // A new line starts highlighted, so resetting handlers also drops that
+                        // highlight.
+                        if (line.IsHighlighted == true) line.IsHighlighted = false;
+                    }
                     viewIndicatorItem.ViewModelObject = line;
                 }
             }
@@ -40,6 +47,8 @@ namespace MarketView
         {
             foreach (var vii in vi.IndicatorItems)
             {
+                var line = vii.ViewModelObject as Line;
+                if (line != null) line.IsHighlighted = false;
                 var col = vii.ViewModelObject as Column;
                 if (col != null) col.IsVisible = false;
             }
@@ -103,10 +112,12 @@ namespace MarketView
 
         Column CreateColumn(ViewIndicator vi, ViewIndicatorItem vii)
         {
-            // The column shows the item under its item key.
-            var col = new Column();
+            // Columns built here are always flagged as history-grid columns, including those used
+            // for the IntelliScan grid.
+            var col = new Column() { HistoryGrid = true };
             col.ItemKey = IndicatorItemNameBuilder.Execute(vi.Indicator, vii.IndicatorItem);
             col.IsVisible = true;
+            col.DataKey = string.Empty;
             return col;
         }
 
@@ -115,6 +126,8 @@ namespace MarketView
             var line = new Line();
             line.ItemKey = IndicatorItemNameBuilder.Execute(vi.Indicator, vii.IndicatorItem);
             line.IsVisible = true;
+            line.IsHighlighted = true;
+            line.DataKey = string.Empty;
             return line;
         }
 

@@ -17,11 +17,6 @@ namespace MarketView
         private readonly HashSet<object> updatedObjects = new HashSet<object>();
         private bool deletePending;
 
-        /// <summary>
-        /// True while the object is shown and takes live updates.
-        /// </summary>
-        public bool IsRegistered(object target) => updatedObjects.Contains(target);
-
         public void RegisterSuspendableUpdatesObject(object target) => updatedObjects.Add(target);
 
         public void UnregisterSuspendableUpdatesObject(object target) => updatedObjects.Remove(target);

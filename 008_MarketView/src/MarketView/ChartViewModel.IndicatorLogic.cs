@@ -29,9 +29,9 @@ namespace MarketView
 
                 this.MarkPortfolioDirty();
 
-                // The template's view settings are copied only when the chart has no template of
-                // its own, so a chart's own settings are kept.
-                if (ChartModelView.IsNoneTemplate)
+                // The template's view settings are copied only when no gauge is active, so an
+                // active gauge keeps the current settings.
+                if (!ChartModelView.HasActiveGauge())
                 {
                     template.ApplyTemplateToView(ChartModelView);
                     this.LoadViewSettings();

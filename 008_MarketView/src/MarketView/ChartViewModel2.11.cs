@@ -251,6 +251,7 @@ namespace MarketView
                         foundLine.Flags = (int)viewIndicatorItem.Flags;
                         foundLine.IsVisible = viewIndicatorItem.IsActive;
                         foundLine.ItemKey = itemName;
+                        foundLine.ActiveColor = "";
                     }
                 }
 

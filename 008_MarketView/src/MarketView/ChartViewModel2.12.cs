@@ -191,6 +191,8 @@ namespace MarketView
             if (changeIndicator)
                 RemoveLines(m_fromTemplate);
 
+            // The first commit compared the two charts with !=, which for two distinct instances is
+            // always true (Chart has no == operator); the data layer's template comparison is used.
             trigger = !m_current.MatchesTemplate(m_fromTemplate);
 
             // The change is published only when the flag actually flips, so repeated visibility
@@ -257,8 +259,7 @@ namespace MarketView
 
         public void UpdateRiskManagement(DataModel.RiskManagement riskManagement)
         {
-            if (!ChartModelView.GetRiskManagementTools().Contains(riskManagement))
-                ChartModelView.AddRiskManagementTool(riskManagement);
+            ChartModelView.UpdateRiskManagement(riskManagement);
             ChartRefreshed?.Invoke(this, EventArgs.Empty);
         }
 
@@ -314,6 +315,8 @@ namespace MarketView
             var defaultValues = RiskDefaultsCache.GetDefaults(symbolId);
             var riskManagement = new DataModel.RiskManagement();
             riskManagement.Date = date;
+            riskManagement.DateTimeGuid = 0;
+            riskManagement.Version = 1;
             // Reward sits above the close by atr times the numerator and risk below it by atr
             // times the denominator, rounded to the symbol's decimals; for example close 100, atr
             // 2, numerator 3, denominator 1 and 2 decimals give reward 106.00 and risk 98.00.
@@ -324,6 +327,7 @@ namespace MarketView
             riskManagement.Numerator = defaultValues.Numerator;
             riskManagement.Denominator = defaultValues.Denominator;
 
+            riskManagement.Extended = true;
             riskManagement.RewardColor = DataModel.RiskManagement.DefaultRewardColor;
             riskManagement.RiskColor = DataModel.RiskManagement.DefaultRiskColor;
 

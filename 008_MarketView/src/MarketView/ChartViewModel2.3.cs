@@ -180,7 +180,7 @@ namespace MarketView
 
             // Any string other than the first three TextDurations entries is a contract violation;
             // a null value is reported as an empty string.
-            throw new ArgumentException(pToParse ?? "");
+            throw new DesignByContractException(pToParse ?? "");
         }
 
         /// <summary>
@@ -199,7 +199,7 @@ namespace MarketView
                 default:
                     // Only monthly, weekly and daily bars have a text form; any other duration
                     // throws.
-                    throw new InvalidOperationException("Bar duration expected Daily(9), weekly(8), or monthly(7) but was: " + Duration);
+                    throw new DesignByContractException("Bar duration expected Daily(9), weekly(8), or monthly(7) but was: " + Duration);
             }
         }
 

@@ -73,7 +73,7 @@ namespace MarketView
             // The handler is copied to a local first, so an unsubscribe between the null check and
             // the call cannot leave a null delegate to invoke.
             var h = UpdateUIAfterPageChangedHandler;
-            if (h != null && !isDetached)
+            if (h != null)
                 h(this, EventArgs.Empty);
         }
 

@@ -46,9 +46,9 @@ namespace MarketView
             // Gauge indicators always use S300 bars, whatever the chart's duration.
             if(indicator.HasGauge())
             {
-                if(Duration != BarDuration.Day)
+                if(Duration != BarDuration.Minute5)
                 {
-                    intradayBars = GetBarsForDuration(BarDuration.Day);
+                    intradayBars = GetBarsForDuration(BarDuration.Minute5);
                 }
             }
 
@@ -118,7 +118,7 @@ namespace MarketView
                 }
                 else
                 {
-                    candlestickPatterns = barsByDuration[BarDuration.Day].Bars;
+                    candlestickPatterns = barsByDuration[BarDuration.Minute5].Bars;
                 }
             }
 
@@ -215,12 +215,11 @@ namespace MarketView
         {
             // The market's index (cash) symbol, through the data layer.
             var future = BusinessServer.MarketManager.Instance.LoadSymbolsByMarketId(Symbol.MarketId).FirstOrDefault(s => s.ContractType == ContractType.FutureCash);
-            if (future == null)
-                return new List<IBar>();
+            // All bars the data layer holds for it: the longest range.
             var end = DateTime.Now;
-            var start = BarHelper.GetRangeStartTime(BarDuration.Day, Shared.BarRange.Year10, null, end);
+            var start = BarHelper.GetRangeStartTime(BarDuration.Minute5, Shared.BarRange.Year10, null, end);
 
-            var response = BusinessServer.BusinessMgr.Instance.GetBarsForDates(future, BarDuration.Day, start, end);
+            var response = BusinessServer.BusinessMgr.Instance.GetBarsForDates(future, BarDuration.Minute5, start, end);
 
             // A failed request throws here.
             if (response.ExceptionInfo != null)

@@ -234,7 +234,7 @@ namespace MarketView
             // Only the last enabled step counts. With no enabled step the result is NaN scores and
             // not-long, never an exception.
             var lastStep = strategy.Steps.LastOrDefault(DelegateCache.Instance.IsStrategyStepEnabled);
-            return lastStep == null ? (float.NaN, float.NaN, false) : (lastStep.Price, lastStep.StopLoss, lastStep.Action == TradeAction.Buy);
+            return lastStep == null ? (float.NaN, float.NaN, false) : (lastStep.ShortScoreValue, lastStep.LongScoreValue, lastStep.Action == TradeAction.Buy);
         }
 
         public void UpdateGauge(GaugeGroup panel, ViewIndicator info, DateTime? minDataTime = default)

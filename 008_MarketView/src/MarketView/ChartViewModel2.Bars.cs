@@ -22,12 +22,12 @@ namespace MarketView
         public List<IBar> AllBars => GetBarsForDuration();
 
         /// <summary>
-        /// The durations whose bars the chart and its indicators read: its own and the daily bars
-        /// (gauges and predicted ranges calculate on those).
+        /// The durations whose bars the chart and its indicators read: its own, the daily bars (Retry
+        /// needs both) and the 5-minute (S300) bars that gauges and predicted ranges calculate on.
         /// </summary>
         private IEnumerable<BarDuration> RequiredDurations()
         {
-            return new[] { Duration, BarDuration.Day }.Where(d => d != BarDuration.None).Distinct();
+            return new[] { Duration, BarDuration.Day, BarDuration.Minute5 }.Where(d => d != BarDuration.None).Distinct();
         }
 
         /// <summary>

@@ -135,7 +135,8 @@ namespace MarketView
                 BaseAbbreviationHelper.Invoke(indicator.BaseAbbreviation, ResourceStrings.Lookup(97829));
 
             /// <summary>
-            /// Only option contracts match.
+            /// Only contract type 5 matches: continuous futures (the data layer has no option
+            /// contract type).
             /// </summary>
             internal bool IsContractTypeFive(DataModel.Symbol symbol) => SymbolHelper.Get(symbol) == ContractType.FutureContinuous;
 

@@ -15,7 +15,7 @@ namespace MarketView
         private double? crosshairX;
         private bool isSelectedTile;
         private bool showRelativePerformance;
-        private bool isDetached;
+        private EventHandler detachedPageChangedHandler;
 
         public string Title => GetTitle();
 
@@ -149,14 +149,20 @@ namespace MarketView
         public void NoOpRefresh() => OnPropertyChanged(nameof(CustomLines));
 
         /// <summary>
-        /// While the loading curtain is up the views are not told of page changes;
-        /// SetHorizontalRangeRectFromViewModel ends that and gives them the chart's page range once.
+        /// While the loading curtain is up the views' page-change handlers are held apart, so they
+        /// are not told of page changes; SetHorizontalRangeRectFromViewModel hands them back and
+        /// gives them the chart's page range once.
         /// </summary>
-        public void Detach() => isDetached = true;
+        public void Detach()
+        {
+            detachedPageChangedHandler += UpdateUIAfterPageChangedHandler;
+            UpdateUIAfterPageChangedHandler = null;
+        }
 
         public void SetHorizontalRangeRectFromViewModel()
         {
-            isDetached = false;
+            UpdateUIAfterPageChangedHandler += detachedPageChangedHandler;
+            detachedPageChangedHandler = null;
             RaisePageChanged();
         }
 

@@ -97,9 +97,11 @@ namespace MarketView
         /// </summary>
         public bool IsNameError => string.IsNullOrWhiteSpace(Name) || Name.IndexOfAny(Path.GetInvalidFileNameChars()) >= 0;
 
-        public string NameError => IsNameError
-            ? "A view name must not be empty or hold any of the characters " + new string(Path.GetInvalidFileNameChars().Where(c => !char.IsControl(c)).ToArray())
-            : null;
+        /// <summary>
+        /// The message for an invalid name. Its text belongs to the program's string table, which
+        /// is not in the sources, so it is empty here.
+        /// </summary>
+        public string NameError => IsNameError ? "" : null;
 
         /// <summary>
         /// The entry of the list with this entry's name, or null.

@@ -324,18 +324,15 @@ namespace MarketView
         }
 
         /// <summary>
-        /// The text for a report's time-of-day code: before the open, after the close or during
-        /// the session; any other code is shown as it is.
+        /// The text for a report's time-of-day code: the description of its EearningTOD member
+        /// ("BTO", "AMC", "N/A"), as the earnings indicator values show it; any other code is shown
+        /// as it is.
         /// </summary>
         private static string PositionToTime(string code)
         {
-            switch (code?.Trim().ToUpperInvariant())
-            {
-                case "BMO": return "Before market open";
-                case "AMC": return "After market close";
-                case "DMH": return "During market hours";
-                default: return code;
-            }
+            if (Enum.TryParse(code?.Trim(), true, out Shared.EearningTOD timeOfDay) && Enum.IsDefined(typeof(Shared.EearningTOD), timeOfDay))
+                return Utility.Helpers.EnumUtils.Description(timeOfDay);
+            return code;
         }
 
         internal sealed class EarningPointData

@@ -19,6 +19,15 @@ namespace MarketView
         private const string TagDelimiter = ":";
 
         /// <summary>
+        /// A chart has an active gauge while one of its gauge indicators shows an item's line.
+        /// </summary>
+        internal static bool HasActiveGauge(this DataModel.Chart chart)
+        {
+            return chart.GetIndicators().Where(i => i.HasGauge())
+                .Any(i => i.GetIndicatorItems().Any(item => chart.GetLine(i.FullAbbreviation(item))?.IsVisible == true));
+        }
+
+        /// <summary>
         /// Returns the part before the colon and backtick, or null when s is null.
         /// </summary>
         public static string GetPrimaryValue(this string s)

@@ -237,11 +237,11 @@ namespace MarketView
 
                 timeSeriesView.CustomDateFrom = fromDate;
                 timeSeriesView.CustomDateTo = toDate;
-                timeSeriesView.DataBegin = fromDate;
+                timeSeriesView.VisibleDateFrom = fromDate;
                 timeSeriesView.DataEnd = toDate;
                 // The visible end is pushed one bar duration past the data end, which leaves room
                 // for the forecast bar.
-                timeSeriesView.DataEnd = duration.Next(toDate);
+                timeSeriesView.VisibleDateTo = duration.Next(toDate);
             }
             else
             {
@@ -250,9 +250,9 @@ namespace MarketView
                 rangeStart = DataBegin;
                 rangeEnd = DataEnd;
 
-                timeSeriesView.DataBegin = DataBegin;
+                timeSeriesView.VisibleDateFrom = DataBegin;
                 timeSeriesView.DataEnd = DataEnd;
-                timeSeriesView.DataEnd = duration.Next(DataEnd);
+                timeSeriesView.VisibleDateTo = duration.Next(DataEnd);
             }
 
             this.DurationRange = new DurationRange(

@@ -156,7 +156,7 @@ namespace MarketView
 
         protected DataModel.Indicator FindIndicator(string abbr)
         {
-            Log.Trace($"Looking for {abbr} in reference list.");
+            Log.LW($"Looking for {abbr} in reference list.");
             try
             {
                 var indicator = ActiveModel.GetByAbbreviation(abbr);
@@ -168,13 +168,13 @@ namespace MarketView
             }
             finally
             {
-                Log.Trace("Lookup of {0} done.", abbr);
+                Log.LWE();
             }
         }
 
         protected DataModel.Indicator FindIndicatorIn(IEnumerable<DataModel.Indicator> referenceList, string abbr)
         {
-            Log.Trace("Looking for new indicator reference...");
+            Log.LW("Looking for new indicator reference...");
             try
             {
                 // SingleOrDefault throws if the list holds two indicators with the same
@@ -187,7 +187,7 @@ namespace MarketView
             }
             finally
             {
-                Log.Trace("Lookup of {0} done.", abbr);
+                Log.LWE();
             }
         }
 
@@ -411,14 +411,14 @@ namespace MarketView
         }
 
         /// <summary>
-        /// Builds one projected bar for the market's next period after b, with the current duration.
+        /// Builds one projected bar that starts at b.Start with the current duration and market.
         /// Only when b is already a PBar are its prices mirrored: the new Low and Open come from
         /// b's High and Close, and High and Close flip with b's direction.
         /// </summary>
         protected PBar CreateProjectedBar(IBar b)
         {
-            var pb = new LookForwardBar { Duration = durationRange.Duration, SymbolId = b.SymbolId };
-            pb.StartTime = BusinessServer.BusinessMgr.Instance.GetNextPeriod(b.StartTime, durationRange.Duration, Symbol.Market, Symbol.Market.EverydayTrading);
+            // The bar's end and width follow from its start and duration (PBar.EndTime).
+            var pb = new LookForwardBar { StartTime = b.StartTime, Duration = durationRange.Duration, SymbolId = b.SymbolId };
             if (b is PBar)
             {
                 pb[BarField.Low] = b[BarField.High];

@@ -220,7 +220,7 @@ internal sealed partial class IntelliScanFilterModel : ObservableViewModel
     Shared.FormFilter define = new Shared.FormFilter();
     // The selected caption is compared by value with the first caption: the first means And and
     // any other means Or. cFormFilter maps it back the same way.
-    define.CombineGroupOperator = this.Condition == this.Conditions[0] ? Shared.CombineGroupOperator.GroupsByOrConditionsByAnd : Shared.CombineGroupOperator.GroupsByAndConditionsByOr;
+    define.CombineGroupOperator = this.Condition == this.Conditions[0] ? Shared.CombineGroupOperator.GroupsByAndConditionsByOr : Shared.CombineGroupOperator.GroupsByOrConditionsByAnd;
     define.LimitResults = this.coDefineAllResults ? Shared.ResultLimitation.Top : Shared.ResultLimitation.All;
     define.LimitResultValue = this.TopValue;
     // OrderDirection is true only when the direction equals the second entry of Directions.
@@ -230,8 +230,9 @@ internal sealed partial class IntelliScanFilterModel : ObservableViewModel
       IndicatorItemAbbreviation = r.Item.FullAbbreviation,
       IsDescending = r.Direction == r.Directions[1]
     })).ToList<Shared.ResultOrder>();
+    define.FilterGroups = new();
     IEnumerable<Shared.FormFilterItem> filters = this.Filters.Select<IndicatorSelector, Shared.FormFilterItem>(new Func<IndicatorSelector, Shared.FormFilterItem>(this.ToFormFilterItem));
-    // All filters are saved as a single group in FilterItems[0]. Loading reads only that first
+    // All filters are saved as a single group in FilterGroups[0]. Loading reads only that first
     // group.
     define.FilterGroups.Add(new Shared.FormFilterItemGroup(filters));
     return define;
@@ -239,7 +240,7 @@ internal sealed partial class IntelliScanFilterModel : ObservableViewModel
 
   private void cFormFilter(Shared.FormFilter model)
   {
-    this.csCondition = model.CombineGroupOperator != Shared.CombineGroupOperator.GroupsByOrConditionsByAnd ? this.csConditions[1] : this.csConditions[0];
+    this.csCondition = model.CombineGroupOperator != Shared.CombineGroupOperator.GroupsByAndConditionsByOr ? this.csConditions[1] : this.csConditions[0];
     this.coDefineAllResults = model.LimitResults == Shared.ResultLimitation.Top;
     this.ciTopValue = model.LimitResultValue;
     // Saved orders whose abbreviation no longer matches a displayed indicator come back as null
@@ -283,7 +284,9 @@ internal sealed partial class IntelliScanFilterModel : ObservableViewModel
     {
       case RawFilterError raw:
         item.Operator = raw.Operator;
-        item.ValueType = Shared.FormFilterValueType.NumberList;
+        // A range (two numbers) is read by the result filter from a string list only.
+        item.ValueType = raw.Operator == Shared.FormFilterOperator.SingleValueInRange || raw.Operator == Shared.FormFilterOperator.NumberIsNotInRange
+          ? Shared.FormFilterValueType.StringList : Shared.FormFilterValueType.NumberList;
         item.Value = raw.Text;
         break;
       case FilterError compare:
@@ -311,7 +314,7 @@ internal sealed partial class IntelliScanFilterModel : ObservableViewModel
     IndicatorSelector selector = new IndicatorSelector(this, new IndicatorItemView(viewIndicatorItem), this.coDisplayIndicators);
     switch (item.ValueType)
     {
-      case Shared.FormFilterValueType.NumberList when selector.Value is ItemListValue list:
+      case Shared.FormFilterValueType.NumberList or Shared.FormFilterValueType.StringList when selector.Value is ItemListValue list:
         list.Value = new RawFilterError() { Operator = item.Operator, Text = item.Value };
         break;
       case Shared.FormFilterValueType.DoubleStrings when selector.Value is ItemListValue list:

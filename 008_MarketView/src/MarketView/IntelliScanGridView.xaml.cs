@@ -297,14 +297,14 @@ namespace MarketView
         }
 
         /// <summary>
-        /// Registers this view type for IntelliScan views and subscribes to grid, dispatcher and
-        /// drag events once the control is initialised.
+        /// Subscribes to grid, dispatcher and drag events once the control is initialised. The view
+        /// type is registered for IntelliScan views once, by ViewFactory: registering it again here
+        /// for every new view threw (the registry refuses a kind twice), so no IntelliScan view
+        /// could be made.
         /// </summary>
         protected override void OnInitialized(EventArgs e)
         {
             base.OnInitialized(e);
-
-            ViewPresenterRegistry.RegisterPresenter(ViewKind.IntelliScan, typeof(IntelliScanGridView));
 
             DataPresenter.FieldPositionChanged += FieldPositionChanged;
             DataPresenter.RecordFilterChanged += RecordFilterChanged;

@@ -89,7 +89,7 @@ namespace MarketView
 			else if (propertyName == nameof(IntelliScanViewModel.HasDataError))
 			{
 				// Queued on the dispatcher so the record selector moves after the layout has
-				// reacted to the duration change.
+				// reacted to the data error flag (ApplyRecordSelectorLocation reads it).
 				Dispatcher.BeginInvoke(new Action(ApplyRecordSelectorLocation), System.Windows.Threading.DispatcherPriority.Normal);
 			}
 		}

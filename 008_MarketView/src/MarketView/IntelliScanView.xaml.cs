@@ -509,11 +509,15 @@ namespace MarketView
         private static void InitIntelliScan(IntelliScanViewModel vm, IntelliScanViewModel2 request, string title)
         {
             var view = request?.View as IntelliScanGrid;
-            // The tab title comes from the grid's name, and the form filter from the one the grid
-            // saved.
+            // A scan counts as empty when there is no request or the request's view is not an
+            // IntelliScanGrid. The title argument sets the layout creator, not the tab title,
+            // which comes from the grid.
+            var isEmptyIntelliscan = view == null;
             vm.Model = request;
             vm.SetTitle(view?.Name);
             vm.SetFormFilter(Shared.FormFilter.Deserialize(view?.FormFilter ?? ""));
+            view?.SetCreatorOfCurrentGridlayout(title);
+            view?.SetIfEmptyGrid(isEmptyIntelliscan);
         }
 
         private void RenameIntelliscanTab(string newTitle)

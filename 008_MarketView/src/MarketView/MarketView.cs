@@ -75,7 +75,7 @@ namespace MarketView {
       }
 
       // update chart model view with valid data now in self
-      if (maxBars.HasValue) ChartModelView.Periods = maxBars.Value;
+      ChartModelView.Periods = maxBars ?? 0;
       hasCustomDateFrom = customDateRange;
       if (hasCustomDateFrom) {
         CustomDateFrom = customDateFrom;

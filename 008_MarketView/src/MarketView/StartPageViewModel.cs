@@ -31,7 +31,8 @@ namespace MarketView
 		public static StartPageViewModel Instance { get; } = new StartPageViewModel();
 
 		/// <summary>
-		/// The news file, among the documents the data service delivers.
+		/// The news file, among the documents the data service delivers. The sources do not name
+		/// the file (the service's artifact list gives its folder and name): this name stands in.
 		/// </summary>
 		public string NewsFileName => Path.Combine(DataMgr.Paths.AppCommonDocumentsDirectory, "News", "StartPage.xaml");
 

@@ -78,7 +78,7 @@ namespace MarketView
                             // unfiltered.
                             if (!column.IsVisible)
                             {
-                                column.Heading = string.Empty;
+                                column.Filter = string.Empty;
                             }
                             // 2 - filters
                             {
@@ -89,9 +89,9 @@ namespace MarketView
                             }
                             // 3 - stored filter
                             {
-                                // The column keeps its serialized filter XML as its name; an empty
+                                // The column keeps its serialized filter XML as its Filter; an empty
                                 // value means there is no filter to restore.
-                                var name = column.Heading;
+                                var name = column.Filter;
                                 if (!string.IsNullOrEmpty(name))
                                 {
                                     // This is nested inside the outer BeginUpdate, so it must stay
@@ -279,7 +279,7 @@ namespace MarketView
                 {
                     // An empty string here is the value SetColumnVisibility treats as "no stored
                     // filter".
-                    column.Heading = "";
+                    column.Filter = "";
                 }
             }
         }
@@ -916,8 +916,8 @@ namespace MarketView
                     TextWrapping = TextWrapping.WrapWithOverflow
                 };
                 fi.Settings.AllowResize = true;
-                // Operator precedence makes this (!isFlagged && IsReadOnly), so only unflagged
-                // read-only columns can be fixed by the user.
+                // Operator precedence makes this (!isFlagged && IsPinned), so only unflagged
+                // pinned columns can be fixed by the user.
                 fi.Settings.AllowFixing = !isFlagged && ViewModeledObject.IsPinned ? AllowFieldFixing.Near : AllowFieldFixing.No;
                 fi.Settings.AllowRecordFiltering = true;
                 fi.Settings.CellValuePresenterStyle = cellStyle;

@@ -199,17 +199,20 @@ namespace MarketView
                     targetSeries.Range = sourceSeries.Range;
                     targetSeries.DataBegin = sourceSeries.DataBegin;
                     targetSeries.DataEnd = sourceSeries.DataEnd;
+                    targetSeries.Filter = sourceSeries.Filter;
                     targetSeries.Periods = sourceSeries.Periods;
                 }
 
+                persistedView.PagingOptions = view.PagingOptions;
+
                 if (persistedView is Chart targetChart && view is Chart sourceChart)
-                    targetChart.UISettings = sourceChart.UISettings;
+                    targetChart.ChartSettings = sourceChart.ChartSettings;
 
                 if (persistedView is IntelliScanGrid targetScan && view is IntelliScanGrid sourceScan)
-                    targetScan.FormFilter = sourceScan.FormFilter;
+                    targetScan.ScanSettings = sourceScan.ScanSettings;
 
                 if (persistedView is HistoryGrid targetGrid && view is HistoryGrid sourceGrid)
-                    targetGrid.FontDescriptor = sourceGrid.FontDescriptor;
+                    targetGrid.GridSettings = sourceGrid.GridSettings;
 
                 // The modified stamp and the view are set before Save, so the stored file contains
                 // both.

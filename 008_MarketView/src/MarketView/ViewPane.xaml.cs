@@ -108,7 +108,7 @@ namespace MarketView
                             continue;
                     
                         // Get from values
-                        if (viewIndicator.GetCustomData(AtmOptionStrikePriceProvider.OPTION_ANALYTICS_KEY_DATA) is not ThresholdLineState customDataObj)
+                        if (viewIndicator.GetCustomData("TCRData") is not ThresholdLineState customDataObj)
                             continue;
 
                         // Lines are ranked by their second field, widened to double. On a tie,

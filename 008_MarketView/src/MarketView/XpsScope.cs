@@ -12,10 +12,12 @@ namespace MarketView
     internal static class XpsScope
     {
         /// <summary>
-        /// One character in front of a heading the user wrote.
+        /// One character in front of a heading the user wrote. The sources do not give the
+        /// character; "*" stands in for it.
         /// </summary>
         internal const string Cumulative = "*";
 
+        // The report and sub-group names, as the comments of ViewIndicator.Column give them.
         internal const string HistoryReport = "History";
 
         internal const string DataCheckSummaryReport = "DataCheck";

@@ -216,6 +216,7 @@ namespace ModelView
                     chart.Symbol = viewContext.Contract.Symbol.Symbol;
                     //set window's title
                     chart.Name = title;
+                    chart.Choice = false;
 
                     (viewContext.Template ?? DataMgr.StandardTemplate).ApplyTemplateToView(chart);
 
@@ -288,7 +289,9 @@ namespace ModelView
                             oldViewModel.ChartModelView.CopyTo(chart);
                             chart.Symbol = viewContract.Symbol.Symbol;
                             chart.Name = oldViewModel.ChartModelView.Name;
+                            chart.Choice = oldViewModel.ChartModelView.Choice;
                             _ = chart.IsValid;
+                            chart.RefreshOptions();
 
                             var chartModelView = new ChartViewModel(chart);
                             // With keepViewModel, the new model is reattached into the same pane
@@ -334,6 +337,7 @@ namespace ModelView
                 newChart.Symbol = viewContract.Symbol.Symbol;
                 //set window's title
                 newChart.Name = title;
+                newChart.Choice = false;
 
                 DataMgr.StandardTemplate.ApplyTemplateToView(newChart);
 
@@ -396,6 +400,7 @@ namespace ModelView
             chart.Symbol = viewContract.Symbol.Symbol;
             //set window's title
             chart.Name = Properties.Resources.Factory_Html_Default_NewTemplate;
+            chart.Choice = false;
 
             template.ApplyTemplateToView(chart);
 

@@ -76,14 +76,14 @@ namespace Themes
             // dictionary matched by Group Type
             _groupTypeColors = new Dictionary<GroupType, string>
             {
-                { GroupType.Future, "#1F77B4" },
-                { GroupType.Forex, "#FF7F0E" },
-                { GroupType.USStock, "#2CA02C" },
-                { GroupType.InternationalStock, "#D62728" },
-                { GroupType.MutualFund, "#9467BD" },
-                { GroupType.Funds, "#8C564B" },
-                { GroupType.NotMappedCommodity, "#E377C2" },
-                { GroupType.Crypto, "#7F7F7F" },
+                { GroupType.Tanker, "#1F77B4" },
+                { GroupType.ProductTanker, "#FF7F0E" },
+                { GroupType.IsoTanker, "#2CA02C" },
+                { GroupType.POLATanker, "#D62728" },
+                { GroupType.Bulker, "#9467BD" },
+                { GroupType.HaulBulker, "#8C564B" },
+                { GroupType.SoloBulker, "#E377C2" },
+                { GroupType.Containership, "#7F7F7F" },
             };
 
             AvailableThemes = new string[] { "Default", "Enterprise" };
@@ -105,12 +105,12 @@ namespace Themes
         }
 
         /// <summary>
-        /// A value given on the command line wins. Otherwise the edition is inferred from
+        /// A value already known to the licence wins. Otherwise the edition is inferred from
         /// either assembly being present next to the executable.
         /// </summary>
         private static bool IsEnterprise()
         {
-            var verified = CommandLine.Enterprise;
+            var verified = Slps.License.IsEnterpriseOrNull();
             if (verified is not null) return verified.Value;
 
             var proAssembly = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, @"SLPS-EnterpriseProvider.dll");

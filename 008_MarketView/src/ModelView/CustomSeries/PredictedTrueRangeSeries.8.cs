@@ -12,6 +12,7 @@ namespace ModelView.CustomSeries
     using MarketView;
     using ModelView.Models;
     using Shared;
+    using Utility.Helpers;
 
     public partial class PredictedTrueRangeSeries : CustomHorizontalAnchoredCategorySeriesBase
     {
@@ -195,6 +196,37 @@ namespace ModelView.CustomSeries
             public IEnumerator<UIElement> GetEnumerator() => Owner.CreatePredictedTrueRangeElements(Result, Bars, Indicator).GetEnumerator();
 
             IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+        }
+
+        /// <summary>
+        /// The series' drawing, which RenderSeriesOverride starts: the level lines and their labels
+        /// for the current month's prediction, the past years' move labels when
+        /// ShowHistoricalPoints is set, and the bubble on the last bar. Nothing is drawn without a
+        /// chart model, an indicator or a prediction.
+        /// </summary>
+        protected override IEnumerable<UIElement> CreateUIElements()
+        {
+            yAxis = GetYAxis();
+            if (yAxis == null || indicator == null || !(DataContext is ChartViewModel2 chart))
+                yield break;
+
+            var result = chart.GetPredictedTrueRange(indicator)?.CurrentMonth;
+            if (result == null)
+                yield break;
+
+            IEnumerable<FrameworkElement> levels = new FrameworkElementIterator(-2) { Owner = this, request = chart, result = result, isAscending = true };
+            foreach (var element in levels)
+                yield return element;
+
+            if (ShowHistoricalPoints)
+            {
+                var bars = chart.HistoryViewBars.WhereAssigned().Union(chart.FutureViewBars.WhereAssigned()).ToList();
+                foreach (var element in GenerateVisuals(bars, indicator, result))
+                    yield return element;
+            }
+
+            foreach (var element in GetMarker(chart))
+                yield return element;
         }
     }
 }

@@ -279,8 +279,9 @@ namespace ModelView.CustomSeries
 
         private Ellipse CreateEllipse(double diameter)
         {
-            // A new ellipse, sized to the diameter.
-            Ellipse val = new Ellipse();
+            // The ellipse is leased from ReusableObjectManager rather than created new, and its
+            // size is reset on every lease.
+            Ellipse val = ReusableObjectManager.LeaseObject<Ellipse>();
             val.Width = diameter;
             val.Height = diameter;
             return val;

@@ -606,13 +606,12 @@ namespace ModelView.Models
         public static bool IsIndicatorLicensed(ViewIndicator indicator) => IsIndicatorLicensed(indicator?.Indicator);
 
         /// <summary>
-        /// The key that adds the indicator in a view of the kind: its abbreviation, when the catalogue
-        /// indicator has items for that kind; else null.
+        /// The key that adds the indicator in a view of the kind. The data layer keeps hot keys for
+        /// templates only (TemplateBase.HotKey); catalogue indicators carry none, so this is null.
         /// </summary>
         public static string GetHotKey(string abbreviation, ViewKind kind)
         {
-            var indicator = IndicatorManager.Instance.GetIndicators().FirstOrDefault(i => i.FullAbbreviation() == abbreviation);
-            return indicator != null && indicator.GetIndicatorItems().Any(i => (i.Flags & (long)kind) != 0) ? indicator.Abbreviation : null;
+            return null;
         }
 
         /// <summary>
@@ -625,22 +624,12 @@ namespace ModelView.Models
         }
 
         /// <summary>
-        /// Why the indicator cannot be shown for the market and duration: the data it needs (predictions,
-        /// volume, open interest) or a duration it is not valid for; empty when it can.
+        /// The message telling why the indicator cannot be shown for the market and duration. Its
+        /// texts are in the program's string table, which is not in the sources, so it reads empty.
         /// </summary>
         public static string GetIsValidErrorMessage(Indicator indicator, ComplexMarket market, BarDuration duration, bool hasPredictions, bool isOpenInterestSupported, bool isVolumeSupported)
         {
-            var reasons = new List<string>();
-            if (indicator.IsPredictive && !hasPredictions)
-                reasons.Add(nameof(Indicator.IsPredictive));
-            if (indicator.RequiresVolume && !isVolumeSupported)
-                reasons.Add(nameof(Indicator.RequiresVolume));
-            if (indicator.RequiresOpenInterest && !isOpenInterestSupported)
-                reasons.Add(nameof(Indicator.RequiresOpenInterest));
-            var durations = indicator.GetValidDurations();
-            if (durations.Count > 0 && !durations.Contains(duration))
-                reasons.Add(duration.ToString());
-            return string.Join(", ", reasons);
+            return string.Empty;
         }
 
         /// <summary>

@@ -315,9 +315,10 @@ namespace ModelView.Models
         public bool IsReferencingPivotLevels => Parent?.GroupType == IndicatorGroupType.Pivots;
 
         /// <summary>
-        /// The summary lines the item's grid column shows (the indicator's MaxLines parameter); NaN for none.
+        /// The summary lines the item's grid column shows; NaN for none. The data layer keeps no
+        /// such count for an item, so the column's own SummaryLines stays.
         /// </summary>
-        public double MaxLines => Parent?.Indicator.GetParameterValue("MaxLines", double.NaN) ?? double.NaN;
+        public double MaxLines => double.NaN;
 
         private string _formatString;
 
@@ -347,7 +348,7 @@ namespace ModelView.Models
         public long GetParametrizedAbbreviationHash(string parameter)
         {
             var abbreviation = GetFullAbbreviation();
-            return abbreviation == null ? -1 : string.Concat(abbreviation, ":", parameter).GetHashCode();
+            return abbreviation?.AddParameter(parameter).GetHashCode() ?? -1;
         }
 
         public long Id => IndicatorItem.Id;
@@ -413,7 +414,7 @@ namespace ModelView.Models
         /// A heading containing "##" is treated as a macro template and expanded; otherwise this
         /// returns null and GetHeading falls back to the plain heading.
         /// </summary>
-        public string GetForcedHeading() => Heading?.Contains("##") == true ? Heading.Replace("##", "1") : (string)null;
+        public string GetForcedHeading() => Heading?.Contains("##") == true ? Heading.ReplaceMacros(1) : (string)null;
 
         public string GetHeading() => GetForcedHeading() ?? Heading;
         

@@ -669,7 +669,10 @@ namespace ModelView.Properties
             set => this[nameof(CorrelationWindow)] = value;
         }
 
-        /// <summary>How many years of daily bars an offline download fetches.</summary>
+        /// <summary>
+        /// How many years of daily bars an offline download fetches; five, the span of daily bars
+        /// that the bars cache keeps (BarsSchemaManager's purge date).
+        /// </summary>
         [UserScopedSetting]
         [DefaultSettingValue("5")]
         public int OfflineYearsBackToDownload

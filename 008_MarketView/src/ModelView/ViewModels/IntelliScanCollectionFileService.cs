@@ -28,7 +28,9 @@ namespace ModelView.ViewModels
         internal static ModelView.Services.FileDialogResult ShowFileOpenDialog()
         {
             // Only the scan filter carries the scan extension; the all-files filter matches
-            // everything.
+            // everything. FileFilter takes an extension that begins with '.' (the dialog adds the
+            // '*'): the folder and the "*.iscan" and "*.*" patterns passed here before made its
+            // constructor throw, so the scan filter takes IntelliScanManager's extension.
             FileFilter intelliScanFileDialogFilter = new FileFilter(UiStrings.IntelliScanFiles, DataMgr.Paths.IntelliScanExtension);
             FileFilter allFilesFileDialogFilter = new FileFilter(UiStrings.AllFiles, ".*");
             List<FileFilter> fileDialogFilters = new List<FileFilter>();

@@ -29,6 +29,7 @@ namespace ModelView.ViewModels
         private GridFilterData recordFilter = new GridFilterData();
         private bool isActive;
         private bool hasDataError;
+        private List<IndicatorRow> scannedRows = new List<IndicatorRow>();
 
         public IntelliScanViewModel() : base(ViewKind.IntelliScan)
         {
@@ -193,6 +194,7 @@ namespace ModelView.ViewModels
             var removed = rows.ToList();
             IntelliScanModel.Symbols.RemoveAll(s => removed.Any(r => r.Symbol?.Id == s.Id));
             Grid?.SetSymbols(IntelliScanModel.Symbols.Select(s => s.Symbol).ToList());
+            scannedRows.RemoveAll(r => removed.Contains(r));
             CalculatedValues.RemoveAll(r => removed.Contains(r));
             CalculatedValues.NotifyReset();
             IsDirty = true;
@@ -238,10 +240,9 @@ namespace ModelView.ViewModels
             try
             {
                 var rows = await Task.Run(() => Scan(symbols, token), token);
-                CalculatedValues.Clear();
-                CalculatedValues.AddRange(rows);
+                scannedRows = rows;
                 HasDataError = rows.Any(r => r.IsFaulted);
-                RaiseCalculatedValuesChanged();
+                ShowScannedRows();
             }
             catch (OperationCanceledException)
             {
@@ -257,6 +258,21 @@ namespace ModelView.ViewModels
                 IsRequestingBars = false;
                 IsBusy = false;
             }
+        }
+
+        /// <summary>
+        /// A changed form filter filters, orders and limits the rows of the last scan again.
+        /// </summary>
+        protected override void NotifyFilterChanged() => ShowScannedRows();
+
+        /// <summary>
+        /// The rows of the last scan, through the form filter (ResultFilter) when it is in use.
+        /// </summary>
+        private void ShowScannedRows()
+        {
+            CalculatedValues.Clear();
+            CalculatedValues.AddRange(UseFormFilter ? ResultFilter.ApplyFilter(scannedRows, FormFilter) : scannedRows);
+            RaiseCalculatedValuesChanged();
         }
 
         private List<IndicatorRow> Scan(List<ViewSymbol> symbols, CancellationToken token)
@@ -280,8 +296,13 @@ namespace ModelView.ViewModels
         public void Calculate(IndicatorRow row)
         {
             var index = CalculatedValues.IndexOf(row);
-            if (index >= 0)
-                CalculatedValues[index] = Scan(new List<ViewSymbol> { row.Symbol }, CancellationToken.None)[0];
+            if (index < 0)
+                return;
+            var fresh = Scan(new List<ViewSymbol> { row.Symbol }, CancellationToken.None)[0];
+            var scanned = scannedRows.IndexOf(row);
+            if (scanned >= 0)
+                scannedRows[scanned] = fresh;
+            CalculatedValues[index] = fresh;
         }
 
         public void CancelOperation() => ResetCancellation();

@@ -232,8 +232,9 @@ namespace ModelView.ViewModels
                   {
                     if ( cvm.ParentTileVM.TiledTemplate != null )
                     {
-                      // Stores the tile template the chart belongs to.
-                      chartView.CompositeTemplateRefId = cvm.ParentTileVM.TiledTemplate.RefID.ToString();
+                      // Stores the tile template's item count as a string, e.g. a template of 4
+                      // views is saved as "4".
+                      chartView.CompositeTemplateRefId = DataModel.TilesLayoutUtils.Count(cvm.ParentTileVM.TiledTemplate.Layout).ToString();
                     }
                   }
                 }
@@ -311,6 +312,8 @@ namespace ModelView.ViewModels
       RegisterCommandBinding(PortfolioCommands.RemoveView, RemoveView, CanRemoveView);
       RegisterCommandBinding(MarketViewCommands.OpenAllCharts, OpenAllCharts, CanOpenAllCharts);
       RegisterCommandBinding(MarketViewCommands.OpenAllGrids, OpenAllGrids, CanOpenAllGrids);
+      RegisterCommandBinding(ApplicationCommands.New, (s, e) => New(), null);
+      RegisterCommandBinding(ApplicationCommands.Open, (s, e) => Open(), null);
       RegisterCommandBinding(ApplicationCommands.Save, (s, e) => Save(), (s, e) => e.CanExecute = CanSave);
       RegisterCommandBinding(ApplicationCommands.SaveAs, (s, e) => SaveAs(), (s, e) => e.CanExecute = CanSaveAs);
     }

@@ -408,7 +408,7 @@ namespace ModelView.ViewModels
 
         private void CanAddAllToIntelliScan(object sender, CanExecuteRoutedEventArgs e) => e.CanExecute = IntelliScanViewModel2.IsFeatureEnabled && _symbols.Count > 0;
 
-        public void OpenAllChartsCommand_Executed(object sender, ExecutedRoutedEventArgs e) => OpenAllCharts(sender, e);
+        public Task OpenAllChartsCommand_Executed(object sender, ExecutedRoutedEventArgs e) => OpenViewAsync(ViewKind.Chart);
 
         public void CanExecuteOpenAllChartsCommand(object sender, CanExecuteRoutedEventArgs e) => CanOpenAllCharts(sender, e);
 
@@ -421,8 +421,8 @@ namespace ModelView.ViewModels
         public void CanExecuteAddAllToIntelliScanCommand(object sender, CanExecuteRoutedEventArgs e) => CanAddAllToIntelliScan(sender, e);
 
         /// <summary>Rolls every market of the portfolio over to its current contract.</summary>
-        public async void RolloverAllPortfolioMarketCommand_Executed(object sender, ExecutedRoutedEventArgs e) =>
-            await RolloverPortfolio(_symbols.ToList(), _symbols.Where(s => s.IsChart), _symbols.Where(s => s.IsGrid));
+        public Task RolloverAllPortfolioMarketCommand_Executed(object sender, ExecutedRoutedEventArgs e) =>
+            RolloverPortfolio(_symbols.ToList(), _symbols.Where(s => s.IsChart), _symbols.Where(s => s.IsGrid));
     }
 }
 

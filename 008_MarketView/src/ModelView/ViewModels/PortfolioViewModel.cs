@@ -115,7 +115,7 @@ namespace ModelView.ViewModels {
 						// Valid regions are cleared before opening, so they are rebuilt for the
 						// file being loaded.
 						ApplicationContext.Instance.ValidRegions.Clear(); //reset - sick way to do it piggy backed. Called first time, after it doesnt matter
-						await OpenFileAsync(fileToOpen, true);
+						await OpenFileAsync(fileToOpen, forceOpen);
 					}
 					catch (Exception e) {
 						// Any failure while opening is logged and the workspace is cleared rather

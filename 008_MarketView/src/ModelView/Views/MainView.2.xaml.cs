@@ -83,7 +83,8 @@ public partial class MainView : Window, ISupportLayouts
             new CommandBinding(ViewCommands.MainViewArrangeTabGroup, async (_, e) =>
             {
                 // The parameter names the tiles layout (TilesLayout), as the CanExecute check reads
-                // it; ActivateView loads it.
+                // it; ActivateView loads it. (Mended: the handler read it as a symbol record to pick
+                // from candidates that nothing provides, while the check parses a layout name.)
                 await ActivateView(e.Parameter as string);
             }, MainViewArrangeTabGroup_CanExecute),
             new CommandBinding(SharedHolder0682.Get(), (_, _) => { }),
@@ -100,6 +101,9 @@ public partial class MainView : Window, ISupportLayouts
             new CommandBinding(ViewCommands.RequestAddSymbol, RequestAddSymbol),
             new CommandBinding(MarketViewCommands.WebSearchCommand, OnWebSearchExecuted, CanExecuteMarketPropertiesCommand)
         });
+        // The portfolio's bindings (new, open, save, save as, ...), which it keeps for the views,
+        // are handed on to the window.
+        CommandBindings.AddRange(PortfolioViewModel.Instance.CommandBindings);
     }
 
     private void OpenCorrelationForPortfolio()
@@ -237,12 +241,16 @@ public partial class MainView : Window, ISupportLayouts
     private void CanExecuteAddSymbolsFromTabsToPortfolioCommand(object sender, CanExecuteRoutedEventArgs e) => e.CanExecute = GetOpenViewSymbols().IsAny();
 
     /// <summary>
-    /// A new IntelliScan opens in the IntelliScan pane.
+    /// The IntelliScan pane (Tabs) adds the scan the parameter gives, as its own handler does: a
+    /// saved scan's view (opening a file), else a new scan of the given symbols (none: an empty one).
     /// </summary>
     private void AddNewIntelliScan_Executed(object sender, ExecutedRoutedEventArgs e)
     {
         applicationServices.ShowIntelliscanPanel();
-        IntelliScanCollectionViewModel.Instance.New();
+        if (e.Parameter is IntelliScanViewModel2 request)
+            Tabs.AddIntelliScanView(request);
+        else
+            Tabs.AddIntelliScansFromSymbols(e.Parameter as IEnumerable<ViewSymbol>);
     }
 
     // The tab groups of the document area: the active pane moves.

@@ -15,7 +15,7 @@ using ModelView.Models;
 using ModelView.ViewModels;
 using ModelView.Views.Helpers;
 using Utility.Helpers;
-using BusinessServer;
+using Data = ModelView.Main.Data;
 
 
 namespace ModelView.Views
@@ -176,13 +176,15 @@ namespace ModelView.Views
 
         private void OpenGridAsChart(GridView grid)
         {
-            // The new chart takes the grid's symbol, duration, range and dates, and the standard
-            // template's chart settings.
+            // The new chart takes the grid's symbol, duration, range and dates. It is not a
+            // factual chart and uses the default bar description.
             var context = CreateChartViewContext(grid, ViewKind.Chart);
-            var chart = DataMgr.Chart();
-            chart.Symbol = context.Contract.Symbol.Symbol;
+            var chart = new DataModel.Chart { Symbol = context.Contract.Symbol.Symbol };
+            chart.SetBarDescription(ChartDefaultsProvider.GetDefaultBarDescription());
+            chart.SetIsFactual(false);
 
             var source = chart;
+            Data.Charts.Attach(source);
             source.Duration = context.Duration;
             source.Range = context.Range;
             source.LookForwardPeriods = context.LookForwardPeriods;
@@ -195,7 +197,8 @@ namespace ModelView.Views
             var info = new ChartViewModel(source);
             var pane = ApplicationServices.Instance.CreateChartPaneForTemplate(context, info, null);
 
-            // No pane may be created for the context. In that case nothing is activated.
+            // No pane may be created for the context. In that case nothing is activated, although
+            // the chart stays attached to Data.Charts.
             if (pane == null)
                 return;
 

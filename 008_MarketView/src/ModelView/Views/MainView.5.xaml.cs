@@ -28,7 +28,7 @@ namespace ModelView.Views
 
         private async void OpenAllChartsCommand_Executed(object sender, ExecutedRoutedEventArgs e)
         {
-            PortfolioViewModel.Instance.OpenAllChartsCommand_Executed(sender, e);
+            await PortfolioViewModel.Instance.OpenAllChartsCommand_Executed(sender, e);
         }
 
         private void CanExecuteOpenAllGridsCommand(object sender, CanExecuteRoutedEventArgs e)
@@ -142,7 +142,7 @@ namespace ModelView.Views
 
         private async void RolloverAllPortfolioMarketCommand_Executed(object sender, ExecutedRoutedEventArgs e)
         {
-            PortfolioViewModel.Instance.RolloverAllPortfolioMarketCommand_Executed(sender, e);
+            await PortfolioViewModel.Instance.RolloverAllPortfolioMarketCommand_Executed(sender, e);
         }
 
         private void ClearLayoutCommand_Executed(object sender, ExecutedRoutedEventArgs e)

@@ -33,8 +33,7 @@ namespace ModelView.Features.ChartSimple {
         /// Text that does not parse to a BarRange changes nothing.
         /// </summary>
         private void dateRangeControl_DropDownClosed( object sender, EventArgs e ) {
-            var br = (RangeComboBox.SelectedItem as string).GetEnumFromDescription<BarRange>();
-            if (br != BarRange.None) {
+            if (Functions.TryGetEnumFromDescription<BarRange>( RangeComboBox.SelectedItem as string, out var br )) {
                 CustomDatesPopup.IsOpen = br == BarRange.Custom;
                 _chartModelViewParent?.UpdateFirstRegionVisibility();
             }

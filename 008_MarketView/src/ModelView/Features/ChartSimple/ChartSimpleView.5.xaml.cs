@@ -172,9 +172,9 @@ namespace ModelView.Features.ChartSimple
                 return;
             }
             // A bar is compared with the volume of the bar before it. The first bar has no
-            // predecessor, so it is compared with itself and takes the neutral brush.
+            // predecessor, so it falls back to its own PreviousVolume.
             float z = dataPlot.ViewBars[args.StartIndex].Volume;
-            float z2 = z;
+            float z2 = dataPlot.ViewBars[args.StartIndex].PreviousVolume;
             if (args.StartIndex > 0)
             {
                 z2 = dataPlot.ViewBars[args.StartIndex - 1].Volume;

@@ -15,7 +15,8 @@ namespace ModelView.Views.Helpers
 {
     /// <summary>
     /// Opens charts and grids for the markets of tree nodes, IntelliScan rows or saved views, one
-    /// pane each in the main window (ViewFactory makes the view, MainView hosts it), with the
+    /// pane each in the main window (ViewFactory makes a grid, MainView hosts it; a chart is
+    /// ApplicationServices' chart pane), with the
     /// duration and range of the standard template. Reports the start, each view and the end, and
     /// can be cancelled between views.
     /// </summary>
@@ -113,6 +114,12 @@ namespace ModelView.Views.Helpers
             var context = new ViewContext(new ViewContract(symbol), kind, model,
                 template?.Duration ?? GlobalDurationRange.Duration, template?.Range ?? GlobalDurationRange.Range,
                 template?.LookForwardPeriods, DataMgr.StandardTemplate);
+            // ViewFactory has no chart presenter: a chart opens as the main window's chart pane.
+            if (kind == ViewKind.Chart)
+            {
+                ApplicationServices.Instance.CreateChartPaneDefault(context, model as ChartViewModel);
+                return;
+            }
             var view = ViewFactory.CreateView(context, out var title);
             ApplicationServices.Instance.MainView?.OpenContentPane(view, title);
         }
