@@ -114,7 +114,7 @@ namespace MarketView
 		{
 			var grids = new List<DataModel.IntelliScanGrid>();
 
-			DispatcherHelper.BeginInvokeOnUi(() =>
+			DispatcherHelper.InvokeOnUi(() =>
 			{
 				var dockManager = ((Application.Current.MainWindow.Content as Grid)
 					.FindDescendantByName(ResourceStrings.Lookup(183635)) as UserControl)
@@ -182,7 +182,7 @@ namespace MarketView
 		{
 			string layoutXml = "";
 
-			DispatcherHelper.BeginInvokeOnUi(() =>
+			DispatcherHelper.InvokeOnUi(() =>
 			{
 				var dockManager = ((Application.Current.MainWindow.Content as Grid)
 					.FindDescendantByName(ResourceStrings.Lookup(183635)) as UserControl)

@@ -111,7 +111,7 @@ namespace MarketView
 		{
 			List<ViewSymbol> symbolsFromSelection =
 			DataPresenter.SelectedItems.Records.OfType<DataRecord>().
-				Select(dataRecord => (ViewSymbol)dataRecord.DataItem).
+				Select(dataRecord => ((CalculatedRow)dataRecord.DataItem).Symbol).
 				ToList();
 
 			ViewCommands.AddNewIntelliScan.Execute(

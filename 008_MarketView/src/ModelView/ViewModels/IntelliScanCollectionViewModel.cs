@@ -354,9 +354,8 @@ namespace ModelView.ViewModels
 		private void SetStartup(object parameter)
 		{
 			IntelliScanRecentFilesViewModel.Instance.SetStartupFile(FileName);
-			// The startup choice is kept in two places, the recent-files list and the application
-			// startup items, and both must be updated together. Save persists the choice
-			// immediately.
+			// The startup choice is kept in the application startup items, which the recent-files
+			// list reads. Save persists the choice immediately.
 			ApplicationContext.Instance.StartupItems.OpenAtStartup(DocumentFileType.IntelliScan, FileName);
 			NotifyOnStartupProperties();
 			ApplicationContext.Instance.StartupItems.Save();

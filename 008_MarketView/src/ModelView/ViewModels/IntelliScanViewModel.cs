@@ -257,6 +257,8 @@ namespace ModelView.ViewModels
             {
                 IsRequestingBars = false;
                 IsBusy = false;
+                // An IntelliScan file being opened waits for each of its scans to load.
+                IntelliScanCollectionViewModel.Instance.IntelliScanViewModelLoaded();
             }
         }
 

@@ -8,12 +8,12 @@ namespace ModelView.ViewModels
 {
     /// <summary>
     /// The recently used documents of one file type, most recent first, kept in the user's
-    /// settings (RecentFilesStore), and the one of them opened at startup.
+    /// settings (RecentFilesStore), and the one of them opened at startup (the application's
+    /// StartupItems).
     /// </summary>
     internal abstract class RecentFilesViewModelBase : ObservableViewModel
     {
         private readonly DocumentFileType fileType;
-        private string startupFile;
 
         protected RecentFilesViewModelBase(DocumentFileType fileType)
         {
@@ -24,13 +24,13 @@ namespace ModelView.ViewModels
 
         public IEnumerable<string> RecentFiles => RecentFilesStore.GetRecentFiles(fileType) ?? Enumerable.Empty<string>();
 
-        public string StartupFile => startupFile;
+        public string StartupFile => ModelView.Models.ApplicationContext.Instance.StartupItems.GetStartupFile(fileType);
 
-        public bool IsStartupFile(string fileName) => startupFile != null && string.Equals(startupFile, fileName, StringComparison.OrdinalIgnoreCase);
+        public bool IsStartupFile(string fileName) => StartupFile != null && string.Equals(StartupFile, fileName, StringComparison.OrdinalIgnoreCase);
 
         public void SetStartupFile(string fileName)
         {
-            startupFile = fileName;
+            ModelView.Models.ApplicationContext.Instance.StartupItems.OpenAtStartup(fileType, fileName);
             OnPropertyChanged(nameof(StartupFile));
         }
 
