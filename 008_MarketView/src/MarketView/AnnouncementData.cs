@@ -112,19 +112,14 @@ namespace MarketView
 
         /// <summary>
         /// A click on the announcement's badge: it is marked read, and the data service is asked
-        /// whether a newer version of the program exists, which the upgrade notice then offers. The
-        /// service has no pre-release channel, so both kinds of click ask the same.
+        /// whether a newer version of the program exists, which the upgrade popup then offers
+        /// (ApplicationServices' upgrade check). The service has no pre-release channel, so both
+        /// kinds of click ask the same.
         /// </summary>
         internal void CheckForNewVersion(bool includePrerelease)
         {
             MarkAsRead();
-            var upgrade = UpgradeNotificationViewModel.Instance;
-            // The service is asked off the UI thread, as at start.
-            System.Threading.Tasks.Task.Run(() =>
-            {
-                if (upgrade.DetermineIfNewVersionIsAvailable())
-                    UpdateNotice.Instance.SetUpdateNotice(upgrade.LocalUpdateMessage, upgrade.ServerUpdateMessage, upgrade.ForceUpdate);
-            });
+            ModelView.ApplicationServices.Instance.ShowPopupIfUpgradeIsAvailable();
         }
 
         public string ContentLink { get => contentLink; private set => contentLink = value; }

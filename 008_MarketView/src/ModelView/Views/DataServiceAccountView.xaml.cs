@@ -208,7 +208,7 @@ namespace ModelView.Views
             // links open unchanged.
             if (navigateUri != null && navigateUri.Contains(userQuery))
             {
-                navigateUri = String.Format(navigateUri, userQuery, viewModel.UserName);
+                navigateUri = String.Format(navigateUri, viewModel.UserName);
             }
           
             Process.Start(new ProcessStartInfo(navigateUri));
