@@ -41,6 +41,7 @@ namespace Infragistics.Controls.Menus
     public class XamDataTree : Control
     {
         public XamDataTreeNodesCollection Nodes { get; } = new XamDataTreeNodesCollection();
+        public System.Collections.IEnumerable ItemsSource { get; set; }
         public XamDataTreeNode ActiveNode { get; set; }
         public TreeSelectionSettings SelectionSettings { get; } = new TreeSelectionSettings();
         protected ScrollBar VerticalScrollBar { get; set; }

@@ -72,6 +72,12 @@ namespace MarketView
             // history given to all three search boxes.
             DataContext = marketViewModel = MarketCollectionViewModel.Instance;
 
+            // The market tree lists the category types; the portfolio list and the open-views list
+            // show the portfolio's symbols and open views.
+            MarketTree.ItemsSource = marketViewModel.CategoryTypes;
+            portfolioList.SetBinding(ItemsControl.ItemsSourceProperty, new System.Windows.Data.Binding(nameof(PortfolioViewModel.Symbols)) { Source = PortfolioViewModel.Instance });
+            openViewsList.ItemsSource = PortfolioViewModel.Instance.OpenViews;
+
             marketSearchBox = new SymbolSearchViewModel2();
             marketSearchBox.OnTaskFinished += HandleMarketSearchComplete;
 

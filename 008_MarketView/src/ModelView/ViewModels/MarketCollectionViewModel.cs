@@ -47,6 +47,12 @@ namespace ModelView.ViewModels
         public IEnumerable<ViewMarket> AllViewMarkets =>
             loading != null && loading.Status == TaskStatus.RanToCompletion ? loading.Result : Enumerable.Empty<ViewMarket>();
 
+        /// <summary>
+        /// The roots of the market tree: a category type for each group of the data layer, the themes
+        /// and the stock club, each as far as it can be selected; empty until the load has finished.
+        /// </summary>
+        public System.Collections.ObjectModel.ObservableCollection<ViewCategoryType> CategoryTypes { get; } = new System.Collections.ObjectModel.ObservableCollection<ViewCategoryType>();
+
         public MarketCollectionViewKind MarketView
         {
             get => marketView;
@@ -84,9 +90,15 @@ namespace ModelView.ViewModels
             IsBusy = true;
             var scheduler = System.Threading.SynchronizationContext.Current != null ? TaskScheduler.FromCurrentSynchronizationContext() : TaskScheduler.Default;
             loading = Task.Run(() => MarketManager.Instance.GetAllComplexMarkets().Select(m => ViewMarket.Create(m)).ToList());
-            loading.ContinueWith(t =>
+            var roots = Task.Run(() => MarketManager.Instance.GetCategoryType(0).Select(g => new ViewCategoryType(g))
+                .Concat(new ViewCategoryType[] { new ThemeCategoryType(), new StockClubCategoryType() })
+                .Where(t => t.CanBeSelected()).ToList());
+            Task.WhenAll(loading, roots).ContinueWith(t =>
             {
                 IsBusy = false;
+                CategoryTypes.Clear();
+                if (roots.Status == TaskStatus.RanToCompletion)
+                    roots.Result.ForEach(CategoryTypes.Add);
                 OnPropertyChanged(nameof(AllViewMarkets));
             }, scheduler);
         }

@@ -39,6 +39,7 @@ internal sealed partial class PortfolioViewModel : ObservableViewModel
 
       foreach (var symbol in Symbols)
         RecentMarketsStore.Instance.UpdateRecentMarkets(symbol, symbol.IsGrid ? ViewKind.Grid : ViewKind.Chart);
+      RecentMarketsStore.Instance.RaiseChanged();
     };
     //HACK to prevent BeginBusy/EndBusy as long as this is being called from the busy block of CollectionHelper.EndOpenViews
     CollectionHelper.EndOpenViews += (s, e) =>
