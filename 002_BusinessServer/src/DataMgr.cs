@@ -56,7 +56,15 @@ namespace BusinessServer
 
         public ComplexMarket Market(long marketId) => GetComplexMarketById(marketId);
 
-        public Exchange Exchange(long exchangeId) => ExchangeCache.GetExchange(exchangeId);
+        /// <summary>
+        /// The exchange with its holidays, which the trading-day, look-back and look-forward steps skip.
+        /// </summary>
+        public Exchange Exchange(long exchangeId)
+        {
+            var exchange = ExchangeCache.GetExchange(exchangeId);
+            exchange?.SetHolidays(ExchangeCache.GetHolidays(exchangeId));
+            return exchange;
+        }
 
         /// <summary>
         /// The bar durations the data offers: day, week and month, and the intraday ones too when
