@@ -102,7 +102,7 @@ namespace MarketView
 					this.AssignLines(list, chart, InstanceHolder116.Invoke(template));
 					barRange = InstanceHolder0332.Invoke(chart);
 					barDuration = SingletonHolder1332.Invoke(chart);
-					// Industry-range bars read their page bounds through different accessors than
+					// Custom-range bars read their page bounds through different accessors than
 					// the other ranges, for both start and end.
 					if (barRange == BarRange.Custom)
 					{
