@@ -98,7 +98,8 @@ namespace MarketView
 
         /// <summary>
         /// The look-forward bar after the given bar: the next bar time on the market's exchange,
-        /// with no prices.
+        /// with no prices; it carries the given bar's predicted high and low, so the last bar's
+        /// predictions reach every look-forward bar.
         /// </summary>
         private PBar CreateNextBar(IBar previous)
         {
@@ -113,8 +114,31 @@ namespace MarketView
                 Open = float.NaN,
                 High = float.NaN,
                 Low = float.NaN,
-                Close = float.NaN
+                Close = float.NaN,
+                PHigh = previous.PHigh,
+                PLow = previous.PLow
             };
+        }
+
+        /// <summary>
+        /// The bars as Renko boxes of the bars' average true range: a box is added each time a
+        /// close passes the last box's top or bottom by a whole box, dated by the bar of that close.
+        /// </summary>
+        private static List<IBar> ToRenkoBoxes(List<IBar> bars)
+        {
+            var box = bars.Skip(1).Select((bar, i) => FastMathHelper.GetTrueRange(bar, bars[i])).DefaultIfEmpty().Average();
+            if (!(box > 0))
+                return bars;
+            var boxes = new List<IBar>();
+            float top = bars[0].Close, bottom = top;
+            foreach (var bar in bars)
+            {
+                for (; bar.Close >= top + box; bottom = top, top += box)
+                    boxes.Add(new PBar { StartTime = bar.StartTime, Duration = bar.Duration, SymbolId = bar.SymbolId, Open = top, Low = top, High = top + box, Close = top + box });
+                for (; bar.Close <= bottom - box; top = bottom, bottom -= box)
+                    boxes.Add(new PBar { StartTime = bar.StartTime, Duration = bar.Duration, SymbolId = bar.SymbolId, Open = bottom, High = bottom, Low = bottom - box, Close = bottom - box });
+            }
+            return boxes;
         }
 
         private EarningsRecord ToEarningsRecord(EarningDataItem item, bool withAIEarningIndex)

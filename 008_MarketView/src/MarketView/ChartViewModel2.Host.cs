@@ -127,9 +127,14 @@ namespace MarketView
         public Task RefreshDataAsync() => RefreshAsync();
 
         /// <summary>
-        /// The data layer has no alternate (box) bars, so the chart's own bars are loaded again.
+        /// Loads the chart's bars again and shows them as Renko boxes.
         /// </summary>
-        public Task RefreshAlternateAsync() => RefreshAsync();
+        public async Task RefreshAlternateAsync()
+        {
+            await RefreshAsync();
+            if (DataBars is { } data)
+                SetBars(Duration, new Shared.BarsData(ToRenkoBoxes(data.Bars), data.EarningsData, data.OptionData));
+        }
 
         /// <summary>
         /// Restores the chart to the standard template.

@@ -160,6 +160,21 @@ namespace MarketView
 		#region Constructor
 
 		/// <summary>
+		/// The predicted-high and predicted-low abbreviations, the bar indicator's abbreviation, and
+		/// for each daily bar range (in BarRanges order) the days its span covers; Custom has none.
+		/// </summary>
+		static ChartViewModel2()
+		{
+			PHigh = "PHigh";
+			lowKey = "PLow";
+			Bar = ResourceStrings.Lookup(106650);
+			_maxRangeDays = BarHelper.GetValidBarRanges(BarDuration.Day)
+				.Select(r => r == Shared.BarRange.Custom ? 0 : (int)(BarHelper.GetRangeEndTime(BarDuration.Day, r, DateTime.Today) - DateTime.Today).TotalDays)
+				.ToArray();
+			_tripliCrossItemsByPeriods = new Dictionary<string, int>();
+		}
+
+		/// <summary>
 		/// Builds one axis-range set per Region value, wires the paging and template commands, then
 		/// reads colour settings and license-gated IV rank, IV percentile and earnings indicator
 		/// items. ChartModelView is read for colours and the selected earning point only after

@@ -137,8 +137,11 @@ namespace ModelView.Features.ChartSimple
                 return;
             }
 
-            // Both the DataContext and the field are set, and UnbindPage clears both.
+            // The DataContext, the field and the header's and toolbar's view model are set, and
+            // UnbindPage clears them.
             this.DataContext = this.viewModel = viewModel;
+            this.HeaderControl.ViewModel = viewModel;
+            this.ToolbarControl.ViewModel = viewModel;
 
             viewModel.UpdateUIAfterPageChanged += this.HandlePageChanged;
             viewModel.UpdateUIBeforeIndicatorsChanged += this.OnIndicatorsChanged;
@@ -206,6 +209,8 @@ namespace ModelView.Features.ChartSimple
 
             // The info bar is cleaned up even when no model was bound.
             this.HeaderControl.InfoBar.Cleanup();
+            this.HeaderControl.ViewModel = null;
+            this.ToolbarControl.ViewModel = null;
             this.DataContext = this.viewModel = null;
         }
 
