@@ -1,9 +1,8 @@
 namespace MarketView
 {
     /// <summary>
-    /// The base abbreviations whose grid columns keep their full labels (ViewFieldBuilder). The
-    /// first commit names them from Utility.Helpers.Character, which is not in the sources, so
-    /// their values are not known: each constant holds its own name.
+    /// The base abbreviations whose grid columns keep their full labels (ViewFieldBuilder); each
+    /// constant holds its own name.
     /// </summary>
     internal static class Character
     {

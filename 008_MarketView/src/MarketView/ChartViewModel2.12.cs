@@ -191,8 +191,7 @@ namespace MarketView
             if (changeIndicator)
                 RemoveLines(m_fromTemplate);
 
-            // The first commit compared the two charts with !=, which for two distinct instances is
-            // always true (Chart has no == operator); the data layer's template comparison is used.
+            // The chart is dirty when it no longer matches its template (the data layer's comparison).
             trigger = !m_current.MatchesTemplate(m_fromTemplate);
 
             // The change is published only when the flag actually flips, so repeated visibility

@@ -35,11 +35,6 @@ namespace MarketView
         internal static SeriesViewer c70d591113923c0909dd60fc40278639d(Series s) => s.SeriesViewer;
     }
 
-    internal static class Holder0462
-    {
-        internal static bool Invoke(string s) => string.IsNullOrEmpty(s);
-    }
-
     internal static class Holder0502
     {
         internal static Color Get() => Colors.Orange;
@@ -104,16 +99,6 @@ namespace MarketView
     internal static class Holder1002
     {
         internal static void Invoke(XDocument d, XmlWriter w) => d.Save(w);
-    }
-
-    internal static class Holder1033
-    {
-        internal static int Invoke(ref DateTime d) => d.Year;
-    }
-
-    internal static class Holder1093
-    {
-        internal static void Call<T>(ICollection<T> c, T item) => c.Add(item);
     }
 
     internal static class Holder1103

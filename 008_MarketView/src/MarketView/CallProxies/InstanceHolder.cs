@@ -3,7 +3,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
-using System.Runtime.CompilerServices;
 using System.Text;
 using System.Windows;
 using System.Windows.Controls;
@@ -13,7 +12,6 @@ using BusinessServer;
 using DataModel;
 using Infragistics.Controls.Charts;
 using Infragistics.Windows.DataPresenter;
-using Shared.TODataService;
 using Utility.Logging;
 using Utility.Wpf;
 
@@ -32,11 +30,6 @@ namespace MarketView
     internal static class InstanceHolder0193
     {
         internal static long Invoke(Entity e) => e.Id;
-    }
-
-    internal static class InstanceHolder0252
-    {
-        internal static StringBuilder Call(StringBuilder b, string s) => b.Append(s);
     }
 
     internal static class InstanceHolder031
@@ -72,11 +65,6 @@ namespace MarketView
     internal static class InstanceHolder051
     {
         internal static void Invoke<T>(List<T> l) => l.Clear();
-    }
-
-    internal static class InstanceHolder0512
-    {
-        internal static DateTime Invoke() => DateTime.Today;
     }
 
     internal static class InstanceHolder055
@@ -135,11 +123,6 @@ namespace MarketView
         internal static bool Invoke<T>(List<T> l, T item) => l.Contains(item);
     }
 
-    internal static class InstanceHolder1083
-    {
-        internal static System.Threading.Tasks.Task<T> Invoke<T>(ref AsyncTaskMethodBuilder<T> b) => b.Task;
-    }
-
     internal static class InstanceHolder115
     {
         internal static INonVolatileSchemaManager Invoke() => DataMgr.Instance.NonVolatileData;
@@ -159,11 +142,6 @@ namespace MarketView
     internal static class InstanceHolder1283
     {
         internal static int cf74c20d2d15aa6583d86c62ec355a958(Indicator i) => i.GroupOrdinal;
-    }
-
-    internal static class InstanceHolder1292
-    {
-        internal static int Call<T>(List<T> l) => l.Count;
     }
 
     internal static class InstanceHolder132
@@ -190,11 +168,6 @@ namespace MarketView
     internal static class InstanceHolder50
     {
         internal static bool Invoke(FrameworkElement e) => e.IsLoaded;
-    }
-
-    internal static class InstanceHolder532
-    {
-        internal static float Call(SeasonalityDataItem i) => i.AvgReturn;
     }
 
     internal static class InstanceHolder56

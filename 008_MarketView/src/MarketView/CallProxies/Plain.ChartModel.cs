@@ -1,4 +1,4 @@
-// Call proxies of the chart model (package B): one-line forwarders its call sites imply.
+// Call proxies of the chart model: one-line forwarders its call sites imply.
 using BusinessServer;
 using DataModel;
 using Shared;

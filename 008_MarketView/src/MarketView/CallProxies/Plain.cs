@@ -1,6 +1,5 @@
-// Call proxies with plain or hashed class names (MODELVIEW.md, "Call proxies"): each method forwards to
-// the framework or project member that its call sites imply. Those that wait for a missing type or
-// member are in Plain.Waiting.*.cs.
+// Call proxies with plain or hashed class names: each method forwards to the framework or project member
+// that its call sites imply. Some more are in Plain.*.cs.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -53,15 +52,7 @@ namespace MarketView
 
     internal static class GridLayouts { internal static void Invoke<T>(ICollection<T> items, T item) => items.Add(item); }
 
-    internal static class SlotCedarMantle { internal static void Call<T>(ICollection<T> items, T item) => items.Add(item); }
-
     internal static class CustomLineRemover { internal static bool Invoke<T>(ICollection<T> items, T item) => items.Remove(item); }
-
-    internal static class SingletonMarker047 { internal static int Call<T>(ICollection<T> items) => items.Count; }
-
-    internal static class SlotDeltaDock { internal static T Call<T>(IList<T> items, int index) => items[index]; }
-
-    internal static class GridStyles { internal static T Call<T>(IList<T> items, int index) => items[index]; }
 
     internal static class ValueOffsetHelper { internal static int Invoke<T>(IList<T> items, T item) => items.IndexOf(item); }
 
@@ -165,8 +156,6 @@ namespace MarketView
         internal static string Concat(string a, string b) => string.Concat(a, b);
     }
 
-    internal static class SlotIndigoBeacon { internal static string Invoke(string a, string b, string c, string d) => string.Concat(a, b, c, d); }
-
     internal static class TextFormatter
     {
         internal static string Invoke(string format, object arg) => string.Format(format, arg);
@@ -180,15 +169,12 @@ namespace MarketView
 
     internal static class EmojiPalette { internal static string[] c70d591113923c0909dd60fc40278639d(string s, char[] separators) => s.Split(separators); }
 
-    internal static class SymbolLabelFormatter { internal static StringBuilder Invoke(string s) => new StringBuilder(s); }
-
     /// <summary>
     /// Object.ToString, the text of a value or builder.
     /// </summary>
     internal static partial class BuilderTextExtractor
     {
         internal static string Invoke(object value) => value.ToString();
-        internal static string Call(object value) => value.ToString();
         internal static string Apply(object value) => value.ToString();
         internal static string Get(object value) => value.ToString();
         internal static string cf74c20d2d15aa6583d86c62ec355a958(object value) => value.ToString();
@@ -196,8 +182,6 @@ namespace MarketView
 
     internal static class ConfidenceTextFormatter
     {
-        internal static string Format(int value) => value.ToString();
-
         /// <summary>
         /// The whole number the text holds; null when it holds none.
         /// </summary>
@@ -208,21 +192,9 @@ namespace MarketView
 
     // Numbers, dates and exceptions
 
-    internal static class Rivet { internal static float Invoke(float a, float b) => Math.Max(a, b); }
-
-    internal static class SingletonMarker067 { internal static float Invoke(float a, float b) => Math.Max(a, b); }
-
-    internal static class BrushFactory { internal static double Invoke(float value) => Math.Round(value); }
-
     internal static class SlotBravoDock { internal static long ToLong(string s) => Convert.ToInt64(s); }
 
-    internal static class DateDayReader { internal static int Invoke(ref DateTime d) => d.Day; }
-
-    internal static class ModuleResolver { internal static int Invoke(ref DateTime d) => d.Month; }
-
     internal static class HealthMonitor { internal static DateTime Invoke(ref DateTime d) => d.Date; }
-
-    internal static class DateEqualityCheck { internal static bool Invoke(DateTime a, DateTime b) => a < b; }
 
     internal static class Gorse { internal static DateTime Invoke(ref DateTime d, TimeSpan span) => d.Add(span); }
 
@@ -648,7 +620,6 @@ namespace MarketView
     internal static class IndicatorItemNameBuilder
     {
         internal static string Execute(Indicator indicator, IndicatorItem item) => indicator.FullAbbreviation(item);
-        internal static string Build(Indicator indicator, IndicatorItem item) => indicator.FullAbbreviation(item);
     }
 
     internal static class IndicatorCopier
@@ -729,7 +700,6 @@ namespace MarketView
 
     internal static class SymbolNameFormatter
     {
-        internal static string Call(Symbol symbol) => symbol.Name;
         internal static string Invoke(Symbol symbol) => symbol.Name;
     }
 
@@ -737,11 +707,8 @@ namespace MarketView
 
     internal static class ViewRules
     {
-        internal static string Call(ComplexMarket market) => market.GroupName;
         internal static string Invoke(ComplexMarket market) => market.GroupName;
     }
-
-    internal static class MarketCodeReader { internal static string Call(ComplexMarket market) => market.MarketName; }
 
     internal static class ManorHolder { internal static string cf74c20d2d15aa6583d86c62ec355a958(ComplexMarket market) => market.MarketName; }
 
@@ -759,7 +726,7 @@ namespace MarketView
         internal static long c70d591113923c0909dd60fc40278639d(ComplexMarket market) => market.MarketId;
     }
 
-    internal static class DataModes { internal static long Invoke(ComplexMarket market) => market.ExchangeId; internal static long Invoke(Market market) => market.ExchangeId; }
+    internal static class DataModes { internal static long Invoke(Market market) => market.ExchangeId; }
 
     internal static class ZoomController { internal static string Invoke(ref IdName idName) => idName.Name; }
 
@@ -808,8 +775,6 @@ namespace MarketView
     internal static class StrategyStepLookup { internal static float Get(StrategyStep step) => step.StopLoss; }
 
     internal static class StrategyStepHelper { internal static bool Invoke(float value) => value.IsNumber(); }
-
-    internal static class SingletonMarker025 { internal static float Call(Shared.TODataService.SeasonalityDataItem item) => item.SellAvgRank; }
 
     // Predicted true range levels
 

@@ -23,11 +23,6 @@ namespace MarketView
         internal static void Invoke(FinancialPriceSeries s, PriceDisplayType t) => s.PriceDisplayType = t;
     }
 
-    internal static class SharedHolder0232
-    {
-        internal static void Invoke(ref DateTime d, int year, int month, int day) => d = new DateTime(year, month, day);
-    }
-
     internal static class SharedHolder0292
     {
         internal static Guid Call() => Guid.NewGuid();

@@ -1,6 +1,5 @@
 // Call proxies SingletonHolderNNNN: each method forwards to the framework or project member that its
-// call sites imply (MODELVIEW.md, "Call proxies"). Holders that wait for a missing member are in
-// SingletonHolder.Waiting.*.cs.
+// call sites imply. Some more are in SingletonHolder.*.cs.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -17,7 +16,6 @@ using System.Xml.Linq;
 using BusinessServer;
 using DataModel;
 using Shared;
-using Shared.TODataService;
 using Utility.Helpers;
 using Utility.Logging;
 using Charts = Infragistics.Controls.Charts;
@@ -131,7 +129,6 @@ namespace MarketView
 
     internal static class SingletonHolder1084
     {
-        internal static void Apply(DependencyObject element, Infragistics.DragDrop.DropTarget target) => Infragistics.DragDrop.DragDropManager.SetDropTarget(element, target);
         internal static void Invoke(DependencyObject element, Infragistics.DragDrop.DropTarget target) => Infragistics.DragDrop.DragDropManager.SetDropTarget(element, target);
         internal static void Apply(FrameworkElement element, System.Windows.Input.Cursor cursor) => element.Cursor = cursor;
     }
@@ -139,10 +136,6 @@ namespace MarketView
     internal static class SingletonHolder110 { internal static Type Invoke(Style style) => style.TargetType; }
 
     internal static class SingletonHolder1107 { internal static ArgumentException Call(string message) => new ArgumentException(message); }
-
-    internal static class SingletonHolder1111 { internal static int Call(SeasonalityDataItem item) => item.Month; }
-
-    internal static class SingletonHolder1112 { internal static bool Invoke(DateTime a, DateTime b) => a > b; }
 
     internal static class SingletonHolder1114 { internal static GlobalSettingsManager Invoke() => GlobalSettingsManager.Instance; }
 
@@ -164,11 +157,7 @@ namespace MarketView
 
     internal static class SingletonHolder1236 { internal static Infragistics.Windows.DataPresenter.Cell cf74c20d2d15aa6583d86c62ec355a958(IEnumerable<Infragistics.Windows.DataPresenter.Cell> cells, int index) => cells.ElementAt(index); }
 
-    internal static class SingletonHolder1253 { internal static float Invoke(float value) => Math.Abs(value); }
-
     internal static class SingletonHolder1273 { internal static float Get(RiskManagement tool) => tool.LowValue; }
-
-    internal static class SingletonHolder1282 { internal static SeasonalityDataItem[] Call(SeasonalityData data) => data.Items; }
 
     internal static class SingletonHolder1303 { internal static DispatcherOperation Invoke(Dispatcher dispatcher, Action action) => dispatcher.BeginInvoke(action); }
 
@@ -183,8 +172,6 @@ namespace MarketView
     internal static class SingletonHolder1344 { internal static void Execute(GlobalSettingsManager settings) => settings.Save(); }
 
     internal static class SingletonHolder1346 { internal static Indicator[] Invoke(TimeSeriesView view) => view.GetIndicators(); }
-
-    internal static class SingletonHolder135 { internal static void Call<T>(ICollection<T> items, T item) => items.Add(item); }
 
     internal static class SingletonHolder1395 { internal static PointCollection c70d591113923c0909dd60fc40278639d() => new PointCollection(); }
 
@@ -220,8 +207,6 @@ namespace MarketView
 
     internal static class SingletonHolder47 { internal static float Get(RiskManagement tool) => tool.HighValue; }
 
-    internal static class SingletonHolder473 { internal static float Call(SeasonalityDataItem item) => item.BuyAvgRank; }
-
     internal static class SingletonHolder493 { internal static double c70d591113923c0909dd60fc40278639d(ref Rect rect) => rect.Left; }
 
     internal static class SingletonHolder503
@@ -230,11 +215,7 @@ namespace MarketView
         internal static Template Invoke() => DataMgr.StandardTemplate;
     }
 
-    internal static class SingletonHolder563 { internal static int Call(SeasonalityDataItem item) => item.Day; }
-
     internal static class SingletonHolder57 { internal static Guid Get(Template template) => template.RefID; }
-
-    internal static class SingletonHolder593 { internal static bool Call(string s, string value) => s.Contains(value); }
 
     internal static class SingletonHolder63
     {

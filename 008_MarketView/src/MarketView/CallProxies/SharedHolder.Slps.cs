@@ -1,4 +1,4 @@
-// Call proxies waiting for the Slps project reference (licence events).
+// Call proxies to the licence events of Slps.
 using System;
 
 namespace MarketView

@@ -1,4 +1,4 @@
-// Call proxies waiting for ViewCommands (which waits for IntelliScanViewModel2, package D).
+// Call proxies to ViewCommands.
 using System.Windows.Input;
 
 namespace MarketView

@@ -1,4 +1,4 @@
-// Call proxy SingletonHolderNNNN to a member added to the lower parts in wave 2.
+// Call proxy SingletonHolderNNNN to DataMgr.
 using System.Collections.Generic;
 using BusinessServer;
 using Shared;

@@ -1,4 +1,4 @@
-// Call proxy overload that waits for ViewCategoryType (package A): ViewCategoryType.ToString passes
+// Call proxy overload for ViewCategoryType: ViewCategoryType.ToString passes
 // itself, so the forward is Object.ToString, not the override.
 namespace MarketView
 {

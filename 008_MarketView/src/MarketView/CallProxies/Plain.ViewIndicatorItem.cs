@@ -1,4 +1,4 @@
-// Call proxy that waits for ViewIndicatorItem (package A).
+// Call proxy for lists of ViewIndicatorItem.
 using System.Collections.Generic;
 
 namespace MarketView

@@ -1,4 +1,4 @@
-// Call proxies waiting for ApplicationContext.StartupItems' type.
+// Call proxies for ApplicationContext.StartupItems.
 using BusinessServer;
 using ModelView.Models;
 

@@ -1,4 +1,4 @@
-// Call proxies waiting for CategoryHelper (package A).
+// Call proxies to CategoryHelper.
 using ModelView.Models;
 
 namespace MarketView
