@@ -250,8 +250,8 @@ namespace MarketView
     public static System.Func<ModelView.Models.ViewIndicator, bool> ViewIndicatorEnabledCheck;
     public static System.Func<Shared.IBar, System.DateTime> BarDateSelector;
     public static System.Func<ModelView.Models.ViewIndicator, bool> ViewIndicatorLicensedCheck;
-    public static System.Func<int, int, IntPairSpan<int, int>> IntPairCombiner;
-    public static System.Func<int, int, IntPairSpan<int, int>> IntPairCombinerSecond;
+    public static System.Func<int, int, ColumnLabelPair<int, int>> IntPairCombiner;
+    public static System.Func<int, int, ColumnLabelPair<int, int>> IntPairCombinerSecond;
     public static System.Func<ModelView.Models.ViewIndicatorItem, bool> ViewItemRelevantFilter;
     public static System.Func<ModelView.Models.ViewIndicator, bool> ViewIndicatorLicensedFilter;
     public static System.Func<ModelView.Models.ViewIndicator, Shared.Region> ViewIndicatorRegionSelector;

@@ -49,9 +49,9 @@ namespace MarketView
             internal bool IsAbbreviationMatchSecond(ViewIndicator indicator) =>
                 StringEquality.Invoke(indicator.Abbreviation, ResourceStrings.Lookup(195779));
 
-            internal IntPairSpan<int, int> CreateIntPair(int first, int second) => new IntPairSpan<int, int>(first, second);
+            internal ColumnLabelPair<int, int> CreateIntPair(int first, int second) => new ColumnLabelPair<int, int>(first, second);
 
-            internal IntPairSpan<int, int> CreateIntSpan(int first, int second) => new IntPairSpan<int, int>(first, second);
+            internal ColumnLabelPair<int, int> CreateIntSpan(int first, int second) => new ColumnLabelPair<int, int>(first, second);
 
             /// <summary>
             /// Gauge items are rejected even when they are chart items and active.
@@ -412,13 +412,13 @@ namespace MarketView
             /// 11 days fail both this test and IsAfterCenterWindow. Spans of 8 days or fewer count
             /// as before, and 12 or more as after.
             /// </summary>
-            internal bool IsBeforeCenterWindow(IntPairSpan<int, int> span) => span.Days < CenterDays - 1;
+            internal bool IsBeforeCenterWindow(ColumnLabelPair<int, int> span) => span.Column < CenterDays - 1;
 
             /// <summary>
             /// This mirrors IsBeforeCenterWindow, so the two predicates never both hold for the
             /// same span.
             /// </summary>
-            internal bool IsAfterCenterWindow(IntPairSpan<int, int> span) => span.Days > CenterDays + 1;
+            internal bool IsAfterCenterWindow(ColumnLabelPair<int, int> span) => span.Column > CenterDays + 1;
         }
 
         /// <summary>

@@ -26,14 +26,14 @@ namespace ModelView.ViewModels
         {
             public Dictionary<string, Indicator> avail;
 
-            internal bool IsNotAvailableHistory(IndicatorHistoryPair<Indicator, HistoryGrid> test)
+            internal bool IsNotAvailableHistory(ColumnLabelPair<Indicator, HistoryGrid> test)
             {
-                return !avail.ContainsKey(test.Indicator.Name);
+                return !avail.ContainsKey(test.Column.Name);
             }
 
-            internal bool IsNotAvailableChart(IndicatorChartPair<Indicator, Chart> test)
+            internal bool IsNotAvailableChart(ColumnLabelPair<Indicator, Chart> test)
             {
-                return !avail.ContainsKey(test.Indicator.Name);
+                return !avail.ContainsKey(test.Column.Name);
             }
         }
 
@@ -41,9 +41,9 @@ namespace ModelView.ViewModels
         {
             public HistoryGrid grid;
 
-            internal IndicatorHistoryPair<Indicator, HistoryGrid> CreateHistoryPair(Indicator ind)
+            internal ColumnLabelPair<Indicator, HistoryGrid> CreateHistoryPair(Indicator ind)
             {
-                return new IndicatorHistoryPair<Indicator, HistoryGrid>(ind, grid);
+                return new ColumnLabelPair<Indicator, HistoryGrid>(ind, grid);
             }
         }
 
@@ -51,9 +51,9 @@ namespace ModelView.ViewModels
         {
             public Chart chart;
 
-            internal IndicatorChartPair<Indicator, Chart> CreateChartPair(Indicator ind)
+            internal ColumnLabelPair<Indicator, Chart> CreateChartPair(Indicator ind)
             {
-                return new IndicatorChartPair<Indicator, Chart>(ind, chart);
+                return new ColumnLabelPair<Indicator, Chart>(ind, chart);
             }
         }
 

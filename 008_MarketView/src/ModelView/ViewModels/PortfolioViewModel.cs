@@ -142,13 +142,13 @@ namespace ModelView.ViewModels {
 
             // The pairs are copied into a list first because RemoveIndicator changes the grid's
             // indicators, and removing while still enumerating them would break the loop.
-            foreach (var tuple in portfolio.GetHistoryGrids().SelectMany(grid => grid.GetIndicators().Select(indicator => new IndicatorHistoryPair<Indicator, HistoryGrid>(indicator, grid))).Where(pair => !avail.ContainsKey(pair.Indicator.Name)).ToList()) {
-                tuple.Grid.RemoveIndicator(tuple.Indicator);
+            foreach (var tuple in portfolio.GetHistoryGrids().SelectMany(grid => grid.GetIndicators().Select(indicator => new ColumnLabelPair<Indicator, HistoryGrid>(indicator, grid))).Where(pair => !avail.ContainsKey(pair.Column.Name)).ToList()) {
+                tuple.ItemKey.RemoveIndicator(tuple.Column);
             }
             // Charts get the same treatment as grids, again copying the pairs before removing so
             // enumeration is not disturbed.
-            foreach (var tuple in portfolio.GetCharts().SelectMany(chart => chart.GetIndicators().Select(indicator => new IndicatorChartPair<Indicator, Chart>(indicator, chart))).Where(pair => !avail.ContainsKey(pair.Indicator.Name)).ToList()) {
-                tuple.Chart.RemoveIndicator(tuple.Indicator);
+            foreach (var tuple in portfolio.GetCharts().SelectMany(chart => chart.GetIndicators().Select(indicator => new ColumnLabelPair<Indicator, Chart>(indicator, chart))).Where(pair => !avail.ContainsKey(pair.Column.Name)).ToList()) {
+                tuple.ItemKey.RemoveIndicator(tuple.Column);
             }
 
             // By now only indicators still available remain, but the name check is kept before each
