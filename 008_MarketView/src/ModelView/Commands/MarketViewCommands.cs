@@ -181,7 +181,7 @@ namespace ModelView.Commands
 
             // A plain RoutedUICommand with no tooltip or description, unlike the ViewCommand
             // entries. It therefore carries no Visible flag of its own.
-            PropertiesCommand = new RoutedUICommand(UiStrings.MarketPropertiesCommandName, UiStrings.MarketPropertiesCommandText,
+            PropertiesCommand = new RoutedUICommand(UiStrings.MarketPropertiesCommandText, UiStrings.MarketPropertiesCommandName,
                 typeof (ViewCommands));
 
             #region Added for standard commands handling

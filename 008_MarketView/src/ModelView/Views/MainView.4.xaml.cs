@@ -138,6 +138,16 @@ namespace ModelView.Views
             // restore does not trigger them.
             RestorePanelState();
 
+            // The portfolio and the IntelliScan kept in the startup items open now; the IntelliScan's
+            // flag keeps its pane shown through the layout applied below.
+            var startupPortfolio = ApplicationContext.Instance.StartupItems.GetStartupFile(BusinessServer.DocumentFileType.Portfolio);
+            if (startupPortfolio != null)
+                _ = PortfolioViewModel.Instance.OpenFileDirectAsync(startupPortfolio, false);
+            var startupIntelliScan = ApplicationContext.Instance.StartupItems.GetStartupFile(BusinessServer.DocumentFileType.IntelliScan);
+            IntelliScanCollectionViewModel.Instance.StartupIntelliscanOpening = startupIntelliScan != null;
+            if (startupIntelliScan != null)
+                _ = IntelliScanCollectionViewModel.Instance.Open(startupIntelliScan);
+
             LeftContentPane.IsVisibleChanged += new DependencyPropertyChangedEventHandler(leftEdgeDock_IsVisibleChanged);
             CenterContentPane.IsVisibleChanged += new DependencyPropertyChangedEventHandler(rightEdgeDock_IsVisibleChanged);
             // Applying the saved layout can change the right pane's visibility, so the value is

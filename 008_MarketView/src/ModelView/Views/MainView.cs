@@ -105,7 +105,7 @@ namespace ModelView.Views
                     message = string.Format(UiStrings.FmtContactCustomerSupport, string.Format(UiStrings.MsgLicenseExpired, License.ExpirationDate), UiStrings.MsgPleaseContactCustomerSupport);
                     licStatus = LicenseStatusCode.LicenseExpired;
                 }
-                else
+                else if (License.IsValid)
                 {
                     licStatus = LicenseStatusCode.LicenseActivated;
                     LocalLicenseValues = true;

@@ -257,8 +257,10 @@ namespace ModelView.Views
 
 		private void HandleKeyDown(Object sender, KeyEventArgs e)
 		{
-			HandleKeyShortcut(e);
+			OnViewKeyEvent(e);
 		}
+
+		private void exitMenuItem_Click(object sender, RoutedEventArgs e) => Close();
 
 		#region Private methods
 
