@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using BusinessServer;
@@ -67,6 +68,59 @@ namespace ModelView.ViewModels
 			}
 		}
 
+		// The check boxes' settings; OK pushes the boxes into them.
+		public bool AdvancedFilter
+		{
+			get => !ApplicationContext.Instance.LegacyIntellisScanFilters;
+			set => ApplicationContext.Instance.LegacyIntellisScanFilters = !value;
+		}
+
+		public bool ShowGridlines
+		{
+			get => ApplicationContext.Instance.ShowGridlines;
+			set => ApplicationContext.Instance.ShowGridlines = value;
+		}
+
+		/// <summary>
+		/// Both crosshair lines or none; the lines chosen by the chart's crosshair command stay while
+		/// the box keeps its state.
+		/// </summary>
+		public bool ShowCrosshair
+		{
+			get => ApplicationContext.Instance.ShowVerticalCrosshair || ApplicationContext.Instance.ShowHorizontalCrosshair;
+			set
+			{
+				if (value != ShowCrosshair)
+					ApplicationContext.Instance.ShowVerticalCrosshair = ApplicationContext.Instance.ShowHorizontalCrosshair = value;
+			}
+		}
+
+		public bool ShowPriceLabels
+		{
+			get => ApplicationContext.Instance.ShowPrices;
+			set => ApplicationContext.Instance.ShowPrices = value;
+		}
+
+		// The options that no other setting holds are kept in the user settings under their names.
+		public bool ShowIndicators { get => GetUserSetting(nameof(ShowIndicators)); set => SetUserSetting(nameof(ShowIndicators), value); }
+
+		public bool EnableHotkeys { get => GetUserSetting(nameof(EnableHotkeys)); set => SetUserSetting(nameof(EnableHotkeys), value); }
+
+		public bool AutoSave { get => GetUserSetting(nameof(AutoSave)); set => SetUserSetting(nameof(AutoSave), value); }
+
+		public bool ConfirmExit { get => GetUserSetting(nameof(ConfirmExit)); set => SetUserSetting(nameof(ConfirmExit), value); }
+
+		public bool ShowLegend { get => GetUserSetting(nameof(ShowLegend)); set => SetUserSetting(nameof(ShowLegend), value); }
+
+		public bool ShowVolume { get => GetUserSetting(nameof(ShowVolume)); set => SetUserSetting(nameof(ShowVolume), value); }
+
+		public bool SnapToCandle { get => GetUserSetting(nameof(SnapToCandle)); set => SetUserSetting(nameof(SnapToCandle), value); }
+
+		private static bool GetUserSetting(string name) => UserSettingsManager.Instance.GetValue(name) == true.ToString();
+
+		private static void SetUserSetting(string name, bool value) =>
+			UserSettingsManager.Instance[name] = new DataModel.Setting { Name = name, Value = value.ToString(), Updated = DateTime.Now };
+
 		public int CrosshairThickness => Settings.Default.CrosshairThickness;
 
 		public int CrosshairLineType => Settings.Default.CrosshairLineType;
@@ -107,7 +161,7 @@ namespace ModelView.ViewModels
 				.ToList();
 
 		/// <summary>
-		/// Saves the web search template and the font size choice.
+		/// Saves the web search template, the font size choice and the user settings.
 		/// </summary>
 		public void SaveUserSettings()
 		{
@@ -115,6 +169,7 @@ namespace ModelView.ViewModels
 			if (!IsCustomFontSize)
 				ApplicationContext.Instance.FontSizeKind = ApplicationContext.Instance.DefaultFontSizeKind;
 			ApplicationContext.Instance.SaveState();
+			UserSettingsManager.Instance.Save();
 		}
 
 		public void RestoreCrosshairState() =>

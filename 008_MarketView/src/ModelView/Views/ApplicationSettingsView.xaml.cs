@@ -137,6 +137,14 @@ namespace ModelView.Views
             this.ProfitPriceEditor.GetBindingExpression(ModelView.Controls.UpDownEditor.ValueProperty)?.UpdateSource();
             this.RiskPercentEditor.GetBindingExpression(ModelView.Controls.UpDownEditor.ValueProperty)?.UpdateSource();
             this.RiskAmountEditor.GetBindingExpression(ModelView.Controls.UpDownEditor.ValueProperty)?.UpdateSource();
+            this.AdvancedFilterCheckBox.GetBindingExpression(ToggleButton.IsCheckedProperty)?.UpdateSource();
+            this.ShowGridLinesCheckBox.GetBindingExpression(ToggleButton.IsCheckedProperty)?.UpdateSource();
+            this.EnableHotkeysCheckBox.GetBindingExpression(ToggleButton.IsCheckedProperty)?.UpdateSource();
+            this.AutoSaveCheckBox.GetBindingExpression(ToggleButton.IsCheckedProperty)?.UpdateSource();
+            this.ConfirmExitCheckBox.GetBindingExpression(ToggleButton.IsCheckedProperty)?.UpdateSource();
+            this.ShowLegendCheckBox.GetBindingExpression(ToggleButton.IsCheckedProperty)?.UpdateSource();
+            this.ShowVolumeCheckBox.GetBindingExpression(ToggleButton.IsCheckedProperty)?.UpdateSource();
+            this.SnapToCandleCheckBox.GetBindingExpression(ToggleButton.IsCheckedProperty)?.UpdateSource();
 
             // Settings are written only when the default view actually changed, which avoids a
             // save on every OK.
@@ -158,6 +166,9 @@ namespace ModelView.Views
 
             ApplicationContext.Instance.HideUnlicensedMarket = viewModel.HideUnlicensedMarket;
             ApplicationContext.Instance.WebSearchTemplate = viewModel.WebSearchTemplateExpanded;
+
+            // The rollover rules and whether they are used, saved with the user's settings.
+            RolloverSettingsView.Save();
 
             // Must follow the two assignments above so they are included in the saved state.
             ApplicationContext.Instance.SaveState();
