@@ -179,7 +179,7 @@ namespace MarketView
 
         internal void SetIndicatorPlacement(string id, long epoch, string value, Shared.AxisType axis, Shared.Region region)
         {
-            // The call is ignored when the id matches this chart's own Id.
+            // The call is ignored unless the id is this chart's own Id (the chart the legend was dragged in).
             if (NameComparer.Call(id, Id))
             {
                 return;

@@ -123,11 +123,11 @@ namespace MarketView
         }
 
         /// <summary>
-        /// Stores the user name and password when the comparison with the stored values matches, then saves the license.
+        /// Stores the user name and password when they differ from the stored values, then saves the license.
         /// </summary>
         public void PersistLicense()
         {
-            // With ||, a match on either the user name or the password is enough to write both
+            // With ||, a change of either the user name or the password is enough to write both
             // values back. The same SingletonMarker112 result is passed to every read and write.
             if (NameComparer.Invoke(SingletonHolder222.Execute(SingletonMarker112.Invoke()), UserName) || NameComparer.Invoke(SingletonHolder0234.Execute(SingletonMarker112.Invoke()), Password))
             {                

@@ -135,8 +135,8 @@ namespace MarketView
 
     internal static class NameComparer
     {
-        internal static bool Invoke(string a, string b) => a == b;
-        internal static bool Call(string a, string b) => a == b;
+        internal static bool Invoke(string a, string b) => a != b;
+        internal static bool Call(string a, string b) => a != b;
     }
 
     internal static class EmptyStringHelper { internal static bool Invoke(string s) => string.IsNullOrEmpty(s); }

@@ -206,7 +206,7 @@ namespace ModelView.Models
                 .ToList()
                 .Select(g => new ViewCategory(this, g));
             // A category is kept if it has a market view belonging to it or, when unlicensed
-            // markets are shown, if a complex market under it matches its lookup key.
+            // markets are shown, if a complex market under it has a licence code other than its lookup key.
             result = result.Where(cat =>
                 LinqHelper.IsAny(cat.GetChildren().OfType<ViewMarket>(),
                     m => SingletonHolder0172.Invoke(m.ComplexMarket) == cat.Id)
