@@ -109,10 +109,10 @@ public partial class MainView : Window, ISupportLayouts
 
     private void OpenCorrelationForPortfolio()
     {
-        // The selection is first narrowed to ViewSymbol items. After that, only items that are
-        // also ViewMarket reach the correlation, so other selected node types are dropped without
+        // The selection is first narrowed to ViewSymbol items, and each one's market (its parent
+        // in the tree) reaches the correlation; other selected node types are dropped without
         // notice.
-        var symbols = ViewTree.portfolioList.SelectedItems.OfType<ViewSymbol>().Select(symbol => symbol as ITreeNode);
+        var symbols = ViewTree.portfolioList.SelectedItems.OfType<ViewSymbol>().Select(symbol => symbol.Parent);
         var markets = symbols.OfType<ViewMarket>();
         CorrelationServices.Instance.StartCorrelation(markets);
     }
