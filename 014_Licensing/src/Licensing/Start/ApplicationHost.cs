@@ -1,4 +1,5 @@
 using System;
+using System.Threading.Tasks;
 using System.Windows;
 using BusinessServer;
 using Jalvavel.Agent;
@@ -35,7 +36,6 @@ namespace Licensing
             var splash = new SplashWindow();
             splash.ShowSplash();
 
-            splash.SetProgressText("Checking the license...");
             if (!SetupLicense())
             {
                 splash.HideSplash();
@@ -43,13 +43,12 @@ namespace Licensing
                 return;
             }
 
-            splash.SetProgressText("Loading data...");
             PathManager.SetProductAssembly();
             // The first Instance access starts each of them.
             _ = DataMgr.Instance;
             _ = BusinessMgr.Instance;
+            StartDataUpdate();
 
-            splash.SetProgressText("Starting...");
             _ = ModelView.Models.ApplicationContext.Instance;
             IsStarted = true;
 
@@ -58,11 +57,31 @@ namespace Licensing
             var mainView = new ModelView.Views.MainView();
             application.MainWindow = mainView;
             ModelView.ApplicationServices.Startup();
+            // The upgrade check made at start, whose answer the main window's upgrade popup takes
+            // (ApplyStartupCheckResult); the version the notice was last dismissed for is not offered again.
+            ModelView.ViewModels.UpgradeNotificationViewModel.Instance.UpgradeVersion = ModelView.Properties.Settings.Default.LastUpgradeVersionChecked;
+            ModelView.ApplicationServices.Instance.ShowPopupIfUpgradeIsAvailable();
             application.Dispatcher.BeginInvoke(new Action(splash.Close));
             application.Run(mainView);
         }
 
         public void OnApplicationExit() => Log.ApplicationEnded();
+
+        /// <summary>
+        /// The data update, in the background: the files the data service lists (the product database,
+        /// then the others), its bar deletes since the start of records, and the currency exchange rates.
+        /// </summary>
+        private static void StartDataUpdate()
+        {
+            var download = new DownloadTODS(null);
+            Task.Run(async () =>
+            {
+                await download.ProcessDatabaseFile(false);
+                await download.ProcessNonDatabaseFiles(false);
+                download.RunClearCacheTasks(DateTime.MinValue);
+            });
+            CurrencyExchangeManager.UpdateCurrencyExchangeCache(false);
+        }
 
         /// <summary>
         /// Reads the licence, renews it when due; false when no licence covers this version.
