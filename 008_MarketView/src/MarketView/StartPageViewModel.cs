@@ -77,6 +77,20 @@ namespace MarketView
 				: Enumerable.Empty<XTLink>();
 
 		/// <summary>
+		/// The recent portfolios and IntelliScans (RecentFilesStore) and markets (RecentMarketsStore),
+		/// most recent first, one link each.
+		/// </summary>
+		public IEnumerable<XTLink> RecentPortfolios => FileLinks(PortfolioRecentFilesViewModel.Instance.RecentFiles, DocumentFileType.Portfolio);
+
+		public IEnumerable<XTLink> RecentIntelliScans => FileLinks(IntelliScanRecentFilesViewModel.Instance.RecentFiles, DocumentFileType.IntelliScan);
+
+		public IEnumerable<XTLink> RecentMarkets =>
+			RecentMarketsStore.Instance.RecentOpenMarkets.Select(market => new XTLink(market.Name, market.Name, 0, null, market)).ToList();
+
+		private static IEnumerable<XTLink> FileLinks(IEnumerable<string> files, DocumentFileType type) =>
+			files.Select(file => new XTLink(file, Path.GetFileNameWithoutExtension(file), 0, file, type)).ToList();
+
+		/// <summary>
 		/// Reads the news file again and shows its announcements with the permissions selected.
 		/// </summary>
 		public async Task GetLatestHomepageFile()
@@ -112,11 +126,27 @@ namespace MarketView
 		public void RefreshRecentFiles() => OnPropertyChanged(string.Empty);
 
 		/// <summary>
-		/// Opens the link, a document of this machine through the shell and any other in the
-		/// browser; a failure is reported over HelpFile.
+		/// Opens the link: a recent portfolio, IntelliScan or market in this program, a document of
+		/// this machine through the shell and any other in the browser; a failure is reported over
+		/// HelpFile.
 		/// </summary>
 		public void AttemptToOpen(string targetName, Uri navigateUri, object tag)
 		{
+			switch (tag)
+			{
+				case DocumentFileType.Portfolio:
+					_ = PortfolioViewModel.Instance.OpenFileDirectAsync(navigateUri.LocalPath, false);
+					return;
+				case DocumentFileType.IntelliScan:
+					_ = IntelliScanCollectionViewModel.Instance.Open(navigateUri.LocalPath);
+					return;
+				case RecentMarket market:
+					// The market's view of the kind it was opened as, on its saved contract.
+					var viewMarket = ModelView.Models.ViewMarket.Create(market.MarketId);
+					var node = (ModelView.Models.ITreeNode)viewMarket.AllSymbols.FirstOrDefault(symbol => symbol.Id == market.SymbolId) ?? viewMarket;
+					_ = ModelView.Views.Helpers.CollectionHelper.OpenViewsAsync(market.IsGrid ? ViewKind.Grid : ViewKind.Chart, new[] { node });
+					return;
+			}
 			var target = navigateUri?.ToString() ?? tag as string;
 			if (string.IsNullOrEmpty(target) || TryHandleLink(navigateUri))
 				return;

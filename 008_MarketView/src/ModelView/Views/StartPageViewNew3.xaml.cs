@@ -31,6 +31,8 @@ namespace ModelView.Views
 			IntelliScanRecentFilesViewModel.Instance.OnRecentFilesChanged += Instance_OnRecentFilesChanged;
 			RecentMarketsStore.Instance.OnChanged += Instance_OnRecentFilesChanged;
 			DataContext = StartPageViewModel.Instance;
+			// The homepage file is read each time the page opens; its shown announcements are listed.
+			Loaded += async (s, e) => await StartPageViewModel.Instance.GetLatestHomepageFile();
 		}
 
 		void Instance_OnRecentFilesChanged(object sender, EventArgs e)
