@@ -124,6 +124,34 @@ namespace ModelView.Views
                 string.Join(Environment.NewLine, market.MarketName, market.CategoryName, market.GroupName, market.ExchangeSymbol));
             SetText(UserSettingsManager.MarketPropertiesTabKind.Symbols, market == null ? "" :
                 string.Join(Environment.NewLine, market.GetSymbols().Select(s => $"{s.Name}  {s.Description}")));
+            if (symbol != null)
+                LoadDataTabs(symbol);
+        }
+
+        /// <summary>
+        /// Fills the seasonality tab (date, average return, buy and sell rank) and the correlation
+        /// tab (the other symbol, days, average) from the data service.
+        /// </summary>
+        private async void LoadDataTabs(ViewSymbol symbol)
+        {
+            try
+            {
+                var seasonality = await Task.Run(() => BusinessMgr.Instance.GetSeasonalityData(symbol.Symbol));
+                var correlations = await Task.Run(() => BusinessMgr.Instance.GetCorrelations(new[] { symbol.Id })) ?? new Shared.TODataService.SymbolCorrelationData[0];
+                var others = correlations.Select(c => (long)(c.SymbolId1 == symbol.Id ? c.SymbolId2 : c.SymbolId1)).ToList();
+                var symbols = DataMgr.Instance.GetSymbols(others);
+                // Another symbol may have been shown meanwhile.
+                if (item != symbol)
+                    return;
+                SetText(UserSettingsManager.MarketPropertiesTabKind.Seasonality, string.Join(Environment.NewLine,
+                    (seasonality?.Items ?? new Shared.TODataService.SeasonalityDataItem[0]).Select(i => $"{i.Date:d}  {i.AvgReturn}  {i.BuyAvgRank}  {i.SellAvgRank}")));
+                SetText(UserSettingsManager.MarketPropertiesTabKind.Correlation, string.Join(Environment.NewLine,
+                    correlations.Select((c, i) => $"{symbols.FirstOrDefault(s => s.Id == others[i])?.Name ?? others[i].ToString()}  {c.Days}  {c.Average}")));
+            }
+            catch (Exception ex)
+            {
+                Utility.Logging.Log.Error(ex, "The seasonality and correlations could not be loaded");
+            }
         }
 
         private void SetText(UserSettingsManager.MarketPropertiesTabKind kind, string text)
