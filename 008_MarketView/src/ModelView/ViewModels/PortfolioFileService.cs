@@ -42,10 +42,10 @@ namespace ModelView.ViewModels
         /// </summary>
         internal static FileDialogResult ShowFileOpenDialog()
         {
-            // The open filter pattern joins the saved publish location, a looked-up resource
-            // string and the portfolio extension. A null part adds nothing to the joined string.
+            // The open filter pattern joins the alternate portfolio extension, a looked-up
+            // separator and the portfolio extension: PortfolioManager reads both kinds of file.
             var portfolioFilter = new FileFilter(UiStrings.PortfolioFiles,
-                                                 BusinessServer.PortfolioManager.Instance.Directory
+                                                 Shared.PathManager.Instance.AltPortfolioExtension
                                                  + ResourceStrings.Lookup(9344)
                                                  + Shared.PathManager.Instance.PortfolioExtension);
             var allFilter = new FileFilter(UiStrings.AllFiles, ResourceStrings.Lookup(95925));
@@ -63,10 +63,9 @@ namespace ModelView.ViewModels
         /// </summary>
         internal static FileDialogResult ShowFileSaveDialog(String name)
         {
-            // The save filter uses the publish location alone. A null location becomes empty, so
-            // the filter never receives a null pattern.
+            // The save filter uses the portfolio extension alone, the kind PortfolioManager writes.
             var portfolioFilter = new FileFilter(UiStrings.PortfolioFiles,
-                                                 BusinessServer.PortfolioManager.Instance.Directory ?? string.Empty);
+                                                 Shared.PathManager.Instance.PortfolioExtension);
             var allFilter = new FileFilter(UiStrings.AllFiles, ResourceStrings.Lookup(95925));
             var filters = new List<FileFilter> { portfolioFilter, allFilter };
             var place = FileDialogHelper.GetCustomPlace(Shared.PathManager.Instance.UserDocumentsDirectory);
