@@ -167,12 +167,15 @@ namespace MarketView
         }
 
         /// <summary>
-        /// A chart template chosen as the custom view is applied to the chart's view.
+        /// A chart template chosen as the custom view is applied to the chart's view; a tiled one
+        /// replaces the chart's pane by a tiled tab for its symbol.
         /// </summary>
         public void UpdateActiveView(TemplateBase template)
         {
             if (template is Template chartTemplate)
                 ApplyTemplate(chartTemplate, true);
+            else if (template is TiledTemplate tiledTemplate)
+                TiledLayoutManager.ReplaceWithTiledTemplate(this, tiledTemplate);
         }
 
         /// <summary>

@@ -348,6 +348,7 @@ namespace MarketView
             // updated view.
             if (IsTiled && SelectedTiled != null)
             {
+                SelectedTiled.IsFavorite = !SelectedTiled.IsFavorite;
                 SelectedTiled.SaveView();
                 ViewManager.SaveTiledTemplateChange(this, SelectedTiled.Name, SelectedTiled);
             }
@@ -355,6 +356,7 @@ namespace MarketView
             // save runs.
             if (!IsTiled && Selected != null)
             {
+                Selected.IsFavorite = !Selected.IsFavorite;
                 Selected.SaveView();
                 ViewManager.SaveTemplateChange(this, Selected.Name, Selected);
             }

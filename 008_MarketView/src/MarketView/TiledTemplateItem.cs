@@ -173,7 +173,7 @@ namespace MarketView {
             get => this.selectedConfiguration;
             // Rows, Cols, Count and Configuration all derive from this text, so their change
             // notices are raised together to keep the bound grid in step.
-            set => SetPropertyWithDependents(ref this.selectedConfiguration, value, nameof(SelectedConfiguration), nameof(Configuration), nameof(Rows), nameof(Cols), nameof(Count));
+            set => SetPropertyWithDependents(ref this.selectedConfiguration, value, nameof(SelectedConfiguration), nameof(Configuration), nameof(Rows), nameof(Cols), nameof(Count), nameof(Entries));
         }
 
         public List<String> Configurations => this.configurations;

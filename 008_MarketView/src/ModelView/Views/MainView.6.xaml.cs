@@ -148,16 +148,28 @@ namespace ModelView.Views
         private void HandleLoadCustomViewForCharts(object sender, RoutedEventArgs e)
         {
             string theFile = ViewManager.PickCustomView(Shared.ViewType.Chart);
+            LoadCustomView(theFile);
         }
 
         private void HandleLoadCustomViewForGrids(object sender, RoutedEventArgs e)
         {
             string theFile = ViewManager.PickCustomView(Shared.ViewType.HistoryGrid);
+            LoadCustomView(theFile);
         }
 
         private void HandleLoadCustomViewForIScans(object sender, RoutedEventArgs e)
         {
             string theFile = ViewManager.PickCustomView(Shared.ViewType.IntelliScanGrid);
+            LoadCustomView(theFile);
+        }
+
+        /// <summary>
+        /// The custom view picked is read from its file and applied to the active view.
+        /// </summary>
+        private void LoadCustomView(string theFile)
+        {
+            if (theFile != null)
+                TrySelectCustomView(SingletonMarker048.Instance.LoadUserTemplate(theFile));
         }
 
         [System.Diagnostics.DebuggerNonUserCodeAttribute()]

@@ -472,7 +472,9 @@ namespace ModelView.Views
 
             if (activePane?.Content is ModelView.Features.ChartSimple.ChartSimpleContainer chart)
             {
-                return TryOpenCustomViewFor(source, chart);
+                // The command's handler sits on the container's chart view, which a command
+                // raised on the container itself would never reach.
+                return TryOpenCustomViewFor(source, chart.Content as IInputElement ?? chart);
             }
 
             if (activePane?.Content is TileChartsContainer tileChart)
