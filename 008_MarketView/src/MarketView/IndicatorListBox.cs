@@ -1,5 +1,8 @@
+using System;
 using System.Linq;
+using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Input;
 using MarketView;
 using ModelView.Models;
 using ModelView.ViewModels;
@@ -26,12 +29,31 @@ internal sealed class IndicatorListBox : UserControl
             if (DataContext is IndicatorCollectionSubViewModel indicators)
                 indicators.DisplayIndicatorsSelection = List.SelectedItems.Cast<object>().ToList();
         };
-        SearchBox.OnSelectionUndefined += (s, term) =>
+        SearchBox.TermChanged += (s, term) =>
         {
             if (DataContext is IndicatorCollectionSubViewModel indicators)
                 indicators.Filter = term;
         };
+        // The selected indicators are dragged as a List<object>, the payload the chart and the
+        // favourites tab take; a double-click adds them to the active chart.
+        List.PreviewMouseLeftButtonDown += (s, e) =>
+            dragStart = ItemsControl.ContainerFromElement(List, e.OriginalSource as DependencyObject) != null ? e.GetPosition(List) : (Point?)null;
+        List.MouseMove += (s, e) =>
+        {
+            var moved = e.GetPosition(List) - (dragStart ?? default);
+            if (e.LeftButton == MouseButtonState.Pressed && dragStart != null && List.SelectedItems.Count > 0
+                && (Math.Abs(moved.X) >= SystemParameters.MinimumHorizontalDragDistance || Math.Abs(moved.Y) >= SystemParameters.MinimumVerticalDragDistance))
+                DragDrop.DoDragDrop(List, List.SelectedItems.Cast<object>().ToList(), DragDropEffects.Copy);
+        };
+        List.MouseDoubleClick += (s, e) =>
+        {
+            var indicators = List.SelectedItems.OfType<ViewIndicator>().ToList();
+            if (MainViewModel.Instance.ActiveViewModel is ChartViewModel2 chart && chart.HasAddableIndicator(indicators))
+                chart.AddIndicators(indicators);
+        };
     }
+
+    private Point? dragStart;
 
     public SearchBox SearchBox { get; } = new SearchBox();
 

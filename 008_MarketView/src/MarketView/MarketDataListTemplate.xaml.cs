@@ -226,6 +226,17 @@ namespace MarketView
         } // openViewsTab_Drop
 
         /// <summary>
+        /// The user's selection in the portfolio list is what its commands and drags act on;
+        /// selections made by code (isSyncingItems) already come from dragItems.
+        /// </summary>
+        private void portfolioListView_SelectionChanged(object sender, SelectionChangedEventArgs e) {
+            if(this.isSyncingItems)
+                return;
+            this.dragItems.Clear();
+            this.dragItems.AddRange(this.portfolioList.SelectedItems.OfType<ITreeNode>());
+        } // portfolioListView_SelectionChanged
+
+        /// <summary>
         /// Selection changes are ignored while the context menu is open or the portfolio is
         /// resorting, so those transient selections do not open views.
         /// </summary>
@@ -359,6 +370,23 @@ namespace MarketView
                 scrollViewer?.ScrollToTop();
             } // if
         } // MovePortfolioItemToTopCommand_Executed
+
+        /// <summary>
+        /// The counterpart of MovePortfolioItemToTopCommand_Executed: each selected item in turn
+        /// goes to the last index, so they keep their order at the bottom, and stays selected.
+        /// </summary>
+        private void MovePortfolioItemToBottomCommand_Executed(object sender, ExecutedRoutedEventArgs e) {
+            this.RefreshDragItems();
+            var selectedItems = this.dragItems.ToList();
+            foreach(var selectedItem in selectedItems) {
+                int selectedIndex = this.portfolioList.Items.IndexOf(selectedItem), bottomIndex = this.portfolioList.Items.Count - 1;
+                if(selectedIndex != bottomIndex)
+                    this.ReorderPortfolioItems(selectedIndex, bottomIndex);
+            } // foreach
+            this.dragItems.Clear();
+            this.dragItems.AddRange(selectedItems);
+            this.portfolioList.FindFirstChild<ScrollViewer>()?.ScrollToBottom();
+        } // MovePortfolioItemToBottomCommand_Executed
 
         private void CanExecuteMovePortfolioItemToBottomCommand(object sender, CanExecuteRoutedEventArgs e) {
             e.CanExecute = PortfolioOptionsModel.Instance.ViewAsListUserDefined ? 

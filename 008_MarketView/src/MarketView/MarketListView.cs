@@ -56,7 +56,12 @@ namespace MarketView
             Content = panel;
             list.DisplayMemberPath = nameof(ViewSymbol.Name);
             list.SetBinding(ListBox.SelectedItemProperty, new Binding(nameof(MarketViewViewModel.SelectedSymbol)) { Mode = BindingMode.TwoWay });
-            SearchBox.OnSelectionDefined += (s, item) => ViewModel?.Add(item?.Data as ViewSymbol ?? (item?.Data as ViewMarket)?.Symbols?.FirstOrDefault(x => x.IsCurrent));
+            SearchBox.OnSelectionDefined += (s, item) =>
+            {
+                // A result of the market search is a MarketInfo: its contract, or its market's current one.
+                var node = PortfolioControl.ToTreeNode(item?.Data);
+                ViewModel?.Add(node as ViewSymbol ?? (node as ViewMarket)?.Symbols?.FirstOrDefault(x => x.IsCurrent));
+            };
         }
 
         public SearchBox SearchBox { get; } = new SearchBox();

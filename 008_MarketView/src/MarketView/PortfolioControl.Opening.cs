@@ -6,6 +6,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using DataModel;
+using Infragistics.Controls.Menus;
 using ModelView.Models;
 using ModelView.ViewModels;
 using ModelView.Views;
@@ -106,10 +107,21 @@ namespace MarketView
         /// <summary>A chosen result is shown: selected in the list or tree of its tab.</summary>
         private void HandleOnSelection(object sender, AnnotatedItem item)
         {
-            var search = SearchMediator.Instance.GetSearch(sender as SearchBox);
-            if (search == null)
-                return;
-            search.RunRefresh();
+            if (sender == MarketSearchBox)
+            {
+                // The tree is searched in its default arrangement, as GetActiveMarketNode does.
+                MarketCollectionViewModel.Instance.MarketView = MarketCollectionViewKind.Default;
+                if (item.Data is MarketInfo market && BuildMarketNode(market, market.SearchObjectType) is XamDataTreeNode node)
+                    MarketTree.ScrollToNode(node);
+            }
+            else if (sender == OpenViewsSearchBox)
+                TrySelectItem(item.Data as IChartTab);
+            else
+            {
+                ExpandSelectedGroups(item.Data);
+                portfolioList.SelectedItem = item.Data;
+                portfolioList.ScrollIntoView(item.Data);
+            }
         }
 
         /// <summary>A chosen result is opened as the default view.</summary>
@@ -129,7 +141,7 @@ namespace MarketView
                 MarketPropertiesView.CreateAndOpenMarketPropertiesWindow(node);
         }
 
-        private static ITreeNode ToTreeNode(object data)
+        internal static ITreeNode ToTreeNode(object data)
         {
             switch (data)
             {

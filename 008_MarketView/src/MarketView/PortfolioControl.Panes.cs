@@ -28,7 +28,9 @@ namespace MarketView
             foreach (var view in new[] { WatchlistView, EarningsView, OptionsView })
             {
                 view.SearchBox.OnFillSearchResults += PopulateSearchResults;
-                SearchMediator.Instance.AddSearchControl(view.SearchBox, new SymbolSearchViewModel2());
+                var search = new SymbolSearchViewModel2();
+                search.SetItemsProvider(new ObjectSequenceProvider(new MarketSearchProvider(search).GetMarkets));
+                SearchMediator.Instance.AddSearchControl(view.SearchBox, search);
             }
             MarketViewViewModel.CreateEmptyViews(portfolio);
             EarningsSource.IsEnabled = ApplicationContext.Instance.IsEarningsLicensed;

@@ -77,6 +77,10 @@ namespace MarketView
             MarketTree.ItemsSource = marketViewModel.CategoryTypes;
             portfolioList.SetBinding(ItemsControl.ItemsSourceProperty, new System.Windows.Data.Binding(nameof(PortfolioViewModel.Symbols)) { Source = PortfolioViewModel.Instance });
             openViewsList.ItemsSource = PortfolioViewModel.Instance.OpenViews;
+            // A drag from the market tree carries its selected nodes.
+            MarketTree.GetDragData += (s, e) => e.Data = GetSelectedTreeNodes().Cast<object>().ToList();
+            // The tree's markets show their MarketTreeName; a change of the name format reloads them.
+            ApplicationContext.Instance.NameFormatSettingsChanged += (s, e) => RefreshMarkets();
 
             marketSearchBox = new SymbolSearchViewModel2();
             marketSearchBox.OnTaskFinished += HandleMarketSearchComplete;

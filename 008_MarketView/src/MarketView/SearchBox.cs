@@ -10,9 +10,10 @@ namespace MarketView
 {
     /// <summary>
     /// A search text box with a results popup. For each typed term it reports the changed term
-    /// (OnSelectionUndefined) and asks its owner to fill the results (OnFillSearchResults); a chosen
+    /// (TermChanged) and asks its owner to fill the results (OnFillSearchResults); a chosen
     /// result is reported as selected (click or Enter), to open (double-click or Ctrl+Enter) or for its
-    /// details (Shift+Enter). Earlier terms are kept as a history, saved as one text separated by ';'.
+    /// details (Shift+Enter), and Enter with no result chosen as OnSelectionUndefined. Earlier terms
+    /// are kept as a history, saved as one text separated by ';'.
     /// </summary>
     internal sealed class SearchBox : UserControl
     {
@@ -83,7 +84,6 @@ namespace MarketView
         private void HandleTermChanged()
         {
             TermChanged?.Invoke(this, TermInput);
-            OnSelectionUndefined?.Invoke(this, TermInput);
             var found = new List<AnnotatedItem>();
             OnFillSearchResults?.Invoke(this, found);
             results.ItemsSource = found;
@@ -109,10 +109,12 @@ namespace MarketView
             }
             else if (e.Key == Key.Enter)
             {
-                if (results.SelectedItem == null && results.Items.Count > 0)
-                    results.SelectedIndex = 0;
-                Choose(Keyboard.Modifiers.HasFlag(ModifierKeys.Control) ? OnOpenSelection
-                    : Keyboard.Modifiers.HasFlag(ModifierKeys.Shift) ? OnDetailsClick : OnSelectionDefined);
+                // Enter with no result chosen hands the typed term to the owner's own search.
+                if (results.SelectedItem == null)
+                    OnSelectionUndefined?.Invoke(this, TermInput);
+                else
+                    Choose(Keyboard.Modifiers.HasFlag(ModifierKeys.Control) ? OnOpenSelection
+                        : Keyboard.Modifiers.HasFlag(ModifierKeys.Shift) ? OnDetailsClick : OnSelectionDefined);
                 e.Handled = true;
             }
         }

@@ -565,6 +565,9 @@ namespace ModelView
                     MainViewModel.Instance.ActiveViewModel = ui.DataContext as ChartViewModel2;
                 }
 
+                // The portfolio follows the active view, and its open-views list selects it.
+                PortfolioViewModel.Instance.TabItemSelected(MainViewModel.Instance.ActiveViewModel as IChartTab, false);
+
                 if (PortfolioViewModel.Instance.ActiveViewModel != old)
                 {
                     PortfolioViewModel.MarkAsDirty();

@@ -45,8 +45,15 @@ namespace ModelView.Views.Helpers
         public static IEnumerable<ViewSymbol> GetViewSymbols(IEnumerable<ITreeNode> nodes) =>
             LinqHelper.Traverse(nodes, GetChildCollectionByType).OfType<ViewSymbol>();
 
+        /// <summary>
+        /// Opens the markets of the nodes: a market (or each market of a category) opens its
+        /// current contract, a contract node itself.
+        /// </summary>
         public static Task OpenViewsAsync(ViewKind kind, IEnumerable<ITreeNode> nodes, Guid? linkedViewId = null) =>
-            OpenAsync(GetViewSymbols(nodes).Select(symbol => (kind, symbol, (BaseModel)null)).ToList());
+            OpenAsync(LinqHelper.Traverse(nodes, GetOpenChildren).OfType<ViewSymbol>().Select(symbol => (kind, symbol, (BaseModel)null)).ToList());
+
+        private static IEnumerable<ITreeNode> GetOpenChildren(ITreeNode node) =>
+            node is ModelView.Models.ViewMarket market ? market.Symbols.Where(symbol => symbol.IsCurrent) : GetChildCollectionByType(node);
 
         public static Task OpenViewsAsync(ViewKind kind, IEnumerable<ViewSymbol> symbols, Guid? linkedViewId) =>
             OpenViewsAsync(kind, symbols.Cast<ITreeNode>(), linkedViewId);
