@@ -245,7 +245,7 @@ namespace MarketView
                             // switch. If none qualifies, the market is left out of the results.
                             Symbol symbol = Symbol.GetCurrentContract(
                                 ApplicationContext.Instance.FuturesNumberOfDaysPriorToContractExpirationBeforeSwitching,
-                                false,
+                                UserSettingsManager.Instance.CustomContractExpirations,
                                 TransitionDatesCache.GetInDescendingDateOrder(descriptors.Select(x => x.Symbol)),
                                 descriptors);
 

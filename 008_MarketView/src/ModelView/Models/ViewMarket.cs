@@ -512,7 +512,7 @@ internal sealed class ViewMarket : ObservableViewModel, ITreeNode, INotifyProper
         // dates and the configured number of days before expiry; a null result marks none.
         var continuousSymbol = Symbol.GetCurrentContract(
             ApplicationContext.Instance.FuturesNumberOfDaysPriorToContractExpirationBeforeSwitching,
-            false,
+            UserSettingsManager.Instance.CustomContractExpirations,
             transitionDates,
             descriptors);
 
