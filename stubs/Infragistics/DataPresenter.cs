@@ -172,7 +172,8 @@ namespace Infragistics.Windows.DataPresenter
         public IEnumerable<Record> ViewableRecords => Records;
         public SelectedRecordsCollection SelectedItems { get; } = new SelectedRecordsCollection();
         public RecordManager RecordManager { get; } = new RecordManager();
-        public IEnumerable DataSource { get; set; }
+        public static readonly DependencyProperty DataSourceProperty = DependencyProperty.Register("DataSource", typeof(IEnumerable), typeof(XamDataPresenter));
+        public IEnumerable DataSource { get => (IEnumerable)GetValue(DataSourceProperty); set => SetValue(DataSourceProperty, value); }
         public Record ActiveRecord { get; set; }
         public Cell ActiveCell { get; set; }
         public object ActiveDataItem { get; set; }

@@ -57,7 +57,7 @@ internal sealed partial class IntelliScanFilterModel : ObservableViewModel
     this.coDefineAllResults = false;
     // Every dependent property name is raised, because the backing fields above are set directly
     // without notification.
-    this.OnPropertyChangedEx("HasTables", "HasFields", "Fields", "HasTableOrders", "NoTableOrders", "TableOrders", "TopOnlyResults", "AllResults", "Condition", "TopValue", "Orders", "HasOrderItems", "NoOrderItems");
+    this.OnPropertyChangedEx("HasTables", "HasFields", "Fields", "Filters", "HasTableOrders", "NoTableOrders", "TableOrders", "TopOnlyResults", "AllResults", "Condition", "TopValue", "Orders", "HasOrderItems", "NoOrderItems");
   }
 
   public IEnumerable<IndicatorItemView> DisplayIndicators
@@ -171,7 +171,7 @@ internal sealed partial class IntelliScanFilterModel : ObservableViewModel
     // one entry. The last item is returned, which is the new entry when one was appended.
     IEnumerable<IndicatorSelector> items = this.Filters.Union<IndicatorSelector>(aoFields.Select<IndicatorItemView, IndicatorSelector>((Func<IndicatorItemView, IndicatorSelector>) (r => new IndicatorSelector(this, r, this.coDisplayIndicators))));
     this.Filters = items.ToList();
-    this.OnPropertyChangedEx("HasTables", "HasFields", "Fields");
+    this.OnPropertyChangedEx("HasTables", "HasFields", "Fields", "Filters");
     this.NotifyResultsChanged();
     return this.Filters.LastOrDefault<IndicatorSelector>();
   }
@@ -183,7 +183,7 @@ internal sealed partial class IntelliScanFilterModel : ObservableViewModel
     // Reassigning a fresh list gives bindings a new reference rather than the same list mutated in
     // place.
     this.Filters = this.Filters.ToList();
-    this.OnPropertyChangedEx("HasTables", "HasFields", "Fields");
+    this.OnPropertyChangedEx("HasTables", "HasFields", "Fields", "Filters");
     this.NotifyResultsChanged();
     int num2 = this.Filters.Count<IndicatorSelector>();
     if (num2 == 0)

@@ -208,10 +208,16 @@ namespace MarketView
             Dispatcher.BeginInvoke(() => CollectViewSymbols(nodes), DispatcherPriority.Background);
         }
 
+        /// <summary>
+        /// Builds the indicators' fields, puts their stored filters back and shows the scan's rows
+        /// (the view model's calculated values) in them.
+        /// </summary>
         private void ApplyIndicatorItems(object items)
         {
             var indicators = items as List<ModelView.Models.ViewIndicatorItem>;
+            ViewFieldBuilder.BuildIndicatorFields(indicators, this.DataPresenter, UiStrings.BindingExpressionCalculatedValues, ViewKind.IntelliScan);
             ViewFieldBuilder.ScheduleFieldRebuild(this.DataPresenter, indicators, ViewKind.IntelliScan);
+            this.DataPresenter.DataSource = viewModel.CalculatedValues;
         }
 
         private void ResetDataPresenter()

@@ -92,6 +92,12 @@ namespace MarketView
 				// reacted to the data error flag (ApplyRecordSelectorLocation reads it).
 				Dispatcher.BeginInvoke(new Action(ApplyRecordSelectorLocation), System.Windows.Threading.DispatcherPriority.Normal);
 			}
+			else if (propertyName == nameof(GridViewModel.CalculatedValuesCount))
+			{
+				// A scan's new rows: the grid shows them again, also after a reset
+				// (ResetDataPresenter) cleared its data source when the scan began.
+				DataPresenter.DataSource = viewModel.CalculatedValues;
+			}
 		}
 		/// <summary>
 		/// Handles begin adding indicators event by resetting the data presenter.
@@ -210,6 +216,8 @@ namespace MarketView
 				// has run.
 				ViewFieldBuilder.AssignFieldOrder(DataPresenter.DefaultFieldLayout.Fields);
 			}
+			// The scan starts once the template has filled the indicators it computes.
+			_ = viewModel.PerformLoadTaskAsync();
 			// This is attached last, after the template has been applied, so the template run does
 			// not trigger a reset.
 			indicatorsHelper.BeginAddIndicators += new EventHandler(Helper_BeginAddIndicators);

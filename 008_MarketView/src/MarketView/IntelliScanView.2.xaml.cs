@@ -101,6 +101,10 @@ namespace MarketView
             comparisonOperators = Enum.GetValues(typeof(ComparisonOperator)).Cast<ComparisonOperator>().ToArray();
             operatorLabels = new string[0];
             columnNames = new string[0];
+            // The handlers that Dispose unregisters.
+            Slps.License.LicenseChanged += LicenseChanged;
+            Utility.Messaging.Messenger.Default.Register<ThemeChangedMessage>(this, OnThemeChanged);
+            Utility.Messaging.Messenger.Default.Register<MarkerKindChangedMessage>(this, OnApplicationSettingChanged);
         }
 
         #region Disposal 

@@ -477,10 +477,11 @@ namespace MarketView
         private void AddToIntelliScan(UserControl uc, string title)
         {
             // Gives the control a view model before AddIntelliscanPane reads it through
-            // ModelLocator.
-            if (uc.DataContext == null)
+            // ModelLocator. The factory left the scan (the request) as DataContext; the view
+            // model takes it as its model, where AddIntelliscanPane finds it again.
+            if (!(uc.DataContext is IntelliScanViewModel))
             {
-                var viewModel = new IntelliScanViewModel();
+                var viewModel = new IntelliScanViewModel { Model = uc.GetBaseModel() };
                 uc.DataContext = viewModel;
             }
 

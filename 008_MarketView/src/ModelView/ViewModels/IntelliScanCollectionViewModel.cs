@@ -99,6 +99,12 @@ namespace ModelView.ViewModels
 				Save();
 			}, (object x) => _intelliscanShown && !BusyState && DirtyState);
 			SaveAsIntelliScanCommand = new DelegateCommand(SaveAsIntelliScanFile, (object x) => _intelliscanShown && !BusyState);
+			// The menus' IntelliScan document commands run the four above; the main window takes
+			// these bindings, as it takes the portfolio's.
+			BindCommand(ViewCommands.NewIntelliScan, NewIntelliScanCommand);
+			BindCommand(ViewCommands.OpenIntelliScan, OpenIntelliScanCommand);
+			BindCommand(ViewCommands.SaveIntelliScan, SaveIntelliScanCommand);
+			BindCommand(ViewCommands.SaveAsIntelliScan, SaveAsIntelliScanCommand);
 			CloseIntelliScanCommand = new DelegateCommand(delegate(object x)
 			{
 				DockingHelper.CloseIntelliScanPane();
@@ -125,6 +131,11 @@ namespace ModelView.ViewModels
 			};
 			IncrementDefaultName();
 			IsDirty = false;
+		}
+
+		private void BindCommand(RoutedCommand routedCommand, ICommand command)
+		{
+			AddCommandBinding(routedCommand, (s, e) => command.Execute(e.Parameter), (s, e) => e.CanExecute = command.CanExecute(e.Parameter));
 		}
 
 		private void DeleteIntelliScanFile()

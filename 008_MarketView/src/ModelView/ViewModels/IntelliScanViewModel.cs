@@ -154,7 +154,8 @@ namespace ModelView.ViewModels
         public IEnumerable<ViewIndicator> GetViewIndicators() => Indicators.ToList();
 
         /// <summary>
-        /// Takes the scan to show and scans its markets.
+        /// Takes the scan to show and its filters; its markets are scanned once the template has
+        /// given the scan its indicators (PerformLoadTaskAsync).
         /// </summary>
         public void Initialize(IntelliScanViewModel2 model)
         {
@@ -165,7 +166,6 @@ namespace ModelView.ViewModels
                 SetGridFilterData(Grid.RecordFilter);
                 ApplyFormFilter(FormFilter.Deserialize(Grid.FormFilter) ?? FormFilter.CreateEmpty(), !string.IsNullOrEmpty(Grid.FormFilter));
             }
-            _ = PerformLoadTaskAsync();
         }
 
         /// <summary>
@@ -307,7 +307,14 @@ namespace ModelView.ViewModels
             CalculatedValues[index] = fresh;
         }
 
-        public void CancelOperation() => ResetCancellation();
+        /// <summary>
+        /// Cancels the running scan, then drops its token source so the next scan gets a new one.
+        /// </summary>
+        public void CancelOperation()
+        {
+            CancelOperations();
+            ResetCancellation();
+        }
 
         public void ClearErrorCondition()
         {

@@ -193,6 +193,9 @@ namespace ModelView.Views
         public void SetupView()
         {
             this.viewContext = this.DataContext as ViewContext;
+            // The factory hands the view its context as DataContext; the view's model is made here
+            // and takes its place, where the inner grid, the main window and the export find it.
+            this.DataContext = new GridViewModel();
             this.viewModel = ModelLocator.GetModel<GridViewModel>(this);
             this.viewModel.SetContext(this.viewContext);
             ModelLocator.SetViewBindings(this, this.viewModel);

@@ -104,6 +104,8 @@ public partial class MainView : Window, ISupportLayouts
         // The portfolio's bindings (new, open, save, save as, ...), which it keeps for the views,
         // are handed on to the window.
         CommandBindings.AddRange(PortfolioViewModel.Instance.CommandBindings);
+        // So are the IntelliScan collection's (new, open, save, save as).
+        CommandBindings.AddRange(IntelliScanCollectionViewModel.Instance.CommandBindings);
     }
 
     private void OpenCorrelationForPortfolio()
@@ -339,9 +341,11 @@ public partial class MainView : Window, ISupportLayouts
     private void CanExecuteCancelDownloadCommand(object sender, CanExecuteRoutedEventArgs e) => e.CanExecute = PortfolioViewModel.Instance.OfflineSettings?.Status == OfflineStatus.DownloadInProgress;
 
     /// <summary>
-    /// The open grids are exported: the export of a grid covers every exportable grid.
+    /// The open grids are exported: the export of a grid covers every exportable grid. The command
+    /// goes to a built grid's data presenter, from where it reaches the control that binds Export
+    /// (a history grid's inner report control, or the IntelliScan grid).
     /// </summary>
-    private void ExportFxDataCommand_Executed(object sender, ExecutedRoutedEventArgs e) => ViewCommands.Export.Execute(null, DockingHelper.GetExportableGrids().FirstOrDefault() as IInputElement);
+    private void ExportFxDataCommand_Executed(object sender, ExecutedRoutedEventArgs e) => ViewCommands.Export.Execute(null, DockingHelper.GetExportableGrids().Select(grid => grid.GetDataPresenter()).FirstOrDefault(presenter => presenter != null));
 
     private void CanExecuteExportFxDataCommand(object sender, CanExecuteRoutedEventArgs e) => e.CanExecute = DockingHelper.GetExportableGrids().Any();
 

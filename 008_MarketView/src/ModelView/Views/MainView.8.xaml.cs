@@ -166,26 +166,41 @@ namespace ModelView.Views
 
         /// <summary>
         /// One report of the open views of the given kinds, printed with the print dialog: the
-        /// grids' own report sections and a section for each chart.
+        /// grids' own report sections and a section for each chart. A grid tab whose content is
+        /// not built yet (GenerateReport gives null) has nothing to print and is left out; each
+        /// grid that gave a report is put back (ReportCompleted) once printing has ended.
         /// </summary>
         private Task CreateChartReport(ViewKind kinds)
         {
             var report = new Report();
-            foreach (var content in DockingHelper.GetClosablePanes(DockManager).Select(pane => pane.Content))
+            var reportedGrids = new List<GridView>();
+            try
             {
-                if (kinds.HasFlag(ViewKind.Grid) && content is GridView grid)
+                foreach (var content in DockingHelper.GetClosablePanes(DockManager).Select(pane => pane.Content))
                 {
-                    foreach (var section in grid.GenerateReport().Sections)
-                        report.Sections.Add(section);
+                    if (kinds.HasFlag(ViewKind.Grid) && content is GridView grid)
+                    {
+                        var gridReport = grid.GenerateReport();
+                        if (gridReport == null)
+                            continue;
+                        reportedGrids.Add(grid);
+                        foreach (var section in gridReport.Sections)
+                            report.Sections.Add(section);
+                    }
+                    else if (kinds.HasFlag(ViewKind.Chart) && content is ChartSimpleContainer chart && chart.Content is Visual visual)
+                    {
+                        report.Sections.Add(new EmbeddedVisualReportSection(visual));
+                    }
                 }
-                else if (kinds.HasFlag(ViewKind.Chart) && content is ChartSimpleContainer chart && chart.Content is Visual visual)
-                {
-                    report.Sections.Add(new EmbeddedVisualReportSection(visual));
-                }
-            }
 
-            if (report.Sections.Count > 0)
-                report.Print(true, true);
+                if (report.Sections.Count > 0)
+                    report.Print(true, true);
+            }
+            finally
+            {
+                foreach (var grid in reportedGrids)
+                    grid.ReportCompleted();
+            }
             return Task.CompletedTask;
         }
     }
