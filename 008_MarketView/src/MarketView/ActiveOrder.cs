@@ -6,6 +6,7 @@ namespace MarketView
     /// <summary>
     /// One sort order of the advanced IntelliScan filter: the indicator item and its direction
     /// (one of Directions: ascending, then descending). Two orders on the same item are equal.
+    /// The order row binds them as Field (the item's name), ComboList and Order.
     /// </summary>
     internal sealed class ActiveOrder : ObservableViewModel
     {
@@ -22,6 +23,12 @@ namespace MarketView
         public string[] Directions { get; } = Enum.GetNames(typeof(ListSortDirection));
 
         public string Direction { get => direction; set => SetProperty(ref direction, value); }
+
+        public string Field => Item.Name;
+
+        public string[] ComboList => Directions;
+
+        public string Order { get => Direction; set => Direction = value; }
 
         public override bool Equals(object obj) => obj is ActiveOrder other && other.Item.FullAbbreviation == Item.FullAbbreviation;
 

@@ -250,6 +250,7 @@ namespace MarketView
 			await LoadDataAsync();
 
 			ClearBarCache();
+			await Task.Run(LoadMissingBars);
 
 			var data = UpdateDataRange(_chartData);
 			ApplyChartData(data);

@@ -601,11 +601,9 @@ namespace MarketView
                 yield break;
             }
 
-            // All panes are included here, not only the closable ones, and after them the
-            // IntelliScan grids of the IntelliScan pane's own dock manager. The snapshot is taken
-            // once, before anything is yielded.
-            var intelliScanPanes = ((MainView)Application.Current.MainWindow).Tabs.DockManager.GetPanes(PaneNavigationOrder.ActivationOrder);
-            foreach (object content in dockManager.GetPanes(PaneNavigationOrder.ActivationOrder).Concat(intelliScanPanes).Select(p => p.Content).ToList()) {
+            // All panes are included here, not only the closable ones. The snapshot is taken once,
+            // before anything is yielded.
+            foreach (object content in dockManager.GetPanes(PaneNavigationOrder.ActivationOrder).Select(p => p.Content).ToList()) {
                 if (content is IExportableGrid grid) {
                     yield return grid;
                 }

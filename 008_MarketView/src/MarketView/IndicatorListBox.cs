@@ -35,7 +35,7 @@ internal sealed class IndicatorListBox : UserControl
                 indicators.Filter = term;
         };
         // The selected indicators are dragged as a List<object>, the payload the chart and the
-        // favourites tab take; a double-click adds them to the active chart.
+        // favourites tab take.
         List.PreviewMouseLeftButtonDown += (s, e) =>
             dragStart = ItemsControl.ContainerFromElement(List, e.OriginalSource as DependencyObject) != null ? e.GetPosition(List) : (Point?)null;
         List.MouseMove += (s, e) =>
@@ -44,12 +44,6 @@ internal sealed class IndicatorListBox : UserControl
             if (e.LeftButton == MouseButtonState.Pressed && dragStart != null && List.SelectedItems.Count > 0
                 && (Math.Abs(moved.X) >= SystemParameters.MinimumHorizontalDragDistance || Math.Abs(moved.Y) >= SystemParameters.MinimumVerticalDragDistance))
                 DragDrop.DoDragDrop(List, List.SelectedItems.Cast<object>().ToList(), DragDropEffects.Copy);
-        };
-        List.MouseDoubleClick += (s, e) =>
-        {
-            var indicators = List.SelectedItems.OfType<ViewIndicator>().ToList();
-            if (MainViewModel.Instance.ActiveViewModel is ChartViewModel2 chart && chart.HasAddableIndicator(indicators))
-                chart.AddIndicators(indicators);
         };
     }
 

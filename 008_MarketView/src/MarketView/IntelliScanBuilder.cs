@@ -13,6 +13,7 @@ using System.Windows.Threading;
 using Utility;
 using Utility.Helpers;
 using Utility.Logging;
+using Utility.Wpf.Helpers;
 
 namespace MarketView
 {
@@ -115,7 +116,9 @@ namespace MarketView
 
 			DispatcherHelper.InvokeOnUi(() =>
 			{
-				var dockManager = ((MainView)Application.Current.MainWindow).Tabs.DockManager;
+				var dockManager = ((Application.Current.MainWindow.Content as Grid)
+					.FindDescendantByName(ResourceStrings.Lookup(183635)) as UserControl)
+					.FindDescendantByName(ResourceStrings.Lookup(183686)) as XamDockManager;
 
 				var panes = DockingHelper.GetClosablePanes(dockManager, PaneNavigationOrder.VisibleOrder);
 
@@ -181,7 +184,9 @@ namespace MarketView
 
 			DispatcherHelper.InvokeOnUi(() =>
 			{
-				var dockManager = ((MainView)Application.Current.MainWindow).Tabs.DockManager;
+				var dockManager = ((Application.Current.MainWindow.Content as Grid)
+					.FindDescendantByName(ResourceStrings.Lookup(183635)) as UserControl)
+					.FindDescendantByName(ResourceStrings.Lookup(183686)) as XamDockManager;
 
 				layoutXml = dockManager.SaveLayout();
 			}, DispatcherPriority.Send);
@@ -263,7 +268,15 @@ namespace MarketView
 				if (parentFrameworkElement == null)
 					return;
 
-				var dm = parentFrameworkElement.Tabs.DockManager;
+				var grid = parentFrameworkElement.Content as Grid;
+				if (grid == null)
+					return;
+
+				var DockingHost = grid.FindDescendantByName(ResourceStrings.Lookup(183635)) as UserControl;
+				if (DockingHost == null)
+					return;
+
+				var dm = DockingHost.FindDescendantByName(ResourceStrings.Lookup(183686)) as XamDockManager;
 				if (dm == null)
 					return;
 
@@ -285,6 +298,12 @@ namespace MarketView
 
 			Logger.Log(Log.Level.Info, ResourceStrings.Lookup(8009));
 		}
+
+		/// <summary>
+		/// The first element below root (in the visual tree) with the given name; null when none.
+		/// </summary>
+		internal static FrameworkElement FindDescendantByName(this DependencyObject root, string name) =>
+			root.VisualDescendants<FrameworkElement>().FirstOrDefault(e => e.Name == name);
 
 		private static void SubscribeToDirtyChanged(object obj)
 		{

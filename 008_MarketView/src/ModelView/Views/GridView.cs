@@ -194,8 +194,9 @@ namespace ModelView.Views
         {
             this.viewContext = this.DataContext as ViewContext;
             // The factory hands the view its context as DataContext; the view's model is made here
-            // and takes its place, where the inner grid, the main window and the export find it.
-            this.DataContext = new GridViewModel();
+            // and takes its place in an ObjectDataProvider, the form in which the inner grid, the
+            // main window and the export take it.
+            this.DataContext = new System.Windows.Data.ObjectDataProvider { ObjectInstance = new GridViewModel() };
             this.viewModel = ModelLocator.GetModel<GridViewModel>(this);
             this.viewModel.SetContext(this.viewContext);
             ModelLocator.SetViewBindings(this, this.viewModel);

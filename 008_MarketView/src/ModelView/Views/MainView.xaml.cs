@@ -474,8 +474,7 @@ namespace ModelView.Views
 
             if (activePane?.Content is ModelView.Features.ChartSimple.ChartSimpleContainer chart)
             {
-                // The command's handler sits on the container's chart view, which a command
-                // raised on the container itself would never reach.
+                // The command's handler sits on the container's chart view.
                 return TryOpenCustomViewFor(source, chart.Content as IInputElement ?? chart);
             }
 
