@@ -2,6 +2,7 @@
 // WPF control library used by 008_MarketView. Plain WPF controls that hold values and raise the events the
 // project subscribes to.
 using System;
+using System.Collections;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Windows;
@@ -50,6 +51,7 @@ namespace Infragistics.Windows.Editors
         public static readonly DependencyProperty ValueProperty = DependencyProperty.Register("Value", typeof(object), typeof(ValueEditor),
             new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, (d, e) => ((ValueEditor)d).ValueChanged?.Invoke(d, new RoutedPropertyChangedEventArgs<object>(e.OldValue, e.NewValue))));
         public object Value { get => GetValue(ValueProperty); set => SetValue(ValueProperty, value); }
+        public Type ValueType { get; set; }
         public event RoutedPropertyChangedEventHandler<object> ValueChanged;
     }
 
@@ -60,6 +62,9 @@ namespace Infragistics.Windows.Editors
     public class XamComboEditor : TextEditorBase
     {
         public static readonly DependencyProperty SelectedItemProperty = DependencyProperty.Register("SelectedItem", typeof(object), typeof(XamComboEditor), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
+        public static readonly DependencyProperty ItemsSourceProperty = DependencyProperty.Register("ItemsSource", typeof(IEnumerable), typeof(XamComboEditor));
+        public object SelectedItem { get => GetValue(SelectedItemProperty); set => SetValue(SelectedItemProperty, value); }
+        public IEnumerable ItemsSource { get => (IEnumerable)GetValue(ItemsSourceProperty); set => SetValue(ItemsSourceProperty, value); }
         public int SelectedIndex { get; set; } = -1;
     }
 }

@@ -38,9 +38,17 @@ namespace Infragistics.Controls.Menus
         public bool NewValue { get; set; }
     }
 
+    public class NodeLayout
+    {
+        public string Key { get; set; }
+        public string TargetTypeName { get; set; }
+        public string DisplayMemberPath { get; set; }
+    }
+
     public class XamDataTree : Control
     {
         public XamDataTreeNodesCollection Nodes { get; } = new XamDataTreeNodesCollection();
+        public ObservableCollection<NodeLayout> GlobalNodeLayouts { get; } = new ObservableCollection<NodeLayout>();
         public System.Collections.IEnumerable ItemsSource { get; set; }
         public XamDataTreeNode ActiveNode { get; set; }
         public TreeSelectionSettings SelectionSettings { get; } = new TreeSelectionSettings();

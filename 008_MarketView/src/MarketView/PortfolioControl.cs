@@ -79,8 +79,10 @@ namespace MarketView
             openViewsList.ItemsSource = PortfolioViewModel.Instance.OpenViews;
             // A drag from the market tree carries its selected nodes.
             MarketTree.GetDragData += (s, e) => e.Data = GetSelectedTreeNodes().Cast<object>().ToList();
-            // The tree's markets show their MarketTreeName; a change of the name format reloads them.
+            // The tree's markets show their MarketTreeName; a change of the name format, or of the
+            // criteria that choose their contracts (the rollover rules), reloads them.
             ApplicationContext.Instance.NameFormatSettingsChanged += (s, e) => RefreshMarkets();
+            ApplicationContext.Instance.MarketViewCriteriaChanged += (s, e) => RefreshMarkets();
 
             marketSearchBox = new SymbolSearchViewModel2();
             marketSearchBox.OnTaskFinished += HandleMarketSearchComplete;

@@ -17,9 +17,9 @@ namespace ModelView.Services
             where T : Window, new()
         {
             // The dialog is created fresh on each call, so every call shows a new window with its
-            // own data context.
+            // own data context: the data given, else the one the window gives itself.
             var dialog = new T();
-            dialog.DataContext = data;
+            dialog.DataContext = data ?? dialog.DataContext;
 
             // The main window becomes owner only when it is loaded and is not the dialog itself; a
             // window cannot own itself.

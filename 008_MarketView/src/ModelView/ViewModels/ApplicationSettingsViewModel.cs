@@ -101,25 +101,40 @@ namespace ModelView.ViewModels
 			set => ApplicationContext.Instance.ShowPrices = value;
 		}
 
-		// The options that no other setting holds are kept in the user settings under their names.
+		// The option that no other setting holds is kept in the user settings under its name.
 		public bool ShowIndicators { get => GetUserSetting(nameof(ShowIndicators)); set => SetUserSetting(nameof(ShowIndicators), value); }
-
-		public bool EnableHotkeys { get => GetUserSetting(nameof(EnableHotkeys)); set => SetUserSetting(nameof(EnableHotkeys), value); }
-
-		public bool AutoSave { get => GetUserSetting(nameof(AutoSave)); set => SetUserSetting(nameof(AutoSave), value); }
-
-		public bool ConfirmExit { get => GetUserSetting(nameof(ConfirmExit)); set => SetUserSetting(nameof(ConfirmExit), value); }
-
-		public bool ShowLegend { get => GetUserSetting(nameof(ShowLegend)); set => SetUserSetting(nameof(ShowLegend), value); }
-
-		public bool ShowVolume { get => GetUserSetting(nameof(ShowVolume)); set => SetUserSetting(nameof(ShowVolume), value); }
-
-		public bool SnapToCandle { get => GetUserSetting(nameof(SnapToCandle)); set => SetUserSetting(nameof(SnapToCandle), value); }
 
 		private static bool GetUserSetting(string name) => UserSettingsManager.Instance.GetValue(name) == true.ToString();
 
 		private static void SetUserSetting(string name, bool value) =>
 			UserSettingsManager.Instance[name] = new DataModel.Setting { Name = name, Value = value.ToString(), Updated = DateTime.Now };
+
+		/// <summary>
+		/// The market tree's name formats, in the order of the format box: full names, then names
+		/// trimmed to MarketNameSize.
+		/// </summary>
+		public bool[] MarketNameFormats { get; } = { false, true };
+
+		// A change of either reloads the market tree, so only a changed value is set.
+		public bool IsMarketNameTrimmed
+		{
+			get => ApplicationContext.Instance.IsMarketNameTrimmed;
+			set
+			{
+				if (value != IsMarketNameTrimmed)
+					ApplicationContext.Instance.IsMarketNameTrimmed = value;
+			}
+		}
+
+		public int MarketNameSize
+		{
+			get => ApplicationContext.Instance.MarketNameSize;
+			set
+			{
+				if (value != MarketNameSize)
+					ApplicationContext.Instance.MarketNameSize = value;
+			}
+		}
 
 		public int CrosshairThickness => Settings.Default.CrosshairThickness;
 

@@ -139,12 +139,6 @@ namespace ModelView.Views
             this.RiskAmountEditor.GetBindingExpression(ModelView.Controls.UpDownEditor.ValueProperty)?.UpdateSource();
             this.AdvancedFilterCheckBox.GetBindingExpression(ToggleButton.IsCheckedProperty)?.UpdateSource();
             this.ShowGridLinesCheckBox.GetBindingExpression(ToggleButton.IsCheckedProperty)?.UpdateSource();
-            this.EnableHotkeysCheckBox.GetBindingExpression(ToggleButton.IsCheckedProperty)?.UpdateSource();
-            this.AutoSaveCheckBox.GetBindingExpression(ToggleButton.IsCheckedProperty)?.UpdateSource();
-            this.ConfirmExitCheckBox.GetBindingExpression(ToggleButton.IsCheckedProperty)?.UpdateSource();
-            this.ShowLegendCheckBox.GetBindingExpression(ToggleButton.IsCheckedProperty)?.UpdateSource();
-            this.ShowVolumeCheckBox.GetBindingExpression(ToggleButton.IsCheckedProperty)?.UpdateSource();
-            this.SnapToCandleCheckBox.GetBindingExpression(ToggleButton.IsCheckedProperty)?.UpdateSource();
 
             // Settings are written only when the default view actually changed, which avoids a
             // save on every OK.

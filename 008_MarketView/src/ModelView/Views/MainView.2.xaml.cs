@@ -80,6 +80,7 @@ public partial class MainView : Window, ISupportLayouts
             new CommandBinding(ViewCommands.OpenAsGrid, OpenAsChartCommandHandler, CanExecuteChartCommand),
             new CommandBinding(ViewCommands.ClearLayout, ClearLayoutCommand_Executed),
             new CommandBinding(ViewCommands.Options, (_, _) => new ApplicationSettingsView { Owner = this }.ShowDialog()),
+            new CommandBinding(ViewCommands.DisplayDataServiceAccount, (_, _) => DataServiceAccountView.ShowAccountDialog()),
             new CommandBinding(ViewCommands.SelectTrend, SelectTrendCommandHandler, CanExecuteChartCommand),
             new CommandBinding(ViewCommands.MainViewArrangeTabGroup, async (_, e) =>
             {

@@ -106,12 +106,13 @@ namespace ModelView.Views
         public void CloseView() => Close();
 
         /// <summary>
-        /// Fills the tabs with what is known of the market and its symbols.
+        /// Fills the tabs with what is known of the market and its symbols; a market shows its
+        /// current contract, else its first.
         /// </summary>
         private void ShowItem(object value)
         {
             item = value;
-            var symbol = value as ViewSymbol;
+            var symbol = value as ViewSymbol ?? (value as Models.ViewMarket)?.Symbols?.FirstOrDefault(s => s.IsCurrent) ?? (value as Models.ViewMarket)?.Symbols?.FirstOrDefault();
             var market = symbol?.Market;
             Title = symbol != null ? $"{symbol.MarketName} ({symbol.Name})" : value?.ToString() ?? "";
             if (symbol != null)
@@ -134,14 +135,15 @@ namespace ModelView.Views
         /// </summary>
         private async void LoadDataTabs(ViewSymbol symbol)
         {
+            var shown = item;
             try
             {
                 var seasonality = await Task.Run(() => BusinessMgr.Instance.GetSeasonalityData(symbol.Symbol));
                 var correlations = await Task.Run(() => BusinessMgr.Instance.GetCorrelations(new[] { symbol.Id })) ?? new Shared.TODataService.SymbolCorrelationData[0];
                 var others = correlations.Select(c => (long)(c.SymbolId1 == symbol.Id ? c.SymbolId2 : c.SymbolId1)).ToList();
                 var symbols = DataMgr.Instance.GetSymbols(others);
-                // Another symbol may have been shown meanwhile.
-                if (item != symbol)
+                // Another item may have been shown meanwhile.
+                if (item != shown)
                     return;
                 SetText(UserSettingsManager.MarketPropertiesTabKind.Seasonality, string.Join(Environment.NewLine,
                     (seasonality?.Items ?? new Shared.TODataService.SeasonalityDataItem[0]).Select(i => $"{i.Date:d}  {i.AvgReturn}  {i.BuyAvgRank}  {i.SellAvgRank}")));

@@ -47,13 +47,13 @@ namespace ModelView.Views.Helpers
 
         /// <summary>
         /// Opens the markets of the nodes: a market (or each market of a category) opens its
-        /// current contract, a contract node itself.
+        /// current contract, else its first, a contract node itself.
         /// </summary>
         public static Task OpenViewsAsync(ViewKind kind, IEnumerable<ITreeNode> nodes, Guid? linkedViewId = null) =>
             OpenAsync(LinqHelper.Traverse(nodes, GetOpenChildren).OfType<ViewSymbol>().Select(symbol => (kind, symbol, (BaseModel)null)).ToList());
 
         private static IEnumerable<ITreeNode> GetOpenChildren(ITreeNode node) =>
-            node is ModelView.Models.ViewMarket market ? market.Symbols.Where(symbol => symbol.IsCurrent) : GetChildCollectionByType(node);
+            node is ModelView.Models.ViewMarket market ? new[] { market.Symbols.FirstOrDefault(symbol => symbol.IsCurrent) ?? market.Symbols.FirstOrDefault() }.WhereAssigned() : GetChildCollectionByType(node);
 
         public static Task OpenViewsAsync(ViewKind kind, IEnumerable<ViewSymbol> symbols, Guid? linkedViewId) =>
             OpenViewsAsync(kind, symbols.Cast<ITreeNode>(), linkedViewId);

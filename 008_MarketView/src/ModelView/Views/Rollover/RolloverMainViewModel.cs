@@ -1,14 +1,15 @@
 using System.Collections.ObjectModel;
 using System.Linq;
+using System.Threading.Tasks;
 using BusinessServer;
 using ModelView.Models;
 
 namespace ModelView.ViewModel.Rollover
 {
 	/// <summary>
-	/// The rollover view's model: the futures' category types as the tree's roots, and whether the
-	/// futures roll over by the custom rules (UserSettingsManager) rather than by the data
-	/// service's dates.
+	/// The rollover view's model: the futures' category types as the tree's roots, with their
+	/// categories and markets below them, and whether the futures roll over by the custom rules
+	/// (UserSettingsManager) rather than by the data service's dates.
 	/// </summary>
 	internal sealed class RolloverMainViewModel : ObservableModelBase
 	{
@@ -32,7 +33,13 @@ namespace ModelView.ViewModel.Rollover
 				.Where(group => group != null && group.IsFuture)
 				.GroupBy(group => group.Id).Select(same => same.First());
 			foreach (var group in groups)
-				CategoryTypes.Add(new ViewCategoryType(group));
+			{
+				var type = new ViewCategoryType(group);
+				CategoryTypes.Add(type);
+				// Its categories and their markets load in the background; the tree shows them when
+				// GetChildren announces them.
+				Task.Run(() => type.GetChildren());
+			}
 		}
 
 		public void Save()
