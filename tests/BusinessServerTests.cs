@@ -262,6 +262,24 @@ namespace Tests
         }
 
         [Fact]
+        public void Product_database_download_replaces_the_listed_database_and_an_unreachable_service_is_logged()
+        {
+            // With no service the error is logged, so the start goes on offline with the database it has.
+            new DownloadTODS(null).ProcessDatabaseFile(false).Wait();
+
+            // The service lists the database (here a copy of the one in use) with a newer date.
+            var database = PathManager.Instance.NonVolatileDatabasePath;
+            Directory.CreateDirectory(Path.Combine(env.ServiceFolder, "files"));
+            File.Copy(database, Path.Combine(env.ServiceFolder, "files", "Product.s3db"));
+            var modified = new DateTime(2030, 1, 2);
+            env.Store("artifacts", new[] { new TaskArtifactUpdateDTO { EffectiveDateUTC = new DateTime(2025, 1, 1), Location = "Database",
+                FileName = "Product.s3db", Url = "http://files.example/files/Product.s3db", Description = "Database", FileModifiedDate = modified } });
+            using (DataService.DataService.Start(env.ServiceFolder, env.Port))
+                new DownloadTODS(null).ProcessDatabaseFile(false).Wait();
+            Assert.Equal(modified, File.GetLastWriteTime(database));
+        }
+
+        [Fact]
         public void COT_data_lines_up_with_weekly_reports_and_is_zero_when_the_service_is_offline()
         {
             env.Store("cot/5", new[] { new COTItem { Date = new DateTime(2025, 3, 10), Commercial = 10, Large = 20, Small = 3 } });

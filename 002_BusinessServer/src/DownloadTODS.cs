@@ -149,16 +149,24 @@ namespace BusinessServer {
 
         /// <summary>
         /// Only the first database entry is downloaded; the cache is cleared after the file is
-        /// replaced so no bars from the old database survive.
+        /// replaced so no bars from the old database survive. All errors are logged and swallowed
+        /// except subscription ones, which the caller must handle.
         /// </summary>
         public async Task ProcessDatabaseFile(bool force) {
-            var fileList = await CreateDownloadList(force);
-            var f = fileList.Where(x => x.IsDatabase).FirstOrDefault();
-            if (f != null) {
-                _onStatusUpdate?.Invoke(f.Message);
-                DownloadFileData(f);
-                BusinessMgr.Instance.ClearCache();
-                _onStatusUpdate?.Invoke(null);
+            try {
+                var fileList = await CreateDownloadList(force);
+                var f = fileList.Where(x => x.IsDatabase).FirstOrDefault();
+                if (f != null) {
+                    _onStatusUpdate?.Invoke(f.Message);
+                    DownloadFileData(f);
+                    BusinessMgr.Instance.ClearCache();
+                    _onStatusUpdate?.Invoke(null);
+                }
+            } catch (Exception ex) {
+                Log.Error(ex, "Error downloading the TODS database.");
+                if (ex.IsDataSubscriptionException()) {
+                    throw;
+                }
             }
         }
         /// <summary>

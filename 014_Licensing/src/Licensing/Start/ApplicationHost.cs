@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Windows;
 using BusinessServer;
@@ -44,10 +45,17 @@ namespace Licensing
             }
 
             PathManager.SetProductAssembly();
+            // The product database that the data service lists is downloaded before the data layer
+            // opens it, with the account the global settings hold. Its errors are logged, so the start
+            // goes on offline with the database it has; a subscription error is left in the task.
+            DataMgr.GlobalSettings.Startup(new List<Exception>());
+            var download = new DownloadTODS(null);
+            var database = Task.Run(() => download.ProcessDatabaseFile(false));
+            Task.WaitAny(database);
             // The first Instance access starts each of them.
             _ = DataMgr.Instance;
             _ = BusinessMgr.Instance;
-            StartDataUpdate();
+            StartDataUpdate(download, database);
 
             _ = ModelView.Models.ApplicationContext.Instance;
             IsStarted = true;
@@ -68,17 +76,25 @@ namespace Licensing
         public void OnApplicationExit() => Log.ApplicationEnded();
 
         /// <summary>
-        /// The data update, in the background: the files the data service lists (the product database,
-        /// then the others), its bar deletes since the start of records, and the currency exchange rates.
+        /// The rest of the data update, in the background: the other files the data service lists, its
+        /// bar deletes since the start of records, and the currency exchange rates. A subscription error
+        /// (of the database's download or of the files'), which DownloadTODS leaves to its caller, ends
+        /// the file update and is shown on the UI thread.
         /// </summary>
-        private static void StartDataUpdate()
+        private static void StartDataUpdate(DownloadTODS download, Task database)
         {
-            var download = new DownloadTODS(null);
             Task.Run(async () =>
             {
-                await download.ProcessDatabaseFile(false);
-                await download.ProcessNonDatabaseFiles(false);
-                download.RunClearCacheTasks(DateTime.MinValue);
+                try
+                {
+                    await database;
+                    await download.ProcessNonDatabaseFiles(false);
+                    download.RunClearCacheTasks(DateTime.MinValue);
+                }
+                catch (Exception ex) when (ex.IsDataSubscriptionException())
+                {
+                    ModelView.Views.DataSubcriptionErrorDialog.ShowSubscriptionError();
+                }
             });
             CurrencyExchangeManager.UpdateCurrencyExchangeCache(false);
         }
