@@ -1,6 +1,5 @@
 using System.Collections.ObjectModel;
 using System.Linq;
-using System.Threading.Tasks;
 using BusinessServer;
 using ModelView.Models;
 
@@ -36,9 +35,7 @@ namespace ModelView.ViewModel.Rollover
 			{
 				var type = new ViewCategoryType(group);
 				CategoryTypes.Add(type);
-				// Its categories and their markets load in the background; the tree shows them when
-				// GetChildren announces them.
-				Task.Run(() => type.GetChildren());
+				type.GetChildren();
 			}
 		}
 
