@@ -951,6 +951,7 @@ namespace Shared
             bar.PTypical = null;
             bar.PTypical2 = null;
             bar.PTypical3 = null;
+            bar.PClose = null;
             bar.PStrength = null;
             bar.PRelativeStrength = null;
         }
