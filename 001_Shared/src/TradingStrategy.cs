@@ -39,9 +39,10 @@ namespace Shared {
       if (!IsOpeningAction(step.Action)) {
         return null;
       }
-      // Returns the first later bar with the opposite action, e.g. Buy at bar 5 matches Sell at
-      // bar 9 but not Sell at bar 5; null if the trade is still open.
-      return Steps.FirstOrDefault(next => next.BarIndex > step.BarIndex && next.Action == GetOppositeAction(step.Action));
+      // Returns the first later step with the opposite action, e.g. Buy at bar 5 matches Sell at
+      // bar 9, or a Sell at bar 5 appended after it; null if the trade is still open.
+      int stepPosition = Steps.IndexOf(step);
+      return Steps.Skip(stepPosition + 1).FirstOrDefault(next => next.BarIndex >= step.BarIndex && next.Action == GetOppositeAction(step.Action));
     }
 
     /// <summary>
