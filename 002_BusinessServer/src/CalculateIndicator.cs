@@ -492,10 +492,10 @@ namespace BusinessServer
                                                    .ToArray();
 
                             // select only the needed data
-                            var temp = ValueHelper.AsArray(float.NaN, pbars.Count - historyByDate.Keys.Count);
+                            var temp = ValueHelper.AsArray(float.NaN, Math.Max(0, pbars.Count - historyByDate.Keys.Count));
                             // Only the last N bars, N being the number of history dates, keep
                             // scores; earlier bars are replaced by NaN. If there are more history
-                            // dates than bars, the NaN padding count is negative.
+                            // dates than bars, no NaN padding is added.
                             var neededResults = fullResults.TakeLast(historyByDate.Keys.Count).ToArray();
                             var all = temp.Concat(neededResults).ToArray();
                             values = new float[1][];
@@ -1052,29 +1052,35 @@ namespace BusinessServer
 
         /// <summary>
         /// Reuses cached index bars when the cached range covers the requested range; otherwise it
-        /// fetches and replaces the cache entry. The static dictionary is written without taking
-        /// syncGetBars, so concurrent callers share it unguarded.
+        /// fetches and replaces the cache entry. The static dictionary is read and written under
+        /// syncGetBars.
         /// </summary>
         static List<IBar> GetIndexBars(IList<IBar> pbars, Symbol indexSymbol)
         {
-            if (indexBarsCache.ContainsKey(indexSymbol.Id))
+            lock (syncGetBars)
             {
-                RetrievedBars rb = indexBarsCache[indexSymbol.Id];
-                if (rb.Start <= pbars[0].StartTime && rb.End >= pbars[pbars.Count - 1].StartTime)
+                if (indexBarsCache.ContainsKey(indexSymbol.Id))
                 {
-                    return rb.Bars
-                             .Where(b => b.StartTime >= pbars[0].StartTime && b.StartTime <= pbars[pbars.Count - 1].StartTime)
-                             .ToList();
+                    RetrievedBars rb = indexBarsCache[indexSymbol.Id];
+                    if (rb.Start <= pbars[0].StartTime && rb.End >= pbars[pbars.Count - 1].StartTime)
+                    {
+                        return rb.Bars
+                                 .Where(b => b.StartTime >= pbars[0].StartTime && b.StartTime <= pbars[pbars.Count - 1].StartTime)
+                                 .ToList();
+                    }
                 }
             }
             List<IBar> indexBars = GetSymbolBars(indexSymbol, pbars[0].Duration, pbars[0].StartTime, pbars[pbars.Count - 1].StartTime)
                                                  .ToList();
-            indexBarsCache[indexSymbol.Id] = new RetrievedBars
+            lock (syncGetBars)
             {
-                Start = pbars[0].StartTime,
-                End = pbars[pbars.Count - 1].StartTime,
-                Bars = indexBars
-            };
+                indexBarsCache[indexSymbol.Id] = new RetrievedBars
+                {
+                    Start = pbars[0].StartTime,
+                    End = pbars[pbars.Count - 1].StartTime,
+                    Bars = indexBars
+                };
+            }
             return indexBars;
         }
 
