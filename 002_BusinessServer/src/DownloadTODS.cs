@@ -379,8 +379,8 @@ namespace BusinessServer {
         }
 
         /// <summary>
-        /// Writes over any existing file; a failure can leave a partial file. Timestamps are set
-        /// only after success, so a partial file stays older and is fetched again.
+        /// Writes over any existing file; a failure after the file was opened deletes the partial
+        /// file, so it is fetched again. Timestamps are set only after success.
         /// </summary>
         public void DownloadFileData(FileData fileData) {
             string downloadUri = fileData.CloudUri;
@@ -410,6 +410,10 @@ namespace BusinessServer {
                     Log.Trace("Downloaded {0}. {1} bytes", saveFilePath, count);
                 }
             } catch (Exception ex) {
+                writer?.Close();
+                if (writer != null) {
+                    File.Delete(saveFilePath);
+                }
                 throw new Exception(downloadUri + " => " + saveFilePath + " download failed", ex);
             } finally {
                 response?.Close();
