@@ -122,11 +122,13 @@ namespace BusinessServer
 						var column = new Column();
 						column.ReadXml(reader);
 
-						// Same duplicate rule as lines: a repeated column ItemKey throws. Unlike
-						// the other sections no end element is read here.
+						// Same duplicate rule as lines: a repeated column ItemKey throws. As in
+						// the other sections the end element is read after the loop.
 						this.columns.Add(column.ItemKey, column);
 					}
 					while (reader.ReadToNextSibling("Column"));
+
+					reader.ReadEndElement();
 				}
 				else
 				{
