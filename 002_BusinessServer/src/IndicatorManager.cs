@@ -799,9 +799,12 @@ namespace BusinessServer
         public (Indicator ind, IndicatorItem item)? GetIndicatorByKey(string itemKey)
         {
             (Indicator ind, IndicatorItem item)? data = null;
-            if (_indicatorsMap.ContainsKey(itemKey))
+            lock (syncRoot)
             {
-                data = _indicatorsMap[itemKey];
+                if (_indicatorsMap.ContainsKey(itemKey))
+                {
+                    data = _indicatorsMap[itemKey];
+                }
             }
             return data;
         }
