@@ -726,6 +726,7 @@ namespace BusinessServer
                     Log.Info($"System template file {filePath} was skipped due to mismatching template name");
                     return;
                 }
+                template.SourcePath = filePath;
                 template.IsSystemTemplate = true;
                 AddOrReplaceTemplate(template);
             }
