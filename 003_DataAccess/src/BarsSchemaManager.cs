@@ -618,8 +618,8 @@ namespace DataAccess
                 var predictionid = (int)(long)row["PredictionId"];
                 var item = new NeuralDataItem(
                         predictionid,
-                        (float?)(double?)row["Accuracy"],
-                        (float?)(double?)row["Error"]
+                        (row["Accuracy"] is DBNull) ? (float?)null : (float)(double)row["Accuracy"],
+                        (row["Error"] is DBNull) ? (float?)null : (float)(double)row["Error"]
                         );
                 items.Add(item);
             }
