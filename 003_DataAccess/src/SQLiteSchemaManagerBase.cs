@@ -127,6 +127,7 @@ namespace DataAccess
                     {
                         Log.Error(ex, "UpdateTable failed");
                         transaction.Rollback();
+                        throw;
                     }
 
                     sw.Stop();
