@@ -373,15 +373,17 @@ namespace DataAccess
                 {
                     using (var command = NewCommand(sql, connectionAccess.Connection))
                     {
-                        var reader = command.ExecuteReader();
-                        // An empty result gives null rather than an empty array.
-                        if (!reader.Read())
+                        using (var reader = command.ExecuteReader())
                         {
-                            return null;
+                            // An empty result gives null rather than an empty array.
+                            if (!reader.Read())
+                            {
+                                return null;
+                            }
+                            var array = new object[reader.FieldCount];
+                            reader.GetValues(array);
+                            return array;
                         }
-                        var array = new object[reader.FieldCount];
-                        reader.GetValues(array);
-                        return array;
                     }
                 }
             }
