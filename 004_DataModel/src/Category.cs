@@ -98,7 +98,7 @@ namespace DataModel
                     this.NotifyPropertyChanged("Name");
                     return;
                 }
-                if (value.Equals(Name)) return;
+                if ((value ?? string.Empty).Equals(Name)) return;
                 
                 this.NotifyPropertyChanging("Name");
                 current.Name = value;
@@ -126,7 +126,7 @@ namespace DataModel
                     this.NotifyPropertyChanged("Description");
                     return;
                 }
-                if (value.Equals(Description)) return;
+                if ((value ?? string.Empty).Equals(Description)) return;
                 
                 this.NotifyPropertyChanging("Description");
                 current.Description = value;
