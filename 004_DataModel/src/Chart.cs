@@ -320,7 +320,7 @@ namespace DataModel
 					NotifyPropertyChanged("UISettings");
 					return;
 				}
-				if (value.Equals(UISettings)) return;
+				if (value == null || value.Equals(UISettings)) return;
 
 				NotifyPropertyChanging("UISettings");
 				current.UISettings = value;
@@ -541,7 +541,7 @@ namespace DataModel
 					NotifyPropertyChanged("Name");
 					return;
 				}
-				if (value.Equals(Name)) return;
+				if (value == null || value.Equals(Name)) return;
 
 				NotifyPropertyChanging("Name");
 				current.Name = value;
