@@ -486,13 +486,17 @@ namespace DataModel
         #region IEditableObject Implementation
         // IEditableObject.BeginEdit
         protected bool editing = false;
+        private SavedState stateBeforeEdit;
         public void BeginEdit()
         {
             if (!editing)
             {
-                // This backs up even when a snapshot already exists, replacing it with the current
-                // values. The editing flag makes repeated BeginEdit calls no-ops.
-                BackupInstanceData();
+                stateBeforeEdit = state;
+                // A snapshot taken by an earlier change is kept, so CancelEdit, like RejectChanges,
+                // returns to the last synchronized values. The editing flag makes repeated
+                // BeginEdit calls no-ops.
+                if (!backup.HasValue)
+                    BackupInstanceData();
                 editing = true;
             }
         }
@@ -502,8 +506,11 @@ namespace DataModel
         {
             if (editing)
             {
-                // BeginEdit always took a backup, so backup.Value is present here.
+                // BeginEdit took or kept a backup, so backup.Value is present here. A record that
+                // was New stays New.
                 RestoreInstanceData();
+                if (stateBeforeEdit == SavedState.New)
+                    state = SavedState.New;
                 editing = false;
             }
         }
@@ -514,6 +521,8 @@ namespace DataModel
             if (editing)
             {
                 ClearBackupData();
+                if (stateBeforeEdit == SavedState.New)
+                    state = SavedState.New;
                 editing = false;
             }
         }
