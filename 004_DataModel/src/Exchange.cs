@@ -84,9 +84,11 @@ namespace DataModel
 			var exc = source as Exchange;
 			if (exc != null)
 			{
-				// This is a struct copy. Scalar fields are duplicated, but both exchanges end up
-				// holding the same List instance for Holidays.
+				// This is a struct copy. Scalar fields are duplicated, and the holiday list is
+				// copied into a new List so each exchange holds its own.
 				_current = exc._current;
+				_current.Holidays = exc._current.Holidays == null ? null : new List<Holiday>(exc._current.Holidays);
+				_holidays = null;
 			}
 		}
 
@@ -105,7 +107,8 @@ namespace DataModel
 			_current.BeginTrading = new TimeSpan(8, 30, 0);
 			_current.EndTrading = new TimeSpan(15, 0, 0);
 			_current.Is24_7 = false;
-			_current.Holidays = null;
+			_current.Holidays = new List<Holiday>();
+			_holidays = null;
 		}
 
 		#region IMemento<Exchange> Members
@@ -152,6 +155,7 @@ namespace DataModel
 			// Casting a null backup throws InvalidOperationException, so a backup must be taken
 			// before each restore. The backup is cleared afterwards.
 			_current = (MyData)_backup;
+			_holidays = null;
 			_backup = null;
 		}
 
