@@ -121,7 +121,7 @@ namespace DataModel
 					NotifyPropertyChanged("Name");
 					return;
 				}
-				if(!value.Equals(Name))
+				if(value != null && !value.Equals(Name))
 				{
 					NotifyPropertyChanging("Name");
 					_current.Name = value;
