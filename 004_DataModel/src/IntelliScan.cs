@@ -16,8 +16,8 @@ namespace DataModel
         {
             public string WorkspaceLayout { get; set; }
             /// <summary>
-            /// The list is shared by reference, so backup, restore and DoCopy copy the reference
-            /// and not the grids; changes made to the list show through a backup.
+            /// Backup and DoCopy copy the list but not the grids; changes made to the list do not
+            /// show through a backup.
             /// </summary>
             public List<IntelliScanGrid> Scans { get; set; }
         }
@@ -69,6 +69,7 @@ namespace DataModel
             if ( intelliScan != null )
             {
                 current = intelliScan.current;
+                current.Scans = new List<IntelliScanGrid>( intelliScan.current.Scans );
             }
         }
 
@@ -83,7 +84,9 @@ namespace DataModel
         protected override void DoBackupInstanceData()
         {
             base.DoBackupInstanceData();
-            backup = current;
+            MyData copy = current;
+            copy.Scans = new List<IntelliScanGrid>( current.Scans );
+            backup = copy;
         }
 
         protected override void DoClearBackupData()
