@@ -157,7 +157,7 @@ namespace DataModel
 				}
 
 				// A non-empty value that equals the stored one raises no change notifications.
-				if (!value.Equals(this.Name))
+				if (value != null && !value.Equals(this.Name))
 				{
 					NotifyPropertyChanging("Name");
 					this.current.Name = value;
@@ -192,7 +192,7 @@ namespace DataModel
 					return;
 				}
 
-				if (!value.Equals(this.Value))
+				if (value != null && !value.Equals(this.Value))
 				{
 					NotifyPropertyChanging("Value");
 					this.current.Setting = value;
@@ -227,7 +227,7 @@ namespace DataModel
 					return;
 				}
 
-				if (!value.Equals(this.UISettings))
+				if (value != null && !value.Equals(this.UISettings))
 				{
 					NotifyPropertyChanging("UISettings");
 					this.current.UISettings = value;
