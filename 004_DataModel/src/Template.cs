@@ -21,8 +21,8 @@ namespace DataModel
 	public class Template : TemplateBase
 	{
 		/// <summary>
-		/// Backup copies only the dictionary reference, so changes made to the dictionary after a
-		/// backup are still there after a restore.
+		/// Backup holds its own copy of the dictionary, so changes made to the dictionary after a
+		/// backup are undone by a restore.
 		/// </summary>
 		private Template.MyData current;
 		private Nullable<Template.MyData> backup;
@@ -188,7 +188,9 @@ namespace DataModel
 		protected override void DoBackupInstanceData()
 		{
 			base.DoBackupInstanceData();
-			this.backup = this.current;
+			var data = this.current;
+			data.TemplateViews = new Dictionary<ViewType, ISerializableView>(this.current.TemplateViews);
+			this.backup = data;
 		}
 
 		/// <summary>
