@@ -149,7 +149,7 @@ namespace DataModel
             // Copying clears the ID, so a saved copy gets a new database row and does not
             // overwrite the source.
             ID = 0; // new Template created, needs new unique ID when saved
-            Template copy = source as Template;
+            TemplateBase copy = source as TemplateBase;
             if (copy != null)
             {
                 current = copy.current;
