@@ -105,6 +105,7 @@ namespace DataModel
 			{
 				// ReSharper disable once PossibleNullReferenceException
 				current.ChildTemplateRefIds = theSource.current.ChildTemplateRefIds.ToList();
+				current.Layout = theSource.current.Layout;
 			}
 		}
 
