@@ -87,7 +87,7 @@ public class TimePointGridView : MultiMarketView, IGridView
     {
         base.DoCopy(source);
         if (source is TimePointGridView view)
-            current = view.current;
+            current = view.current with { Columns = new Dictionary<string, Column>(view.current.Columns) };
     }
     #endregion completing state 
 
@@ -101,7 +101,7 @@ public class TimePointGridView : MultiMarketView, IGridView
     protected override void DoBackupInstanceData()
     {
         base.DoBackupInstanceData();
-        backup = current;
+        backup = current with { Columns = new Dictionary<string, Column>(current.Columns) };
     }
     protected override void DoClearBackupData()
     {
