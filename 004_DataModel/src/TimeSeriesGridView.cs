@@ -86,7 +86,11 @@ public class TimeSeriesGridView : TimeSeriesView, IGridView
         base.DoCopy(source);
         // A source of any other type copies only the base data.
         if (source is TimeSeriesGridView view)
+        {
             current = view.current;
+            current.Columns = [];
+            view.CloneColumns(this);
+        }
     }
 
     /// <summary>
@@ -149,7 +153,9 @@ public class TimeSeriesGridView : TimeSeriesView, IGridView
     protected override void DoBackupInstanceData()
     {
         base.DoBackupInstanceData();
-        backup = current;
+        var copy = current;
+        copy.Columns = new Dictionary<string, Column>(current.Columns);
+        backup = copy;
     }
     protected override void DoClearBackupData()
     {
