@@ -104,8 +104,8 @@ namespace DataModel
             public Boolean? IsCustomDateToNow;
             public BarRange Range;
             /// <summary>
-            /// The struct copies only the reference to this list. Backup and current share one
-            /// list, so restoring does not undo indicator additions or removals.
+            /// The struct copies only the reference to this list. Backup takes its own copy of the
+            /// list, so restoring undoes indicator additions or removals.
             /// </summary>
             public List<Indicator> Indicators;
             public int? LookForwardPeriods;
@@ -136,8 +136,10 @@ namespace DataModel
         {
             base.DoBackupInstanceData();
             // Struct assignment copies every field by value except the Indicators list, which
-            // stays shared.
-            backup = current;
+            // is copied separately so the backup keeps its own list.
+            var copy = current;
+            copy.Indicators = new List<Indicator>(current.Indicators);
+            backup = copy;
         }
 
         protected override void DoClearBackupData()
