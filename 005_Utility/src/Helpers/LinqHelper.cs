@@ -237,9 +237,9 @@ namespace Utility.Helpers {
 
 		public static bool ForItemWithKey<TKey, TValue>(this IDictionary<TKey, TValue> source, TKey key, Action<TValue> action) {
 			var item = source.ItemWithKeyOrDefault(key);
-			// A missing key and a stored default value look the same, so the action is skipped for
+			// A missing key and a stored null look the same, so the action is skipped for
 			// both.
-			if (item == null) return false;
+			if (item == null || source?.ContainsKey(key) != true) return false;
 
 			action(item);
 			return true;
@@ -293,11 +293,11 @@ namespace Utility.Helpers {
 		}
 
 		public static IEnumerable<TResult> SelectWithPrevious<TSource, TResult>(this IEnumerable<TSource> source, Func<TSource, TSource, TResult> selector) {
-			// A source of one item yields a single default before the loop, which then yields
-			// nothing; an empty source still reaches First below.
+			// A source of one item or none yields a single default before the loop, which then
+			// yields nothing.
 			if (source?.Skip(1).IsNone() == true) yield return default;
 
-			var prev = source.First();
+			var prev = source.FirstOrDefault();
 			foreach (var item in source.Skip(1)) {
 				yield return selector(item, prev);
 				prev = item;
@@ -375,7 +375,7 @@ namespace Utility.Helpers {
 		[DebuggerStepThrough] public static IEnumerable<T1> BatchBy<T, T1>(this IEnumerable<T> source, int batchSize, Func<IEnumerable<T>, int, IEnumerable<T1>> function) {
 			var numberOfItems = 0;
 			var result = new List<T1>();
-			while (source.IsAny()) {
+			while (batchSize > 0 && source.IsAny()) {
 				var listSlice = source.Take(batchSize).ToList();
 				// The remainder is materialised each pass so the source is not re-wrapped in
 				// ever-deeper Skip chains; the loop ends when nothing is left.
