@@ -48,6 +48,10 @@ namespace Utility.Helpers
 
       public static bool IsSamePath(this string strA, string strB)
       {
+         if (strA.IsEmpty() || strB.IsEmpty())
+         {
+            return strA.IsSame(strB);
+         }
          // Trim any trailing back slashes off the end of the path.
          string pathA = Path.GetFullPath(strA.EmptyIfNull()).TrimEnd('\\');
          // Relative paths resolve against the current directory, and the trailing backslash is
@@ -360,7 +364,7 @@ namespace Utility.Helpers
                return (T)objValue;
             }
 
-            bool boolVal = ToBoolean(objValue.ToString());
+            bool boolVal = ToBoolean(objValue.ToString(), (bool)(object)defaultValue);
             // The converted bool goes back through To<T> so it takes the direct-cast branch above.
             return To<T>(boolVal);
          }
