@@ -180,9 +180,9 @@ namespace Utility.Helpers
         {
             var resultText = element.Element(name).NullIfEmpty()?.Value ?? "";
             decimal result;
-            // AllowDecimalPoint alone rejects signs, exponents and thousands separators: "-1.5"
-            // and "1,000" both give the default, while "12.50" gives 12.50.
-            if (decimal.TryParse(resultText, NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out result))
+            // A leading sign and a decimal point are accepted, but exponents and thousands
+            // separators are rejected: "1,000" gives the default, while "-12.50" gives -12.50.
+            if (decimal.TryParse(resultText, NumberStyles.AllowDecimalPoint | NumberStyles.AllowLeadingSign, CultureInfo.InvariantCulture, out result))
                 return result;
 
             return defaultValue;
@@ -192,7 +192,7 @@ namespace Utility.Helpers
         {
             var resultText = element.Element(name).NullIfEmpty()?.Value ?? "";
             decimal result;
-            if (decimal.TryParse(resultText, NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out result))
+            if (decimal.TryParse(resultText, NumberStyles.AllowDecimalPoint | NumberStyles.AllowLeadingSign, CultureInfo.InvariantCulture, out result))
                 return result;
 
             return defaultValue;
