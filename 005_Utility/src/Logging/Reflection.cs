@@ -116,7 +116,7 @@ namespace Utility.Logging
         public static string GetCopyright(Assembly assembly)
         {
             AssemblyCopyrightAttribute customAttribute = (AssemblyCopyrightAttribute)Attribute.GetCustomAttribute(assembly, typeof(AssemblyCopyrightAttribute));
-            return customAttribute.Copyright;
+            return customAttribute?.Copyright;
         }
         /// <summary>
         /// Assembly.GetCallingAssembly inside a property getter resolves to the assembly that read
