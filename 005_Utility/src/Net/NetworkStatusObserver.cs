@@ -21,7 +21,11 @@ namespace Utility.Net {
         }
 
         private static void CheckNetworkStatusTimer(object state) {
-            CheckNetworkStatus();
+            try {
+                CheckNetworkStatus();
+            } catch (Exception) {
+                // A failed check is skipped; the next one is already scheduled.
+            }
         }
 
         public static void CheckNetworkStatus() {
@@ -32,7 +36,11 @@ namespace Utility.Net {
             } finally {
                 // Re-arming here keeps polling alive even when the comparison or a handler throws;
                 // calling this before Start leaves checkTimer null.
-                checkTimer.Change(5000, -1);
+                try {
+                    checkTimer.Change(5000, -1);
+                } catch (ObjectDisposedException) {
+                    // Stop disposed the timer while this check was running.
+                }
             }
         }
 
