@@ -282,10 +282,25 @@ namespace Shared
         public string DesDecrypt(byte[] encryptedData)
         {
             IFormatter formatter = new BinaryFormatter();
+            formatter.Binder = new PrimitiveBinder();
             var bytes = Decrypt(encryptedData);
             using (var stream = new MemoryStream(bytes))
             {
                 return formatter.Deserialize(stream).ToString();
+            }
+        }
+
+        private sealed class PrimitiveBinder : SerializationBinder
+        {
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                var type = Type.GetType(typeName + ", " + assemblyName);
+                if (type == null || !(type.IsPrimitive || type == typeof(string) || type == typeof(decimal) || type == typeof(DateTime) || type == typeof(Guid) || type == typeof(TimeSpan)))
+                {
+                    throw new SerializationException("Unexpected type: " + typeName);
+                }
+
+                return type;
             }
         }
 
