@@ -138,10 +138,10 @@ namespace FxExport
                 // form in the next column.
                 int hexDate = date.Year * 256 * 256 + date.Month * 256 + date.Day;
                 int dayOfWeek = (int)date.DayOfWeek;
-                float open = float.Parse(itemParts[1]);
-                float high = float.Parse(itemParts[2]);
-                float low = float.Parse(itemParts[3]);
-                float close = float.Parse(itemParts[4]);
+                float open = float.Parse(itemParts[1], CultureInfo.InvariantCulture);
+                float high = float.Parse(itemParts[2], CultureInfo.InvariantCulture);
+                float low = float.Parse(itemParts[3], CultureInfo.InvariantCulture);
+                float close = float.Parse(itemParts[4], CultureInfo.InvariantCulture);
 
                 cmd.Connection = oleConn;
                 cmd.Parameters.Add("@ID", OleDbType.Integer).Value = ++id;
@@ -179,23 +179,23 @@ namespace FxExport
                 int decimalDate = StringHelper.ToInt(string.Format("{0:yyyyMMdd}", date), 0, NumberStyles.Integer);
                 // Field 5 becomes the strength figure; NaN is stored as 0, and Index is then 1
                 // only for a positive strength.
-                float? hex = ValueHelper.IfNaN(float.Parse(itemParts[5]), 0);
-                var op = float.Parse(itemParts[1]);
-                float hi = float.Parse(itemParts[2]);
-                float lo = float.Parse(itemParts[3]);
-                float cl = float.Parse(itemParts[4]);
+                float? hex = ValueHelper.IfNaN(float.Parse(itemParts[5], CultureInfo.InvariantCulture), 0);
+                var op = float.Parse(itemParts[1], CultureInfo.InvariantCulture);
+                float hi = float.Parse(itemParts[2], CultureInfo.InvariantCulture);
+                float lo = float.Parse(itemParts[3], CultureInfo.InvariantCulture);
+                float cl = float.Parse(itemParts[4], CultureInfo.InvariantCulture);
                 // Typical price example: high 1.30, low 1.20, close 1.27 gives 3.77/3 ≈ 1.2567.
                 float typical = (hi + lo + cl) / 3;
                 // Each predicted value that is NaN falls back to the matching actual figure: high,
                 // low, close, or the typical price (high+low+close)/3 for the trend fields.
-                float? dec = ValueHelper.IfNaN(float.Parse(itemParts[6]), hi);
-                float? minimum = ValueHelper.IfNaN(float.Parse(itemParts[7]), lo);
-                float? pts = ValueHelper.IfNaN(float.Parse(itemParts[8]), typical);
-                float? ptm = ValueHelper.IfNaN(float.Parse(itemParts[9]), typical);
-                float? typ = ValueHelper.IfNaN(float.Parse(itemParts[10]), typical);
-                float? pc = ValueHelper.IfNaN(float.Parse(itemParts[11]), cl);
-                float trndS = float.Parse(itemParts[12]);
-                float trndM = float.Parse(itemParts[13]);
+                float? dec = ValueHelper.IfNaN(float.Parse(itemParts[6], CultureInfo.InvariantCulture), hi);
+                float? minimum = ValueHelper.IfNaN(float.Parse(itemParts[7], CultureInfo.InvariantCulture), lo);
+                float? pts = ValueHelper.IfNaN(float.Parse(itemParts[8], CultureInfo.InvariantCulture), typical);
+                float? ptm = ValueHelper.IfNaN(float.Parse(itemParts[9], CultureInfo.InvariantCulture), typical);
+                float? typ = ValueHelper.IfNaN(float.Parse(itemParts[10], CultureInfo.InvariantCulture), typical);
+                float? pc = ValueHelper.IfNaN(float.Parse(itemParts[11], CultureInfo.InvariantCulture), cl);
+                float trndS = float.Parse(itemParts[12], CultureInfo.InvariantCulture);
+                float trndM = float.Parse(itemParts[13], CultureInfo.InvariantCulture);
 
                 var ptsn = pts;
                 var ptmn = ptm;
