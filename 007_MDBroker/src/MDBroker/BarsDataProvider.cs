@@ -54,9 +54,9 @@ namespace MDBroker
         public BarsDataProvider()
         {
             Log.MethodStart();
-            // This copies whatever OnError holds right now, which is null here in the constructor.
-            // A handler assigned to OnError later does not reach the cache.
-            _barsCache.OnError = OnError;
+            // The cache reports through HandleError, which reads OnError when an error occurs,
+            // so a handler assigned to OnError later still receives cache errors.
+            _barsCache.OnError = HandleError;
         }
 
         public string ServerHost => DataProviderMgr.ServerHost;
