@@ -187,7 +187,7 @@ namespace MarketView
         /// </summary>
         public float GradientOffset {
             get {
-                return (float)(0.2 + 0.6 * (float)Math.Abs(Value) / _range);
+                return (float)(0.2 + (_range != 0 ? 0.6 * (float)Math.Abs(Value) / _range : 0));
             }
         }
 
