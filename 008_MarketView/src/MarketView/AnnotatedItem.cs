@@ -80,7 +80,7 @@ namespace MarketView
             // pass.
             while (ti < targetLength)
             {
-                StringBuilder ss = new StringBuilder(target.Substring(ti));
+                StringBuilder ss = new StringBuilder(target.Substring(ti, 1));
 
                 // The post-increments advance both indices even on a mismatch, so ti always grows
                 // and the loop ends.
@@ -95,7 +95,7 @@ namespace MarketView
                 // can end a run early.
                 while (success && (ti < targetLength && pi < patternLength))
                 {
-                    ss.Append(target.Substring(ti));
+                    ss.Append(target[ti]);
                     success = pattern[pi++] == target[ti++];
                 }
                 // Text built during a matching run is wrapped as added; otherwise it is appended
