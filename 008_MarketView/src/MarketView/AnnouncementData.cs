@@ -34,7 +34,7 @@ namespace MarketView
             ParseContent(story.Content.AsText(), out var headerText, out var tailText, out var withDate);
 
             if (headerText.Contains("\n"))
-                headerText = headerText.Substring(0, Math.Min(12, headerText.Length));
+                headerText = headerText.Substring(0, headerText.IndexOf('\n'));
             item.Header = headerText.Trim();
 
             // Without a tail, Tail stays null.
