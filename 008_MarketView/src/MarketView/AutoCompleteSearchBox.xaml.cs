@@ -90,7 +90,7 @@ namespace MarketView
                                   StringSplitOptions.RemoveEmptyEntries)
                                   .Select(s => NormalizeSymbol(s));
 
-            return String.Join(SUGGESTIONS_MESSAGE, symbols.Where(s => !string.IsNullOrWhiteSpace(s)));
+            return String.Join(",", symbols.Where(s => !string.IsNullOrWhiteSpace(s)));
         }
 
         string StripEnclosingBrackets(string str)
