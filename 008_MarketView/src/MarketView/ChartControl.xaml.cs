@@ -16,7 +16,7 @@ namespace MarketView
         {
             // While the left button is held, or when the crosshair mode is None, the crosshair
             // always follows the mouse; otherwise the application-wide setting decides.
-            var followsMouse = Mouse.LeftButton != MouseButtonState.Pressed && viewModel.CrosshairMode != CrosshairMode.None
+            var followsMouse = Mouse.LeftButton != MouseButtonState.Pressed && viewModel?.CrosshairMode != CrosshairMode.None
                 ? ModelView.Models.ApplicationContext.Instance.CrossHairFollowsMouse
                 : true;
 
