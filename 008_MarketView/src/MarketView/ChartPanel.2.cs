@@ -134,6 +134,12 @@ namespace MarketView {
                 var maxValue = max;
 
                 var diff = maxValue - minValue;
+                if (diff == 0.0) {
+                    // Flat data has no range to derive a step from; the bounds stay as given.
+                    source.Max = max;
+                    source.Min = min;
+                    return;
+                }
                 // Step size for rounding the bounds, a power of ten near a tenth of the range. For
                 // a range of 2000, log10(200) - 0.5 is about 1.8, which rounds up to 2, giving a
                 // step of 100.
