@@ -32,7 +32,7 @@ namespace MarketView
 
                 new CommandBinding(ScrollBar.PageUpCommand, ShiftRight),
 
-                new CommandBinding(ScrollBar.LineDownCommand, ShiftLeft),
+                new CommandBinding(ScrollBar.PageDownCommand, ShiftLeft),
             });
         }
 
