@@ -338,10 +338,13 @@ namespace MarketView
                 }
 
                 // Runs for new and existing series alike, so every rebuild pushes the current
-                // model state into each series. Series whose item is no longer returned are left
-                // in the chart.
+                // model state into each series. Series whose item is no longer returned are
+                // removed from the chart below.
                 existing[r].UpdateFromModel(ViewModel);
             }
+
+            foreach (var stale in existing.Where(p => !riskManagement.Contains(p.Key)).ToList())
+                DataChart.Series.Remove(stale.Value);
         }
     }
 }
