@@ -89,10 +89,10 @@ namespace MarketView
                     region = new XElement("PriceChart");
                 }
 
-                // RemoveAll clears the old attributes and regions from the reused element, so the
-                // attribute lookup in WritePriceHeight and WriteVolumeHeight always finds nothing
-                // and starts from the default.
-                region.RemoveAll();
+                // RemoveNodes clears the old regions from the reused element but keeps its
+                // attributes, so WritePriceHeight and WriteVolumeHeight can find a stored ratio
+                // and fall back to the default only when none exists.
+                region.RemoveNodes();
                 // The height attribute is written before the regions so it sits on the element
                 // itself, ahead of the Region children.
                 WritePriceHeight(region, priceRegions, overwrite);
@@ -109,7 +109,7 @@ namespace MarketView
                     region = new XElement("VolumeChart");
                 }
 
-                region.RemoveAll();
+                region.RemoveNodes();
                 WriteVolumeHeight(region, volumeRegions, overwrite);
                 DumpRegions(region, volumeRegions);
                 defaultXDocument.Root.Add(region);
@@ -150,7 +150,7 @@ namespace MarketView
                 }
             }
 
-            element.Add(attribute);
+            element.SetAttributeValue(attribute.Name, attribute.Value);
         }
 
         private void WritePriceHeight(XElement element, List<ChartPanel> regions, bool overwrite)
@@ -178,7 +178,7 @@ namespace MarketView
                 }
             }
 
-            element.Add(attribute);
+            element.SetAttributeValue(attribute.Name, attribute.Value);
         }
 
         /// <summary>
@@ -252,7 +252,8 @@ namespace MarketView
                         SetDataContexts(volumeChartResizablePanelNode, _volumeRegionsPanel);
                         // This only runs when a VolumeChart element was stored; otherwise the
                         // handlebar keeps its current height.
-                        _grabDashboardResizerHandlebar.Height = volumeHeight;
+                        if (_grabDashboardResizerHandlebar != null)
+                            _grabDashboardResizerHandlebar.Height = volumeHeight;
                     }
 
                     var element = doc?.Descendants("DashboardHandlebarGrab")?.FirstOrDefault();
@@ -339,6 +340,8 @@ namespace MarketView
         {
             // Each item is expected to be a DockPanel whose first child is the ChartPanel; other
             // items are skipped. The list is copied so callers can enumerate it more than once.
+            if (control == null)
+                return new List<ChartPanel>();
             return control.Items.OfType<DockPanel>().Select(p => p.Children[0]).OfType<ChartPanel>().ToList();
         }
 
