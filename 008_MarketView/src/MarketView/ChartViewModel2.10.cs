@@ -92,7 +92,7 @@ namespace MarketView {
 				for (int i = 0; i < cnt; i++) {
 					float num = item.ConstantValue;
 					if (values != null) {
-						num = compareData[i];
+						num = values[i];
 					}
 
 					// Negative values are stored as their magnitude, and their indices are
