@@ -178,7 +178,7 @@ namespace MarketView
 
                 // SBBE stores its values before it triggers IPLUS. When IPLUS runs, it finds
                 // cachedValues already set and reads it, so it does not call back into SBBE.
-                if(indicator.BaseAbbreviation == "SBBE" && cachedValues == null)
+                if(indicator.BaseAbbreviation == "SBBE" && cachedValues == null && values != null)
                 {
                     cachedValues = values;
                     var dependentIndicator = Indicators.FirstOrDefault(i => i.BaseAbbreviation == "IPLUS");
