@@ -70,8 +70,11 @@ namespace MarketView
                 var strikeKey = string.Format(ResourceStrings.Lookup(165575), computeStrike.ToString());
                 // A strike above the closing price takes its hash from the item with Include set,
                 // and any other strike from the item without it. If only one of the two items
-                // exists, a strike on the missing side dereferences null.
-                var computeHash = (computeStrike > threshold) ? putIndicator.GetParametrizedAbbreviationHash(strikeKey) : callIndicator.GetParametrizedAbbreviationHash(strikeKey);
+                // exists, a strike on the missing side is skipped.
+                var lineIndicator = (computeStrike > threshold) ? putIndicator : callIndicator;
+                if (lineIndicator == null)
+                    continue;
+                var computeHash = lineIndicator.GetParametrizedAbbreviationHash(strikeKey);
                 optionLines.Lines.Add((computeHash, computeStrike));
 
                 // Each strike column holds only time stamps with no values; the chart draws the
@@ -166,9 +169,8 @@ namespace MarketView
             if (averageItem != null)
             {
                 maturity = columnValues[averageItem.IndicatorItems[0].AbbreviationHash].Select(v => v[AtmOptionStrikePriceProvider.DATA_MATURITY] is float f ? f : float.NaN).ToArray();
-                // Both arrays read the maturity cell here, unlike the put branch, which reads the
-                // average for the second one.
-                callAndPutAverage = columnValues[averageItem.IndicatorItems[1].AbbreviationHash].Select(v => v[AtmOptionStrikePriceProvider.DATA_MATURITY] is float f ? f : float.NaN).ToArray();
+                // As in the put branch, the second array reads the average cell.
+                callAndPutAverage = columnValues[averageItem.IndicatorItems[1].AbbreviationHash].Select(v => v[AtmOptionStrikePriceProvider.DATA_AVERAGE] is float f ? f : float.NaN).ToArray();
                 return;
             }
 
