@@ -180,15 +180,13 @@ namespace MarketView
 
         private void RefreshCandlestickPatterns()
         {
-            if (candlestickPatterns == null || candlestickPatterns.Keys.IsNone())
-            {
-                return;
-            }
-
             // Counts are rebuilt from scratch on each refresh, so a pattern that is no longer
-            // present drops out. With an empty dictionary the old counts are kept.
+            // present drops out. With an empty dictionary all counts are cleared.
             patternCounts = new Dictionary<CandlestickPatternType, int>();
-            candlestickPatterns.Keys.ForEach(CountCandlestickPattern);
+            if (!(candlestickPatterns == null || candlestickPatterns.Keys.IsNone()))
+            {
+                candlestickPatterns.Keys.ForEach(CountCandlestickPattern);
+            }
             if (AllCandlestickPatterns.IsAny())
             {
                 AllCandlestickPatterns.ForEach(UpdatePatternItemCount);
