@@ -124,7 +124,7 @@ namespace MarketView
       /// <summary>
       /// Gets whether this CorrelationType has Intraday BarDuration;
       /// </summary>
-      public Boolean IsIntraDay => !Duration.IsIntraday();
+      public Boolean IsIntraDay => Duration.IsIntraday();
 
       #endregion
    }
