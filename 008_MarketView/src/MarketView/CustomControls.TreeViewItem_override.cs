@@ -100,7 +100,7 @@ namespace MarketView
                 parent = this.GetVisualParent(VisualTreeHelper.GetParent(parent));
             }
             SubmenuMenuItem parentMenuItem = parent as SubmenuMenuItem;
-            if (parentMenuItem != null)
+            if (parentMenuItem != null && parentMenuItem.Command != null)
             {
                 parentMenuItem.Command.Execute(parentMenuItem.CommandParameter);
             }
@@ -115,9 +115,10 @@ namespace MarketView
                 // Sets the flag so the base class keyboard open is not cancelled.
                 this._isSubmenuOpen = true;
             }
-            else if (e.Key == Key.Return)
+            else if (e.Key == Key.Return && this.Command != null)
             {
                 this.Command.Execute(CommandParameter);
+                e.Handled = true;
             }
         }
 
