@@ -136,6 +136,7 @@ namespace MarketView
                 EndDrag(currentControl);
             else
                 FinishNewLine();
+            hitControl = null;
             mouseIsUp = true;
         }
 
@@ -861,10 +862,10 @@ namespace MarketView
                 // The pixel X of each endpoint is rebuilt from a bar index plus the stored
                 // fractional distance into that bar. For example, with dataPointIndexStart 3 and
                 // DataPointDistanceX1 0.4, the scaled value is taken at 3.4. The end index is
-                // reduced by one because dataPointIndexEnd counts one past the last bar at or
-                // before DataPointX2.
+                // used the same way, as the zero-based index of the last bar at or before
+                // DataPointX2.
                 point1.X = xAxis.GetScaledValue(dataPointIndexStart + model.DataPointDistanceX1, scalerParams) - scaledOffsetValue;
-                point2.X = xAxis.GetScaledValue(dataPointIndexEnd - 1 + model.DataPointDistanceX2, scalerParams) - scaledOffsetValue;
+                point2.X = xAxis.GetScaledValue(dataPointIndexEnd + model.DataPointDistanceX2, scalerParams) - scaledOffsetValue;
             }
             else
             {
@@ -975,6 +976,8 @@ namespace MarketView
                 return;
             disposed = true;
             remove_event_handlers();
+            foreach (var line in ViewModel.CustomLines)
+                line.SelectedChanged -= Line_SelectedChanged;
             if (doc != null)
             {
                 var list = controls().ToList();
@@ -1132,7 +1135,7 @@ namespace MarketView
 
                 // With no line being dragged, a left-button move draws or extends a new line;
                 // otherwise it moves the dragged line.
-                if (currentControl == null && CanStartNewLine())
+                if (currentControl == null && hitControl == null && CanStartNewLine())
                 {
                     UpdateNewLine(temppoint);
                     e.Handled = true;
