@@ -116,10 +116,11 @@ namespace MarketView
             // a close throws. This method always returns false, whatever it closed.
             PortfolioViewModel.Instance.SkipHandlingOpenViews = true;
             try {
-                foreach (var pane in GetClosablePanes(dockManager, PaneNavigationOrder.ActivationOrder)) {
-                    // Every closable pane is assumed to have a GridViewModel with a Symbol. A
-                    // chart pane without one would throw a NullReferenceException here.
-                    if (ModelLocator.GetModel<GridViewModel>(pane.Content as ContentControl).Symbol.CategoryName == categoryName) {
+                foreach (var pane in GetClosablePanes(dockManager, PaneNavigationOrder.ActivationOrder).ToList()) {
+                    // A pane with a GridViewModel is assumed to have a Symbol. A chart pane
+                    // without a GridViewModel is skipped.
+                    var gridModel = ModelLocator.GetModel<GridViewModel>(pane.Content as ContentControl);
+                    if (gridModel != null && gridModel.Symbol.CategoryName == categoryName) {
                         bool closed = pane.ExecuteCommand(ContentPaneCommands.Close);
                     }
                 }
@@ -163,7 +164,7 @@ namespace MarketView
         {
             PortfolioViewModel.Instance.SkipHandlingOpenViews = true;
             try {
-                foreach (var pane in GetClosablePanes(dockManager, PaneNavigationOrder.ActivationOrder)) {
+                foreach (var pane in GetClosablePanes(dockManager, PaneNavigationOrder.ActivationOrder).ToList()) {
                     ClosePaneOfView(pane, view, confirm);
                 }
             } finally {
