@@ -52,9 +52,9 @@ namespace MarketView
             {
                 int y = data.Date.Year;
                 // Maps the report month to the previous quarter's end month. For example, May
-                // gives (5+1)/3-1 = 1, which becomes March. December gives 3, which becomes
+                // gives (5-1)/3 = 1, which becomes March. December gives 3, which becomes
                 // September. March gives 0, which wraps to December of the prior year.
-                int q = (data.Date.Month + 1) / 3 - 1;
+                int q = (data.Date.Month - 1) / 3;
                 if (q < 1)
                 {
                     q = 4;
@@ -206,7 +206,7 @@ namespace MarketView
             // right bounds when it would overflow.
             double halfExpPanelWidth = ExpandPanel.ActualWidth / 2;
             double left = pointAbsoluteLeft - halfExpPanelWidth;
-            double absoluteLeft = _parentAbsoluteLeft - ActualWidth / 2 - halfExpPanelWidth;
+            double absoluteLeft = _parentAbsoluteLeft + left;
             double absoluteRight = absoluteLeft + halfExpPanelWidth * 2;
             if (absoluteLeft < 0)
                 left -= absoluteLeft;
