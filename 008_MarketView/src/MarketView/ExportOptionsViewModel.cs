@@ -38,7 +38,8 @@ namespace MarketView
             get => _gridCount;
             set
             {
-                _gridCount = value;
+                SetProperty(ref _gridCount, value, nameof(GridCount));
+                OnPropertyChangedExpression(() => ExportAllLabel);
             }
         }
         public enum ExportFormat
