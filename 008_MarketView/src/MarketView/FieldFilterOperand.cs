@@ -7,7 +7,7 @@ namespace MarketView{
 /// the filter drop-down under the bracketed column name.
 /// </summary>
 internal sealed class FieldFilterOperand:SpecialFilterOperandBase{
-private static readonly ComparisonOperator[]supportedOperators;
+private static readonly ComparisonOperator[]supportedOperators={ComparisonOperator.Equals,ComparisonOperator.NotEquals,ComparisonOperator.LessThan,ComparisonOperator.LessThanOrEqualTo,ComparisonOperator.GreaterThan,ComparisonOperator.GreaterThanOrEqualTo,ComparisonOperator.StartsWith};
 private readonly string displayName;
 private Field boundField;
 private readonly object serializationName;
