@@ -237,8 +237,8 @@ using ModelView.Views;
 				    }
 				}
 				Trace.TraceInformation("  _lastSavedPlaces = " + lastSavedPlace);
-				// Only the drive root is used. For example, 'C:\Data\Reports' opens at 'C:\'.
-				dialog.InitialDirectory = Path.GetPathRoot(lastSavedPlace);
+				// The whole folder is used. For example, 'C:\Data\Reports' opens at 'C:\Data\Reports'.
+				dialog.InitialDirectory = lastSavedPlace;
 			}
 
 			var filterIndex = filter.IndexOf(typeSelected, null);
