@@ -797,7 +797,7 @@ namespace MarketView
                 _model.EndApplyViewTemplate -= this.EndApplyViewTemplate;
                 _model.ColumnsPositionChanged -= this.HandleColumnsPositionChanged;
                 _model.GridRefreshNeeded -= this.HandleGridRefreshNeeded;
-                _model.Model.UnSubscribeIndicatorsChanged(this.Indicators_CollectionChanged);
+                _model.Model?.UnSubscribeIndicatorsChanged(this.Indicators_CollectionChanged);
                 _model.DurationRangeChanged -= this.FocusDataPresenter;
                 _model = null;
             }
@@ -1055,8 +1055,8 @@ namespace MarketView
                     SetColumnOrdinal(item);
             }
 
-            // The model is reset before its dirty flag is read. The flag is cleared on every
-            // release, even when no header move took place.
+            // The model is reset before its dirty flag is read: while the view is shown, Reset
+            // compares it with its template and sets the flag from that.
             _model?.Reset();
             if (_model?.IsViewDirty ?? false)
                 PortfolioViewModel.MarkAsDirty();
