@@ -86,9 +86,9 @@ namespace MarketView
             var symbol = Core.CreateSymFutUnd(Indicator.Indicator);
             UpdateIndicatorKeys(items);
 
-            // Changes are accepted and flagged only when the rebuilt symbol compares equal to the
+            // Changes are accepted and flagged only when the rebuilt symbol differs from the
             // captured one.
-            if (NameComparer.Equals(symbol, Core.CreateSymFutUnd(Indicator.Indicator)))
+            if (!NameComparer.Equals(symbol, Core.CreateSymFutUnd(Indicator.Indicator)))
             {
                 Indicator.AcceptChanges();
                 Indicator.IsChanged = true;
