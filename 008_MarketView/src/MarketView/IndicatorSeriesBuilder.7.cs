@@ -38,8 +38,7 @@ namespace MarketView
                 // indicator has only one gauge on the canvas.
                 foreach(UIElement child in drawingCanvas.Children
                     .OfType<Viewbox>()
-                    .Select(v => v.Child)
-                    .Where(v => v is GaugeIndicator gauge && gauge.Indicator?.Abbreviation == parent.Abbreviation)
+                    .Where(v => v.Child is GaugeIndicator gauge && gauge.Indicator?.Abbreviation == parent.Abbreviation)
                     .ToList())
                 {
                     drawingCanvas.Children.Remove(child);
@@ -83,8 +82,7 @@ namespace MarketView
             {
                 foreach(UIElement child in drawingCanvas.Children
                     .OfType<Viewbox>()
-                    .Select(v => v.Child)
-                    .Where(v => v is IndicatorGauge gauge && gauge.Indicator == parent)
+                    .Where(v => v.Child is IndicatorGauge gauge && gauge.Indicator == parent)
                     .ToList())
                 {
                     drawingCanvas.Children.Remove(child);
