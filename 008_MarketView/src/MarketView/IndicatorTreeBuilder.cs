@@ -214,11 +214,11 @@ namespace MarketView
             // Throws if two indicators share the same group-level abbreviation. Every stored
             // indicator therefore needs a distinct key for a template to load.
             Dictionary<string, TreeViewIndicator> settingsMap = allIndicators.ToDictionary(x => ViewModelFunctions.GetAbbreviation(x.Indicator, ""));
-            // Only placeholder items that match TripleCrossPlaceHolderAbbreviation are mapped. The
+            // Placeholder items that match TripleCrossPlaceHolderAbbreviation are left out. The
             // key is the owner's abbreviation combined with the item abbreviation, and a duplicate
             // key throws.
             Dictionary<string, ViewIndicatorItem> indicatorItemMap = allIndicators.SelectMany(x => x.IndicatorItems)
-                .Where(x => string.Equals(x.Abbreviation, CalculateIndicator.TripleCrossPlaceHolderAbbreviation))
+                .Where(x => !string.Equals(x.Abbreviation, CalculateIndicator.TripleCrossPlaceHolderAbbreviation))
                 .ToDictionary(x => ViewModelFunctions.GetAbbreviation(x.GetViewIndicator().Indicator, x.IndicatorItem.Abbreviation));
             // Each requested view type is applied in turn. An empty filter changes nothing but
             // still refreshes the compute settings at the end.
@@ -269,7 +269,7 @@ namespace MarketView
                 HistoryGrid historyGrid = template as HistoryGrid;
                 if (chart != null)
                 {
-                    // Only lines whose abbreviation matches a mapped placeholder item are applied.
+                    // Only lines whose key matches a mapped item are applied.
                     // Other lines in the template are ignored.
                     foreach (Line line in chart.GetLines().Where(x => indicatorItemMap.ContainsKey(x.ItemKey)))
                     {
