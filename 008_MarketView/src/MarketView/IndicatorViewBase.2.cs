@@ -235,7 +235,7 @@ namespace MarketView
             private set
             {
                 if (SetPropertyWithDependents(ref LookForwardBars, value, new[] { nameof(ViewBars),
-                    nameof(HistoryViewBarsBindingPath), nameof(FutureViewBarsBindingPath), nameof(HasViewBars), nameof(NoViewBarsLoaded) }))
+                    nameof(HistoryViewBars), nameof(FutureViewBars), nameof(HasViewBars), nameof(NoViewBarsLoaded) }))
                 {
                     BuildTitle();
                 }
