@@ -220,12 +220,12 @@ namespace MarketView
             if (range != BarRange.None)
                 newRange = range;
 
-            UpdateLookForwardPeriods2(null);
             this.isIntradayDuration = duration.IsIntraday();
 
             timeSeriesView.Duration = duration;
             timeSeriesView.Range = range;
             timeSeriesView.LookForwardPeriods = lookForward;
+            UpdateLookForwardPeriods2(null);
 
             DateTime rangeStart;
             DateTime rangeEnd;
