@@ -103,7 +103,7 @@ internal abstract partial class IndicatorViewBase : ViewModelBase, IChartTab, IB
             // failed ones, and IsStale is reset each time.
             StaleDataCheckService.Instance.TrackStale (this);
 
-            _ = MessageBox.Show ($"{nameof (LoadBarsSync)} {Title} ({lastUpdated})");
+            System.Diagnostics.Debug.WriteLine ($"{nameof (LoadBarsSync)} {Title} ({lastUpdated})");
         }
     }
 
