@@ -206,7 +206,7 @@ namespace MarketView {
         protected virtual void UnregisterCommands() {
             SetCommandHandlers(ViewCommands.AddToIntelliScan, OnAddToIntelliScan, OnCanExecuteIntelliScan);
             SetCommandHandlers(ViewCommands.AddToPortfolio, OnAddToPortfolio, OnCanExecuteAddToPortfolio);
-            SetCommandHandlers(ViewCommands.RemoveIndicator, ExecuteRemoveIndicators, HandleCanRemove);
+            SetCommandHandlers(ViewCommands.RemoveIndicator, ExecuteRemoveIndicator, HandleCanRemove);
             SetCommandHandlers(ViewCommands.RemoveIndicators, ExecuteRemoveIndicators, CanExecuteRetry);
         }
 
@@ -251,7 +251,7 @@ namespace MarketView {
             // bars 3 to 9 are passed through the indicator filter. A negative start index skips
             // the rebuild and the refresh notification.
             if (BarStartIndex > -1) {
-                var remainingBars = Bars.Skip(BarStartIndex);
+                var remainingBars = (Bars ?? new List<IBar>()).Skip(BarStartIndex);
 
                 ViewBars = ApplyIndicatorFilter(remainingBars).ToList();
                 OnDataRefreshed();
