@@ -45,8 +45,8 @@ namespace MarketView
             {
                 if (SetProperty(ref _crossingIndicator, value, "CrossingIndicator"))
                 {
-                    // First throws if either selection is null or absent from the list, so the
-                    // formula is built only once both sides are set.
+                    // The formula is built only once both selections are set and found in the
+                    // list; until then nothing is changed.
                     CalculateComparisonIndicator();
                     // The other list must be re-read so it drops the newly chosen name.
                     OnPropertyChanged("CrossedIndicators");
@@ -73,6 +73,8 @@ namespace MarketView
 
         private void CalculateComparisonIndicator()
         {
+            if (!_indicators.Any(a => a.Name == CrossingIndicator) || !_indicators.Any(a => a.Name == CrossedIndicator))
+                return;
             var crossingAbbreviation = _indicators.First(a => a.Name == CrossingIndicator).Abbreviation;
             var crossedAbbreviation = _indicators.First(a => a.Name == CrossedIndicator).Abbreviation;
 
