@@ -133,11 +133,11 @@ internal abstract partial class IndicatorViewModelBase : ICustomTypeDescriptor, 
     protected virtual PropertyDescriptor FilterProperty(PropertyDescriptor descriptor)
     {
         // Tree-view hosts and hosts valid for their current view keep the descriptor unchanged;
-        // any other host gets a copy marked browsable.
+        // any other host gets a copy marked not browsable.
         if (Host is TreeViewIndicator || Host.GetIsValidForView(Host.ViewModel))
             return descriptor;
 
-        return TypeDescriptor.CreateProperty(GetType(), descriptor, new BrowsableAttribute(true));
+        return TypeDescriptor.CreateProperty(GetType(), descriptor, new BrowsableAttribute(false));
     }
 
     #endregion
