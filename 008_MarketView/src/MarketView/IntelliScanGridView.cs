@@ -74,8 +74,8 @@ namespace MarketView {
 
                 // Attempt to format the values appropriately.
                 if(e.Values.RecordCount > 0) {
-                    // The row and grid model are taken only from the first record, so a display
-                    // factor looked up by symbol applies that row's market to every copied row.
+                    // The grid model is taken from the first record; the row is read again for
+                    // each copied record, so each row uses its own market's display factor.
                     var record = e.GetSourceRecord(0);
                     var cr = (CalculatedRow)record?.DataItem;
                     // The DataContext may be the view model itself or an ObjectDataProvider that
@@ -86,6 +86,7 @@ namespace MarketView {
                     // back, because orderedRows holds exactly FieldCount entries.
                     var vals = new object[e.Values.FieldCount];
                     for(var i = 0; i < e.Values.RecordCount; i++) {
+                        cr = (CalculatedRow)e.GetSourceRecord(i)?.DataItem;
                         j = 0;
                         foreach(var rsi in orderedRows) {
                             var f = IndicatorHelpers.GetIndicatorItem(e.GetSourceField(rsi).Name);
