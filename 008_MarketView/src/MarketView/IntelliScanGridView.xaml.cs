@@ -316,7 +316,7 @@ namespace MarketView
             DataPresenter.RecordFilterChanged += RecordFilterChanged;
             DataPresenter.RecordFilterChanging += RecordFilterChanging;
             Dispatcher.UnhandledException += Dispatcher_UnhandledException;
-            this.DragEnter += ParentControl_Drop;
+            this.Drop += ParentControl_Drop;
             this.ConfigureReportView();
         }
 
