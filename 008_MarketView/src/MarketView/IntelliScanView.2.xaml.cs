@@ -155,7 +155,7 @@ namespace MarketView
             var settings = report.ReportSettings;
             // Mosaic splits a wide grid across several pages; Scale shrinks it to fit the page
             // width.
-            settings.HorizontalPaginationMode = ApplicationContext.Instance.ScaleGridPrinting ? HorizontalPaginationMode.Mosaic : HorizontalPaginationMode.Scale;
+            settings.HorizontalPaginationMode = ApplicationContext.Instance.ScaleGridPrinting ? HorizontalPaginationMode.Scale : HorizontalPaginationMode.Mosaic;
             report.ReportSettings.RepeatType = RepeatType.PageBreak;
             PrintSettingsManager.ApplyPrintSettings(report, Shared.ViewType.IntelliScanGrid);
             ResourceLookup.ApplyReportTemplates(report, this);
@@ -232,6 +232,7 @@ namespace MarketView
             GetDataPresenter().SelectedDataItem = savedCellState.selectedItem;
             GetDataPresenter().FieldSettings.AllowRecordFiltering = true;
             logoImage.Visibility = Visibility.Collapsed;
+            ((FrameworkElement)GetDataPresenter().Parent).Width = double.NaN;
             ScheduleColumnPositionUpdate();
         }
 
