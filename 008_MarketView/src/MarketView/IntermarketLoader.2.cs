@@ -216,7 +216,7 @@ namespace MarketView
             {
                 var firstDate = GridStyles.Call(SeasonalityBestPoints, 0).Date;
                 int year = Holder1033.Invoke(ref firstDate);
-                var todayPoint = new PricePoint(new DateTime(year, ModuleResolver.Invoke(ref today), DateDayReader.Invoke(ref today)), yearCount, todayReturn);
+                var todayPoint = new PricePoint(new DateTime(year, ModuleResolver.Invoke(ref today), Math.Min(DateDayReader.Invoke(ref today), DateTime.DaysInMonth(year, ModuleResolver.Invoke(ref today)))), yearCount, todayReturn);
                 SingletonHolder135.Call(SeasonalityBestPoints, todayPoint);
                 SlotCedarMantle.Call(SeasonalityCalloutsToday, new SeasonalityCallout(todayPoint, ResourceStrings.Lookup(116467)));
             }
