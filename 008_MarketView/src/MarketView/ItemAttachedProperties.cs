@@ -99,7 +99,7 @@ namespace MarketView
 		{
 			DependencyObject senderControl = sender as DependencyObject;
 	
-			RoutedCommand command = senderControl.GetValue(ItemAttachedProperties.MouseDoubleClickCommandProperty) as System.Windows.Input.RoutedCommand;
+			ICommand command = senderControl.GetValue(ItemAttachedProperties.MouseDoubleClickCommandProperty) as ICommand;
 			object parameter = senderControl.GetValue(ItemAttachedProperties.MouseDoubleClickCommandParameterProperty);
 	
 			// The parent is fetched here and again at the top of the loop. The first element
@@ -121,7 +121,15 @@ namespace MarketView
 					{
 						// Passing the ancestor as the target starts command routing at the element
 						// that owns the binding, not at the clicked item.
-						command.Execute(parameter, cntrl);
+						RoutedCommand routedCommand = command as RoutedCommand;
+						if (routedCommand != null)
+						{
+							routedCommand.Execute(parameter, cntrl);
+						}
+						else
+						{
+							command.Execute(parameter);
+						}
 					}
 	
 					// The event is marked handled even for counts other than two, so outer
