@@ -212,7 +212,7 @@ namespace MarketView
         private void openViewsTab_Drop(object sender, DragEventArgs e) {
             DispatcherHelper.PumpFrames();
             using(var waitCursor = new WaitCursor()) {
-                if(this.OpenViewsGrid2 == null || this.OpenViewsGrid2.IsDescendantOf(e.OriginalSource as DependencyObject))
+                if(this.OpenViewsGrid2 == null || this.OpenViewsGrid2.IsAncestorOf(e.OriginalSource as DependencyObject))
                     return;
                 // Two payload shapes are accepted: a generic object list, or a list of ViewSymbol.
                 // Only ITreeNode items are added.
