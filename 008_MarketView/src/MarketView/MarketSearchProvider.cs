@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Globalization;
 using System.Linq;
 using System.Windows;
 
@@ -145,7 +146,7 @@ namespace MarketView
             DateTime iteratedDateTime = DateTime.UtcNow;
             iteratedDateTime = iteratedDateTime.Date;
             iteratedDateTime = iteratedDateTime.AddMonths(-monthsToSubtract);
-            expiryDate = iteratedDateTime.ToShortDateString();
+            expiryDate = iteratedDateTime.ToString("M/d/yyyy", CultureInfo.InvariantCulture);
             return ResourceStrings.Lookup(105186) + expiryDate + ResourceStrings.Lookup(105384);
         }
 
