@@ -41,9 +41,9 @@ namespace MarketView
             {
                 // Find the market's current symbol
                 ViewSymbol forwardSymbol = market.Symbols.SingleOrDefault(x => x.IsCurrent);
-                // Stops the whole sequence, not just this market: later markets yield nothing once
-                // one market has no current symbol.
-                if (forwardSymbol == null) yield break;
+                // Skips only this market when it has no current symbol; later markets are still
+                // enumerated.
+                if (forwardSymbol == null) continue;
 
                 foreach(ViewSymbol cashSymbol in o.Where(x => x.Market.MarketId == market.MarketId && x.Symbol.ContractType == Shared.ContractType.FutureCash && x.Symbol.ContractExpiration.Equals(forwardSymbol.Symbol.ContractExpiration))) yield return cashSymbol;
             }
