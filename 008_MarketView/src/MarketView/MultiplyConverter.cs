@@ -9,11 +9,11 @@ namespace MarketView
 
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            // Parameter is the factor as a string, parsed with the current thread culture, not the
+            // Parameter is the factor as a string, parsed with the invariant culture, not the
             // culture argument.
             double scale = 0;
             if (parameter != null)
-                double.TryParse((string)parameter, out scale);
+                double.TryParse((string)parameter, System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out scale);
 
             // A missing, unparsable or zero factor gives NaN, not 0. Example: value 200 with "0.5"
             // gives 100.
