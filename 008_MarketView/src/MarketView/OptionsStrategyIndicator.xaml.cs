@@ -214,6 +214,7 @@ namespace MarketView
             var endIndex = idx + StrategyValues.Length * rotations;
             // Jumps straight to the resting position of the last copy without animating, so a
             // later SetStrategy call ends where this one leaves the reel.
+            scaleStack.BeginAnimation(Canvas.TopProperty, null);
             scaleStack.SetValue(Canvas.TopProperty,  - itemHeight * endIndex);
         }
 
