@@ -85,19 +85,19 @@ namespace MarketView
 				{
 					var message = baseException.Message;
 					const string KEY = "' because it is being used by another process.";
-					const string END_MARK = ".";
+					const string END_MARK = "'";
 					var keyStart = message.IndexOf(KEY);
-					// The message is cut off after the key text, and the part from its first '.'
+					// The message is cut off before the key text, and the part after its first '\''
 					// is then passed on as the file name.
 					if (keyStart > -1)
 					{
 						// cut string
-						var substr = message.Substring(0, keyStart + KEY.Length);
+						var substr = message.Substring(0, keyStart);
 						// extract filename
 						var endStart = substr.IndexOf(END_MARK);
 						if (endStart > -1)
 						{
-							substr = substr.Substring(endStart);
+							substr = substr.Substring(endStart + 1);
 							List<Process> processes = null;
 							// A return value of 0 is treated as success, and only then is the
 							// process list read.
