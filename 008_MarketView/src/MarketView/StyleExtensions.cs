@@ -32,7 +32,7 @@ namespace MarketView
         /// default style.
         /// </summary>
         internal static bool IsRawStyleText(this string a) => LinqHelper.IsAny(a) ? !a.HasStyleKeyPrefix() : false;
-        internal static Style ParseStyleOrDefault(this string a, Style b) => IsRawStyleText(a) ? ParseStyleText(a, b) : b;
+        internal static Style ParseStyleOrDefault(this string a, Style b) => IsRawStyleText(a) ? ParseStyleText(a, b) ?? b : b;
 
         internal static Style ParseStyleText(string a, Style b)
         {
@@ -311,9 +311,9 @@ namespace MarketView
         internal static string BuildPriceDisplayStyle(string b, bool v2)
         {
             // The indicator style is the base; custom markup in b is parsed on top of it. If
-            // parsing fails, a becomes null and the next line throws.
+            // parsing fails, the base style is kept.
             Style a = ResourceLookup.GetIndicatorStyle("?Style_CCI");
-            if (b.IsRawStyleText()) a = ParseStyleText(b, a);
+            if (b.IsRawStyleText()) a = ParseStyleText(b, a) ?? a;
             var c = new Style(a.TargetType);
             c.BasedOn = a;
             // Same copy-and-replace as SetStyleProperty, but the copy is based on the source style
