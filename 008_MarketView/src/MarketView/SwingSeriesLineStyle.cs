@@ -88,7 +88,7 @@ namespace MarketView
                 InstanceHolder04.Invoke
                 (
                     SingletonHolder0203.Invoke(style),
-                    new Setter(SwingSeries.ThicknessProperty, (ModelView.Models.LineSize)(int)StyleExtensions.GetStyleDouble(baseStyle, SwingSeries.ThicknessProperty))
+                    new Setter(SwingSeries.ThicknessProperty, StyleExtensions.GetStyleDouble(baseStyle, SwingSeries.ThicknessProperty))
                 );
                 InstanceHolder04.Invoke
                 (
