@@ -417,7 +417,10 @@ namespace MarketView
                     {
                         filter.Conditions.LogicalOperator = LogicalOperator.Or;
                     }
-                    foreach (var condition in ParseConditions(xamDataPresenter, element))
+                    var conditions = field.Name == ResourceStrings.Lookup(184201)
+                        ? element.Elements().Select(x => (ICondition)new CategoryCondition(x.Value))
+                        : ParseConditions(xamDataPresenter, element);
+                    foreach (var condition in conditions)
                     {
                         filter.Conditions.Add(condition);
                     }
@@ -472,14 +475,18 @@ namespace MarketView
             var isMarked = text.StartsWith(PrefixMarker) && text.EndsWith(SuffixMarker);
             var isId = text.StartsWith(IdMarker) && text.EndsWith(IdMarker);
             // Non-bitwise OR, so both flags are always evaluated. A marked reference is resolved
-            // only when exactly one field has that name; otherwise null is returned and the
-            // condition is dropped.
+            // only when exactly one field has that name, a marked one by its qualified name when
+            // no field has that name; otherwise null is returned and the condition is dropped.
             if (isMarked | isId)
             {
                 var selectedName = isId
                     ? TrimMarkers(text, IdMarker.Length, IdMarker.Length)
                     : TrimMarkers(text, PrefixMarker.Length, SuffixMarker.Length);
                 var matches = fields.Where(x => x.Name == selectedName).ToList();
+                if (matches.Count == 0 && !isId)
+                {
+                    matches = fields.Where(x => GetQualifiedFieldName(x) == selectedName).ToList();
+                }
                 if (matches.Count == 1)
                 {
                     return new FieldFilterOperand(matches[0]);
@@ -811,7 +818,7 @@ namespace MarketView
                                 }
                             }
                         }
-                        if (!double.IsNaN(total))
+                        if (total > 0)
                         {
                             fg.Width = new FieldLength(total);
                         }
