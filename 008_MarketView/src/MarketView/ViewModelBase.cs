@@ -174,6 +174,22 @@ namespace MarketView
             if (disposing)
             {
                 ResetCancellation();
+                RemoveOwnClassCommandBindings();
+            }
+        }
+
+        private void RemoveOwnClassCommandBindings()
+        {
+            var classWideCommandBindings = (HybridDictionary)typeof(CommandManager).GetField("_classCommandBindings", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.GetField).GetValue(null);
+            lock (classWideCommandBindings.SyncRoot)
+            {
+                var classCommandBindings = (CommandBindingCollection)classWideCommandBindings[GetType()];
+                if (classCommandBindings == null)
+                    return;
+                foreach (CommandBinding cb in _commandBindings)
+                    classCommandBindings.Remove(cb);
+                if (classCommandBindings.Count == 0)
+                    classWideCommandBindings.Remove(GetType());
             }
         }
         #endregion
