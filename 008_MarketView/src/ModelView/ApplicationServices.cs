@@ -910,7 +910,8 @@ namespace ModelView
                 if (browser != null)
                 {
                     // Only absolute http or https URIs are opened straight through the shell. Any
-                    // other search term is passed as an argument to the browser executable.
+                    // other search term is passed as an argument to the browser executable, when
+                    // one was found.
                     if (Uri.TryCreate(searchTerm, UriKind.Absolute, out var res) && (res.Scheme == Uri.UriSchemeHttp || res.Scheme == Uri.UriSchemeHttps))
                     {
                         // A URL that already starts with the looked-up prefix is used unchanged.
@@ -919,7 +920,7 @@ namespace ModelView
                         var url = searchTerm.ToLower().StartsWith(ResourceStrings.Lookup(7299)) ? searchTerm : string.Concat(ResourceStrings.Lookup(7308), searchTerm);
                         LaunchBrowserProcessOnly(browser, url);
                     }
-                    else
+                    else if (!string.IsNullOrEmpty(browser))
                     {
                         LaunchBrowserProcessAndArgument(browser, searchTerm);
                     }
