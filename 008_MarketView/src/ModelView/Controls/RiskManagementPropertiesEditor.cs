@@ -79,10 +79,10 @@ namespace ModelView.Controls
 
         private static (string, int) GetValueMask(string formattedValue)
         {
-            // Without a separator after index 0, the mask is one 'n' shorter than the text and no
+            // Without a separator after index 0, the mask has one 'n' per character of the text and no
             // decimals are reported. Example: "1234.56" with "." gives "nnnn" + "\",\"" + "nn" and
             // 2 decimals.
-            string valueMask = new string('n', formattedValue.Length - 1);
+            string valueMask = new string('n', formattedValue.Length);
             string decimalSeparator = CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator;
 
             int separatorIndex = formattedValue.IndexOf(decimalSeparator);
