@@ -334,7 +334,7 @@ namespace ModelView.CustomSeries
                 }
                 else if (Math.Abs(value) == 1)
                 {
-                    if (!inFirstPhase)
+                    if (!inFirstPhase && !inSecondPhase)
                     {
                         inFirstPhase = true;
                         // When TD1R and TD2R cross inside the previous segment, the fill starts at
@@ -362,6 +362,7 @@ namespace ModelView.CustomSeries
                             // more half segment so the zone joins the Down zone before it.
                             DrawLine2(segments, items, i - 2, SignalKind.Up2, lowerBound, upperBound, false, sp, sp1, out lastPrice);
                             inSecondPhase = false;
+                            inFirstPhase = true;
                             if (this.CheckViewIndicatorIsLBT() == true)
                             {
                                 if (lastPrice.HasValue)
