@@ -123,13 +123,13 @@ namespace ModelView.CustomSeries
                 List<Point> points1 = new List<Point>();
                 points1.Add(series1Start);
                 points1.Add(intersection.Value);
-                points1.Add(series1End);
+                points1.Add(series2Start);
                 var quad1 = points1;
 
                 List<Point> points2 = new List<Point>();
                 points2.Add(intersection.Value);
                 points2.Add(series2End);
-                points2.Add(series2Start);
+                points2.Add(series1End);
                 var quad2 = points2;
 
                 List<List<Point>> pointsList = new List<List<Point>>();
@@ -222,6 +222,7 @@ namespace ModelView.CustomSeries
             // The mask repeats an 8×8 tile over the polygon.
             var path = new Path()
             {
+                Data = new RectangleGeometry(new Rect(0, 0, 8, 8)),
                 Fill = aa,
                 StrokeThickness = 1.5,
                 Stroke = new SolidColorBrush(Colors.Gray)
