@@ -128,7 +128,7 @@ namespace ModelView.CustomSeries
             int index = -1;
             // Readings are placed by their rank after sorting by time stamp, so the slot index
             // counts every sorted entry, including skipped ones, and gaps keep their slot.
-            foreach (var e in value.OrderBy(a => a.TimeStamp))
+            foreach (var e in value.OrderBy(a => a?.TimeStamp))
             {
                 index++;
                 if (e == null || e.Value == null || float.IsNaN(e.NumericValue)) continue;
@@ -158,8 +158,8 @@ namespace ModelView.CustomSeries
                 var result = rect;
 
                 // Centers the dash in its slot: the slot's left edge plus half the slot width,
-                // minus half the dash's current width.
-                result.SetValue(Canvas.LeftProperty, xx + w / 2d - result.ActualWidth / 2d);
+                // minus half the dash's width.
+                result.SetValue(Canvas.LeftProperty, xx + w / 2d - result.Width / 2d);
                 result.SetValue(Canvas.TopProperty, x);
 
                 yield return result;
