@@ -154,8 +154,11 @@ namespace ModelView.CustomSeries
                     pattern.Direction > 0,
                     pattern.IsPredicted,
                     lines);
-                elements.Add(marker);
-                elements.Add(popup);
+                if (marker != null)
+                {
+                    elements.Add(marker);
+                    elements.Add(popup);
+                }
             }
 
             // All lines are yielded before any marker or card. In canvas order this draws them
@@ -202,6 +205,11 @@ namespace ModelView.CustomSeries
             // colour from the arrow, so it expects a finite position.
             var polygon = CreateEllipse(x, y, bullish, forecast);
             var patternGroup = CreateTooltipPopup(harmonicPatterns[indexValue], horizontalScalerParams, verticalScalerParams, indexOffset, patternLines);
+            if (polygon == null)
+            {
+                return (null, null);
+            }
+
             var tooltipPopup = new HarmonicPatternPopup();
             tooltipPopup.DataContext = patternGroup;
             tooltipPopup.PopupBorder.BorderBrush = polygon.Fill;
