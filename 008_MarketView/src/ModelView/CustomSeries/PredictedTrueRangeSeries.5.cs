@@ -96,8 +96,8 @@ public partial class PredictedTrueRangeSeries : CustomHorizontalAnchoredCategory
 
         var bAriance = foodTopTop;
         var textBlockSize = textProperty.DesiredSize;
-        // The label's own width, not its height, sets how far it is raised above the marker.
-        var fooTop = bAriance - textBlockSize.Width - 4;
+        // The label's own height sets how far it is raised above the marker.
+        var fooTop = bAriance - textBlockSize.Height - 4;
         var textPosition = availableForText + 2;
 
         Canvas.SetTop(textProperty, fooTop);
