@@ -39,8 +39,8 @@ namespace ModelView.CustomSeries
                 }
             }
 
-            // -1 means neither list held a usable bar. A bar at index 0 also yields nothing.
-            if (barTickIndex <= 0)
+            // -1 means neither list held a usable bar.
+            if (barTickIndex < 0)
                 yield break;
 
             ScalerParams xScaler = new ScalerParams(SeriesViewer.WindowRect, Viewport, XAxis.IsInverted);
