@@ -178,11 +178,11 @@ namespace ModelView.CustomSeries
             points.Add(new Point(a.RightX, a.RightBottomY));
             points.Add(new Point(a.LeftX, a.LeftBottomY));
             polygon.Points = points;
-            polygon.Stroke = ActuaShadeBrush;
-            polygon.Fill = ActuaShadeBrush;
+            polygon.Stroke = a.Kind == ShadeKind.Predictive ? PredictiveShadeBrush : ActuaShadeBrush;
+            polygon.Fill = a.Kind == ShadeKind.Predictive ? PredictiveShadeBrush : ActuaShadeBrush;
             polygon.StrokeThickness = 0;
-            // The fill and stroke always use the actual brush. The opacity mask, picked by kind,
-            // decides which colour shows, and a transparent mask hides the shape.
+            // The fill and stroke use the brush of the segment's kind. The opacity mask, picked by
+            // kind, decides whether it shows, and a transparent mask hides the shape.
             polygon.OpacityMask = GetOpacity(a.Kind);
             // The polygon takes the series' own z-index so the shading stacks with the series.
             Canvas.SetZIndex(polygon, Canvas.GetZIndex(this));
@@ -206,7 +206,7 @@ namespace ModelView.CustomSeries
 
             // A segment is kept or dropped for the whole interval based on all six scaled
             // coordinates together.
-            if (new[] { realx1, realx2, realy12, realy22, realy11, realy21 }.IsAny(y => !y.IsNaNOrZero()))
+            if (new[] { realx1, realx2, realy12, realy22, realy11, realy21 }.IsAny(y => y.IsNaNOrZero()))
                 return;
 
             polygons.Add(new ShadeSegment
