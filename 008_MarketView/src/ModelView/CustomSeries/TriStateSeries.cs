@@ -137,7 +137,7 @@ namespace ModelView.CustomSeries
             // instead of shifting later blocks.
             int idx = -1;
             // Slots follow TimeStamp order, not source order.
-            foreach (var item in list.OrderBy(x => x.TimeStamp))
+            foreach (var item in list.OrderBy(x => x?.TimeStamp))
             {
                 idx++;
                 // Null items, null Value and NaN draw nothing but still use up their slot.
@@ -188,14 +188,16 @@ namespace ModelView.CustomSeries
             if (list == null)
                 return null;
 
-            // Unlike drawing, this walks source order, and the first item whose box holds the
+            // Like drawing, this walks TimeStamp order, and the first item whose box holds the
             // point wins.
-            foreach (var item in list)
+            int idx = -1;
+            foreach (var item in list.OrderBy(x => x?.TimeStamp))
             {
+                idx++;
                 if (item != null)
                 {
                     scalerParams.IsInverted = this.XAxis.IsInverted;
-                    double itemLeftX = this.XAxis.GetScaledValue(item.NumericValue, scalerParams);
+                    double itemLeftX = this.XAxis.GetScaledValue(idx, scalerParams);
 
                     scalerParams.IsInverted = this.YAxis.IsInverted;
                     double itemTopY = this.YAxis.GetScaledValue(item.NumericValue, scalerParams);
