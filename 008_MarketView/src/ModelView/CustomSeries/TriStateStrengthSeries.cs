@@ -224,7 +224,7 @@ namespace ModelView.CustomSeries
             // spaces inside an entry, so "10, 20" keeps only 10. If nothing parses, the array is
             // empty, barCount is 1 and every strength index is 0.
             return Levels == null ? new[] { 33.33 } : Levels.Trim().Split(',')
-                .Select(a => ParseDouble(a, NumberStyles.AllowDecimalPoint, CultureInfo.CurrentCulture))
+                .Select(a => ParseDouble(a, NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture))
                 .Where(a => a.HasValue)
                 .Select(a => a!.Value)
                 .ToArray();
