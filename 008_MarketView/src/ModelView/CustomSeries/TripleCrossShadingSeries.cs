@@ -139,7 +139,7 @@ namespace ModelView.CustomSeries
                             prevPmin + delta * deltaPmin, prevAmax + delta * deltaAmax);
                         if (prevResult.Item1 != newCross.Item1)
                         {
-                            DrawCross(elements, newCross.Item2,
+                            DrawCross(elements, prevResult.Item2,
                                 prevX, newXpos,
                                 prevResult.Item3, prevResult.Item4,
                                 newCross.Item3, newCross.Item4,
