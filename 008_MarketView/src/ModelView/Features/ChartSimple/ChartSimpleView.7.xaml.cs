@@ -242,7 +242,7 @@ public partial class ChartSimpleView : UserControl
         if (args.Operation == Mode03.Medium)
         {
             indicators = viewModel.Indicators
-                .Where(i => RequiresFullRefresh(args))
+                .Where(i => args.Indicators.Contains(i, ViewIndicator.AbbreviationHashComparer))
                 .ToList();
             AddIndicators(indicators);
             regionsToUpdate = indicators
