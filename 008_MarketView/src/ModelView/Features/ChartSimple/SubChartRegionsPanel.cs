@@ -380,9 +380,8 @@ namespace ModelView.Features.ChartSimple
 
             // finalsize.height is what remains
             var sizeAvailForContents = finalSize.Height - collapsedHeight;
-            // Counts every child with an axis, collapsed or not, even though the name suggests
-            // only expanded ones.
-            var anyUncollapsedCount = this.Children.OfType<UIElement>().Count(GetHasXAxis);
+            // Counts only expanded children with an axis.
+            var anyUncollapsedCount = children.Count(c => !GetIsCollapsed(c) && GetHasXAxis(c));
 
             // remove the space needed by a x axis
             sizeAvailForContents -= anyUncollapsedCount * XAxisHeight;
