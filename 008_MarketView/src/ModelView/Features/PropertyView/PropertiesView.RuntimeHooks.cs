@@ -150,6 +150,7 @@ namespace ModelView.Features.PropertyView
             catch (Exception ex)
             {
                 Trace.WriteLine(ex.GetBaseException().Message);
+                throw;
             }
             finally
             {
