@@ -90,7 +90,7 @@ namespace ModelView.Helpers
             if (IsValid(_endRequested)) { _end = _endRequested; }
 
             _beginRequested = _beginRequested.Add(_timeSpan);
-            _begin = _beginRequested;
+            _begin = _beginRequested < _end ? _beginRequested : _end;
             // Begin may not pass End. If no existing bar is found before End, Begin stops at End's
             // value.
             while (_begin < _end)
@@ -110,7 +110,7 @@ namespace ModelView.Helpers
             if (IsValid(_beginRequested)) { _begin = _beginRequested; }
 
             _endRequested = _endRequested.Subtract(_timeSpan);
-            _end = _endRequested;
+            _end = _endRequested > _begin ? _endRequested : _begin;
             while (_end > _begin)
             {
                 if (IsValid(_end)) { break; }
