@@ -18,7 +18,7 @@ namespace ModelView.Models
         ComputedValue values = new ComputedValue();
         internal CalculatedRow()
         {
-            // The handler is attached only to the map created here.
+            // The handler is attached to the map created here; the Values setter moves it to any later map.
             values.ComputedValueChanged += OnValuesChanged;
         }
 
@@ -46,11 +46,15 @@ namespace ModelView.Models
             {
                 return values;
             }
-            // A map assigned here is not subscribed, and the old one keeps its handler, so its
-            // change notices still reach this row while the new map's do not.
+            // A map assigned here takes over the handler from the old one, so its change notices
+            // reach this row while the old map's no longer do.
             set
             {
+                if (values != null)
+                    values.ComputedValueChanged -= OnValuesChanged;
                 SetProperty<ComputedValue>(ref values, value, ResourceStrings.Lookup(128405));
+                if (values != null)
+                    values.ComputedValueChanged += OnValuesChanged;
             }
         }
 
