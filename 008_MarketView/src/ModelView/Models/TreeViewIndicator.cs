@@ -136,12 +136,12 @@ namespace ModelView.Models
         public override void Copy(ViewIndicator viewIndicator)
         {
             base.Copy(viewIndicator);
-            foreach (var indicatorItem in viewIndicator.IndicatorItems)
+            foreach (var indicatorItem in IndicatorItems)
             {
                 // Copied items must not keep a view-model object bound to the source's items.
                 indicatorItem.ViewModelObject = null;
             }
-            // Runs after the item loop, so the typed overload sees items already cleared of
+            // Runs after the item loop, so this node's items are already cleared of
             // view-model links; a plain ViewIndicator source stops there and keeps the current
             // lines, columns and parent.
             Copy(viewIndicator as TreeViewIndicator);
