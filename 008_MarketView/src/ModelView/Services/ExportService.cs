@@ -267,9 +267,11 @@ namespace ModelView.Services
                 {
                     DataRow dr = table.NewRow();
                     List<object> data1 = new List<object>();
-                    // The cast assumes every viewable record is a DataRecord; any other record
-                    // type would make the cast null and fail here.
-                    var cells = (record as DataRecord).Cells.Where(cell => cell.Field.Visibility == Visibility.Visible).OrderBy(cell => GetGroupColumn(cell.Field)).ThenBy(cell => cell.Field.ActualPosition.Column);
+                    // Only DataRecords carry cells; any other viewable record type, such as a
+                    // group-by or summary record, is skipped.
+                    DataRecord dataRecord = record as DataRecord;
+                    if (dataRecord == null) { continue; }
+                    var cells = dataRecord.Cells.Where(cell => cell.Field.Visibility == Visibility.Visible).OrderBy(cell => GetGroupColumn(cell.Field)).ThenBy(cell => cell.Field.ActualPosition.Column);
                     foreach (Cell cell in cells)
                     {
                         // DateTime values are written as text in the current culture's format.
