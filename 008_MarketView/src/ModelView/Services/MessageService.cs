@@ -105,12 +105,16 @@ namespace ModelView.Services
             // Only Stop (error) dialogs get the product version appended to the caption.
             var strInfo = (image == MessageBoxImage.Stop) ? string.Format("ModelView Version {0}", System.Windows.Forms.Application.ProductVersion) : string.Empty;
             var result = MessageBoxResult.None;
-            // Off the UI thread the call is re-posted at ApplicationIdle priority, and the value
-            // returned here is whatever result holds when BeginInvokeOnUi returns.
+            // Off the UI thread the call is re-posted at ApplicationIdle priority. A plain OK box
+            // returns None at once; a question waits on the UI dispatcher for the user's answer.
             if (RequiresDispatch())
             {
-                DispatcherHelper.BeginInvokeOnUi(() => result = Display(msg, image, button), System.Windows.Threading.DispatcherPriority.ApplicationIdle);
-                return result;
+                if (button == MessageBoxButton.OK)
+                {
+                    DispatcherHelper.BeginInvokeOnUi(() => result = Display(msg, image, button), System.Windows.Threading.DispatcherPriority.ApplicationIdle);
+                    return result;
+                }
+                return Application.Current.Dispatcher.Invoke(() => Display(msg, image, button), System.Windows.Threading.DispatcherPriority.ApplicationIdle);
             }
 
             // Owner lookup order: the owner from SetOwner, then the active window, then the main
