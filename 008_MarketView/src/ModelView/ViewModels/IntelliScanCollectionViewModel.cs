@@ -1171,6 +1171,7 @@ namespace ModelView.ViewModels
 					// Dirty is set only after IsOpening is cleared. It is true only when missing
 					// symbols were removed while loading.
 					IsDirty = isDirty;
+					IntelliScanBuilder.Changed += IntelliScanPersistenceManager_UIUpdated;
 					Trace.WriteLine(string.Format(ResourceStrings.Lookup(205791), panel.ScanCount, Name));
 				}
 			}
