@@ -123,7 +123,7 @@ namespace ModelView.ViewModels
       if (LinqHelper.IsNone(a)) return;
       List<ViewSymbol> selected = a.Cast<ViewSymbol>().ToList();
       foreach (ViewSymbol item in selected )
-        _symbols.Remove( item );
+        AddSymbol( item );
       MarkAsDirty();
     }
 
