@@ -40,7 +40,7 @@ namespace ModelView.ViewModels
             
             foreach (var market in chartMarkets)
             {
-                if (FindSymbolsInMarketToRollover(market, out var currentSymbols, out var currentToAdd))
+                if (FindSymbolsInMarketToRollover(market, out var currentSymbols, out var currentToAdd) && currentToAdd != null)
                 {
                     var newChartedSymbols = OpenChartsForSymbols(currentSymbols);
                     // Every charted symbol in this market is paired with the same replacement
@@ -52,7 +52,7 @@ namespace ModelView.ViewModels
 
             foreach (var market in gridMarkets)
             {
-                if (FindSymbolsInMarketToRollover(market, out var currentSymbols, out var currentToAdd))
+                if (FindSymbolsInMarketToRollover(market, out var currentSymbols, out var currentToAdd) && currentToAdd != null)
                 {
                     var newGridSymbols = OpenGridsForSymbols(currentSymbols);
                     var newSymbols = newGridSymbols.Select(s => ValueTuple.Create(s, currentToAdd));
