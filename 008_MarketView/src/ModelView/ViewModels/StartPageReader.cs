@@ -82,7 +82,7 @@ namespace ModelView.ViewModels
                     // links in document order.
                     buffer = Append(parts, buffer.ToString(), PartStyle.Normal);
 
-                    if (descendant.Name == XName.Get("Hyperlink"))
+                    if (descendant.Name == XName.Get("{http://schemas.microsoft.com/winfx/2006/xaml/presentation}Hyperlink"))
                     {
                         string text = ParseHyperlink(story, descendant);
 
