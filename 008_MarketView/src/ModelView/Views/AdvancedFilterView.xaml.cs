@@ -83,7 +83,7 @@ namespace ModelView.Views
 
                 // A release over no item gives a null container, which leaves val as null and
                 // clears the selection.
-                var val = ((ListBox)sender).ItemContainerGenerator.ItemFromContainer( item );
+                var val = item == null ? null : ((ListBox)sender).ItemContainerGenerator.ItemFromContainer( item );
 
                 ((ListBox)sender).SelectedItems.Clear();
 
