@@ -44,7 +44,12 @@ namespace ModelView.Views.Controls
             FixedHeaderBackground.SetBinding(Control.BackgroundProperty, "Background");
             // A z-index of 1 draws the header background above nodes left at the default of zero.
             Panel.SetZIndex(FixedHeaderBackground, 1);
-            var index = panel.Children.IndexOf(FixedHeaderBackground);
+            if (panel != null)
+            {
+                var index = panel.Children.IndexOf(FixedHeaderBackground);
+                if (index < 0)
+                    panel.Children.Add(FixedHeaderBackground);
+            }
         }
 
         /// <summary>
