@@ -57,8 +57,8 @@ namespace ModelView.Views.Controls
                     while (node != null && node.IsExpanded)
                     {
                         nodeIndices.Add((node, fixedHeaderTotal));
-                        // The negative vertical offset is passed as the x value of the rect.
-                        fixedHeaderTotal += ArrangeAndTelescopeChild(node, -verticalOffset, fixedHeaderTotal);
+                        // The headers are arranged at an x value of 0, in line with the rows below.
+                        fixedHeaderTotal += ArrangeAndTelescopeChild(node, 0.0, fixedHeaderTotal);
                         node = tree.ResolveNodeForLevel(GetNodePosition(fixedHeaderTotal), ++i);
                     }
 
