@@ -138,7 +138,7 @@ namespace ModelView.Views.Controls
 
                         // Only these indicator kinds may draw item colors from a separate
                         // background value. The other kinds always decode combinedValue.
-                        if (nullableViewIndicator.IsAICore() || nullableViewIndicator.IsAIMomentum() || nullableViewIndicator.IsCoveredCall() || nullableViewIndicator.IsSNRBounce())
+                        if (nullableViewIndicator != null && (nullableViewIndicator.IsAICore() || nullableViewIndicator.IsAIMomentum() || nullableViewIndicator.IsCoveredCall() || nullableViewIndicator.IsSNRBounce()))
                         {
                             if (valueHolderNullable.HasExtraValue(Models.Model_Context.CombinedBackgroundAbbreviation))
                             {
