@@ -20,7 +20,7 @@ namespace ModelView.Views
             {
                 // The small tolerance keeps floating-point rounding from leaving the button
                 // enabled when the content already fits.
-                enable = offsetX + extentWidth < (viewPortWidth - 0.000001);
+                enable = offsetX + viewPortWidth < (extentWidth - 0.000001);
             }
             else if ("Left".Equals((string)parameter))
             {
