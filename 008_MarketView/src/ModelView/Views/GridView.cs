@@ -94,6 +94,9 @@ namespace ModelView.Views
                     DataContext = this.DataContext,
                     Tag = this.Tag
                 };
+                Messenger.Default.Unregister(this);
+                Messenger.Default.Register<MarkerKindChangedMessage>(this, this.MarkerKindChanged);
+                Messenger.Default.Register<Themes.ThemeChangedMessage>(this, this.ThemeChanged);
                 this.contentGrid.Children.Clear();
                 int index = this.contentGrid.Children.Add(grid);
                 grid.SubscribeToViewEvents();
@@ -132,9 +135,8 @@ namespace ModelView.Views
             grid.UpdateViewModel();
             this.contentGrid.Children.Clear();
             grid.Dispose();
-            // Unregistering here means a view rebuilt later through CreateContent no longer
-            // receives marker or theme messages, since they are only registered in the
-            // constructor.
+            // Marker and theme messages stop while the content is freed; CreateContent
+            // registers them again when it rebuilds the grid.
             Messenger.Default.Unregister(this);
             ChartRegistry.Instance.UnRegisterAll(this);
             return true;
