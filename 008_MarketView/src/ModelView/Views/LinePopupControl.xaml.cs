@@ -87,7 +87,7 @@ namespace ModelView.Views
 				new PropertyMetadata(""));
 			CurrencyProperty = DependencyProperty.Register(
 				MarketView.ResourceStrings.Lookup(116742), typeof(Shared.Currency), typeof(LinePopupControl),
-				new FrameworkPropertyMetadata(Shared.Currency.None, (d, e) => ((LinePopupControl)d).UpdateTotal()));
+				new FrameworkPropertyMetadata(Shared.Currency.None, (d, e) => { ((LinePopupControl)d).UpdateUnits(); ((LinePopupControl)d).UpdateTotal(); }));
 			InvestmentsSelectionProperty = DependencyProperty.Register(
 				MarketView.ResourceStrings.Lookup(171493), typeof(string[]), typeof(LinePopupControl),
 				new PropertyMetadata(new string[0]));
