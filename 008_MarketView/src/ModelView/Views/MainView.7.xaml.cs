@@ -178,7 +178,7 @@ namespace ModelView.Views
                         // Builds a hotkey name from the key text plus each active modifier, sorted
                         // so the modifier order does not matter when matching against template
                         // HotKey values.
-                        var keys = ValueHelper.AsList(new KeyConverter().ConvertToString(e.Key).Replace(ResourceStrings.Lookup(221065), ResourceStrings.Lookup(221078)));
+                        var keys = ValueHelper.AsList(new KeyConverter().ConvertToString(e.Key == Key.System ? e.SystemKey : e.Key).Replace(ResourceStrings.Lookup(221065), ResourceStrings.Lookup(221078)));
                         if (Keyboard.Modifiers > 0)
                         {
                             keys.AddRange(Keyboard.Modifiers.ToString().Split(',').Select(x => x.Trim()));
