@@ -291,8 +291,9 @@ namespace ModelView.Views
 			}
 			else if (sender == NoteCommands.ViewSymbolInNewModel || sender == NoteCommands.ViewSymbolInMatchingModel)
 			{
-				// For these two commands the sender is itself treated as the symbol.
-				yield return ((ViewSymbol)sender);
+				// For these two commands the selected symbols are used, skipping null entries.
+				foreach (ViewSymbol symbol in GetSelectedSymbolsAll().Where(s => s != null))
+					yield return symbol;
 			}
 		}
 
