@@ -170,7 +170,7 @@ namespace ModelView.Views.Rollover
 
         private void SaveOverride(ITreeNode oldContract)
         {
-            if (oldContract == null)
+            if (oldContract == null || oldContract is ViewSymbol)
                 return;
 
             // Takes the instance from the current Options list, which keeps any numbers edited in
