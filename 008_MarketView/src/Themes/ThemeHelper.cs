@@ -46,7 +46,7 @@ namespace Themes
         static ThemeHelper()
         {
             _themeLocation = "Themes/Generic.xaml";
-            _themeUri = $"pack://application:,,,/ModelView;component/{_themeLocation}";
+            _themeUri = $"pack://application:,,,/ModelView;component/{_themeLocation.Substring(0, _themeLocation.LastIndexOf('/') + 1)}";
 
             _reportThemeName = "GenericReports";
 
