@@ -82,7 +82,7 @@ namespace Utility.Wpf
             {
                 _commonParent = FindCommonParent();
             }
-            if (_commonParent != null)
+            if (_commonParent != null && SyncTo != null)
             {
                 Rect associatedObjectPosition = GetAssociatedObjectPosition();
                 Rect syncToPosition = GetSyncToPosition();
@@ -92,8 +92,8 @@ namespace Utility.Wpf
                 if (associatedObjectPosition != syncToPosition)
                 {
 	                AssociatedObject.Margin = new Thickness(syncToPosition.X + Margin.Left, syncToPosition.Y + Margin.Top, 0d, 0d);
-	                AssociatedObject.Width = syncToPosition.Width - Margin.Right;
-	                AssociatedObject.Height = syncToPosition.Height - Margin.Bottom;
+	                AssociatedObject.Width = System.Math.Max(0d, syncToPosition.Width - Margin.Right);
+	                AssociatedObject.Height = System.Math.Max(0d, syncToPosition.Height - Margin.Bottom);
                 }
             }
         }
