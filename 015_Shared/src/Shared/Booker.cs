@@ -26,8 +26,8 @@ namespace Shared
                 }
             }
 
-            // gg is both the first bar checked and how far back a line's anchor may be searched.
-            // It must be at least candlesBack + 2 so the i - 2 lookups stay in range.
+            // gg is how far back a line's anchor may be searched. The first bar checked is
+            // gg + 2 so the i - 2 lookups stay in range.
             var gg = 50;
             var rsiPeriod = 21;
             var rsiMomDiff = 20;
@@ -35,7 +35,7 @@ namespace Shared
             var momentum = FastMathHelper.Momentum(bars, BarField.Close, rsiMomDiff);
 
             // The loop stops two bars before the end because each check reads bars[index + 1].
-            for (int i = gg; i < bars.Count - 2; i++)
+            for (int i = gg + 2; i < bars.Count - 2; i++)
             {
                 RSISellCheck(bars, rsi, i, sellLines, gg, momentum);
                 RSIBuyCheck(bars, rsi, i, buyLines, gg, momentum);
