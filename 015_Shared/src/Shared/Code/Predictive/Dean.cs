@@ -108,9 +108,9 @@ namespace Shared.Code.Predictive
                 {
                     var additionalKijun = Math.Min(kijunPeriod, futureBarCount);
                     senkouSpanA = senkouSpanA.PrependConstant(float.NaN, additionalKijun)?.ToArray();
-                    // With the look forward on, span B is always shifted by kijunPeriod while span
-                    // A is shifted by at most the future count, so the two can differ in length.
-                    senkouSpanB = senkouSpanB.PrependConstant(float.NaN, kijunPeriod)?.ToArray();
+                    // With the look forward on, both spans are shifted by the same amount, at most
+                    // the future count, so the two keep the same length.
+                    senkouSpanB = senkouSpanB.PrependConstant(float.NaN, additionalKijun)?.ToArray();
 
                     var missing = futureBarCount - kijunPeriod;
                     if (missing > 0)
@@ -126,21 +126,21 @@ namespace Shared.Code.Predictive
                 }
             }
 
-            if (tenkan.Length >= 2)
+            if (tenkan.Length - futureBarCount >= 2)
             {
-                // ROC is measured on the last two entries, which are NaN whenever future bars were
-                // appended.
-                tenkanROC[0] = 100.0f * FastMathHelper.CalculateRateOfChange(tenkan[tenkan.Length - 2], tenkan[tenkan.Length - 1]);
+                // ROC is measured on the last two entries before the padding appended for future
+                // bars.
+                tenkanROC[0] = 100.0f * FastMathHelper.CalculateRateOfChange(tenkan[tenkan.Length - futureBarCount - 2], tenkan[tenkan.Length - futureBarCount - 1]);
             }
 
-            if (kijun.Length >= 2)
+            if (kijun.Length - futureBarCount >= 2)
             {
-                kijunROC[0] = 100.0f * FastMathHelper.CalculateRateOfChange(kijun[kijun.Length - 2], kijun[kijun.Length - 1]);
+                kijunROC[0] = 100.0f * FastMathHelper.CalculateRateOfChange(kijun[kijun.Length - futureBarCount - 2], kijun[kijun.Length - futureBarCount - 1]);
             }
 
-            if (kijun.IsAny() && tenkan.IsAny())
+            if (kijun.Length > futureBarCount && tenkan.Length > futureBarCount)
             {
-                var bc = kijun.Last() - tenkan.Last();
+                var bc = kijun[kijun.Length - futureBarCount - 1] - tenkan[tenkan.Length - futureBarCount - 1];
                 baseConversionDirection[0] = bc > 0 ? 1 : (bc < 0 ? -1 : 0);
             }
         }
