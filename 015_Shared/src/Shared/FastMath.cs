@@ -305,7 +305,7 @@ namespace Shared
                     break;
 
                 case "VolPrcAvg":
-                    tmpValues = VolumePrcAvg(bars, Convert.ToInt32(p[0]));
+                    tmpValues = VolumePrcAvg(bars, Convert.ToInt32(p[1]));
                     break;
 
                 case "Regression":
@@ -519,7 +519,7 @@ namespace Shared
                 return 0;
 
             var slope = covariance / varianceX;
-            var intercept = (y / periods) - (slope * periods / 2);
+            var intercept = (y / periods) - (slope * (periods + 1) / 2.0);
 
             var regression = (float)((slope * periods) + intercept);
             var rSquared = (float)0;
