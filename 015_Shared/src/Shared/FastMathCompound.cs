@@ -287,7 +287,7 @@ namespace Shared
             {
                 var k = i;
                 if (bars.Count > NUMBER_OF_BARS)
-                    k = closePrice.Length - NUMBER_OF_BARS - 1 + i;
+                    k = closePrice.Length - NUMBER_OF_BARS + i;
                 
                 if (!resistanceLevels[k].IsNumber())
                     return 0f;
@@ -327,7 +327,7 @@ namespace Shared
                 var k = i;
                 
                 if (bars.Count > NUMBER_OF_BARS)
-                    k = closePrice.Length - NUMBER_OF_BARS - 1 + i;
+                    k = closePrice.Length - NUMBER_OF_BARS + i;
                 
                 if (!supportLevels[k].IsNumber())
                     return 0f;
@@ -414,7 +414,7 @@ namespace Shared
             var IVRankValues = lastOnly ? ValueHelper.AsArray(0f, crossingTrendAbove.Length) : CalculateIVRankValues(ivMin, ivMax, ivW1, ivW2, ivW3, ivW4, ivW5);
             if (lastOnly)
             {
-                var lastIVRank = CalculateIVRankLastValue(ivMin.Last(), ivMax.Last(), ivW1.Last(), ivW2.Last(), ivW3.Last(), ivW4.Last(), ivW5.Last());
+                var lastIVRank = CalculateIVRankLastValue(ivMin?.Last() ?? float.NaN, ivMax?.Last() ?? float.NaN, ivW1?.Last() ?? float.NaN, ivW2?.Last() ?? float.NaN, ivW3?.Last() ?? float.NaN, ivW4?.Last() ?? float.NaN, ivW5?.Last() ?? float.NaN);
                 IVRankValues[IVRankValues.Length - 1] = lastIVRank;
             }
 
