@@ -152,10 +152,9 @@ namespace Shared
             double varYY = sumYY - ((sumY * sumY) / periods);
             // A window of one period makes varXX zero, so the slope becomes NaN or infinite.
             double m = varXY / varXX;
-            // The intercept uses mean(x) ≈ periods/2 instead of (periods+1)/2, so yhat lands half
-            // a slope above the exact fitted end. For periods = 3, y = 1,2,3: m = 1, b = 0.5, yhat
-            // = 3.5.
-            double b = ((double)sumY / periods) - ((m * periods) / 2);
+            // The intercept uses mean(x) = (periods+1)/2, so yhat is the fitted end of the line.
+            // For periods = 3, y = 1,2,3: m = 1, b = 0, yhat = 3.
+            double b = ((double)sumY / periods) - ((m * (periods + 1)) / 2);
             float yhat = (float)((periods * m) + b);
             float determination = (float)0;
             // A flat series or a single point gives zero variance, so r² is left at 0 rather than
@@ -529,8 +528,8 @@ namespace Shared
                 ma[index] = sum / (index + 1);
             }
 
-            // now start the rma's
-            lastAverage = 0;
+            // now start the rma's, from the average of the numeric values before the first full window
+            lastAverage = data.Take(periods - 1).Where(v => ValueHelper.IsNumber(v)).DefaultIfEmpty(0f).Average();
             for (int index = (periods - 1); index < ma.Length; index++)
             {
                 lastAverage = (((periods - 1) * lastAverage) + (ValueHelper.IsNumber(data[index]) ? data[index] : 0f)) / periods;
@@ -566,8 +565,8 @@ namespace Shared
                 ma[index] = sum / (index + 1);
             }
 
-            // now start the rma's
-            lastAverage = 0;
+            // now start the rma's, from the average of the numeric values before the first full window
+            lastAverage = data.Take(periods - 1).Where(v => ValueHelper.IsNumber(v)).DefaultIfEmpty(0f).Average();
             for (int index = (periods - 1); index < ma.Length; index++)
             {
                 lastAverage = (((periods - 1) * lastAverage) + (ValueHelper.IsNumber(data[index]) ? data[index] : 0f)) / periods;
