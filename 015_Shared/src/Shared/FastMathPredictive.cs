@@ -106,9 +106,9 @@ namespace Shared
 			var values = new float[bars.Count];
 			float sum = 0.0f;
 
-			// The first periods bars prime the running sum and stay NaN, so fewer bars than
-			// periods would index past the end.
-			for (int i = 0; i < periods; i++)
+			// The first periods bars prime the running sum and stay NaN; with fewer bars than
+			// periods every value stays NaN.
+			for (int i = 0; i < periods && i < bars.Count; i++)
 			{
 				sum += bars[i].Volume;
 				values[i] = float.NaN;
