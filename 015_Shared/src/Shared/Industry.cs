@@ -162,8 +162,8 @@ namespace Shared
 
 		// Index hi can be bar + 1, which yields a value above 100. With periods 14, hi = bar - 3
 		// gives 100 * 11 / 14, which is about 78.6.
-		ups[bar] = 100 * (periods - (bar - hi)) / periods;
-		downs[bar] = 100 * (periods - (bar - lo)) / periods;
+		ups[bar] = 100f * (periods - (bar - hi)) / periods;
+		downs[bar] = 100f * (periods - (bar - lo)) / periods;
 	    }
 	}
 
