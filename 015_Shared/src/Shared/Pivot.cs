@@ -375,7 +375,7 @@ namespace Shared
 
         /// <summary>
         /// Extends the period range with the last bar's predicted high and low. A missing predicted
-        /// close becomes 0, which pulls P and every level down.
+        /// close falls back to the last bar's actual close.
         /// </summary>
         private static ( float Open, float High, float Low, float Close) GetPredictedOHLC(IList<IBar> bars)
         {
@@ -391,7 +391,7 @@ namespace Shared
                 maxHighPrice = Math.Max(maxHighPrice, lastBar.PHigh.Value);
             if (lastBar.PLow.HasValue) minLowPrice = Math.Min(minLowPrice, lastBar.PLow.Value);
             var openPrice = bars.First().OpenPrice;
-            var close = lastBar.PClose ?? 0;
+            var close = lastBar.PClose ?? lastBar.Close;
             return (openPrice, maxHighPrice, minLowPrice, close);
         }
 
@@ -497,16 +497,17 @@ namespace Shared
                 .Concat(Enumerable.Repeat(lowValue, numberValues - lowBarIndex)).ToArray();
             // Retracements measure back from the trend end: start 100, end 120 gives the 0.382
             // level at 112.36.
-            float[] pFibRetTr3 = Enumerable.Repeat(float.NaN, trendEndIndex + 1)
-                .Concat(Enumerable.Repeat((startTrendValue - endTrendValue) * 0.236f + endTrendValue, numberValues - trendEndIndex - 1)).ToArray();
-            var pFibRetTr4 = Enumerable.Repeat(float.NaN, trendEndIndex + 1)
-                .Concat(Enumerable.Repeat((startTrendValue - endTrendValue) * 0.382f + endTrendValue, numberValues - trendEndIndex - 1)).ToArray();
-            var pFibRetTr5 = Enumerable.Repeat(float.NaN, trendEndIndex + 1)
-                .Concat(Enumerable.Repeat((startTrendValue - endTrendValue) * 0.5f + endTrendValue, numberValues - trendEndIndex - 1)).ToArray();
-            var pFibRetTr6 = Enumerable.Repeat(float.NaN, trendEndIndex + 1)
-                .Concat(Enumerable.Repeat((startTrendValue - endTrendValue) * 0.618f + endTrendValue, numberValues - trendEndIndex - 1)).ToArray();
-            var pFibRetTr7 = Enumerable.Repeat(float.NaN, trendEndIndex + 1)
-                .Concat(Enumerable.Repeat((startTrendValue - endTrendValue) * 0.764f + endTrendValue, numberValues - trendEndIndex - 1)).ToArray();
+            var retStart = Math.Min(trendEndIndex + 1, numberValues);
+            float[] pFibRetTr3 = Enumerable.Repeat(float.NaN, retStart)
+                .Concat(Enumerable.Repeat((startTrendValue - endTrendValue) * 0.236f + endTrendValue, numberValues - retStart)).ToArray();
+            var pFibRetTr4 = Enumerable.Repeat(float.NaN, retStart)
+                .Concat(Enumerable.Repeat((startTrendValue - endTrendValue) * 0.382f + endTrendValue, numberValues - retStart)).ToArray();
+            var pFibRetTr5 = Enumerable.Repeat(float.NaN, retStart)
+                .Concat(Enumerable.Repeat((startTrendValue - endTrendValue) * 0.5f + endTrendValue, numberValues - retStart)).ToArray();
+            var pFibRetTr6 = Enumerable.Repeat(float.NaN, retStart)
+                .Concat(Enumerable.Repeat((startTrendValue - endTrendValue) * 0.618f + endTrendValue, numberValues - retStart)).ToArray();
+            var pFibRetTr7 = Enumerable.Repeat(float.NaN, retStart)
+                .Concat(Enumerable.Repeat((startTrendValue - endTrendValue) * 0.764f + endTrendValue, numberValues - retStart)).ToArray();
 
 
             // Uses daily boundaries only to decide whether to blank the high and low lines; the
