@@ -106,8 +106,8 @@ namespace Shared
 			var first = historyBars.First().StartTime.Year;
 			var last = historyBars.Last().StartTime.Year;
 			// The first and last years may be partial and are skipped; with years 2010 to 2014
-			// only 2011 and 2012 are counted.
-			for (var year = first + 1; year < last - 1; ++year)
+			// only 2011, 2012 and 2013 are counted.
+			for (var year = first + 1; year < last; ++year)
 			{
 				// Find the number of bars
 				var yearQuery = historyBars.Where(b => b.StartTime.Year == year);
@@ -180,7 +180,7 @@ namespace Shared
 					case BarDuration.Day:
 						// For daily bars the position is the bar's rank within its year, and days
 						// beyond the index length are dropped.
-						index = datesByYear[iYear].IndexOf(date);
+						index = datesByYear[iYear].IndexOf(date.Date);
 						if (index < close[iYear].Count())
 						{
 							close[iYear][index] = bars[iBar].ClosePrice / divisor;
@@ -419,10 +419,10 @@ namespace Shared
 			int yearStart;
 			if (!yearStarts.TryGetValue(year, out yearStart))
 			{
-				// The year start is the position of the first bar in that year within this list,
-				// and it is cached by year.
+				// The year start is the position of the first bar in that year within the combined
+				// history and future sequence, and it is cached by year.
 				var first = bars.Where(b => b.StartTime.Year == year).First();
-				yearStart = bars.IndexOf(first);
+				yearStart = bars.IndexOf(first) + baseIndex;
 				yearStarts.Add(year, yearStart);
 			}
 
