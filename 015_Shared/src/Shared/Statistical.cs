@@ -39,8 +39,8 @@ public static class Statistical
     /// <returns>the correlation as a float</returns>
     public static float ComputeCorrelation(float[] data1, float[] data2, int count, int skipLast = 0)
     {
-        // count limits the window to the most recent count-1 positions before skipLast. For
-        // example, length 10 with count 5 uses indexes 9 to 6.
+        // count limits the window to the most recent count positions before skipLast. For
+        // example, length 10 with count 5 uses indexes 9 to 5.
         if (data1.Length < 2)
         {
             throw new ArgumentException("Invalid data size");
@@ -63,11 +63,11 @@ public static class Statistical
         // look back over enough days to get the target amount of gain or loss
         // which tells the size of the data to consider when evaluating correlation
         int first = data1.Length - skipLast - 1;
-        // With skipLast above zero, the break on length still counts the skipped items against
-        // count, so fewer pairs are used.
+        // The window is counted from first, so items skipped by skipLast do not count against
+        // count.
         for (int i = first; i >= 0; i--)
         {
-            if (data1.Length - i >= count)
+            if (first - i >= count)
             {
                 break;
             }
@@ -154,8 +154,8 @@ public static class Statistical
 
         int count = 0;
         int periodIndex = 0;
-        // The loop stops above index 0, so the oldest element is never accumulated.
-        for (int i = first; i > 0; i--)
+        // The loop runs down to index 0, so a period as long as the data uses every element.
+        for (int i = first; i >= 0; i--)
         {
             // count only goes up for pairs without NaN, so a period means that many valid pairs,
             // not that many positions.
@@ -234,7 +234,7 @@ public static class Statistical
         var data2 = (float[])data2Param.Clone(); // clone to preserve input array
         DifferencingFilter(data2);
 
-        // n is the full length, even when NaN pairs are skipped below, so skipped pairs still
+        // n starts as the full length and is then recounted below, so skipped NaN pairs do not
         // count toward n.
         var n = data2.Length;
 
@@ -249,6 +249,8 @@ public static class Statistical
         double sumSquaredX = 0;
         double sumSquaredY = 0;
 
+        n = 0;
+
         // accumulate the 5 sums, but skip pairs if one is missing data point, i.e. uses NAN.
         for (int i = 0; i < data2.Length; i++)
         {
@@ -261,6 +263,7 @@ public static class Statistical
                 sumXY += x * y;
                 sumSquaredX += x * x;
                 sumSquaredY += y * y;
+                n++;
             }
         }
 
