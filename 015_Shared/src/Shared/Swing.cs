@@ -35,7 +35,7 @@ namespace Shared
 						results[j] = bars[i].HighPrice;
 					}
 
-					prev = i + 1;
+					prev = i + 2;
 					if (lastOnly)
 					{
 						break;
@@ -70,7 +70,7 @@ namespace Shared
 						results[j] = bars[i].LowPrice;
 					}
 
-					prev = i + 1;
+					prev = i + 2;
 					if (lastOnly)
 					{
 						break;
