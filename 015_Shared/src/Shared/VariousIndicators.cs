@@ -49,9 +49,9 @@ namespace Shared
       for (int barIdx = 0; barIdx < bars.Count; barIdx++)
       {
         var bar = bars[barIdx];
-        // The index advances at most one period per bar. A bar that skips past several period
-        // starts takes the next pending open price.
-        if (priceIdx < periodStartOpenPrices.Count && bar.StartTime >= periodStartOpenPrices[priceIdx].startTime)
+        // The index advances past every period start the bar has reached. A bar that skips past
+        // several period starts takes the open price of the latest one.
+        while (priceIdx < periodStartOpenPrices.Count && bar.StartTime >= periodStartOpenPrices[priceIdx].startTime)
         {
           pointInTimeOpenPrice = periodStartOpenPrices[priceIdx].openPrice;
           priceIdx++;
@@ -93,7 +93,7 @@ namespace Shared
           startIndex = i;
         }
 
-        if (startIndex > 0)
+        if (startIndex >= 0)
         {
           // Compute percent gain relative to period starting open price
           if (float.IsNaN(previousOpen))
@@ -336,9 +336,9 @@ namespace Shared
       if (forceDayOfWeek.HasValue)
       {
         // Moves back to the requested weekday strictly before the shifted date: the offset runs
-        // from -13 to -1 days. For a Wednesday with Friday forced, 5 - 3 - 7 = -5, which lands on
+        // from -7 to -1 days. For a Wednesday with Friday forced, the offset is -5, which lands on
         // the previous Friday. The same weekday gives -7, a full week back.
-        seasonBarDate = seasonBarDate.AddDays(forceDayOfWeek.Value - seasonBarDate.DayOfWeek - 7);
+        seasonBarDate = seasonBarDate.AddDays(-((seasonBarDate.DayOfWeek - forceDayOfWeek.Value + 6) % 7 + 1));
       }
       return seasonBarDate;
     }
