@@ -95,8 +95,8 @@ namespace Shared
 
             // When a level is absent, the nullable comparisons below are false, so the counter
             // keeps growing.
-            float? oversold = constantValues?.FirstOrDefault(v => v.FieldName.IsSame("Oversold")).FieldValue;
-            float? overbought = constantValues?.FirstOrDefault(v => v.FieldName.IsSame("Overbought")).FieldValue;
+            float? oversold = constantValues?.Where(v => v.FieldName.IsSame("Oversold")).Select(v => (float?)v.FieldValue).FirstOrDefault();
+            float? overbought = constantValues?.Where(v => v.FieldName.IsSame("Overbought")).Select(v => (float?)v.FieldValue).FirstOrDefault();
 
             // The counters start as NaN and stay NaN until their first reset to 0.
             float cummulativeVal = float.NaN;
@@ -311,7 +311,8 @@ namespace Shared
             }
 
             // The slope needs one close before the window, hence periods + 1 bars.
-            if (bars.Count - 1 < periods)
+            // The projection also needs periods of at least 16 when future bars are present.
+            if (bars.Count - 1 < periods || (futureBars?.Count > 0 && periods < 16))
             {
                 Log.Info($"Insufficient bars ({bars.Count}) for RVCycle with {periods} periods");
                 //pad the rest
