@@ -87,10 +87,9 @@ namespace TaldaDex.Code
                         out leftPeakIndex, out handlePeakIndex, out handleLowIndex, out rightTroughIndex);
                 if (retVal)
                 {
-                    // This is one past the last bar of the window, e.g. start 20 with 12 bars
-                    // gives 32, so the caller's Take(j - i + 1) includes one extra bar when it
-                    // exists.
-                    return (startIndex + data.Count(), data.First().StartTime);
+                    // This is the index of the last bar of the window, e.g. start 20 with 12 bars
+                    // gives 31, so the caller's Take(j - i + 1) takes exactly the window.
+                    return (startIndex + data.Count() - 1, data.First().StartTime);
                 }
             }
             return (0, DateTime.MinValue);
