@@ -44,19 +44,19 @@ namespace TaldaDex.Code.Extensions
             }
             if (length == 1)
             {
-                return high.Clone();
+                return new Vector(high.Dimension, 0f);
             }
 
-            // Bars from length - 2 up to length - 1 stay NaN, and so does every bar when Dimension
-            // <= length.
+            // Bar length - 2 stays NaN, and so does every bar from there on when Dimension
+            // < length.
             var result = new Vector(high.Dimension, float.NaN);
             for (var i = 0; i < length - 2; i++)
             {
                 result[i] = 0;
             }
-            // The window covers j - length + 1 through j, so j must start at length or later to
+            // The window covers j - length + 1 through j, so j must start at length - 1 or later to
             // stay in range.
-            for (var j = length; j < high.Dimension; j++)
+            for (var j = length - 1; j < high.Dimension; j++)
             {
                 var max = high[j];
                 var rel = 0;
@@ -89,7 +89,7 @@ namespace TaldaDex.Code.Extensions
             }
             if (length == 1)
             {
-                return low.Clone();
+                return new Vector(low.Dimension, 0f);
             }
 
             var result = new Vector(low.Dimension, float.NaN);
@@ -97,7 +97,7 @@ namespace TaldaDex.Code.Extensions
             {
                 result[i] = 0;
             }
-            for (var j = length; j < low.Dimension; j++)
+            for (var j = length - 1; j < low.Dimension; j++)
             {
                 var min = low[j];
                 var rel = 0;
