@@ -209,20 +209,21 @@ namespace TaldaDex.Code.Predictive
         /// </summary>
         private static int[] CalculateItemData(IList<IBar> bars, string indicatorAbbr, float[][] data)
         {
-            // CompareTo puts NaN below every number, so a NaN value gives -1 here.
+            // A NaN value gives 0 here.
             int[] GetItemSignData(float[] h)
             {
                 return h
-                    .Select(d => d.CompareTo(0))
+                    .Select(d => ValueHelper.IsNumber(d) ? d.CompareTo(0) : 0)
                     .ToArray();
             }
 
             // Gives a non-zero sign only when the value and its change from the previous bar
-            // agree. The first bar is forced to 0 by Prepend.
+            // agree. The first bar is forced to 0 by Prepend, and a NaN value or previous value
+            // gives 0.
             int[] GetItemAndRocSignData(float[] i)
             {
                 return i.SelectWithPrevious((d, prev) =>
-                    (sign: d.CompareTo(0), roc: d.CompareTo(prev))).Select(x => x.sign == x.roc ? x.sign : 0).Prepend(0).ToArray();
+                    (sign: d.CompareTo(0), roc: ValueHelper.IsNumber(d - prev) ? d.CompareTo(prev) : 0)).Select(x => x.sign == x.roc ? x.sign : 0).Prepend(0).ToArray();
             }
 
             // Sign of the change over lookBack bars. The first lookBack bars give 0, and so does a
@@ -251,10 +252,10 @@ namespace TaldaDex.Code.Predictive
                         var amas = data[1];
                         var pmaRocs = data[6];
                         // A crossover counts only when the price-versus-average side matches the
-                        // direction of data[6]; otherwise it is 0.
+                        // direction of data[6]; otherwise it is 0, and so is any NaN.
                         var amaCrossovers = useAMAs
-                            .Select((p, idx) => (p: p, a: amas[idx], pRoc: pmaRocs[idx].CompareTo(0)))
-                            .Select(x => x.p.CompareTo(x.a) == x.pRoc ? x.pRoc : 0)
+                            .Select((p, idx) => (p: p, a: amas[idx], pRoc: ValueHelper.IsNumber(pmaRocs[idx]) ? pmaRocs[idx].CompareTo(0) : 0))
+                            .Select(x => ValueHelper.IsNumber(x.p - x.a) && x.p.CompareTo(x.a) == x.pRoc ? x.pRoc : 0)
                             .ToArray();
                         return amaCrossovers;
                     }
@@ -321,8 +322,9 @@ namespace TaldaDex.Code.Predictive
                     {
                         var k = data[0];
                         var d = data[1];
-                        // %K above %D gives +1. Zip stops at the shorter of the two series.
-                        return k.Zip(d, (x, y) => x.CompareTo(y)).ToArray();
+                        // %K above %D gives +1 and a NaN in either gives 0. Zip stops at the
+                        // shorter of the two series.
+                        return k.Zip(d, (x, y) => ValueHelper.IsNumber(x - y) ? x.CompareTo(y) : 0).ToArray();
                     }
                 case "NasdaqSentiment":
                 case "DowJonesSentiment":
@@ -342,7 +344,7 @@ namespace TaldaDex.Code.Predictive
         /// <summary>
         /// Gives +1 when the value rises while the days-since-oversold entry is not zero, and -1
         /// when it falls while the days-since-overbought entry is not zero. Everything else is 0,
-        /// including the first bar.
+        /// including the first bar and a bar where this or the previous value is NaN.
         /// </summary>
         private static int[] CalculateItemDataForOverboughtOversoldIndicators(float[][] data, int valueIndex,
             int daysSinceOverboughtIndex, int daysSinceOversoldIndex)
@@ -351,7 +353,7 @@ namespace TaldaDex.Code.Predictive
             {
                 var daysSinceOverbought = data[daysSinceOverboughtIndex][i];
                 var daysSinceOversold = data[daysSinceOversoldIndex][i];
-                var sign = i == 0 ? 0 : v.CompareTo(data[valueIndex][i - 1]);
+                var sign = i == 0 || !ValueHelper.IsNumber(v - data[valueIndex][i - 1]) ? 0 : v.CompareTo(data[valueIndex][i - 1]);
                 if (daysSinceOversold == 0 || sign <= 0)
                 {
                     if (daysSinceOverbought == 0 || sign >= 0)
