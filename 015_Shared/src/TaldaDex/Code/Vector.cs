@@ -287,7 +287,7 @@ namespace TaldaDex.Code
             for (var i = 0; i < periods; i++)
                 result[i] = this[i];
 
-            for (var i = periods; i < Dimension - periods; i++)
+            for (var i = 0; i < Dimension - periods; i++)
             {
                 // The window starts at i + 1 and its fitted end value is written at i + periods,
                 // its last element.
