@@ -403,10 +403,10 @@ namespace TaldaDex.Code
             var cd_time = pivotTime(ab, xa);
             var xabLeg = pivotPrice(cd, bc);
             var abcLeg = pivotPrice(ab, xa);
-            // This is integer division, so the AB=CD time ratio is truncated. A 9-bar CD over a
-            // 10-bar XB gives 0, and only an exact 1 can fall within 0.9 to 1.1. A zero xb throws
-            // DivideByZeroException.
-            var shanceptime = cd_time / xb;
+            // This is the AB=CD time ratio of the CD leg over the XB leg. A 9-bar CD over a
+            // 10-bar XB gives 0.9, which falls within 0.9 to 1.1. A zero xb gives Infinity or
+            // NaN, which fails that range.
+            var shanceptime = (float)cd_time / xb;
             var sharpercentage = abcLeg / xabLeg;
             // This is 1 when A is the lowest point and D the highest with C below B, meaning a
             // rising ABCD. It is -1 for the mirror case and 0 otherwise. The ABCD family requires
