@@ -125,8 +125,8 @@ namespace MarketView
             //
             var s = new List<ITreeNode>();
             // Only the records in the visible scrolling range are taken, in their display order.
-            // Rows filtered out or outside that range are not added.
-            foreach (DataRecord r in this.DataPresenter.ViewableRecords)
+            // Rows filtered out or outside that range are not added, nor group-by or summary rows.
+            foreach (DataRecord r in this.DataPresenter.ViewableRecords.OfType<DataRecord>())
             {
                 s.Add( (r.DataItem as CalculatedRow).Symbol);
             }
