@@ -62,7 +62,7 @@ namespace MarketView
 					new XComment(string.Join("###", item.SelectedPermissions())),
 					new XElement(Presentation + "Paragraph", new XAttribute("date", (item.HideDate ? UndatedDate(item.DateUtc) : item.DateUtc).ToString("o"))),
 					new XElement(Presentation + "Paragraph", string.IsNullOrEmpty(item.Tail) ? item.Header : item.Header + ". " + item.Tail),
-					new XElement("Hyperlink", new XAttribute("NavigateUri", AnnouncementFormatter.Escape(item.Hyperlink ?? "")))))).ToString();
+					new XElement(Presentation + "Hyperlink", new XAttribute("NavigateUri", AnnouncementFormatter.Escape(item.Hyperlink ?? "")))))).ToString();
 
 		private static DateTime UndatedDate(DateTime date) => date.Year >= 2900 ? date.AddYears(-1000) : new DateTime(1900, 1, 1);
 	}
