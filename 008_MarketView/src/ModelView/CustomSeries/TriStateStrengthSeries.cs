@@ -122,7 +122,7 @@ namespace ModelView.CustomSeries
             var i = -1;
             // Values are ordered by timestamp so that index i matches the i-th category on the
             // axis.
-            foreach (ComputedValueHolder? valueHolder in values.OrderBy(value => value.TimeStamp))
+            foreach (ComputedValueHolder? valueHolder in values.OrderBy(value => value?.TimeStamp))
             {
                 i++;
                 if (valueHolder?.Value is null)
