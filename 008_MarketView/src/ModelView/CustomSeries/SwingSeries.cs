@@ -65,7 +65,7 @@ namespace ModelView.CustomSeries
 
         protected override IEnumerable<UIElement> CreateUIElements()
         {
-            var values = (ItemsSource as IEnumerable<ComputedValueHolder>)?.OrderBy(a => a.TimeStamp).ToList();
+            var values = (ItemsSource as IEnumerable<ComputedValueHolder>)?.OrderBy(a => a?.TimeStamp).ToList();
             if (values == null)
                 yield break;
 
