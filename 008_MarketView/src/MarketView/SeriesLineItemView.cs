@@ -35,7 +35,7 @@ namespace MarketView
             // A line whose Style holds raw style text keeps its own saved style; any other
             // line starts from the supplied style.
             if (StyleExtensions.IsRawStyleText(Line.Style))
-                MarkerStyle = StyleExtensions.ParseStyleText(Line.Style, targetStyle);
+                MarkerStyle = StyleExtensions.ParseStyleText(Line.Style, targetStyle) ?? targetStyle;
             else
                 MarkerStyle = targetStyle;
 
