@@ -56,7 +56,7 @@ namespace MarketView
 
             if (StyleExtensions.IsRawStyleText(line.Style))
             {
-                newStyle = StyleExtensions.ParseStyleText(line.Style, _defaultStyle);
+                newStyle = StyleExtensions.ParseStyleText(line.Style, _defaultStyle) ?? _defaultStyle;
             }
             else
             {
