@@ -30,7 +30,7 @@ namespace MarketView
             // setter to read.
             if (StyleExtensions.IsRawStyleText(ChartLineRef.Style))
             {
-                ChartLineRefStyle = StyleExtensions.ParseStyleText(ChartLineRef.Style, Styling);
+                ChartLineRefStyle = StyleExtensions.ParseStyleText(ChartLineRef.Style, Styling) ?? Styling;
             }
             else
             {
