@@ -65,7 +65,8 @@ namespace MarketView
                     (
                         Holder004.Invoke(line),
                         baseStyle
-                    );
+                    )
+                    ?? baseStyle;
             }
             else
             {
