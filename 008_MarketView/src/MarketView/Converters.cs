@@ -94,9 +94,9 @@ namespace MarketView
             {
                 double width = (double)values[0];
                 double padding;
-                // The padding comes from the converter parameter; if it is missing or does not
-                // parse, it is 0.
-                if (!double.TryParse(parameter?.ToString(), out padding))
+                // The padding comes from the converter parameter, read with the invariant
+                // culture; if it is missing or does not parse, it is 0.
+                if (!double.TryParse(parameter?.ToString(), System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out padding))
                     padding = 0;
                 // The space left after width and padding, floored at 0. For example, 300 total, 20
                 // padding and 250 width leave 30; a width of 290 would give 0, not -10.
