@@ -332,7 +332,7 @@ namespace Shared
         /// <summary>
         /// Gives each bar's volume as a percent above or below the trailing average. With an
         /// average of 1000 and volume 1500 the value is 50.00. The first periods entries are NaN,
-        /// and bars must hold at least periods bars.
+        /// and all of them when bars hold fewer than periods bars.
         /// </summary>
         private static float[] VolumePrcAvg(IList<IBar> bars, int periods)
         {
@@ -343,7 +343,7 @@ namespace Shared
 
             var values = new float[bars.Count];
             float sum = 0;
-            for (var index = 0; index < periods; index++)
+            for (var index = 0; index < periods && index < bars.Count; index++)
             {
                 sum += bars[index].Volume;
                 values[index] = float.NaN;
