@@ -412,7 +412,7 @@ namespace Shared
 
 	    adx = FastMathHelper.RunningMovingAverage(rawADX, periods);
 
-	    float? threshold = constantValues?.FirstOrDefault(v => "At20".IsSame(v.key)).value;
+	    float? threshold = constantValues?.Where(v => "At20".IsSame(v.key)).Select(v => (float?)v.value).FirstOrDefault();
 
 	    if (adx.Length >= 2)
 	    {
@@ -535,8 +535,8 @@ namespace Shared
 		outdaysAbove = ValueHelper.AsArray<float>(float.NaN, bars.Count),
 		outdaysBelow = ValueHelper.AsArray<float>(float.NaN, bars.Count);
 
-	    float? threshB = constantValues?.FirstOrDefault(v => "Oversold".IsSame(v.key)).value;
-	    float? threshA = constantValues?.FirstOrDefault(v => "Overbought".IsSame(v.key)).value;
+	    float? threshB = constantValues?.Where(v => "Oversold".IsSame(v.key)).Select(v => (float?)v.value).FirstOrDefault();
+	    float? threshA = constantValues?.Where(v => "Overbought".IsSame(v.key)).Select(v => (float?)v.value).FirstOrDefault();
 
 	    float daysAbove = float.NaN, daysBelow = float.NaN;
 	    for (int i = 1; i < bars.Count; i++)
@@ -711,8 +711,8 @@ namespace Shared
 	internal static (float[] outks, float[] sks, float[] sds, float[] oop, float[] oos) Stochastic(IList<IBar> bars, int periods, int kPeriods, int dPeriods, MovingAverageType movingAverageType, CalcOptions options, IEnumerable<(string key, float value)> constantValues)
 	{
 	    FastMathPredictive.GetValues(bars.Count, periods, out float[] outks);
-	    float? threshB = constantValues?.FirstOrDefault(v => "Oversold".IsSame(v.key)).value;
-	    float? threshA = constantValues?.FirstOrDefault(v => "Overbought".IsSame(v.key)).value;
+	    float? threshB = constantValues?.Where(v => "Oversold".IsSame(v.key)).Select(v => (float?)v.value).FirstOrDefault();
+	    float? threshA = constantValues?.Where(v => "Overbought".IsSame(v.key)).Select(v => (float?)v.value).FirstOrDefault();
 
 	    float overboughtDays = float.NaN, oversoldDays = float.NaN;
 	    float[]
@@ -849,8 +849,8 @@ namespace Shared
 	    FastMathPredictive.GetValues(bars.Count, periods + 1, out float[] outbelow);
 	    float[] outflip = ValueHelper.AsArray<float>(float.NaN, bars.Count);
 
-	    float? threshB = constantValues?.FirstOrDefault(v => "Oversold".IsSame(v.key)).value;
-	    float? threshA = constantValues?.FirstOrDefault(v => "Overbought".IsSame(v.key)).value;
+	    float? threshB = constantValues?.Where(v => "Oversold".IsSame(v.key)).Select(v => (float?)v.value).FirstOrDefault();
+	    float? threshA = constantValues?.Where(v => "Overbought".IsSame(v.key)).Select(v => (float?)v.value).FirstOrDefault();
 
 	    float overboughtDays = float.NaN, oversoldDays = float.NaN, aboveDays = float.NaN, belowDays = float.NaN;
 
@@ -916,8 +916,8 @@ namespace Shared
 	    //Prices can be used instead of typical prices for equities, some futures and related derivatives
 	    DaysAboveBelowCounter counter = new DaysAboveBelowCounter
 	    {
-		LowerThreshold = constantValues?.FirstOrDefault(v => "Oversold".IsSame(v.key)).value ?? 20,
-		UpperThreshold = constantValues?.FirstOrDefault(v => "Overbought".IsSame(v.key)).value ?? 80
+		LowerThreshold = constantValues?.Where(v => "Oversold".IsSame(v.key)).Select(v => (float?)v.value).FirstOrDefault() ?? 20,
+		UpperThreshold = constantValues?.Where(v => "Overbought".IsSame(v.key)).Select(v => (float?)v.value).FirstOrDefault() ?? 80
 	    };
 
 	    float[] typicalPrice = bars.Select(b => b.Typical).ToArray();
