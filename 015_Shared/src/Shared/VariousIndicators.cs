@@ -470,8 +470,8 @@ namespace Shared
       float lrsiL0 = 0, lrsiL1 = 0, lrsiL2 = 0, lrsiL3 = 0;
       float lrsiL0Prev = 0, lrsiL1Prev = 0, lrsiL2Prev = 0, lrsiL3Prev = 0;
 
-      var overSold = constantValues?.FirstOrDefault(v => v.tag.IsSame("OS")).value;
-      var overBought = constantValues?.FirstOrDefault(v => v.tag.IsSame("OB")).value;
+      var overSold = constantValues?.Where(v => v.tag.IsSame("OS")).Select(v => (float?)v.value).FirstOrDefault();
+      var overBought = constantValues?.Where(v => v.tag.IsSame("OB")).Select(v => (float?)v.value).FirstOrDefault();
 
       float daysAboveValue = float.NaN;
       float daysBelowValue = float.NaN;
