@@ -201,11 +201,11 @@ namespace Shared
         /// <returns>Psychological Indicator</returns>
         internal static (float[], float[], float[], float[], float[], float[]) PSI(IList<IBar> bars, int shortPeriods, int longPeriods, IEnumerable<(string Name, float Value)> constantValues)
         {
-            // When constantValues is null, or has no "Lower" or "Upper" entry, the default tuple's
-            // Value (0) or null is used. Every comparison against a null level is false, so the
-            // gap counters below never reset.
-            float? lower = constantValues?.FirstOrDefault(v => StringHelper.IsSame(v.Name, "Lower")).Value;
-            float? upper = constantValues?.FirstOrDefault(v => StringHelper.IsSame(v.Name, "Upper")).Value;
+            // When constantValues is null, or has no "Lower" or "Upper" entry, that level is null.
+            // Every comparison against a null level is false, so the gap counters below never
+            // reset.
+            float? lower = constantValues?.Where(v => StringHelper.IsSame(v.Name, "Lower")).Select(v => (float?)v.Value).FirstOrDefault();
+            float? upper = constantValues?.Where(v => StringHelper.IsSame(v.Name, "Upper")).Select(v => (float?)v.Value).FirstOrDefault();
             if (!FastMathPredictive.GetValues(bars.Count, longPeriods, out float[] psiValues))
             {
                 return (psiValues, null, null, null, null, null);
@@ -1093,8 +1093,8 @@ namespace Shared
             float[] maxStreakCount = new float[bars.Count];
             float[] approachingMinStreakCount = new float[bars.Count];
             float[] approachingMaxStreakCount = new float[bars.Count];
-            float? oversold = constantValues?.FirstOrDefault(v => StringHelper.IsSame(v.Name, "Oversold")).Value;
-            float? overbought = constantValues?.FirstOrDefault(v => StringHelper.IsSame(v.Name, "Overbought")).Value;
+            float? oversold = constantValues?.Where(v => StringHelper.IsSame(v.Name, "Oversold")).Select(v => (float?)v.Value).FirstOrDefault();
+            float? overbought = constantValues?.Where(v => StringHelper.IsSame(v.Name, "Overbought")).Select(v => (float?)v.Value).FirstOrDefault();
             float minCount = float.NaN;
             float maxCount = float.NaN;
             float approachingMinCount = float.NaN;
