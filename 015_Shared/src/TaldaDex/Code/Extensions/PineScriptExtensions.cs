@@ -132,11 +132,11 @@ namespace TaldaDex.Code.Extensions
         }
 
         /// <summary>
-        /// Element at index - prev, or default(T) when that falls before the start. ElementAt walks
-        /// non-list sources from the start each time.
+        /// Element at index - prev, by default the one before index, or default(T) when that falls
+        /// before the start. ElementAt walks non-list sources from the start each time.
         /// </summary>
         public static T Prev<T>(this IEnumerable<T> source, int index,
-            int prev = 0)
+            int prev = 1)
         {
             if (index - prev < 0)
             {
