@@ -71,5 +71,18 @@ namespace Tests
             Assert.True(strategy.AppendStep(3, TradeAction.Sell, 12f));
             Assert.Same(strategy.Steps[1], strategy.Steps[0].GetCorrespondingClosingStep());
         }
+
+        [Fact]
+        public void TradingStrategy_pairs_a_close_on_the_opening_bar_with_that_opening()
+        {
+            var strategy = new TradingStrategy();
+            strategy.AppendStep(5, TradeAction.Buy, 10f);
+            strategy.AppendStep(5, TradeAction.Sell, 11f);
+            strategy.AppendStep(9, TradeAction.Buy, 12f);
+            strategy.AppendStep(9, TradeAction.Sell, 13f);
+
+            Assert.Same(strategy.Steps[1], strategy.Steps[0].GetCorrespondingClosingStep());
+            Assert.Same(strategy.Steps[3], strategy.Steps[2].GetCorrespondingClosingStep());
+        }
     }
 }

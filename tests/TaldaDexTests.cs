@@ -36,6 +36,24 @@ namespace Tests
         }
 
         [Fact]
+        public void Adx_of_a_steady_rise_is_100_from_its_first_full_window()
+        {
+            var bars = Enumerable.Range(0, 10).Select(i => (IBar)Bar(Start.AddDays(i), 10 + i, 11 + i, 9 + i, 10 + i)).ToList();
+
+            var adx = Compute(bars, "ADX(3)")[0];
+
+            Assert.All(adx.Skip(2), v => Assert.Equal(100f, v, 3));
+        }
+
+        [Fact]
+        public void Volume_percent_of_average_with_fewer_bars_than_periods_is_NaN()
+        {
+            var bars = Enumerable.Range(0, 3).Select(i => (IBar)Bar(Start.AddDays(i), 10, 10, 10, 10, 100)).ToList();
+
+            Assert.All(Compute(bars, "VolPrcAvg(5)")[0], v => Assert.True(float.IsNaN(v)));
+        }
+
+        [Fact]
         public void Compound_cross_reports_direction_age_and_value()
         {
             var (outputs, _) = FastMathPredictive.ComputeCompoundFormulaValues(new List<IBar>(), new string[0], "X", "Cross",
@@ -63,6 +81,19 @@ namespace Tests
         }
 
         [Fact]
+        public void Fibonacci_retracements_when_the_predicted_extremes_are_never_beaten()
+        {
+            var bars = Enumerable.Range(0, 10).Select(i => (IBar)Bar(Start.AddDays(i), 100, 101, 99, 100)).ToList();
+            (bars[9].PHigh, bars[9].PLow) = (110, 90);
+
+            var values = Compute(bars, "PFibRet(true,Week)");
+
+            // The trend ends on the predicted bar, so no retracement level is drawn yet.
+            Assert.All(values[3], v => Assert.True(float.IsNaN(v)));
+            Assert.Equal(bars.Count, values[3].Length);
+        }
+
+        [Fact]
         public void Swing_highs_and_lows()
         {
             var highs = new[] { 1f, 2f, 5f, 2f, 1f, 3f, 4f, 6f, 2f };
@@ -75,6 +106,34 @@ namespace Tests
             Assert.Equal(5f, swingHighs[2][2]); // the next higher high is 5 bars later
             Assert.Single(swingHighs[0], v => !float.IsNaN(v));
             Assert.Equal(2f, swingLows[0][2]);
+        }
+
+        [Fact]
+        public void Resistance_level_runs_to_the_bar_after_the_next_swing_high()
+        {
+            var highs = new[] { 1f, 2f, 5f, 2f, 1f, 2f, 6f, 2f, 1f, 1f };
+            var bars = highs.Select((h, i) => (IBar)Bar(Start.AddDays(i), h, h, h, h)).ToList();
+
+            Assert.Equal(new[] { 0f, 0f, 0f, 0f, 5f, 5f, 5f, 5f, 6f, 6f }, Swing.CalculateResistanceLevels(bars, false));
+        }
+
+        [Fact]
+        public void Correlation_covers_count_values()
+        {
+            Assert.Equal(0f, Statistical.ComputeCorrelation(new[] { 1f, 2f, 3f }, new[] { 3f, 2f, 3f }, 3), 5);
+        }
+
+        [Fact]
+        public void Ichimoku_spans_keep_one_length_with_fewer_future_bars_than_kijun()
+        {
+            var bars = Enumerable.Range(0, 20).Select(i => (IBar)Bar(Start.AddDays(i), 10 + i, 11 + i, 9 + i, 10 + i)).ToList();
+            var future = new List<IBar> { Bar(Start.AddDays(20), 30, 31, 29, 30), Bar(Start.AddDays(21), 31, 32, 30, 31) };
+
+            Shared.Code.Predictive.Dean.CalculateIchimokuAICloud(bars, future, 3, 5, 7, true, out var spanA, out var spanB,
+                out _, out _, out _, out _, out _, out _, out _, out _, out _);
+
+            Assert.Equal(22, spanA.Length);
+            Assert.Equal(22, spanB.Length);
         }
 
         [Fact]
@@ -93,6 +152,20 @@ namespace Tests
             Assert.Equal(12, index.Length);
             Assert.Equal(1200f / 1212f, index[0], 4);
             Assert.Equal(1344f / 1212f, index[11], 4);
+        }
+
+        [Fact]
+        public void Seasonal_index_of_daily_bars()
+        {
+            List<IBar> Weekdays(int firstYear, int years, int hour) =>
+                Enumerable.Range(0, (new DateTime(firstYear + years, 1, 1) - new DateTime(firstYear, 1, 1)).Days)
+                    .Select(d => new DateTime(firstYear, 1, 1).AddDays(d).AddHours(hour))
+                    .Where(day => day.DayOfWeek != DayOfWeek.Saturday && day.DayOfWeek != DayOfWeek.Sunday)
+                    .Select(day => (IBar)Bar(day, 100, 100, 100, 100)).ToList();
+
+            // One full middle year is enough, and a time of day on the bars is ignored.
+            Assert.Equal(261, Seasonal.SeasonalIndex(Weekdays(2020, 3, 0)).Length);
+            Assert.Equal(261, Seasonal.SeasonalIndex(Weekdays(2019, 4, 9)).Length);
         }
 
         [Fact]
@@ -119,6 +192,18 @@ namespace Tests
 
             var patterns = found[bars[11].StartTime].PatternList;
             Assert.Contains(patterns, p => p.PatternType == CandlestickPatternType.Engulfing && p.Bullish == true);
+        }
+
+        [Fact]
+        public void Candlestick_patterns_find_a_rising_window()
+        {
+            var bars = Enumerable.Range(0, 10).Select(i => (IBar)Bar(Start.AddDays(i), 100 + 2 * i, 102 + 2 * i, 99 + 2 * i, 101 + 2 * i)).ToList();
+            bars.Add(Bar(Start.AddDays(10), 123, 125, 122, 124));
+
+            var found = CandlestickPatterns.FindPatterns(bars, new CandlestickPatterns.Parameters {
+                Periods = 5, SelectionCriteria = type => true, ConfidenceLevelCriteria = pattern => true });
+
+            Assert.Contains(found[bars[10].StartTime].PatternList, p => p.PatternType == CandlestickPatternType.RisingWindow && p.Bullish == true);
         }
     }
 }
