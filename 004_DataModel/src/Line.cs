@@ -148,15 +148,15 @@ namespace DataModel
 
 			set
 			{
-				// Null becomes an empty string. A null value when Style is already empty falls
-				// into the else branch and throws a NullReferenceException.
+				// Null becomes an empty string. A null value when Style is already empty changes
+				// nothing.
 				if ((value == null) && (!Style.Equals(string.Empty)))
 				{
 					NotifyPropertyChanging("Style");
 					current.Style = string.Empty;
 					NotifyPropertyChanged("Style");
 				}
-				else if (!value.Equals(this.Style))
+				else if (value != null && !value.Equals(this.Style))
 				{
 					NotifyPropertyChanging("Style");
 					current.Style = value;
@@ -197,15 +197,14 @@ namespace DataModel
 
 			set
 			{
-				// Same null rule as Style: null with an already empty key throws in the else
-				// branch.
+				// Same null rule as Style: null with an already empty key changes nothing.
 				if ((value == null) && (!ItemKey.Equals(string.Empty)))
 				{
 					NotifyPropertyChanging("ItemKey");
 					current.ItemKey = string.Empty;
 					NotifyPropertyChanged("ItemKey");
 				}
-				else if (!value.Equals(ItemKey))
+				else if (value != null && !value.Equals(ItemKey))
 				{
 					NotifyPropertyChanging("ItemKey");
 					current.ItemKey = value;
