@@ -79,6 +79,63 @@ namespace Tests
         }
 
         [Fact]
+        public void RejectedTemplateChangesBringBackItsViews()
+        {
+            var template = new Template { Name = "Mine", RefID = Guid.NewGuid() };
+            template.AddOrReplaceTemplateView(new HistoryGrid());
+            template.AcceptChanges();
+
+            template.RemoveTemplateViewFor(ViewType.HistoryGrid);
+            template.RejectChanges();
+
+            Assert.True(template.HasViewFor(ViewType.HistoryGrid));
+        }
+
+        [Fact]
+        public void TiledTemplateCopyTakesNameAndLayout()
+        {
+            var tiled = new TiledTemplate { Name = "Four" };
+            tiled.SetChildTemplateRefIds(Enumerable.Range(0, 4).Select(_ => Guid.NewGuid()), TilesLayout.TwoRowsTwoCols);
+
+            var copy = new TiledTemplate();
+            copy.Copy(tiled);
+
+            Assert.Equal(("Four", TilesLayout.TwoRowsTwoCols), (copy.Name, copy.Layout));
+            Assert.Equal(tiled.GetChildTemplateRefIds(), copy.GetChildTemplateRefIds());
+        }
+
+        [Fact]
+        public void CancelledEditReturnsToTheSavedValuesAndANewRecordStaysNew()
+        {
+            var category = new Category { Name = "Energy" };
+            category.BeginEdit();
+            category.EndEdit();
+            Assert.Equal(SavedState.New, category.SavedState);
+
+            category.AcceptChanges();
+            category.Name = "Oil";
+            category.BeginEdit();
+            category.Name = "Gas";
+            category.CancelEdit();
+
+            Assert.Equal(("Energy", SavedState.Synchronized), (category.Name, category.SavedState));
+        }
+
+        [Fact]
+        public void ExchangeHolidaysStartEmptyAndACopyKeepsItsOwn()
+        {
+            var exchange = new Exchange { ID = 3 };
+            Assert.True(exchange.AddHoliday(new Holiday { Name = "New Year", Celebrated = new DateTime(2026, 1, 1) }));
+
+            var copy = new Exchange();
+            copy.Copy(exchange);
+            copy.ClearAllHolidays();
+
+            Assert.Equal(new[] { new DateTime(2026, 1, 1) }, exchange.Holidays);
+            Assert.Empty(copy.Holidays);
+        }
+
+        [Fact]
         public void IndicatorRoundTripsWithItemsAndParameters()
         {
             var read = RoundTrip(NewIndicator(9, "MA"));

@@ -116,6 +116,20 @@ namespace Tests
         }
 
         [Fact]
+        public void XmlHelperReadsBackANegativeDecimal()
+        {
+            var xml = new StringBuilder();
+            using (var writer = XmlWriter.Create(xml))
+            {
+                writer.WriteStartElement("Item");
+                writer.WriteElementDecimal("Change", -12.50m);
+                writer.WriteEndElement();
+            }
+
+            Assert.Equal(-12.50m, XElement.Parse(xml.ToString()).GetDecimalValue("Change"));
+        }
+
+        [Fact]
         public void BusinessDaysSkipTheWeekend()
         {
             var friday = new DateTime(2024, 3, 15);
@@ -130,6 +144,13 @@ namespace Tests
         {
             Assert.Equal(5, "abc".ToInt(5));
             Assert.Equal(TimeSpan.Zero, "soon".ParseAs(default(TimeSpan)));
+        }
+
+        [Fact]
+        public void ConversionToBoolKeepsTheCallersDefault()
+        {
+            Assert.True("maybe".To(true));
+            Assert.False("maybe".To(false));
         }
     }
 }
