@@ -264,9 +264,14 @@ namespace DataModel
 		{
 			base.DoBackupInstanceData();
 
-			// The lists are shared with the snapshot, so lines added or removed in place are not
-			// undone on restore; only scalar fields and replaced lists are.
-			this.backup = current;
+			// The snapshot holds its own lists, so lines added or removed in place are undone on
+			// restore, as SetLines relies on.
+			var data = current;
+			data.CustomLines = new List<CustomLine>(current.CustomLines);
+			data.Lines = new List<Line>(current.Lines);
+			data.Annotations = new List<Annotation>(current.Annotations);
+			data.RiskManagementTools = new List<RiskManagement>(current.RiskManagementTools);
+			this.backup = data;
 		}
 
 		protected override void DoClearBackupData()
