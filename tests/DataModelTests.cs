@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
@@ -89,6 +90,18 @@ namespace Tests
             template.RejectChanges();
 
             Assert.True(template.HasViewFor(ViewType.HistoryGrid));
+        }
+
+        [Fact]
+        public void RefusedLinesLeaveTheChartItsOwn()
+        {
+            var chart = new Chart { Name = "chart" };
+            chart.AddLine(new Line { ItemKey = "MA.Fast" });
+            chart.AcceptChanges();
+
+            Assert.False(chart.SetLines(new List<Line> { new Line { ItemKey = "RSI" }, new Line { ItemKey = "RSI" } }));
+
+            Assert.Equal("MA.Fast", chart.GetLines().Single().ItemKey);
         }
 
         [Fact]
