@@ -3,7 +3,11 @@ using System.Collections.Generic;
 using System.Data.SQLite;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
 using System.Threading;
+using System.Threading.Tasks;
 using BusinessServer;
 using DataAccess;
 using DataModel;
@@ -120,6 +124,22 @@ namespace Tests
         }
 
         [Fact]
+        public void Bull_bear_gauge_scores_every_bar_when_the_service_holds_more_dates_than_bars()
+        {
+            var days = new[] { 10, 11, 12 }.Select(day => new DateTime(2025, 3, day)).ToArray();
+            env.Store("bullbear/5", new BullBearData { History = days.Select(day => new BullBearHistoryItem { Date = day,
+                CorrelatedMarketValues = new[] { new BullBearCorrelatedSymbolItem { SymbolId = 6, Correlation = 1, Value = 1 } } }).ToArray() });
+            var bars = days.Skip(1).Select(day => (IBar)Bar(day, 1, 1, 1, 1)).ToList();
+
+            float[][] values;
+            using (DataService.DataService.Start(env.ServiceFolder, env.Port))
+                (values, _) = CalculateIndicator.Calculate(bars, Symbol5, false, bars, new List<IBar>(), new Indicator { Abbreviation = "BullBearGauge" }, false, null, null);
+
+            // One positively correlated market, rising: the top score on both bars.
+            Assert.Equal(new[] { 100f, 100f }, values[0]);
+        }
+
+        [Fact]
         public void Firman_seasonal_forecasts_the_month_from_the_same_month_of_earlier_years()
         {
             // Two bars a month from 2024 on: every March rises (open 100, high 110, low 95), every February falls.
@@ -158,6 +178,23 @@ namespace Tests
 
             Assert.Equal((mine.RefID, "Mine", false), (read.RefID, read.Name, read.IsSystemTemplate));
             Assert.Same(read, TemplateManager.Instance.GetTemplate(mine.RefID));
+        }
+
+        [Fact]
+        public void System_template_loaded_at_start_is_deleted_from_the_public_folder()
+        {
+            var path = Path.Combine(PathManager.Instance.PublicTemplatesDirectory, "Public.template");
+            var template = new Template { Name = "Public", RefID = Guid.NewGuid() };
+            template.AddOrReplaceTemplateView(new Chart());
+            new XmlSerializationStrategy<Template> { FileExtension = ".template" }.Serialize(template, path);
+            TemplateManager.Instance.LoadSystemTemplates(new List<Exception>());
+            var loaded = TemplateManager.Instance.Templates.Single(t => t.Name == "Public");
+
+            TemplateManager.Instance.DeleteTemplate(loaded);
+            TemplateManager.Instance.RemoveTemplate(path);
+
+            Assert.False(File.Exists(path));
+            Assert.DoesNotContain(TemplateManager.Instance.Templates, t => t.Name == "Public");
         }
 
         [Fact]
@@ -277,6 +314,39 @@ namespace Tests
             using (DataService.DataService.Start(env.ServiceFolder, env.Port))
                 new DownloadTODS(null).ProcessDatabaseFile(false).Wait();
             Assert.Equal(modified, File.GetLastWriteTime(database));
+        }
+
+        [Fact]
+        public void Download_that_breaks_off_leaves_no_partial_file_so_it_is_fetched_again()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            // Each request gets the first chunk of the file, and then the connection is closed.
+            Task.Run(() =>
+            {
+                for (var i = 0; i < 2; i++)
+                {
+                    using var client = listener.AcceptTcpClient();
+                    var stream = client.GetStream();
+                    stream.Read(new byte[4096], 0, 4096);
+                    var response = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nTransfer-Encoding: chunked\r\n\r\na\r\n<Page>    \r\n");
+                    stream.Write(response, 0, response.Length);
+                }
+            });
+            var file = Path.Combine(env.Dir, "News", "StartPage.xaml");
+            Directory.CreateDirectory(Path.GetDirectoryName(file));
+            File.WriteAllText(file, "<Page/>");
+            var url = $"http://127.0.0.1:{((IPEndPoint)listener.LocalEndpoint).Port}/StartPage.xaml";
+
+            try
+            {
+                Assert.ThrowsAny<Exception>(() => new DownloadTODS(null).DownloadFileData(new DownloadTODS.FileData { CloudUri = url, LocalFile = file }));
+            }
+            finally
+            {
+                listener.Stop();
+            }
+            Assert.False(File.Exists(file));
         }
 
         [Fact]

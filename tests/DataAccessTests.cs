@@ -61,6 +61,28 @@ namespace Tests
         }
 
         [Fact]
+        public void Bars_the_cache_refuses_make_the_insert_throw()
+        {
+            var day = DateTime.Today.AddDays(-10);
+            using var bars = new BarsSchemaManager();
+            // Two bars of one start time break the unique index of the bars table.
+            Assert.ThrowsAny<SQLiteException>(() => bars.SQLBulkInsert(1, BarDuration.Day, new[] { Bar(1, day, 10), Bar(1, day, 11) }));
+        }
+
+        [Fact]
+        public void Neural_data_without_accuracy_or_error_loads_with_those_values_empty()
+        {
+            using var bars = new BarsSchemaManager();
+            bars.Startup();
+            bars.ExecuteNonQuery("INSERT INTO [NeuralData] (SymbolId, Duration, PredictionId, Accuracy, Error) VALUES (1, 7, 2, NULL, 0.5), (1, 7, 3, 0.75, NULL)");
+
+            var items = bars.LoadNeuralData().OrderBy(i => i.PredictionType).ToList();
+
+            Assert.Equal(new float?[] { null, 0.75f }, items.Select(i => i.Accuracy));
+            Assert.Equal(new float?[] { 0.5f, null }, items.Select(i => i.Error));
+        }
+
+        [Fact]
         public void Purge_drops_bars_older_than_their_durations_window_and_marks_the_new_first_bar()
         {
             var old = DateTime.Today.AddYears(-6);

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Data.SQLite;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -140,6 +141,20 @@ namespace Tests
             Assert.True(provider.GetBars(symbol, BarDuration.Day, new DateTime(2024, 3, 4), new DateTime(2024, 3, 5), null, null, null).IsEmpty());
             Assert.IsAssignableFrom<CommunicationException>(seen);
             Assert.False(provider.IsOnline);
+        }
+
+        [Fact]
+        public void CacheWriteErrorGoesToOnErrorSetAfterConstruction()
+        {
+            var monday = new DateTime(2024, 3, 4);
+            // The service sends the same day twice, which the cache's unique index refuses.
+            Store("bars/9_Day", new[] { new PBarData { StartTime = monday, Close = 1 }, new PBarData { StartTime = monday, Close = 2 } });
+            var provider = NewProvider();
+            Exception seen = null;
+            provider.OnError = e => (seen = e) != null;
+
+            Assert.Single(provider.GetBars(new Symbol { ID = 9 }, BarDuration.Day, monday, monday, null, null, null).Bars);
+            Assert.IsType<SQLiteException>(seen);
         }
     }
 }
