@@ -135,7 +135,7 @@ namespace ModelView.CustomSeries
         }
 
         /// <summary>
-        /// State of the level-line sequence that MoveNext (PredictedTrueRangeSeries.7) steps through.
+        /// State of the level-line sequence that MoveNext (PredictedTrueRangeSeries.LevelLines) steps through.
         /// </summary>
         private sealed partial class FrameworkElementIterator
         {
