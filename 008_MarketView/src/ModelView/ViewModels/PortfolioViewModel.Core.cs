@@ -447,7 +447,7 @@ namespace ModelView.ViewModels
     internal sealed partial class PortfolioViewModel
     {
         /// <summary>
-        /// The other part of the fire-and-forget open (see PortfolioViewModel.4.cs): it awaits OpenAsync
+        /// The other part of the fire-and-forget open (see PortfolioViewModel.StateMachines.cs): it awaits OpenAsync
         /// and reports an exception through the void builder.
         /// </summary>
         private partial struct OpenAsyncStateMachine
