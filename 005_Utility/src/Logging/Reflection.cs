@@ -325,7 +325,7 @@ namespace Utility.Logging
         {
             var stackTrace = new StackTrace();
             StackFrame stackFrame;
-            Type class1 = null;
+            Type referenceClass = null;
             for (var index = 0; index < stackTrace.FrameCount; ++index)
             {
                 stackFrame = stackTrace.GetFrame(index);
@@ -335,9 +335,9 @@ namespace Utility.Logging
                 var declaringType = stackFrame.GetMethod().DeclaringType;
                 if (declaringType != typeof(Reflection))
                 {
-                    if (class1 == null)
-                        class1 = declaringType;
-                    else if ((option != CallerOption.Logging || !(declaringType == typeof(Log)) && !(declaringType == typeof(LogTimer)) && !(declaringType == typeof(LogOpener))) && (option != CallerOption.Namespace || !(declaringType != null) || !(declaringType.Namespace == class1.Namespace)) && (option == CallerOption.Method || !(declaringType == class1)))
+                    if (referenceClass == null)
+                        referenceClass = declaringType;
+                    else if ((option != CallerOption.Logging || !(declaringType == typeof(Log)) && !(declaringType == typeof(LogTimer)) && !(declaringType == typeof(LogOpener))) && (option != CallerOption.Namespace || !(declaringType != null) || !(declaringType.Namespace == referenceClass.Namespace)) && (option == CallerOption.Method || !(declaringType == referenceClass)))
                         return stackFrame;
                 }
             }
