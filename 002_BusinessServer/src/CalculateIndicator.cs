@@ -222,9 +222,8 @@ namespace BusinessServer
                     values = extra != null ? new[] { new[] { float.NaN } } : null;
                     break;
                 case "COT":
-                    var (_, svar, _, _) =
+                    var (_, vars, _, _) =
                         FastMathHelper.ParseFormula(indicator.TranslatedFormula);
-                    var vars = svar;
                     int columnNumber = Convert.ToInt32(vars[0]);
                     values = BusinessMgr.Instance
                         .GetCOTData(symbol, pbars, columnNumber);
@@ -248,9 +247,8 @@ namespace BusinessServer
                         .GetCOTData(symbol, pbars, 1);
                     break;
                 case "WilCOTIndex":
-                    var (_, svar1, _, _) =
+                    var (_, vars1, _, _) =
                         FastMathHelper.ParseFormula(indicator.TranslatedFormula);
-                    var vars1 = svar1;
                     int period = Convert.ToInt32(vars1[0]);
                     values = Williams.COTIndex(pbars,
                                                period,
@@ -259,9 +257,8 @@ namespace BusinessServer
                     break;
                 case "SeasonalIndex":
                 case "SeasonalPrice":
-                    var (_, svar2, _, _) =
+                    var (_, vars2, _, _) =
                         FastMathHelper.ParseFormula(indicator.TranslatedFormula);
-                    var vars2 = svar2;
                     int lookback1 = Convert.ToInt32(vars2[0]);
 
                     // A lookback below one year yields no series rather than an error.
@@ -272,9 +269,8 @@ namespace BusinessServer
                     break;
                 case "WilSeasonal":
                 case "WilSeasonalAdjP":
-                    var (_, svar3, _, _) =
+                    var (_, vars3, _, _) =
                         FastMathHelper.ParseFormula(indicator.TranslatedFormula);
-                    var vars3 = svar3;
 
                     int lookback2 = Convert.ToInt32(vars3[0]);
                     int lookback3 = Convert.ToInt32(vars3[1]);
@@ -288,9 +284,8 @@ namespace BusinessServer
                     break;
 
                 case "WilVal":
-                    var (_, svar4, _, _) =
+                    var (_, vars4, _, _) =
                         FastMathHelper.ParseFormula(indicator.TranslatedFormula);
-                    var vars4 = svar4;
                     Symbol sp500 = GetSymbol(Convert.ToInt64(vars4[0]));
                     if (sp500 == null)
                     {
@@ -304,9 +299,8 @@ namespace BusinessServer
                     break;
 
                 case "WilCo":
-                    var (_, svar5, _, _) =
+                    var (_, vars5, _, _) =
                         FastMathHelper.ParseFormula(indicator.TranslatedFormula);
-                    var vars5 = svar5;
                     int lookback4 = Convert.ToInt32(vars5[0]);
                     float[][] lcsData = BusinessMgr.Instance.GetCOTData(symbol, pbars, 1);
                     if (lcsData == null)
@@ -319,9 +313,8 @@ namespace BusinessServer
                     break;
                 case "ADNASDAQ":
                 case "ADNYSE":
-                    var (_, svar6, _, _) =
+                    var (_, vars6, _, _) =
                         FastMathHelper.ParseFormula(indicator.TranslatedFormula);
-                    var vars6 = svar6;
                     Symbol adSymbol = GetSymbol(Convert.ToInt64(vars6[0]));
                     if (adSymbol == null)
                     {
@@ -413,9 +406,8 @@ namespace BusinessServer
                     return (false, null, null);
                 case "VIXETF":
                 case "InvVIXETF":
-                    var (_, svar7, _, _) =
+                    var (_, vars7, _, _) =
                         FastMathHelper.ParseFormula(indicator.TranslatedFormula);
-                    var vars7 = svar7;
                     Symbol vix = GetSymbol(Convert.ToInt64(vars7[0]));
                     if (vix == null)
                     {
@@ -432,9 +424,8 @@ namespace BusinessServer
                     break;
                 case "SectorFlowRS":
                 case "SectorFlowMom":
-                    var (_, svar8, _, _) =
+                    var (_, vars8, _, _) =
                         FastMathHelper.ParseFormula(indicator.TranslatedFormula);
-                    var vars8 = svar8;
                     Symbol sector = GetSymbol(Convert.ToInt64(vars8[1]));
                     if (sector == null)
                     {
@@ -451,9 +442,8 @@ namespace BusinessServer
                                                                Convert.ToInt32(vars8[0]));
                     break;
                 case "IVTrend":
-                    var (_, svar9, _, _) =
+                    var (_, vars9, _, _) =
                         FastMathHelper.ParseFormula(indicator.TranslatedFormula);
-                    var vars9 = svar9;
                     values = CalculateIVTrend(symbol, pbars);
                     break;
                 case "BullBearGauge":
