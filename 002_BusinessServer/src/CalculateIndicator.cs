@@ -222,9 +222,9 @@ namespace BusinessServer
                     values = extra != null ? new[] { new[] { float.NaN } } : null;
                     break;
                 case "COT":
-                    var (_, vars, _, _) =
+                    var (_, cotArgs, _, _) =
                         FastMathHelper.ParseFormula(indicator.TranslatedFormula);
-                    int columnNumber = Convert.ToInt32(vars[0]);
+                    int columnNumber = Convert.ToInt32(cotArgs[0]);
                     values = BusinessMgr.Instance
                         .GetCOTData(symbol, pbars, columnNumber);
 
@@ -247,9 +247,9 @@ namespace BusinessServer
                         .GetCOTData(symbol, pbars, 1);
                     break;
                 case "WilCOTIndex":
-                    var (_, vars1, _, _) =
+                    var (_, cotIndexArgs, _, _) =
                         FastMathHelper.ParseFormula(indicator.TranslatedFormula);
-                    int period = Convert.ToInt32(vars1[0]);
+                    int period = Convert.ToInt32(cotIndexArgs[0]);
                     values = Williams.COTIndex(pbars,
                                                period,
                                                BusinessMgr.Instance
@@ -257,36 +257,36 @@ namespace BusinessServer
                     break;
                 case "SeasonalIndex":
                 case "SeasonalPrice":
-                    var (_, vars2, _, _) =
+                    var (_, seasonalArgs, _, _) =
                         FastMathHelper.ParseFormula(indicator.TranslatedFormula);
-                    int lookback1 = Convert.ToInt32(vars2[0]);
+                    int lookbackYears = Convert.ToInt32(seasonalArgs[0]);
 
                     // A lookback below one year yields no series rather than an error.
-                    if (lookback1 >= 1)
-                        values = CalculateSeasonal(symbol, pbars, futureBars, indicator, lookback1);
+                    if (lookbackYears >= 1)
+                        values = CalculateSeasonal(symbol, pbars, futureBars, indicator, lookbackYears);
                     else
                         values = null;
                     break;
                 case "WilSeasonal":
                 case "WilSeasonalAdjP":
-                    var (_, vars3, _, _) =
+                    var (_, wilSeasonalArgs, _, _) =
                         FastMathHelper.ParseFormula(indicator.TranslatedFormula);
 
-                    int lookback2 = Convert.ToInt32(vars3[0]);
-                    int lookback3 = Convert.ToInt32(vars3[1]);
-                    bool useDetrend = Convert.ToBoolean(vars3[2]);
+                    int wilLookbackYears = Convert.ToInt32(wilSeasonalArgs[0]);
+                    int wilLookBack = Convert.ToInt32(wilSeasonalArgs[1]);
+                    bool useDetrend = Convert.ToBoolean(wilSeasonalArgs[2]);
                     // Williams seasonal needs more than 3 lookback years; shorter settings give
                     // null values.
-                    if (lookback2 > 3)
-                        values = CalculateWilliamsSeasonal(symbol, pbars, futureBars, indicator,  lookback2, lookback3, useDetrend);
+                    if (wilLookbackYears > 3)
+                        values = CalculateWilliamsSeasonal(symbol, pbars, futureBars, indicator,  wilLookbackYears, wilLookBack, useDetrend);
                     else
                         values = null;
                     break;
 
                 case "WilVal":
-                    var (_, vars4, _, _) =
+                    var (_, wilValArgs, _, _) =
                         FastMathHelper.ParseFormula(indicator.TranslatedFormula);
-                    Symbol sp500 = GetSymbol(Convert.ToInt64(vars4[0]));
+                    Symbol sp500 = GetSymbol(Convert.ToInt64(wilValArgs[0]));
                     if (sp500 == null)
                     {
                         values = null;
@@ -299,9 +299,9 @@ namespace BusinessServer
                     break;
 
                 case "WilCo":
-                    var (_, vars5, _, _) =
+                    var (_, wilCoArgs, _, _) =
                         FastMathHelper.ParseFormula(indicator.TranslatedFormula);
-                    int lookback4 = Convert.ToInt32(vars5[0]);
+                    int wilCoPeriods = Convert.ToInt32(wilCoArgs[0]);
                     float[][] lcsData = BusinessMgr.Instance.GetCOTData(symbol, pbars, 1);
                     if (lcsData == null)
                     {
@@ -309,13 +309,13 @@ namespace BusinessServer
                         break;
                     }
                     values = new float[1][];
-                    values[0] = Williams.WillCo(pbars, lcsData[0], lookback4);
+                    values[0] = Williams.WillCo(pbars, lcsData[0], wilCoPeriods);
                     break;
                 case "ADNASDAQ":
                 case "ADNYSE":
-                    var (_, vars6, _, _) =
+                    var (_, adArgs, _, _) =
                         FastMathHelper.ParseFormula(indicator.TranslatedFormula);
-                    Symbol adSymbol = GetSymbol(Convert.ToInt64(vars6[0]));
+                    Symbol adSymbol = GetSymbol(Convert.ToInt64(adArgs[0]));
                     if (adSymbol == null)
                     {
                         values = null;
@@ -377,38 +377,38 @@ namespace BusinessServer
                     string val = indicator.GetIndicatorParameters()?
                                           .FirstOrDefault(p => p.Name == "Periods")?
                                           .ParameterValue;
-                    int period2 = val.ToInt(0);
+                    int oscPeriod = val.ToInt(0);
                     // A negative period means "use the detected cycle": the cycle length from
                     // series 4 of a previous result passed in extraData replaces it when it is at
                     // least 4; otherwise its absolute value is used.
-                    if (period2 < 0)
+                    if (oscPeriod < 0)
                     {
                         if (extraData is float[][] results)
                         {
                             var cycleData = results?.ElementAtOrDefault(4);
                             int cycle = (int)(cycleData?.ElementAtOrDefault(0) ?? 0);
                             if (cycle >= 4)
-                                period2 = cycle;
+                                oscPeriod = cycle;
                         }
                     }
-                    period2 = Math.Abs(period2);
-                    var item2 = indicator.GetIndicatorItems()
-                                         .FirstOrDefault(i =>
-                                            i.Abbreviation == "RVTimeOsc");
-                    if (item2 != null)
+                    oscPeriod = Math.Abs(oscPeriod);
+                    var oscItem = indicator.GetIndicatorItems()
+                                           .FirstOrDefault(i =>
+                                              i.Abbreviation == "RVTimeOsc");
+                    if (oscItem != null)
                     {
-                        item2.Tag = null;
-                        string tag = $"({period2} days cycle)";
-                        item2.Tag = tag;
+                        oscItem.Tag = null;
+                        string tag = $"({oscPeriod} days cycle)";
+                        oscItem.Tag = tag;
                     }
                     // This case only sets the tag and then defers to the generic formula
                     // evaluation by reporting it as unhandled.
                     return (false, null, null);
                 case "VIXETF":
                 case "InvVIXETF":
-                    var (_, vars7, _, _) =
+                    var (_, vixArgs, _, _) =
                         FastMathHelper.ParseFormula(indicator.TranslatedFormula);
-                    Symbol vix = GetSymbol(Convert.ToInt64(vars7[0]));
+                    Symbol vix = GetSymbol(Convert.ToInt64(vixArgs[0]));
                     if (vix == null)
                     {
                         values = null;
@@ -424,9 +424,9 @@ namespace BusinessServer
                     break;
                 case "SectorFlowRS":
                 case "SectorFlowMom":
-                    var (_, vars8, _, _) =
+                    var (_, sectorArgs, _, _) =
                         FastMathHelper.ParseFormula(indicator.TranslatedFormula);
-                    Symbol sector = GetSymbol(Convert.ToInt64(vars8[1]));
+                    Symbol sector = GetSymbol(Convert.ToInt64(sectorArgs[1]));
                     if (sector == null)
                     {
                         values = null;
@@ -436,13 +436,13 @@ namespace BusinessServer
                     var sectorRecords = BarHelper.GetMatchingBars(pbars, sectorBars.ToList());
                     values = new float[1][];
                     values[0] = SectorFlow.SectorFlowIndicator(indicator.Abbreviation,
-                                                               Convert.ToInt32(vars8[2]),
+                                                               Convert.ToInt32(sectorArgs[2]),
                                                                pbars,
                                                                sectorRecords,
-                                                               Convert.ToInt32(vars8[0]));
+                                                               Convert.ToInt32(sectorArgs[0]));
                     break;
                 case "IVTrend":
-                    var (_, vars9, _, _) =
+                    var (_, ivTrendArgs, _, _) =
                         FastMathHelper.ParseFormula(indicator.TranslatedFormula);
                     values = CalculateIVTrend(symbol, pbars);
                     break;
