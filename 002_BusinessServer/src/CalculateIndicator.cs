@@ -124,7 +124,7 @@ namespace BusinessServer
                 if (function == "Compound")
                     return (lastOnly ? FastMathPredictive.ConvertToLastOnly(cindicatorValues) : cindicatorValues, null);
 
-                var options2 = new CalcOptions
+                var calcOptions = new CalcOptions
                 {
                     UseVPCalculations = true,
                     LastOnly = lastOnly,
@@ -137,7 +137,7 @@ namespace BusinessServer
                                                                     function,
                                                                     cindicatorValues,
                                                                     indicator.GetParameterStringValue,
-                                                                    options2);
+                                                                    calcOptions);
                 return (values, extra);
             }
             else
