@@ -821,11 +821,11 @@ namespace BusinessServer
                 var indToPass = getIndicator(indAbbr)?.Clone();
                 itemValues?.ForEach(itemValue =>
                 {
-                    var itemValue1 = indToPass?
-                                    .GetIndicatorItems()?
-                                    .FirstOrDefault(x => x.Name.IsSame(itemValue.itemName));
-                    if (itemValue1 != null)
-                        itemValue1.ConstantValue = itemValue.itemValue;
+                    var indicatorItem = indToPass?
+                                       .GetIndicatorItems()?
+                                       .FirstOrDefault(x => x.Name.IsSame(itemValue.itemName));
+                    if (indicatorItem != null)
+                        indicatorItem.ConstantValue = itemValue.itemValue;
                 });
                 float[][] res = indToPass != null ?
                         Calculate(pbars,
@@ -1576,11 +1576,11 @@ namespace BusinessServer
             int verifiedSeasonalStartIndex = bars.Select((b, i) => (b, i))
                                                  .FirstOrDefault(pair => pair.b.EndTime >= anchorDate).i;
             int verifiedSeasonalEndIndex = bars.Count - 1 - verifiedSeasonalStartIndex;
-            float[] expectedValues2 =  ValueHelper.Range(expectedValues, verifiedSeasonalStartIndex, verifiedSeasonalEndIndex).ToArray();
+            float[] verifiedExpectedValues =  ValueHelper.Range(expectedValues, verifiedSeasonalStartIndex, verifiedSeasonalEndIndex).ToArray();
             float[] verifiedClosePrices = ValueHelper.Range(bars, verifiedSeasonalStartIndex, verifiedSeasonalEndIndex)
                                          .Select(b => b.ClosePrice).ToArray();
 
-            float[] mva = FastMathHelper.SimpleMovingAverage(expectedValues2, 3);
+            float[] mva = FastMathHelper.SimpleMovingAverage(verifiedExpectedValues, 3);
             float[] cma = FastMathHelper.SimpleMovingAverage(verifiedClosePrices, 3);
 
             float correlation = Statistical.ComputeCorrelation(mva, cma, mva.Length);
