@@ -347,19 +347,19 @@ namespace Shared
 			// data[1] and pData[1].
 			for (int i = periods - 2; i < values.Length; i++)
 			{
-				float value2 = 0f;
+				float windowSum = 0f;
 				for (int j = i - periods + 2; j <= i + 1; j++)
 				{
 					if (j != i + 1)
 					{
-						value2 += data[j];
+						windowSum += data[j];
 					}
 					else
 					{
-						value2 += pData[j - 1];
+						windowSum += pData[j - 1];
 					}
 				}
-				values[i] = value2 / periods;
+				values[i] = windowSum / periods;
 			}
 			return values;
 		}
@@ -429,11 +429,11 @@ namespace Shared
 			{
 				return FastMathPredictive.MovingAverage(bars, barfield, periods, movingAverageType);
 			}
-			float[] array = new float[bars.Count];
-			float[] array2 = new float[bars.Count];
+			float[] actualValues = new float[bars.Count];
+			float[] predictedValues = new float[bars.Count];
 			if (bars.Count == 0)
 			{
-				return array;
+				return actualValues;
 			}
 			if (barfield == BarField.Open || barfield == BarField.High ||
 				barfield == BarField.Low || barfield == BarField.Close ||
@@ -441,16 +441,16 @@ namespace Shared
 			{
 				for (int i = 0; i < bars.Count; i++)
 				{
-					array[i] = bars[i][barfield];
-					array2[i] = bars[i].GetPredictedValue(barfield);
+					actualValues[i] = bars[i][barfield];
+					predictedValues[i] = bars[i].GetPredictedValue(barfield);
 				}
 				// Only primary durations blend predicted values. Other durations use the plain
 				// average of actual values.
 				if (false == BarHelper.IsPrimaryDuration(bars[0].Duration))
 				{
-					return FastMathHelper.MovingAverage(array, periods, movingAverageType);
+					return FastMathHelper.MovingAverage(actualValues, periods, movingAverageType);
 				}
-				return FastMathPredictive.MovingAverage(array, array2, periods, movingAverageType);
+				return FastMathPredictive.MovingAverage(actualValues, predictedValues, periods, movingAverageType);
 			}
 			throw new Exception(barfield + " not supported in MovingAverage");
 		}
