@@ -100,17 +100,17 @@ namespace Shared
                     sellLines[0][index] = float.NaN;
                     return;
                 }
-                bool flag = true;
+                bool isLocalHigh = true;
                 // The anchor must be the highest high within two bars on each side.
                 for (int j = i + 2; j >= i - 2; j--)
                 {
                     if (bars[j].HighPrice > bars[i].HighPrice)
                     {
-                        flag = false;
+                        isLocalHigh = false;
                         break;
                     }
                 }
-                if (flag) //If this is a high of a candle
+                if (isLocalHigh) //If this is a high of a candle
                 {
                     bool rsiCheck = false;
                     for (int k = index + 1; k >= i; k--)
@@ -181,16 +181,16 @@ namespace Shared
                     buyLines[0][index] = float.NaN;
                     return;
                 }
-                bool flag = true;
+                bool isLocalLow = true;
                 for (int j = i + 2; j >= i - 2; j--)
                 {
                     if (bars[j].LowPrice < bars[i].LowPrice)
                     {
-                        flag = false;
+                        isLocalLow = false;
                         break;
                     }
                 }
-                if (flag) //If this is a low of a candle
+                if (isLocalLow) //If this is a low of a candle
                 {
                     bool rsiCheck = false;
                     for (int k = index + 1; k >= i; k--)
