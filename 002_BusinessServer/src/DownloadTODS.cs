@@ -400,11 +400,11 @@ namespace BusinessServer {
                 }
                 // writer is also assigned so the finally block can close it if an exception
                 // escapes before disposal.
-                using (var writer2 = writer = new FileStream(saveFilePath, FileMode.Create, FileAccess.Write, FileShare.None)) {
+                using (writer = new FileStream(saveFilePath, FileMode.Create, FileAccess.Write, FileShare.None)) {
                     int read = 0, count = 0;
                     byte[] bytes = new byte[2048];
                     while ((read = reader.Read(bytes, 0, bytes.Length)) > 0) {
-                        writer2.Write(bytes, 0, read);
+                        writer.Write(bytes, 0, read);
                         count += read;
                     }
                     Log.Trace("Downloaded {0}. {1} bytes", saveFilePath, count);

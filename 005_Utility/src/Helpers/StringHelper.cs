@@ -232,8 +232,7 @@ namespace Utility.Helpers
 
          // Non-numeric text such as "yes" falls back to the default as 1 or 0, while any nonzero
          // number is true. So "2" gives true and "0" gives false.
-         int int32 = val.ParseAs(defaultValue ? 1 : 0);
-         return Convert.ToBoolean(int32);
+         return Convert.ToBoolean(val.ParseAs(defaultValue ? 1 : 0));
       }
 
       public static int ToInt(this string val, int defaultValue = 0, NumberStyles style = NumberStyles.Integer)
