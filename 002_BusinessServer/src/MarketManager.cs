@@ -204,8 +204,8 @@ namespace BusinessServer
                 {
                     // isAltGroup selects whether the category's AltGroupId or its GroupId is used
                     // to look up the group.
-                    string f2 = $"Id = {(isAltGroup ? cat.AltGroupId : cat.GroupId)}";
-                    return schemaManager.LoadGroups(f2).SingleOrDefault();
+                    string groupFilter = $"Id = {(isAltGroup ? cat.AltGroupId : cat.GroupId)}";
+                    return schemaManager.LoadGroups(groupFilter).SingleOrDefault();
                 }
                 else //ok for category to be null in this case
                 {

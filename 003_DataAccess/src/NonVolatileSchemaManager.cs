@@ -317,10 +317,10 @@ namespace DataAccess
 		{
 			// Contract type 5 is used as the continuous marker here; the Name condition is
 			// appended with a leading AND, so the filter reads "ContractType = 5 AND Name ...".
-			var s1 = $"ContractType {( continuous ? "= 5" : "!= 5" )} {BuildFieldCondition( "AND Name", symbolNames, "" )}";
+			var nameFilter = $"ContractType {( continuous ? "= 5" : "!= 5" )} {BuildFieldCondition( "AND Name", symbolNames, "" )}";
 			var marketIds = new List<long>();
 
-			foreach ( DataRow row in this["Symbol", s1].Rows )
+			foreach ( DataRow row in this["Symbol", nameFilter].Rows )
 			{
 				// The ids collected are Symbol row ids, not market ids, despite the variable name;
 				// they are fed to the Id filter below.
@@ -472,8 +472,8 @@ namespace DataAccess
 		public MarketInfo GetMarketIdsById( long marketId )
 		{
 			MarketInfo res = default( MarketInfo );
-			var s1 = "MarketId = " + marketId;
-			foreach ( DataRow row in this["ComplexMarket"].Select( s1, "GroupOrdinal, CategoryName, MarketName" ) )
+			var filter = "MarketId = " + marketId;
+			foreach ( DataRow row in this["ComplexMarket"].Select( filter, "GroupOrdinal, CategoryName, MarketName" ) )
 			{
 				// filter out "cancelled" markets
 				if ( !Shared.Flags.GetFlag( (uint) (int) row["Flags"], 0x0001 ) )
@@ -510,8 +510,8 @@ namespace DataAccess
 		public List<ComplexMarket> LoadComplexMarketsByCategoryIds( long[] categoryIds )
 		{
 			// With an empty id array the filter becomes "CategoryId in ()".
-			var s1 = string.Join( ",", categoryIds );
-			var marketIds = LoadMarketCategories( "CategoryId in (" + s1 + ")" ).Select(x => x.MarketId ).ToList();
+			var categoryIdList = string.Join( ",", categoryIds );
+			var marketIds = LoadMarketCategories( "CategoryId in (" + categoryIdList + ")" ).Select(x => x.MarketId ).ToList();
 			foreach ( long categoryId in categoryIds )
 			{
 				marketIds.AddRange( GetCategoryExtraMarketIds( categoryId ) );
