@@ -318,22 +318,21 @@ namespace DataAccess
 			// Contract type 5 is used as the continuous marker here; the Name condition is
 			// appended with a leading AND, so the filter reads "ContractType = 5 AND Name ...".
 			var nameFilter = $"ContractType {( continuous ? "= 5" : "!= 5" )} {BuildFieldCondition( "AND Name", symbolNames, "" )}";
-			var marketIds = new List<long>();
+			var symbolIds = new List<long>();
 
 			foreach ( DataRow row in this["Symbol", nameFilter].Rows )
 			{
-				// The ids collected are Symbol row ids, not market ids, despite the variable name;
-				// they are fed to the Id filter below.
-				marketIds.Add( ( long ) row["Id"] );
+				// The ids collected are Symbol row ids; they are fed to the Id filter below.
+				symbolIds.Add( ( long ) row["Id"] );
 			}
 
 			// An empty match returns early so that no Id condition is built from an empty list.
-			if ( marketIds.Count == 0 )
+			if ( symbolIds.Count == 0 )
 			{
 				return new List<Symbol>();
 			}
 
-			string condition = BuildFieldCondition( "Id", marketIds, -1 );
+			string condition = BuildFieldCondition( "Id", symbolIds, -1 );
 			return LoadSymbols( condition );
 		}
 
