@@ -130,12 +130,12 @@ namespace DataAccess
 				if ( indicator.Abbreviation == "IVPCT" )
 				{
 					var items = indicator.GetIndicatorItems();
-					IndicatorItem item = items.FirstOrDefault( i => i.Abbreviation == "monthly" );
-					IndicatorItem item2 = items.FirstOrDefault( i => i.Abbreviation == "next" );
-					if ( item != null )
-						item.Flags |= 4;
-					if ( item2 != null )
-						item2.Flags |= 4;
+					IndicatorItem monthlyItem = items.FirstOrDefault( i => i.Abbreviation == "monthly" );
+					IndicatorItem nextItem = items.FirstOrDefault( i => i.Abbreviation == "next" );
+					if ( monthlyItem != null )
+						monthlyItem.Flags |= 4;
+					if ( nextItem != null )
+						nextItem.Flags |= 4;
 				}
 
 				if ( indicator.Abbreviation == "COT" )
