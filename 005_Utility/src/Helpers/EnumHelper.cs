@@ -112,7 +112,7 @@ namespace Utility.Helpers
             var customDescriptionAttributes = (DescriptionAttribute[])eValue.GetType().GetField(description).GetCustomAttributes(typeof(DescriptionAttribute), false);
             if (customDescriptionAttributes.Any())
             {
-                description = (customDescriptionAttributes.First() as DescriptionAttribute).Description;
+                description = customDescriptionAttributes.First().Description;
             }
 
             return description;

@@ -143,7 +143,7 @@ namespace Utility.Logging
               }
                catch (System.Runtime.CompilerServices.RuntimeWrappedException rwEx)
                {
-                    Log.Info((Exception)rwEx, "Runtime error cleaning up files");
+                    Log.Info(rwEx, "Runtime error cleaning up files");
               }
                catch (Exception ex)
                {

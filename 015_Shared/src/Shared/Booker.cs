@@ -231,7 +231,7 @@ namespace Shared
                 // The step is negative per bar walked backwards. val is incremented before the
                 // first write, so the line is offset by one step from the exact prices at both
                 // ends.
-                float jump = ((float)(bars[start].LowPrice - bars[finish].LowPrice)) / ((float)(finish - start));
+                float jump = ((float)(bars[start].LowPrice - bars[finish].LowPrice)) / (finish - start);
                 float val = (float)bars[start].LowPrice;
                 for (int i = 0; i <= (start - finish); i++)
                 {
@@ -243,7 +243,7 @@ namespace Shared
             }
             else
             {
-                float jump = ((float)(bars[start].HighPrice - bars[finish].HighPrice)) / ((float)(finish - start));
+                float jump = ((float)(bars[start].HighPrice - bars[finish].HighPrice)) / (finish - start);
                 float val = (float)bars[start].HighPrice;
                 for (int i = 0; i <= (start - finish); i++)
                 {

@@ -1113,7 +1113,7 @@ namespace Shared
 			var period = 1;
 			while (--i > 0)
 			{
-				var direction = GetDirection(inputs1[i], inputs2[i], (TrendDirection)prevDirection, out var breaksTrend);
+				var direction = GetDirection(inputs1[i], inputs2[i], prevDirection, out var breaksTrend);
 				if (lastDirection == TrendDirection.None && direction != TrendDirection.None)
 				{
 					lastDirection = direction;

@@ -156,7 +156,7 @@ namespace Shared
             // For periods = 3, y = 1,2,3: m = 1, b = 0, yhat = 3.
             double b = ((double)sumY / periods) - ((m * (periods + 1)) / 2);
             float yhat = (float)((periods * m) + b);
-            float determination = (float)0;
+            float determination = 0;
             // A flat series or a single point gives zero variance, so r² is left at 0 rather than
             // dividing by zero.
             if (varXX * varYY != 0)
@@ -294,10 +294,10 @@ namespace Shared
             {
                 // The scale divides both sides equally, so it leaves the solution unchanged. It
                 // needs length > degree to avoid dividing by zero.
-                coefficients[i] /= (double)(length - degree);
+                coefficients[i] /= length - degree;
                 for (j = i; j < degree; ++j)
                 {
-                    lsmat[i, j] /= (double)(length - degree);
+                    lsmat[i, j] /= length - degree;
                     lsmat[j, i] = lsmat[i, j];
                 }
             }

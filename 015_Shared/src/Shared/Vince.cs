@@ -79,7 +79,7 @@ namespace Shared
                         ccount = ComparisonTypes.one_integer;
                 }
 
-                consecutive[i] = ((float)ccount);
+                consecutive[i] = ccount;
             }
 
             return (OutReal: vals, OutInteger: consecutive, ChangePct: perChange);
@@ -359,11 +359,11 @@ namespace Shared
             var l = new float[number_of_bars][];
             for (int tCount = 0; tCount < periods; tCount++)
             {
-                l[tCount] = new float[(int)(T_MAX_COUNT)];
+                l[tCount] = new float[T_MAX_COUNT];
 
-                for (int i = 0; i < (int)(T_MAX_COUNT); i++)
+                for (int i = 0; i < T_MAX_COUNT; i++)
                 {
-                    int f = (int)(tCount) - i - (int)(ComparisonTypes.one_integer);
+                    int f = tCount - i - ComparisonTypes.one_integer;
 
                     if (f >= ComparisonTypes.zero)
                     {
@@ -411,7 +411,7 @@ namespace Shared
                 if (d[i] > o)
                 {
                     o = d[i];
-                    n = (int)(i);
+                    n = i;
                 }
             }
 

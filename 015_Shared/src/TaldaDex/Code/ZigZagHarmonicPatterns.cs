@@ -619,7 +619,7 @@ namespace TaldaDex.Code
             if (dirchanged == 0 && pivots.Count >= 1)
             {
                 var lastpivot = pivots.Shift();
-                var overWriteLastDir = value * (float)lastpivot.Direction < lastpivot.Value * (float)lastpivot.Direction;
+                var overWriteLastDir = value * lastpivot.Direction < lastpivot.Value * lastpivot.Direction;
                 value = overWriteLastDir ? lastpivot.Value : value;
                 barIndex = overWriteLastDir ? lastpivot.BarIndex : barIndex;
             }
