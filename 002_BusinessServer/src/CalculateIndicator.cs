@@ -2306,14 +2306,14 @@ namespace BusinessServer
         /// </summary>
         public static int? GetLookAheadRecommendedPeriod(Indicator indicator)
         {
-            int? tmp = Shared.FastMath.GetLookAheadPeriods(indicator.GetIndicatorParameters()
-                                                                    .ToDictionary(ip => ip.Name, ip => ip.ParameterValue));
+            int? lookAheadPeriods = Shared.FastMath.GetLookAheadPeriods(indicator.GetIndicatorParameters()
+                                                                                 .ToDictionary(ip => ip.Name, ip => ip.ParameterValue));
             if (!indicator.IsIchimoku())
-                return tmp;
+                return lookAheadPeriods;
             if (!indicator.GetBooleanParameterValue("AddLookForward"))
-                return tmp;
+                return lookAheadPeriods;
             int kijun = indicator.GetParameterValue("KijunPeriod", 21);
-            return Math.Max(tmp.GetValueOrDefault(), kijun);
+            return Math.Max(lookAheadPeriods.GetValueOrDefault(), kijun);
         }
 
         private class RetrievedBars
