@@ -83,7 +83,7 @@ namespace MarketView
             // IsFirstPage is set before the background load starts, and LoadBars returns at once
             // while it stays true, so repeated calls cannot queue another page after the requested
             // start is reached.
-            IsFirstPage = date <= RequestedStart;
+            IsFirstPage = date <= oldest;
 
             var request = new BarsRequest(symbol, market, duration, range, lookBackPeriods);
 
@@ -100,11 +100,11 @@ namespace MarketView
                 return;
             }
 
-            // If lastRefreshed is later than one duration step before itself, the start index is
+            // If rangeStart is later than one duration step before itself, the start index is
             // reset before the bars are merged.
-            var firstDate = Computer.Backward(durationRange.Duration, lastRefreshed);
+            var firstDate = Computer.Backward(durationRange.Duration, rangeStart);
 
-            if (lastRefreshed > firstDate)
+            if (rangeStart > firstDate)
             {
                 ResetBarStartIndex();
             }
@@ -133,7 +133,7 @@ namespace MarketView
                 return;
             }
 
-            RequestedEnd = b.Last().StartTime;
+            newest = b.Last().StartTime;
         }
 
         private void HandleLoadError(Exception e)
@@ -225,7 +225,7 @@ namespace MarketView
 
             Bars = null;
 
-            LookForwardBars = null;
+            viewBars = null;
 
             ResetBars();
 
@@ -248,7 +248,7 @@ namespace MarketView
         {
             ResetBarStartIndex();
 
-            LookForwardBars = null;
+            viewBars = null;
 
             Bars = null;
 
@@ -268,19 +268,19 @@ namespace MarketView
 
         public bool IsDurationChanging
         {
-            get => isInitialized;
+            get => isDurationChanging;
 
-            set => SetProperty(ref isInitialized, value, nameof(IsDurationChanging));
+            set => SetProperty(ref isDurationChanging, value, nameof(IsDurationChanging));
         }
 
         public bool IsStale
         {
-            get => isRefreshing;
+            get => isStale;
 
             set
             {
                 // The static state is reset on the UI thread only when the value actually changes.
-                if (SetProperty(ref isRefreshing, value, nameof(IsStale)))
+                if (SetProperty(ref isStale, value, nameof(IsStale)))
                 {
                     DispatcherHelper.InvokeOnUi(ResetStaticState, DispatcherPriority.Normal);
                 }
@@ -296,9 +296,9 @@ namespace MarketView
 
         public string TemplateName
         {
-            get => pendingReason;
+            get => templateName;
 
-            set => SetProperty(ref pendingReason, value, nameof(TemplateName));
+            set => SetProperty(ref templateName, value, nameof(TemplateName));
         }
 
         protected void UpdateLookForwardPeriods2(IEnumerable<Indicator>? indicators = default)

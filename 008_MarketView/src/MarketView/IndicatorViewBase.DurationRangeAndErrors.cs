@@ -220,7 +220,7 @@ namespace MarketView
             if (range != BarRange.None)
                 newRange = range;
 
-            this.isIntradayDuration = duration.IsIntraday();
+            this.isPrimaryDuration = duration.IsIntraday();
 
             timeSeriesView.Duration = duration;
             timeSeriesView.Range = range;
@@ -402,10 +402,10 @@ namespace MarketView
 
         internal bool IsPredictedBar(int rowIndex)
         {
-            if (this.LookForwardBars == null)
+            if (this.viewBars == null)
                 return false;
             // An out-of-range row index gives a null bar, which returns false.
-            return this.IsPredictedBar(this.LookForwardBars.ElementAtOrDefault(rowIndex));
+            return this.IsPredictedBar(this.viewBars.ElementAtOrDefault(rowIndex));
         }
 
         public bool CanHavePredictedBar
@@ -445,7 +445,7 @@ namespace MarketView
 
         internal bool CanRefreshBars()
         {
-            return (!this.isLoaded && this.ShouldReloadRange());
+            return (!this.isFirstPage && this.ShouldReloadRange());
         }
 
         internal bool CanLoadBars2()
@@ -468,7 +468,7 @@ namespace MarketView
 
         internal bool CanLoadPredictions()
         {
-            if (!this.isLoaded)
+            if (!this.isFirstPage)
                 return this.HasPendingRange();
             return false;
         }

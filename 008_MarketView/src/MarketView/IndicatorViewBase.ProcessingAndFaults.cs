@@ -106,7 +106,7 @@ namespace MarketView
         {
             if (Faulted2 == true || IsClosed ||
                 Bars.IsNone() ||
-                BarStartIndex == -1 || LookForwardBars.IsNone())
+                BarStartIndex == -1 || viewBars.IsNone())
                 return;
 
             var bar0Index = BarStartIndex;
@@ -131,9 +131,9 @@ namespace MarketView
 
         protected IList<IBar> GetLookForwardBars()
         {
-            if (LookForwardBars == null)
+            if (viewBars == null)
                 return new IBar[0];
-            return LookForwardBars.OfType<LookForwardBar>().ToList<IBar>();
+            return viewBars.OfType<LookForwardBar>().ToList<IBar>();
         }
 
         protected virtual bool CanLoadBars()
@@ -152,7 +152,7 @@ namespace MarketView
         /// </summary>
         bool HasPendingRange() => ActiveModel != null && !(Faulted2 == true) &&
                                   ActiveModel.Indicators.IsAny() &&
-                                  RequestedStart != DateTime.MinValue && RequestedEnd != DateTime.MinValue;
+                                  oldest != DateTime.MinValue && newest != DateTime.MinValue;
 
         protected DataModel.Indicator FindIndicator(string abbr)
         {
@@ -250,7 +250,7 @@ namespace MarketView
             faultReason.Log("Data loading failed");
 
             ClearIndicators();
-            LookForwardBars = null;
+            viewBars = null;
 
             OnPropertyChangedEx("Faulted",
                                 "FaultReason",
@@ -275,12 +275,12 @@ namespace MarketView
         }
 
         /// <summary>
-        /// This property reads and writes the isStale field directly.
+        /// This property reads and writes the uiShown field directly.
         /// </summary>
         public bool UIShown
         {
-            get { return isStale; }
-            set { isStale = value; }
+            get { return uiShown; }
+            set { uiShown = value; }
         }
 
         public void Reset()
@@ -388,7 +388,7 @@ namespace MarketView
         }
 
         /// <summary>
-        /// On success, ReachedEnd is set once the last returned bar starts at RequestedEnd. refBars
+        /// On success, ReachedEnd is set once the last returned bar starts at newest. refBars
         /// must not be empty, because Last() throws. IsRequestingBars is cleared only on success;
         /// errors go to HandleLoadError.
         /// </summary>
@@ -396,7 +396,7 @@ namespace MarketView
         {
             if (exc == null)
             {
-                if (!ReachedEnd && (refBars.Last().StartTime == RequestedEnd))
+                if (!ReachedEnd && (refBars.Last().StartTime == newest))
                 {
                     ReachedEnd = true;
                 }
@@ -453,7 +453,7 @@ namespace MarketView
                 if (IsCustomRange)
                 {
                     if (durationRange.CustomDateFrom != DateTime.MinValue || durationRange.CustomDateTo != DateTime.MinValue ||
-                        durationRange.CustomDateTo.Date == RequestedEnd)
+                        durationRange.CustomDateTo.Date == newest)
                         return true;
                 }
                 return !ReachedEnd;

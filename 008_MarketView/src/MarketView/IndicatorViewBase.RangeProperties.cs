@@ -28,8 +28,8 @@ namespace MarketView
 
         public bool IsFirstPage
         {
-            get => isLoaded;
-            protected set => SetProperty(ref isLoaded, value, nameof(IsFirstPage));
+            get => isFirstPage;
+            protected set => SetProperty(ref isFirstPage, value, nameof(IsFirstPage));
         }
 
         public bool IsLastPage
@@ -63,8 +63,8 @@ namespace MarketView
 
         public bool IsPrimaryDuration
         {
-            get => isIntradayDuration;
-            private set => SetProperty(ref isIntradayDuration, value, nameof(IsPrimaryDuration));
+            get => isPrimaryDuration;
+            private set => SetProperty(ref isPrimaryDuration, value, nameof(IsPrimaryDuration));
         }
 
         public bool HasViewBars
@@ -83,8 +83,8 @@ namespace MarketView
 
         public string MarketName
         {
-            get => templateName;
-            set => SetProperty(ref templateName, value, "MarketName");
+            get => marketName;
+            set => SetProperty(ref marketName, value, "MarketName");
         }
 
         public ModelView.Models.BaseModel Model
@@ -103,18 +103,18 @@ namespace MarketView
 
         public DateTime Newest
         {
-            get => RequestedEnd;
-            private set => SetProperty(ref RequestedEnd, value, "Newest");
+            get => newest;
+            private set => SetProperty(ref newest, value, "Newest");
         }
 
         public DateTime Oldest
         {
-            get => RequestedStart;
+            get => oldest;
             private set
             {
                 // OldestChanged fires only when the value really changes, never on a repeated set
                 // of the same date.
-                bool changed = SetProperty(ref RequestedStart, value, "Oldest");
+                bool changed = SetProperty(ref oldest, value, "Oldest");
 
                 if (changed)
                     OldestChanged?.Invoke(this, EventArgs.Empty);
@@ -125,12 +125,12 @@ namespace MarketView
 
         public DateTime RangeEnd
         {
-            get => lastUpdated;
+            get => rangeEnd;
             protected set
             {
                 // RangeEndText is listed as a dependent here and then also set below, whose own
                 // setter refreshes the scroll bar text when the string differs.
-                if (SetPropertyWithDependents(ref lastUpdated, value, new[] { nameof(RangeEnd), "RangeEndText" }))
+                if (SetPropertyWithDependents(ref rangeEnd, value, new[] { nameof(RangeEnd), "RangeEndText" }))
                 {
                     DateTime temp = RangeEnd;
                     RangeEndText = temp.ToString(DateFormat);
@@ -142,8 +142,8 @@ namespace MarketView
 
         public string Title
         {
-            get => marketName;
-            private set => SetProperty(ref marketName, value, "Title");
+            get => title;
+            private set => SetProperty(ref title, value, "Title");
         }
 
         /// <summary>
@@ -154,33 +154,33 @@ namespace MarketView
         {
             get
             {
-                if (LookForwardBars.IsNone())
+                if (viewBars.IsNone())
                 {
                     return RangeEnd;
                 }
                 else
                 {
-                    return LookForwardBars.Last().StartTime;
+                    return viewBars.Last().StartTime;
                 }
             }
         }
 
         public string RangeStartText
         {
-            get => instrumentKey;
+            get => rangeStartText;
             private set
             {
-                if (SetProperty(ref instrumentKey, value, nameof(RangeStartText)))
+                if (SetProperty(ref rangeStartText, value, nameof(RangeStartText)))
                     UpdateScrollBarText();
             }
         }
 
         public string RangeEndText
         {
-            get => timeframeLabel;
+            get => rangeEndText;
             private set
             {
-                if (SetProperty(ref timeframeLabel, value, nameof(RangeEndText)))
+                if (SetProperty(ref rangeEndText, value, nameof(RangeEndText)))
                     UpdateScrollBarText();
             }
         }
@@ -199,22 +199,22 @@ namespace MarketView
 
         public string RangeEndDayOfWeekText
         {
-            get => customRangeText;
-            set => SetProperty(ref customRangeText, value, nameof(RangeEndDayOfWeekText));
+            get => rangeEndDayOfWeekText;
+            set => SetProperty(ref rangeEndDayOfWeekText, value, nameof(RangeEndDayOfWeekText));
         }
 
         public string ScrollBarText
         {
-            get => DisplayText;
-            private set => SetProperty(ref DisplayText, value, nameof(ScrollBarText));
+            get => scrollBarText;
+            private set => SetProperty(ref scrollBarText, value, nameof(ScrollBarText));
         }
 
         public DateTime RangeStart
         {
-            get => lastRefreshed;
+            get => rangeStart;
             protected set
             {
-                if (SetPropertyWithDependents(ref lastRefreshed, value, new[] { nameof(RangeStart), "RangeStartText" }))
+                if (SetPropertyWithDependents(ref rangeStart, value, new[] { nameof(RangeStart), "RangeStartText" }))
                 {
                     DateTime temp = RangeStart;
                     RangeStartText = temp.ToString(DateFormat);
@@ -230,11 +230,11 @@ namespace MarketView
                 // A closed tab reports no bars, so bindings see null instead of stale data.
                 if (IsClosed)
                     return null;
-                return LookForwardBars;
+                return viewBars;
             }
             private set
             {
-                if (SetPropertyWithDependents(ref LookForwardBars, value, new[] { nameof(ViewBars),
+                if (SetPropertyWithDependents(ref viewBars, value, new[] { nameof(ViewBars),
                     nameof(HistoryViewBars), nameof(FutureViewBars), nameof(HasViewBars), nameof(NoViewBarsLoaded) }))
                 {
                     BuildTitle();
@@ -262,7 +262,7 @@ namespace MarketView
                     return null;
                 // Each bar is cloned so the history series never shares bar instances with
                 // ViewBars or the future series.
-                return LookForwardBars?.Select(i => i.Clone()).ToList();
+                return viewBars?.Select(i => i.Clone()).ToList();
             }
         }
 
@@ -274,7 +274,7 @@ namespace MarketView
                     return null;
                 // Same shape as HistoryViewBars but built from FutureClone, giving the chart a
                 // separate series for look-forward periods.
-                return LookForwardBars?.Select(i => i.FutureClone()).ToList();
+                return viewBars?.Select(i => i.FutureClone()).ToList();
             }
         }
 
@@ -310,10 +310,10 @@ namespace MarketView
 
         public int LookForwardPeriods
         {
-            get => barStartIndex;
+            get => lookForwardPeriods;
             set
             {
-                if (SetProperty(ref barStartIndex, value, nameof(LookForwardPeriods)))
+                if (SetProperty(ref lookForwardPeriods, value, nameof(LookForwardPeriods)))
                     UpdateLookForwardPeriods();
             }
         }
@@ -333,8 +333,8 @@ namespace MarketView
 
         public int SortIndex
         {
-            get => activeIndex;
-            set => SetProperty(ref activeIndex, value, nameof(SortIndex));
+            get => sortIndex;
+            set => SetProperty(ref sortIndex, value, nameof(SortIndex));
         }
 
         public virtual string TabDisplayName
@@ -432,7 +432,7 @@ namespace MarketView
             var range = vm.Range != default(BarRange) ? vm.Range : durationRange.Range;
             DurationRange = new ModelView.Models.DurationRange(duration, range, 
                 vm.CustomDateFrom, vm.CustomDateTo, LookForwardPeriods, vm.IsCustomDateToNow);
-            isIntradayDuration = BarHelper.IsPrimaryDuration(DurationRange.Duration);
+            isPrimaryDuration = BarHelper.IsPrimaryDuration(DurationRange.Duration);
             // A null template id is passed when the context holds no template.
             template2 = BusinessServer.TemplateManager.Instance.GetTemplate(vm.Template == null ? (Guid?)null : vm.Template.RefID);
             // Only a range whose ends both differ from BaseStartDate is applied to RangeStart and

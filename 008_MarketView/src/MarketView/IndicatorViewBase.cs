@@ -23,7 +23,7 @@ namespace MarketView {
 
         protected DurationRange durationRange;
         private string dateFormat = string.Empty;
-        private bool isIntradayDuration;
+        private bool isPrimaryDuration;
         protected List<IBar> Bars;
         private bool isPartOfTiledTab = false;
         protected ViewContract contract;
@@ -32,39 +32,39 @@ namespace MarketView {
         private string description;
         private string faultReason;
         private ViewCommand _recoveryCommand = ViewCommands.RetryLoadData;
-        protected bool isLoaded = false;
+        protected bool isFirstPage = false;
         protected bool ReachedEnd = true;
-        private string templateName;
-        protected ModelView.Models.BaseModel ActiveModel;
-        protected DateTime RequestedEnd;
-        protected DateTime RequestedStart;
-        private DateTime lastUpdated = DateTime.MinValue;
         private string marketName;
-        private string instrumentKey;
-        private string timeframeLabel;
-        private string customRangeText;
-        public string DisplayText;
-        private DateTime lastRefreshed = DateTime.MinValue;
-        protected List<IBar> LookForwardBars;
-        private int barStartIndex;
+        protected ModelView.Models.BaseModel ActiveModel;
+        protected DateTime newest;
+        protected DateTime oldest;
+        private DateTime rangeEnd = DateTime.MinValue;
+        private string title;
+        private string rangeStartText;
+        private string rangeEndText;
+        private string rangeEndDayOfWeekText;
+        public string scrollBarText;
+        private DateTime rangeStart = DateTime.MinValue;
+        protected List<IBar> viewBars;
+        private int lookForwardPeriods;
         protected Market CachedMarket;
         private string shortErrorMessage;
         private IBar lastBar;
         protected object syncLock = new object();
         private List<MenuIndicator> menuItems;
-        private bool isInitialized;
-        private bool isRefreshing;
+        private bool isDurationChanging;
+        private bool isStale;
         private bool isLoading;
         private long exchangeId;
         private EventHandler barsChanged;
         private EventHandler symbolChanged;
-        private int activeIndex;
+        private int sortIndex;
         private EventHandler dataLoaded;
         private EventHandler columnsPositionChangedHandler;
         private EventHandler gridRefreshNeededHandler;
-        private bool isStale;
+        private bool uiShown;
         private int maxLookForward;
-        private string pendingReason;
+        private string templateName;
         private (long, DateTime)[] rangeHistory;
 
         public abstract void AddIndicators(IEnumerable<ViewIndicator> indicators);
@@ -85,13 +85,13 @@ namespace MarketView {
         protected IndicatorViewBase() {
             cachedBarStartIndex = -1;
             barsChanged = (sender, args) => { };
-            activeIndex = -1;
+            sortIndex = -1;
             // The range is a snapshot of the global duration range, so later global changes do not
             // reach this view; the date format and intraday flag are derived from it here because
             // the setter and its change handler are not run at construction.
             durationRange = GlobalDurationRange.Snapshot();
             dateFormat = BarHelper.GetDateFormat(durationRange.Duration);
-            isIntradayDuration = BarHelper.IsPrimaryDuration(durationRange.Duration);
+            isPrimaryDuration = BarHelper.IsPrimaryDuration(durationRange.Duration);
             // Commands are bound before subclass constructors run, so handlers exist as soon as
             // the view is created.
             RegisterCommands();
@@ -172,7 +172,7 @@ namespace MarketView {
                 ClearIndicators();
 
                 Bars = null;
-                LookForwardBars = null;
+                viewBars = null;
                 // The data model is disposed before ActiveModel and the contract are nulled, while
                 // Model.View can still be reached.
                 if (Model?.View != null) {
@@ -321,9 +321,9 @@ namespace MarketView {
         /// With no look-forward bars, or once the view is closed, DateFrom and DateTo fall back to
         /// the current time instead of throwing.
         /// </summary>
-        public DateTime DateFrom => !IsClosed && !LookForwardBars.IsNone() ? LookForwardBars.First().StartTime : DateTime.Now;
+        public DateTime DateFrom => !IsClosed && !viewBars.IsNone() ? viewBars.First().StartTime : DateTime.Now;
 
-        public DateTime DateTo => !IsClosed && !LookForwardBars.IsNone() ? LookForwardBars.Last().StartTime : DateTime.Now;
+        public DateTime DateTo => !IsClosed && !viewBars.IsNone() ? viewBars.Last().StartTime : DateTime.Now;
 
         public DateTime? CustomDateFrom {
             get {
@@ -375,8 +375,8 @@ namespace MarketView {
             get {
                 var rangeStart = RangeStart;
                 var rangeEnd = RangeEnd;
-                if (LookForwardBars.IsAny()) {
-                    rangeEnd = LookForwardBars.Last().StartTime;
+                if (viewBars.IsAny()) {
+                    rangeEnd = viewBars.Last().StartTime;
                 }
                 return string.Format(ViewStringTableEntry.Content(ViewStringTableEntry.RangeDate), rangeStart, rangeEnd);
             }

@@ -1567,7 +1567,7 @@ namespace ModelView.ViewModels
         {
             // Rows are sized to the look-forward bar list, not the plain bar list, so the extra
             // future periods also get a row to hold values.
-            ResizeCalculatedValues(LookForwardBars);
+            ResizeCalculatedValues(viewBars);
         }
 
         /// <summary>
