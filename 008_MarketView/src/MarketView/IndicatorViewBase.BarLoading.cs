@@ -24,8 +24,8 @@ namespace MarketView
         public void LoadBars()
         {
             // Returns without loading when the view is closed, the first page is already reached,
-            // or Faulted2 is true.
-            if (IsClosed || IsFirstPage || Faulted2 == true)
+            // or faulted is true.
+            if (IsClosed || IsFirstPage || faulted == true)
             {
                 return;
             }
@@ -209,16 +209,16 @@ namespace MarketView
 
         public void ClearLoadingFlag()
         {
-            isLoading2 = false;
+            isLoaded = false;
         }
 
         protected virtual void LoadDataInternal(int? lookBackPeriods = default)
         {
             Log.Trace(ResourceStrings.Lookup(107337));
 
-            // Skips when already faulted or while isLoading2 is set; ClearLoadingFlag lowers that
+            // Skips when already faulted or while isLoaded is set; ClearLoadingFlag lowers that
             // flag.
-            if (Faulted == true || isLoading2)
+            if (Faulted == true || isLoaded)
             {
                 return;
             }

@@ -41,7 +41,7 @@ internal abstract partial class IndicatorViewBase : ViewModelBase, IChartTab, IB
 
     private void RequestBars(int? forceLookBackPeriods = null)
     {
-        if (IsClosed || Faulted2 is true) return;
+        if (IsClosed || faulted is true) return;
 
         IsRequestingBars       = true;
         IsBusy                 = true;
@@ -81,9 +81,9 @@ internal abstract partial class IndicatorViewBase : ViewModelBase, IChartTab, IB
         }
         finally
         {
-            // isLoading2 is set true unless Faulted is true, so a faulted load leaves the view in
+            // isLoaded is set true unless Faulted is true, so a faulted load leaves the view in
             // the not-loaded state even though the finally block always runs.
-            isLoading2                                 = Faulted is not true;
+            isLoaded                                   = Faulted is not true;
             IsRequestingBars                           = false;
             IsBusy                                     = false;
 
@@ -268,7 +268,7 @@ internal abstract partial class IndicatorViewBase : ViewModelBase, IChartTab, IB
 
         // Reloading stops once the end is reached or after a fault, because no forward page
         // remains to fetch.
-        if (IsClosed || ReachedEnd || Faulted2 is true) return;
+        if (IsClosed || ReachedEnd || faulted is true) return;
 
         ResetPagingState ();
 

@@ -32,7 +32,7 @@ namespace MarketView
 
         /// <summary>
         /// Removable only for an indicator with a defined group, while the active model has
-        /// indicators and the view is not faulted. A null Faulted2 counts as not faulted.
+        /// indicators and the view is not faulted. A null faulted counts as not faulted.
         /// </summary>
         public bool IsRemovable(IChartIndicator button)
         {
@@ -43,8 +43,8 @@ namespace MarketView
                 {
                     if (ActiveModel.Indicators.IsAny())
                     {
-                        if (Faulted2.HasValue)
-                            return !Faulted2.Value;
+                        if (faulted.HasValue)
+                            return !faulted.Value;
                         return true;
                     }
                 }
@@ -56,7 +56,7 @@ namespace MarketView
         private void CanExecuteRetry(object sender, CanExecuteRoutedEventArgs e)
         {
             e.CanExecute = ActiveModel.Indicators.IsAny() &&
-                          !(Faulted2 == true);
+                          !(faulted == true);
         }
 
         internal void ExecuteRemoveIndicator(object sender, ExecutedRoutedEventArgs e)
@@ -104,7 +104,7 @@ namespace MarketView
         /// </summary>
         protected virtual void ProcessBars()
         {
-            if (Faulted2 == true || IsClosed ||
+            if (faulted == true || IsClosed ||
                 Bars.IsNone() ||
                 BarStartIndex == -1 || viewBars.IsNone())
                 return;
@@ -150,7 +150,7 @@ namespace MarketView
         /// A range is pending only when both requested dates are set, that is, not
         /// DateTime.MinValue.
         /// </summary>
-        bool HasPendingRange() => ActiveModel != null && !(Faulted2 == true) &&
+        bool HasPendingRange() => ActiveModel != null && !(faulted == true) &&
                                   ActiveModel.Indicators.IsAny() &&
                                   oldest != DateTime.MinValue && newest != DateTime.MinValue;
 
@@ -365,7 +365,7 @@ namespace MarketView
         /// </summary>
         public virtual void LoadData()
         {
-            if (Faulted2 == true || !CanLoad() || IsRequestingBars)
+            if (faulted == true || !CanLoad() || IsRequestingBars)
                 return;
             isLoading = true;
             LoadDataInternal(null);

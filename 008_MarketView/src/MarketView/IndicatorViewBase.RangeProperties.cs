@@ -295,7 +295,7 @@ namespace MarketView
 
         public Template Template
         {
-            get => template2;
+            get => template;
         }
 
         public event EventHandler ViewTemplateChanged;
@@ -434,7 +434,7 @@ namespace MarketView
                 vm.CustomDateFrom, vm.CustomDateTo, LookForwardPeriods, vm.IsCustomDateToNow);
             isPrimaryDuration = BarHelper.IsPrimaryDuration(DurationRange.Duration);
             // A null template id is passed when the context holds no template.
-            template2 = BusinessServer.TemplateManager.Instance.GetTemplate(vm.Template == null ? (Guid?)null : vm.Template.RefID);
+            template = BusinessServer.TemplateManager.Instance.GetTemplate(vm.Template == null ? (Guid?)null : vm.Template.RefID);
             // Only a range whose ends both differ from BaseStartDate is applied to RangeStart and
             // RangeEnd; otherwise the current range is kept.
             if (DataModel.Entity.BaseStartDate != view.DataBegin)

@@ -15,8 +15,8 @@ using ModelView.Services;
 namespace MarketView {
     internal abstract partial class IndicatorViewBase : ViewModelBase, IChartTab, IBarPageSelection, IDisposable, ICanStale {
         private int cachedBarStartIndex;
-        private bool isLoading2 = false;
-        protected Template template2;
+        private bool isLoaded = false;
+        protected Template template;
 
         protected volatile bool IsClosed;
         protected volatile bool IsReadOnly;
@@ -27,7 +27,7 @@ namespace MarketView {
         protected List<IBar> Bars;
         private bool isPartOfTiledTab = false;
         protected ViewContract contract;
-        protected bool? Faulted2 = false;
+        protected bool? faulted = false;
         private bool isDataSubscriptionError = false;
         private string description;
         private string faultReason;
@@ -100,12 +100,12 @@ namespace MarketView {
         #endregion
         #region Callback Method
         protected void ApplyTemplateById(Guid templateId) {
-            template2 = BusinessServer.TemplateManager.Instance.GetTemplate(templateId);
-            if (template2 != null) Model.View.TemplateRefID = template2.RefID;
-            if (template2 == null) {
+            template = BusinessServer.TemplateManager.Instance.GetTemplate(templateId);
+            if (template != null) Model.View.TemplateRefID = template.RefID;
+            if (template == null) {
                 TemplateName = ViewStringTableEntry.Content(ExceptionsEntry.ViewNotFound);
             } else {
-                TemplateName = ViewManager.StripViewSuffix(template2.Name);
+                TemplateName = ViewManager.StripViewSuffix(template.Name);
             }
         }
         #endregion
@@ -388,7 +388,7 @@ namespace MarketView {
         /// and ResetAndLoad clears it to false before each load.
         /// </summary>
         public bool? Faulted {
-            get => Faulted2; private set => SetProperty(ref Faulted2, value);
+            get => faulted; private set => SetProperty(ref faulted, value);
         }
 
         #endregion
