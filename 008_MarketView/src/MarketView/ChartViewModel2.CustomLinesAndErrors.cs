@@ -222,11 +222,11 @@ namespace MarketView
         {
             get
             {
-                return ivRankText;
+                return loadingError;
             }
             set
             {
-                bool isChanged = this.SetProperty(ref ivRankText, value, "LoadingError");
+                bool isChanged = this.SetProperty(ref loadingError, value, "LoadingError");
             }
         }
 
@@ -258,11 +258,11 @@ namespace MarketView
         {
             get
             {
-                return ivPercentileText;
+                return retryText;
             }
             set
             {
-                bool isChanged = this.SetProperty(ref ivPercentileText, value, "RetryText");
+                bool isChanged = this.SetProperty(ref retryText, value, "RetryText");
             }
         }
 
@@ -270,11 +270,11 @@ namespace MarketView
         {
             get
             {
-                return lastErrorMessage;
+                return retryTooltip;
             }
             set
             {
-                bool isChanged = this.SetProperty(ref lastErrorMessage, value, "RetryTooltip");
+                bool isChanged = this.SetProperty(ref retryTooltip, value, "RetryTooltip");
             }
         }
 
@@ -282,11 +282,11 @@ namespace MarketView
         {
             get
             {
-                return isDisposed;
+                return isDataSubscriptionError;
             }
             set
             {
-                bool isChanged = this.SetProperty(ref isDisposed, value, "IsDataSubscriptionError");
+                bool isChanged = this.SetProperty(ref isDataSubscriptionError, value, "IsDataSubscriptionError");
             }
         }
 

@@ -288,13 +288,13 @@ namespace MarketView
                 return;
             }
 
-            // Lookback is reset for every indicator that has a line container. It is enabled again
+            // The OHLC flag is reset for every indicator that has a line container. It is set again
             // only for an unprefixed name that contains MMIN.
-            isLookbackEnabled = false;
+            isOhlc = false;
 
             if (lineContainer != null && !StyleExtensions.HasStyleKeyPrefix(lineContainer.ItemKey))
             {
-                this.isLookbackEnabled = lineContainer.ItemKey.Contains("MMIN");
+                this.isOhlc = lineContainer.ItemKey.Contains("MMIN");
             }
 
             // This is raised whenever a line container exists, including when the flag did not

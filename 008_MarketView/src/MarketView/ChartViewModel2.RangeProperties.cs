@@ -24,8 +24,8 @@ namespace MarketView
         public IEnumerable<ChartViewModel2> OpenCharts => PortfolioViewModel.Instance.OpenViews.OfType<ChartViewModel2>().Where(chart => Equals(chart.Contract.Symbol, Contract.Symbol) && chart != this).ToList();
         public ChartViewModel2 SelectedOpenChart => this;
 
-        public List<MenuIndicator> MenuIndicators { get => indicatorSeries; private set => indicatorSeries = value; }
-        public bool IsCustomDatesPopupOpen { get => isChartReady; set => SetProperty(ref isChartReady, value); }
+        public List<MenuIndicator> MenuIndicators { get => menuIndicators; private set => menuIndicators = value; }
+        public bool IsCustomDatesPopupOpen { get => isCustomDatesPopupOpen; set => SetProperty(ref isCustomDatesPopupOpen, value); }
         public string[] BarRanges { get => barRanges; private set => barRanges = value; }
         /// <summary>
         /// Setting this applies the selected range
@@ -63,10 +63,10 @@ namespace MarketView
 
         public DateTime PrimaryDurationNewest
         {
-            get => lastUpdateTime;
+            get => primaryDurationNewest;
             // PageStart is raised with this change even though setting this does not assign
             // PageStart.
-            set => SetPropertyWithDependents(ref lastUpdateTime, value, new[] { nameof(PrimaryDurationNewest), nameof(PageStart) });
+            set => SetPropertyWithDependents(ref primaryDurationNewest, value, new[] { nameof(PrimaryDurationNewest), nameof(PageStart) });
         }
 
         private void ApplyBarRange(bool useCalendarEnd)
@@ -103,8 +103,8 @@ namespace MarketView
 
         public bool NeedUpdates
         {
-            get => isIndicatorLoaded;
-            private set => isIndicatorLoaded = value;
+            get => needUpdates;
+            private set => needUpdates = value;
         }
 
         internal AxisRangeSet GetRegion(Shared.Region region)
@@ -397,17 +397,17 @@ namespace MarketView
         public string LookForwardText => $"{LookForward}d";
         public string LookForwardTooltipText => LookForward == 1 ? "Bars will end at current date" : $"Ends {LookForward} days past current date";
 
-        public bool IsCustomDateToNow { get => isAutoRange; private set { isAutoRange = value; } }
+        public bool IsCustomDateToNow { get => isCustomDateToNow; private set { isCustomDateToNow = value; } }
 
         public DateTime PageStart
         {
-            get => minimumDate;
-            set => minimumDate = value;
+            get => pageStart;
+            set => pageStart = value;
         }
         public DateTime PageEnd
         {
-            get => maximumDate;
-            set => maximumDate = value;
+            get => pageEnd;
+            set => pageEnd = value;
         }
         public DateTime FirstPageEnd { get => firstPageEnd; private set => firstPageEnd = value; }
         public DateTime LastPageEnd { get => lastPageEnd; private set => lastPageEnd = value; }
@@ -428,7 +428,7 @@ namespace MarketView
             PageEnd.In(DateTime.MaxValue, DateTime.MinValue) ||
             LastPageEnd.In(DateTime.MaxValue, DateTime.MinValue) ||
             (LastPageEnd - PageEnd).TotalDays <= LookForward;
-        public string ScrollBarText { get => pageTitle; private set => pageTitle = value; }
+        public string ScrollBarText { get => scrollBarText; private set => scrollBarText = value; }
 
         internal void OnIndicatorChanged(ModelView.Models.ViewIndicator pViewIndicator)
         {
@@ -440,7 +440,7 @@ namespace MarketView
             UpdateAISentimentVisibility();
         }
 
-        public string ZoomInTooltip { get => chartSubtitle; private set => chartSubtitle = value; }
+        public string ZoomInTooltip { get => zoomInTooltip; private set => zoomInTooltip = value; }
 
         #endregion
     }

@@ -23,8 +23,8 @@ namespace MarketView
 
         public TiledTabViewModel ParentTileVM
         {
-            get => pageNavigator;
-            set => pageNavigator = value;
+            get => parentTileVM;
+            set => parentTileVM = value;
         }
 
         public bool IsPartOfTiledTab => ParentTileVM != null;
@@ -45,8 +45,8 @@ namespace MarketView
 
         public ChartViewModel ChartModel
         {
-            get => chartLayout;
-            private set => chartLayout = value;
+            get => chartModel;
+            private set => chartModel = value;
         }
 
         public DataModel.Template Template

@@ -83,14 +83,14 @@ namespace MarketView
         #region Dependency Properties
         public string TemplateName
         {
-            get => marketStatusText;
-            set => SetProperty(ref marketStatusText, value);
+            get => templateName;
+            set => SetProperty(ref templateName, value);
         }
 
         public bool IsLinkedView
         {
-            get => isChartInitialized;
-            set => isChartInitialized = value;
+            get => isLinkedView;
+            set => isLinkedView = value;
         }
 
         public DisplayFactor StrikePricesDeltaFormat => displayFactor;
@@ -123,8 +123,8 @@ namespace MarketView
         /// </summary>
         public bool IsVisible
         {
-            get => isStatisticsReady;
-            private set => isStatisticsReady = value;
+            get => isVisible;
+            private set => isVisible = value;
         }
 
         /// <summary>

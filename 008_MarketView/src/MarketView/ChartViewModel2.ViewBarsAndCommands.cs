@@ -14,7 +14,7 @@ namespace MarketView
 {
 	internal sealed partial class ChartViewModel2 : BusyTracker, IChartTab, IBarPageSelection, IDisposable, ISetDurationRangeAsync, ICanStale, ILabelSource
 	{
-		public string? ZoomOutTooltip { get { return lookForwardLabel; } private set { lookForwardLabel = value; } }
+		public string? ZoomOutTooltip { get { return zoomOutTooltip; } private set { zoomOutTooltip = value; } }
 
 		private void UpdateTooltips()
 		{
@@ -288,12 +288,12 @@ namespace MarketView
 
 		public bool IsOHLC
 		{
-			get => isLookbackEnabled;
+			get => isOhlc;
 			set
 			{
 				// The line style is rebuilt and the portfolio marked dirty only when the value
 				// actually changes.
-				if (this.SetProperty(ref isLookbackEnabled, value, nameof(IsOHLC)))
+				if (this.SetProperty(ref isOhlc, value, nameof(IsOHLC)))
 				{
 					ApplyOhlcToLine();
 					MarkPortfolioDirty();
@@ -306,7 +306,7 @@ namespace MarketView
 			// Only the first OhlcLine item across all indicators is restyled.
 			if (Indicators.SelectMany(i => i.IndicatorItems).FirstOrDefault(item => item.IndicatorType == "OhlcLine")?.ViewModelObject is DataModel.Line line)
 			{
-				line.Style = StyleExtensions.BuildPriceDisplayStyle(line.Style, isLookbackEnabled);
+				line.Style = StyleExtensions.BuildPriceDisplayStyle(line.Style, isOhlc);
 			}
 		}
 
