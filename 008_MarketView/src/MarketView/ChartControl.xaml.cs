@@ -146,8 +146,8 @@ namespace MarketView
 
         public bool IsXAxisShown
         {
-            get { return isZoomEnabled; }
-            set { isZoomEnabled = value; }
+            get { return isXAxisShown; }
+            set { isXAxisShown = value; }
         }
 
         /// <summary>

@@ -91,14 +91,14 @@ namespace MarketView
 
         private bool ToolTipInChartHorizontally
         {
-            get { return isCrosshairVisible; }
-            set { isCrosshairVisible = value; }
+            get { return toolTipInChartHorizontally; }
+            set { toolTipInChartHorizontally = value; }
         }
 
         private bool ToolTipInChartVertically
         {
-            get { return isHoverEnabled; }
-            set { isHoverEnabled = value; }
+            get { return toolTipInChartVertically; }
+            set { toolTipInChartVertically = value; }
         }
       
         private void SetCanvasPosition(DependencyObject d, double x, double y)

@@ -45,9 +45,9 @@ namespace MarketView
         public static readonly DependencyProperty CrossHairTypeProperty =
             DependencyProperty.Register("CrossHairType", typeof(CrosshairMode), typeof(ChartPanel), new PropertyMetadata(CrosshairMode.None, OnCrosshairModeChanged));
 
-        bool isCrosshairVisible;
-        bool isHoverEnabled;
-        bool isZoomEnabled;
+        bool toolTipInChartHorizontally;
+        bool toolTipInChartVertically;
+        bool isXAxisShown;
 
         public static readonly IValueConverter GridModeConverter = new BoolToGridModeConverter();
 
