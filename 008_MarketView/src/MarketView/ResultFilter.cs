@@ -147,24 +147,24 @@ namespace MarketView
 
                 foreach (var filterItem in filterItemGroup)
                 {
-                    Single? value11 = null;
-                    string value13 = null;
+                    Single? rowValue = null;
+                    string rowText = null;
 
                     GetRowValues(
                         rows,
                         _Symbols_Strings_Singles_Arrays.row,
                         filterItem.IndicatorItemAbbreviation,
-                        out value11,
-                        out value13
+                        out rowValue,
+                        out rowText
                         );
 
 
                     bool filterItemIsRelevant = false;
-                    string[]? value12_4_5s = null;
-                    float[] value12Range = null;
+                    string[]? filterStrings = null;
+                    float[] filterRange = null;
 
-                    Single? value12 = null;
-                    string? value12_ = null;
+                    Single? filterValue = null;
+                    string? filterText = null;
 
                     switch (filterItem.ValueType)
                     {
@@ -176,8 +176,8 @@ namespace MarketView
                                 rows,
                                 _Symbols_Strings_Singles_Arrays.row,
                                 filterItem.Value,
-                                out value12,
-                                out value12_
+                                out filterValue,
+                                out filterText
                                 );
 
                             filterItemIsRelevant = true;
@@ -188,14 +188,14 @@ namespace MarketView
 
                             // The whole Value must parse as one number. Otherwise the item is
                             // treated as not relevant.
-                            value12 = GetSingleFromString(value: filterItem.Value);
-                            filterItemIsRelevant = value12.HasValue;
+                            filterValue = GetSingleFromString(value: filterItem.Value);
+                            filterItemIsRelevant = filterValue.HasValue;
                             break;
 
                         case FormFilterValueType.StringList:
 
-                            var _Values12_4_5s = filterItem.Value?.Split(',');
-                            filterItemIsRelevant = _Values12_4_5s.IsAny<string>();
+                            var filterListItems = filterItem.Value?.Split(',');
+                            filterItemIsRelevant = filterListItems.IsAny<string>();
 
                             // possibility to limit number items depending on the selected FilterItemOperator
                             // because they are not needed for comparison
@@ -205,15 +205,15 @@ namespace MarketView
                                 )
                             )
                             {
-                                var numberValues12_4_5s = _Values12_4_5s.Select(item => GetSingleFromString(value: item)).ToList();
+                                var filterListNumbers = filterListItems.Select(item => GetSingleFromString(value: item)).ToList();
                                 // A range needs exactly two comma separated parts, and both must
                                 // parse. "1,2,3" or "1,x" makes the item not relevant.
-                                filterItemIsRelevant = _Values12_4_5s.Length == 2 && numberValues12_4_5s.All(item => item.HasValue);
+                                filterItemIsRelevant = filterListItems.Length == 2 && filterListNumbers.All(item => item.HasValue);
                                 if (filterItemIsRelevant)
-                                    value12Range = numberValues12_4_5s.Select(single => (float)single).ToArray();
+                                    filterRange = filterListNumbers.Select(single => (float)single).ToArray();
                             }
                             else
-                                value12_4_5s = _Values12_4_5s;
+                                filterStrings = filterListItems;
                             break;
                     }
 
@@ -237,42 +237,42 @@ namespace MarketView
                         case FormFilterOperator.StringInListIsEqual:           // 0
                             // A text list compares the row's text cell. A single parsed number
                             // compares the numeric cell instead.
-                            if (value12_4_5s != null)
-                                filterItemIsAMatch = value12_4_5s.Contains(value13);
-                            else if (value12.HasValue && value11.HasValue)
-                                filterItemIsAMatch = value12 == value11;
+                            if (filterStrings != null)
+                                filterItemIsAMatch = filterStrings.Contains(rowText);
+                            else if (filterValue.HasValue && rowValue.HasValue)
+                                filterItemIsAMatch = filterValue == rowValue;
                             break;
                         case FormFilterOperator.StringInListIsNotEqual:        // 1
-                            if (value12_4_5s != null)
-                                filterItemIsAMatch = !value12_4_5s.Contains(value13);
-                            else if (value12.HasValue && value11.HasValue)
-                                filterItemIsAMatch = value12 != value11;
+                            if (filterStrings != null)
+                                filterItemIsAMatch = !filterStrings.Contains(rowText);
+                            else if (filterValue.HasValue && rowValue.HasValue)
+                                filterItemIsAMatch = filterValue != rowValue;
                             break;
                         case FormFilterOperator.NumberIsLessOrEqual:           // 2
                             // The filter value is on the left, so this matches when the column
                             // value is at least the filter value. For example, a filter of 5
                             // matches a row value of 8.
-                            if (value12.HasValue && value11.HasValue)
-                                filterItemIsAMatch = value12 <= value11;
+                            if (filterValue.HasValue && rowValue.HasValue)
+                                filterItemIsAMatch = filterValue <= rowValue;
                             break;
                         case FormFilterOperator.NumberIsGreaterOrEqual:        // 3
                             // This matches when the column value is at most the filter value.
-                            if (value12.HasValue && value11.HasValue)
-                                filterItemIsAMatch = value12 >= value11;
+                            if (filterValue.HasValue && rowValue.HasValue)
+                                filterItemIsAMatch = filterValue >= rowValue;
                             break;
                         case FormFilterOperator.SingleValueInRange:            // 4
                             // The bounds are used in the order entered, so "2,9" covers 2 to 9
                             // inclusive.
-                            if (value12Range != null && value11.HasValue)
-                                filterItemIsAMatch = value12Range[0] <= value11 && value11 <= value12Range[1];
+                            if (filterRange != null && rowValue.HasValue)
+                                filterItemIsAMatch = filterRange[0] <= rowValue && rowValue <= filterRange[1];
                             break;
                         case FormFilterOperator.NumberIsNotInRange:            // 5
-                            if (value12Range != null && value11.HasValue)
+                            if (filterRange != null && rowValue.HasValue)
                             {
                                 // The bounds are sorted first, so "9,2" and "2,9" exclude the same
                                 // span.
-                                value12Range = value12Range.OrderBy(item => item).ToArray();
-                                filterItemIsAMatch = value11 < value12Range[0] || value11 > value12Range[1];
+                                filterRange = filterRange.OrderBy(item => item).ToArray();
+                                filterItemIsAMatch = rowValue < filterRange[0] || rowValue > filterRange[1];
                             }
                             break;
                     }
