@@ -185,9 +185,9 @@ namespace MarketView
 							TreeViewIndicator sourceIndicator = this.source as TreeViewIndicator;
 							if (sourceIndicator != null)
 							{
-								List<ViewIndicator> list2 = new List<ViewIndicator>();
-								list2.Add(new ViewIndicator(sourceIndicator.Indicator));
-								list = list2;
+								List<ViewIndicator> sourceIndicators = new List<ViewIndicator>();
+								sourceIndicators.Add(new ViewIndicator(sourceIndicator.Indicator));
+								list = sourceIndicators;
 							}
 						}
 					}

@@ -34,24 +34,24 @@ namespace MarketView {
 
 		private void BuildIndexSeries(int cnt, ViewIndicator ind) {
 			List<ViewIndicatorItem> list = ind.IndicatorItems.ToList();
-			ViewIndicatorItem item = list.Where(DelegateCache.Instance.IsNameMatchFirst).FirstOrDefault();
-			CalculatedValues computedIndicatorData = columnValues[item.AbbreviationHash];
-			ViewIndicatorItem item2 = list.Where(DelegateCache.Instance.IsNameMatchSecond).FirstOrDefault();
-			CalculatedValues computedIndicatorData2 = columnValues[item2.AbbreviationHash];
+			ViewIndicatorItem firstItem = list.Where(DelegateCache.Instance.IsNameMatchFirst).FirstOrDefault();
+			CalculatedValues computedIndicatorData = columnValues[firstItem.AbbreviationHash];
+			ViewIndicatorItem secondItem = list.Where(DelegateCache.Instance.IsNameMatchSecond).FirstOrDefault();
+			CalculatedValues computedIndicatorData2 = columnValues[secondItem.AbbreviationHash];
 			PriceBarList indicatorItemPriceBarData = new PriceBarList(cnt);
 			// This reads index b of both series, so both must hold at least cnt entries. The
 			// second item's series is indexed by the first item's positions, and the timestamps
 			// come from the first series only.
 			for (int b = 0; b < cnt; b++) {
 				DateTime timeStamp = computedIndicatorData[b].TimeStamp;
-				PriceBar item3 = new PriceBar {
+				PriceBar priceBar = new PriceBar {
 					TimeStamp = timeStamp,
 					PMax = new ComputedValueHolder(timeStamp, computedIndicatorData[b].Value),
 					PMin = new ComputedValueHolder(timeStamp, float.NaN),
 					AMax = new ComputedValueHolder(timeStamp, computedIndicatorData2[b].Value),
 					AMin = new ComputedValueHolder(timeStamp, float.NaN)
 				};
-				indicatorItemPriceBarData.Add(item3);
+				indicatorItemPriceBarData.Add(priceBar);
 			}
 
 			indicatorValues[ind.AbbreviationHash] = indicatorItemPriceBarData;
@@ -60,21 +60,21 @@ namespace MarketView {
 
 		private void BuildDifferenceSeries(int cnt, ViewIndicator ind) {
 			List<ViewIndicatorItem> list = ind.IndicatorItems.ToList();
-			ViewIndicatorItem item = list.FirstOrDefault(DelegateCache.Instance.HasAbbreviationN);
-			CalculatedValues computedIndicatorData = columnValues[item.AbbreviationHash];
-			ViewIndicatorItem item2 = list.FirstOrDefault(DelegateCache.Instance.HasAbbreviationO);
-			CalculatedValues computedIndicatorData2 = columnValues[item2.AbbreviationHash];
+			ViewIndicatorItem firstItem = list.FirstOrDefault(DelegateCache.Instance.HasAbbreviationN);
+			CalculatedValues computedIndicatorData = columnValues[firstItem.AbbreviationHash];
+			ViewIndicatorItem secondItem = list.FirstOrDefault(DelegateCache.Instance.HasAbbreviationO);
+			CalculatedValues computedIndicatorData2 = columnValues[secondItem.AbbreviationHash];
 			PriceBarList indicatorItemPriceBarData = new PriceBarList(cnt);
 			for (int b = 0; b < cnt; b++) {
 				DateTime timeStamp = computedIndicatorData[b].TimeStamp;
-				PriceBar item3 = new PriceBar {
+				PriceBar priceBar = new PriceBar {
 					TimeStamp = timeStamp,
 					PMax = new ComputedValueHolder(timeStamp, float.NaN),
 					PMin = new ComputedValueHolder(timeStamp, float.NaN),
 					AMax = new ComputedValueHolder(timeStamp, computedIndicatorData2[b].NumericValue - computedIndicatorData[b].NumericValue),
 					AMin = new ComputedValueHolder(timeStamp, computedIndicatorData[b].Value)
 				};
-				indicatorItemPriceBarData.Add(item3);
+				indicatorItemPriceBarData.Add(priceBar);
 			}
 
 			indicatorValues[ind.AbbreviationHash] = indicatorItemPriceBarData;
@@ -207,23 +207,23 @@ namespace MarketView {
 			// The chart's own look-forward, when present, wins only if it is larger than the
 			// indicators' maximum. The settings default is used only when neither value exists.
 			int? lookForward = ChartModelView.LookForwardPeriods;
-			bool valueOrDefault = lookForward.HasValue;
+			bool hasChartLookForward = lookForward.HasValue;
 			IEnumerable<ViewIndicator> enumerable = Indicators.Union(newIndicators);
-			int num = Settings.Default.ChartLookForwardPeriods;
-			int? num2 = GetMaxBarCount(enumerable);
-			if (num2.HasValue & valueOrDefault) {
-				int lhs = num2.GetValueOrDefault();
+			int newLookForward = Settings.Default.ChartLookForwardPeriods;
+			int? indicatorsLookForward = GetMaxBarCount(enumerable);
+			if (indicatorsLookForward.HasValue & hasChartLookForward) {
+				int lhs = indicatorsLookForward.GetValueOrDefault();
 				lookForward = ChartModelView.LookForwardPeriods;
-				num = Math.Max(lhs, lookForward.GetValueOrDefault());
-			} else if (num2.HasValue) {
-				num = num2.GetValueOrDefault();
-			} else if (valueOrDefault) {
+				newLookForward = Math.Max(lhs, lookForward.GetValueOrDefault());
+			} else if (indicatorsLookForward.HasValue) {
+				newLookForward = indicatorsLookForward.GetValueOrDefault();
+			} else if (hasChartLookForward) {
 				lookForward = ChartModelView.LookForwardPeriods;
-				num = lookForward.GetValueOrDefault();
+				newLookForward = lookForward.GetValueOrDefault();
 			}
 
 			// Returning false when nothing changed lets the caller skip a redraw.
-			if (num == LookForward) {
+			if (newLookForward == LookForward) {
 				return false;
 			}
 
@@ -237,9 +237,9 @@ namespace MarketView {
 			// page moves one bar per unit of difference: going from 3 to 5 advances it twice,
 			// going from 5 to 3 pulls it back twice.
 			if (force) {
-				int i = num - LookForward;
-				int num3 = Math.Abs(i);
-				while (num3-- > 0) {
+				int i = newLookForward - LookForward;
+				int steps = Math.Abs(i);
+				while (steps-- > 0) {
 					if (i > 0) {
 						// PageEnd steps one bar period and then snaps to a trading day, while
 						// PageStart only snaps to the next or previous trading day.
@@ -254,61 +254,61 @@ namespace MarketView {
 				}
 			}
 
-			LookForward = num;
+			LookForward = newLookForward;
 			return true;
 		}
 
 
 		private int? GetMaxBarCount(IEnumerable<ViewIndicator> indicators) {
-			int? num = indicators.Where(DelegateCache.Instance.HasRecommendedLookForward).MaxOrNull<ViewIndicator, int>(DelegateCache.Instance.GetRecommendedLookForward);
+			int? maxLookForward = indicators.Where(DelegateCache.Instance.HasRecommendedLookForward).MaxOrNull<ViewIndicator, int>(DelegateCache.Instance.GetRecommendedLookForward);
 			if (Duration != BarDuration.None) {
 				if (indicators.IsAny<ViewIndicator>(DelegateCache.Instance.IsPredictedTrueRange)) {
-					int num2;
+					int rangeMinimum;
 					switch (Range) {
 						case Shared.BarRange.Week1:
-							num2 = 2;
+							rangeMinimum = 2;
 							break;
 						case Shared.BarRange.Week2:
-							num2 = 2;
+							rangeMinimum = 2;
 							break;
 						case Shared.BarRange.Week3:
-							num2 = 3;
+							rangeMinimum = 3;
 							break;
 						case Shared.BarRange.Month1:
-							num2 = 3;
+							rangeMinimum = 3;
 							break;
 						case Shared.BarRange.Month2:
-							num2 = 4;
+							rangeMinimum = 4;
 							break;
 						case Shared.BarRange.Month6:
-							num2 = 6;
+							rangeMinimum = 6;
 							break;
 						case Shared.BarRange.Month3:
-							num2 = 8;
+							rangeMinimum = 8;
 							break;
 						case Shared.BarRange.Year1:
-							num2 = 14;
+							rangeMinimum = 14;
 							break;
 						case Shared.BarRange.Year2:
-							num2 = 26;
+							rangeMinimum = 26;
 							break;
 						default:
-							num2 = 0;
+							rangeMinimum = 0;
 							break;
 					}
 
-					int num3 = num2;
+					int minimum = rangeMinimum;
 					// When a predicted true range indicator is present, the per-range minimum
 					// overrides a smaller recommended look-forward and never lowers a larger one.
 					// For example, BarRange.Year1 turns a recommendation of 10 into 14. An unlisted
 					// range adds 0, which still turns a null result into 0.
-					if (!num.HasValue || num.GetValueOrDefault() < num3) {
-						num = num3;
+					if (!maxLookForward.HasValue || maxLookForward.GetValueOrDefault() < minimum) {
+						maxLookForward = minimum;
 					}
 				}
 			}
 
-			return num;
+			return maxLookForward;
 		}
 
 

@@ -140,20 +140,20 @@ namespace MarketView {
             if (!value.GetType().IsPrimitive) { 
                 return float.NaN; 
             } 
-            int num = 0;
-            float num2;
+            int decimals = 0;
+            float number;
             try { 
-                num2 = System.Convert.ToSingle(value, CultureInfo.InvariantCulture.NumberFormat);
-                if (float.IsNaN(num2)) { 
+                number = System.Convert.ToSingle(value, CultureInfo.InvariantCulture.NumberFormat);
+                if (float.IsNaN(number)) { 
                     return float.NaN; 
                 }
                 if (!string.IsNullOrEmpty(format)) { 
                     // The decimal count is the number of characters after the placeholder; e.g. if
-                    // it ends at index 3 of a 5-char format, num3 is 4 and the value rounds to 1
+                    // it ends at index 3 of a 5-char format, placeholderEnd is 4 and the value rounds to 1
                     // place. Without the placeholder no rounding to decimals happens.
-                    int num3 = format.IndexOf(FormatConstants.fractionPlaceHoldersPercent) + 1; 
-                    if (num3 > 0) { 
-                        num = format.Length - num3; 
+                    int placeholderEnd = format.IndexOf(FormatConstants.fractionPlaceHoldersPercent) + 1; 
+                    if (placeholderEnd > 0) { 
+                        decimals = format.Length - placeholderEnd; 
                     } 
                 } 
             } catch (System.InvalidCastException) {
@@ -161,7 +161,7 @@ namespace MarketView {
             } 
             // Math.Round works in double and returns to float, so the result can carry float
             // representation error.
-            return (float)Math.Round(num2, num); 
+            return (float)Math.Round(number, decimals); 
         } 
     } 
     internal sealed class SafeCellValueConverter: IValueConverter { 

@@ -185,12 +185,12 @@ internal sealed partial class IntelliScanFilterModel : ObservableViewModel
     this.Filters = this.Filters.ToList();
     this.OnPropertyChangedEx("HasTables", "HasFields", "Fields", "Filters");
     this.NotifyResultsChanged();
-    int num2 = this.Filters.Count<IndicatorSelector>();
-    if (num2 == 0)
+    int count = this.Filters.Count<IndicatorSelector>();
+    if (count == 0)
       return (IndicatorSelector) null;
     // This returns the neighbour for selection. With 4 items, removing index 1 returns the one
     // that moved into index 1. Removing index 2 of 3 leaves 2 items and returns index 1.
-    return index < num2 ? this.Filters.ElementAt<IndicatorSelector>(index) : this.Filters.ElementAt<IndicatorSelector>(num2 - 1);
+    return index < count ? this.Filters.ElementAt<IndicatorSelector>(index) : this.Filters.ElementAt<IndicatorSelector>(count - 1);
   }
 
   internal ActiveOrder AddOrders(IEnumerable<IndicatorItemView> aoFields)
@@ -209,10 +209,10 @@ internal sealed partial class IntelliScanFilterModel : ObservableViewModel
     this.Orders = this.Orders.ToList();
     this.OnPropertyChangedEx("HasTableOrders", "NoTableOrders", "TableOrders");
     this.NotifyResultsChanged();
-    int num2 = this.Orders.Count<ActiveOrder>();
-    if (num2 == 0)
+    int count = this.Orders.Count<ActiveOrder>();
+    if (count == 0)
       return (ActiveOrder) null;
-    return index < num2 ? this.Orders.ElementAt<ActiveOrder>(index) : this.Orders.ElementAt<ActiveOrder>(num2 - 1);
+    return index < count ? this.Orders.ElementAt<ActiveOrder>(index) : this.Orders.ElementAt<ActiveOrder>(count - 1);
   }
 
   public Shared.FormFilter ToFormFilter()

@@ -23,10 +23,10 @@ namespace MarketView
             {
                 return new List<IntermarketRow>();
             }
-            List<long> list2 = list.Select<ViewIntermarketDTO, long>(GetIntermarketCategoryId).ToList<long>();
-            List<MarketCategory> list3 = MarketCategories.SearchForMarkets(Items, list2);
-            context.CategoriesById = list3.ToDictionary<MarketCategory, long>(GetCategoryKey);
-            List<long> symbolIds = list3.Select<MarketCategory, long>(GetCategoryMarketId).ToList<long>();
+            List<long> categoryIds = list.Select<ViewIntermarketDTO, long>(GetIntermarketCategoryId).ToList<long>();
+            List<MarketCategory> categories = MarketCategories.SearchForMarkets(Items, categoryIds);
+            context.CategoriesById = categories.ToDictionary<MarketCategory, long>(GetCategoryKey);
+            List<long> symbolIds = categories.Select<MarketCategory, long>(GetCategoryMarketId).ToList<long>();
             context.MarketsById = Markets.SearchForMarkets(Items, symbolIds).ToDictionary<Market, long>(GetMarketKey);
             // These defaults apply when correlation is not licensed, so rows are still built
             // without correlation data.

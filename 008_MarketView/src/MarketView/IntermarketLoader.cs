@@ -230,10 +230,10 @@ namespace MarketView
 						{
 							fallbackSymbol = market2.Symbols.Where(delegate(ModelView.Models.ViewSymbol ss)
 							{
-								List<ModelView.Models.ViewSymbol> list2 = Symbols;
+								List<ModelView.Models.ViewSymbol> symbols = Symbols;
 								// A null Symbols list lets any market symbol qualify, so the first
 								// one is taken.
-								return list2 == null || list2.Contains(ss);
+								return symbols == null || symbols.Contains(ss);
 							}).FirstOrDefault();
 							location = "req3 " + fallbackSymbol;
 						}

@@ -28,13 +28,13 @@ namespace MarketView {
             if (computedValueHolder == null) { 
                 return null; 
             } 
-            var value2 = computedValueHolder.Value as float?;
-            if (!value2.HasValue) { 
+            var floatValue = computedValueHolder.Value as float?;
+            if (!floatValue.HasValue) { 
                 return null; 
             } 
             // True when the named computed value is at most 1; null (not false) when the value,
             // name, holder or float is missing.
-            return value2 <= 1f; 
+            return floatValue <= 1f; 
         } 
         public object ConvertBack(object value, System.Type targetType, object parameter, System.Globalization.CultureInfo culture) { 
             throw new System.NotSupportedException(); 
@@ -52,12 +52,12 @@ namespace MarketView {
             if (array == null || array.Length <= pointInfo.Index + 2) { 
                 return null; 
             } 
-            float[] array2 = array[2 + pointInfo.Index];
-            if (array2.IsNone()) { 
+            float[] trendValues = array[2 + pointInfo.Index];
+            if (trendValues.IsNone()) { 
                 return null; 
             } 
             // By default the arrow reflects the last bar's trend value.
-            float num = array2.Last();
+            float trendValue = trendValues.Last();
             ChartViewModel2 chartViewModel = viewIndicator.ViewModel as ChartViewModel2;
             // The crosshair bar replaces the last value only when the dashboard follows the
             // crosshair and the crosshair shows a vertical line.
@@ -79,25 +79,25 @@ namespace MarketView {
 
                 // Matching needs an exact date; if no bar has that date the index is negative and
                 // the last value stays in use.
-                int num2 = chartViewModel.AllBars.IndexOf((Shared.IBar i) => 
+                int barIndex = chartViewModel.AllBars.IndexOf((Shared.IBar i) => 
                     i.StartTime == crosshairDate
                 );   
                 
                 // Bar index and trend row index are assumed aligned; an index beyond the row keeps
                 // the last value.
-                if (num2 >= 0 && num2 < array2.Length) { 
-                    num = array2[num2]; 
+                if (barIndex >= 0 && barIndex < trendValues.Length) { 
+                    trendValue = trendValues[barIndex]; 
                 } 
             } 
             // With ShowArrows set, the plain Up/Down shapes are used; otherwise the
             // ...ArrowIndicator shapes. Zero always maps to FlatIndicator.
             return ResourceLookup.FindResource<Shape>(viewIndicator.ShowArrows ? (
-                (num > 0f) ? "UpIndicator" : (
-                    (num < 0f) ? "DownIndicator" : "FlatIndicator"
+                (trendValue > 0f) ? "UpIndicator" : (
+                    (trendValue < 0f) ? "DownIndicator" : "FlatIndicator"
                 )
             ) : (
-                (num > 0f) ? "UpArrowIndicator" : (
-                    (num < 0f) ? "DownArrowIndicator" : "FlatIndicator"
+                (trendValue > 0f) ? "UpArrowIndicator" : (
+                    (trendValue < 0f) ? "DownArrowIndicator" : "FlatIndicator"
                 )
             )); 
         } 
