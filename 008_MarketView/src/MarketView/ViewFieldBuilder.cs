@@ -67,8 +67,8 @@ namespace MarketView
                 {
                     // 1 - column
                     var label = vi.GetFullAbbreviation();
-                    var visibility = xamDataPresenter.FieldLayouts[0].Fields.FirstOrDefault(x => x.Name == label);
-                    if (visibility != null)
+                    var field = xamDataPresenter.FieldLayouts[0].Fields.FirstOrDefault(x => x.Name == label);
+                    if (field != null)
                     {
                         var column = vi.ViewModelObject as Column;
                         if (column != null)
@@ -84,20 +84,20 @@ namespace MarketView
                             {
                                 // The matches are copied with ToList before removal, so the filter
                                 // collection is not changed while it is being enumerated.
-                                var toRemove = xamDataPresenter.FieldLayouts[0].RecordFilters.Where(x => x.Field == visibility).ToList();
+                                var toRemove = xamDataPresenter.FieldLayouts[0].RecordFilters.Where(x => x.Field == field).ToList();
                                 toRemove.ForEach(x => { _ = xamDataPresenter.FieldLayouts[0].RecordFilters.Remove(x); });
                             }
                             // 3 - stored filter
                             {
                                 // The column keeps its serialized filter XML as its Filter; an empty
                                 // value means there is no filter to restore.
-                                var name = column.Filter;
-                                if (!string.IsNullOrEmpty(name))
+                                var serializedFilter = column.Filter;
+                                if (!string.IsNullOrEmpty(serializedFilter))
                                 {
                                     // This is nested inside the outer BeginUpdate, so it must stay
                                     // paired with the EndUpdate that follows.
                                     xamDataPresenter.FieldLayouts[0].Fields.BeginUpdate();
-                                    var filter = DeserializeFilter(xamDataPresenter, name, visibility);
+                                    var filter = DeserializeFilter(xamDataPresenter, serializedFilter, field);
                                     xamDataPresenter.FieldLayouts[0].RecordFilters.Add(filter);
                                     xamDataPresenter.FieldLayouts[0].Fields.EndUpdate();
                                 }
