@@ -73,8 +73,8 @@ namespace MarketView
                         var column = vi.ViewModelObject as Column;
                         if (column != null)
                         {
-                            // A column hidden in the grid loses its stored filter here. Step 3
-                            // then finds an empty name and adds no filter, so the field ends up
+                            // A column hidden in the grid loses its stored filter here. The stored
+                            // filter step then finds it empty and adds no filter, so the field ends up
                             // unfiltered.
                             if (!column.IsVisible)
                             {
