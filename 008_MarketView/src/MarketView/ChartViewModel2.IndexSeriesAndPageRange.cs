@@ -297,13 +297,12 @@ namespace MarketView {
 							break;
 					}
 
-					int minimum = rangeMinimum;
 					// When a predicted true range indicator is present, the per-range minimum
 					// overrides a smaller recommended look-forward and never lowers a larger one.
 					// For example, BarRange.Year1 turns a recommendation of 10 into 14. An unlisted
 					// range adds 0, which still turns a null result into 0.
-					if (!maxLookForward.HasValue || maxLookForward.GetValueOrDefault() < minimum) {
-						maxLookForward = minimum;
+					if (!maxLookForward.HasValue || maxLookForward.GetValueOrDefault() < rangeMinimum) {
+						maxLookForward = rangeMinimum;
 					}
 				}
 			}

@@ -124,8 +124,7 @@ namespace MarketView
         // suspending.
         if (!taskAwaiter.IsCompleted)
         {
-        int num2 = 0;
-        this.state = num2;
+        this.state = 0;
         this.awaiter = taskAwaiter;
         // The state and awaiter must be stored before this call, because the continuation can
         // re-enter MoveNext on resumption.
@@ -139,8 +138,7 @@ namespace MarketView
         // longer holds the completed task.
         taskAwaiter = this.awaiter;
         this.awaiter = new TaskAwaiter();
-        int num2 = -1;
-        this.state = num2;
+        this.state = -1;
       }
       // Rethrows any exception from LoadDataSourceAsync, so it reaches the catch below.
       taskAwaiter.GetResult();
@@ -189,8 +187,7 @@ namespace MarketView
         taskAwaiter = chartViewModel.ApplyTemplateAsync2(chartViewModel.Template).GetAwaiter();
         if (!taskAwaiter.IsCompleted)
         {
-        int num2 = 0;
-        this.state = num2;
+        this.state = 0;
         this.awaiter = taskAwaiter;
         this.builder.AwaitUnsafeOnCompleted<TaskAwaiter, ApplyTemplateStateMachine3>(ref taskAwaiter, ref this);
         return;
@@ -200,8 +197,7 @@ namespace MarketView
       {
         taskAwaiter = this.awaiter;
         this.awaiter = new TaskAwaiter();
-        int num2 = -1;
-        this.state = num2;
+        this.state = -1;
       }
       taskAwaiter.GetResult();
       }
