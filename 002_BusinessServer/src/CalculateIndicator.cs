@@ -124,7 +124,7 @@ namespace BusinessServer
                 if (function == "Compound")
                     return (lastOnly ? FastMathPredictive.ConvertToLastOnly(cindicatorValues) : cindicatorValues, null);
 
-                var options2 = new CalcOptions
+                var calcOptions = new CalcOptions
                 {
                     UseVPCalculations = true,
                     LastOnly = lastOnly,
@@ -137,7 +137,7 @@ namespace BusinessServer
                                                                     function,
                                                                     cindicatorValues,
                                                                     indicator.GetParameterStringValue,
-                                                                    options2);
+                                                                    calcOptions);
                 return (values, extra);
             }
             else
@@ -222,10 +222,9 @@ namespace BusinessServer
                     values = extra != null ? new[] { new[] { float.NaN } } : null;
                     break;
                 case "COT":
-                    var (_, svar, _, _) =
+                    var (_, cotArgs, _, _) =
                         FastMathHelper.ParseFormula(indicator.TranslatedFormula);
-                    var vars = svar;
-                    int columnNumber = Convert.ToInt32(vars[0]);
+                    int columnNumber = Convert.ToInt32(cotArgs[0]);
                     values = BusinessMgr.Instance
                         .GetCOTData(symbol, pbars, columnNumber);
 
@@ -248,10 +247,9 @@ namespace BusinessServer
                         .GetCOTData(symbol, pbars, 1);
                     break;
                 case "WilCOTIndex":
-                    var (_, svar1, _, _) =
+                    var (_, cotIndexArgs, _, _) =
                         FastMathHelper.ParseFormula(indicator.TranslatedFormula);
-                    var vars1 = svar1;
-                    int period = Convert.ToInt32(vars1[0]);
+                    int period = Convert.ToInt32(cotIndexArgs[0]);
                     values = Williams.COTIndex(pbars,
                                                period,
                                                BusinessMgr.Instance
@@ -259,39 +257,36 @@ namespace BusinessServer
                     break;
                 case "SeasonalIndex":
                 case "SeasonalPrice":
-                    var (_, svar2, _, _) =
+                    var (_, seasonalArgs, _, _) =
                         FastMathHelper.ParseFormula(indicator.TranslatedFormula);
-                    var vars2 = svar2;
-                    int lookback1 = Convert.ToInt32(vars2[0]);
+                    int lookbackYears = Convert.ToInt32(seasonalArgs[0]);
 
                     // A lookback below one year yields no series rather than an error.
-                    if (lookback1 >= 1)
-                        values = CalculateSeasonal(symbol, pbars, futureBars, indicator, lookback1);
+                    if (lookbackYears >= 1)
+                        values = CalculateSeasonal(symbol, pbars, futureBars, indicator, lookbackYears);
                     else
                         values = null;
                     break;
                 case "WilSeasonal":
                 case "WilSeasonalAdjP":
-                    var (_, svar3, _, _) =
+                    var (_, wilSeasonalArgs, _, _) =
                         FastMathHelper.ParseFormula(indicator.TranslatedFormula);
-                    var vars3 = svar3;
 
-                    int lookback2 = Convert.ToInt32(vars3[0]);
-                    int lookback3 = Convert.ToInt32(vars3[1]);
-                    bool useDetrend = Convert.ToBoolean(vars3[2]);
+                    int wilLookbackYears = Convert.ToInt32(wilSeasonalArgs[0]);
+                    int wilLookBack = Convert.ToInt32(wilSeasonalArgs[1]);
+                    bool useDetrend = Convert.ToBoolean(wilSeasonalArgs[2]);
                     // Williams seasonal needs more than 3 lookback years; shorter settings give
                     // null values.
-                    if (lookback2 > 3)
-                        values = CalculateWilliamsSeasonal(symbol, pbars, futureBars, indicator,  lookback2, lookback3, useDetrend);
+                    if (wilLookbackYears > 3)
+                        values = CalculateWilliamsSeasonal(symbol, pbars, futureBars, indicator,  wilLookbackYears, wilLookBack, useDetrend);
                     else
                         values = null;
                     break;
 
                 case "WilVal":
-                    var (_, svar4, _, _) =
+                    var (_, wilValArgs, _, _) =
                         FastMathHelper.ParseFormula(indicator.TranslatedFormula);
-                    var vars4 = svar4;
-                    Symbol sp500 = GetSymbol(Convert.ToInt64(vars4[0]));
+                    Symbol sp500 = GetSymbol(Convert.ToInt64(wilValArgs[0]));
                     if (sp500 == null)
                     {
                         values = null;
@@ -304,10 +299,9 @@ namespace BusinessServer
                     break;
 
                 case "WilCo":
-                    var (_, svar5, _, _) =
+                    var (_, wilCoArgs, _, _) =
                         FastMathHelper.ParseFormula(indicator.TranslatedFormula);
-                    var vars5 = svar5;
-                    int lookback4 = Convert.ToInt32(vars5[0]);
+                    int wilCoPeriods = Convert.ToInt32(wilCoArgs[0]);
                     float[][] lcsData = BusinessMgr.Instance.GetCOTData(symbol, pbars, 1);
                     if (lcsData == null)
                     {
@@ -315,14 +309,13 @@ namespace BusinessServer
                         break;
                     }
                     values = new float[1][];
-                    values[0] = Williams.WillCo(pbars, lcsData[0], lookback4);
+                    values[0] = Williams.WillCo(pbars, lcsData[0], wilCoPeriods);
                     break;
                 case "ADNASDAQ":
                 case "ADNYSE":
-                    var (_, svar6, _, _) =
+                    var (_, adArgs, _, _) =
                         FastMathHelper.ParseFormula(indicator.TranslatedFormula);
-                    var vars6 = svar6;
-                    Symbol adSymbol = GetSymbol(Convert.ToInt64(vars6[0]));
+                    Symbol adSymbol = GetSymbol(Convert.ToInt64(adArgs[0]));
                     if (adSymbol == null)
                     {
                         values = null;
@@ -384,39 +377,38 @@ namespace BusinessServer
                     string val = indicator.GetIndicatorParameters()?
                                           .FirstOrDefault(p => p.Name == "Periods")?
                                           .ParameterValue;
-                    int period2 = val.ToInt(0);
+                    int oscPeriod = val.ToInt(0);
                     // A negative period means "use the detected cycle": the cycle length from
                     // series 4 of a previous result passed in extraData replaces it when it is at
                     // least 4; otherwise its absolute value is used.
-                    if (period2 < 0)
+                    if (oscPeriod < 0)
                     {
                         if (extraData is float[][] results)
                         {
                             var cycleData = results?.ElementAtOrDefault(4);
                             int cycle = (int)(cycleData?.ElementAtOrDefault(0) ?? 0);
                             if (cycle >= 4)
-                                period2 = cycle;
+                                oscPeriod = cycle;
                         }
                     }
-                    period2 = Math.Abs(period2);
-                    var item2 = indicator.GetIndicatorItems()
-                                         .FirstOrDefault(i =>
-                                            i.Abbreviation == "RVTimeOsc");
-                    if (item2 != null)
+                    oscPeriod = Math.Abs(oscPeriod);
+                    var oscItem = indicator.GetIndicatorItems()
+                                           .FirstOrDefault(i =>
+                                              i.Abbreviation == "RVTimeOsc");
+                    if (oscItem != null)
                     {
-                        item2.Tag = null;
-                        string tag = $"({period2} days cycle)";
-                        item2.Tag = tag;
+                        oscItem.Tag = null;
+                        string tag = $"({oscPeriod} days cycle)";
+                        oscItem.Tag = tag;
                     }
                     // This case only sets the tag and then defers to the generic formula
                     // evaluation by reporting it as unhandled.
                     return (false, null, null);
                 case "VIXETF":
                 case "InvVIXETF":
-                    var (_, svar7, _, _) =
+                    var (_, vixArgs, _, _) =
                         FastMathHelper.ParseFormula(indicator.TranslatedFormula);
-                    var vars7 = svar7;
-                    Symbol vix = GetSymbol(Convert.ToInt64(vars7[0]));
+                    Symbol vix = GetSymbol(Convert.ToInt64(vixArgs[0]));
                     if (vix == null)
                     {
                         values = null;
@@ -432,10 +424,9 @@ namespace BusinessServer
                     break;
                 case "SectorFlowRS":
                 case "SectorFlowMom":
-                    var (_, svar8, _, _) =
+                    var (_, sectorArgs, _, _) =
                         FastMathHelper.ParseFormula(indicator.TranslatedFormula);
-                    var vars8 = svar8;
-                    Symbol sector = GetSymbol(Convert.ToInt64(vars8[1]));
+                    Symbol sector = GetSymbol(Convert.ToInt64(sectorArgs[1]));
                     if (sector == null)
                     {
                         values = null;
@@ -445,15 +436,14 @@ namespace BusinessServer
                     var sectorRecords = BarHelper.GetMatchingBars(pbars, sectorBars.ToList());
                     values = new float[1][];
                     values[0] = SectorFlow.SectorFlowIndicator(indicator.Abbreviation,
-                                                               Convert.ToInt32(vars8[2]),
+                                                               Convert.ToInt32(sectorArgs[2]),
                                                                pbars,
                                                                sectorRecords,
-                                                               Convert.ToInt32(vars8[0]));
+                                                               Convert.ToInt32(sectorArgs[0]));
                     break;
                 case "IVTrend":
-                    var (_, svar9, _, _) =
+                    var (_, ivTrendArgs, _, _) =
                         FastMathHelper.ParseFormula(indicator.TranslatedFormula);
-                    var vars9 = svar9;
                     values = CalculateIVTrend(symbol, pbars);
                     break;
                 case "BullBearGauge":
@@ -831,11 +821,11 @@ namespace BusinessServer
                 var indToPass = getIndicator(indAbbr)?.Clone();
                 itemValues?.ForEach(itemValue =>
                 {
-                    var itemValue1 = indToPass?
-                                    .GetIndicatorItems()?
-                                    .FirstOrDefault(x => x.Name.IsSame(itemValue.itemName));
-                    if (itemValue1 != null)
-                        itemValue1.ConstantValue = itemValue.itemValue;
+                    var indicatorItem = indToPass?
+                                       .GetIndicatorItems()?
+                                       .FirstOrDefault(x => x.Name.IsSame(itemValue.itemName));
+                    if (indicatorItem != null)
+                        indicatorItem.ConstantValue = itemValue.itemValue;
                 });
                 float[][] res = indToPass != null ?
                         Calculate(pbars,
@@ -1586,11 +1576,11 @@ namespace BusinessServer
             int verifiedSeasonalStartIndex = bars.Select((b, i) => (b, i))
                                                  .FirstOrDefault(pair => pair.b.EndTime >= anchorDate).i;
             int verifiedSeasonalEndIndex = bars.Count - 1 - verifiedSeasonalStartIndex;
-            float[] expectedValues2 =  ValueHelper.Range(expectedValues, verifiedSeasonalStartIndex, verifiedSeasonalEndIndex).ToArray();
+            float[] verifiedExpectedValues =  ValueHelper.Range(expectedValues, verifiedSeasonalStartIndex, verifiedSeasonalEndIndex).ToArray();
             float[] verifiedClosePrices = ValueHelper.Range(bars, verifiedSeasonalStartIndex, verifiedSeasonalEndIndex)
                                          .Select(b => b.ClosePrice).ToArray();
 
-            float[] mva = FastMathHelper.SimpleMovingAverage(expectedValues2, 3);
+            float[] mva = FastMathHelper.SimpleMovingAverage(verifiedExpectedValues, 3);
             float[] cma = FastMathHelper.SimpleMovingAverage(verifiedClosePrices, 3);
 
             float correlation = Statistical.ComputeCorrelation(mva, cma, mva.Length);
@@ -2316,14 +2306,14 @@ namespace BusinessServer
         /// </summary>
         public static int? GetLookAheadRecommendedPeriod(Indicator indicator)
         {
-            int? tmp = Shared.FastMath.GetLookAheadPeriods(indicator.GetIndicatorParameters()
-                                                                    .ToDictionary(ip => ip.Name, ip => ip.ParameterValue));
+            int? lookAheadPeriods = Shared.FastMath.GetLookAheadPeriods(indicator.GetIndicatorParameters()
+                                                                                 .ToDictionary(ip => ip.Name, ip => ip.ParameterValue));
             if (!indicator.IsIchimoku())
-                return tmp;
+                return lookAheadPeriods;
             if (!indicator.GetBooleanParameterValue("AddLookForward"))
-                return tmp;
+                return lookAheadPeriods;
             int kijun = indicator.GetParameterValue("KijunPeriod", 21);
-            return Math.Max(tmp.GetValueOrDefault(), kijun);
+            return Math.Max(lookAheadPeriods.GetValueOrDefault(), kijun);
         }
 
         private class RetrievedBars

@@ -130,12 +130,12 @@ namespace DataAccess
 				if ( indicator.Abbreviation == "IVPCT" )
 				{
 					var items = indicator.GetIndicatorItems();
-					IndicatorItem item = items.FirstOrDefault( i => i.Abbreviation == "monthly" );
-					IndicatorItem item2 = items.FirstOrDefault( i => i.Abbreviation == "next" );
-					if ( item != null )
-						item.Flags |= 4;
-					if ( item2 != null )
-						item2.Flags |= 4;
+					IndicatorItem monthlyItem = items.FirstOrDefault( i => i.Abbreviation == "monthly" );
+					IndicatorItem nextItem = items.FirstOrDefault( i => i.Abbreviation == "next" );
+					if ( monthlyItem != null )
+						monthlyItem.Flags |= 4;
+					if ( nextItem != null )
+						nextItem.Flags |= 4;
 				}
 
 				if ( indicator.Abbreviation == "COT" )
@@ -317,23 +317,22 @@ namespace DataAccess
 		{
 			// Contract type 5 is used as the continuous marker here; the Name condition is
 			// appended with a leading AND, so the filter reads "ContractType = 5 AND Name ...".
-			var s1 = $"ContractType {( continuous ? "= 5" : "!= 5" )} {BuildFieldCondition( "AND Name", symbolNames, "" )}";
-			var marketIds = new List<long>();
+			var nameFilter = $"ContractType {( continuous ? "= 5" : "!= 5" )} {BuildFieldCondition( "AND Name", symbolNames, "" )}";
+			var symbolIds = new List<long>();
 
-			foreach ( DataRow row in this["Symbol", s1].Rows )
+			foreach ( DataRow row in this["Symbol", nameFilter].Rows )
 			{
-				// The ids collected are Symbol row ids, not market ids, despite the variable name;
-				// they are fed to the Id filter below.
-				marketIds.Add( ( long ) row["Id"] );
+				// The ids collected are Symbol row ids; they are fed to the Id filter below.
+				symbolIds.Add( ( long ) row["Id"] );
 			}
 
 			// An empty match returns early so that no Id condition is built from an empty list.
-			if ( marketIds.Count == 0 )
+			if ( symbolIds.Count == 0 )
 			{
 				return new List<Symbol>();
 			}
 
-			string condition = BuildFieldCondition( "Id", marketIds, -1 );
+			string condition = BuildFieldCondition( "Id", symbolIds, -1 );
 			return LoadSymbols( condition );
 		}
 
@@ -472,8 +471,8 @@ namespace DataAccess
 		public MarketInfo GetMarketIdsById( long marketId )
 		{
 			MarketInfo res = default( MarketInfo );
-			var s1 = "MarketId = " + marketId;
-			foreach ( DataRow row in this["ComplexMarket"].Select( s1, "GroupOrdinal, CategoryName, MarketName" ) )
+			var filter = "MarketId = " + marketId;
+			foreach ( DataRow row in this["ComplexMarket"].Select( filter, "GroupOrdinal, CategoryName, MarketName" ) )
 			{
 				// filter out "cancelled" markets
 				if ( !Shared.Flags.GetFlag( (uint) (int) row["Flags"], 0x0001 ) )
@@ -510,8 +509,8 @@ namespace DataAccess
 		public List<ComplexMarket> LoadComplexMarketsByCategoryIds( long[] categoryIds )
 		{
 			// With an empty id array the filter becomes "CategoryId in ()".
-			var s1 = string.Join( ",", categoryIds );
-			var marketIds = LoadMarketCategories( "CategoryId in (" + s1 + ")" ).Select(x => x.MarketId ).ToList();
+			var categoryIdList = string.Join( ",", categoryIds );
+			var marketIds = LoadMarketCategories( "CategoryId in (" + categoryIdList + ")" ).Select(x => x.MarketId ).ToList();
 			foreach ( long categoryId in categoryIds )
 			{
 				marketIds.AddRange( GetCategoryExtraMarketIds( categoryId ) );

@@ -32,7 +32,7 @@ namespace MarketView
 
         /// <summary>
         /// Removable only for an indicator with a defined group, while the active model has
-        /// indicators and the view is not faulted. A null Faulted2 counts as not faulted.
+        /// indicators and the view is not faulted. A null faulted counts as not faulted.
         /// </summary>
         public bool IsRemovable(IChartIndicator button)
         {
@@ -43,8 +43,8 @@ namespace MarketView
                 {
                     if (ActiveModel.Indicators.IsAny())
                     {
-                        if (Faulted2.HasValue)
-                            return !Faulted2.Value;
+                        if (faulted.HasValue)
+                            return !faulted.Value;
                         return true;
                     }
                 }
@@ -56,7 +56,7 @@ namespace MarketView
         private void CanExecuteRetry(object sender, CanExecuteRoutedEventArgs e)
         {
             e.CanExecute = ActiveModel.Indicators.IsAny() &&
-                          !(Faulted2 == true);
+                          !(faulted == true);
         }
 
         internal void ExecuteRemoveIndicator(object sender, ExecutedRoutedEventArgs e)
@@ -104,9 +104,9 @@ namespace MarketView
         /// </summary>
         protected virtual void ProcessBars()
         {
-            if (Faulted2 == true || IsClosed ||
+            if (faulted == true || IsClosed ||
                 Bars.IsNone() ||
-                BarStartIndex == -1 || LookForwardBars.IsNone())
+                BarStartIndex == -1 || viewBars.IsNone())
                 return;
 
             var bar0Index = BarStartIndex;
@@ -131,9 +131,9 @@ namespace MarketView
 
         protected IList<IBar> GetLookForwardBars()
         {
-            if (LookForwardBars == null)
+            if (viewBars == null)
                 return new IBar[0];
-            return LookForwardBars.OfType<LookForwardBar>().ToList<IBar>();
+            return viewBars.OfType<LookForwardBar>().ToList<IBar>();
         }
 
         protected virtual bool CanLoadBars()
@@ -150,9 +150,9 @@ namespace MarketView
         /// A range is pending only when both requested dates are set, that is, not
         /// DateTime.MinValue.
         /// </summary>
-        bool HasPendingRange() => ActiveModel != null && !(Faulted2 == true) &&
+        bool HasPendingRange() => ActiveModel != null && !(faulted == true) &&
                                   ActiveModel.Indicators.IsAny() &&
-                                  RequestedStart != DateTime.MinValue && RequestedEnd != DateTime.MinValue;
+                                  oldest != DateTime.MinValue && newest != DateTime.MinValue;
 
         protected DataModel.Indicator FindIndicator(string abbr)
         {
@@ -250,7 +250,7 @@ namespace MarketView
             faultReason.Log("Data loading failed");
 
             ClearIndicators();
-            LookForwardBars = null;
+            viewBars = null;
 
             OnPropertyChangedEx("Faulted",
                                 "FaultReason",
@@ -275,12 +275,12 @@ namespace MarketView
         }
 
         /// <summary>
-        /// This property reads and writes the isStale field directly.
+        /// This property reads and writes the uiShown field directly.
         /// </summary>
         public bool UIShown
         {
-            get { return isStale; }
-            set { isStale = value; }
+            get { return uiShown; }
+            set { uiShown = value; }
         }
 
         public void Reset()
@@ -365,7 +365,7 @@ namespace MarketView
         /// </summary>
         public virtual void LoadData()
         {
-            if (Faulted2 == true || !CanLoad() || IsRequestingBars)
+            if (faulted == true || !CanLoad() || IsRequestingBars)
                 return;
             isLoading = true;
             LoadDataInternal(null);
@@ -388,7 +388,7 @@ namespace MarketView
         }
 
         /// <summary>
-        /// On success, ReachedEnd is set once the last returned bar starts at RequestedEnd. refBars
+        /// On success, ReachedEnd is set once the last returned bar starts at newest. refBars
         /// must not be empty, because Last() throws. IsRequestingBars is cleared only on success;
         /// errors go to HandleLoadError.
         /// </summary>
@@ -396,7 +396,7 @@ namespace MarketView
         {
             if (exc == null)
             {
-                if (!ReachedEnd && (refBars.Last().StartTime == RequestedEnd))
+                if (!ReachedEnd && (refBars.Last().StartTime == newest))
                 {
                     ReachedEnd = true;
                 }
@@ -453,7 +453,7 @@ namespace MarketView
                 if (IsCustomRange)
                 {
                     if (durationRange.CustomDateFrom != DateTime.MinValue || durationRange.CustomDateTo != DateTime.MinValue ||
-                        durationRange.CustomDateTo.Date == RequestedEnd)
+                        durationRange.CustomDateTo.Date == newest)
                         return true;
                 }
                 return !ReachedEnd;
