@@ -45,7 +45,7 @@ namespace MarketView
 
             var request = new IndicatorRequest();
             request.Indicators = new List<ViewIndicator> { indicator };
-            request.Operation = Mode03.Low;
+            request.Operation = IndicatorOperation.Low;
             OnIndicatorsChanged(request);
         }
 
@@ -59,7 +59,7 @@ namespace MarketView
             var indicatorItemsToRemove = activeNotHAIndicator.SelectMany(indicator => indicator.IndicatorItems)
                                                              .Where(item => item.Region == regionFromIndicator).ToList();
 
-            var request = new IndicatorRequest { Indicators = indicatorsToRemove, Operation = Mode03.Low };
+            var request = new IndicatorRequest { Indicators = indicatorsToRemove, Operation = IndicatorOperation.Low };
             RaiseIndicatorsChanging(request);
 
             // Data presence is captured before removal, because removing indicators can shift the
@@ -99,8 +99,8 @@ namespace MarketView
             var hasOtherIndicators = ChartModel.Indicators.Count(ind => ind.Region == indicator.Region) > 1;
             var context = new IndicatorRequest(indicator,
                                                hasOtherIndicators
-                                                   ? Mode03.High
-                                                   : Mode03.Low);
+                                                   ? IndicatorOperation.High
+                                                   : IndicatorOperation.Low);
 
             var hasData = DataBars?.Bars.IsAny() ?? false;
             // Activating Heikin-Ashi also affects the current alternative bar indicator, which is
@@ -113,7 +113,7 @@ namespace MarketView
                 // Cached values belong to the previous bar display and are cleared before it is
                 // recalculated.
                 cachedValues = null;
-                removedContext = new IndicatorRequest(removedIndicators, Mode03.Medium);
+                removedContext = new IndicatorRequest(removedIndicators, IndicatorOperation.Medium);
             }
 
             // Changing events are raised before any removal, and the finally block raises the

@@ -17,7 +17,7 @@ namespace MarketView
                 return;
             }
 
-            await ApplyIndicatorsAsync(new[] { indicator }, Mode03.Low);
+            await ApplyIndicatorsAsync(new[] { indicator }, IndicatorOperation.Low);
         }
 
         private async Task RefreshCustomLinesAsync(List<ViewIndicator> indicators, List<CustomLine2> customLines)
@@ -44,7 +44,7 @@ namespace MarketView
             }
 
             SlotKeplerGate.Invoke(ChartModelView);
-            await ApplyIndicatorsAsync(ordered, Mode03.Low);
+            await ApplyIndicatorsAsync(ordered, IndicatorOperation.Low);
         }
 
         private async Task ApplySymbolAsync(ViewSymbol symbol)

@@ -99,14 +99,14 @@ namespace MarketView
                 }
             }
             // The overlap test uses the full input, including dashboard indicators, against the
-            // current Indicators. Any overlap applies with Mode03.Low, otherwise Mode03.Medium.
+            // current Indicators. Any overlap applies with IndicatorOperation.Low, otherwise IndicatorOperation.Medium.
             // The task is not awaited, so this method returns before the indicators are applied.
             if (Utility.Helpers.LinqHelper.IsAny(System.Linq.Enumerable.Intersect(indicators, Indicators, ModelView.Models.ViewIndicator.AbbreviationHashComparer)))
             {
-                var task = ApplyIndicatorsAsync(list, Mode03.Low);
+                var task = ApplyIndicatorsAsync(list, IndicatorOperation.Low);
                 return;
             }
-            var task2 = ApplyIndicatorsAsync(list, Mode03.Medium);
+            var task2 = ApplyIndicatorsAsync(list, IndicatorOperation.Medium);
         }
 
         /// <summary>
@@ -199,7 +199,7 @@ namespace MarketView
                 RemoveFromChart(indicator);
                 indicator.Region = region;
                 indicator.Axis = axis;
-                var task = LoadIndicatorAsync(indicator, Mode03.Low, index);
+                var task = LoadIndicatorAsync(indicator, IndicatorOperation.Low, index);
             }
         }
 
@@ -500,14 +500,14 @@ namespace MarketView
             // change is completed even if moving an indicator throws.
             var addOperation = new IndicatorRequest
             {
-                Operation = Mode03.High,
+                Operation = IndicatorOperation.High,
                 Indicators = indicators
             };
             RaiseIndicatorsChanging(addOperation);
             OnIndicatorsChanged(addOperation);
             addOperation = new IndicatorRequest
             {
-                Operation = Mode03.Medium,
+                Operation = IndicatorOperation.Medium,
                 Indicators = indicators
             };
             RaiseIndicatorsChanging(addOperation);

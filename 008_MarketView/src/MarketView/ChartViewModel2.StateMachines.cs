@@ -167,7 +167,7 @@ namespace MarketView
             public ChartViewModel2 owner;
             public int lookForward;
             public ViewIndicator indicator;
-            public Mode03 operation;
+            public IndicatorOperation operation;
             private IndicatorRequest request;
             private TaskAwaiter<bool> awaiter;
 

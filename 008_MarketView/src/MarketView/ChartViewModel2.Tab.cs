@@ -87,7 +87,7 @@ namespace MarketView
             return stateMachine.builder.Task;
         }
 
-        internal Task ApplyIndicatorsAsync(IEnumerable<ViewIndicator> indicators, Mode03 operation)
+        internal Task ApplyIndicatorsAsync(IEnumerable<ViewIndicator> indicators, IndicatorOperation operation)
         {
             var stateMachine = default(AddIndicatorsStateMachine);
             stateMachine.builder = AsyncTaskMethodBuilder.Create();
@@ -99,7 +99,7 @@ namespace MarketView
             return stateMachine.builder.Task;
         }
 
-        internal Task LoadIndicatorAsync(ViewIndicator indicator, Mode03 operation, int index)
+        internal Task LoadIndicatorAsync(ViewIndicator indicator, IndicatorOperation operation, int index)
         {
             var stateMachine = default(LoadIndicatorStateMachine);
             stateMachine.builder = AsyncTaskMethodBuilder.Create();
@@ -118,7 +118,7 @@ namespace MarketView
             public AsyncTaskMethodBuilder builder;
             public ChartViewModel2 owner;
             public IEnumerable<ViewIndicator> indicators;
-            public Mode03 operation;
+            public IndicatorOperation operation;
             private IndicatorSorter context;
             private List<(string, int)> keys;
             private IndicatorRequest request;

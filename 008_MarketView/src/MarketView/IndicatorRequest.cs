@@ -13,7 +13,7 @@ namespace MarketView
     /// </summary>
     internal sealed class IndicatorRequest
     {
-        private Mode03 operation;
+        private IndicatorOperation operation;
 
         private List<ViewIndicator> indicators;
 
@@ -25,7 +25,7 @@ namespace MarketView
 
         public IndicatorRequest(
             IEnumerable<ViewIndicator> indicators,
-            Mode03 operation)
+            IndicatorOperation operation)
         {
             // The sequence is copied into a new list, so later changes to the caller's sequence do
             // not reach this request; a null sequence throws here.
@@ -33,12 +33,12 @@ namespace MarketView
             this.Operation = operation;
         }
 
-        public IndicatorRequest(ViewIndicator indicator, Mode03 operation)
+        public IndicatorRequest(ViewIndicator indicator, IndicatorOperation operation)
             : this(ValueHelper.AsList(indicator), operation)
         {
         }
 
-        public IndicatorRequest(Mode03 Operation)
+        public IndicatorRequest(IndicatorOperation Operation)
             : this(Enumerable.Empty<ViewIndicator>(), Operation)
         {
         }
@@ -49,12 +49,12 @@ namespace MarketView
         /// </summary>
         public static IndicatorRequest Empty =
             new IndicatorRequest(
-                Enumerable.Empty<ViewIndicator>(), Mode03.Low);
+                Enumerable.Empty<ViewIndicator>(), IndicatorOperation.Low);
 
         /// <summary>
         /// action to do on indicators
         /// </summary>
-        public Mode03 Operation
+        public IndicatorOperation Operation
         {
             get
             {

@@ -150,7 +150,7 @@ namespace MarketView
 				// An empty output path records the file as Secondary and writes nothing.
 				if (EmptyStringChecker.Call(outputPath))
 				{
-					ResultAdder.Invoke(results, new FileResult(filePath, Mode01.Secondary));
+					ResultAdder.Invoke(results, new FileResult(filePath, FileResultKind.Secondary));
 				}
 				else
 				{
@@ -175,13 +175,13 @@ namespace MarketView
 					// and rewritten once per variant.
 					lines[0] = ResourceStrings.Lookup(120902);
 					LineWriter.Call(outputPath, lines);
-					ResultAdder.Invoke(results, new FileResult(filePath, Mode01.Primary));
+					ResultAdder.Invoke(results, new FileResult(filePath, FileResultKind.Primary));
 				}
 			}
 			catch (Exception ex)
 			{
 				ErrorLogger.Call(ex, SingletonHolder1002.Call(ResourceStrings.Lookup(120945), filePath, ResourceStrings.Lookup(120968)));
-				ResultAdder.Invoke(results, new FileResult(filePath, Mode01.Tertiary));
+				ResultAdder.Invoke(results, new FileResult(filePath, FileResultKind.Tertiary));
 			}
 		}
 	}
@@ -189,7 +189,7 @@ namespace MarketView
 	internal struct FileResult
 	{
 		private string originalName;
-		private Mode01 result;
+		private FileResultKind result;
 
 		public string OriginalName
 		{
@@ -203,7 +203,7 @@ namespace MarketView
 			}
 		}
 
-		public Mode01 Result
+		public FileResultKind Result
 		{
 			get
 			{
@@ -215,12 +215,12 @@ namespace MarketView
 			}
 		}
 
-		public FileResult(string originalName, Mode01 result)
+		public FileResult(string originalName, FileResultKind result)
 		{
 			// A struct constructor must assign every field before the property setters can be
 			// used.
 			this.originalName = null;
-			this.result = default(Mode01);
+			this.result = default(FileResultKind);
 			OriginalName = originalName;
 			Result = result;
 		}

@@ -68,6 +68,6 @@ namespace ModelView.Models
 
         public Template Template { get; }
 
-        public Mode02 Source { get; set; }
+        public LookForwardSource Source { get; set; }
     }
 }

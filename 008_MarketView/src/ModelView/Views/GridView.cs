@@ -222,7 +222,7 @@ namespace ModelView.Views
                             BusinessServer.TemplateManager.Instance.GetTemplate(view_history).GetTemplateView<DataModel.HistoryGrid>()?.CopyTo(v);
                             // Look-forward periods from the context are applied only when the
                             // source mode is Disabled.
-                            if (this.viewContext.Source == Mode02.Disabled)
+                            if (this.viewContext.Source == LookForwardSource.Disabled)
                             {
                                 v.LookForwardPeriods = this.viewContext.LookForwardPeriods;
                             }

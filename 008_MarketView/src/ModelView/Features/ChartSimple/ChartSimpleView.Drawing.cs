@@ -206,7 +206,7 @@ public partial class ChartSimpleView : UserControl
     {
         // Under the default operation this always returns true. Under any other operation it is
         // true only when the request carries more than one indicator.
-        if(a.Operation != default(Mode03))
+        if(a.Operation != default(IndicatorOperation))
         {
             return a.Indicators.Count > 1;
         }
@@ -216,7 +216,7 @@ public partial class ChartSimpleView : UserControl
     private async void HandleRetryClick(object sender, RoutedEventArgs e)
     {
         var argsPortfolioModelsChanged =
-            new IndicatorRequest(Operation: Mode03.Retry);
+            new IndicatorRequest(Operation: IndicatorOperation.Retry);
         // This 200 ms delay runs before the retry. Because the handler is async void, an exception
         // thrown by UpdateIndicators is not seen by the caller.
         await Task.Delay(200);
@@ -239,7 +239,7 @@ public partial class ChartSimpleView : UserControl
 
         // Medium adds indicators without clearing the charts. High only removes series. Any other
         // operation, including Retry, rebuilds every chart from scratch.
-        if (args.Operation == Mode03.Medium)
+        if (args.Operation == IndicatorOperation.Medium)
         {
             indicators = viewModel.Indicators
                 .Where(i => args.Indicators.Contains(i, ViewIndicator.AbbreviationHashComparer))
@@ -249,7 +249,7 @@ public partial class ChartSimpleView : UserControl
                 .Select(i => i.Region)
                 .ToList();
         }
-        else if (args.Operation == Mode03.High)
+        else if (args.Operation == IndicatorOperation.High)
         {
             regionsToUpdate = GetRegionsForIndicators(args.Indicators).ToList();
         }

@@ -98,7 +98,7 @@ namespace ModelView.Features.ChartSimple
 
             // The grid gets the chart's current page as both its page and its start/end range, so
             // it opens on the same window.
-            UserControl lItem = ViewFactory.CreateView(new ViewContext(lChart.Contract, ViewKind.Grid, null, lChart.Duration, lChart.Range, lLookforwardNullable, lChart.PageStart, lChart.PageEnd, lStart, lEnd, null){Source = Mode02.Disabled}, out string lDescription);
+            UserControl lItem = ViewFactory.CreateView(new ViewContext(lChart.Contract, ViewKind.Grid, null, lChart.Duration, lChart.Range, lLookforwardNullable, lChart.PageStart, lChart.PageEnd, lStart, lEnd, null){Source = LookForwardSource.Disabled}, out string lDescription);
             var lResult = ApplicationServices.Instance.MainView.AddControlToMarket(lItem, lDescription);
         }
 
@@ -211,14 +211,14 @@ namespace ModelView.Features.ChartSimple
 
             // High renders gauges only for the requested indicators, while Low re-renders every
             // indicator on the chart.
-            if (aRequest.Operation == Mode03.High)
+            if (aRequest.Operation == IndicatorOperation.High)
             {
                 foreach (var lIndicator in aRequest.Indicators)
                 {
                     RenderGaugeForIndicator(lIndicator);
                 }
             }
-            else if (aRequest.Operation == Mode03.Low)
+            else if (aRequest.Operation == IndicatorOperation.Low)
             {
                 foreach (var lIndicator in lChart.Indicators)
                 {

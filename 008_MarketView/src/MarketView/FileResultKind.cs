@@ -4,7 +4,7 @@ namespace MarketView
 	/// Outcome of one file variant in ResourceFileUpdater: Primary when written, Secondary when it
 	/// has no output path, Tertiary when it failed.
 	/// </summary>
-	internal enum Mode01
+	internal enum FileResultKind
 	{
 		Primary,
 		Secondary,

@@ -4,7 +4,7 @@ namespace MarketView
     /// What an indicator request does on a chart: Low updates indicators already shown, Medium adds
     /// indicators, High removes them, Retry rebuilds the chart after a failed load.
     /// </summary>
-    internal enum Mode03
+    internal enum IndicatorOperation
     {
         Low,
         Medium,

@@ -4,7 +4,7 @@ namespace ModelView.Models
     /// Where a grid opened from a chart takes its look-forward periods: with Disabled the grid
     /// keeps the periods its context hands in instead of its template's.
     /// </summary>
-    internal enum Mode02
+    internal enum LookForwardSource
     {
         Enabled,
         Disabled
