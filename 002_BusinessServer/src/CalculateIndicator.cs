@@ -374,10 +374,10 @@ namespace BusinessServer
                     // ComputeFormulaValues already did with the same option.
                     return (true, values, null);
                 case "RVTimeOsc":
-                    string val = indicator.GetIndicatorParameters()?
+                    string periodsValue = indicator.GetIndicatorParameters()?
                                           .FirstOrDefault(p => p.Name == "Periods")?
                                           .ParameterValue;
-                    int oscPeriod = val.ToInt(0);
+                    int oscPeriod = periodsValue.ToInt(0);
                     // A negative period means "use the detected cycle": the cycle length from
                     // series 4 of a previous result passed in extraData replaces it when it is at
                     // least 4; otherwise its absolute value is used.
@@ -482,12 +482,12 @@ namespace BusinessServer
                                                    .ToArray();
 
                             // select only the needed data
-                            var temp = ValueHelper.AsArray(float.NaN, Math.Max(0, pbars.Count - historyByDate.Keys.Count));
+                            var nanPadding = ValueHelper.AsArray(float.NaN, Math.Max(0, pbars.Count - historyByDate.Keys.Count));
                             // Only the last N bars, N being the number of history dates, keep
                             // scores; earlier bars are replaced by NaN. If there are more history
                             // dates than bars, no NaN padding is added.
                             var neededResults = fullResults.TakeLast(historyByDate.Keys.Count).ToArray();
-                            var all = temp.Concat(neededResults).ToArray();
+                            var all = nanPadding.Concat(neededResults).ToArray();
                             values = new float[1][];
                             values[0] = all;
                         }
@@ -591,9 +591,9 @@ namespace BusinessServer
                         Periods = indicator.GetParameterValue<int>("Periods", 50),
                         SelectionCriteria = a => true
                     };
-                    if (extraData is CandlestickPatternsCalculationExtraData extra2)
+                    if (extraData is CandlestickPatternsCalculationExtraData candlestickExtraData)
                     {
-                        parameters.ConfidenceLevelCriteria = extra2.ConfidenceLevelCriteria;
+                        parameters.ConfidenceLevelCriteria = candlestickExtraData.ConfidenceLevelCriteria;
                     }
                     else
                     {
@@ -1051,10 +1051,10 @@ namespace BusinessServer
             {
                 if (indexBarsCache.ContainsKey(indexSymbol.Id))
                 {
-                    RetrievedBars rb = indexBarsCache[indexSymbol.Id];
-                    if (rb.Start <= pbars[0].StartTime && rb.End >= pbars[pbars.Count - 1].StartTime)
+                    RetrievedBars cachedBars = indexBarsCache[indexSymbol.Id];
+                    if (cachedBars.Start <= pbars[0].StartTime && cachedBars.End >= pbars[pbars.Count - 1].StartTime)
                     {
-                        return rb.Bars
+                        return cachedBars.Bars
                                  .Where(b => b.StartTime >= pbars[0].StartTime && b.StartTime <= pbars[pbars.Count - 1].StartTime)
                                  .ToList();
                     }
@@ -1718,7 +1718,7 @@ namespace BusinessServer
             var tcrossShortIndicator = getIndicator("TCrossShort");
             var tcrossMediumIndicator = getIndicator("TCrossMedium");
 
-            var (values1, _) =
+            var (mediumDiffValues, _) =
                 Calculate(bars,
                     symbol,
                     everydayTrading,
@@ -1728,7 +1728,7 @@ namespace BusinessServer
                     false,
                     getIndicator,
                     null);
-            var (values2, _) =
+            var (longDiffValues, _) =
                 Calculate(bars,
                     symbol,
                     everydayTrading,
@@ -1738,7 +1738,7 @@ namespace BusinessServer
                     false,
                     getIndicator,
                     null);
-            var (values3, _) =
+            var (pmaValues, _) =
                 Calculate(bars,
                     symbol,
                     everydayTrading,
@@ -1748,7 +1748,7 @@ namespace BusinessServer
                     false,
                     getIndicator,
                     null);
-            var (values4, _) =
+            var (amaValues, _) =
                 Calculate(bars,
                     symbol,
                     everydayTrading,
@@ -1758,7 +1758,7 @@ namespace BusinessServer
                     false,
                     getIndicator,
                     null);
-            var (values5, _) =
+            var (rsiValues, _) =
                 Calculate(bars,
                     symbol,
                     everydayTrading,
@@ -1768,7 +1768,7 @@ namespace BusinessServer
                     false,
                     getIndicator,
                     null);
-            var (values6, _) =
+            var (tcrossShortValues, _) =
                 Calculate(bars,
                     symbol,
                     everydayTrading,
@@ -1778,7 +1778,7 @@ namespace BusinessServer
                     false,
                     getIndicator,
                     null);
-            var (values7, _) =
+            var (tcrossMediumValues, _) =
                 Calculate(bars,
                     symbol,
                     everydayTrading,
@@ -1788,13 +1788,13 @@ namespace BusinessServer
                     false,
                     getIndicator,
                     null);
-            mDiff = values1?[0];
-            lDiff = values2?[0];
-            pma = values3?[0];
-            ama = values4?[0];
-            rsi = values5?[0];
-            tcrossShort = values6?[0];
-            tcrossMedium = values7?[0];
+            mDiff = mediumDiffValues?[0];
+            lDiff = longDiffValues?[0];
+            pma = pmaValues?[0];
+            ama = amaValues?[0];
+            rsi = rsiValues?[0];
+            tcrossShort = tcrossShortValues?[0];
+            tcrossMedium = tcrossMediumValues?[0];
         }
 
         /// <summary>
@@ -2055,13 +2055,13 @@ namespace BusinessServer
                 return false;
             if (Math.Abs(oppositeTrendDetection[foundIndex - 1]) == 2)
             {
-                int i1 = foundIndex - 2;
-                for (; i1 >= 0 &&
-                       Math.Abs(oppositeTrendDetection[i1]) == 2; i1--)
+                int beforeOppositeRun = foundIndex - 2;
+                for (; beforeOppositeRun >= 0 &&
+                       Math.Abs(oppositeTrendDetection[beforeOppositeRun]) == 2; beforeOppositeRun--)
                     ;
                 // Example: index 20, both confirmed on 15..18 so foundIndex = 14, opposite
-                // confirmed on 10..13 so i1 = 9, giving 20 - 2 - 9 = 9 days.
-                howManyDaysBefore = index - 2 - i1;
+                // confirmed on 10..13 so beforeOppositeRun = 9, giving 20 - 2 - 9 = 9 days.
+                howManyDaysBefore = index - 2 - beforeOppositeRun;
             }
             return Math.Abs(oppositeTrendDetection[foundIndex - 1]) == 2;
         }
@@ -2210,11 +2210,11 @@ namespace BusinessServer
                 {
                     // Series 6 and 7 are the maximum and minimum of the non-NaN D1..D5 values for
                     // the bar.
-                    var mm = new float[] { item.D1, item.D2, item.D3, item.D4, item.D5 }
+                    var minMax = new float[] { item.D1, item.D2, item.D3, item.D4, item.D5 }
                                                         .Where(x => !float.IsNaN(x))
                                                         .MinMax();
-                    result[6][i] = mm.Value.max;
-                    result[7][i] = mm.Value.min;
+                    result[6][i] = minMax.Value.max;
+                    result[7][i] = minMax.Value.min;
                 }
                 else
                 {
