@@ -298,7 +298,7 @@ namespace DataModel
 
 			Symbol match()
 			{
-				GetFutureSymbols2(symbols, defaultDaysBeforeExpiration, serverContinuesExpirationCache,
+				GetFutureSymbols(symbols, defaultDaysBeforeExpiration, serverContinuesExpirationCache,
 							useCustomSettings, out Symbol current, out Symbol continuous, out Symbol cash);
 				return current ?? continuous ?? cash;
 			}
@@ -323,22 +323,22 @@ namespace DataModel
 				return null;
 			}
 
-			var point = symbols[0].Symbol; // just in case
+			var firstSymbol = symbols[0].Symbol; // just in case
 
 			if (symbols.Count == 1)
 			{
 				// only one contract
-				return point;
+				return firstSymbol;
 			}
 
-			GetFutureSymbols2(symbols, defaultDaysBeforeExpiration, serverContinuesExpirationCache, useCustomSettings, out Symbol current, out Symbol continuous, out Symbol cash);
+			GetFutureSymbols(symbols, defaultDaysBeforeExpiration, serverContinuesExpirationCache, useCustomSettings, out Symbol current, out Symbol continuous, out Symbol cash);
 			var closest = current ?? continuous ?? cash;
 
 			// When no Future, Continuous or Spot entry qualifies, the first symbol in the list is
 			// returned.
 			if (closest == null)
 			{
-				return point;
+				return firstSymbol;
 			}
 
 			// Each default type falls back through the other two in its own order, for example
@@ -348,7 +348,7 @@ namespace DataModel
 				ContractType.FutureCash => cash ?? current ?? continuous,
 				ContractType.FutureContract => current ?? continuous ?? cash,
 				ContractType.FutureContinuous => continuous ?? current ?? cash,
-				_ => point
+				_ => firstSymbol
 			};
 		}
 
@@ -365,7 +365,7 @@ namespace DataModel
 		/// Sorts the symbols into three groups: the live future with the earliest expiration, and
 		/// the last Continuous and last Spot seen in list order.
 		/// </summary>
-		private static void GetFutureSymbols2(List<SymbolDescriptor> parameters,
+		private static void GetFutureSymbols(List<SymbolDescriptor> symbols,
 													 int defaultDaysBeforeExpiration, 
 													 ContinuousContractTransitionDateData[] serverContinuesExpirationCache,
 													 bool useCustomSettings,
@@ -385,11 +385,11 @@ namespace DataModel
 			continuousSymbol = null;
 			cashSymbol = null;
 
-			foreach (var parameter in parameters)
+			foreach (var descriptor in symbols)
 			{
-				var symbol = parameter.Symbol;
-				var marketId = parameter.MarketId;
-				var categoryId = parameter.CategoryId;
+				var symbol = descriptor.Symbol;
+				var marketId = descriptor.MarketId;
+				var categoryId = descriptor.CategoryId;
 
 				if (symbol.ContractType == ContractType.FutureContract)
 				{
@@ -422,8 +422,7 @@ namespace DataModel
 
 		private static DateTime GetContractExpiration(Symbol symbol, long marketId, long categoryId, int defaultDaysBeforeExpiration, RolloverSettings settings)
 		{
-			DateTime? time;
-			time = null;
+			DateTime? time = null;
 
 			if (settings != null)
 			{
