@@ -518,26 +518,26 @@ namespace BusinessServer
 			IndicatorCache copiesSubCache = copiesCache.BuildSubCache(copies);
 
 			this.indicators.AddRange(copiesSubCache.indicators);
-			foreach (var keyValuePair in copiesSubCache.lines)
+			foreach (var lineEntry in copiesSubCache.lines)
 			{
-				if (!lines.ContainsKey(keyValuePair.Key))
+				if (!lines.ContainsKey(lineEntry.Key))
 				{
-					lines.Add(keyValuePair.Key, keyValuePair.Value);
+					lines.Add(lineEntry.Key, lineEntry.Value);
 				}
 				else
 				{
-					Log.Error("Indicator Copies already have line with key='" + keyValuePair.Key + "'");
+					Log.Error("Indicator Copies already have line with key='" + lineEntry.Key + "'");
 				}
 			}
-			foreach (var keyValuePair in copiesSubCache.columns)
+			foreach (var columnEntry in copiesSubCache.columns)
 			{
-				if (!columns.ContainsKey(keyValuePair.Key))
+				if (!columns.ContainsKey(columnEntry.Key))
 				{
-					columns.Add(keyValuePair.Key, keyValuePair.Value);
+					columns.Add(columnEntry.Key, columnEntry.Value);
 				}
 				else
 				{
-					Log.Error("Indicator Copies already have column with key='" + keyValuePair.Key + "'");
+					Log.Error("Indicator Copies already have column with key='" + columnEntry.Key + "'");
 				}
 			}
 
@@ -549,54 +549,52 @@ namespace BusinessServer
 		internal IndicatorCache OriginalIndicators()
 		{
 			var originals = indicators.Where(x => string.IsNullOrEmpty(x.CopyId));
-			IndicatorCache cache = BuildSubCache(originals);
-			return cache;
+			return BuildSubCache(originals);
 		}
 
 		internal IndicatorCache IndicatorCopies()
 		{
 			var copies = indicators.Where(x => !string.IsNullOrEmpty(x.CopyId));
-			IndicatorCache cache = BuildSubCache(copies);
-			return cache;
+			return BuildSubCache(copies);
 		}
 
 		/// <summary>
 		/// The sub-cache shares the same Indicator, Line and Column instances with this cache;
 		/// nothing is cloned. The first owner found wins for a key claimed by several indicators.
 		/// </summary>
-		private IndicatorCache BuildSubCache(IEnumerable<Indicator> copies)
+		private IndicatorCache BuildSubCache(IEnumerable<Indicator> members)
 		{
-			IndicatorCache copiesCache = new IndicatorCache();
+			IndicatorCache subCache = new IndicatorCache();
 
-			foreach (Indicator copy in copies)
+			foreach (Indicator indicator in members)
 			{
-				copiesCache.indicators.Add(copy);
-				var linesToAdd = lines.Where(x => IndicatorAbbreviationsHelper.BelongsTo(x.Value, copy));
-				foreach (var keyValuePair in linesToAdd)
+				subCache.indicators.Add(indicator);
+				var linesToAdd = lines.Where(x => IndicatorAbbreviationsHelper.BelongsTo(x.Value, indicator));
+				foreach (var lineEntry in linesToAdd)
 				{
-					if (copiesCache.lines.ContainsKey(keyValuePair.Key))
+					if (subCache.lines.ContainsKey(lineEntry.Key))
 					{
-						Log.Info("Duplicate key in Indicator Cache for line " + keyValuePair.Key);
+						Log.Info("Duplicate key in Indicator Cache for line " + lineEntry.Key);
 					}
 					else
 					{
-						copiesCache.lines.Add(keyValuePair.Key, keyValuePair.Value);
+						subCache.lines.Add(lineEntry.Key, lineEntry.Value);
 					}
 				}
-				var columnsToAdd = columns.Where(x => IndicatorAbbreviationsHelper.BelongsTo(x.Value, copy));
-				foreach (var keyValuePair in columnsToAdd)
+				var columnsToAdd = columns.Where(x => IndicatorAbbreviationsHelper.BelongsTo(x.Value, indicator));
+				foreach (var columnEntry in columnsToAdd)
 				{
-					if (copiesCache.columns.ContainsKey(keyValuePair.Key))
+					if (subCache.columns.ContainsKey(columnEntry.Key))
 					{
-						Log.Info("Duplicate key in Indicator Cache for column " + keyValuePair.Key);
+						Log.Info("Duplicate key in Indicator Cache for column " + columnEntry.Key);
 					}
 					else
 					{
-						copiesCache.columns.Add(keyValuePair.Key, keyValuePair.Value);
+						subCache.columns.Add(columnEntry.Key, columnEntry.Value);
 					}
 				}
 			}
-			return copiesCache;
+			return subCache;
 		}
 
 		internal void RemoveDuplicates()
