@@ -100,7 +100,7 @@ namespace BusinessServer {
                 var curexchange = ExchangeCache.GetExchange(es.ExchangeId);
                 //just making sure that no data-error create any exception
                 if (curexchange != null) {
-                    var ex = new ExchangeSchedule() {
+                    var schedule = new ExchangeSchedule() {
                         ExchangeID = (int)es.ExchangeId,
                         ExchangeName = curexchange.Name,
                         DataPullTimeUTCField = es.DataPullTimeUTC,
@@ -108,7 +108,7 @@ namespace BusinessServer {
                         LastPullDateTimeUTCField = es.LastPullDateTimeUTC,
                     };
 
-                    exchangeSchedulesList.Add(ex);
+                    exchangeSchedulesList.Add(schedule);
                 }
             }
 
@@ -155,10 +155,10 @@ namespace BusinessServer {
         public async Task ProcessDatabaseFile(bool force) {
             try {
                 var fileList = await CreateDownloadList(force);
-                var f = fileList.Where(x => x.IsDatabase).FirstOrDefault();
-                if (f != null) {
-                    _onStatusUpdate?.Invoke(f.Message);
-                    DownloadFileData(f);
+                var databaseFile = fileList.Where(x => x.IsDatabase).FirstOrDefault();
+                if (databaseFile != null) {
+                    _onStatusUpdate?.Invoke(databaseFile.Message);
+                    DownloadFileData(databaseFile);
                     BusinessMgr.Instance.ClearCache();
                     _onStatusUpdate?.Invoke(null);
                 }
@@ -175,10 +175,10 @@ namespace BusinessServer {
         /// </summary>
         public async void DownloadFile(string localFile) {
             var fileList = await CreateDownloadList(true);
-            var f = fileList.Where(x => StringHelper.IsSamePath(x.LocalFile, localFile)).FirstOrDefault();
-            if (f != null) {
-                _onStatusUpdate?.Invoke(f.Message);
-                DownloadFileData(f);
+            var fileData = fileList.Where(x => StringHelper.IsSamePath(x.LocalFile, localFile)).FirstOrDefault();
+            if (fileData != null) {
+                _onStatusUpdate?.Invoke(fileData.Message);
+                DownloadFileData(fileData);
                 _onStatusUpdate?.Invoke(null);
             }
         }
@@ -271,8 +271,8 @@ namespace BusinessServer {
                 BusinessMgr.Instance.ClearCache();
                 return latestDownload;
             }
-            List<long> sIds = [.. barDeletes.SelectMany(t => t.SymbolIds).Select(sId => (long)sId)];
-            BusinessMgr.Instance.ClearCache(sIds);
+            List<long> symbolIds = [.. barDeletes.SelectMany(t => t.SymbolIds).Select(sId => (long)sId)];
+            BusinessMgr.Instance.ClearCache(symbolIds);
             return latestDownload;
         }
 
@@ -292,7 +292,7 @@ namespace BusinessServer {
                 taskTypeId = TaskTypes.ArtifactUpdate
             };
 
-            var res = await DataServiceClient.InvokeAsync(service => service.GetPendingTasks(request));
+            var response = await DataServiceClient.InvokeAsync(service => service.GetPendingTasks(request));
             // Checked after the call because the expiry date is known only once the service has
             // answered; an expired subscription aborts the whole list.
             if (DataServiceClient.DataSubscriptionExpiryDateUTC != null) {
@@ -301,28 +301,28 @@ namespace BusinessServer {
                 }
             }
 
-            IEnumerable<TaskArtifactUpdateDTO> bundles = res.GetPendingTasksResult.OfType<TaskArtifactUpdateDTO>();
+            IEnumerable<TaskArtifactUpdateDTO> bundles = response.GetPendingTasksResult.OfType<TaskArtifactUpdateDTO>();
             string authority = DataServiceClient.GetAuthority();
-            foreach (TaskArtifactUpdateDTO t in bundles) {
-                if (!string.IsNullOrEmpty(t.Location)) {
-                    string file = t.FileName;
-                    string cloudUri = new Uri(t.Url).Authority;
+            foreach (TaskArtifactUpdateDTO bundle in bundles) {
+                if (!string.IsNullOrEmpty(bundle.Location)) {
+                    string file = bundle.FileName;
+                    string cloudUri = new Uri(bundle.Url).Authority;
                     // Keeps the path of the listed URL but swaps its host for the service's
                     // current authority, e.g. a file host "a.example" becomes the configured host.
-                    string url = new Uri(t.Url).AbsoluteUri.Replace(cloudUri, authority);
-                    string desc = t.Description;
-                    string secPath = t.Location;
-                    DateTime timeStamp = t.FileModifiedDate;
+                    string url = new Uri(bundle.Url).AbsoluteUri.Replace(cloudUri, authority);
+                    string desc = bundle.Description;
+                    string secPath = bundle.Location;
+                    DateTime timeStamp = bundle.FileModifiedDate;
                     string localFile = 
-                        StringHelper.IsSame(t.Location, "Database") ? DataMgr.Paths.NonVolatileDatabasePath :
-                        StringHelper.IsSame(t.Location, "Help") ? Path.Combine(DataMgr.Paths.HelpFilesDirectory, file) :
+                        StringHelper.IsSame(bundle.Location, "Database") ? DataMgr.Paths.NonVolatileDatabasePath :
+                        StringHelper.IsSame(bundle.Location, "Help") ? Path.Combine(DataMgr.Paths.HelpFilesDirectory, file) :
                         Path.Combine(DataMgr.Paths.AppCommonDocumentsDirectory, secPath, file);
 
                     // Database goes to a fixed path; every other location is built from
                     // service-supplied names, so it must resolve inside its base folder or it is
                     // skipped.
-                    if (!StringHelper.IsSame(t.Location, "Database")) {
-                        string baseDir = StringHelper.IsSame(t.Location, "Help") ? DataMgr.Paths.HelpFilesDirectory : DataMgr.Paths.AppCommonDocumentsDirectory;
+                    if (!StringHelper.IsSame(bundle.Location, "Database")) {
+                        string baseDir = StringHelper.IsSame(bundle.Location, "Help") ? DataMgr.Paths.HelpFilesDirectory : DataMgr.Paths.AppCommonDocumentsDirectory;
                         if (!IsInsideDirectory(baseDir, localFile)) {
                             Log.Trace("Skipping {0}: outside of {1}.", localFile, baseDir);
                             continue;
@@ -336,13 +336,13 @@ namespace BusinessServer {
                         download = File.GetLastWriteTime(localFile) < timeStamp;
                     }
                     if (download || force) {
-                        FileData fd = new() {
+                        FileData fileData = new() {
                             LocalFile = localFile,
                             CloudUri = url,
                             Message = string.Format(Resources.Downloading, desc),
                             TimeStamp = timeStamp
                         };
-                        files.Add(fd);
+                        files.Add(fileData);
                     }
                 }
             }
