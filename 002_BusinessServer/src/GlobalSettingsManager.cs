@@ -279,11 +279,11 @@ namespace BusinessServer
 
                 // SingleOrDefault throws when two providers share this name; the catch turns that
                 // into false.
-                var tos = root.XPathSelectElements("./Providers/Provider/Name").SingleOrDefault(x => x.Value == Name);
-                if (tos != null)
+                var providerName = root.XPathSelectElements("./Providers/Provider/Name").SingleOrDefault(x => x.Value == Name);
+                if (providerName != null)
                 {
-                    backupUserName = tos.Parent.Element("UserName").Value;
-                    backupPassword = tos.Parent.Element("Password").Value;
+                    backupUserName = providerName.Parent.Element("UserName").Value;
+                    backupPassword = providerName.Parent.Element("Password").Value;
                 }
             }
             catch (Exception ex)

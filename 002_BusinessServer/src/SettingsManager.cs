@@ -83,10 +83,10 @@ namespace BusinessServer
             {
                 lock (_syncRoot)
                 {
-                    string str = cache.GetValue("FirstUse");
+                    string firstUse = cache.GetValue("FirstUse");
                     // Only the exact text "True" (as written by bool.ToString) counts; a missing
                     // value reads as false.
-                    return (str == true.ToString());
+                    return (firstUse == true.ToString());
                 }
             }
             set

@@ -110,16 +110,16 @@ namespace BusinessServer
 			{
 				lock (_syncRoot)
 				{
-					DateTime f;
+					DateTime dateFrom;
 					if (!DateTime.TryParse(cache.GetValue(@"CustomDateFrom"),
-									  CultureInfo.InvariantCulture, DateTimeStyles.None, out f))
+									  CultureInfo.InvariantCulture, DateTimeStyles.None, out dateFrom))
 					{
 						// An unparsable start date falls back to the entity base start date rather
 						// than DateTime.MinValue.
-						f = DataModel.Entity.BaseStartDate;
+						dateFrom = DataModel.Entity.BaseStartDate;
 					}
 
-					return f;
+					return dateFrom;
 				}
 			}
 			set
@@ -137,14 +137,14 @@ namespace BusinessServer
 			{
 				lock (_syncRoot)
 				{
-					DateTime t;
+					DateTime dateTo;
 					// The TryParse result is ignored, so unparsable text yields default(DateTime),
 					// which equals DateTime.MinValue.
 					DateTime.TryParse(cache.GetValue(@"CustomDateTo"),
-									  CultureInfo.InvariantCulture, DateTimeStyles.None, out t);
+									  CultureInfo.InvariantCulture, DateTimeStyles.None, out dateTo);
 
 
-                    return t;
+                    return dateTo;
                 }
 			}
 			set
@@ -162,11 +162,11 @@ namespace BusinessServer
 			{
 				lock (_syncRoot)
 				{
-					bool n;
-					// A missing or unparsable value reads as false, because TryParse leaves n
+					bool isNow;
+					// A missing or unparsable value reads as false, because TryParse leaves isNow
 					// false on failure.
-					bool.TryParse(cache.GetValue(@"IsCustomDateToNow"), out n);
-					return n;
+					bool.TryParse(cache.GetValue(@"IsCustomDateToNow"), out isNow);
+					return isNow;
 				}
 			}
 			set
