@@ -55,12 +55,12 @@ namespace BusinessServer
             }
 
             // convert to a dictionary for quick lookup
-            var ht = new Dictionary<DateTime, COTData>();
+            var cotByDate = new Dictionary<DateTime, COTData>();
             foreach (var item in cot)
             {
                 // Add throws on a duplicate date, and that exception is not caught here, so the
                 // provider must return at most one record per date.
-                ht.Add(item.Date, item);
+                cotByDate.Add(item.Date, item);
             }
 
             for (int i = 0; i < count; i++)
@@ -95,7 +95,7 @@ namespace BusinessServer
                         break;
                 }
 
-                if (ht.TryGetValue(copDay, out var copData))
+                if (cotByDate.TryGetValue(copDay, out var copData))
                 {
                     result[0][i] = copData.Commercial;
                     result[1][i] = copData.Large;

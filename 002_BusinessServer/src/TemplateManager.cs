@@ -80,15 +80,15 @@ namespace BusinessServer
 
                 // The standard template is looked up only after every folder is loaded. If several
                 // templates are flagged, the first in dictionary order wins.
-                var s = Templates.FirstOrDefault(t => t.IsStandardTemplate);
-                if (s == null)
+                var standardTemplate = Templates.FirstOrDefault(t => t.IsStandardTemplate);
+                if (standardTemplate == null)
                 {
                     throw new StandardTemplateNotFoundException("Standard Template cannot be loaded.\n\nThat can be because it was deleted or 3rd party software prevents it from loading.\n\nUnfortunately, application cannot operate without it.\nIf this happens again, please call our customer support to resolve this issue.");
                 }
 
                 // Until this runs, _standardTemplateId is Guid.Empty, so StandardTemplate and the
                 // fallback in GetTemplate look up that key.
-                _standardTemplateId = s.RefID;
+                _standardTemplateId = standardTemplate.RefID;
             }
             finally
             {
