@@ -177,8 +177,8 @@ namespace DataAccess
 
                             if (exists)
                             {
-                                var xx = confFile.AppSettings.Settings[barsKey];
-                                encryptionKey = Convert.FromBase64String(xx.Value);
+                                var keySetting = confFile.AppSettings.Settings[barsKey];
+                                encryptionKey = Convert.FromBase64String(keySetting.Value);
                             }
                             else
                             {
@@ -246,8 +246,7 @@ namespace DataAccess
                 // The "as" cast yields null when the cell is not a boxed Int64, and null never
                 // equals the expected version. An empty DbVersion table makes Rows[0] throw, which
                 // the outer catch turns into a reset.
-                var version = values.Rows[0][0] as Nullable<Int64>;
-                return version;
+                return values.Rows[0][0] as Nullable<Int64>;
             }
 
             if (!System.IO.File.Exists(this.DataSource))
@@ -601,13 +600,13 @@ namespace DataAccess
             //we app start using duration 7 only . 
             var q = string.Format("SELECT SymbolId, MAX(StartTime) FROM PBar WHERE Duration = {0} GROUP BY SymbolId", (int)BarDuration.Day);
             var values = GetValuesAsTable(q);
-            var ret = new Dictionary<int, DateTime>();
+            var latestDates = new Dictionary<int, DateTime>();
             foreach (DataRow row in values.Select())
             {
                 // Values are parsed from text, so a NULL in either column would throw.
-                ret.Add(int.Parse(row.ItemArray[0].ToString()), Entity.ConvertKeyToDate(long.Parse(row.ItemArray[1].ToString())));
+                latestDates.Add(int.Parse(row.ItemArray[0].ToString()), Entity.ConvertKeyToDate(long.Parse(row.ItemArray[1].ToString())));
             }
-            return ret;
+            return latestDates;
         }
 
         public List<NeuralDataItem> LoadNeuralData(string filterExpression = "")
@@ -801,31 +800,31 @@ namespace DataAccess
         }
         public static byte[] NewValue(float[] values)
         {
-            var ret = new List<byte>();
+            var bytes = new List<byte>();
             foreach (float f in values)
             {
                 var buffer = BitConverter.GetBytes(f);
-                ret.AddRange(buffer);
+                bytes.AddRange(buffer);
             }
-            return Crypto.Encrypt(ret.ToArray());
+            return Crypto.Encrypt(bytes.ToArray());
         }
 
         /// <summary>
         /// The payload is a sequence of 4-byte floats after decryption, so a trailing partial group
-        /// would overflow f.
+        /// would overflow values.
         /// </summary>
-        private float[] OldValue(byte[] o) // this is how to deserialize the old blob
+        private float[] OldValue(byte[] blob) // this is how to deserialize the old blob
         {
-            byte[] d = Crypto.Decrypt(o);
+            byte[] bytes = Crypto.Decrypt(blob);
             // For example, 12 decrypted bytes give three floats.
-            var f = new float[d.Length / 4];
+            var values = new float[bytes.Length / 4];
             int j = 0;
 
-            for (int i = 0; i < d.Length; i += 4)
+            for (int i = 0; i < bytes.Length; i += 4)
             {
-                f[j++] = BitConverter.ToSingle(d, i);
+                values[j++] = BitConverter.ToSingle(bytes, i);
             }
-            return f;
+            return values;
         }
 
         #endregion
