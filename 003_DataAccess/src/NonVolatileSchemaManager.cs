@@ -551,26 +551,26 @@ namespace DataAccess
 
 		public static MarketInfo MarketIdsFromRow( DataRow row )
 		{
-			var res = new MarketInfo(); 
-			res.MarketId = ( long ) row["MarketId"];
-			res.MarketName = ( string ) row["MarketName"];
-			res.MarketCategoryId = ( long ) row["MarketCategoryId"];
-			res.CategoryId = ( long ) row["CategoryId"];
-			res.CategoryName = ( string ) row["CategoryName"];
-			res.GroupId = ( long ) row["GroupId"];
+			var marketInfo = new MarketInfo(); 
+			marketInfo.MarketId = ( long ) row["MarketId"];
+			marketInfo.MarketName = ( string ) row["MarketName"];
+			marketInfo.MarketCategoryId = ( long ) row["MarketCategoryId"];
+			marketInfo.CategoryId = ( long ) row["CategoryId"];
+			marketInfo.CategoryName = ( string ) row["CategoryName"];
+			marketInfo.GroupId = ( long ) row["GroupId"];
 			// A positive AltGroupId replaces GroupId, so the market is reported under its
 			// alternate group; zero or negative keeps the base group.
 			if ( row.Table.Columns.Contains( "AltGroupId" ) )
 			{
 				var altGroupId = ( long ) row["AltGroupId"];
 				if ( altGroupId > 0 )
-					res.GroupId = altGroupId;
+					marketInfo.GroupId = altGroupId;
 			}
 
-			res.GroupOrdinal = ( long ) row["GroupOrdinal"];
-			res.ExchangeId = ( int ) row["ExchangeId"];
-			res.ExchangeSymbol = ( string ) row["ExchangeSymbol"];
-			return res;
+			marketInfo.GroupOrdinal = ( long ) row["GroupOrdinal"];
+			marketInfo.ExchangeId = ( int ) row["ExchangeId"];
+			marketInfo.ExchangeSymbol = ( string ) row["ExchangeSymbol"];
+			return marketInfo;
 		}
 
 		public Feature FeatureFromRow( DataRow row )
@@ -580,7 +580,7 @@ namespace DataAccess
 			feature.ID = ( long ) row["Id"];
 			feature.Name = ( string ) row["Name"];
 			feature.Description = ( string ) row["Description"];
-			feature.Ordinal = ( int ) ( short ) row["Ordinal"];
+			feature.Ordinal = ( short ) row["Ordinal"];
 			if ( !row.IsNull( "Updated" ) )
 				feature.Updated = ( DateTime ) row["Updated"];
 
@@ -609,7 +609,7 @@ namespace DataAccess
 			Market market = new Market();
 			market.BeginConstructing();
 			market.ID = ( long ) row["Id"];
-			market.ExchangeId = ( long ) ( int ) row["ExchangeId"];
+			market.ExchangeId = ( int ) row["ExchangeId"];
 
 			market.Name = ( string ) row["Name"];
 			market.MarketType = ( MarketType ) ( int ) row["MarketType"];
@@ -680,8 +680,8 @@ namespace DataAccess
 			Intermarket intermarket = new Intermarket();
 			intermarket.BeginConstructing();
 			intermarket.ID = ( long ) row["Id"];
-			intermarket.MarketId = ( long ) ( int ) row["MarketId"];
-			intermarket.ParentMarketId = ( long ) ( int ) row["ParentMarketId"];
+			intermarket.MarketId = ( int ) row["MarketId"];
+			intermarket.ParentMarketId = ( int ) row["ParentMarketId"];
 			intermarket.IntermarketType = ( IntermarketType ) ( int ) row["IntermarketType"];
 			intermarket.Correlation = ( float ) (double)row["Correlation"];
 			// Duration is unboxed as int, then narrowed to byte, so only the low 8 bits reach
@@ -699,8 +699,8 @@ namespace DataAccess
 			MarketCategory marketCategory = new MarketCategory();
 			marketCategory.BeginConstructing();
 			marketCategory.ID = ( long ) row["Id"];
-			marketCategory.CategoryId = ( long ) ( int ) row["CategoryId"];
-			marketCategory.MarketId = ( long ) ( int ) row["MarketId"];
+			marketCategory.CategoryId = ( int ) row["CategoryId"];
+			marketCategory.MarketId = ( int ) row["MarketId"];
 			marketCategory.CategoryMarketFlags = ( MarketFlags ) ( int ) row["CategoryMarketFlags"];
 			if ( !row.IsNull( "Updated" ) )
 				marketCategory.Updated = ( DateTime ) row["Updated"];
@@ -735,7 +735,7 @@ namespace DataAccess
 			Holiday holiday = new Holiday();
 			holiday.BeginConstructing();
 			holiday.ID = ( long ) row["Id"];
-			holiday.ExchangeId = ( long ) ( int ) row["ExchangeId"];
+			holiday.ExchangeId = ( int ) row["ExchangeId"];
 			holiday.Name = ( string ) row["Name"];
 			if ( !row.IsNull( "Celebrated" ) )
 				holiday.Celebrated = ( DateTime ) row["Celebrated"];
@@ -751,7 +751,7 @@ namespace DataAccess
 			Symbol symbol = new Symbol();
 			symbol.BeginConstructing();
 			symbol.ID = ( long ) row["Id"];
-			symbol.MarketId = ( long ) ( int ) row["MarketId"];
+			symbol.MarketId = ( int ) row["MarketId"];
 			symbol.Name = ( string ) row["Name"];
 
 			symbol.Description = ( string ) row["Description"];
@@ -834,7 +834,7 @@ namespace DataAccess
 			IndicatorItem item = new IndicatorItem();
 			item.BeginConstructing();
 			item.ID = ( long ) row["ID"];
-			item.IndicatorId = ( long ) ( int ) row["IndicatorId"];
+			item.IndicatorId = ( int ) row["IndicatorId"];
 			item.ConstantValue = ( float ) (double)row["ConstantValue"];
 			item.Format = ( DisplayFactor ) row["Format"];
 			item.Name = ( string ) row["Name"];
@@ -933,8 +933,8 @@ namespace DataAccess
 			MarketExtraCategory extraCategory = new MarketExtraCategory();
 			extraCategory.BeginConstructing();
 			extraCategory.ID = ( long ) row["Id"];
-			extraCategory.CategoryId = ( long ) ( int ) row["CategoryId"];
-			extraCategory.MarketId = ( long ) ( int ) row["MarketId"];
+			extraCategory.CategoryId = ( int ) row["CategoryId"];
+			extraCategory.MarketId = ( int ) row["MarketId"];
 			if ( !row.IsNull( "Updated" ) )
 				extraCategory.Updated = ( DateTime ) row["Updated"];
 
