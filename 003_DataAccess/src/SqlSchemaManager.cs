@@ -380,9 +380,9 @@ namespace DataAccess
                             {
                                 return null;
                             }
-                            var array = new object[reader.FieldCount];
-                            reader.GetValues(array);
-                            return array;
+                            var values = new object[reader.FieldCount];
+                            reader.GetValues(values);
+                            return values;
                         }
                     }
                 }
