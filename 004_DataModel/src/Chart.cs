@@ -367,12 +367,12 @@ namespace DataModel
 			}
 			set
 			{
-				var val = value == null ? 0 : ConvertDateToKey((DateTime)value);
+				var dateKey = value == null ? 0 : ConvertDateToKey((DateTime)value);
 
-				if (current.SelectedEarningDate != val)
+				if (current.SelectedEarningDate != dateKey)
 				{
 					NotifyPropertyChanging("SelectedEarningDate");
-					current.SelectedEarningDate = val;
+					current.SelectedEarningDate = dateKey;
 					NotifyPropertyChanged("SelectedEarningDate");
 				}
 			}

@@ -474,7 +474,7 @@ public class Column
 					// Filters are compared with line breaks removed, so "a\r\nb" and "ab" match,
 					// while the diagnostic line below compares them raw and can log a mismatch
 					// that did not fail the test.
-					var b = (tc.ItemKey == vc.ItemKey &&
+					var same = (tc.ItemKey == vc.ItemKey &&
 									 StripLineBreaks(tc.Filter) == StripLineBreaks(vc.Filter) &&
 									 tc.Heading == vc.Heading &&
 									 tc.Formula == vc.Formula &&
@@ -492,15 +492,15 @@ public class Column
 					if (tc.SortOrder != vc.SortOrder) { Log.Diagnostics($"Column is NOT the same SortOrder: [{tc.SortOrder}] != [{vc.SortOrder}]"); }
 					if (tc.Ordinal != vc.Ordinal) { Log.Diagnostics($"Column is NOT the same Ordinal: [{tc.Ordinal}] != [{vc.Ordinal}]"); }
 					
-					if (b)
+					if (same)
 					{
 						// Style counts only when both sides have one; a blank style on either side
 						// matches any style.
-						b = !vc.Style.HasValue() || !tc.Style.HasValue() || (tc.Style == vc.Style);
-						if (!b) { Log.Diagnostics($"Column is NOT the same (Style: [{tc.Style}] != [{vc.Style}])"); }
+						same = !vc.Style.HasValue() || !tc.Style.HasValue() || (tc.Style == vc.Style);
+						if (!same) { Log.Diagnostics($"Column is NOT the same (Style: [{tc.Style}] != [{vc.Style}])"); }
 					}
 					
-					return b;
+					return same;
 				});
 		}
 		

@@ -42,11 +42,11 @@ namespace DataModel
             return $"{this.klazz}.{property}: {errorDescription}.";
           }
           public List<string> ToStringArray() {
-            List<string> us = new List<string>();
-            us.Add(this.klazz);
-            us.Add(this.property);
-            us.Add(errorDescription);
-            return us;
+            List<string> parts = new List<string>();
+            parts.Add(this.klazz);
+            parts.Add(this.property);
+            parts.Add(errorDescription);
+            return parts;
           }
         }
 
@@ -614,14 +614,14 @@ namespace DataModel
                 var l2 = list2.OrderBy(x => x.Id);
                 same = LinqHelper.SequenceEqual(l1, l2, (x1, x2) =>
                 {
-                    bool s = x1.Id == x2.Id;
+                    bool sameId = x1.Id == x2.Id;
                     if (x1.Id != x2.Id)
                     {
                         Log.Diagnostics(string.Format("Item of type <{0}> is NOT the same (Id: [{1}] != [{2}])",
                             typeof(T), x1.Id, x2.Id));
                     }
 
-                    return s;
+                    return sameId;
                 });
             }
 

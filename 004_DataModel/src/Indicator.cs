@@ -1700,17 +1700,17 @@ namespace DataModel
 			// parameter.
 			foreach (var param in current.IndicatorParameters)
 			{
-				var f = $"@{param.Name} ";
-				var t = $"{param.ParameterValue} ";
-				result = result.Replace(f, t);
+				var placeholder = $"@{param.Name} ";
+				var replacement = $"{param.ParameterValue} ";
+				result = result.Replace(placeholder, replacement);
 
-				f = $"@{param.Name},";
-				t = $"{param.ParameterValue},";
-				result = result.Replace(f, t);
+				placeholder = $"@{param.Name},";
+				replacement = $"{param.ParameterValue},";
+				result = result.Replace(placeholder, replacement);
 
-				f = $"@{param.Name})";
-				t = $"{param.ParameterValue})";
-				result = result.Replace(f, t);
+				placeholder = $"@{param.Name})";
+				replacement = $"{param.ParameterValue})";
+				result = result.Replace(placeholder, replacement);
 			}
 
 			return result;

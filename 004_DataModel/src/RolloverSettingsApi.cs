@@ -165,34 +165,34 @@ namespace DataModel
         /// </summary>
         internal DateTime? GetExpirationDateFor(long market, long category, DateTime contractExpirationDate)
         {
-            var p = Get((byte) NodesTypes.Market, market) ??
+            var rolloverParam = Get((byte) NodesTypes.Market, market) ??
                     Get((byte) NodesTypes.Category, category) ??
                     Get((byte) NodesTypes.PortfolioNode, 0);
 
-            if (p is RolloverParamsFirstDayOfExpirationMonth)
+            if (rolloverParam is RolloverParamsFirstDayOfExpirationMonth)
             {
                 return new DateTime(contractExpirationDate.Date.Year, contractExpirationDate.Date.Month, 1);
             }
 
-            if (p is RolloverParamsDayOfPreviousMonth)
+            if (rolloverParam is RolloverParamsDayOfPreviousMonth)
             {
                 var previousMonth = contractExpirationDate.Date.AddMonths(-1);
                 var year = previousMonth.Year;
                 var month = Math.Max(1, Math.Min(12, previousMonth.Month));
                 // Day is clamped to the length of the previous month. For example, a Day of 31
                 // with a 30-day previous month gives the 30th.
-                var day = Math.Max(1, Math.Min(DateTime.DaysInMonth(year, month), ((RolloverParamsDayOfPreviousMonth)p).Day));
+                var day = Math.Max(1, Math.Min(DateTime.DaysInMonth(year, month), ((RolloverParamsDayOfPreviousMonth)rolloverParam).Day));
                 
                 return new DateTime(year,
                                     month,
                                     day);
             }
 
-            if (p is RolloverParamsDaysBeforeExpration)
+            if (rolloverParam is RolloverParamsDaysBeforeExpration)
             {
                 // Keeps the time of day of the expiration. For example, Days 5 gives five days
                 // earlier.
-                return contractExpirationDate.AddDays(-((RolloverParamsDaysBeforeExpration) p).Days);
+                return contractExpirationDate.AddDays(-((RolloverParamsDaysBeforeExpration) rolloverParam).Days);
             }
 
             return null;

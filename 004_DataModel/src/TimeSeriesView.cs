@@ -299,8 +299,8 @@ namespace DataModel
         /// </summary>
         public Indicator GetIndicatorFromItemKey(string itemKey)
         {
-            var itemKeyParts = itemKey.Split('.').First();
-            return GetIndicatorByAbbreviation(itemKeyParts);
+            var indicatorAbbreviation = itemKey.Split('.').First();
+            return GetIndicatorByAbbreviation(indicatorAbbreviation);
         }
         /// <summary>
         /// The key must contain a dot. For example, "MA.Fast" finds item "Fast" in indicator "MA",
@@ -314,8 +314,7 @@ namespace DataModel
             var indicator = GetIndicatorByAbbreviation(indicatorAbbreviation);
             if (indicator == null)
                 return null;
-            var item = indicator.GetIndicatorItems().FirstOrDefault(i => i.Abbreviation == itemAbbreviation);
-            return item;
+            return indicator.GetIndicatorItems().FirstOrDefault(i => i.Abbreviation == itemAbbreviation);
         }
 
         #endregion
