@@ -186,28 +186,28 @@ namespace Shared
             return low;
         }
 
-        public static int GetNearestBarDateIndex(DateTime date, BarDuration duration, IList<DateTime> list)
+        public static int GetNearestBarDateIndex(DateTime date, BarDuration duration, IList<DateTime> barDates)
         {
-            var higherPriceDate = GetDurationStart(duration, date);
-            if (list.Count < 1)
+            var durationStart = GetDurationStart(duration, date);
+            if (barDates.Count < 1)
             {
                 return -1;
             }
 
-            if (higherPriceDate < list[0])
+            if (durationStart < barDates[0])
             {
                 return 0;
             }
 
-            if (higherPriceDate > list[list.Count - 1])
+            if (durationStart > barDates[barDates.Count - 1])
             {
                 return -1;
             }
 
             var low = 0;
-            var high = list.Count - 1;
-            var current = list[low];
-            while (current < higherPriceDate)
+            var high = barDates.Count - 1;
+            var current = barDates[low];
+            while (current < durationStart)
             {
                 if (high - low < 2)
                 {
@@ -215,9 +215,9 @@ namespace Shared
                 }
                 var oldLow = low;
                 low = low + (high - oldLow + 1) / 2;
-                if (list[low] <= higherPriceDate)
+                if (barDates[low] <= durationStart)
                 {
-                    current = list[low];
+                    current = barDates[low];
                 }
                 else
                 {
