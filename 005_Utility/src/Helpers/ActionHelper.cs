@@ -122,8 +122,8 @@ namespace Utility.Helpers
                     {
                         Log.Info("Retrying...");
                     }
-                    var t = action();
-                    await t;
+                    var task = action();
+                    await task;
                     if (isRetrying)
                     {
                         Log.Info("Retry successful");
@@ -131,7 +131,7 @@ namespace Utility.Helpers
     
                     // The task has already finished after the await, so Result does not block
                     // here.
-                    return t.Result;
+                    return task.Result;
                 }
                 catch (Exception e)
                 {

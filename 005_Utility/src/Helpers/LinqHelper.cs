@@ -253,11 +253,11 @@ namespace Utility.Helpers {
 		/// </summary>
 		public static IEnumerable<T> Traverse<T>(this T root, Func<T, IEnumerable<T>> getChildren) => root.AsArray().Union(getChildren(root).Traverse(getChildren));
 		public static IEnumerable<T> Traverse<T>(this IEnumerable<T> source, Func<T, IEnumerable<T>> getChildren) {
-			var ret = new List<T>(1);
-			if (source == null) return ret;
+			var nodes = new List<T>(1);
+			if (source == null) return nodes;
 
-			foreach (var node in source) ret.AddRange(node.Traverse(getChildren));
-			return ret;
+			foreach (var node in source) nodes.AddRange(node.Traverse(getChildren));
+			return nodes;
 		}
 
 		public static void ForEach<T>(this IEnumerable<T> source, Action<T> action) {
@@ -274,8 +274,7 @@ namespace Utility.Helpers {
 		public static SortedList<TKey, TValue> ToSortedList<TKey, TValue>(this IEnumerable<TValue> source, Func<TValue, TKey> keySelector) {
 			if (source == null) return null;
 			// Goes through ToDictionary, so duplicate keys throw instead of being dropped.
-			var ret = new SortedList<TKey, TValue>(source.ToDictionary(keySelector));
-			return ret;
+			return new SortedList<TKey, TValue>(source.ToDictionary(keySelector));
 		}
 
 		public static int IndexOf<T>(this IEnumerable<T> source, T value, EqualityComparer<T> comparer = null) {

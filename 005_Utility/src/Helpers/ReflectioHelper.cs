@@ -55,10 +55,9 @@ namespace Utility.Helpers
                 Type targetType = memberInfo.DeclaringType;
                 ParameterExpression exTarget = Expression.Parameter(targetType, "t");
                 MemberExpression exBody = Expression.MakeMemberAccess(exTarget, memberInfo);
-                UnaryExpression exBody2 = Expression.Convert(exBody, typeof(object));
-                Expression<Func<T, object>> lambda = Expression.Lambda<Func<T, object>>(exBody2, exTarget);
-                Func<T, object> action = lambda.Compile();
-                return action;
+                UnaryExpression exConvertToObject = Expression.Convert(exBody, typeof(object));
+                Expression<Func<T, object>> lambda = Expression.Lambda<Func<T, object>>(exConvertToObject, exTarget);
+                return lambda.Compile();
             }
             public static Action<T, object> BuildUntypedSetter<T>(MemberInfo memberInfo)
             {
@@ -71,8 +70,7 @@ namespace Utility.Helpers
                 UnaryExpression exConvertToUnderlyingType = Expression.Convert(exValue, memberInfo.GetUnderlyingType());
                 BinaryExpression exSetter = Expression.Assign(exBody, exConvertToUnderlyingType);
                 Expression<Action<T, object>> lambda = Expression.Lambda<Action<T, object>>(exSetter, exTarget, exValue);
-                Action<T, object> action = lambda.Compile();
-                return action;
+                return lambda.Compile();
             }
         }
     }

@@ -345,9 +345,7 @@ namespace Utility.Helpers
          var tc = TypeDescriptor.GetConverter(type);
 
          // Convert obj into given type.
-         object retVal = tc.ConvertFrom(obj.ToString());
-
-         return retVal;
+         return tc.ConvertFrom(obj.ToString());
       }
 
       public static T To<T>(this object objValue, T defaultValue = default)
@@ -368,8 +366,7 @@ namespace Utility.Helpers
             return To<T>(boolVal);
          }
 
-         var val = (T)ToType(objValue, typeof(T));
-         return val;
+         return (T)ToType(objValue, typeof(T));
       }
 
       #endregion
@@ -398,8 +395,7 @@ namespace Utility.Helpers
          var keyVals = pairs.Select(item => item.Split(valueDelim.AsArray(), 2, StringSplitOptions.RemoveEmptyEntries));
          // A repeated key throws ArgumentException, and a pair with no value maps to null. Keys
          // and values are not trimmed, so "a=1;;b" gives a→"1" and b→null.
-         var dictionary = keyVals.ToDictionary(e => e[0], e => e.Skip(1).FirstOrDefault());
-         return dictionary;
+         return keyVals.ToDictionary(e => e[0], e => e.Skip(1).FirstOrDefault());
       }
    }
 }

@@ -216,7 +216,7 @@ namespace Utility.Logging
                if (di.Exists)
                {
                     FileSystemInfo[] fileInfoList = di.GetFileSystemInfos(searchPattern);
-                    List<FileSystemInfo> fileInfoList2 = new List<FileSystemInfo>();
+                    List<FileSystemInfo> keptFiles = new List<FileSystemInfo>();
                     foreach (FileSystemInfo fileInfo in fileInfoList)
                     {
                          // The later of write and creation time counts, so a copied file with an
@@ -230,7 +230,7 @@ namespace Utility.Logging
                               SafeFileDelete(fileInfo);
                          }
                          else
-                              fileInfoList2.Add(fileInfo);
+                              keptFiles.Add(fileInfo);
                     }
 
                     if (maxFilesAllowed > 0)
@@ -238,15 +238,15 @@ namespace Utility.Logging
                          // Sorted newest first, so indexes from maxFilesAllowed onward are the
                          // oldest surplus; with 10 files and a limit of 3, indexes 3 to 9 are
                          // deleted.
-                         fileInfoList2.Sort(new FileInfoComparer(FileInfoCompareType.LastWriteDateTime, false));
+                         keptFiles.Sort(new FileInfoComparer(FileInfoCompareType.LastWriteDateTime, false));
 
-                         if (fileInfoList2.Count > maxFilesAllowed)
+                         if (keptFiles.Count > maxFilesAllowed)
                               Log.Info("Will keep only the newest {0} files!", maxFilesAllowed);
 
-                         for (int i = maxFilesAllowed; i < fileInfoList2.Count; i++)
+                         for (int i = maxFilesAllowed; i < keptFiles.Count; i++)
                          {
-                              Log.Trace("Deleting file [{0}]{1}", i, fileInfoList2[i].FullName);
-                              SafeFileDelete(fileInfoList2[i]);
+                              Log.Trace("Deleting file [{0}]{1}", i, keptFiles[i].FullName);
+                              SafeFileDelete(keptFiles[i]);
                          }
                     }
                }

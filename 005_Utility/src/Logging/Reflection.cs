@@ -42,9 +42,7 @@ namespace Utility.Logging
 
         public static MethodBase GetCallerMethodInfo(CallerOption option)
         {
-            var method = CallingFrame(option, out var indent).GetMethod();
-
-            return method;
+            return CallingFrame(option, out _).GetMethod();
         }
 
         public static string CallerMethodName(CallerOption option, out int indent)
@@ -66,9 +64,8 @@ namespace Utility.Logging
         public static string CallerFullMethodName()
         {
             var method = CallerMethod();
-            var type = method.ReflectedType.Name;
-            var testMethod = string.Format("{0}.{1}", type, method.Name);
-            return testMethod;
+            var typeName = method.ReflectedType.Name;
+            return string.Format("{0}.{1}", typeName, method.Name);
         }
 
         public static string CallingMethodName() => CallingMethodName(out _);
@@ -90,8 +87,7 @@ namespace Utility.Logging
         {
             var method = CallingMethod(CallerOption.Method);
             var type = method.ReflectedType;
-            var assembly = type.Assembly;
-            return assembly;
+            return type.Assembly;
         }
 
         /// <summary>
@@ -295,17 +291,17 @@ namespace Utility.Logging
             {
                 return new Type[0];
             }
-            var list = new System.Collections.Generic.List<Type>();
+            var types = new System.Collections.Generic.List<Type>();
 
             foreach (var type in assembly.GetTypes())
             {
                 // IsSubclassOf leaves out T itself and interface implementations.
                 if (type.IsSubclassOf(typeof(T)))
                 {
-                    list.Add(type);
+                    types.Add(type);
                 }
             }
-            return list.ToArray();
+            return types.ToArray();
         }
 
         public static string GetExcutablePath()
