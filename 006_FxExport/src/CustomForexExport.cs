@@ -179,43 +179,37 @@ namespace FxExport
                 int decimalDate = StringHelper.ToInt(string.Format("{0:yyyyMMdd}", date), 0, NumberStyles.Integer);
                 // Field 5 becomes the strength figure; NaN is stored as 0, and Index is then 1
                 // only for a positive strength.
-                float? hex = ValueHelper.IfNaN(float.Parse(itemParts[5], CultureInfo.InvariantCulture), 0);
-                var op = float.Parse(itemParts[1], CultureInfo.InvariantCulture);
-                float hi = float.Parse(itemParts[2], CultureInfo.InvariantCulture);
-                float lo = float.Parse(itemParts[3], CultureInfo.InvariantCulture);
-                float cl = float.Parse(itemParts[4], CultureInfo.InvariantCulture);
+                float? strength = ValueHelper.IfNaN(float.Parse(itemParts[5], CultureInfo.InvariantCulture), 0);
+                var open = float.Parse(itemParts[1], CultureInfo.InvariantCulture);
+                float high = float.Parse(itemParts[2], CultureInfo.InvariantCulture);
+                float low = float.Parse(itemParts[3], CultureInfo.InvariantCulture);
+                float close = float.Parse(itemParts[4], CultureInfo.InvariantCulture);
                 // Typical price example: high 1.30, low 1.20, close 1.27 gives 3.77/3 ≈ 1.2567.
-                float typical = (hi + lo + cl) / 3;
+                float typical = (high + low + close) / 3;
                 // Each predicted value that is NaN falls back to the matching actual figure: high,
                 // low, close, or the typical price (high+low+close)/3 for the trend fields.
-                float? dec = ValueHelper.IfNaN(float.Parse(itemParts[6], CultureInfo.InvariantCulture), hi);
-                float? minimum = ValueHelper.IfNaN(float.Parse(itemParts[7], CultureInfo.InvariantCulture), lo);
+                float? predictedHigh = ValueHelper.IfNaN(float.Parse(itemParts[6], CultureInfo.InvariantCulture), high);
+                float? predictedLow = ValueHelper.IfNaN(float.Parse(itemParts[7], CultureInfo.InvariantCulture), low);
                 float? pts = ValueHelper.IfNaN(float.Parse(itemParts[8], CultureInfo.InvariantCulture), typical);
                 float? ptm = ValueHelper.IfNaN(float.Parse(itemParts[9], CultureInfo.InvariantCulture), typical);
-                float? typ = ValueHelper.IfNaN(float.Parse(itemParts[10], CultureInfo.InvariantCulture), typical);
-                float? pc = ValueHelper.IfNaN(float.Parse(itemParts[11], CultureInfo.InvariantCulture), cl);
+                float? predictedTypical = ValueHelper.IfNaN(float.Parse(itemParts[10], CultureInfo.InvariantCulture), typical);
+                float? predictedClose = ValueHelper.IfNaN(float.Parse(itemParts[11], CultureInfo.InvariantCulture), close);
                 float trndS = float.Parse(itemParts[12], CultureInfo.InvariantCulture);
                 float trndM = float.Parse(itemParts[13], CultureInfo.InvariantCulture);
 
-                var ptsn = pts;
-                var ptmn = ptm;
-                var hn = dec;
-                var ln = minimum;
-                var cn = pc;
-                var ss = hex;
                 // A null strength compares as not greater than zero, giving index 0.
-                int index = ss > 0 ? 1 : 0;
+                int index = strength > 0 ? 1 : 0;
 
                 cmd.Connection = oleConn;
                 cmd.Parameters.Add("@ID", OleDbType.Integer).Value = ++id;
                 cmd.Parameters.Add("@Date", OleDbType.Integer).Value = decimalDate;
-                cmd.Parameters.Add("@PH", OleDbType.Double).Value = hn;
-                cmd.Parameters.Add("@PL", OleDbType.Double).Value = ln;
-                cmd.Parameters.Add("@PC", OleDbType.Double).Value = cn;
-                cmd.Parameters.Add("@PTS", OleDbType.Double).Value = ptsn;
-                cmd.Parameters.Add("@PTM", OleDbType.Double).Value = ptmn;
+                cmd.Parameters.Add("@PH", OleDbType.Double).Value = predictedHigh;
+                cmd.Parameters.Add("@PL", OleDbType.Double).Value = predictedLow;
+                cmd.Parameters.Add("@PC", OleDbType.Double).Value = predictedClose;
+                cmd.Parameters.Add("@PTS", OleDbType.Double).Value = pts;
+                cmd.Parameters.Add("@PTM", OleDbType.Double).Value = ptm;
                 cmd.Parameters.Add("@Index", OleDbType.Double).Value = index;
-                cmd.Parameters.Add("@Strength", OleDbType.Double).Value = ss;
+                cmd.Parameters.Add("@Strength", OleDbType.Double).Value = strength;
                 cmd.Parameters.Add("@TrndS", OleDbType.Double).Value = trndS;
                 cmd.Parameters.Add("@TrndM", OleDbType.Double).Value = trndM;
                 cmd.ExecuteNonQuery();
