@@ -91,8 +91,8 @@ namespace DataProvider
 
         public (DateTime, DateTime, DateTime, PBarData[], EarningsItem[], MarketOptionDataItem) GetEdgeBars(Symbol symbol, BarDuration duration)
         {
-            var r = Call(s => s.GetEdgeBars(User, Password, symbol.Id, duration)) ?? new EdgeBarsResult();
-            return (r.Oldest, r.Newest, r.PrimaryDurationNewest, r.RecentBars, r.RecentEarnings, r.RecentOptionData);
+            var edgeBars = Call(s => s.GetEdgeBars(User, Password, symbol.Id, duration)) ?? new EdgeBarsResult();
+            return (edgeBars.Oldest, edgeBars.Newest, edgeBars.PrimaryDurationNewest, edgeBars.RecentBars, edgeBars.RecentEarnings, edgeBars.RecentOptionData);
         }
 
         public List<COTData> GetCOTData(Symbol symbol, DateTime start, DateTime end)
