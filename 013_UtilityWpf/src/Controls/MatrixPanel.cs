@@ -357,27 +357,27 @@ namespace Utility.Wpf.Controls
                 // Indexes beyond the children are ignored, so an out-of-range cell is dropped.
                 if (index < this.Children.Count && this.Children[index] is ContentControl contentControl)
                 {
-                    DataTemplate tmp = contentControl.ContentTemplate;
+                    DataTemplate template = contentControl.ContentTemplate;
                     switch (cell.Kind)
                     {
                         case MatrixCellKind.Corner:
-                            tmp = this._itemsOwner.CornerTemplate;
+                            template = this._itemsOwner.CornerTemplate;
                             break;
                         case MatrixCellKind.ColumnHeader:
-                            tmp = this._itemsOwner.ColumnHeaderTemplate;
+                            template = this._itemsOwner.ColumnHeaderTemplate;
                             break;
                         case MatrixCellKind.RowHeader:
-                            tmp = this._itemsOwner.RowHeaderTemplate;
+                            template = this._itemsOwner.RowHeaderTemplate;
                             break;
                         case MatrixCellKind.Data:
-                            tmp = this._itemsOwner.CellTemplate;
+                            template = this._itemsOwner.CellTemplate;
                             break;
                         default:
                             break;
                     }
                     // The template is assigned only when it changes, so unchanged cells are not
                     // re-templated.
-                    if (tmp != contentControl.ContentTemplate) { contentControl.ContentTemplate = tmp; }
+                    if (template != contentControl.ContentTemplate) { contentControl.ContentTemplate = template; }
                     contentControl.Content = cell;
                 }
             }
