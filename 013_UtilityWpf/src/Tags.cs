@@ -21,7 +21,7 @@ namespace Utility.Wpf
 			return (double)dobj?.GetValue(DoubleTag1Property);
 		}
 
-		public static DependencyProperty StringTag1Property = DependencyProperty.RegisterAttached("StringTag1", typeof(string), typeof(Tags), new FrameworkPropertyMetadata((string)""));
+		public static DependencyProperty StringTag1Property = DependencyProperty.RegisterAttached("StringTag1", typeof(string), typeof(Tags), new FrameworkPropertyMetadata(""));
 
 		public static void SetStringTag1(DependencyObject dobj, string value)
 		{
