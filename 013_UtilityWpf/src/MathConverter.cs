@@ -36,10 +36,10 @@ namespace Utility.Wpf
             // RemoveEmptyEntries keeps every step at least one character long, so formula[0] is
             // safe.
             var steps = formula.Split(new[] { '|' }, StringSplitOptions.RemoveEmptyEntries);
-            var p = value;
+            var result = value;
             foreach (var step in steps)
-                p = Op(p, step, culture);
-            return p;
+                result = Op(result, step, culture);
+            return result;
         }
 
         private double Op(double value, string formula, CultureInfo culture)
@@ -47,49 +47,49 @@ namespace Utility.Wpf
             var operation = formula[0];
             var parameter = formula.Substring(1);
             var parameterMax = parameter.IndexOf('|');
-            var vmax = double.NaN;
+            var limit = double.NaN;
             if (parameterMax > -1)
             {
                 var rest = parameter.Substring(parameterMax + 1);
                 parameter = parameter.Substring(0, parameterMax);
 
-                if (!double.TryParse(rest, NumberStyles.Any, culture, out  vmax))
-                    vmax = double.NaN;
+                if (!double.TryParse(rest, NumberStyles.Any, culture, out  limit))
+                    limit = double.NaN;
             }
 
             // A step whose number cannot be read passes its input through unchanged. So does an
             // unknown operator.
-            if (!double.TryParse(parameter, NumberStyles.Any, culture, out var p))
+            if (!double.TryParse(parameter, NumberStyles.Any, culture, out var operand))
                 return value;
 
-            var vm = value;
+            var result = value;
             switch (operation)
             {
                 case '+':
-                    vm += p;
-                    if (!double.IsNaN(vmax))
-                        vm = Math.Min(vmax, vm);
+                    result += operand;
+                    if (!double.IsNaN(limit))
+                        result = Math.Min(limit, result);
                     break;
                 case '*':
-                    vm *= p;
-                    if (!double.IsNaN(vmax))
-                        vm = Math.Min(vmax, vm);
+                    result *= operand;
+                    if (!double.IsNaN(limit))
+                        result = Math.Min(limit, result);
                     break;
                 case '-':
-                    vm -= p;
-                    if (!double.IsNaN(vmax))
-                        vm = Math.Max(vmax, vm);
+                    result -= operand;
+                    if (!double.IsNaN(limit))
+                        result = Math.Max(limit, result);
                     break;
                 case ':':
                     // Division by zero gives infinity or NaN, not an exception.
-                    vm /= p;
-                    if (!double.IsNaN(vmax))
-                        vm = Math.Max(vmax, vm);
+                    result /= operand;
+                    if (!double.IsNaN(limit))
+                        result = Math.Max(limit, result);
                     break;
                 default:
                     return value;
             }
-            return vm;
+            return result;
         }
 
         public object? ConvertBack(object? value, Type targetType, object? parameter, CultureInfo culture)
