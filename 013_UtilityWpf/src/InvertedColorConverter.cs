@@ -18,13 +18,13 @@ namespace Utility.Wpf
 				// System.Drawing gives HSL, where brightness is lightness, hence the conversion to
 				// HSV below.
 				var hue = drawColor.GetHue();
-				var sat = drawColor.GetSaturation();
-				var bri = drawColor.GetBrightness();
+				var saturation = drawColor.GetSaturation();
+				var lightness = drawColor.GetBrightness();
 
 				// V = L + S·min(L, 1−L) and S = 2(1 − L/V). Pure red has L 0.5 and S 1, giving V 1
 				// and S 1; hue 0 rotates to 180, giving #FF00FFFF.
-				var v = bri + (sat * Math.Min((double)bri, 1 - bri));
-				var s = v == 0 ? 0 : (2 * (1 - (bri / v)));
+				var v = lightness + (saturation * Math.Min((double)lightness, 1 - lightness));
+				var s = v == 0 ? 0 : (2 * (1 - (lightness / v)));
 
 				byte r;
 				byte g;
