@@ -26,19 +26,19 @@ namespace Shared
                 }
             }
 
-            // gg is how far back a line's anchor may be searched. The first bar checked is
-            // gg + 2 so the i - 2 lookups stay in range.
-            var gg = 50;
+            // candlesBack is how far back a line's anchor may be searched. The first bar checked is
+            // candlesBack + 2 so the i - 2 lookups stay in range.
+            var candlesBack = 50;
             var rsiPeriod = 21;
             var rsiMomDiff = 20;
             var rsi = Industry.RelativeStrengthIndexNonP(bars, BarField.Close, rsiPeriod);
             var momentum = FastMathHelper.Momentum(bars, BarField.Close, rsiMomDiff);
 
             // The loop stops two bars before the end because each check reads bars[index + 1].
-            for (int i = gg + 2; i < bars.Count - 2; i++)
+            for (int i = candlesBack + 2; i < bars.Count - 2; i++)
             {
-                RSISellCheck(bars, rsi, i, sellLines, gg, momentum);
-                RSIBuyCheck(bars, rsi, i, buyLines, gg, momentum);
+                RSISellCheck(bars, rsi, i, sellLines, candlesBack, momentum);
+                RSIBuyCheck(bars, rsi, i, buyLines, candlesBack, momentum);
             }
 
             values = new float[6][];
@@ -53,14 +53,14 @@ namespace Shared
         private static void RSISellCheck(IList<IBar> bars, float[] rsi, int index, float[][] sellLines, int candlesBack, float[] momentum)
         {
             // These markers are local and reset on every call, so last1 to last3 are always 0
-            // here. Since i is never negative, checked1 and checked2 stay false and only line 0 is
+            // here. Since i is never negative, useAlt and useAlt2 stay false and only line 0 is
             // drawn.
             int last1 = 0;
             int last2 = 0;
             int last3 = 0;
 
-            bool checked1 = false;
-            bool checked2 = false;
+            bool useAlt = false;
+            bool useAlt2 = false;
 
             // A peak is considered only when RSI is at least 50.
             if (rsi[index] < 50)
@@ -82,13 +82,13 @@ namespace Shared
             // between cancels the search.
             for (int i = index - 4; i >= index - candlesBack; i--)
             {
-                if (i < last1) checked1 = true; //This is for line 2, only check this if this candle hasn't been used for another line
+                if (i < last1) useAlt = true; //This is for line 2, only check this if this candle hasn't been used for another line
                 if (i < last2)
                 {
-                    checked1 = false;
-                    checked2 = true; //This is for line 3, only check this if this candle hasn't been used for another line
+                    useAlt = false;
+                    useAlt2 = true; //This is for line 3, only check this if this candle hasn't been used for another line
                 }
-                if (i < last3) checked2 = false;
+                if (i < last3) useAlt2 = false;
 
                 if (i == index - candlesBack) //Reached the last possible candle to use for this line and no line has been drawn, return
                 {
@@ -126,10 +126,10 @@ namespace Shared
                     if (rsiCheck && !(momentum[index] > momentum[i]))
                     {
                         last1 = index;
-                        if (checked1) last2 = index;
-                        if (checked2) last3 = index;
+                        if (useAlt) last2 = index;
+                        if (useAlt2) last3 = index;
                         //Draw a line from i to the last line, expand until index
-                        LineDraw(bars, index, i, false, checked1, checked2, sellLines, candlesBack);
+                        LineDraw(bars, index, i, false, useAlt, useAlt2, sellLines, candlesBack);
                         return;
                     }
                 }
@@ -142,8 +142,8 @@ namespace Shared
             int last2 = 0;
             int last3 = 0;
 
-            bool checked1 = false;
-            bool checked2 = false;
+            bool useAlt = false;
+            bool useAlt2 = false;
 
             // A trough is considered only when RSI is at most 50.
             if (rsi[index] > 50)
@@ -163,13 +163,13 @@ namespace Shared
             }
             for (int i = index - 4; i >= index - candlesBack; i--)
             {
-                if (i < last1) checked1 = true; //This is for line 2, only check this if this candle hasn't been used for another line
+                if (i < last1) useAlt = true; //This is for line 2, only check this if this candle hasn't been used for another line
                 if (i < last2)
                 {
-                    checked1 = false;
-                    checked2 = true; //This is for line 3, only check this if this candle hasn't been used for another line
+                    useAlt = false;
+                    useAlt2 = true; //This is for line 3, only check this if this candle hasn't been used for another line
                 }
-                if (i < last3) checked2 = false;
+                if (i < last3) useAlt2 = false;
 
                 if (i == index - candlesBack) //Reached the last possible candle to use for this line and no line has been drawn, return
                 {
@@ -207,10 +207,10 @@ namespace Shared
                     if (rsiCheck && !(momentum[index] < momentum[i]))
                     {
                         last1 = index;
-                        if (checked1) last2 = index;
-                        if (checked2) last3 = index;
+                        if (useAlt) last2 = index;
+                        if (useAlt2) last3 = index;
                         //Draw a line from i to the last line, expand until index
-                        LineDraw(bars, index, i, true, checked1, checked2, buyLines, candlesBack);
+                        LineDraw(bars, index, i, true, useAlt, useAlt2, buyLines, candlesBack);
                         return;
                     }
                 }
@@ -232,7 +232,7 @@ namespace Shared
                 // first write, so the line is offset by one step from the exact prices at both
                 // ends.
                 float jump = ((float)(bars[start].LowPrice - bars[finish].LowPrice)) / (finish - start);
-                float val = (float)bars[start].LowPrice;
+                float val = bars[start].LowPrice;
                 for (int i = 0; i <= (start - finish); i++)
                 {
                     val += jump;
@@ -244,7 +244,7 @@ namespace Shared
             else
             {
                 float jump = ((float)(bars[start].HighPrice - bars[finish].HighPrice)) / (finish - start);
-                float val = (float)bars[start].HighPrice;
+                float val = bars[start].HighPrice;
                 for (int i = 0; i <= (start - finish); i++)
                 {
                     val += jump;
