@@ -621,12 +621,12 @@ namespace Shared
 
             for (int index = count; index < ma.Length; index++)
             {
-                float tempsum = 0;
+                float windowSum = 0;
                 // The whole window is re-summed at each index, with O(n·periods) cost. This avoids
                 // drift from a running sum in float.
                 for (int i = index - periods + 1; i <= index; i++)
-                    tempsum += data[i];
-                ma[index] = tempsum / periods;
+                    windowSum += data[i];
+                ma[index] = windowSum / periods;
             }
             return ma;
         }
@@ -657,7 +657,7 @@ namespace Shared
             {
                 // Early entries measure each point against its own average value, averaged over
                 // the points seen so far.
-                firstSum += (float)Math.Abs(movingAverage[index] - data[index]);
+                firstSum += Math.Abs(movingAverage[index] - data[index]);
                 md[index] = firstSum / (index + 1);
             }
 
@@ -665,7 +665,7 @@ namespace Shared
             {
                 float sum = 0;
                 for (int i = index - periods + 1; i <= index; i++)
-                    sum += (float)Math.Abs(movingAverage[index] - data[i]);
+                    sum += Math.Abs(movingAverage[index] - data[i]);
                 md[index] = sum / periods;
             }
             return md;
@@ -781,7 +781,7 @@ namespace Shared
                 {
                     for (int p = i; p < (index - 1); p++)
                     {
-                        sd += (float)Math.Abs(predictStrengths[p] - actualStrengths[p]);
+                        sd += Math.Abs(predictStrengths[p] - actualStrengths[p]);
                         sdIndex++;
                     }
 
