@@ -273,58 +273,58 @@ namespace Shared
                 return values;
             }
 
-            float[] tmpValues;
+            float[] functionValues;
             switch (function)
             {
                 case "ARIMA":
-                    tmpValues = ARIMA(bars, BarHelper.GetBarField(p[1]), Convert.ToInt32(p[2]), Convert.ToInt32(p[3]), FastMathHelper.StringToMovingAverageType(p[4]));
+                    functionValues = ARIMA(bars, BarHelper.GetBarField(p[1]), Convert.ToInt32(p[2]), Convert.ToInt32(p[3]), FastMathHelper.StringToMovingAverageType(p[4]));
                     break;
 
                 case "AutoRegression":
-                    tmpValues = AutoRegression(bars, BarHelper.GetBarField(p[1]), Convert.ToInt32(p[2]));
+                    functionValues = AutoRegression(bars, BarHelper.GetBarField(p[1]), Convert.ToInt32(p[2]));
                     break;
 
                 case "AvgTrueRange":
-                    tmpValues = AverageTrueRange(bars, Convert.ToInt32(p[1]));
+                    functionValues = AverageTrueRange(bars, Convert.ToInt32(p[1]));
                     break;
 
                 case "Base":
-                    tmpValues = Base(bars, BarHelper.GetBarField(p[1]));
+                    functionValues = Base(bars, BarHelper.GetBarField(p[1]));
                     break;
 
                 case "Difference":
-                    tmpValues = Difference(bars, BarHelper.GetBarField(p[1]), BarHelper.GetBarField(p[2]));
+                    functionValues = Difference(bars, BarHelper.GetBarField(p[1]), BarHelper.GetBarField(p[2]));
                     break;
 
                 case "MaDiff":
-                    tmpValues = MaDiff(bars, BarHelper.GetBarField(p[1]), Convert.ToInt32(p[2]), BarHelper.GetBarField(p[3]), Convert.ToInt32(p[4]), Convert.ToInt32(p[5]), FastMathHelper.StringToMovingAverageType(p[6]));
+                    functionValues = MaDiff(bars, BarHelper.GetBarField(p[1]), Convert.ToInt32(p[2]), BarHelper.GetBarField(p[3]), Convert.ToInt32(p[4]), Convert.ToInt32(p[5]), FastMathHelper.StringToMovingAverageType(p[6]));
                     break;
 
                 case "MovAvg":
-                    tmpValues = MovingAverage(bars, BarHelper.GetBarField(p[1]), Convert.ToInt32(p[2]), FastMathHelper.StringToMovingAverageType(p[3]));
+                    functionValues = MovingAverage(bars, BarHelper.GetBarField(p[1]), Convert.ToInt32(p[2]), FastMathHelper.StringToMovingAverageType(p[3]));
                     break;
 
                 case "VolPrcAvg":
-                    tmpValues = VolumePrcAvg(bars, Convert.ToInt32(p[1]));
+                    functionValues = VolumePrcAvg(bars, Convert.ToInt32(p[1]));
                     break;
 
                 case "Regression":
-                    tmpValues = Regression(bars, BarHelper.GetBarField(p[1]), Convert.ToInt32(p[2]));
+                    functionValues = Regression(bars, BarHelper.GetBarField(p[1]), Convert.ToInt32(p[2]));
                     break;
 
                 case "Strength":
-                    tmpValues = Strength(bars);
+                    functionValues = Strength(bars);
                     break;
 
                 case "Volatility":
-                    tmpValues = Volatility(bars, BarHelper.GetBarField(p[1]), Convert.ToInt32(p[2]));
+                    functionValues = Volatility(bars, BarHelper.GetBarField(p[1]), Convert.ToInt32(p[2]));
                     break;
 
                 default:
                     throw new ArgumentException("Unknown function: " + function);
             }
 
-            values[0] = tmpValues;
+            values[0] = functionValues;
             FastMathHelper.ShiftByOffsetAll(offset, values);
             return values;
         }
@@ -446,37 +446,37 @@ namespace Shared
         /// </summary>
         private static double AutoRegression(int index, IList<IBar> bars, BarField barfield, int range, int algType, int degree, out double[] coefficients)
         {
-            var temp = new double[range];
+            var window = new double[range];
             double average = 0;
             var j = 0;
 
             for (var k = index - range + 1; k <= index; k++)
             {
                 var bar = bars[k];
-                temp[j] = bar[barfield];
+                window[j] = bar[barfield];
 
-                if (!double.IsNaN(temp[j]))
+                if (!double.IsNaN(window[j]))
                 {
-                    average += temp[j++];
+                    average += window[j++];
                 }
             }
 
             average /= range;
             for (var k = 0; k < range; k++)
             {
-                temp[k] -= average;
+                window[k] -= average;
             }
 
             coefficients = new double[degree];
             if (algType == 1)
             {
                 // Maximum Entropy Spectral Analysis
-                FastMathHelper.ARMaxEntropy(temp, range, degree, coefficients);
+                FastMathHelper.ARMaxEntropy(window, range, degree, coefficients);
             }
             else if (algType == 2)
             {
                 // Least Squares Spectral Analysis
-                FastMathHelper.ARLeastSquare(temp, range, degree, coefficients);
+                FastMathHelper.ARLeastSquare(window, range, degree, coefficients);
             }
             else
             {
@@ -522,7 +522,7 @@ namespace Shared
             var intercept = (y / periods) - (slope * (periods + 1) / 2.0);
 
             var regression = (float)((slope * periods) + intercept);
-            var rSquared = (float)0;
+            float rSquared = 0;
             if (varianceX * varianceY != 0)
             {
                 rSquared = (float)(((covariance * covariance) / varianceX) * varianceY);
