@@ -403,10 +403,10 @@ namespace Shared
 
 		internal static float[] MovingAverage(IList<IBar> bars, BarField barfield, int periods, MovingAverageType movingAverageType)
 		{
-			float[] array = new float[bars.Count];
+			float[] fieldValues = new float[bars.Count];
 			if (bars.Count == 0)
 			{
-				return array;
+				return fieldValues;
 			}
 			if (barfield == BarField.Open || barfield == BarField.High ||
 				barfield == BarField.Low || barfield == BarField.Close ||
@@ -414,9 +414,9 @@ namespace Shared
 			{
 				for (int i = 0; i < bars.Count; i++)
 				{
-					array[i] = bars[i][barfield];
+					fieldValues[i] = bars[i][barfield];
 				}
-				return FastMathHelper.MovingAverage(array, periods, movingAverageType);
+				return FastMathHelper.MovingAverage(fieldValues, periods, movingAverageType);
 			}
 			throw new Exception(barfield + " not supported in MovingAverage");
 		}
