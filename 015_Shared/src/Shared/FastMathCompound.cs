@@ -1061,7 +1061,7 @@ namespace Shared
 			{
 				// Feeds back the previous output as the state. Casting to int and back relies on
 				// the direction codes being stored as whole numbers.
-				directions[i] = (int)GetDirection(inputs[i], inputs[i - 1], (TrendDirection)(int)directions[i - 1], out var __);
+				directions[i] = (int)GetDirection(inputs[i], inputs[i - 1], (TrendDirection)(int)directions[i - 1], out var _);
 			}
 		}
 
