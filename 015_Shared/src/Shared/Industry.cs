@@ -189,10 +189,10 @@ namespace Shared
 	    // that, and any bar whose earlier value is zero, keep the value set by GetValues.
 	    for (int bar = periods; bar < bars.Count; bar++)
 	    {
-		float ten = emaranges[bar - periods];
+		float earlier = emaranges[bar - periods];
 		float current = emaranges[bar];
-		if (ten != 0)
-		    outvolat[bar] = 100 * (current - ten) / ten;
+		if (earlier != 0)
+		    outvolat[bar] = 100 * (current - earlier) / earlier;
 	    }
 
 	    return outvolat;
@@ -544,31 +544,31 @@ namespace Shared
 		int start = i - stabilization;
 		if (start < 0) start = 0;
 
-		float v0 = bars[start].Typical;
-		float vp0 = (start <= 0 ? bars[0].Typical : bars[start - 1].Typical);
+		float newValue = bars[start].Typical;
+		float pastValue = (start <= 0 ? bars[0].Typical : bars[start - 1].Typical);
 
-		float us = (v0 > vp0 ? v0 - vp0 : 0);
-		float vs = (v0 < vp0 ? vp0 - v0 : 0);
+		float upAverage = (newValue > pastValue ? newValue - pastValue : 0);
+		float downAverage = (newValue < pastValue ? pastValue - newValue : 0);
 
 		{
-		    vp0 = v0;
+		    pastValue = newValue;
 		    // Unless only actual values are used, the loop runs one step past i, and that step
 		    // uses bar i's predicted typical value.
 		    int stop = (options.UseActualValues ? i : i + 1);
 		    for (int b = start + 1; b <= stop; b++)
 		    {
-			v0 = (b > i ? bars[b - 1].PTypical.GetValueOrDefault() : bars[b].Typical);
-			float plus = (v0 > vp0 ? v0 - vp0 : 0);
-			float minus = (v0 < vp0 ? vp0 - v0 : 0);
-			us = FastMathHelper.AccumulateEMA(k, plus, us);
-			vs = FastMathHelper.AccumulateEMA(k, minus, vs);
+			newValue = (b > i ? bars[b - 1].PTypical.GetValueOrDefault() : bars[b].Typical);
+			float plus = (newValue > pastValue ? newValue - pastValue : 0);
+			float minus = (newValue < pastValue ? pastValue - newValue : 0);
+			upAverage = FastMathHelper.AccumulateEMA(k, plus, upAverage);
+			downAverage = FastMathHelper.AccumulateEMA(k, minus, downAverage);
 
-			vp0 = v0;
+			pastValue = newValue;
 		    }
 		}
 
-		// A zero vs makes w infinite and the value 100; when both are zero, w is NaN.
-		float w = us / vs;
+		// A zero downAverage makes w infinite and the value 100; when both are zero, w is NaN.
+		float w = upAverage / downAverage;
 		float rs = 100 - 100 / (1 + w);
 		outrsi[i] = rs;
 
@@ -708,7 +708,7 @@ namespace Shared
 	    return atr / periods;
 	}
 
-	internal static (float[] outks, float[] sks, float[] sds, float[] oop, float[] oos) Stochastic(IList<IBar> bars, int periods, int kPeriods, int dPeriods, MovingAverageType movingAverageType, CalcOptions options, IEnumerable<(string key, float value)> constantValues)
+	internal static (float[] outks, float[] sks, float[] sds, float[] outoverboughtDays, float[] outoversoldDays) Stochastic(IList<IBar> bars, int periods, int kPeriods, int dPeriods, MovingAverageType movingAverageType, CalcOptions options, IEnumerable<(string key, float value)> constantValues)
 	{
 	    FastMathPredictive.GetValues(bars.Count, periods, out float[] outks);
 	    float? threshB = constantValues?.Where(v => "Oversold".IsSame(v.key)).Select(v => (float?)v.value).FirstOrDefault();
@@ -716,8 +716,8 @@ namespace Shared
 
 	    float overboughtDays = float.NaN, oversoldDays = float.NaN;
 	    float[]
-		oop = ValueHelper.AsArray<float>(float.NaN, outks.Length),
-		oos = ValueHelper.AsArray<float>(float.NaN, outks.Length);
+		outoverboughtDays = ValueHelper.AsArray<float>(float.NaN, outks.Length),
+		outoversoldDays = ValueHelper.AsArray<float>(float.NaN, outks.Length);
 	    
 	    for (int bar = periods - 2; bar < bars.Count; bar++)
 	    {
@@ -749,15 +749,15 @@ namespace Shared
 		    if (outks[bar] < threshB)
 			oversoldDays = 0f;
 
-		    oop[bar] = overboughtDays++;
-		    oos[bar] = oversoldDays++;
+		    outoverboughtDays[bar] = overboughtDays++;
+		    outoversoldDays[bar] = oversoldDays++;
 		}
 	    }
 
 	    float[] sumProtectedOutk = FastMathHelper.MovingAverage(outks, kPeriods, movingAverageType);
 	    float[] sumProtectedOut_K_Over_d_Period = FastMathHelper.MovingAverage(sumProtectedOutk, dPeriods, movingAverageType);
 
-	    return (outks, sumProtectedOutk, sumProtectedOut_K_Over_d_Period, oop, oos);
+	    return (outks, sumProtectedOutk, sumProtectedOut_K_Over_d_Period, outoverboughtDays, outoversoldDays);
 	}
 
 	internal static void StochasticNonP(IList<IBar> bars, BarField barfield, int periods, int kPeriods, int dPeriods, MovingAverageType movingAverageType, out float[] outks, out float[] sks, out float[] sds)
