@@ -30,9 +30,9 @@ namespace Shared
             var consecutive = new float[vals.Length];
             var perChange = new float[vals.Length];
 
-            int br = MathConstants.zero_integer;
-            int sr = MathConstants.zero_integer;
-            int ccount = MathConstants.zero_integer;
+            int barsSinceHigh = MathConstants.zero_integer;
+            int barsSinceLow = MathConstants.zero_integer;
+            int sameSignCount = MathConstants.zero_integer;
 
             for (int i = periods - 1; i < bars.Count; i++)
             {
@@ -49,19 +49,19 @@ namespace Shared
                         lowest = bars[j].LowPrice;
                 }
 
-                // br and sr count bars since the window's highest high and lowest low, resetting
-                // to 0 on the bar that sets it.
-                br++;
+                // barsSinceHigh and barsSinceLow count bars since the window's highest high and
+                // lowest low, resetting to 0 on the bar that sets it.
+                barsSinceHigh++;
                 if (bars[i].HighPrice == highest)
-                    br = 0;
+                    barsSinceHigh = 0;
 
-                sr++;
+                barsSinceLow++;
                 if (bars[i].LowPrice == lowest)
-                    sr = 0;
+                    barsSinceLow = 0;
 
                 // Both counts are capped at periods, so vals stays within -1 to 1. With periods
-                // 10, sr 10 and br 0, the value is 1.
-                var OsciPeriod = Math.Min(sr, periods) - Math.Min(br, periods);
+                // 10, barsSinceLow 10 and barsSinceHigh 0, the value is 1.
+                var OsciPeriod = Math.Min(barsSinceLow, periods) - Math.Min(barsSinceHigh, periods);
                 vals[i] = OsciPeriod / ((float)periods);
 
                 perChange[i] = float.NaN;
@@ -74,12 +74,12 @@ namespace Shared
                 {
                     //check that the current value and the previous value are the same sign
                     if (Math.Sign(perChange[i].EnsureNumber(ComparisonTypes.zeroValue)) == Math.Sign(perChange[i - ComparisonTypes.one_integer].EnsureNumber(ComparisonTypes.zeroValue)))
-                        ccount++;
+                        sameSignCount++;
                     else
-                        ccount = ComparisonTypes.one_integer;
+                        sameSignCount = ComparisonTypes.one_integer;
                 }
 
-                consecutive[i] = ccount;
+                consecutive[i] = sameSignCount;
             }
 
             return (OutReal: vals, OutInteger: consecutive, ChangePct: perChange);
@@ -128,13 +128,13 @@ namespace Shared
             var bearAverage = FastMathHelper.MovingAverage(negativeMove, periods, MovingAverageType.Simple);
             for (var i = periods - 1; i < bars.Count; i++)
             {
-                var sumTemp = bullAverage[i] + bearAverage[i];
+                var bullBearSum = bullAverage[i] + bearAverage[i];
 
                 // Each bar adds at least 1 to the counters.
                 var aggregateCount = Math.Max(bars[index: i].AggregateCount, ComparisonTypes.one_integer);
 
                 // vals is the bull share of the total range, from 0 to 100.
-                if (sumTemp != MathConstants.zeroValue) vals[i] = 100 * bullAverage[i] / sumTemp;
+                if (bullBearSum != MathConstants.zeroValue) vals[i] = 100 * bullAverage[i] / bullBearSum;
 
                 //check for a reset
                 if (vals[i] >= overbought)
@@ -169,8 +169,8 @@ namespace Shared
             {
                 var volume = bars[i].Volume;
 
-                int gcount = MathConstants.zero_integer;
-                int rcount = MathConstants.zero_integer;
+                int higherCount = MathConstants.zero_integer;
+                int lowerCount = MathConstants.zero_integer;
 
                 // Equal volumes count toward neither tally.
                 for (int x = i - periods; x < i; x++)
@@ -178,14 +178,14 @@ namespace Shared
                     var prevVolume = bars[x].Volume;
 
                     if (prevVolume > volume)
-                        gcount++;
+                        higherCount++;
                     else if (prevVolume < volume)
-                        rcount++;
+                        lowerCount++;
                 }
 
                 // A negative volume marks a bar whose volume has fewer than two higher or fewer
                 // than two lower values in the prior periods bars, which puts it near an extreme.
-                if (gcount < 2 || rcount < 2)
+                if (higherCount < 2 || lowerCount < 2)
                 {
                     cdirection[i] = -volume;
                 }
@@ -343,8 +343,8 @@ namespace Shared
 
             // The slope runs from the close just before the window to the last close. For example,
             // 100 before, 110 last and periods 10 give slope 1.
-            var price1 = bars[bars.Count - periods - 1].ClosePrice;
-            var slope = (m[periods - 1] - price1) / (periods);
+            var closeBeforeWindow = bars[bars.Count - periods - 1].ClosePrice;
+            var slope = (m[periods - 1] - closeBeforeWindow) / (periods);
 
             var a = new float[periods];
             for (int tCount = 0; tCount < periods; tCount++)
@@ -377,11 +377,11 @@ namespace Shared
             var h = new float[T_MAX_COUNT];
             for (int tCount = 0; tCount < T_MAX_COUNT; tCount++)
             {
-                int fVal = (tCount + 1);
+                int lag = (tCount + 1);
                 // The summed differences are normalised by lag * (periods - lag). The 0.000001
                 // added below keeps a zero sum from dividing by zero, so small movement at a lag
                 // gives a large weight h.
-                float c2 = (float)(fVal) * (periods - fVal);
+                float normaliser = (float)(lag) * (periods - lag);
                 float sumVal = 0.0f;
 
                 for (int iCount = 0; iCount < periods; iCount++)
@@ -389,7 +389,7 @@ namespace Shared
                     sumVal += l[iCount][tCount];
                 }
 
-                h[tCount] = 1.0f / (Math.Abs(sumVal / c2) + 0.000001f);
+                h[tCount] = 1.0f / (Math.Abs(sumVal / normaliser) + 0.000001f);
             }
 
             var c = h.Sum();
@@ -402,16 +402,16 @@ namespace Shared
                 d[i] = h[i] / c;
             }
 
-            int n = ComparisonTypes.zero_integer;
-            float o = float.MinValue;
+            int dominantLagIndex = ComparisonTypes.zero_integer;
+            float maxWeight = float.MinValue;
 
             for (int i = 0; i < T_MAX_COUNT; i++)
             {
                 // Strict > keeps the earliest lag on ties.
-                if (d[i] > o)
+                if (d[i] > maxWeight)
                 {
-                    o = d[i];
-                    n = i;
+                    maxWeight = d[i];
+                    dominantLagIndex = i;
                 }
             }
 
@@ -427,12 +427,12 @@ namespace Shared
 
                 int j = bars.Count + i;
 
-                for (int g2 = ComparisonTypes.zero_integer; g2 < T_MAX_COUNT; g2++)
+                for (int lagIndex = ComparisonTypes.zero_integer; lagIndex < T_MAX_COUNT; lagIndex++)
                 {
                     // On the first pass (i = -1) the deepest read is m[periods - 16], so periods
                     // must be at least 16 for this index to stay in range.
-                    var j1 = j - MathConstants.two - g2 * MathConstants.two;
-                    var j2 = j - 3 - g2 * MathConstants.two;
+                    var j1 = j - MathConstants.two - lagIndex * MathConstants.two;
+                    var j2 = j - 3 - lagIndex * MathConstants.two;
 
                     // Positions before bars.Count read the detrended window's raw closes from m,
                     // and later positions read projections already written to p. This is why the
@@ -440,28 +440,28 @@ namespace Shared
                     float v1 = j1 < bars.Count ? m[j1 - bars.Count + periods] : p[j1];
                     float v2 = j2 < bars.Count ? m[j2 - bars.Count + periods] : p[j2];
 
-                    outGain[g2] = ((d[g2] * v2) + (d[g2] * v1)) / MathConstants.two;
+                    outGain[lagIndex] = ((d[lagIndex] * v2) + (d[lagIndex] * v1)) / MathConstants.two;
                 }
 
                 if (i == -ComparisonTypes.one_integer)
                 {
-                    var ch = bars[bars.Count - 1].ClosePrice;
-                    q = ch - outGain.Sum();
+                    var lastClose = bars[bars.Count - 1].ClosePrice;
+                    q = lastClose - outGain.Sum();
 
                     // Offset r and line b are only set when the dominant lag index is above zero.
-                    // With n = 0, r stays 0 and b holds NaN.
-                    if (n > ComparisonTypes.zero_integer)
+                    // With dominantLagIndex = 0, r stays 0 and b holds NaN.
+                    if (dominantLagIndex > ComparisonTypes.zero_integer)
                     {
-                        r = ch - (outGain[n] / d[n]);
+                        r = lastClose - (outGain[dominantLagIndex] / d[dominantLagIndex]);
                     }
                 }
                 else
                 {
                     p[j] = outGain.Sum() + q;
 
-                    if (n > ComparisonTypes.zero_integer)
+                    if (dominantLagIndex > ComparisonTypes.zero_integer)
                     {
-                        b[j] = outGain[n] / d[n] + r;
+                        b[j] = outGain[dominantLagIndex] / d[dominantLagIndex] + r;
                     }
                     else
                     {
@@ -472,10 +472,10 @@ namespace Shared
 
             // The chosen lag index and its weight are stored at the first slots of g and the last
             // slots of g and s for the caller.
-            g[MathConstants.zero_integer] = n;
-            g[ComparisonTypes.one_integer] = d[n];
-            g[finCount - 1] = n;
-            s[finCount - 1] = d[n];
+            g[MathConstants.zero_integer] = dominantLagIndex;
+            g[ComparisonTypes.one_integer] = d[dominantLagIndex];
+            g[finCount - 1] = dominantLagIndex;
+            s[finCount - 1] = d[dominantLagIndex];
 
             return (P: p, Pcdline: b, S: s, Scdline: g);
         }
