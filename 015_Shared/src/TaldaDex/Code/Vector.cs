@@ -321,10 +321,10 @@ namespace TaldaDex.Code
         private static float Correlation(Vector x, Vector y)
         {
             var sum = x.Zip(y, (c, d) => c * d).Aggregate(0f, (aggregate, xy) => aggregate + xy);
-            var xAvarage = x.Average;
-            var yAvarage = y.Average;
+            var xAverage = x.Average;
+            var yAverage = y.Average;
 
-            return sum - xAvarage * yAvarage * x.Dimension;
+            return sum - xAverage * yAverage * x.Dimension;
         }
 
         private float SumOfDeltaSquares()
