@@ -1241,11 +1241,11 @@ namespace Shared
             var upper = new float[size];
             var lower = new float[size];
 
-            float _t = (threshold < 0 || longOnly) ? float.NaN : -threshold;
+            float lowerLevel = (threshold < 0 || longOnly) ? float.NaN : -threshold;
             for (int i = 0; i < size; i++)
             {
                 upper[i] = threshold;
-                lower[i] = _t;
+                lower[i] = lowerLevel;
             }
 
             return (upper, lower);
