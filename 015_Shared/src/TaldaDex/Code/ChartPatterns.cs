@@ -83,9 +83,8 @@ namespace TaldaDex.Code
                 // Near the end of the series Take returns fewer than p bars, so several lengths
                 // can test the same window.
                 var data = bars.Skip(startIndex).Take(p).ToList();
-                var retVal = IsCupAndHandle(data, out leftPeak, out handlePeak, out handleLow, out rightTrough,
-                        out leftPeakIndex, out handlePeakIndex, out handleLowIndex, out rightTroughIndex);
-                if (retVal)
+                if (IsCupAndHandle(data, out leftPeak, out handlePeak, out handleLow, out rightTrough,
+                        out leftPeakIndex, out handlePeakIndex, out handleLowIndex, out rightTroughIndex))
                 {
                     // This is the index of the last bar of the window, e.g. start 20 with 12 bars
                     // gives 31, so the caller's Take(j - i + 1) takes exactly the window.
