@@ -443,12 +443,12 @@ namespace Shared
                 IBar previous = bars[k - 1];
                 IBar current = bars[k];
 
-                float trk = FastMathHelper.GetTrueRange(current, previous);
-                float trk_LOW_Put = FastMathHelper.GetTrueLow(current, previous);
-                float bp = current.ClosePrice - trk_LOW_Put;
+                float trueRange = FastMathHelper.GetTrueRange(current, previous);
+                float trueLow = FastMathHelper.GetTrueLow(current, previous);
+                float bp = current.ClosePrice - trueLow;
 
                 sumBP += bp;
-                sumTR += trk;
+                sumTR += trueRange;
             }
         }
 
@@ -555,13 +555,13 @@ namespace Shared
             {
                 IBar bar = bars[n];
                 float pivot = (bar.HighPrice + bar.LowPrice) / 2f;
-                float m_trueRange = 0.0f;
+                float trueRangeSum = 0.0f;
                 for (int j = n - periods + 1; j <= n; j++)
                 {
-                    m_trueRange += FastMathHelper.GetTrueRange(bars[j], bars[j - 1]);
+                    trueRangeSum += FastMathHelper.GetTrueRange(bars[j], bars[j - 1]);
                 }
 
-                float avgRange = m_trueRange / periods;
+                float avgRange = trueRangeSum / periods;
                 float range2 = avgRange * multiplier;
 
                 if (trend == 0 && r1 == 0f)
@@ -1071,9 +1071,9 @@ namespace Shared
 
             // Calculate closing minus opening.
             float[] closeOpenOsc = new float[bars.Count];
-            float[] atr2 = new float[bars.Count];
+            float[] turningPoints = new float[bars.Count];
             // Bar 0 is never visited by the loop, so it stays NaN. Its streak entries stay 0.
-            atr2[0] = float.NaN;
+            turningPoints[0] = float.NaN;
 
             // Process all bars and build dependant indicator values.
             for (int i = 0; i < bars.Count; i++)
@@ -1103,40 +1103,37 @@ namespace Shared
             for (int i = 1; i < bars.Count; i++)
             {
                 // True range of the current bar.
-                float atr2Post = FastMathHelper.GetTrueRange(bars[i], bars[i - 1]);
+                float trueRange = FastMathHelper.GetTrueRange(bars[i], bars[i - 1]);
 
                 // Running check to protect against divide-by-zero situations.
-                if (atr2Post != 0.0f && atr1[i] != 0.0f)
+                if (trueRange != 0.0f && atr1[i] != 0.0f)
                 {
-                    float aksx1 = closeOpenOsc[i];
-                    float aksx3 = blastOff[i];
-
                     // closeOpenOsc divided by the true range, times 100, is the same quantity as
                     // blastOff, so this is twice the BlastOff value.
-                    float avf1 = aksx1 / atr2Post * 100.0f + aksx3;
+                    float avf1 = closeOpenOsc[i] / trueRange * 100.0f + blastOff[i];
 
                     // Invoke formula.
-                    atr2[i] = (ksma[i] / atr1[i] + avf1) / 2.0f + pr1[i];
+                    turningPoints[i] = (ksma[i] / atr1[i] + avf1) / 2.0f + pr1[i];
                 }
                 else
                 {  // Avoid dvide-by-zero.
-                    atr2[i] = float.NaN;
+                    turningPoints[i] = float.NaN;
                 }
 
                 // Reset local streaks.
-                if (atr2[i] > overbought)
+                if (turningPoints[i] > overbought)
                 {
                     minCount = 0.0f;
                 }
-                if (atr2[i] < oversold)
+                if (turningPoints[i] < oversold)
                 {
                     approachingMinCount = 0.0f;
                 }
-                if (atr2[i] < overbought)
+                if (turningPoints[i] < overbought)
                 {
                     approachingMaxCount = 0.0f;
                 }
-                if (atr2[i] > oversold)
+                if (turningPoints[i] > oversold)
                 {
                     maxCount = 0.0f;
                 }
@@ -1149,7 +1146,7 @@ namespace Shared
                 approachingMinStreakCount[i] = approachingMaxCount++;
                 approachingMaxStreakCount[i] = maxCount++;
             }
-            return (atr2, minStreakCount, maxStreakCount, approachingMinStreakCount, approachingMaxStreakCount);
+            return (turningPoints, minStreakCount, maxStreakCount, approachingMinStreakCount, approachingMaxStreakCount);
         }
 
         /// <summary>
