@@ -148,23 +148,20 @@ namespace Shared
                         trueSeasonalArray[i] = trueSeasonalArray[i - 2];
                     }
 
-                    var my_priceDelta = bar != null ? current - previous : 0f;
+                    var priceDelta = bar != null ? current - previous : 0f;
 
-                    dataPerIndex[barIndex] = dataPerIndex[barIndex] + my_priceDelta;
+                    dataPerIndex[barIndex] = dataPerIndex[barIndex] + priceDelta;
 
                     // Track the number of positive price changes and negative price changes for the column/indexc
-                    var my_numPos = numPositive[barIndex];
-                    var my_numNeg = numNegative[barIndex];
-
                     // A zero change counts as positive, so the counters always add up to the
                     // number of years that touched the slot.
-                    if (my_priceDelta >= 0)
+                    if (priceDelta >= 0)
                     {
-                        numPositive[barIndex] = my_numPos + 1;
+                        numPositive[barIndex] = numPositive[barIndex] + 1;
                     }
                     else
                     {
-                        numNegative[barIndex] = my_numNeg + 1;
+                        numNegative[barIndex] = numNegative[barIndex] + 1;
                     }
 
                     // Skip one additional year of data, on the assumption that the year was (still is) unfinished, and we don't have the complete price change measurements
