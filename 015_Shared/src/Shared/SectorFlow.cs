@@ -153,13 +153,13 @@ namespace Shared
 			var momentum = new float[n];
 			for (var i = 0; i < n; ++i)
 			{
-				var up2 = upSum[i];
-				var down2 = downSum[i];
-				if (down2 != 0)
+				var upAverage = upSum[i];
+				var downAverage = downSum[i];
+				if (downAverage != 0)
 				{
-					// This is the standard RSI formula; when down2 is 0 the value stays 0 rather
-					// than 100.
-					momentum[i] = 100 - (100 / (1 + (up2 / down2)));
+					// This is the standard RSI formula; when downAverage is 0 the value stays 0
+					// rather than 100.
+					momentum[i] = 100 - (100 / (1 + (upAverage / downAverage)));
 				}
 			}
 
