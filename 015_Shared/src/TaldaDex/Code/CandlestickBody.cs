@@ -47,7 +47,7 @@ namespace TaldaDex.Code
                 .ToArray();
             // The body must be at most 5% of the range; e.g. range 2.0 allows a body up to 0.1. A
             // zero range (high equals low) is never a doji, even with a zero body.
-            IsDojiBody = Range.Zip(Body, (r, b) => r > 0 && b <= r * 0.05f)
+            IsDojiBody = Range.Zip(Body, (r, b) => r > 0 && b <= r * CandlestickPatternConstants.DojiBodyPercent)
                 .ToArray();
 
             // The first bar has no prior bar and is never an inside bar. Both comparisons are

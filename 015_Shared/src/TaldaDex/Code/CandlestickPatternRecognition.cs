@@ -225,8 +225,8 @@ namespace TaldaDex.Code
         {
             // No index guard is needed, because only the current bar is read.
             if (body.WhiteBody[i] && body.LongBody[i] && 
-                shadow.UpShadow[i] <= 0.05f * body.Body[i] &&
-                shadow.DnShadow[i] <= 0.05f * body.Body[i])
+                shadow.UpShadow[i] <= CandlestickPatternConstants.MarubozuShadowPercent * body.Body[i] &&
+                shadow.DnShadow[i] <= CandlestickPatternConstants.MarubozuShadowPercent * body.Body[i])
             {
                 return Found(true);
             }
@@ -247,8 +247,8 @@ namespace TaldaDex.Code
         public override CandlestickPattern GetPatternAtIndex(int i)
         {
             if (body.BlackBody[i] && body.LongBody[i] && 
-                shadow.UpShadow[i] <= 0.05f * body.Body[i] &&
-                shadow.DnShadow[i] <= 0.05f * body.Body[i])
+                shadow.UpShadow[i] <= CandlestickPatternConstants.MarubozuShadowPercent * body.Body[i] &&
+                shadow.DnShadow[i] <= CandlestickPatternConstants.MarubozuShadowPercent * body.Body[i])
             {
                 return Found(false);
             }
@@ -318,7 +318,7 @@ namespace TaldaDex.Code
 
         public override CandlestickPattern GetPatternAtIndex(int i)
         {
-            if (shadow.DnShadow[i] > body.Range[i] * 0.66f)
+            if (shadow.DnShadow[i] > body.Range[i] * CandlestickPatternConstants.LongShadowPercent)
             {
                 return Found(true);
             }
@@ -341,7 +341,7 @@ namespace TaldaDex.Code
 
         public override CandlestickPattern GetPatternAtIndex(int i)
         {
-            if (shadow.UpShadow[i] > body.Range[i] * 0.66f)
+            if (shadow.UpShadow[i] > body.Range[i] * CandlestickPatternConstants.LongShadowPercent)
             {
                 return Found(false);
             }
@@ -664,26 +664,26 @@ namespace TaldaDex.Code
             // A shadow counts only when it is more than 5% of the body. With a body of 2.0, an
             // upper shadow of 0.1 does not count, but 0.11 does. A zero-size body makes any
             // positive shadow count.
-            this.HasUpShadow = UpShadow.Zip(candlestickBody.Body, (u, b) => u > b * 0.05f).ToArray();
-            this.HasDnShadow = DnShadow.Zip(candlestickBody.Body, (d, b) => d > b * 0.05f).ToArray();
+            this.HasUpShadow = UpShadow.Zip(candlestickBody.Body, (u, b) => u > b * CandlestickPatternConstants.ShadowPercent).ToArray();
+            this.HasDnShadow = DnShadow.Zip(candlestickBody.Body, (d, b) => d > b * CandlestickPatternConstants.ShadowPercent).ToArray();
             // These are the exact complements of HasUpShadow and HasDnShadow: a shadow of at most
             // 5% of the body.
-            UpShadowBodyPercent = UpShadow.Zip(candlestickBody.Body, (u, b) => u <= 0.05f * b).ToArray();
-            DnShadowBodyPercent = DnShadow.Zip(candlestickBody.Body, (d, b) => d <= 0.05f * b).ToArray();
+            UpShadowBodyPercent = UpShadow.Zip(candlestickBody.Body, (u, b) => u <= CandlestickPatternConstants.ShadowPercent * b).ToArray();
+            DnShadowBodyPercent = DnShadow.Zip(candlestickBody.Body, (d, b) => d <= CandlestickPatternConstants.ShadowPercent * b).ToArray();
 
             // A marubozu here is a long body with both shadows within 5% of the body. The colour
             // test comes next.
-            var wb = candlestickBody.LongBody.Select((l, i) => l && UpShadowBodyPercent[i] &&
+            var marubozu = candlestickBody.LongBody.Select((l, i) => l && UpShadowBodyPercent[i] &&
                                               DnShadowBodyPercent[i]).ToArray();
-            this.MarubozuWhite = wb.Zip(candlestickBody.WhiteBody, (m, w) => m & w).ToArray();
-            this.MarubozuBlack = wb.Zip(candlestickBody.BlackBody, (m, b) => m & b).ToArray();
+            this.MarubozuWhite = marubozu.Zip(candlestickBody.WhiteBody, (m, w) => m & w).ToArray();
+            this.MarubozuBlack = marubozu.Zip(candlestickBody.BlackBody, (m, b) => m & b).ToArray();
 
             // This tolerance is measured against the whole bar range, not the body. With a range
             // of 4.0, the upper shadow must be under 0.2. The comparison is strict, so a bar with
             // zero range never passes.
-            ThreeWhiteSoldiersHaveNotUpShadow = candlestickBody.Range.Zip(this.UpShadow, (r, u) => r * 0.05f > u)
+            ThreeWhiteSoldiersHaveNotUpShadow = candlestickBody.Range.Zip(this.UpShadow, (r, u) => r * CandlestickPatternConstants.ThreeSoldiersCrowsShadowPercent > u)
                 .ToArray();
-            ThreeBlackCrowsHaveNotDownShadow = candlestickBody.Range.Zip(this.DnShadow, (r, d) => r * 0.05f > d)
+            ThreeBlackCrowsHaveNotDownShadow = candlestickBody.Range.Zip(this.DnShadow, (r, d) => r * CandlestickPatternConstants.ThreeSoldiersCrowsShadowPercent > d)
                 .ToArray();
         }
 
