@@ -49,7 +49,7 @@ namespace TaldaDex.Code
         private const float MINIMUM_ERROR = 0.9f;
         private const float MAXIMUM_ERROR = 1.1f;
 
-        internal static bool ee(float v)
+        internal static bool HasValue(float v)
         {
             return !float.IsNaN(v);
         }
@@ -60,7 +60,7 @@ namespace TaldaDex.Code
         /// -1 and carries forward on bars with no single-sided pivot. It starts at 0 until the
         /// first one appears.
         /// </summary>
-        public static (Vector ph, Vector ph2, Vector pl) Pivots(Vector high, Vector low, int length)
+        public static (Vector dir, Vector ph, Vector pl) Pivots(Vector high, Vector low, int length)
         {
             bool na(float v)
             {
@@ -76,8 +76,8 @@ namespace TaldaDex.Code
                 var ph_i = ph[i];
 
                 // A bar that is both a pivot high and a pivot low keeps the previous direction.
-                var sdir = ee(pl_i) && na(ph_i) ? -1 : dir[i - 1];
-                dir[i] = ee(ph_i) && na(pl_i) ? 1 : sdir;
+                var sdir = HasValue(pl_i) && na(ph_i) ? -1 : dir[i - 1];
+                dir[i] = HasValue(ph_i) && na(pl_i) ? 1 : sdir;
             }
             return (dir, ph, pl);
         }
@@ -347,19 +347,19 @@ namespace TaldaDex.Code
             if (pivots.Count < 6)
                 return;
 
-            var xa = pivots[0];
-            var ab = pivots[1];
-            var bc = pivots[2];
-            var cd = pivots[3];
-            var mx = pivots[4];
-            var _xab = pivots[5];
+            var pointD = pivots[0];
+            var pointC = pivots[1];
+            var pointB = pivots[2];
+            var pointA = pivots[3];
+            var pointX = pivots[4];
+            var pointBeforeX = pivots[5];
 
-            var leg_PRICE = new List<float> { mx.Value, cd.Value, bc.Value, ab.Value, xa.Value };
+            var leg_PRICE = new List<float> { pointX.Value, pointA.Value, pointB.Value, pointC.Value, pointD.Value };
 
             var leg_MAXPRICE = leg_PRICE.Max();
             var leg_MINPRICE = leg_PRICE.Min();
 
-            var patternDir = ab.Value > xa.Value ? 1 : -1;
+            var patternDir = pointC.Value > pointD.Value ? 1 : -1;
 
             // The last bar is never evaluated.
             if (index == bars.Count - 1)
@@ -382,58 +382,58 @@ namespace TaldaDex.Code
             {
                 BarIndex = index,
                 BarDateTime = bars[index].StartTime,
-                Value = xa.Value,
+                Value = pointD.Value,
                 Direction = patternDir,
                 Period = length,
-                d = xa.Value,
-                c = ab.Value,
-                b = bc.Value,
-                a = cd.Value,
-                x = mx.Value,
-                StartIndex = mx.BarIndex,
-                StartBarDateTime = bars[mx.BarIndex].StartTime,
+                d = pointD.Value,
+                c = pointC.Value,
+                b = pointB.Value,
+                a = pointA.Value,
+                x = pointX.Value,
+                StartIndex = pointX.BarIndex,
+                StartBarDateTime = bars[pointX.BarIndex].StartTime,
             };
 
-            var ratioXAB = pivotRatio(mx, cd, bc);
-            var ratioABBC = pivotRatio(cd, bc, ab);
-            var ratioBCCD = pivotRatio(bc, ab, xa);
-            var ratioXACD = pivotRatio(mx, cd, xa);
-            var ratioXACD_2 = pivotRatio(_xab, mx, cd);
-            var xb = pivotTime(cd, bc);
-            var cd_time = pivotTime(ab, xa);
-            var xabLeg = pivotPrice(cd, bc);
-            var abcLeg = pivotPrice(ab, xa);
-            // This is the AB=CD time ratio of the CD leg over the XB leg. A 9-bar CD over a
-            // 10-bar XB gives 0.9, which falls within 0.9 to 1.1. A zero xb gives Infinity or
+            var ratioXAB = pivotRatio(pointX, pointA, pointB);
+            var ratioABBC = pivotRatio(pointA, pointB, pointC);
+            var ratioBCCD = pivotRatio(pointB, pointC, pointD);
+            var ratioXACD = pivotRatio(pointX, pointA, pointD);
+            var ratioXACD_2 = pivotRatio(pointBeforeX, pointX, pointA);
+            var abTime = pivotTime(pointA, pointB);
+            var cdTime = pivotTime(pointC, pointD);
+            var abLeg = pivotPrice(pointA, pointB);
+            var cdLeg = pivotPrice(pointC, pointD);
+            // This is the AB=CD time ratio of the CD leg over the AB leg. A 9-bar CD over a
+            // 10-bar AB gives 0.9, which falls within 0.9 to 1.1. A zero abTime gives Infinity or
             // NaN, which fails that range.
-            var shanceptime = (float)cd_time / xb;
-            var sharpercentage = abcLeg / xabLeg;
+            var timeRatio = (float)cdTime / abTime;
+            var priceRatio = cdLeg / abLeg;
             // This is 1 when A is the lowest point and D the highest with C below B, meaning a
             // rising ABCD. It is -1 for the mirror case and 0 otherwise. The ABCD family requires
             // a nonzero value.
-            var midneg = cd.Value < bc.Value
-                         && cd.Value < ab.Value
-                         && ab.Value < bc.Value
-                         && ab.Value < xa.Value
-                         && cd.Value < xa.Value
-                         && bc.Value < xa.Value
-                            ? 1
-                            : cd.Value > bc.Value
-                              && cd.Value > ab.Value
-                              && ab.Value > bc.Value
-                              && ab.Value > xa.Value
-                              && cd.Value > xa.Value
-                              && bc.Value > xa.Value
-                                 ? -1
-                                 : 0;
-            var change_mid_pr = pivotPrice(bc, xa);
-            var change_len_pr = pivotPrice(ab, xa);
+            var abcdDirection = pointA.Value < pointB.Value
+                                && pointA.Value < pointC.Value
+                                && pointC.Value < pointB.Value
+                                && pointC.Value < pointD.Value
+                                && pointA.Value < pointD.Value
+                                && pointB.Value < pointD.Value
+                                   ? 1
+                                   : pointA.Value > pointB.Value
+                                     && pointA.Value > pointC.Value
+                                     && pointC.Value > pointB.Value
+                                     && pointC.Value > pointD.Value
+                                     && pointA.Value > pointD.Value
+                                     && pointB.Value > pointD.Value
+                                        ? -1
+                                        : 0;
+            var change_mid_pr = pivotPrice(pointB, pointD);
+            var change_len_pr = pivotPrice(pointC, pointD);
             // B→D move as a percentage of (B→D + C→D). For example, moves of 2 and 8 give 20,
             // which must stay under maxRiskPerReward, 30 by default, for a double top or bottom.
             var change_RATIO = change_mid_pr * 100 / (change_mid_pr + change_len_pr);
             // The XABCD family is tested only when B lies strictly inside the range of X..D.
             // Otherwise the earlier flags for these types stay at their default of false.
-            if (bc.Value < leg_MAXPRICE && bc.Value > leg_MINPRICE)
+            if (pointB.Value < leg_MAXPRICE && pointB.Value > leg_MINPRICE)
             {
                 pattern.PatternTypes[HarmonicPatternType.Gartley] =
                     findGartley
@@ -494,28 +494,28 @@ namespace TaldaDex.Code
                 = findAbcd
                   && IsBetween(ratioABBC, 0.618, 0.786)
                   && IsBetween(ratioBCCD, 1.272, 1.618)
-                  && midneg != 0;
+                  && abcdDirection != 0;
 
             pattern.PatternTypes[HarmonicPatternType.AbEqCd]
                 = findAbEqCd
-                  && shanceptime >= MINIMUM_ERROR
-                  && shanceptime <= MAXIMUM_ERROR
-                  && sharpercentage >= MINIMUM_ERROR
-                  && sharpercentage <= MAXIMUM_ERROR
-                  && midneg != 0;
+                  && timeRatio >= MINIMUM_ERROR
+                  && timeRatio <= MAXIMUM_ERROR
+                  && priceRatio >= MINIMUM_ERROR
+                  && priceRatio <= MAXIMUM_ERROR
+                  && abcdDirection != 0;
 
             pattern.PatternTypes[HarmonicPatternType.AbcdExt]
                 = findAbcdExt
-                  && IsBetween(sharpercentage, 1.272, 1.618)
+                  && IsBetween(priceRatio, 1.272, 1.618)
                   && IsBetween(ratioABBC, 0.618, 0.786)
-                  && midneg != 0;
+                  && abcdDirection != 0;
 
             // This needs D and B on the same side with B marked as a double-strength pivot (±2)
             // and C opposite. That ±2 marking comes from ZigZag.
             pattern.PatternTypes[HarmonicPatternType.DoubleTopBottom]
                 = findDoubleTopBottom
-                  && ((xa.Direction == 1 && bc.Direction == 2 && ab.Direction == -1) ||
-                      (xa.Direction == -1 && bc.Direction == -2 && ab.Direction == 1))
+                  && ((pointD.Direction == 1 && pointB.Direction == 2 && pointC.Direction == -1) ||
+                      (pointD.Direction == -1 && pointB.Direction == -2 && pointC.Direction == 1))
                   && change_RATIO < maxRiskPerReward;
 
             // The flag is set on the earlier object already in the result list, not on the new
@@ -524,26 +524,26 @@ namespace TaldaDex.Code
             if (previousBarPattern != null)
             {
                 if (previousBarPattern.WMPattern &&
-                    mx.Value == previousBarPattern.x &&
-                    cd.Value == previousBarPattern.a &&
-                    bc.Value == previousBarPattern.b &&
-                    ab.Value == previousBarPattern.c)
+                    pointX.Value == previousBarPattern.x &&
+                    pointA.Value == previousBarPattern.a &&
+                    pointB.Value == previousBarPattern.b &&
+                    pointC.Value == previousBarPattern.c)
                 {
                     previousBarPattern.IsRepeatPattern = true;
                 }
 
                 if (previousBarPattern.ABCDPattern &&
-                    cd.Value == previousBarPattern.a &&
-                    bc.Value == previousBarPattern.b &&
-                    ab.Value == previousBarPattern.c)
+                    pointA.Value == previousBarPattern.a &&
+                    pointB.Value == previousBarPattern.b &&
+                    pointC.Value == previousBarPattern.c)
                 {
                     previousBarPattern.IsRepeatPattern = true;
                 }
 
                 if (previousBarPattern.DoublePattern &&
-                    cd.Value == previousBarPattern.a &&
-                    bc.Value == previousBarPattern.b &&
-                    ab.Value == previousBarPattern.c)
+                    pointA.Value == previousBarPattern.a &&
+                    pointB.Value == previousBarPattern.b &&
+                    pointC.Value == previousBarPattern.c)
                 {
                     previousBarPattern.IsRepeatPattern = true;
                 }
@@ -553,26 +553,26 @@ namespace TaldaDex.Code
             // pattern is added once even when it matches several families.
             if (pattern.WMPattern)
             {
-                pattern.Lines.Add(new PSLine { y1 = mx.Value, y2 = cd.Value, x1 = mx.BarIndex, x2 = cd.BarIndex });
-                pattern.Lines.Add(new PSLine { y1 = cd.Value, y2 = bc.Value, x1 = cd.BarIndex, x2 = bc.BarIndex });
-                pattern.Lines.Add(new PSLine { y1 = bc.Value, y2 = ab.Value, x1 = bc.BarIndex, x2 = ab.BarIndex });
-                pattern.Lines.Add(new PSLine { y1 = ab.Value, y2 = xa.Value, x1 = ab.BarIndex, x2 = xa.BarIndex });
-                pattern.Lines.Add(new PSLine { y1 = mx.Value, y2 = bc.Value, x1 = mx.BarIndex, x2 = bc.BarIndex });
-                pattern.Lines.Add(new PSLine { y1 = bc.Value, y2 = xa.Value, x1 = bc.BarIndex, x2 = xa.BarIndex });
-                pattern.Lines.Add(new PSLine { y1 = mx.Value, y2 = xa.Value, x1 = mx.BarIndex, x2 = xa.BarIndex });
-                pattern.Lines.Add(new PSLine { y1 = cd.Value, y2 = ab.Value, x1 = cd.BarIndex, x2 = ab.BarIndex });
+                pattern.Lines.Add(new PSLine { y1 = pointX.Value, y2 = pointA.Value, x1 = pointX.BarIndex, x2 = pointA.BarIndex });
+                pattern.Lines.Add(new PSLine { y1 = pointA.Value, y2 = pointB.Value, x1 = pointA.BarIndex, x2 = pointB.BarIndex });
+                pattern.Lines.Add(new PSLine { y1 = pointB.Value, y2 = pointC.Value, x1 = pointB.BarIndex, x2 = pointC.BarIndex });
+                pattern.Lines.Add(new PSLine { y1 = pointC.Value, y2 = pointD.Value, x1 = pointC.BarIndex, x2 = pointD.BarIndex });
+                pattern.Lines.Add(new PSLine { y1 = pointX.Value, y2 = pointB.Value, x1 = pointX.BarIndex, x2 = pointB.BarIndex });
+                pattern.Lines.Add(new PSLine { y1 = pointB.Value, y2 = pointD.Value, x1 = pointB.BarIndex, x2 = pointD.BarIndex });
+                pattern.Lines.Add(new PSLine { y1 = pointX.Value, y2 = pointD.Value, x1 = pointX.BarIndex, x2 = pointD.BarIndex });
+                pattern.Lines.Add(new PSLine { y1 = pointA.Value, y2 = pointC.Value, x1 = pointA.BarIndex, x2 = pointC.BarIndex });
 
                 if (pattern.ABCDPattern)
                 {
 
-                    pattern.ABCDLines.Add(new PSLine { y1 = cd.Value, y2 = bc.Value, x1 = cd.BarIndex, x2 = bc.BarIndex });
-                    pattern.ABCDLines.Add(new PSLine { y1 = bc.Value, y2 = ab.Value, x1 = bc.BarIndex, x2 = ab.BarIndex });
-                    pattern.ABCDLines.Add(new PSLine { y1 = ab.Value, y2 = xa.Value, x1 = ab.BarIndex, x2 = xa.BarIndex });
+                    pattern.ABCDLines.Add(new PSLine { y1 = pointA.Value, y2 = pointB.Value, x1 = pointA.BarIndex, x2 = pointB.BarIndex });
+                    pattern.ABCDLines.Add(new PSLine { y1 = pointB.Value, y2 = pointC.Value, x1 = pointB.BarIndex, x2 = pointC.BarIndex });
+                    pattern.ABCDLines.Add(new PSLine { y1 = pointC.Value, y2 = pointD.Value, x1 = pointC.BarIndex, x2 = pointD.BarIndex });
                 }
 
                 if (pattern.DoublePattern)
                 {
-                    pattern.DoubleLines.Add(new PSLine { y1 = bc.Value, y2 = xa.Value, x1 = bc.BarIndex, x2 = xa.BarIndex });
+                    pattern.DoubleLines.Add(new PSLine { y1 = pointB.Value, y2 = pointD.Value, x1 = pointB.BarIndex, x2 = pointD.BarIndex });
                 }
 
                 harmonicPatterns.Add(pattern);
@@ -583,15 +583,15 @@ namespace TaldaDex.Code
                 // to the list twice.
                 if (pattern.ABCDPattern)
                 {
-                    pattern.ABCDLines.Add(new PSLine { y1 = cd.Value, y2 = bc.Value, x1 = cd.BarIndex, x2 = bc.BarIndex });
-                    pattern.ABCDLines.Add(new PSLine { y1 = bc.Value, y2 = ab.Value, x1 = bc.BarIndex, x2 = ab.BarIndex });
-                    pattern.ABCDLines.Add(new PSLine { y1 = ab.Value, y2 = xa.Value, x1 = ab.BarIndex, x2 = xa.BarIndex });
+                    pattern.ABCDLines.Add(new PSLine { y1 = pointA.Value, y2 = pointB.Value, x1 = pointA.BarIndex, x2 = pointB.BarIndex });
+                    pattern.ABCDLines.Add(new PSLine { y1 = pointB.Value, y2 = pointC.Value, x1 = pointB.BarIndex, x2 = pointC.BarIndex });
+                    pattern.ABCDLines.Add(new PSLine { y1 = pointC.Value, y2 = pointD.Value, x1 = pointC.BarIndex, x2 = pointD.BarIndex });
                     harmonicPatterns.Add(pattern);
                 }
 
                 if (pattern.DoublePattern)
                 {
-                    pattern.DoubleLines.Add(new PSLine { y1 = bc.Value, y2 = xa.Value, x1 = bc.BarIndex, x2 = xa.BarIndex });
+                    pattern.DoubleLines.Add(new PSLine { y1 = pointB.Value, y2 = pointD.Value, x1 = pointB.BarIndex, x2 = pointD.BarIndex });
                     harmonicPatterns.Add(pattern);
                 }
             }
