@@ -376,22 +376,21 @@ namespace Shared
         futureBars[0].PTypical = futureBars[0].Typical;
       }
 
-      var vector1 = new BarVector(bars, futureBars);
+      var barVector = new BarVector(bars, futureBars);
 
       float[] basis;
-      Industry.BollingerBands(vector1.Bars.ToList(), length, 2, out basis, out _, out _, out _, out _, out _);
+      Industry.BollingerBands(barVector.Bars.ToList(), length, 2, out basis, out _, out _, out _, out _, out _);
       var bb_basis = new Vector(basis);
       float[] distma;
       Keltner(bars, futureBars, length, 1, out _, out distma, out _, out _, out _, out _);
       var dist = new Vector(distma);
-      var (highest, lowest) = Vector.HighestLowest(length, vector1[BarField.High, false], vector1[BarField.Low, false]);
+      var (highest, lowest) = Vector.HighestLowest(length, barVector[BarField.High, false], barVector[BarField.Low, false]);
       var mid1 = (highest + lowest) / 2;
-      var mid2 = mid1 + vector1[BarField.Close, false].SMA(length);
+      var mid2 = mid1 + barVector[BarField.Close, false].SMA(length);
       var mid3 = mid2 / 2;
-      osc = (vector1[BarField.Close, false] - mid3).LinReg(length).ToArray();
+      osc = (barVector[BarField.Close, false] - mid3).LinReg(length).ToArray();
 
-      var diff1 = bb_basis - dist;
-      diff = diff1.ToArray();
+      diff = (bb_basis - dist).ToArray();
 
       // The squeeze, day-count and momentum outputs are filled only when lastOnly is set;
       // otherwise they stay null. Each filled array holds a value only at its last element.
@@ -641,9 +640,9 @@ namespace Shared
 
       if (bars.IsNone()) return;
 
-      var vector1 = new BarVector(bars, futureBars);
-      var emaVec = vector1[BarField.Close, false].EMA(periods);
-      var atr = vector1.Atr(periods);
+      var barVector = new BarVector(bars, futureBars);
+      var emaVec = barVector[BarField.Close, false].EMA(periods);
+      var atr = barVector.Atr(periods);
       ema = emaVec.ToArray();
       upper = (emaVec + multiplier * atr).ToArray();
       lower = (emaVec - multiplier * atr).ToArray();
@@ -651,14 +650,14 @@ namespace Shared
       var resetValue = 0;
       var aboveResetValue = 0;
       var belowResetValue = 0;
-      var aboveValues = vector1[BarField.High, false];
-      var belowValues = vector1[BarField.Low, false];
+      var aboveValues = barVector[BarField.High, false];
+      var belowValues = barVector[BarField.Low, false];
 
-      aboveDays = ValueHelper.AsArray<float>(float.NaN, vector1.Count);
-      belowDays = ValueHelper.AsArray<float>(float.NaN, vector1.Count);
-      betweenDays = ValueHelper.AsArray<float>(float.NaN, vector1.Count);
+      aboveDays = ValueHelper.AsArray<float>(float.NaN, barVector.Count);
+      belowDays = ValueHelper.AsArray<float>(float.NaN, barVector.Count);
+      betweenDays = ValueHelper.AsArray<float>(float.NaN, barVector.Count);
 
-      for (int i = 0; i < vector1.Count; i++)
+      for (int i = 0; i < barVector.Count; i++)
       {
         // Each counter runs independently. A bar can count as above or below the band and never as
         // between. Zero streaks are stored as NaN.
