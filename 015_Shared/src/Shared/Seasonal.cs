@@ -375,9 +375,9 @@ namespace Shared
 
 		private static int GetIndexOfWeek(DateTime date)
 		{
-			var t1 = new DateTime(date.Year, 1, 1);
+			var firstDayOfYear = new DateTime(date.Year, 1, 1);
 			var weekDay = 1;
-			switch (t1.DayOfWeek)
+			switch (firstDayOfYear.DayOfWeek)
 			{
 				case DayOfWeek.Sunday:
 					weekDay = 7;
