@@ -131,10 +131,10 @@ namespace Utility.Wpf.Controls
 
         void HandleMouseDown(object sender, MouseButtonEventArgs e)
         {
-            var posi = e.GetPosition(this);
-            var hitRes = VisualTreeHelper.HitTest(this, posi);
+            var position = e.GetPosition(this);
+            var hitResult = VisualTreeHelper.HitTest(this, position);
             // Only the innermost hit element is checked; its DataContext must be the cell itself.
-            var hitContainer = (hitRes?.VisualHit as FrameworkElement);
+            var hitContainer = (hitResult?.VisualHit as FrameworkElement);
             if (hitContainer != null)
             {
                 var cell = hitContainer.DataContext as MatrixCell;
