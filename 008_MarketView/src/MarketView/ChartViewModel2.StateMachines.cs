@@ -21,13 +21,13 @@ namespace MarketView
             {
                 // State -1 means a fresh start and 0 means resuming after the single await; -2
                 // marks the machine as finished.
-                int num = state;
+                int currentState = state;
                 ChartViewModel2 chart = owner;
                 try
                 {
                     // The sorter is built only on the first entry. On resume it is still held in a
                     // field, and it is cleared only when the machine finishes.
-                    if (num != 0)
+                    if (currentState != 0)
                     {
                         context = new IndicatorSorter();
                         context.Indicators2 = indicators;
@@ -40,10 +40,10 @@ namespace MarketView
                             // A hidden chart skips the loading pass. It only detaches and clones
                             // the indicators and flags itself for a later update. A resumed run
                             // always takes this branch, even if the chart has since been hidden.
-                            if (num == 0 || chart.IsVisible)
+                            if (currentState == 0 || chart.IsVisible)
                             {
                                 TaskAwaiter<bool> taskAwaiter;
-                                if (num != 0)
+                                if (currentState != 0)
                                 {
                                     // The dashboard order is captured before the indicators
                                     // change, so it can be reapplied to the new indicator set
@@ -70,7 +70,7 @@ namespace MarketView
                                         // Set the state before registering the continuation,
                                         // because the callback can run on another thread before
                                         // this method returns.
-                                        num = state = 0;
+                                        currentState = state = 0;
                                         awaiter = taskAwaiter;
                                         builder.AwaitUnsafeOnCompleted(ref taskAwaiter, ref this);
                                         return;
@@ -80,7 +80,7 @@ namespace MarketView
                                 {
                                     taskAwaiter = awaiter;
                                     awaiter = default(TaskAwaiter<bool>);
-                                    num = state = -1;
+                                    currentState = state = -1;
                                 }
                                 // GetResult rethrows any failure from the loading action into the
                                 // catch blocks below. Its bool result is not used.
@@ -132,7 +132,7 @@ namespace MarketView
                     {
                         // This writes only when the body has not parked on an await; a pending
                         // await leaves the state at 0.
-                        if (num < 0)
+                        if (currentState < 0)
                         {
                             ViewLogger.Write();
                         }
@@ -173,14 +173,14 @@ namespace MarketView
 
             void IAsyncStateMachine.MoveNext()
             {
-                // The copier is local, so it holds no value on resume. The num == 0 check below
+                // The copier is local, so it holds no value on resume. The currentState == 0 check below
                 // keeps the resumed path from reading it.
                 IndicatorCopier copier = null;
-                int num = state;
+                int currentState = state;
                 ChartViewModel2 chart = owner;
                 try
                 {
-                    if (num != 0)
+                    if (currentState != 0)
                     {
                         copier = new IndicatorCopier();
                         copier.Owner = owner;
@@ -199,12 +199,12 @@ namespace MarketView
                             chart.RaiseIndicatorsChanging(request);
                         }
                     }
-                    if (num == 0 || copier.Source != null)
+                    if (currentState == 0 || copier.Source != null)
                     {
                         try
                         {
                             TaskAwaiter<bool> taskAwaiter;
-                            if (num != 0)
+                            if (currentState != 0)
                             {
                                 int periods = chart.LookForward;
                                 // When the indicator recommends a longer look-forward, the window
@@ -223,7 +223,7 @@ namespace MarketView
                                 taskAwaiter = chart.LoadingStateNotifier.ExecuteActionAsync(ResourceStrings.Lookup(215086), new Action(copier.CopyIndicatorToPanel), null, ResourceStrings.Lookup(215157)).GetAwaiter();
                                 if (!taskAwaiter.IsCompleted)
                                 {
-                                    num = state = 0;
+                                    currentState = state = 0;
                                     awaiter = taskAwaiter;
                                     builder.AwaitUnsafeOnCompleted(ref taskAwaiter, ref this);
                                     return;
@@ -233,7 +233,7 @@ namespace MarketView
                             {
                                 taskAwaiter = awaiter;
                                 awaiter = default(TaskAwaiter<bool>);
-                                num = state = -1;
+                                currentState = state = -1;
                             }
                             taskAwaiter.GetResult();
                         }
@@ -242,7 +242,7 @@ namespace MarketView
                             // Num is negative after a synchronous completion, after a resume, or
                             // after a throw. In all these cases the view state is refreshed and
                             // the changed event is raised even when the copy failed.
-                            if (num < 0)
+                            if (currentState < 0)
                             {
                                 chart.RefreshViewState();
                                 // A custom start date pins the window to the custom end date. When
@@ -285,14 +285,14 @@ namespace MarketView
 
             void IAsyncStateMachine.MoveNext()
             {
-                int num = state;
+                int currentState = state;
                 ChartViewModel2 chart = owner;
                 try
                 {
                     try
                     {
                         TaskAwaiter taskAwaiter;
-                        if (num != 0)
+                        if (currentState != 0)
                         {
                             string prefix = ResourceStrings.Lookup(215216);
                             // A null template is allowed and produces a null name in the log
@@ -305,7 +305,7 @@ namespace MarketView
                             taskAwaiter = chart.ApplyTemplateAsync(template).GetAwaiter();
                             if (!taskAwaiter.IsCompleted)
                             {
-                                num = state = 0;
+                                currentState = state = 0;
                                 awaiter = taskAwaiter;
                                 builder.AwaitUnsafeOnCompleted(ref taskAwaiter, ref this);
                                 return;
@@ -315,7 +315,7 @@ namespace MarketView
                         {
                             taskAwaiter = awaiter;
                             awaiter = default(TaskAwaiter);
-                            num = state = -1;
+                            currentState = state = -1;
                         }
                         taskAwaiter.GetResult();
                         // Menus are refreshed only after the template has applied successfully.
@@ -356,14 +356,14 @@ namespace MarketView
 
             void IAsyncStateMachine.MoveNext()
             {
-                int num = state;
+                int currentState = state;
                 try
                 {
                     TaskAwaiter taskAwaiter = default(TaskAwaiter);
                     // The flag starts as true so that a resumed run, which only reaches this point
                     // after starting an open, still calls GetResult.
                     bool opening = true;
-                    if (num != 0)
+                    if (currentState != 0)
                     {
                         ViewMarket market = null;
                         long symbolId = SlotBravoDock.ToLong(symbolKey);
@@ -387,7 +387,7 @@ namespace MarketView
                             taskAwaiter = MarketCollectionViewModel.Instance.OpenView(ViewKind.Chart, new ITreeNode[] { market }, null).GetAwaiter();
                             if (!taskAwaiter.IsCompleted)
                             {
-                                num = state = 0;
+                                currentState = state = 0;
                                 awaiter = taskAwaiter;
                                 builder.AwaitUnsafeOnCompleted(ref taskAwaiter, ref this);
                                 return;
@@ -398,7 +398,7 @@ namespace MarketView
                     {
                         taskAwaiter = awaiter;
                         awaiter = default(TaskAwaiter);
-                        num = state = -1;
+                        currentState = state = -1;
                     }
                     if (opening)
                     {

@@ -129,21 +129,21 @@ namespace MarketView
         {
             void IAsyncStateMachine.MoveNext()
             {
-                int num = state;
+                int currentState = state;
                 ChartViewModel2 chart = owner;
                 try
                 {
-                    if (num != 0)
+                    if (currentState != 0)
                         loggingTimer = new LogTimer(nameof(InitializeAsync), Log.Level.Debug);
                     try
                     {
                         TaskAwaiter taskAwaiter;
-                        if (num != 0)
+                        if (currentState != 0)
                         {
                             taskAwaiter = chart.LoadBarsAsync().GetAwaiter();
                             if (!taskAwaiter.IsCompleted)
                             {
-                                num = state = 0;
+                                currentState = state = 0;
                                 awaiter = taskAwaiter;
                                 builder.AwaitUnsafeOnCompleted(ref taskAwaiter, ref this);
                                 return;
@@ -153,13 +153,13 @@ namespace MarketView
                         {
                             taskAwaiter = awaiter;
                             awaiter = default(TaskAwaiter);
-                            num = state = -1;
+                            currentState = state = -1;
                         }
                         taskAwaiter.GetResult();
                     }
                     finally
                     {
-                        if (num < 0)
+                        if (currentState < 0)
                             loggingTimer?.Dispose();
                     }
                 }
