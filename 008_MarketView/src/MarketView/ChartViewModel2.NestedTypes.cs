@@ -41,44 +41,43 @@ namespace MarketView
     /// just before it. If no bar qualifies, both are null. If only one qualifies, the earlier one
     /// is null.
     /// </summary>
-    private (Shared.IBar Bar1, Shared.IBar Bar2) FindBarsAround(System.DateTime a, Shared.BarField b)
+    private (Shared.IBar Bar1, Shared.IBar Bar2) FindBarsAround(System.DateTime date, Shared.BarField field)
     {
       if (this.owner.ViewBars == null)
       return (Bar1: (Shared.IBar) null, Bar2: (Shared.IBar) null);
-      Shared.IBar iBar = (Shared.IBar) null;
-      Shared.IBar iBar3 = (Shared.IBar) null;
+      Shared.IBar previousBar = (Shared.IBar) null;
+      Shared.IBar lastBar = (Shared.IBar) null;
       // Sorting by date lets the PageEnd and date checks below stop the loop early. OrderBy is
       // stable, so bars with equal dates keep their ViewBars order. The selector is created on
       // first use and then reused.
-      foreach (Shared.IBar iBar4 in System.Linq.Enumerable.OrderBy<Shared.IBar, System.DateTime>((System.Collections.Generic.IEnumerable<Shared.IBar>) this.owner.ViewBars, BarDateSelectorCache.DateSelector ?? (BarDateSelectorCache.DateSelector = new System.Func<Shared.IBar, System.DateTime>(BarDateSelectorCache.Instance.GetBarDate))))
+      foreach (Shared.IBar bar in System.Linq.Enumerable.OrderBy<Shared.IBar, System.DateTime>((System.Collections.Generic.IEnumerable<Shared.IBar>) this.owner.ViewBars, BarDateSelectorCache.DateSelector ?? (BarDateSelectorCache.DateSelector = new System.Func<Shared.IBar, System.DateTime>(BarDateSelectorCache.Instance.GetBarDate))))
       {
-      if (iBar4.StartTime < this.owner.PageStart)
+      if (bar.StartTime < this.owner.PageStart)
       continue;
       // Only valid because the sequence is sorted; every later bar is also past the page.
-      if (iBar4.StartTime > this.owner.PageEnd)
+      if (bar.StartTime > this.owner.PageEnd)
       break;
-      Shared.IBar iBar5 = iBar4;
       // The scan stops at the first bar with a NaN close, so no later bar is used even if it falls
       // before the date.
-      if (double.IsNaN(iBar5.Close))
+      if (double.IsNaN(bar.Close))
       break;
       // A bar dated exactly at the date is still taken. With bars on days 1 to 4 and the date on
       // day 3, the last bar is day 3 and the previous is day 2.
-      if (iBar4.StartTime > a)
+      if (bar.StartTime > date)
       break;
-      // Shifts the pair forward so that iBar always trails iBar3 by one accepted bar.
-      iBar = iBar3;
-      iBar3 = iBar5;
+      // Shifts the pair forward so that previousBar always trails lastBar by one accepted bar.
+      previousBar = lastBar;
+      lastBar = bar;
       }
       // For Low and High links the pair is (last, previous), and either can be null.
-      if (Utility.Helpers.ValueHelper.In<Shared.BarField>(b, Shared.BarField.Low, Shared.BarField.High))
-      return (Bar1: iBar3, Bar2: iBar);
+      if (Utility.Helpers.ValueHelper.In<Shared.BarField>(field, Shared.BarField.Low, Shared.BarField.High))
+      return (Bar1: lastBar, Bar2: previousBar);
       // When the last bar is the visible look-forward bar, the previous bar is returned in both
       // slots instead.
-      if (this.owner.IsLookForwardBarVisible(iBar3))
-      return (Bar1: iBar, Bar2: iBar);
+      if (this.owner.IsLookForwardBarVisible(lastBar))
+      return (Bar1: previousBar, Bar2: previousBar);
       // Otherwise both slots hold the same bar.
-      return (Bar1: iBar3, Bar2: iBar3);
+      return (Bar1: lastBar, Bar2: lastBar);
     }
 
     /// <summary>
@@ -111,13 +110,13 @@ namespace MarketView
     private TaskAwaiter awaiter;
     void IAsyncStateMachine.MoveNext()
     {
-      int num = this.state;
+      int currentState = this.state;
       ChartViewModel2 chartViewModel = this.owner;
       try
       {
       TaskAwaiter taskAwaiter;
       // Any state other than 0 means first entry, so the page load is started here.
-      if (num != 0)
+      if (currentState != 0)
       {
         taskAwaiter = chartViewModel.LoadDataSourceAsync(this.pagePath).GetAwaiter();
         // If the task has already finished, execution falls straight through to GetResult without
@@ -175,12 +174,12 @@ namespace MarketView
     private TaskAwaiter awaiter;
     void IAsyncStateMachine.MoveNext()
     {
-      int num = this.state;
+      int currentState = this.state;
       ChartViewModel2 chartViewModel = this.owner;
       try
       {
       TaskAwaiter taskAwaiter;
-      if (num != 0)
+      if (currentState != 0)
       {
         // Template is read once when the method starts. A change made while the apply is awaited
         // does not restart it.
