@@ -15,14 +15,13 @@ namespace MarketView {
 	internal sealed partial class ChartViewModel2 : BusyTracker, IChartTab, IBarPageSelection, IDisposable, ModelView.ViewModels.ISetDurationRangeAsync, ModelView.ICanStale, ILabelSource {
 
 		private float GetIndicatorValue(ViewIndicatorItem item, DateTime? date) {
-			DateTime? date2 = date;
-			long num = item.AbbreviationHash;
-			if (columnValues.ContainsKey(num)) {
-				CalculatedValues cd = columnValues[num];
+			long abbreviationHash = item.AbbreviationHash;
+			if (columnValues.ContainsKey(abbreviationHash)) {
+				CalculatedValues cd = columnValues[abbreviationHash];
 				// With a date this takes the first value at or after it. With no date it takes the
 				// latest value. A missing series, a missing holder or a non-numeric holder all
 				// give NaN.
-				ComputedValueHolder computedValueHolder = date2.HasValue ? cd.FirstOrDefault((ComputedValueHolder h) => h.TimeStamp >= date2) : cd.LastOrDefault();
+				ComputedValueHolder computedValueHolder = date.HasValue ? cd.FirstOrDefault((ComputedValueHolder h) => h.TimeStamp >= date) : cd.LastOrDefault();
 				if (computedValueHolder != null && computedValueHolder.IsNumber) {
 					return computedValueHolder.NumericValue;
 				}
@@ -33,22 +32,22 @@ namespace MarketView {
 
 
 		private void BuildIndexSeries(int cnt, ViewIndicator ind) {
-			List<ViewIndicatorItem> list = ind.IndicatorItems.ToList();
-			ViewIndicatorItem firstItem = list.Where(DelegateCache.Instance.IsNameMatchFirst).FirstOrDefault();
-			CalculatedValues computedIndicatorData = columnValues[firstItem.AbbreviationHash];
-			ViewIndicatorItem secondItem = list.Where(DelegateCache.Instance.IsNameMatchSecond).FirstOrDefault();
-			CalculatedValues computedIndicatorData2 = columnValues[secondItem.AbbreviationHash];
+			List<ViewIndicatorItem> items = ind.IndicatorItems.ToList();
+			ViewIndicatorItem firstItem = items.Where(DelegateCache.Instance.IsNameMatchFirst).FirstOrDefault();
+			CalculatedValues firstItemData = columnValues[firstItem.AbbreviationHash];
+			ViewIndicatorItem secondItem = items.Where(DelegateCache.Instance.IsNameMatchSecond).FirstOrDefault();
+			CalculatedValues secondItemData = columnValues[secondItem.AbbreviationHash];
 			PriceBarList indicatorItemPriceBarData = new PriceBarList(cnt);
 			// This reads index b of both series, so both must hold at least cnt entries. The
 			// second item's series is indexed by the first item's positions, and the timestamps
 			// come from the first series only.
 			for (int b = 0; b < cnt; b++) {
-				DateTime timeStamp = computedIndicatorData[b].TimeStamp;
+				DateTime timeStamp = firstItemData[b].TimeStamp;
 				PriceBar priceBar = new PriceBar {
 					TimeStamp = timeStamp,
-					PMax = new ComputedValueHolder(timeStamp, computedIndicatorData[b].Value),
+					PMax = new ComputedValueHolder(timeStamp, firstItemData[b].Value),
 					PMin = new ComputedValueHolder(timeStamp, float.NaN),
-					AMax = new ComputedValueHolder(timeStamp, computedIndicatorData2[b].Value),
+					AMax = new ComputedValueHolder(timeStamp, secondItemData[b].Value),
 					AMin = new ComputedValueHolder(timeStamp, float.NaN)
 				};
 				indicatorItemPriceBarData.Add(priceBar);
@@ -59,20 +58,20 @@ namespace MarketView {
 
 
 		private void BuildDifferenceSeries(int cnt, ViewIndicator ind) {
-			List<ViewIndicatorItem> list = ind.IndicatorItems.ToList();
-			ViewIndicatorItem firstItem = list.FirstOrDefault(DelegateCache.Instance.HasAbbreviationN);
-			CalculatedValues computedIndicatorData = columnValues[firstItem.AbbreviationHash];
-			ViewIndicatorItem secondItem = list.FirstOrDefault(DelegateCache.Instance.HasAbbreviationO);
-			CalculatedValues computedIndicatorData2 = columnValues[secondItem.AbbreviationHash];
+			List<ViewIndicatorItem> items = ind.IndicatorItems.ToList();
+			ViewIndicatorItem firstItem = items.FirstOrDefault(DelegateCache.Instance.HasAbbreviationN);
+			CalculatedValues firstItemData = columnValues[firstItem.AbbreviationHash];
+			ViewIndicatorItem secondItem = items.FirstOrDefault(DelegateCache.Instance.HasAbbreviationO);
+			CalculatedValues secondItemData = columnValues[secondItem.AbbreviationHash];
 			PriceBarList indicatorItemPriceBarData = new PriceBarList(cnt);
 			for (int b = 0; b < cnt; b++) {
-				DateTime timeStamp = computedIndicatorData[b].TimeStamp;
+				DateTime timeStamp = firstItemData[b].TimeStamp;
 				PriceBar priceBar = new PriceBar {
 					TimeStamp = timeStamp,
 					PMax = new ComputedValueHolder(timeStamp, float.NaN),
 					PMin = new ComputedValueHolder(timeStamp, float.NaN),
-					AMax = new ComputedValueHolder(timeStamp, computedIndicatorData2[b].NumericValue - computedIndicatorData[b].NumericValue),
-					AMin = new ComputedValueHolder(timeStamp, computedIndicatorData[b].Value)
+					AMax = new ComputedValueHolder(timeStamp, secondItemData[b].NumericValue - firstItemData[b].NumericValue),
+					AMin = new ComputedValueHolder(timeStamp, firstItemData[b].Value)
 				};
 				indicatorItemPriceBarData.Add(priceBar);
 			}
@@ -81,34 +80,34 @@ namespace MarketView {
 		}
 
 
-		private void AddIndicatorSeries(int cnt, float[] values, long abbreviationHash, ViewIndicatorItem item, IList<DateTime> xvalues, float[] compareData, object ooo, bool negative) {
+		private void AddIndicatorSeries(int cnt, float[] values, long abbreviationHash, ViewIndicatorItem item, IList<DateTime> xvalues, float[] compareData, object indicatorSpecificData, bool negative) {
 			// A zero count leaves any existing series for this hash in place.
 			if (cnt != 0) {
 				CalculatedValues computedIndicatorData = new CalculatedValues(cnt);
-				computedIndicatorData.IndicatorSpecificData = ooo;
-				List<int> list = new List<int>();
+				computedIndicatorData.IndicatorSpecificData = indicatorSpecificData;
+				List<int> negativeIndices = new List<int>();
 				DateTime date = DateTime.MinValue;
-				float f = float.NaN;
+				float previousValue = float.NaN;
 				for (int i = 0; i < cnt; i++) {
-					float num = item.ConstantValue;
+					float value = item.ConstantValue;
 					if (values != null) {
-						num = values[i];
+						value = values[i];
 					}
 
 					// Negative values are stored as their magnitude, and their indices are
 					// recorded so the series can highlight them.
-					if (num < 0f && negative) {
-						num = 0f - num;
-						list.Add(i);
+					if (value < 0f && negative) {
+						value = 0f - value;
+						negativeIndices.Add(i);
 					}
 
-					ComputedValueHolder computedValueHolder = new ComputedValueHolder(xvalues[i], num);
+					ComputedValueHolder computedValueHolder = new ComputedValueHolder(xvalues[i], value);
 					if (item.BaseAbbreviation == ResourceStrings.Lookup(166081)) {
 						// For this abbreviation, each holder carries the timestamp at which the
 						// current value first appeared. That date is reset only when the value
 						// changes.
-						if (f != num) {
-							f = num;
+						if (previousValue != value) {
+							previousValue = value;
 							date = xvalues[i];
 						}
 
@@ -118,7 +117,7 @@ namespace MarketView {
 					computedIndicatorData.Add(computedValueHolder);
 				}
 
-				computedIndicatorData.HighlightedIndices = list.ToArray();
+				computedIndicatorData.HighlightedIndices = negativeIndices.ToArray();
 				columnValues[abbreviationHash] = computedIndicatorData;
 			}
 		}
@@ -176,8 +175,7 @@ namespace MarketView {
 
 
 		private List<(string, int)> GetDashboardOrders() {
-			List<(string, int)> list = Indicators.Where(DelegateCache.Instance.HasGaugeIndicator).Select(DelegateCache.Instance.CreateAbbreviationOrderPair).ToList();
-			return list;
+			return Indicators.Where(DelegateCache.Instance.HasGaugeIndicator).Select(DelegateCache.Instance.CreateAbbreviationOrderPair).ToList();
 		}
 
 
@@ -312,22 +310,22 @@ namespace MarketView {
 
 
 		public int CountBarsInPage() {
-			List<IBar> list = GetBarsData(Duration)?.Bars;
-			if (Utility.Helpers.LinqHelper.IsAny<IBar>(list)) {
+			List<IBar> bars = GetBarsData(Duration)?.Bars;
+			if (Utility.Helpers.LinqHelper.IsAny<IBar>(bars)) {
 				// These sentinel checks are the reverse of the ones in TryShiftPageRange, so a
 				// page that has only one bound set can still count here.
 				if (PageStart != DateTime.MinValue && PageEnd != DateTime.MaxValue) {
-					int indexOf = Utility.Helpers.LinqHelper.IndexOf<IBar>(list, (IBar b) => b.StartTime >= PageStart);
-					if (indexOf > -1) {
-						int num = Utility.Helpers.LinqHelper.IndexOf<IBar>(list, (IBar b) => b.StartTime >= PageEnd);
-						if (num == -1) {
-							num = list.Count - 1;
+					int startIndex = Utility.Helpers.LinqHelper.IndexOf<IBar>(bars, (IBar b) => b.StartTime >= PageStart);
+					if (startIndex > -1) {
+						int endIndex = Utility.Helpers.LinqHelper.IndexOf<IBar>(bars, (IBar b) => b.StartTime >= PageEnd);
+						if (endIndex == -1) {
+							endIndex = bars.Count - 1;
 						}
 
 						// The result is an index difference: with PageStart at index 2 and PageEnd
 						// at index 7 it returns 5, so the end bar is not counted. When no bar
 						// reaches PageEnd, the last bar's index stands in for it.
-						return num - indexOf;
+						return endIndex - startIndex;
 					}
 				}
 			}
