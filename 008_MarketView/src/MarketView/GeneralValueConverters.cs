@@ -118,20 +118,20 @@ namespace MarketView {
             if (!value.GetType().IsPrimitive) { 
                 return ""; 
             } 
-            float num = 0f;
-            string text;
+            float number = 0f;
+            string numberFormat;
             try { 
-                num = System.Convert.ToSingle(value, CultureInfo.InvariantCulture.NumberFormat);
-                if (float.IsNaN(num)) { 
+                number = System.Convert.ToSingle(value, CultureInfo.InvariantCulture.NumberFormat);
+                if (float.IsNaN(number)) { 
                     return ""; 
                 } 
                 // An empty format defaults to two decimals, e.g. 3.14159 becomes "3.14".
-                text = string.IsNullOrEmpty(format) ? "F2" : format; 
+                numberFormat = string.IsNullOrEmpty(format) ? "F2" : format; 
             } catch (System.InvalidCastException) {
                 // A primitive that cannot become float, such as char, shows "-".
                 return "-"; 
             }
-            return num.ToString(text); 
+            return number.ToString(numberFormat); 
         } 
         public static float ComputeScaledValue(string format, object value) { 
             if (value == null || value.ToString() == "") { 
@@ -171,11 +171,10 @@ namespace MarketView {
         public object Convert(object value, System.Type targetType, object parameter, System.Globalization.CultureInfo culture) {
             try { 
                 object result; 
-                if (value is float) {
-                    float num = (float)value; 
+                if (value is float number) {
                     // Float values above 100 show "-" before any formatting; other types pass
                     // straight through.
-                    if (num > 100f) { 
+                    if (number > 100f) { 
                         result = "-"; 
                         return result; 
                     } 
