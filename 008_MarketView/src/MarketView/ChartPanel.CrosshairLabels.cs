@@ -97,10 +97,10 @@ namespace MarketView
                 labels[1].Text = "";
             }
 
-            private void UpdateBarLegend(Infragistics.Controls.Charts.FinancialPriceSeries s,
-                double v, bool r)
+            private void UpdateBarLegend(Infragistics.Controls.Charts.FinancialPriceSeries priceSeries,
+                double position, bool useHeikinAshi)
             {
-                var legend = s.SeriesViewer.VisualDescendants<ModelView.Views.Controls.BarLegendControl>().FirstOrDefault();
+                var legend = priceSeries.SeriesViewer.VisualDescendants<ModelView.Views.Controls.BarLegendControl>().FirstOrDefault();
 
                 if (legend != null)
                 {
@@ -111,124 +111,122 @@ namespace MarketView
                     IBar high = null;
 
                     // A null position leaves high as null, and the legend still updates with it.
-                    var j = ToNullableInt(v);
-                    if (j.HasValue)
+                    var barIndex = ToNullableInt(position);
+                    if (barIndex.HasValue)
                     {
-                        var i = j.Value;
-                        // r chooses the Heikin-Ashi bars over the plain view bars, so the index
+                        var i = barIndex.Value;
+                        // useHeikinAshi chooses the Heikin-Ashi bars over the plain view bars, so the index
                         // must refer to the series shown.
-                        high = r ? State.HeikinashiBars.ElementAtOrDefault(i) : State.ViewBars.ElementAtOrDefault(i);
+                        high = useHeikinAshi ? State.HeikinashiBars.ElementAtOrDefault(i) : State.ViewBars.ElementAtOrDefault(i);
                     }
 
                     var optionData = State.OptionData;
 
-                    legend.UpdateLegend(State, s, high, preclose, series, optionData, r);
+                    legend.UpdateLegend(State, priceSeries, high, preclose, series, optionData, useHeikinAshi);
                 }
             }
 
-            private int? ToNullableInt(double v)
+            private int? ToNullableInt(double value)
             {
-                if (!v.IsReal())
+                if (!value.IsReal())
                     return null;
-                var num = Math.Round(v, MidpointRounding.AwayFromZero);
+                var rounded = Math.Round(value, MidpointRounding.AwayFromZero);
                 // Doubles outside the Int32 range would not fit the cast, so they become null.
                 // Example: 12.5 rounds to 13; NaN or 3e9 give null.
-                return (v.IsReal() && (-2147483648.0 <= num && num <= 2147483647.0)
-                    ? (int?)((int)num)
+                return (value.IsReal() && (int.MinValue <= rounded && rounded <= int.MaxValue)
+                    ? (int?)((int)rounded)
                     : null);
             }
 
-            private void SetLabelText(TextBlock a, Infragistics.Controls.Charts.Series b, double c)
+            private void SetLabelText(TextBlock label, Infragistics.Controls.Charts.Series series, double position)
             {
                 if (ApplicationContext.Instance.Evergreen)
                 {
                     if (!ApplicationContext.Instance.ShowPrices)
                     {
-                        a.Text = ApplicationContext.Instance.EvergreenPrice;
+                        label.Text = ApplicationContext.Instance.EvergreenPrice;
                         return;
                     }
                 }
 
-                var viewIndicator = b.SeriesViewer.DataContext as IChartIndicator;
-                var num = Math.Round(c, MidpointRounding.AwayFromZero);
+                var viewIndicator = series.SeriesViewer.DataContext as IChartIndicator;
+                var rounded = Math.Round(position, MidpointRounding.AwayFromZero);
 
                 var text = "";
                 // Only defined indices that fit in Int32 are formatted; all others leave the label
                 // text empty.
-                if (c.IsReal() && -2147483648.0 <= num && num <= 2147483647.0)
+                if (position.IsReal() && int.MinValue <= rounded && rounded <= int.MaxValue)
                 {
-                    var convertNullableTo = Convert.ToInt32(num);
+                    var barIndex = Convert.ToInt32(rounded);
                     {
                         // Negative positions lie before the first bar and keep the empty text.
-                        if (convertNullableTo >= 0)
+                        if (barIndex >= 0)
                         {
-                            var indicatorItem = GetIndicatorValue(viewIndicator, convertNullableTo);
+                            var value = GetIndicatorValue(viewIndicator, barIndex);
                             var factor = DisplayFactor.Default;
-                            var index = viewIndicator as ModelView.Models.ViewIndicatorItem;
-                            if (index != null)
+                            var viewIndicatorItem = viewIndicator as ModelView.Models.ViewIndicatorItem;
+                            if (viewIndicatorItem != null)
                             {
-                                factor = index.Format;
+                                factor = viewIndicatorItem.Format;
                             }
                             text = MarketFormatter.ToString(State.MarketFromSymbol(State.Symbol), factor,
-                                indicatorItem);
+                                value);
                             // The tooltip carries the raw value before any formatting by the
                             // display factor.
-                            a.ToolTip = ("" + indicatorItem);
-                            var indicatorItem2 = viewIndicator as ModelView.Models.ViewIndicatorItem;
-                            if (indicatorItem2 != null)
+                            label.ToolTip = ("" + value);
+                            var itemWithTag = viewIndicator as ModelView.Models.ViewIndicatorItem;
+                            if (itemWithTag != null)
                             {
                                 // For these two abbreviations a string member is merged into the
                                 // text by a format resource.
-                                if (indicatorItem2.Abbreviation.In(ResourceStrings.Lookup(213720), ResourceStrings.Lookup(97829)))
+                                if (itemWithTag.Abbreviation.In(ResourceStrings.Lookup(213720), ResourceStrings.Lookup(97829)))
                                 {
-                                    if (indicatorItem2.IndicatorItem.Tag is string)
+                                    if (itemWithTag.IndicatorItem.Tag is string)
                                     {
-                                        text = string.Format(ResourceStrings.Lookup(3685), indicatorItem2.IndicatorItem.Tag, text);
+                                        text = string.Format(ResourceStrings.Lookup(3685), itemWithTag.IndicatorItem.Tag, text);
                                     }
                                 }
                             }
                         }
                     }
                 }
-                a.Text = text;
+                label.Text = text;
             }
 
-            internal object GetIndicatorValue(IChartIndicator a, int index)
+            internal object GetIndicatorValue(IChartIndicator indicator, int index)
             {
-                var i = a as ViewIndicatorItem;
-                if (i != null)
+                var item = indicator as ViewIndicatorItem;
+                if (item != null)
                 {
-                    var itemValue = GetColumnValue(a.AbbreviationHash, index);
-                    return itemValue;
+                    return GetColumnValue(indicator.AbbreviationHash, index);
                 }
 
-                var j = a as ViewIndicator;
+                var viewIndicator = indicator as ViewIndicator;
                 // For a whole indicator the value comes from its single matching item;
                 // SingleOrDefault throws if more than one item matches.
-                if (IndicatorHelpers.IsPrimaryBase(j))
+                if (IndicatorHelpers.IsPrimaryBase(viewIndicator))
                 {
-                    var k = j.IndicatorItems.SingleOrDefault(LabelPredicates.Predicates.HasAbbreviation);
-                    if (k != null)
+                    var primaryItem = viewIndicator.IndicatorItems.SingleOrDefault(LabelPredicates.Predicates.HasAbbreviation);
+                    if (primaryItem != null)
                     {
-                        var itemValue = GetColumnValue(k.AbbreviationHash, index);
-                        return itemValue;
+                        return GetColumnValue(primaryItem.AbbreviationHash, index);
                     }
                 }
                 return null;
             }
 
-            private object GetColumnValue(long ah, int i)
+            private object GetColumnValue(long abbreviationHash, int index)
             {
-                if (i < 0)
+                if (index < 0)
                     return null;
 
-                if (!State.CalculatedValuesByColumn.ContainsKey(ah))
+                if (!State.CalculatedValuesByColumn.ContainsKey(abbreviationHash))
                     return null;
 
-                var values = State.CalculatedValuesByColumn[ah];
+                var values = State.CalculatedValuesByColumn[abbreviationHash];
                 // Either a null column list or an index past its end yields null, not an
                 // exception.
-                var itemValue = values == null ? null : values.ElementAtOrDefault(i);
+                var itemValue = values == null ? null : values.ElementAtOrDefault(index);
 
                 return itemValue == null ? null : itemValue.Value;
             }
@@ -247,7 +245,7 @@ namespace MarketView
                 }
             }
 
-            void UpdateCustomLines(double c)
+            void UpdateCustomLines(double cursorX)
             {
                 var numericYAxis = RegionView.DefaultYAxis;
                 var chart = RegionView.RegionChartControl.Chart;
@@ -256,35 +254,35 @@ namespace MarketView
                 if (chart == null || canvas == null)
                     return;
 
-                var p = chart.WindowRect;
-                var r = new Rect(0, 0, canvas.ActualWidth, canvas.ActualHeight);
+                var windowRect = chart.WindowRect;
+                var viewport = new Rect(0, 0, canvas.ActualWidth, canvas.ActualHeight);
 
                 foreach (var line in canvas.VisualDescendants<CustomLineControl>())
                 {
-                    var srpy = double.NaN;
+                    var axisValue = double.NaN;
 
                     // The endpoints can be stored in either order, so the span is taken from the
                     // min and max X.
-                    double ln1 = Math.Min(line.Endpoint1.X, line.Endpoint2.X),
-                        ln2 = Math.Max(line.Endpoint1.X, line.Endpoint2.X);
+                    double lineLeft = Math.Min(line.Endpoint1.X, line.Endpoint2.X),
+                        lineRight = Math.Max(line.Endpoint1.X, line.Endpoint2.X);
 
                     // Lines that do not span the cursor column keep NaN, which
                     // UpdateCustomLineLabel shows as empty text.
-                    if (ln1 <= c && c <= ln2 && numericYAxis != null)
+                    if (lineLeft <= cursorX && cursorX <= lineRight && numericYAxis != null)
                     {
-                        var gif1 = new Point(line.Endpoint1.X, line.Endpoint1.Y);
-                        var gif2 = new Point(line.Endpoint2.X, line.Endpoint2.Y);
-                        var srp1 = new Point(c, 0);
-                        var srp2 = new Point(c, canvas.ActualHeight);
+                        var lineStart = new Point(line.Endpoint1.X, line.Endpoint1.Y);
+                        var lineEnd = new Point(line.Endpoint2.X, line.Endpoint2.Y);
+                        var columnTop = new Point(cursorX, 0);
+                        var columnBottom = new Point(cursorX, canvas.ActualHeight);
 
                         // The cursor column runs from the top to the bottom of the canvas, so
                         // crossing it with the line gives the line's pixel Y at that column.
-                        var srpins = IntersectLines(gif1, gif2, srp1, srp2);
+                        var crossing = IntersectLines(lineStart, lineEnd, columnTop, columnBottom);
                         // The pixel Y goes back to an axis value through the current window and
                         // canvas size; a resize or zoom changes the result.
-                        srpy = numericYAxis.GetUnscaledValue(srpins.Y, new ScalerParams(p, r, false));
+                        axisValue = numericYAxis.GetUnscaledValue(crossing.Y, new ScalerParams(windowRect, viewport, false));
                     }
-                    UpdateCustomLineLabel(line, srpy);
+                    UpdateCustomLineLabel(line, axisValue);
                 }
             }
 
@@ -320,26 +318,25 @@ namespace MarketView
                 return new Point(x, y);
             }
 
-            private void UpdateCustomLineLabel(CustomLineControl a, double b)
+            private void UpdateCustomLineLabel(CustomLineControl line, double value)
             {
-                if (a.Kind != CustomLineKind.Free || a.DataContext == null)
+                if (line.Kind != CustomLineKind.Free || line.DataContext == null)
                     return;
-                var asqIzq = (a.DataContext as CustomLine2).Id;
-                var p = RegionView.Legend.GetItemLegendById(asqIzq);
+                var lineId = (line.DataContext as CustomLine2).Id;
+                var legendItem = RegionView.Legend.GetItemLegendById(lineId);
                 // A key line with no legend item is removed from the chart while the lines are
                 // still being walked.
-                if (p == null)
+                if (legendItem == null)
                 {
-                    RegionView.CustomLineBehavior.RemoveLine(a.Model);
+                    RegionView.CustomLineBehavior.RemoveLine(line.Model);
                     return;
                 }
-                var g = p.VisualDescendants<TextBlock>().FirstOrDefault(LabelPredicates.Predicates.HasTextContent);
-                if (g == null)
+                var label = legendItem.VisualDescendants<TextBlock>().FirstOrDefault(LabelPredicates.Predicates.HasTextContent);
+                if (label == null)
                     return;
                 // NaN from UpdateCustomLines clears the label, so lines away from the cursor show
                 // no value.
-                var nuevoTexto = b.IsReal() ? MarketFormatter.ToString(State.MarketFromSymbol(State.Symbol), 0, b) : "";
-                g.Text = nuevoTexto;
+                label.Text = value.IsReal() ? MarketFormatter.ToString(State.MarketFromSymbol(State.Symbol), 0, value) : "";
             }
 
             [Serializable]
