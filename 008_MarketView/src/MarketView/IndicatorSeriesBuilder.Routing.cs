@@ -63,11 +63,11 @@ namespace MarketView
             }
 
             var indicatorAbbreviationHash = vi.AbbreviationHash;
-            var vi_baseAbbreviation = vi.BaseAbbreviation;
+            var baseAbbreviation = vi.BaseAbbreviation;
 
             // The election indicator is always drawn on the regional Y axis, whatever axis it was
             // given.
-            if (vi_baseAbbreviation == Shared.BarHelper.ElectionIndicatorKeyName)
+            if (baseAbbreviation == Shared.BarHelper.ElectionIndicatorKeyName)
             {
                 vi.Axis = Shared.AxisType.RegionalYAxis;
             }
@@ -76,35 +76,33 @@ namespace MarketView
             // per-item series below.
             if (bandAbbreviations.Contains(vi.BaseAbbreviation))
             {
-                var abberivation = vi.Abbreviation;
-                entriesByKey[vi_baseAbbreviation](this, viewIndication, vi, indicatorAbbreviationHash, abberivation);
+                entriesByKey[baseAbbreviation](this, viewIndication, vi, indicatorAbbreviationHash, vi.Abbreviation);
             }
 
             // ToList takes a snapshot of the checked items, so builders that change IndicatorItems
             // during the loop do not break the enumeration.
-            foreach (var ii in vi.IndicatorItems.Where(ii => ii.IsChecked).ToList())
+            foreach (var item in vi.IndicatorItems.Where(item => item.IsChecked).ToList())
             {
                 // Skips items that already have a series in this chart, so calling this again for
                 // the same indicator adds no duplicates.
-                if (HasMatchingSeries(viewIndication.RegionChartControl.Chart, ii))
+                if (HasMatchingSeries(viewIndication.RegionChartControl.Chart, item))
                 {
                     continue;
                 }
-                var abberivatoin = IndicatorHelpers.GetItemLabel(vi, ii.IndicatorItem);
-                var abbreviationHashTemp = ii.AbbreviationHash;
+                var itemLabel = IndicatorHelpers.GetItemLabel(vi, item.IndicatorItem);
 
-                if (excludedIndicatorItems.Contains(abberivatoin))
+                if (excludedIndicatorItems.Contains(itemLabel))
                 {
                     continue;
                 }
-                if (!entriesByKey.ContainsKey(abberivatoin))
+                if (!entriesByKey.ContainsKey(itemLabel))
                 {
-                    abberivatoin = "MiddleSeries";
+                    itemLabel = "MiddleSeries";
                 }
-                var qualifiedAbbreviation = IndicatorHelpers.GetQualifiedAbbreviation(ii);
+                var qualifiedAbbreviation = IndicatorHelpers.GetQualifiedAbbreviation(item);
                 // Items whose label has no entry of their own fall back to the "MiddleSeries"
                 // builder, so every unexcluded checked item gets a series.
-                entriesByKey[abberivatoin](this, viewIndication, ii, abbreviationHashTemp, qualifiedAbbreviation);
+                entriesByKey[itemLabel](this, viewIndication, item, item.AbbreviationHash, qualifiedAbbreviation);
             }
         }
 
@@ -137,37 +135,37 @@ namespace MarketView
         internal void AddEarningsSeries(RegionAxisManager viewIndication)
         {
             System.Diagnostics.Debug.WriteLine(string.Format("viewIndication != null: {0}", viewIndication != null));
-            var earningsLineSeriesD = new EarningsSeries();
-            earningsLineSeriesD.Name = EarningsSeriesName;
-            earningsLineSeriesD.Title = EarningsSeriesName;
-            earningsLineSeriesD.IsHighlightingEnabled = true;
-            earningsLineSeriesD.IsTransitionInEnabled = false;
-            earningsLineSeriesD.Thickness = 0.5;
+            var earningsSeries = new EarningsSeries();
+            earningsSeries.Name = EarningsSeriesName;
+            earningsSeries.Title = EarningsSeriesName;
+            earningsSeries.IsHighlightingEnabled = true;
+            earningsSeries.IsTransitionInEnabled = false;
+            earningsSeries.Thickness = 0.5;
             // ItemsSource binds to EarningsData on the inherited DataContext, not on a source set
             // here.
-            var data = earningsLineSeriesD.SetBinding(Series.ItemsSourceProperty, "EarningsData");
+            earningsSeries.SetBinding(Series.ItemsSourceProperty, "EarningsData");
 
-            earningsLineSeriesD.MarkerType = MarkerType.None;
-            earningsLineSeriesD.XAxis = viewIndication.XAxis;
-            earningsLineSeriesD.YAxis = viewIndication.RightYAxis;
-            earningsLineSeriesD.Style = ResourceLookup.GetStyleByName(Shared.BarHelper.EarningsName);
+            earningsSeries.MarkerType = MarkerType.None;
+            earningsSeries.XAxis = viewIndication.XAxis;
+            earningsSeries.YAxis = viewIndication.RightYAxis;
+            earningsSeries.Style = ResourceLookup.GetStyleByName(Shared.BarHelper.EarningsName);
             // PaddingSize sets the layer order of the earnings series relative to the other
             // series.
-            earningsLineSeriesD.SetValue(Panel.ZIndexProperty, PaddingSize);
-            earningsLineSeriesD.InfoCanvas = viewIndication.RegionChartControl.DrawingCanvas;
+            earningsSeries.SetValue(Panel.ZIndexProperty, PaddingSize);
+            earningsSeries.InfoCanvas = viewIndication.RegionChartControl.DrawingCanvas;
             var binding = new Binding(Shared.BarHelper.EarningsIsUpdatingHistoryPropertyName);
             binding.Source = EarningsIsUpdatingHistory.Instance;
             // The series is only visible while the shared EarningsIsUpdatingHistory instance
             // allows it, through the Visibility binding.
-            var tooltipBindingExpression = earningsLineSeriesD.SetBinding(UIElement.VisibilityProperty, binding);
+            earningsSeries.SetBinding(UIElement.VisibilityProperty, binding);
 
-            viewIndication.RegionChartControl.Chart.Series.Add(earningsLineSeriesD);
+            viewIndication.RegionChartControl.Chart.Series.Add(earningsSeries);
         }
 
         //Create the Predicted True Range 3 lines in one
-        private static void AddPredictedTrueRangeSeries(IndicatorSeriesBuilder aDashboard, RegionAxisManager aViewIndicator, IChartIndicator indicator, long hash, string axisKey)
+        private static void AddPredictedTrueRangeSeries(IndicatorSeriesBuilder builder, RegionAxisManager axisManager, IChartIndicator indicator, long hash, string axisKey)
         {
-            var indicatorD = indicator.GetViewIndicator();
+            var viewIndicator = indicator.GetViewIndicator();
             var ptrLineSeries = new PredictedTrueRangeSeries();
             ptrLineSeries.Name = axisKey;
             ptrLineSeries.IsHighlightingEnabled = true;
@@ -176,11 +174,11 @@ namespace MarketView
             ptrLineSeries.Thickness = 0.5;
             ptrLineSeries.ContextMenu = ResourceLookup.GetAxisContextMenu();
 
-            ptrLineSeries.SetIndicator(indicatorD);
-            ptrLineSeries.DataContext = indicatorD;
+            ptrLineSeries.SetIndicator(viewIndicator);
+            ptrLineSeries.DataContext = viewIndicator;
             ptrLineSeries.LegendItemTemplate = ResourceLookup.GetBandTemplate();
             ptrLineSeries.ItemsSource = new ObservableCollection<object>();
-            ptrLineSeries.LegendItem.DataContext = indicatorD;
+            ptrLineSeries.LegendItem.DataContext = viewIndicator;
             ptrLineSeries.LegendItem.ContextMenu = ResourceLookup.GetLegendContextMenu();
             ptrLineSeries.LegendItem.Cursor = Cursors.Hand;
             // An empty or null label would hide the series here, but the value is replaced before
@@ -193,7 +191,7 @@ namespace MarketView
             ptrLineSeries.LegendItemBadgeTemplate = ResourceLookup.GetEmptyTemplate();
             // The legend item is added to the region legend directly, so it exists even while the
             // series itself is collapsed.
-            aViewIndicator.Legend.AddChild(ptrLineSeries.LegendItem);
+            axisManager.Legend.AddChild(ptrLineSeries.LegendItem);
 
             var binding = new Binding();
             binding.Mode = BindingMode.OneWay;
@@ -205,8 +203,8 @@ namespace MarketView
             ptrLineSeries.SetBinding(UIElement.VisibilityProperty, IndicatorHelpers.CreateConvertedBinding(indicator));
             ptrLineSeries.SetBinding(Series.ItemsSourceProperty, "Data");
             ptrLineSeries.MarkerType = MarkerType.None;
-            ptrLineSeries.XAxis = aViewIndicator.XAxis;
-            ptrLineSeries.YAxis = aViewIndicator.GetOrCreateYAxis(indicator);
+            ptrLineSeries.XAxis = axisManager.XAxis;
+            ptrLineSeries.YAxis = axisManager.GetOrCreateYAxis(indicator);
             ptrLineSeries.Style = ResourceLookup.GetStyleByName(Shared.BarHelper.PredictedTrueRangeSeriesStyleKey);
 
             //create the maximum high line
@@ -225,10 +223,10 @@ namespace MarketView
             ptrLineSeries.SetValue(Panel.ZIndexProperty, MaxHeight + 1);
 
             //add the chart
-            aViewIndicator.RegionChartControl.Chart.Series.Add(ptrLineSeries);
+            axisManager.RegionChartControl.Chart.Series.Add(ptrLineSeries);
         }
 
-        internal void AddLineSeries(RegionAxisManager aViewIndicator, ViewIndicator indicator)
+        internal void AddLineSeries(RegionAxisManager axisManager, ViewIndicator indicator)
         {
             var hasMultipleSeries = indicator.HasCustomData(Shared.BarHelper.CustomDataKeyName);
 
@@ -238,7 +236,7 @@ namespace MarketView
                 ThresholdLineState values = data as ThresholdLineState;
                 if (values != null)
                 {
-                    int indexHack = 0;
+                    int lineIndex = 0;
                     // Lines are added in ascending Item2 order, so the chart's series order
                     // follows that value, not the order of the item list.
                     foreach (var line in values.Lines.OrderBy(x => x.Item2))
@@ -250,7 +248,7 @@ namespace MarketView
                         {
                             // The running suffix gives each line a distinct name, e.g. the key
                             // name followed by 0, 1, 2 for three matched lines.
-                            var lineSeries = CreateSeries<LineSeries>(this, aViewIndicator, item, line.Item1, Shared.BarHelper.CustomDataKeyName + (indexHack++));
+                            var lineSeries = CreateSeries<LineSeries>(this, axisManager, item, line.Item1, Shared.BarHelper.CustomDataKeyName + (lineIndex++));
                             lineSeries.Tag = ResourceLookup.GetHeaderTemplate();
                             // Tag ends up null; the header template set on the line above does not
                             // stay on the series.
@@ -258,7 +256,7 @@ namespace MarketView
                             lineSeries.Visibility = Visibility.Collapsed;
                             lineSeries.UnknownValuePlotting = UnknownValuePlotting.DontPlot;
                             lineSeries.LegendItemBadgeTemplate = ResourceLookup.GetMarkerTemplate();
-                            aViewIndicator.RegionChartControl.Chart.Series.Add(lineSeries);
+                            axisManager.RegionChartControl.Chart.Series.Add(lineSeries);
                         }
                     }
                 }
@@ -270,22 +268,22 @@ namespace MarketView
         /// of a different tier; a null item is passed when the indicator is not a
         /// ViewIndicatorItem.
         /// </summary>
-        private static void AddItemSeriesToChart(IndicatorSeriesBuilder aDashboard, RegionAxisManager aViewIndicator, IChartIndicator indicator, long hash, string axisKey)
+        private static void AddItemSeriesToChart(IndicatorSeriesBuilder builder, RegionAxisManager axisManager, IChartIndicator indicator, long hash, string axisKey)
         {
-            AddLineSeries(aDashboard, aViewIndicator, indicator, hash, axisKey);
-            AddPrimaryTrendCrossSeries(aViewIndicator, indicator as ViewIndicatorItem, hash, axisKey);
+            AddLineSeries(builder, axisManager, indicator, hash, axisKey);
+            AddPrimaryTrendCrossSeries(axisManager, indicator as ViewIndicatorItem, hash, axisKey);
         }
 
-        private static void AddItemSeriesToLegend(IndicatorSeriesBuilder aDashboard, RegionAxisManager aViewIndicator, IChartIndicator indicator, long hash, string axisKey)
+        private static void AddItemSeriesToLegend(IndicatorSeriesBuilder builder, RegionAxisManager axisManager, IChartIndicator indicator, long hash, string axisKey)
         {
-            AddLineSeries(aDashboard, aViewIndicator, indicator, hash, axisKey);
-            AddSecondaryTrendCrossSeries(aViewIndicator, indicator as ViewIndicatorItem, hash, axisKey);
+            AddLineSeries(builder, axisManager, indicator, hash, axisKey);
+            AddSecondaryTrendCrossSeries(axisManager, indicator as ViewIndicatorItem, hash, axisKey);
         }
 
-        private static void AddItemSeriesWithTooltip(IndicatorSeriesBuilder aDashboard, RegionAxisManager aViewIndicator, IChartIndicator indicator, long hash, string axisKey)
+        private static void AddItemSeriesWithTooltip(IndicatorSeriesBuilder builder, RegionAxisManager axisManager, IChartIndicator indicator, long hash, string axisKey)
         {
-            AddLineSeries(aDashboard, aViewIndicator, indicator, hash, axisKey);
-            AddTertiaryTrendCrossSeries(aViewIndicator, indicator as ViewIndicatorItem, hash, axisKey);
+            AddLineSeries(builder, axisManager, indicator, hash, axisKey);
+            AddTertiaryTrendCrossSeries(axisManager, indicator as ViewIndicatorItem, hash, axisKey);
         }
     }
 }
