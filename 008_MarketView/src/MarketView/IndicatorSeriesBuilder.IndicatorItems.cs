@@ -43,21 +43,20 @@ namespace MarketView
                 {
                     drawingCanvas.Children.Remove(child);
                 }
-                var viewbox1 = new Viewbox { Child = indicator };
-                var at = drawingCanvas.Children.Add(viewbox1);
+                drawingCanvas.Children.Add(new Viewbox { Child = indicator });
                 return;
             }
 
             // Without auto-fit, gauges sit on the canvas directly, so matching is done on the
             // gauges themselves rather than on Viewbox children.
-            foreach(GaugeIndicator ban in drawingCanvas.Children
+            foreach(GaugeIndicator earlierGauge in drawingCanvas.Children
                     .OfType<GaugeIndicator>()
                     .Where(ic => ic.Indicator?.Abbreviation == parent.Abbreviation)
                     .ToList())
             {
-                drawingCanvas.Children.Remove(ban);
+                drawingCanvas.Children.Remove(earlierGauge);
             }
-            var cnt = drawingCanvas.Children.Add(indicator);
+            drawingCanvas.Children.Add(indicator);
         }
 
         /// <summary>
@@ -87,20 +86,18 @@ namespace MarketView
                 {
                     drawingCanvas.Children.Remove(child);
                 }
-                var children = drawingCanvas.Children;
-                var viewbox1 = new Viewbox { Child = indicator };
-                var add = children.Add(viewbox1);
+                drawingCanvas.Children.Add(new Viewbox { Child = indicator });
                 return;
             }
 
-            foreach(IndicatorGauge ban in drawingCanvas.Children
+            foreach(IndicatorGauge earlierGauge in drawingCanvas.Children
                     .OfType<IndicatorGauge>()
                     .Where(ic => ic.Indicator == parent)
                     .ToList())
             {
-                drawingCanvas.Children.Remove(ban);
+                drawingCanvas.Children.Remove(earlierGauge);
             }
-            var cnt = drawingCanvas.Children.Add(indicator);
+            drawingCanvas.Children.Add(indicator);
         }
 
         /// <summary>
