@@ -9,7 +9,7 @@ namespace MarketView {
         /// Runs once per AppDomain, before the first use of IndicatorSeriesBuilder. Any exception
         /// thrown here, such as a duplicate key passed to Dictionary.Add, leaves the whole type
         /// unusable for the rest of the process. The order of steps matters. The key tables must be
-        /// filled before the conditional entry is appended. lst must hold every special key before
+        /// filled before the conditional entry is appended. bandKeys must hold every special key before
         /// it is copied into bandAbbreviations.
         /// </summary>
         static IndicatorSeriesBuilder() {
@@ -191,17 +191,14 @@ namespace MarketView {
             // Keys treated specially as bands. Every key added here is also a key in entriesByKey,
             // so each special key has a drawing routine. A new key added here should be added
             // there too.
-            System.Collections.Generic.List<string> @lstHorizontalFields = new System.Collections.Generic.List<string>();
-            @lstHorizontalFields.Add(ResourceStrings.Lookup(106650));
-            @lstHorizontalFields.Add(ResourceStrings.Lookup(136629));
-            @lstHorizontalFields.Add(ResourceStrings.Lookup(136644));
-            @lstHorizontalFields.Add(ResourceStrings.Lookup(136661));
-            @lstHorizontalFields.Add(ResourceStrings.Lookup(158145));
-            @lstHorizontalFields.Add(ResourceStrings.Lookup(158213));
-            @lstHorizontalFields.Add(ResourceStrings.Lookup(135445));
-            // lst refers to the same list as @lstHorizontalFields. It is not a copy, so the
-            // conditional Add below extends the list built just above.
-            System.Collections.Generic.List<string> lst = @lstHorizontalFields;
+            System.Collections.Generic.List<string> bandKeys = new System.Collections.Generic.List<string>();
+            bandKeys.Add(ResourceStrings.Lookup(106650));
+            bandKeys.Add(ResourceStrings.Lookup(136629));
+            bandKeys.Add(ResourceStrings.Lookup(136644));
+            bandKeys.Add(ResourceStrings.Lookup(136661));
+            bandKeys.Add(ResourceStrings.Lookup(158145));
+            bandKeys.Add(ResourceStrings.Lookup(158213));
+            bandKeys.Add(ResourceStrings.Lookup(135445));
             // The option is read once, during type initialization, so toggling it later in the
             // process does not add or remove this entry. Dictionary.Add throws on a duplicate key,
             // so this key must not also appear in the table above. If it did, the static
@@ -209,13 +206,13 @@ namespace MarketView {
             // TypeInitializationException.
             if (ModelView.Models.ApplicationContext.Instance.IsMinMaxIVTrend) {
                 entriesByKey.Add(ResourceStrings.Lookup(135829), new IndicatorSeriesBuilder.EntryDescriptor(AddStackedColumnSeries));
-                // The key goes into lst before the HashSet is built on the next statement. Adding
+                // The key goes into bandKeys before the HashSet is built on the next statement. Adding
                 // it after that point would leave it out of bandAbbreviations.
-                lst.Add(ResourceStrings.Lookup(135829));
+                bandKeys.Add(ResourceStrings.Lookup(135829));
             }
             // Built after the conditional entry so that it includes that entry. The HashSet gives
             // constant-time membership tests and merges any repeated keys into one.
-            bandAbbreviations = new System.Collections.Generic.HashSet<string>(lst);
+            bandAbbreviations = new System.Collections.Generic.HashSet<string>(bandKeys);
         }
     }
 }
