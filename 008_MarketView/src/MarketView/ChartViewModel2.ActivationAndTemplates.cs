@@ -33,9 +33,9 @@ namespace MarketView
                     continue;
                 }
 
-                var temp = new Line();
-                temp.Copy(kvpToRemove.Value);
-                treeViewIndicatorItem.ViewModelObject = temp;
+                var lineCopy = new Line();
+                lineCopy.Copy(kvpToRemove.Value);
+                treeViewIndicatorItem.ViewModelObject = lineCopy;
             }
         }
 
@@ -72,7 +72,7 @@ namespace MarketView
                 {
                     RemoveFromChart(viewIndicator);
 
-                    var temp = ChartModelView.RemoveIndicator(viewIndicator.Indicator);
+                    ChartModelView.RemoveIndicator(viewIndicator.Indicator);
                 }
 
                 foreach (var viewIndicatorItem in indicatorItemsToRemove)

@@ -433,12 +433,12 @@ namespace MarketView
         public void ApplyLineLink(ChartLineLink link)
         {
             // A null link clears the link by passing a null line with CustomLineLinkType.None.
-            bool flag = CustomLineService.ApplyLineLink(link?.Line, link?.LinkType ?? Shared.CustomLineLinkType.None);
+            CustomLineService.ApplyLineLink(link?.Line, link?.LinkType ?? Shared.CustomLineLinkType.None);
         }
 
         public void ClearLineLink(CustomLine2 cline)
         {
-            bool flag = CustomLineService.ApplyLineLink(cline, Shared.CustomLineLinkType.None);
+            CustomLineService.ApplyLineLink(cline, Shared.CustomLineLinkType.None);
         }
 
         public bool ApplyLineLink(CustomLine2 line, Shared.CustomLineLinkType linkType)

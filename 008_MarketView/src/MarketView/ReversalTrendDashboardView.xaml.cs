@@ -46,13 +46,13 @@ namespace MarketView {
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture) {
             IndicatorPointInfo pointInfo = value as IndicatorPointInfo;
             ModelView.Models.ViewIndicator viewIndicator = pointInfo?.Indicator;
-            float[][] array = (float[][]) viewIndicator?.GetCustomData("x-trend-temp-results");
+            float[][] trendRows = (float[][]) viewIndicator?.GetCustomData("x-trend-temp-results");
             // Rows 0 and 1 of the custom data are skipped; indicator point Index n reads row n +
             // 2, so the array needs at least Index + 3 rows.
-            if (array == null || array.Length <= pointInfo.Index + 2) { 
+            if (trendRows == null || trendRows.Length <= pointInfo.Index + 2) { 
                 return null; 
             } 
-            float[] trendValues = array[2 + pointInfo.Index];
+            float[] trendValues = trendRows[2 + pointInfo.Index];
             if (trendValues.IsNone()) { 
                 return null; 
             } 
