@@ -132,10 +132,8 @@ namespace MarketView
                 // setter refreshes the scroll bar text when the string differs.
                 if (SetPropertyWithDependents(ref rangeEnd, value, new[] { nameof(RangeEnd), "RangeEndText" }))
                 {
-                    DateTime temp = RangeEnd;
-                    RangeEndText = temp.ToString(DateFormat);
-                    temp = RangeEnd;
-                    RangeEndDayOfWeekText = temp.ToString("ddd");
+                    RangeEndText = RangeEnd.ToString(DateFormat);
+                    RangeEndDayOfWeekText = RangeEnd.ToString("ddd");
                 }
             }
         }
@@ -216,8 +214,7 @@ namespace MarketView
             {
                 if (SetPropertyWithDependents(ref rangeStart, value, new[] { nameof(RangeStart), "RangeStartText" }))
                 {
-                    DateTime temp = RangeStart;
-                    RangeStartText = temp.ToString(DateFormat);
+                    RangeStartText = RangeStart.ToString(DateFormat);
                 }
             }
         }

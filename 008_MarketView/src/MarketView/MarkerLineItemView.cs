@@ -49,11 +49,11 @@ namespace MarketView
         /// </summary>
         private void Commit()
         {
-            Style temp;
+            Style basedOn;
 
-            temp = MarkerStyle.BasedOn;
+            basedOn = MarkerStyle.BasedOn;
             MarkerStyle = new Style(MarkerStyle.TargetType);
-            MarkerStyle.BasedOn = temp;
+            MarkerStyle.BasedOn = basedOn;
 
             // All three setters are written every time, so the saved text always carries the full
             // set even after one value changes.

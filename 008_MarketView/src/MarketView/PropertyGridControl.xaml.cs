@@ -333,12 +333,12 @@ namespace MarketView
                                 props = TypeDescriptor.GetProperties(TypeDescriptor.GetReflectionType(main.Parent));
                             }
                         }
-                        PropertyDescriptor[] temp = new PropertyDescriptor[props.Count];
-                        props.CopyTo(temp, 0);
+                        PropertyDescriptor[] descriptors = new PropertyDescriptor[props.Count];
+                        props.CopyTo(descriptors, 0);
 
                         // The descriptor is matched by Name, not DisplayName, because Name is what
                         // the entry stored when it was created.
-                        var found = temp.Where(a => a.Name.Equals(current.Name)).FirstOrDefault();
+                        var found = descriptors.Where(a => a.Name.Equals(current.Name)).FirstOrDefault();
                         Exception ex = null;
                         var newpv = current.Value as PossibleValue;
                         if (newpv != null)

@@ -59,11 +59,11 @@ namespace MarketView
         /// </summary>
         private void Commit()
         {
-            Style temp;
+            Style basedOn;
 
-            temp = MarkerStyle.BasedOn;
+            basedOn = MarkerStyle.BasedOn;
             MarkerStyle = new Style(MarkerStyle.TargetType);
-            MarkerStyle.BasedOn = temp;
+            MarkerStyle.BasedOn = basedOn;
 
             // Every setter is written on each commit, so changing one colour still saves all four
             // colours and the opacity.
