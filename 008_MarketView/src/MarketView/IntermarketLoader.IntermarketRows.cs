@@ -16,14 +16,14 @@ namespace MarketView
             CorrelationContext2 context = new CorrelationContext2();
             context.SourceMarket = market;
             context.Owner = this;
-            List<ViewIntermarketDTO> list = await this.ApiClient.GetAsync<List<ViewIntermarketDTO>>(ResourceStrings.Lookup(210057), new Func<List<ViewIntermarketDTO>>(context.GetIntermarketRows), null);
+            List<ViewIntermarketDTO> intermarketEntries = await this.ApiClient.GetAsync<List<ViewIntermarketDTO>>(ResourceStrings.Lookup(210057), new Func<List<ViewIntermarketDTO>>(context.GetIntermarketRows), null);
             // When there are no related markets, an empty list is returned and nothing else is
             // loaded.
-            if (LinqHelper.IsNone<ViewIntermarketDTO>(list))
+            if (LinqHelper.IsNone<ViewIntermarketDTO>(intermarketEntries))
             {
                 return new List<IntermarketRow>();
             }
-            List<long> categoryIds = list.Select<ViewIntermarketDTO, long>(GetIntermarketCategoryId).ToList<long>();
+            List<long> categoryIds = intermarketEntries.Select<ViewIntermarketDTO, long>(GetIntermarketCategoryId).ToList<long>();
             List<MarketCategory> categories = MarketCategories.SearchForMarkets(Items, categoryIds);
             context.CategoriesById = categories.ToDictionary<MarketCategory, long>(GetCategoryKey);
             List<long> symbolIds = categories.Select<MarketCategory, long>(GetCategoryMarketId).ToList<long>();

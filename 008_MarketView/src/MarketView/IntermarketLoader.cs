@@ -173,16 +173,16 @@ namespace MarketView
 					exchange = ModelView.Models.ApplicationContext.Instance.MarketService.GetExchangeByName(market.ExchangeSymbol);
 					location = string.Format(ResourceStrings.Lookup(115658), exchange, market.ExchangeSymbol);
 					// With no symbols the contract type from the previous load is kept.
-					ModelView.Models.ViewSymbol viewSymbol2 = market2.Symbols.FirstOrDefault();
-					if (viewSymbol2 != null)
+					ModelView.Models.ViewSymbol firstSymbol = market2.Symbols.FirstOrDefault();
+					if (firstSymbol != null)
 					{
-						contractType = viewSymbol2.Symbol.Type;
+						contractType = firstSymbol.Symbol.Type;
 					}
 					// Forex markets load minute bars, all others daily bars; every symbol's
 					// Duration is set to match before descriptors are built.
 					Duration = ((!market2.IsForex) ? Shared.BarDuration.Day : Shared.BarDuration.Minute);
 					location = "Contract: " + contractType;
-					List<SymbolDescriptor> list = new List<SymbolDescriptor>();
+					List<SymbolDescriptor> descriptors = new List<SymbolDescriptor>();
 					IEnumerator<ModelView.Models.ViewSymbol> enumerator = LinqHelper.WhereAssigned<ModelView.Models.ViewSymbol>(market2.Symbols).GetEnumerator();
 					try
 					{
@@ -190,7 +190,7 @@ namespace MarketView
 						{
 							ModelView.Models.ViewSymbol current = enumerator.Current;
 							current.Duration = Duration;
-							list.Add(new SymbolDescriptor(current.Symbol, current.Market, current.Market));
+							descriptors.Add(new SymbolDescriptor(current.Symbol, current.Market, current.Market));
 						}
 					}
 					finally
@@ -224,7 +224,7 @@ namespace MarketView
 						// The service is called with Continuous whatever requestedType is;
 						// requestedType only decides whether the call happens and whether a
 						// fallback is picked.
-						symbol = ModelView.Models.ApplicationContext.Instance.MarketService.GetDefaultCorrelationSymbol(Shared.ContractType.Continuous, ModelView.Models.ApplicationContext.Instance.FuturesNumberOfDaysPriorToContractExpirationBeforeSwitching, Duration, list, list.Select((SymbolDescriptor sd) => sd.Symbol));
+						symbol = ModelView.Models.ApplicationContext.Instance.MarketService.GetDefaultCorrelationSymbol(Shared.ContractType.Continuous, ModelView.Models.ApplicationContext.Instance.FuturesNumberOfDaysPriorToContractExpirationBeforeSwitching, Duration, descriptors, descriptors.Select((SymbolDescriptor sd) => sd.Symbol));
 						location = "requested1 " + symbol;
 						if (requestedType.Value == Shared.ContractType.Adjusted && fallbackSymbol == null)
 						{
@@ -252,8 +252,8 @@ namespace MarketView
 					DataModel.Symbol historySymbol = market2.Symbols.Select((ModelView.Models.ViewSymbol s) => s.Symbol).FirstOrDefault((DataModel.Symbol s) => s.ExchangeSymbol == ExchangeSymbol) ?? symbol;
 					(Oldest, Newest, _, _, _, _) = ModelView.Models.ApplicationContext.Instance.DataService.GetHistoricalStatistics(historySymbol, Shared.BarDuration.Day);
 					// The footnote is added only when the history symbol is a Custom contract.
-					string str = ((historySymbol != null && historySymbol.Type == Shared.ContractType.Custom) ? "* Relevant historical data are taken from the futures continuous contract." : "");
-					HistoricalInfo = string.Format(ResourceStrings.Lookup(116133), Oldest, str);
+					string footnote = ((historySymbol != null && historySymbol.Type == Shared.ContractType.Custom) ? "* Relevant historical data are taken from the futures continuous contract." : "");
+					HistoricalInfo = string.Format(ResourceStrings.Lookup(116133), Oldest, footnote);
 					location = "HistoricalInfo " + HistoricalInfo;
 				}
 			}
