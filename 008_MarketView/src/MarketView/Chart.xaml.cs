@@ -330,7 +330,7 @@ namespace MarketView
 
         private void HandleChildMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
-            if (sender is IIndicatorHost obj && sender is Control control)
+            if (sender is IIndicatorHost host && sender is Control control)
             {
                 if (Mouse.Captured == control)
                 {
@@ -343,11 +343,11 @@ namespace MarketView
                         // centre by MinWidth/MinHeight, so the gauge keeps its relative place when
                         // the canvas resizes. Example: left 150, MinWidth 100, canvas width 800
                         // gives (150 + 50) / 800 = 0.25.
-                        obj.Indicator.PositionX = (Canvas.GetLeft(control) + control.MinWidth / 2) / this.DrawingCanvas.ActualWidth;
-                        obj.Indicator.PositionY = (Canvas.GetTop(control) + control.MinHeight / 2) / this.DrawingCanvas.ActualHeight;
+                        host.Indicator.PositionX = (Canvas.GetLeft(control) + control.MinWidth / 2) / this.DrawingCanvas.ActualWidth;
+                        host.Indicator.PositionY = (Canvas.GetTop(control) + control.MinHeight / 2) / this.DrawingCanvas.ActualHeight;
                     }
 
-                    obj.Indicator.PositionCriteria = Shared.PositionCriteria.Custom;
+                    host.Indicator.PositionCriteria = Shared.PositionCriteria.Custom;
                 }
             }
 

@@ -212,12 +212,12 @@ namespace MarketView
                     XElement priceChartResizablePanelNode = doc?.Descendants("PriceChart")?.FirstOrDefault();
                     if (priceChartResizablePanelNode != null)
                     {
-                        string obj = priceChartResizablePanelNode?.Attribute("PriceHeightPercent")?.Value ?? "0.33";
+                        string ratioText = priceChartResizablePanelNode?.Attribute("PriceHeightPercent")?.Value ?? "0.33";
                         double percent;
                         // A readable ratio wins; only when it cannot be parsed is an absolute
                         // Height attribute tried, and if that also fails the one-third default
                         // stays.
-                        if (double.TryParse(obj, NumberStyles.Number, CultureInfo.InvariantCulture, out percent))
+                        if (double.TryParse(ratioText, NumberStyles.Number, CultureInfo.InvariantCulture, out percent))
                         {
                             height = _canvas.Height * percent;
                         }

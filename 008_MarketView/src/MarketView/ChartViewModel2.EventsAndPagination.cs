@@ -116,11 +116,11 @@ namespace MarketView
                 h(this, request);
         }
 
-        private void RaiseCustomLineDeleted(CustomLine2 obj)
+        private void RaiseCustomLineDeleted(CustomLine2 line)
         {
             var h = customLineDeletedHandler;
             if (h != null)
-                h(this, obj);
+                h(this, line);
         }
 
         #endregion

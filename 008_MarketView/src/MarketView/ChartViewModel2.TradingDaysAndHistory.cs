@@ -237,13 +237,13 @@ namespace MarketView
 
         private BarsData? GetBarsData(BarDuration duration)
         {
-            object obj = barsLock;
+            object heldLock = barsLock;
             bool lockTaken = false;
             try
             {
                 // The lock guards barsByDuration, which is read here and can be written from other
                 // threads; the lockTaken flag makes sure Exit runs only if Enter succeeded.
-                System.Threading.Monitor.Enter(obj, ref lockTaken);
+                System.Threading.Monitor.Enter(heldLock, ref lockTaken);
                 if (barsByDuration.ContainsKey(duration))
                 {
                     return barsByDuration[duration];
@@ -254,7 +254,7 @@ namespace MarketView
             {
                 if (lockTaken)
                 {
-                    System.Threading.Monitor.Exit(obj);
+                    System.Threading.Monitor.Exit(heldLock);
                 }
             }
         }

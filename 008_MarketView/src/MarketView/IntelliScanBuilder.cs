@@ -305,9 +305,9 @@ namespace MarketView
 		internal static FrameworkElement FindDescendantByName(this DependencyObject root, string name) =>
 			root.VisualDescendants<FrameworkElement>().FirstOrDefault(e => e.Name == name);
 
-		private static void SubscribeToDirtyChanged(object obj)
+		private static void SubscribeToDirtyChanged(object control)
 		{
-			var dataModel = ModelLocator.GetModel<GridViewModel>(obj as ContentControl);
+			var dataModel = ModelLocator.GetModel<GridViewModel>(control as ContentControl);
 			if (dataModel != null)
 			{
 				dataModel.IsDirtyChanged += OnIsDirtyChanged;
