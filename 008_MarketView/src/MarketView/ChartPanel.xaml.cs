@@ -245,17 +245,17 @@ namespace MarketView
         ///<summary>
         ///Finds proper header margin based on indicator params
         /// </summary>
-        /// <param name="result">
+        /// <param name="corner">
         ///A <see cref="PositionCriteria"/> corner the annotation block is placed in
         /// </param>
         /// <returns>
         /// A <see cref="System.Double"/> Suitable header margin of Annotation block, if there is no miniChart it will return big margins
         /// </returns>
-        private double GetStrengthOffset(PositionCriteria result)
+        private double GetStrengthOffset(PositionCriteria corner)
         {
             // This is the top gap used when the indicator is not a Line or its style cannot be
             // read. It applies only to top corners.
-            var res = 20; // если окажется, что нет миниЧарта - нужен нормальный отступ для хедера c закрывающей кнопкой
+            var topGap = 20; // если окажется, что нет миниЧарта - нужен нормальный отступ для хедера c закрывающей кнопкой
             var indicatorItem = viewModel.Indicators
                 .SelectMany(a => a.IndicatorItems)
                 .FirstOrDefault(a => a.ViewModelObject is DataModel.Line || a.ViewModelObject is DataModel.Column); // берем первый попавшийся индикатор
@@ -267,7 +267,7 @@ namespace MarketView
             var indicator = indicatorItem.ViewModelObject as DataModel.Line;
 
             if (indicator == null)
-                return result == PositionCriteria.RightTop || result == PositionCriteria.LeftTop ? res : 0;
+                return corner == PositionCriteria.RightTop || corner == PositionCriteria.LeftTop ? topGap : 0;
 
             Style panelStyle;
             if ((string.IsNullOrEmpty(indicator.Style))
@@ -276,7 +276,7 @@ namespace MarketView
                    )
                 )
             {
-                return result == PositionCriteria.RightTop || result == PositionCriteria.LeftTop ? res : 0;
+                return corner == PositionCriteria.RightTop || corner == PositionCriteria.LeftTop ? topGap : 0;
             }
             // BarHeight is the strip thickness. The WithStrength modes reserve three times that
             // height.
@@ -289,13 +289,13 @@ namespace MarketView
                 case TriStatePosition.Stretch:
                     return 0;
                 case TriStatePosition.Bottom:
-                    return (result == PositionCriteria.RightBottom || result == PositionCriteria.LeftBottom) ? barheight : 0;
+                    return (corner == PositionCriteria.RightBottom || corner == PositionCriteria.LeftBottom) ? barheight : 0;
                 case TriStatePosition.Top:
-                    return (result == PositionCriteria.RightTop || result == PositionCriteria.LeftTop) ? barheight : 0;
+                    return (corner == PositionCriteria.RightTop || corner == PositionCriteria.LeftTop) ? barheight : 0;
                 case TriStatePosition.BottomWithStrength:
-                    return (result == PositionCriteria.RightBottom || result == PositionCriteria.LeftBottom) ? 3 * barheight : 0;
+                    return (corner == PositionCriteria.RightBottom || corner == PositionCriteria.LeftBottom) ? 3 * barheight : 0;
                 case TriStatePosition.TopWithStrength:
-                    return (result == PositionCriteria.RightTop || result == PositionCriteria.LeftTop) ? 3 * barheight : 0;
+                    return (corner == PositionCriteria.RightTop || corner == PositionCriteria.LeftTop) ? 3 * barheight : 0;
                 case TriStatePosition.StretchWithStrength:
                     return 0;
                 default:

@@ -40,7 +40,7 @@ namespace MarketView
 				{
 					SetDefaultColumnWidthAtTableView(col, ii.Parent.Indicator.FullAbbreviation(ii.IndicatorItem));
 					// callout
-				    bool res = SetColumnCalloutProperties(view, col);
+				    SetColumnCalloutProperties(view, col);
 				}
 			}
 			// Column defaults are applied before the base refresh runs.

@@ -293,12 +293,12 @@ namespace MarketView
 
         private int GetPropertyOrder(PropertyDescriptor prop)
         {
-            int res = this.OrderedProperties.IndexOf(prop.Name);
+            int order = this.OrderedProperties.IndexOf(prop.Name);
             // Properties not in OrderedProperties get a large index and sort after all listed
             // ones. OrderBy is stable, so these keep their descriptor order among themselves.
-            if (res < 0)
-                res = 0x7fff;
-            return res;
+            if (order < 0)
+                order = 0x7fff;
+            return order;
         }
 
         void newProp_PropertyChanged(object sender, PropertyChangedEventArgs e)

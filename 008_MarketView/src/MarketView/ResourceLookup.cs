@@ -50,10 +50,10 @@ namespace MarketView
             // TryFindResource returns null instead of throwing for an unknown key, and the
             // null-conditional makes a missing Application, as in a designer or test host, behave
             // as a miss rather than crash.
-            object res = Application.Current?.TryFindResource(resourceName);
+            object resource = Application.Current?.TryFindResource(resourceName);
             // A resource that exists under the key but has another type is logged and returned as
             // null, the same as a missing key, so the log line alone cannot tell the two apart.
-            A found = res as A;
+            A found = resource as A;
             if (found == null)
                 System.Diagnostics.Debug.WriteLine($"Could not find control resource {resourceName} of type {typeof(A).Name}");
             return found;

@@ -132,17 +132,17 @@ namespace MarketView
             // here is what lets "abc" match a loaded "ABC".
             var suggestion = Suggestion?.ToUpper()?.Trim() ?? "";
 
-            var res = new List<SearchResult>();
+            var results = new List<SearchResult>();
 
             // RemoveEmptyEntries drops only empty pieces. "AAA,,BBB" gives two items, but "AAA,
             // ,BBB" gives three, and the middle one is trimmed to an empty name.
             foreach (var i in suggestion.Split(new[] { ',' }, System.StringSplitOptions.RemoveEmptyEntries))
             {
                 var item = CreateItem(i);
-                res.Add(item);
+                results.Add(item);
             }
 
-            return res;
+            return results;
         }
 
         /// <summary>
