@@ -18,13 +18,13 @@ internal abstract partial class IndicatorViewBase : ViewModelBase, IChartTab, IB
 {
     #region Methods     =======================================================
 
-    private void ApplyBarsFrom(int a)
+    private void ApplyBarsFrom(int skipCount)
     {
         if (IsClosed) return;
 
-        // The first a bars are dropped before the indicator filter is applied, so ViewBars begins
+        // The first skipCount bars are dropped before the indicator filter is applied, so ViewBars begins
         // at that offset into Bars.
-        ViewBars = ApplyIndicatorFilter (Bars.Skip (a)).ToList ();
+        ViewBars = ApplyIndicatorFilter (Bars.Skip (skipCount)).ToList ();
         OnDataRefreshed ();
     }
 
@@ -111,12 +111,12 @@ internal abstract partial class IndicatorViewBase : ViewModelBase, IChartTab, IB
     {
         // A forced look-back value overrides the largest look-back period among the current
         // indicators.
-        int         lBackP  = forceLookBackPeriods ?? GetMaxIndicatorPeriods ();
+        int         lookBackPeriods  = forceLookBackPeriods ?? GetMaxIndicatorPeriods ();
         BarRange    range   = durationRange.Range;
         BarsRequest request = new
-                              BarsRequest (contract.Symbol.Symbol, contract.Market, durationRange.Duration, range, lBackP);
+                              BarsRequest (contract.Symbol.Symbol, contract.Market, durationRange.Duration, range, lookBackPeriods);
 
-        BarsResult  ret;
+        BarsResult  result;
 
         DispatcherHelper.InvokeIdleWork (DispatcherPriority.ApplicationIdle);
 
@@ -131,26 +131,26 @@ internal abstract partial class IndicatorViewBase : ViewModelBase, IChartTab, IB
                 throw new
                     ArgumentException ($"Ivalid Custom Range: dates must be min value :[from:{dateFrom}, to:{dateTo}]");
 
-            ret = BusinessMgr.Instance.BarsGetCustomRange (request, dateFrom, dateTo);
+            result = BusinessMgr.Instance.BarsGetCustomRange (request, dateFrom, dateTo);
         }
         else
         {
-            ret = BusinessMgr.Instance.BarsGet (request);
+            result = BusinessMgr.Instance.BarsGet (request);
         }
 
         DispatcherHelper.InvokeIdleWork (DispatcherPriority.ApplicationIdle);
 
         // Oldest and Newest are aligned to the bar duration before the page flags are compared
         // against them.
-        Oldest    = request.Duration.Margin (ret.Oldest);
-        Newest    = request.Duration.Margin (ret.Newest);
+        Oldest    = request.Duration.Margin (result.Oldest);
+        Newest    = request.Duration.Margin (result.Newest);
 
-        if (ret.ExceptionInfo is null)
+        if (result.ExceptionInfo is null)
         {
-            DateTime end = ret.End;
+            DateTime end = result.End;
             // First() and Last() throw if Data.Bars is empty, so a result without an error is
             // expected to carry at least one bar.
-            DateTime max = ret.Data.Bars.Last ().StartTime;
+            DateTime max = result.Data.Bars.Last ().StartTime;
 
             // The end of the range never falls before the newest bar actually returned; an unset
             // end (MinValue) is replaced by that bar's time.
@@ -159,7 +159,7 @@ internal abstract partial class IndicatorViewBase : ViewModelBase, IChartTab, IB
                 end = max;
             }
 
-            DateTime start = ret.Start;
+            DateTime start = result.Start;
 
             // In realtime mode with a preset range, the start is recomputed from the range rather
             // than taken from the data; otherwise it is widened to the first returned bar.
@@ -169,8 +169,8 @@ internal abstract partial class IndicatorViewBase : ViewModelBase, IChartTab, IB
             }
             else
             {
-                DateTime q = ret.Data.Bars.First ().StartTime;
-                if (q < start) start = q;
+                DateTime firstBarTime = result.Data.Bars.First ().StartTime;
+                if (firstBarTime < start) start = firstBarTime;
             }
 
             SetRange (start, end);
@@ -182,12 +182,12 @@ internal abstract partial class IndicatorViewBase : ViewModelBase, IChartTab, IB
 
             // Look-forward bars are trimmed before the range end is updated from the bars, so the
             // range end reflects only the kept bars.
-            TrimLookForwardBars (ret.Data.Bars);
-            UpdateRangeEndFromBars (ret.Data.Bars);
+            TrimLookForwardBars (result.Data.Bars);
+            UpdateRangeEndFromBars (result.Data.Bars);
         }
         else
         {
-            HandleLoadError (ret.ExceptionInfo);
+            HandleLoadError (result.ExceptionInfo);
         }
     }
 

@@ -310,13 +310,13 @@ namespace MarketView
         {
             if (IsClosed) return;
 
-            var viewId = BarStartIndex;
-            if (viewId < 0)
+            var startIndex = BarStartIndex;
+            if (startIndex < 0)
             {
                 IsRequestingBars = false;
                 return;
             }
-            ApplyBarsFrom(viewId);
+            ApplyBarsFrom(startIndex);
         }
 
         /// <summary>
