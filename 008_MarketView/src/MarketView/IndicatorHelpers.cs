@@ -137,13 +137,13 @@ namespace MarketView
             Binding ret = new Binding()
             {
                 Path = new PropertyPath("ShowAccuracyLabel"),
-                Converter = new Utility.Wpf.RuntimeConverter(new Func<object, CultureInfo, object>((p, q) =>
+                Converter = new Utility.Wpf.RuntimeConverter(new Func<object, CultureInfo, object>((value, culture) =>
                 {
                     // A null value from the source counts as true, so the label stays visible
                     // until the property is set to false. The cast throws if the bound value is
                     // not a bool.
-                    bool? flag = (bool?)p;
-                    return (flag.HasValue ? flag.GetValueOrDefault() : true)
+                    bool? showLabel = (bool?)value;
+                    return (showLabel.HasValue ? showLabel.GetValueOrDefault() : true)
                         ? Visibility.Visible
                         : Visibility.Collapsed;
                 }), null),
@@ -318,16 +318,14 @@ namespace MarketView
         }
         internal static string GetAbbreviationFor(IndicatorItem indicatorItem)
         {
-            var ret = FindIndicator(indicatorItem.IndicatorId, indicatorItem.Abbreviation);
-            return ret?.Abbreviation;
+            return FindIndicator(indicatorItem.IndicatorId, indicatorItem.Abbreviation)?.Abbreviation;
         }
         /// <summary>
         /// This returns null when no owning indicator is found, instead of throwing.
         /// </summary>
         internal static string GetItemTitle(IndicatorItem indicatorItem)
         {
-            var ret = FindIndicator(indicatorItem.IndicatorId, indicatorItem.Abbreviation);
-            return ret?.Indicator.FullAbbreviation(indicatorItem);
+            return FindIndicator(indicatorItem.IndicatorId, indicatorItem.Abbreviation)?.Indicator.FullAbbreviation(indicatorItem);
         }
     }
 }

@@ -30,10 +30,9 @@ namespace MarketView
         private string GetHeading(string heading)
         {
             var ret = new System.Text.StringBuilder();
-            var val = heading;
-            for (var idx = 0; idx < val.Length; idx++)
+            for (var idx = 0; idx < heading.Length; idx++)
             {
-                var cur = val[idx];
+                var cur = heading[idx];
                 if (char.IsUpper(cur) || char.IsDigit(cur))
                 {
                     var _ = ret.Append(cur);

@@ -279,30 +279,30 @@ namespace MarketView
 
 		private static DependencyObject FindChildOfType(DependencyObject from, Type type)
 		{
-			DependencyObject ret = null;
+			DependencyObject found = null;
 			if (from != null)
 			{
-				int nChildCount = VisualTreeHelper.GetChildrenCount(from);
-				for (int i = 0; i < nChildCount; ++i)
+				int childCount = VisualTreeHelper.GetChildrenCount(from);
+				for (int i = 0; i < childCount; ++i)
 				{
-					DependencyObject ChildItem = VisualTreeHelper.GetChild(from, i);
+					DependencyObject child = VisualTreeHelper.GetChild(from, i);
 					// Matches the exact type only; subclasses of the requested type are not found.
 					// The search is depth-first and returns the first hit.
-					if (ChildItem.GetType() == type)
+					if (child.GetType() == type)
 					{
-						ret = ChildItem;
+						found = child;
 						break;
 					}
 
-					ret = FindChildOfType(ChildItem, type);
-					if (ret != null)
+					found = FindChildOfType(child, type);
+					if (found != null)
 					{
 						break;
 					}
 				}
 			}
 
-			return ret;
+			return found;
 		}
 
 		/// <summary>
