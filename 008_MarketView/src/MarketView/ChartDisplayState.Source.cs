@@ -14,21 +14,21 @@ namespace MarketView
 	sealed partial class ChartDisplayState : BusyTracker
 	{
 		/// <summary>
-		/// Loads settings from a, which may be a chart, scan grid, history grid, single indicator
+		/// Loads settings from settingsSource, which may be a chart, scan grid, history grid, single indicator
 		/// or template; any other type returns without touching IsDirty or raising change
-		/// notifications. b is passed through to every BuildGroups call.
+		/// notifications. resetPropChangeHandler is passed through to every BuildGroups call.
 		/// </summary>
-		private void ApplySource(object a, bool b)
+		private void ApplySource(object settingsSource, bool resetPropChangeHandler)
 		{
 			DetachGroupHandlers();
-			ChartViewModel2 chartViewModel = a as ChartViewModel2;
-			IntelliScanViewModel intelliScanViewModel = a as IntelliScanViewModel;
-			GridViewModel gridViewModel = a as GridViewModel;
-			TreeViewIndicator treeViewIndicator = a as TreeViewIndicator;
-			DataModel.Template template = a as DataModel.Template;
+			ChartViewModel2 chartViewModel = settingsSource as ChartViewModel2;
+			IntelliScanViewModel intelliScanViewModel = settingsSource as IntelliScanViewModel;
+			GridViewModel gridViewModel = settingsSource as GridViewModel;
+			TreeViewIndicator treeViewIndicator = settingsSource as TreeViewIndicator;
+			DataModel.Template template = settingsSource as DataModel.Template;
 			if (chartViewModel != null)
 			{
-				this.BuildGroups<ViewIndicator>(chartViewModel.Indicators, DelegateCache.Instance.CloneIndicator, new Func<ViewIndicatorItem, bool>(HasChartSeries), b);
+				this.BuildGroups<ViewIndicator>(chartViewModel.Indicators, DelegateCache.Instance.CloneIndicator, new Func<ViewIndicatorItem, bool>(HasChartSeries), resetPropChangeHandler);
 				this.DetachLineHandlers();
 				this.LoadCustomLines(chartViewModel);
 				IsChart = true;
@@ -50,7 +50,7 @@ namespace MarketView
 				{
 					cachedIndicators = intelliScanViewModel.Indicators.Where(new Func<ViewIndicator, bool>(MatchesNamedIndicator)).ToList<ViewIndicator>();
 				}
-				this.BuildGroups<ViewIndicator>(intelliScanViewModel.Indicators.Where(new Func<ViewIndicator, bool>(MatchesUnnamedIndicator)), DelegateCache.Instance.CloneIndicatorForGrid, new Func<ViewIndicatorItem, bool>(IsIntelliscanItem), b);
+				this.BuildGroups<ViewIndicator>(intelliScanViewModel.Indicators.Where(new Func<ViewIndicator, bool>(MatchesUnnamedIndicator)), DelegateCache.Instance.CloneIndicatorForGrid, new Func<ViewIndicatorItem, bool>(IsIntelliscanItem), resetPropChangeHandler);
 				gridFilter = this.BuildGridFilter(SingletonHolder773.Invoke(intelliScanViewModel.RecordFilter), FormFilterFormatter.Invoke(intelliScanViewModel.FormFilter, false), intelliScanViewModel.UseFormFilter);
 				isSynced = intelliScanViewModel.ShowFilter;
 				IsGrid = true;
@@ -65,7 +65,7 @@ namespace MarketView
 				{
 					cachedIndicators = gridViewModel.Indicators.Where(new Func<ViewIndicator, bool>(HasNamedIndicator)).ToList<ViewIndicator>();
 				}
-				this.BuildGroups<ViewIndicator>(gridViewModel.Indicators.Where(new Func<ViewIndicator, bool>(HasUnnamedIndicator)), DelegateCache.Instance.CloneIndicatorForIntelliScan, new Func<ViewIndicatorItem, bool>(IsHistoryItem), b);
+				this.BuildGroups<ViewIndicator>(gridViewModel.Indicators.Where(new Func<ViewIndicator, bool>(HasUnnamedIndicator)), DelegateCache.Instance.CloneIndicatorForIntelliScan, new Func<ViewIndicatorItem, bool>(IsHistoryItem), resetPropChangeHandler);
 				IsGrid = true;
 				barRange = gridViewModel.DurationRange.Range;
 				barDuration = gridViewModel.DurationRange.Duration;
@@ -83,7 +83,7 @@ namespace MarketView
 				this.BuildGroups<TreeViewIndicator>(new TreeViewIndicator[]
 				{
 					treeViewIndicator
-				}, DelegateCache.Instance.CloneTreeIndicator, new Func<ViewIndicatorItem, bool>(IsVisibleItem), b);
+				}, DelegateCache.Instance.CloneTreeIndicator, new Func<ViewIndicatorItem, bool>(IsVisibleItem), resetPropChangeHandler);
 				IsChart = true;
 				IsGrid = true;
 				IsIntelliscan = true;
@@ -92,14 +92,14 @@ namespace MarketView
 			{
 				// A template is read according to the kind of view this.source holds, so the same
 				// template yields chart, scan or grid settings depending on the current source. If
-				// the source matches none of these, list stays null and no groups are built.
-				List<ViewIndicator> list = null;
+				// the source matches none of these, templateIndicators stays null and no groups are built.
+				List<ViewIndicator> templateIndicators = null;
 				ChartViewModel2 sourceChart = this.source as ChartViewModel2;
 				if (sourceChart != null)
 				{
 					DataModel.Chart chart = (DataModel.Chart)ViewCreator.Invoke(template, ViewType.Chart);
-					list = SingletonHolder1346.Invoke(chart).Select((DataModel.Indicator ii) => new ViewIndicator(ii)).ToList<ViewIndicator>();
-					this.AssignLines(list, chart, InstanceHolder116.Invoke(template));
+					templateIndicators = SingletonHolder1346.Invoke(chart).Select((DataModel.Indicator indicator) => new ViewIndicator(indicator)).ToList<ViewIndicator>();
+					this.AssignLines(templateIndicators, chart, InstanceHolder116.Invoke(template));
 					barRange = InstanceHolder0332.Invoke(chart);
 					barDuration = SingletonHolder1332.Invoke(chart);
 					// Custom-range bars read their page bounds through different accessors than
@@ -128,57 +128,57 @@ namespace MarketView
 				}
 				else
 				{
-					IntelliScanViewModel intelliScanViewModel2 = this.source as IntelliScanViewModel;
-					if (intelliScanViewModel2 != null)
+					IntelliScanViewModel sourceScan = this.source as IntelliScanViewModel;
+					if (sourceScan != null)
 					{
-						IntelliScanGrid gv = (IntelliScanGrid)ViewCreator.Invoke(template, ViewType.IntelliScanGrid);
+						IntelliScanGrid scanGrid = (IntelliScanGrid)ViewCreator.Invoke(template, ViewType.IntelliScanGrid);
 						// Indicators hidden in the current scan view are kept in the list but
 						// marked unavailable rather than dropped.
-						list = SingletonHolder108.Invoke(gv).Select((DataModel.Indicator ii) => new ViewIndicator(ii)
+						templateIndicators = SingletonHolder108.Invoke(scanGrid).Select((DataModel.Indicator indicator) => new ViewIndicator(indicator)
 						{
-							Available = !intelliScanViewModel2.HiddenIndicators.Contains(ii.Abbreviation)
+							Available = !sourceScan.HiddenIndicators.Contains(indicator.Abbreviation)
 						}).ToList<ViewIndicator>();
-						this.ApplyIntelliScanColumns(list, gv);
-						List<GridFilterItem> gridFilterItems = GridColumnSource.Invoke(gv).Select(DelegateCache.Instance.CreateGridFilter).WhereAssigned<GridFilterItem>().ToList<GridFilterItem>();
+						this.ApplyIntelliScanColumns(templateIndicators, scanGrid);
+						List<GridFilterItem> gridFilterItems = GridColumnSource.Invoke(scanGrid).Select(DelegateCache.Instance.CreateGridFilter).WhereAssigned<GridFilterItem>().ToList<GridFilterItem>();
 						// The form filter is enabled exactly when the template's filter text is
 						// not empty by SingletonHolder432's test.
-						gridFilter = this.BuildGridFilter(gridFilterItems, GridFilterSource.Invoke(gv), !SingletonHolder432.Invoke(GridFilterSource.Invoke(gv)));
-						isSynced = SingletonHolder0723.Invoke(gv);
-						this.ApplyViewFont(gv);
-						this.ApplyGridFont(gv);
+						gridFilter = this.BuildGridFilter(gridFilterItems, GridFilterSource.Invoke(scanGrid), !SingletonHolder432.Invoke(GridFilterSource.Invoke(scanGrid)));
+						isSynced = SingletonHolder0723.Invoke(scanGrid);
+						this.ApplyViewFont(scanGrid);
+						this.ApplyGridFont(scanGrid);
 					}
 					else
 					{
-						GridViewModel gridViewModel2 = this.source as GridViewModel;
-						if (gridViewModel2 != null)
+						GridViewModel sourceGrid = this.source as GridViewModel;
+						if (sourceGrid != null)
 						{
-							HistoryGrid gv2 = (HistoryGrid)ViewCreator.Invoke(template, ViewType.HistoryGrid);
-							list = SingletonHolder1346.Invoke(gv2).Select((DataModel.Indicator ii) => new ViewIndicator(ii)
+							HistoryGrid historyGrid = (HistoryGrid)ViewCreator.Invoke(template, ViewType.HistoryGrid);
+							templateIndicators = SingletonHolder1346.Invoke(historyGrid).Select((DataModel.Indicator indicator) => new ViewIndicator(indicator)
 							{
-								Available = !gridViewModel2.HiddenIndicators.Contains(ii.Abbreviation)
+								Available = !sourceGrid.HiddenIndicators.Contains(indicator.Abbreviation)
 							}).ToList<ViewIndicator>();
-							this.ApplyHistoryColumns(list, gv2);
-							barRange = InstanceHolder0332.Invoke(gv2);
-							barDuration = SingletonHolder1332.Invoke(gv2);
+							this.ApplyHistoryColumns(templateIndicators, historyGrid);
+							barRange = InstanceHolder0332.Invoke(historyGrid);
+							barDuration = SingletonHolder1332.Invoke(historyGrid);
 							if (barRange == BarRange.Custom)
 							{
-								pageStart = SingletonHolder35.Invoke(gv2);
+								pageStart = SingletonHolder35.Invoke(historyGrid);
 							}
 							else
 							{
-								pageStart = PrismHolder.Invoke(gv2);
+								pageStart = PrismHolder.Invoke(historyGrid);
 							}
 							if (barRange == BarRange.Custom)
 							{
-								pageEnd = Holder1363.Invoke(gv2);
+								pageEnd = Holder1363.Invoke(historyGrid);
 							}
 							else
 							{
-								pageEnd = InstanceHolder0412.Invoke(gv2);
+								pageEnd = InstanceHolder0412.Invoke(historyGrid);
 							}
-							this.lookForward = ChartModelIdConverter.Invoke(gv2).GetValueOrDefault();
-							this.ApplyViewFont(gv2);
-							this.ApplyGridFont(gv2);
+							this.lookForward = ChartModelIdConverter.Invoke(historyGrid).GetValueOrDefault();
+							this.ApplyViewFont(historyGrid);
+							this.ApplyGridFont(historyGrid);
 						}
 						else
 						{
@@ -187,15 +187,15 @@ namespace MarketView
 							{
 								List<ViewIndicator> sourceIndicators = new List<ViewIndicator>();
 								sourceIndicators.Add(new ViewIndicator(sourceIndicator.Indicator));
-								list = sourceIndicators;
+								templateIndicators = sourceIndicators;
 							}
 						}
 					}
 				}
-				if (list != null)
+				if (templateIndicators != null)
 				{
-					IEnumerable<ViewIndicator> indicators = list.Where(new Func<ViewIndicator, bool>(HasUnnamedIndicatorNonNull));
-					this.BuildGroups<ViewIndicator>(indicators, DelegateCache.Instance.CloneIndicatorForForm, new Func<ViewIndicatorItem, bool>(IsItemVisibleForViewModel), b);
+					IEnumerable<ViewIndicator> indicators = templateIndicators.Where(new Func<ViewIndicator, bool>(HasUnnamedIndicatorNonNull));
+					this.BuildGroups<ViewIndicator>(indicators, DelegateCache.Instance.CloneIndicatorForForm, new Func<ViewIndicatorItem, bool>(IsItemVisibleForViewModel), resetPropChangeHandler);
 				}
 			}
 			else

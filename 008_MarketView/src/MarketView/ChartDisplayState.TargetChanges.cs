@@ -77,28 +77,27 @@ namespace MarketView
             {
                 // Resolving maps the edited tree item to the instance held by the shared indicator
                 // collection, so changes land on the stored original.
-                ModelView.Models.TreeViewIndicator tempTreeViewIndicator = ModelView.ViewModels.IndicatorCollectionViewModel.Instance.ResolveIndicator(treeViewIndicator);
+                ModelView.Models.TreeViewIndicator resolvedIndicator = ModelView.ViewModels.IndicatorCollectionViewModel.Instance.ResolveIndicator(treeViewIndicator);
 
                 // if indicator is copied/pasted and then changed, Indicator and Label are kept in sync, instead of using the original.
                 if (treeViewIndicator.IsACopy) {
                     // The pasted indicator's copy overwrites the resolved original, so later edits
                     // to the copy never alias the original instance; the label is then carried
                     // over to match.
-                    tempTreeViewIndicator.Indicator.Copy(new DataModel.Indicator(treeViewIndicator.Indicator));
-                    tempTreeViewIndicator.Label = treeViewIndicator.Label;
+                    resolvedIndicator.Indicator.Copy(new DataModel.Indicator(treeViewIndicator.Indicator));
+                    resolvedIndicator.Label = treeViewIndicator.Label;
                 }
 
                 // Highlights are reset on the resolved indicator, not the edited copy, because the
                 // resolved one is what gets applied as the new source.
-                ResetItemHighlights(tempTreeViewIndicator);
-                ApplySource(tempTreeViewIndicator, true);
+                ResetItemHighlights(resolvedIndicator);
+                ApplySource(resolvedIndicator, true);
 
                 this.OnPropertyChangedEx("ViewIndicatorClick", "SelectedIndicator", "CurrentSelectedIndicator");
             }
             else if (source is ChartViewModel2 || source is ModelView.ViewModels.GridViewModel)
             {
-                DataModel.Template pTempTemplate = (source as IChartTab)?.Template;
-                ApplySource(pTempTemplate, true);
+                ApplySource((source as IChartTab)?.Template, true);
             }
             else
             {  // unknown object
