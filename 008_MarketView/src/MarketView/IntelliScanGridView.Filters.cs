@@ -123,15 +123,15 @@ namespace MarketView
         {
             // get all the symbols, then add them to the portfolio
             //
-            var s = new List<ITreeNode>();
+            var symbols = new List<ITreeNode>();
             // Only the records in the visible scrolling range are taken, in their display order.
             // Rows filtered out or outside that range are not added, nor group-by or summary rows.
-            foreach (DataRecord r in this.DataPresenter.ViewableRecords.OfType<DataRecord>())
+            foreach (DataRecord record in this.DataPresenter.ViewableRecords.OfType<DataRecord>())
             {
-                s.Add( (r.DataItem as CalculatedRow).Symbol);
+                symbols.Add( (record.DataItem as CalculatedRow).Symbol);
             }
 
-            PortfolioViewModel.Instance.AddToPortfolio(s);
+            PortfolioViewModel.Instance.AddToPortfolio(symbols);
 
         }
 
@@ -202,29 +202,27 @@ namespace MarketView
         private void HandleFilterMenuItemClick( object sender, RoutedEventArgs e)
         {
             // if the sender is a textbox in a header, this means we are doing a filter operation!
-            var b1 = sender as MenuItem;
-            if (b1 != null)
+            var clickedItem = sender as MenuItem;
+            if (clickedItem != null)
             {
                 // The clicked item sits inside a templated parent menu item, whose templated
                 // parent is the context menu. The menu's placement target is the filter text box
                 // that opened it. If any link in this chain is missing or of another type, the
                 // click does nothing.
-                var b2 = b1.TemplatedParent as MenuItem;
-                if (b2 != null)
+                var parentItem = clickedItem.TemplatedParent as MenuItem;
+                if (parentItem != null)
                 {
-                    var cm = b2.TemplatedParent as ContextMenu;
-                    if (cm != null)
+                    var contextMenu = parentItem.TemplatedParent as ContextMenu;
+                    if (contextMenu != null)
                     {
-                        var txtb = cm.PlacementTarget as TextBox;
-                        if (txtb != null)
+                        var filterTextBox = contextMenu.PlacementTarget as TextBox;
+                        if (filterTextBox != null)
                         {
-                            var visTextBox = txtb;
-
                             // hack to work around issue where text was invisible between filter operations
-                            var parentFilterPresenter = visTextBox.FindParent<FilterCellValuePresenter>();
+                            var parentFilterPresenter = filterTextBox.FindParent<FilterCellValuePresenter>();
                             if (parentFilterPresenter != null)
                             {
-                                var comboBox = visTextBox.FindParent<ComboBox>();  
+                                var comboBox = filterTextBox.FindParent<ComboBox>();  
                                 if (comboBox != null)
                                 {
                                     if (comboBox.Items.Count == 0)
@@ -246,12 +244,12 @@ namespace MarketView
                              // The item's header holds the filter text set in
                              // CreateFilterMenuItem. The tooltip holds the display name and is not
                              // copied.
-                             visTextBox.Text = b1.Header as string;
+                             filterTextBox.Text = clickedItem.Header as string;
 
                             // The caret goes to the end with no selection, so further typing
                             // appends to the inserted text instead of replacing it.
-                            visTextBox.CaretIndex = visTextBox.Text.Length;
-                            visTextBox.SelectionLength = 0;
+                            filterTextBox.CaretIndex = filterTextBox.Text.Length;
+                            filterTextBox.SelectionLength = 0;
 
                             return;
                         }
