@@ -76,39 +76,39 @@ namespace MarketView
 		/// </summary>
 		private void AssignPortfolioColumnWidths()
 		{
-			PortfolioColumn portfolioColumn = PortfolioOptionsModel.Instance.Columns[ResourceStrings.Lookup(96562)];
+			PortfolioColumn firstOption = PortfolioOptionsModel.Instance.Columns[ResourceStrings.Lookup(96562)];
 			// Writing the maximum double first and then the real value makes the width actually
 			// change, so a column already at NaN re-measures to its current content; setting NaN
 			// over NaN alone would not trigger a new auto-size.
-			this.PortfolioFirstColumn.Width = 1.7976931348623157E+308;
+			this.PortfolioFirstColumn.Width = double.MaxValue;
 			// A hidden column collapses to zero width; a visible one gets NaN, which a
 			// GridViewColumn treats as auto-size to content.
-			this.PortfolioFirstColumn.Width = (!portfolioColumn.IsVisible) ? 0 : double.NaN;
-			PortfolioColumn portfolioColumn2 = PortfolioOptionsModel.Instance.Columns[ResourceStrings.Lookup(125899)];
-			this.PortfolioSecondColumn.Width = 1.7976931348623157E+308;
-			this.PortfolioSecondColumn.Width = portfolioColumn2.IsVisible ? double.NaN : 0.0;
-			PortfolioColumn portfolioColumn3 = PortfolioOptionsModel.Instance.Columns[ResourceStrings.Lookup(117514)];
-			this.PortfolioThirdColumn.Width = 1.7976931348623157E+308;
-			this.PortfolioThirdColumn.Width = portfolioColumn3.IsVisible ? double.NaN : 0.0;
+			this.PortfolioFirstColumn.Width = (!firstOption.IsVisible) ? 0 : double.NaN;
+			PortfolioColumn secondOption = PortfolioOptionsModel.Instance.Columns[ResourceStrings.Lookup(125899)];
+			this.PortfolioSecondColumn.Width = double.MaxValue;
+			this.PortfolioSecondColumn.Width = secondOption.IsVisible ? double.NaN : 0.0;
+			PortfolioColumn thirdOption = PortfolioOptionsModel.Instance.Columns[ResourceStrings.Lookup(117514)];
+			this.PortfolioThirdColumn.Width = double.MaxValue;
+			this.PortfolioThirdColumn.Width = thirdOption.IsVisible ? double.NaN : 0.0;
 		}
 
 		private void AssignOpenViewsColumnWidths()
 		{
 			// The first open-views column has no visibility setting and is always auto-sized, so
 			// the three configurable columns sit one position later than in the portfolio list.
-			this.OpenViewsFirstColumn.Width = 1.7976931348623157E+308;
+			this.OpenViewsFirstColumn.Width = double.MaxValue;
 			this.OpenViewsFirstColumn.Width = double.NaN;
 			// These use the same three column keys as the portfolio list, but read visibility from
 			// the open-views options, so the two lists can show different columns.
-			PortfolioColumn portfolioColumn = OpenViewsOptionsModel.Instance.Columns[ResourceStrings.Lookup(96562)];
-			this.OpenViewsSecondColumn.Width = 1.7976931348623157E+308;
-			this.OpenViewsSecondColumn.Width = (!portfolioColumn.IsVisible) ? 0 : double.NaN;
-			PortfolioColumn portfolioColumn2 = OpenViewsOptionsModel.Instance.Columns[ResourceStrings.Lookup(125899)];
-			this.OpenViewsThirdColumn.Width = 1.7976931348623157E+308;
-			this.OpenViewsThirdColumn.Width = portfolioColumn2.IsVisible ? double.NaN : 0.0;
-			PortfolioColumn portfolioColumn3 = OpenViewsOptionsModel.Instance.Columns[ResourceStrings.Lookup(117514)];
-			this.OpenViewsFourthColumn.Width = 1.7976931348623157E+308;
-			this.OpenViewsFourthColumn.Width = portfolioColumn3.IsVisible ? double.NaN : 0.0;
+			PortfolioColumn firstOption = OpenViewsOptionsModel.Instance.Columns[ResourceStrings.Lookup(96562)];
+			this.OpenViewsSecondColumn.Width = double.MaxValue;
+			this.OpenViewsSecondColumn.Width = (!firstOption.IsVisible) ? 0 : double.NaN;
+			PortfolioColumn secondOption = OpenViewsOptionsModel.Instance.Columns[ResourceStrings.Lookup(125899)];
+			this.OpenViewsThirdColumn.Width = double.MaxValue;
+			this.OpenViewsThirdColumn.Width = secondOption.IsVisible ? double.NaN : 0.0;
+			PortfolioColumn thirdOption = OpenViewsOptionsModel.Instance.Columns[ResourceStrings.Lookup(117514)];
+			this.OpenViewsFourthColumn.Width = double.MaxValue;
+			this.OpenViewsFourthColumn.Width = thirdOption.IsVisible ? double.NaN : 0.0;
 		}
 
 		private void RefreshMarkets()
