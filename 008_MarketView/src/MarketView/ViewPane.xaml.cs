@@ -90,10 +90,10 @@ namespace MarketView
                 {
                     // Strike info is only refreshed for a chart that is not embedded.
                     var indicators = viewModel.Indicators.Where(IsStrikePriceInRegion);
-                    ViewIndicatorItem x444 = null,
-                                      y444 = null;
+                    ViewIndicatorItem xItem = null,
+                                      yItem = null;
 
-                    var @bool = false;
+                    var hasStrikeLine = false;
 
                     foreach (var viewIndicator in indicators.Where(x => x.IndicatorType
                                                                         is IndicatorType.MagicVolumeIndicator or IndicatorType.StrikePriceCalculator))
@@ -101,10 +101,10 @@ namespace MarketView
                         // The X and Y items are kept from the first indicator that has them. Later
                         // indicators reuse these items for visibility and format instead of
                         // looking up their own.
-                        x444 = x444 ?? viewIndicator.IndicatorItems.FirstOrDefault(x => x.CurvePrefix.IsSame("X"));
-                        y444 = y444 ?? viewIndicator.IndicatorItems.FirstOrDefault(x => x.CurvePrefix.IsSame("Y"));
+                        xItem = xItem ?? viewIndicator.IndicatorItems.FirstOrDefault(x => x.CurvePrefix.IsSame("X"));
+                        yItem = yItem ?? viewIndicator.IndicatorItems.FirstOrDefault(x => x.CurvePrefix.IsSame("Y"));
 
-                        if (x444?.IsVisible != true && y444?.IsVisible != true)
+                        if (xItem?.IsVisible != true && yItem?.IsVisible != true)
                             continue;
                     
                         // Get from values
@@ -122,14 +122,14 @@ namespace MarketView
                         // that happens to be all zeros is skipped as well.
                         if (bestLine.x.Item1 != 0L || bestLine.x.Item2 != 0f || bestLine.Relevance != 0d)
                         {
-                            @bool = true;
+                            hasStrikeLine = true;
                             // Draw Strike Lines
                             UpdateStrikePriceInfo(bestLine.x.Item1,
                                                   bestLine.Relevance,
                                                   customDataObj.Threshold,
                                                   customDataObj.Data,
-                                                  x444?.Format ?? DisplayFactor.Default,
-                                                  y444?.Format ?? DisplayFactor.Default);
+                                                  xItem?.Format ?? DisplayFactor.Default,
+                                                  yItem?.Format ?? DisplayFactor.Default);
                         }
                     }
 
@@ -139,7 +139,7 @@ namespace MarketView
                         // Every strike info control shares one flag. It is only active when at
                         // least one indicator produced a non-zero best line and the view model is
                         // visible.
-                        child.SetActive(@bool && viewModel.IsVisible);
+                        child.SetActive(hasStrikeLine && viewModel.IsVisible);
                     }
                 }
             }
