@@ -36,9 +36,9 @@ namespace MarketView
             }
         }
 
-        static private void ApplyChartIndicators(DataModel.Chart chart2, List<ViewIndicator> indicators)
+        static private void ApplyChartIndicators(DataModel.Chart chart, List<ViewIndicator> indicators)
         {
-            bool isGridEntity        = chart2 is DataModel.IGridView;
+            bool isGridEntity        = chart is DataModel.IGridView;
             bool isIntellispanEntity = false;
 
             foreach (ViewIndicator vi in indicators)
@@ -46,7 +46,7 @@ namespace MarketView
                 // Only chart-attached items whose entity is a Line are kept; OfType drops any
                 // other entity type.
                 var linesToAdd = (from i in vi.IndicatorItems where i.Chart != null select i.Entity).OfType<DataModel.Line>().ToList();
-                bool isPremise = chart2.HasIndicator(vi.Indicator) || chart2.AddIndicator(vi.Indicator);
+                bool isPremise = chart.HasIndicator(vi.Indicator) || chart.AddIndicator(vi.Indicator);
 
                 // Create a Line for each indicator item and add it to the chart
                 foreach (DataModel.Line line in linesToAdd)
@@ -56,7 +56,7 @@ namespace MarketView
                     // instance rather than the indicator item's.
                     dupline.Copy(line);
 
-                    bool success = chart2.AddLine(dupline);
+                    bool success = chart.AddLine(dupline);
                 }
             }
         }

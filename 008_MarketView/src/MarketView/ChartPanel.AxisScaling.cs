@@ -232,10 +232,10 @@ namespace MarketView {
                 // When swing indicators exist, bar highs and lows are added to the swing values so
                 // the range covers the prices as well; NaN bars are skipped.
                 if (a.Indicators.IsAny(x => x.IsSwingIndicator)) {
-                    var bars = viewModel.ViewBars.Select(w => w.High).Where(z => !float.IsNaN(z));
-                    points.AddRange(bars);
-                    var bars2 = viewModel.ViewBars.Select(w => w.Low).Where(z => !float.IsNaN(z));
-                    points.AddRange(bars2);
+                    var highs = viewModel.ViewBars.Select(w => w.High).Where(z => !float.IsNaN(z));
+                    points.AddRange(highs);
+                    var lows = viewModel.ViewBars.Select(w => w.Low).Where(z => !float.IsNaN(z));
+                    points.AddRange(lows);
                 }
 
                 return points;
