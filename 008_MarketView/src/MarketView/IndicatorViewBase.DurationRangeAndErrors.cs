@@ -19,8 +19,7 @@ namespace MarketView
         internal void UpdateIndicators(IEnumerable<ViewIndicator> currentIndicators)
         {
             var dataColumns = GetColumns();
-            string s1 = string.Join("", dataColumns.Select(dc => dc.ItemKey));
-            string s2 = string.Join("", dataColumns.Select(dc => dc.ItemKey));
+            string columnKeysBefore = string.Join("", dataColumns.Select(dc => dc.ItemKey));
 
             // Indicators are matched by abbreviation via AbbreviationHashComparer, so an indicator
             // whose abbreviation already appears in the active model is never counted as new.
@@ -55,10 +54,8 @@ namespace MarketView
 
             // The column type sequence is compared before and after the changes to spot a change
             // in order or kind of columns even when no indicator was added or removed.
-            var dataColumns2 = GetColumns();
-            var lookBackChanged1 = string.Join("", dataColumns2.Select(dc => dc.ItemKey)) != s1;
-            var lookBackChanged2 = string.Join("", dataColumns2.Select(dc => dc.ItemKey)) != s2;
-            bool lookBackChanged = (lookBackChanged1 || lookBackChanged2);
+            var columnsAfter = GetColumns();
+            bool lookBackChanged = string.Join("", columnsAfter.Select(dc => dc.ItemKey)) != columnKeysBefore;
 
             if (newIndicators.Any() || removedIndicators.Any() || removedQuotes.Any() || lookBackChanged)
             {
