@@ -154,8 +154,8 @@ namespace MarketView {
 			// Only one index-compare abbreviation may be on the chart at a time. Adding the same
 			// one again is allowed.
 			if (viewIndicator.IsIndexCompare) {
-				ViewIndicator viewIndicator2 = Indicators.FirstOrDefault(i => i.IsIndexCompare);
-				if (viewIndicator2 != null && viewIndicator.Abbreviation != viewIndicator2.Abbreviation) {
+				ViewIndicator existingIndexCompare = Indicators.FirstOrDefault(i => i.IsIndexCompare);
+				if (existingIndexCompare != null && viewIndicator.Abbreviation != existingIndexCompare.Abbreviation) {
 					return false;
 				}
 			}
@@ -186,12 +186,11 @@ namespace MarketView {
 
 			int max = dashboardOrderList.MaxOrDefault((i) => i.Item2);
 			foreach (ViewIndicator viewIndicator in viewIndicators.Where(DelegateCache.Instance.HasGaugeIndicatorCopy)) {
-				(string, int) tuple = dashboardOrderList.FirstOrDefault((t) => t.Item1 == viewIndicator.Abbreviation);
-				(string, int) tuple2 = tuple;
+				(string, int) savedOrder = dashboardOrderList.FirstOrDefault((t) => t.Item1 == viewIndicator.Abbreviation);
 				// A default tuple (null, 0) means no saved order was found. Any other tuple reuses
 				// its stored position.
-				if (tuple2.Item1 != null || tuple2.Item2 != 0) {
-					viewIndicator.DashboardOrder = tuple.Item2;
+				if (savedOrder.Item1 != null || savedOrder.Item2 != 0) {
+					viewIndicator.DashboardOrder = savedOrder.Item2;
 				} else {
 					// An indicator with no saved order goes after the current maximum. Each such
 					// indicator gets its own increasing slot, in enumeration order.

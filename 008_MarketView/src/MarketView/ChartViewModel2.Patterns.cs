@@ -19,7 +19,7 @@ namespace MarketView
         /// One entry per known pattern, created on first use.
         /// </summary>
         public ObservableCollection<CandlestickPatternItem> AllCandlestickPatterns =>
-            candlestickPatterns2 ??= new ObservableCollection<CandlestickPatternItem>(
+            allCandlestickPatterns ??= new ObservableCollection<CandlestickPatternItem>(
                 Enum.GetValues(typeof(CandlestickPatternType)).Cast<CandlestickPatternType>()
                     .Where(t => t != CandlestickPatternType.None)
                     .Select(t => new CandlestickPatternItem(t)));

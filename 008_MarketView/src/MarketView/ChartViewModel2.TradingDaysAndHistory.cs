@@ -127,26 +127,26 @@ namespace MarketView
                 CalculateIndicator(viewIndicator, false);
             }
             bars = newBars.Where(FilterBar).ToList();
-            lastBarIndex2 = LinqHelper.WhereAssigned<IBar>(HistoryViewBars).Count() - 1;
+            lastHistoryBarIndex = LinqHelper.WhereAssigned<IBar>(HistoryViewBars).Count() - 1;
             // The caches are rebuilt from scratch each time, so entries for columns no longer
             // present are dropped.
             CalculatedValuesByColumn = new KeyedCache<CalculatedValues>();
-            foreach (var variable in columnValues)
+            foreach (var column in columnValues)
             {
                 var scope = new ComputedValueScope();
-                var variable2 = variable.Value.Where(FilterColumnValue);
-                scope.Limit = ValueOffsetHelper.Invoke(variable.Value, variable2.FirstOrDefault());
-                CalculatedValuesByColumn[variable.Key] = new CalculatedValues(variable2)
+                var visibleValues = column.Value.Where(FilterColumnValue);
+                scope.Limit = ValueOffsetHelper.Invoke(column.Value, visibleValues.FirstOrDefault());
+                CalculatedValuesByColumn[column.Key] = new CalculatedValues(visibleValues)
                 {
-                    HighlightedIndices = variable.Value.HighlightedIndices.Where(scope.IsAtOrAboveLimit).Select(scope.DistanceFromLimit).ToArray(),
+                    HighlightedIndices = column.Value.HighlightedIndices.Where(scope.IsAtOrAboveLimit).Select(scope.DistanceFromLimit).ToArray(),
                 };
             }
 
             CalculatedValuesByIndicator = new KeyedCache<PriceBarList>();
-            foreach (var keyValuePair in indicatorValues)
+            foreach (var entry in indicatorValues)
             {
-                var variable4 = keyValuePair.Value.Where(FilterPriceBar);
-                CalculatedValuesByIndicator[keyValuePair.Key] = new PriceBarList(variable4);
+                var visibleBars = entry.Value.Where(FilterPriceBar);
+                CalculatedValuesByIndicator[entry.Key] = new PriceBarList(visibleBars);
             }
 
             var text = SingletonHolder0642.Invoke(Range);

@@ -37,7 +37,7 @@ namespace MarketView
 		private static readonly int[] _maxRangeDays;
 		private readonly Dictionary<Region, AxisRangeSet> regionCache = new Dictionary<Region, AxisRangeSet>();
 		private List<IBar> bars = new List<IBar>();
-		private int lastBarIndex2 = -1;
+		private int lastHistoryBarIndex = -1;
 		private readonly Dictionary<BarDuration, BarsData> barsByDuration = new Dictionary<BarDuration, BarsData>();
 		private readonly KeyedCache<CalculatedValues> columnValues = new KeyedCache<CalculatedValues>();
 		private readonly KeyedCache<PriceBarList> indicatorValues = new KeyedCache<PriceBarList>();
@@ -138,7 +138,7 @@ namespace MarketView
 		private float priceStep;
 		private float priceOffset;
 		private bool isIvCalculated;
-		private ObservableCollection<CandlestickPatternItem> candlestickPatterns2;
+		private ObservableCollection<CandlestickPatternItem> allCandlestickPatterns;
 		private CandlestickPatternItem[] patternItems;
 		private CandlestickPatternType selectedPatternType;
 		private ICommand hidePatternHelpComand;
