@@ -129,12 +129,12 @@ namespace MarketView
 
                 // With no region the separate call and put items are hidden, because the plotted value
                 // already covers them there.
-                var indicator = indicatorItem.Parent?.IndicatorItems?.FirstOrDefault(ti => ti.AbbreviationHash == AtmOptionStrikePriceProvider.HASH_CALL);
-                if (indicator != null)
-                    indicator.Include = (callAndPutAverageReqired == false);
-                var indicator2 = indicatorItem.Parent?.IndicatorItems?.FirstOrDefault(ti => ti.AbbreviationHash == AtmOptionStrikePriceProvider.HASH_PUT);
-                if (indicator2 != null)
-                    indicator2.Include = (callAndPutAverageReqired == false);
+                var callItem = indicatorItem.Parent?.IndicatorItems?.FirstOrDefault(ti => ti.AbbreviationHash == AtmOptionStrikePriceProvider.HASH_CALL);
+                if (callItem != null)
+                    callItem.Include = (callAndPutAverageReqired == false);
+                var putItem = indicatorItem.Parent?.IndicatorItems?.FirstOrDefault(ti => ti.AbbreviationHash == AtmOptionStrikePriceProvider.HASH_PUT);
+                if (putItem != null)
+                    putItem.Include = (callAndPutAverageReqired == false);
 
                 seriesData.HighlightedIndices = Array.Empty<int>();
                 columnValues[indicatorItem.AbbreviationHash] = seriesData;

@@ -20,7 +20,7 @@ namespace MarketView
             {
                 await loadSemaphore.WaitAsync();
                 Loading = true;
-                using LogTimer t1 = Log.StartTimer(string.Format(ResourceStrings.Lookup(215423), Symbol), Log.Level.Info);
+                using LogTimer loadTimer = Log.StartTimer(string.Format(ResourceStrings.Lookup(215423), Symbol), Log.Level.Info);
                 using (var t = Log.StartTimer(string.Format(ResourceStrings.Lookup(215474), Symbol), Log.Level.Info)) RaiseIndicatorsChanging(IndicatorRequest.Empty);
                 try
                 {

@@ -317,16 +317,16 @@ namespace MarketView
 			// initialised before the column order is applied.
 			DataTemplateProvider.InitializedComplete = true;
 
-			if (portfolioList.View is GridView g1)
+			if (portfolioList.View is GridView portfolioView)
 			{
-				ApplyPortfolioColumnOrder(PortfolioOptionsModel.Instance, g1);
-				AttachPortfolioHeaderHandlers(g1);
+				ApplyPortfolioColumnOrder(PortfolioOptionsModel.Instance, portfolioView);
+				AttachPortfolioHeaderHandlers(portfolioView);
 			}
 
-			if (openViewsList.View is GridView g2)
+			if (openViewsList.View is GridView openViewsView)
 			{
-				ApplyOpenViewsColumnOrder(OpenViewsOptionsModel.Instance, g2);
-				AttachOpenViewsHeaderHandlers(g2);
+				ApplyOpenViewsColumnOrder(OpenViewsOptionsModel.Instance, openViewsView);
+				AttachOpenViewsHeaderHandlers(openViewsView);
 			}
 		}
 

@@ -252,9 +252,9 @@ namespace MarketView
                         else
                         {
 
-                            Dictionary<long, string> possibleValues1 = Utility.Helpers.Functions.GetEnumAsDictionary(origProp.PropertyType, true);
+                            Dictionary<long, string> enumValues = Utility.Helpers.Functions.GetEnumAsDictionary(origProp.PropertyType, true);
                             Type t = Utility.Helpers.Functions.GetTypeWithoutChildName(origProp.PropertyType);
-                            foreach (KeyValuePair<long, string> pair in possibleValues1)
+                            foreach (KeyValuePair<long, string> pair in enumValues)
                             {
                                 // Exclusions are keyed by property Name but compared against the
                                 // option's display text, not its numeric value.

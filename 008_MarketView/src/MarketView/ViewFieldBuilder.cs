@@ -797,8 +797,8 @@ namespace MarketView
                                         label = label.Replace(v.Label, "").Trim();
                                     }
                                 }
-                                var actualLabel2 = (ccm.Label as string)?.Replace(ResourceStrings.Lookup(74646), ResourceStrings.Lookup(3682));
-                                if (actualLabel2 != label)
+                                var shownLabel = (ccm.Label as string)?.Replace(ResourceStrings.Lookup(74646), ResourceStrings.Lookup(3682));
+                                if (shownLabel != label)
                                 {
                                     ccm.Label = forcedHeading ?? label;
                                 }
