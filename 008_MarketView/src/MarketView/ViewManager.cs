@@ -72,9 +72,9 @@ namespace MarketView
         /// Rebuilds the custom view section of the menu for one view type. Passing true bumps the
         /// library version first, which forces this rebuild and every later one.
         /// </summary>
-        internal static void UpdateMenus(ViewType v, bool isLibraryVersionChanged = false)
+        internal static void UpdateMenus(ViewType viewType, bool isLibraryVersionChanged = false)
         {
-            var index = IndexOfViewType(v);
+            var index = IndexOfViewType(viewType);
 
             if (isLibraryVersionChanged)
                 m_LibraryVersion++;
@@ -82,14 +82,14 @@ namespace MarketView
             // The rebuild is skipped only when both hold: this slot is current, and the same type
             // was the last one built. Chart and History share one menu, so switching between them
             // must rebuild even if neither is stale.
-            if (_menuUpdateVersions[index] == m_LibraryVersion && v == s_customViewType)
+            if (_menuUpdateVersions[index] == m_LibraryVersion && viewType == s_customViewType)
                 return;
 
             var view = ModelView.ApplicationServices.Instance.MainView as ModelView.Views.MainView;
             if (view == null)
                 return;
 
-            if (ValueHelper.In(v, new[] { ViewType.Chart, ViewType.HistoryGrid }))
+            if (ValueHelper.In(viewType, new[] { ViewType.Chart, ViewType.HistoryGrid }))
             {
                 // Chart and History both insert into the same menu. Both of their earlier sections
                 // are removed before either is rebuilt, so items from the other type never stay
@@ -97,18 +97,18 @@ namespace MarketView
                 var menuItem = view.aboutMenuItem;
                 RemoveMenuControls(menuItem, ViewType.Chart);
                 RemoveMenuControls(menuItem, ViewType.HistoryGrid);
-                _controls[index] = BuildMenuSection(menuItem.Items, v, ResourceStrings.Lookup(142842), ResourceStrings.Lookup(142887), view.registrationMenuItem);
+                _controls[index] = BuildMenuSection(menuItem.Items, viewType, ResourceStrings.Lookup(142842), ResourceStrings.Lookup(142887), view.registrationMenuItem);
                 _menuUpdateVersions[index] = m_LibraryVersion;
-                s_customViewType = v;
+                s_customViewType = viewType;
                 UpdateFavoriteChecks(menuItem.Items, MainViewModel.Instance?.ActiveViewModel);
                 return;
             }
 
             var scanMenuItem = view.viewMenuItem;
             RemoveMenuControls(scanMenuItem, ViewType.IntelliScanGrid);
-            _controls[index] = BuildMenuSection(scanMenuItem.Items, v, ResourceStrings.Lookup(149411), ResourceStrings.Lookup(149460), view.exitMenuItem);
+            _controls[index] = BuildMenuSection(scanMenuItem.Items, viewType, ResourceStrings.Lookup(149411), ResourceStrings.Lookup(149460), view.exitMenuItem);
             _menuUpdateVersions[index] = m_LibraryVersion;
-            s_customViewType = v;
+            s_customViewType = viewType;
             UpdateFavoriteChecks(scanMenuItem.Items, MainViewModel.Instance?.ActiveViewModel);
         }
 
@@ -480,11 +480,11 @@ namespace MarketView
         /// before the edition check, so that happens in every edition. Returns the inserted
         /// controls, or an empty list when nothing was inserted.
         /// </summary>
-        internal static List<Control> BuildMenuSection(ItemCollection items, ViewType v, string labelTag, string secondLabelTag, MenuItem headerItem)
+        internal static List<Control> BuildMenuSection(ItemCollection items, ViewType viewType, string labelTag, string secondLabelTag, MenuItem headerItem)
         {
             var separator = items.OfType<Separator>().First(x => Equals(x.Tag, labelTag));
 
-            var isHistory = v == ViewType.HistoryGrid;
+            var isHistory = viewType == ViewType.HistoryGrid;
 
             foreach (var x in items.OfType<MenuItem>().Where(x => x.Command == ViewCommands.SelectTrend))
             {
@@ -494,28 +494,28 @@ namespace MarketView
             if (!ApplicationContext.Instance.IsZalveFenPlus)
                 return new List<Control>();
 
-            var separator2 = items.OfType<Separator>().FirstOrDefault(x => Equals(x.Tag, secondLabelTag));
-            if (separator2 != null)
-                separator2.Visibility = isHistory ? Visibility.Collapsed : Visibility.Visible;
+            var secondSeparator = items.OfType<Separator>().FirstOrDefault(x => Equals(x.Tag, secondLabelTag));
+            if (secondSeparator != null)
+                secondSeparator.Visibility = isHistory ? Visibility.Collapsed : Visibility.Visible;
 
-            var newControls = LoadCustomViewsMenuItems(v, ResourceStrings.Lookup(149898), out var totalCount);
+            var newControls = LoadCustomViewsMenuItems(viewType, ResourceStrings.Lookup(149898), out var totalCount);
 
             if (newControls.IsAny())
             {
                 // With custom views present, the second separator that was already there is
                 // hidden, and a new one tagged secondLabelTag is placed after the inserted items.
-                if (separator != null && separator2 != null)
-                    separator2.Visibility = Visibility.Collapsed;
+                if (separator != null && secondSeparator != null)
+                    secondSeparator.Visibility = Visibility.Collapsed;
 
                 separator.Visibility = isHistory ? Visibility.Collapsed : Visibility.Visible;
 
                 // Items go in right after the anchor separator. The index is advanced on each
                 // insert so the list keeps its order.
-                var index2 = items.IndexOf(separator) + 1;
+                var insertIndex = items.IndexOf(separator) + 1;
 
                 foreach (var c in newControls)
                 {
-                    items.Insert(index2++, c);
+                    items.Insert(insertIndex++, c);
                 }
 
                 if (totalCount > maxItemsPerColumnBeforeDividing)
@@ -525,7 +525,7 @@ namespace MarketView
 
                 var newSeparator = new Separator();
                 newSeparator.Tag = secondLabelTag;
-                items.Insert(index2, newSeparator);
+                items.Insert(insertIndex, newSeparator);
             }
 
             return newControls;
@@ -677,9 +677,9 @@ namespace MarketView
             }
         }
 
-        static void RemoveMenuControls(MenuItem menuItem, ViewType v)
+        static void RemoveMenuControls(MenuItem menuItem, ViewType viewType)
         {
-            var myControls = _controls[IndexOfViewType(v)];
+            var myControls = _controls[IndexOfViewType(viewType)];
             if (myControls == null)
                 return;
 
@@ -692,7 +692,7 @@ namespace MarketView
         /// <summary>
         /// Any type other than Chart or History maps to slot 2.
         /// </summary>
-        static int IndexOfViewType(ViewType v) { return v == ViewType.Chart ? 0 : v == ViewType.HistoryGrid ? 1 : 2; }
+        static int IndexOfViewType(ViewType viewType) { return viewType == ViewType.Chart ? 0 : viewType == ViewType.HistoryGrid ? 1 : 2; }
 
         /// <summary>
         /// Each file is handled on its own, so one file that fails to load is logged and does not
