@@ -26,8 +26,8 @@ namespace MarketView
         {
             _propertyChanged = PropertyChanged;
 
-            string line1 = ResourceStrings.Lookup(137951);
-            correlationPeriodParameter = Indicator.Indicator.GetIndicatorParameters().FirstOrDefault(a => a.Name == line1);
+            string periodParameterName = ResourceStrings.Lookup(137951);
+            correlationPeriodParameter = Indicator.Indicator.GetIndicatorParameters().FirstOrDefault(a => a.Name == periodParameterName);
 
             // A missing or unparsable parameter text falls back to Quarter.
             _correlationPeriod = correlationPeriodParameter?.ParameterValue.ParseEnum(ModelView.Models.IndicatorPropertiesModel.CorrelationsPeriod.Quarter) ?? ModelView.Models.IndicatorPropertiesModel.CorrelationsPeriod.Quarter;
@@ -38,7 +38,7 @@ namespace MarketView
             {
                 IndicatorParameter ip = new IndicatorParameter();
                 ip.IndicatorId = Indicator.IndicatorId;
-                ip.Name = line1;
+                ip.Name = periodParameterName;
                 ip.ParameterValue = CorrelationPeriod.ToString();
                 correlationPeriodParameter = ip;
             }

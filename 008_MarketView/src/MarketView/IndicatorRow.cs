@@ -267,13 +267,12 @@ namespace MarketView
                         // Matching uses an exact DateTime equality with the item's Tag, so any
                         // time-of-day difference prevents a match.
                         var indicatorTag = x.Tag as DateTime?;
-                        var dateParameter = targetDate;
                         if (indicatorTag.HasValue == false)
                         {
                             return false;
                         }
 
-                        return indicatorTag.Value == dateParameter;
+                        return indicatorTag.Value == targetDate;
                     });
                     // The block cursor moves forward only for matched tags, so the blocks must
                     // appear in the order of the matched pairs.
@@ -312,8 +311,8 @@ namespace MarketView
             var nt = series.ElementAtOrDefault(index++);
             var mNT = series.ElementAtOrDefault(index++).YearAndDayToDateTime();
 
-            ComputedValueHolder computedValueHolder = null;
-            ComputedValueHolder computedValueHolder2 = null;
+            ComputedValueHolder mloeHolder = null;
+            ComputedValueHolder mloemHolder = null;
 
             for (var seriesIndex = 0; seriesIndex < numberOfSeries; seriesIndex++)
             {
@@ -326,13 +325,12 @@ namespace MarketView
                     var chosenSource = pvi.FirstOrDefault(x =>
                     {
                         var indicatorTag = x.Tag as DateTime?;
-                        var dateParameter = targetDate;
                         if (indicatorTag.HasValue == false)
                         {
                             return false;
                         }
 
-                        return indicatorTag.Value == dateParameter;
+                        return indicatorTag.Value == targetDate;
                     });
 
                     if (chosenSource != null)
@@ -351,30 +349,30 @@ namespace MarketView
 
                         // MLOE takes the first matched holder. MLOEM takes the last matched holder
                         // whose tag date passes IsValid.
-                        if (computedValueHolder == null)
+                        if (mloeHolder == null)
                         {
-                            computedValueHolder = holder;
+                            mloeHolder = holder;
                         }
 
                         if (IsValidDatePostLunarNew(targetDate))
                         {
-                            computedValueHolder2 = holder;
+                            mloemHolder = holder;
                         }
                     }
                 }
 
                 //Add MLOE
-                var viewIndicatorItem = pvi.FirstOrDefault(it => it.BaseAbbreviation == "MLOE");
-                if (viewIndicatorItem != null)
+                var mloeItem = pvi.FirstOrDefault(it => it.BaseAbbreviation == "MLOE");
+                if (mloeItem != null)
                 {
-                    Values[viewIndicatorItem.AbbreviationHash] = computedValueHolder;
+                    Values[mloeItem.AbbreviationHash] = mloeHolder;
                 }
 
                 //Add MLOEM
-                var viewIndicatorItem2 = pvi.FirstOrDefault(it => it.BaseAbbreviation == "MLOEM");
-                if (viewIndicatorItem2 != null)
+                var mloemItem = pvi.FirstOrDefault(it => it.BaseAbbreviation == "MLOEM");
+                if (mloemItem != null)
                 {
-                    Values[viewIndicatorItem2.AbbreviationHash] = computedValueHolder2;
+                    Values[mloemItem.AbbreviationHash] = mloemHolder;
                 }
             }
         }
@@ -405,13 +403,12 @@ namespace MarketView
                     var chosenSource = pvi.FirstOrDefault(x =>
                     {
                         var indicatorTag = x.Tag as DateTime?;
-                        var dateParameter = targetDate;
                         if (indicatorTag.HasValue == false)
                         {
                             return false;
                         }
 
-                        return indicatorTag.Value == dateParameter;
+                        return indicatorTag.Value == targetDate;
                     });
                     if (chosenSource != null)
                     {
@@ -448,13 +445,12 @@ namespace MarketView
                     var chosenSource = pvi.FirstOrDefault(x =>
                     {
                         var indicatorTag = x.Tag as DateTime?;
-                        var dateParameter = targetDate;
                         if (indicatorTag.HasValue == false)
                         {
                             return false;
                         }
 
-                        return indicatorTag.Value == dateParameter;
+                        return indicatorTag.Value == targetDate;
                     });
 
                     if (chosenSource != null)
@@ -506,13 +502,12 @@ namespace MarketView
                     var chosenSource = pvi.FirstOrDefault(x =>
                     {
                         var indicatorTag = x.Tag as DateTime?;
-                        var dateParameter = targetDate;
                         if (indicatorTag.HasValue == false)
                         {
                             return false;
                         }
 
-                        return indicatorTag.Value == dateParameter;
+                        return indicatorTag.Value == targetDate;
                     });
                     if (chosenSource != null)
                     {
@@ -550,13 +545,12 @@ namespace MarketView
                     var targetDate = tag.DayAndYearToDateTime();
                     var chosenSource = pvi.FirstOrDefault(x => {
                         var indicatorTag = x.Tag as DateTime?;
-                        var dateParameter = targetDate;
                         if (indicatorTag.HasValue == false)
                         {
                             return false;
                         }
 
-                        return indicatorTag.Value == dateParameter;
+                        return indicatorTag.Value == targetDate;
                     });
                     if (chosenSource != null)
                     {
