@@ -132,16 +132,16 @@ namespace MarketView
 
         public void RefreshLayout()
         {
-            var k = this.IsXAxisShown;
+            var isXAxisShown = this.IsXAxisShown;
 
             // The Y region hides its region controls, and every other region shows them.
             RegionControlVisibility = region != Region.Y ? Visibility.Visible : Visibility.Collapsed;
 
             // X axis labels show only when the axis is shown and Evergreen is off. The same flag
             // also tells the sub-region panel whether to keep the X axis offset.
-            var v = k && !ApplicationContext.Instance.Evergreen;
-            CategoryAxis.LabelSettings.Visibility = v ? Visibility.Visible : Visibility.Collapsed;
-            SubChartRegionsPanel.SetIsXAxisOffsetPreserved(this, v);
+            var showXAxisLabels = isXAxisShown && !ApplicationContext.Instance.Evergreen;
+            CategoryAxis.LabelSettings.Visibility = showXAxisLabels ? Visibility.Visible : Visibility.Collapsed;
+            SubChartRegionsPanel.SetIsXAxisOffsetPreserved(this, showXAxisLabels);
 
             UpdateMinorTicks();
             UpdateOpacity();
@@ -226,16 +226,14 @@ namespace MarketView
         void InitializeCommands()
         {
             var keyBinding = ModelView.CommandHandlers.CreateKeyBinding(ApplicationCommands.Delete, HandleDeleteKey, CanHandleDeleteKey);
-            var id = this.CommandBindings.Add(keyBinding);
+            this.CommandBindings.Add(keyBinding);
         }
 
         void CanHandleDeleteKey(object sender, CanExecuteRoutedEventArgs e)
         {
-            var o = e;
-
             // Delete is enabled whenever any custom line or any risk tool in this region exists.
             // The handler still does nothing unless the command parameter is one of those types.
-            o.CanExecute = viewModel.CustomLines.IsAny() || viewModel.GetRiskManagementForRegion(ChartRegionModel.Region).IsAny();
+            e.CanExecute = viewModel.CustomLines.IsAny() || viewModel.GetRiskManagementForRegion(ChartRegionModel.Region).IsAny();
         }
 
         /// <summary>

@@ -980,9 +980,9 @@ namespace MarketView
                 line.SelectedChanged -= Line_SelectedChanged;
             if (doc != null)
             {
-                var list = controls().ToList();
-                foreach (var o in list)
-                    o.Dispose();
+                var lineControls = controls().ToList();
+                foreach (var control in lineControls)
+                    control.Dispose();
                 doc.Children.Clear();
             }
         }

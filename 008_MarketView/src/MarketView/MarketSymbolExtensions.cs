@@ -28,14 +28,14 @@ namespace MarketView
             }
         }
 
-        private static IEnumerable<ViewSymbol> Memoize(this IEnumerable<ViewSymbol> a)
+        private static IEnumerable<ViewSymbol> Memoize(this IEnumerable<ViewSymbol> symbols)
         {
             // Materialised once so the per-market filter below re-reads this array instead of
             // re-enumerating the source.
-            ViewSymbol[] o = a.WhereAssigned().Where(x => x.Symbol.ContractType == Shared.ContractType.FutureCash).ToArray();
-            if (o.IsNone()) yield break;
+            ViewSymbol[] cashSymbols = symbols.WhereAssigned().Where(x => x.Symbol.ContractType == Shared.ContractType.FutureCash).ToArray();
+            if (cashSymbols.IsNone()) yield break;
 
-            List<ViewMarket> markets = SymbolGrouping.GroupByMarket(o).Select(x => x.Key).WhereAssigned().ToList();
+            List<ViewMarket> markets = SymbolGrouping.GroupByMarket(cashSymbols).Select(x => x.Key).WhereAssigned().ToList();
 
             foreach (ViewMarket market in markets)
             {
@@ -45,7 +45,7 @@ namespace MarketView
                 // enumerated.
                 if (forwardSymbol == null) continue;
 
-                foreach(ViewSymbol cashSymbol in o.Where(x => x.Market.MarketId == market.MarketId && x.Symbol.ContractType == Shared.ContractType.FutureCash && x.Symbol.ContractExpiration.Equals(forwardSymbol.Symbol.ContractExpiration))) yield return cashSymbol;
+                foreach(ViewSymbol cashSymbol in cashSymbols.Where(x => x.Market.MarketId == market.MarketId && x.Symbol.ContractType == Shared.ContractType.FutureCash && x.Symbol.ContractExpiration.Equals(forwardSymbol.Symbol.ContractExpiration))) yield return cashSymbol;
             }
         }
 
