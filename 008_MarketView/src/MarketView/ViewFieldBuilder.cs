@@ -143,15 +143,15 @@ namespace MarketView
                             // so only items enabled for this view contribute a sort.
                             if ((vi.Flags & (int)viewKind) > 0)
                             {
-                                var orb = xamDataPresenter.FieldLayouts[0].Fields.FirstOrDefault(x => x.Name == vi.FullAbbreviation);
-                                if (orb != null)
+                                var field = xamDataPresenter.FieldLayouts[0].Fields.FirstOrDefault(x => x.Name == vi.FullAbbreviation);
+                                if (field != null)
                                 {
-                                    var fsd = new FieldSortDescription();
-                                    fsd.FieldName = vi.FullAbbreviation;
-                                    fsd.Direction = vi.IsDescending ? ListSortDirection.Descending : ListSortDirection.Ascending;
+                                    var sortDescription = new FieldSortDescription();
+                                    sortDescription.FieldName = vi.FullAbbreviation;
+                                    sortDescription.Direction = vi.IsDescending ? ListSortDirection.Descending : ListSortDirection.Ascending;
                                     // Restricts a label click to sorting by this one field.
-                                    orb.Settings.LabelClickAction = LabelClickAction.SortByOneFieldOnly;
-                                    xamDataPresenter.FieldLayouts[0].SortedFields.Add(fsd);
+                                    field.Settings.LabelClickAction = LabelClickAction.SortByOneFieldOnly;
+                                    xamDataPresenter.FieldLayouts[0].SortedFields.Add(sortDescription);
                                 }
                             }
                         }
@@ -739,23 +739,23 @@ namespace MarketView
 
                     // A null result means the item could not become a field; it is left out of
                     // grouping and numbering.
-                    var n = CreateField(vi, abbreviation, cellStyle, labelStyle, pathFormat);
-                    if (n != null)
+                    var newField = CreateField(vi, abbreviation, cellStyle, labelStyle, pathFormat);
+                    if (newField != null)
                     {
-                        fields.Add(n);
+                        fields.Add(newField);
                         if (useColors)
                         {
-                            n.Settings.FilterOperatorDropDownItems = operators;
-                            n.Settings.FilterOperandUIType = operandUiType;
-                            n.Settings.FilterEvaluationTrigger = FilterEvaluationTrigger.OnCellValueChange;
+                            newField.Settings.FilterOperatorDropDownItems = operators;
+                            newField.Settings.FilterOperandUIType = operandUiType;
+                            newField.Settings.FilterEvaluationTrigger = FilterEvaluationTrigger.OnCellValueChange;
                             if (vi.Abbreviation == ResourceStrings.Lookup(133469))
                             {
-                                n.Settings.FilterEvaluator = new ParsedIntFilterEvaluator();
-                                n.Settings.SortComparer = new NullableIntComparer();
+                                newField.Settings.FilterEvaluator = new ParsedIntFilterEvaluator();
+                                newField.Settings.SortComparer = new NullableIntComparer();
                             }
                             // Applied only when useColors is set, so non-IntelliScan views keep
                             // the defaults.
-                            n.Settings.CellMinWidth = 54d;
+                            newField.Settings.CellMinWidth = 54d;
                         }
                     }
                 }
@@ -765,17 +765,17 @@ namespace MarketView
                 NumberFields(fields);
                 // Fields are grouped by their parent indicator's abbreviation. Every field's Tag
                 // must be a ViewIndicatorItem, or the cast throws.
-                var gr = fields.OrderBy(x => x.Column).GroupBy(x => ((ViewIndicatorItem)x.Tag).GetViewIndicator().Abbreviation);
-                foreach (var g in gr)
+                var groups = fields.OrderBy(x => x.Column).GroupBy(x => ((ViewIndicatorItem)x.Tag).GetViewIndicator().Abbreviation);
+                foreach (var g in groups)
                 {
-                    var v = ((ViewIndicatorItem)g.First().Tag).GetViewIndicator();
-                    if (HasMultipleGroupableItems(v, viewKind))
+                    var groupIndicator = ((ViewIndicatorItem)g.First().Tag).GetViewIndicator();
+                    if (HasMultipleGroupableItems(groupIndicator, viewKind))
                     {
                         FieldGroup fg;
                         fg = new FieldGroup();
-                        fg.Label = v.Label;
-                        fg.Description = v.Label;
-                        fg.Tag = v;
+                        fg.Label = groupIndicator.Label;
+                        fg.Description = groupIndicator.Label;
+                        fg.Tag = groupIndicator;
                         fg.TextWrapping = TextWrapping.WrapWithOverflow;
                         // The group stays visible when the binding fails, or when the value is
                         // anything other than false.
@@ -785,16 +785,16 @@ namespace MarketView
                         {
                             // These base abbreviations keep their full labels. Other children have
                             // the indicator label prefix removed.
-                            if (v.BaseAbbreviation is not (Character.ID or Character.A or Character.S or Character.F or Character.T or Character.U))
+                            if (groupIndicator.BaseAbbreviation is not (Character.ID or Character.A or Character.S or Character.F or Character.T or Character.U))
                             {
                                 var label = (ccm.Tag as ViewIndicatorItem).Name;
                                 var actualLabel = ccm.Tag as ViewIndicatorItem;
                                 var forcedHeading = actualLabel?.GetForcedHeading();
-                                if (label.StartsWith(v.Label))
+                                if (label.StartsWith(groupIndicator.Label))
                                 {
-                                    if (label != v.Label)
+                                    if (label != groupIndicator.Label)
                                     {
-                                        label = label.Replace(v.Label, "").Trim();
+                                        label = label.Replace(groupIndicator.Label, "").Trim();
                                     }
                                 }
                                 var shownLabel = (ccm.Label as string)?.Replace(ResourceStrings.Lookup(74646), ResourceStrings.Lookup(3682));
@@ -837,7 +837,7 @@ namespace MarketView
                                 // from the same indicator can be told apart.
                                 if (g.Count() > 1)
                                 {
-                                    ccm.Label = ($"{v.Label}.{forcedHeading}");
+                                    ccm.Label = ($"{groupIndicator.Label}.{forcedHeading}");
                                 }
                             }
                             xamDataPresenter.FieldLayouts[0].FieldItems.Add(ccm);
@@ -862,8 +862,8 @@ namespace MarketView
         {
             // Near-edge fixed fields are offset by int.MinValue so they sort ahead of all
             // scrollable fields while keeping their relative order.
-            var nn = items.OrderBy(x => x.FixedLocation != FixedFieldLocation.FixedToNearEdge ? x.Column : int.MinValue + x.Column).ToList();
-            NumberFields(nn);
+            var orderedFields = items.OrderBy(x => x.FixedLocation != FixedFieldLocation.FixedToNearEdge ? x.Column : int.MinValue + x.Column).ToList();
+            NumberFields(orderedFields);
         }
 
         public static void ReorderRecords(XamDataPresenter xamDataPresenter)
@@ -897,7 +897,7 @@ namespace MarketView
                     return null;
                 }
 
-                if (vi.ViewModelObject is not Column ViewModeledObject)
+                if (vi.ViewModelObject is not Column column)
                 {
                     Statics.LogMessage(string.Format("item is not a Column vi.ViewModelObject is {0}", vi.ViewModelObject?.GetType()));
                     return null;
@@ -905,40 +905,40 @@ namespace MarketView
 
                 // pathFormat is a format string whose {0} receives the item's AbbreviationHash to
                 // build the binding path.
-                var bd = new Binding { ValidatesOnNotifyDataErrors = false, Mode = BindingMode.OneWay, Path = new PropertyPath(string.Format(pathFormat, vi.AbbreviationHash)), };
+                var binding = new Binding { ValidatesOnNotifyDataErrors = false, Mode = BindingMode.OneWay, Path = new PropertyPath(string.Format(pathFormat, vi.AbbreviationHash)), };
                 var width = new FieldLength(1d, FieldLengthUnitType.Auto);
-                if (ViewModeledObject.Width != -1) width = new FieldLength(ViewModeledObject.Width);
+                if (column.Width != -1) width = new FieldLength(column.Width);
                 var isFlagged = IsViewFlagSet(vi);
-                var fi = new Field
+                var field = new Field
                 {
                     Label = vi.GetHeading(),
-                    Column = ViewModeledObject.Ordinal,
+                    Column = column.Ordinal,
                     Name = name,
                     BindingType = BindingType.UseAlternateBinding,
-                    AlternateBinding = bd,
+                    AlternateBinding = binding,
                     AlternateBindingRetentionMode = BindingRetentionMode.Retain,
-                    FixedLocation = isFlagged || ViewModeledObject.IsPinned ? FixedFieldLocation.FixedToNearEdge : FixedFieldLocation.Scrollable,
+                    FixedLocation = isFlagged || column.IsPinned ? FixedFieldLocation.FixedToNearEdge : FixedFieldLocation.Scrollable,
                     Tag = vi,
                     Width = width,
                     TextWrapping = TextWrapping.WrapWithOverflow
                 };
-                fi.Settings.AllowResize = true;
+                field.Settings.AllowResize = true;
                 // Operator precedence makes this (!isFlagged && IsPinned), so only unflagged
                 // pinned columns can be fixed by the user.
-                fi.Settings.AllowFixing = !isFlagged && ViewModeledObject.IsPinned ? AllowFieldFixing.Near : AllowFieldFixing.No;
-                fi.Settings.AllowRecordFiltering = true;
-                fi.Settings.CellValuePresenterStyle = cellStyle;
-                fi.Settings.LabelPresenterStyle = labelStyle;
-                fi.Settings.AllowSummaries = true;
+                field.Settings.AllowFixing = !isFlagged && column.IsPinned ? AllowFieldFixing.Near : AllowFieldFixing.No;
+                field.Settings.AllowRecordFiltering = true;
+                field.Settings.CellValuePresenterStyle = cellStyle;
+                field.Settings.LabelPresenterStyle = labelStyle;
+                field.Settings.AllowSummaries = true;
                 if (vi.EditAsType.IsDefined())
                 {
                     // Type.GetType returns null for a name it cannot resolve, which leaves
                     // DataType unset.
-                    fi.DataType = Type.GetType(vi.EditAsType);
-                    fi.Settings.EditAsType = fi.DataType;
+                    field.DataType = Type.GetType(vi.EditAsType);
+                    field.Settings.EditAsType = field.DataType;
                 }
-                _ = BindingOperations.SetBinding(fi, FieldItem.VisibilityProperty, IndicatorHelpers.CreateBinding(vi));
-                return fi;
+                _ = BindingOperations.SetBinding(field, FieldItem.VisibilityProperty, IndicatorHelpers.CreateBinding(vi));
+                return field;
             }
             catch (Exception ex)
             {
