@@ -105,7 +105,7 @@ namespace MarketView
 			{
 				var dataResource = (axis == AxisType.Left) ? "LeftIdxLabel" : "RightIdxLabel";
 				lbl = new ContentControl() { ToolTip = label, ContentTemplate = (DataTemplate)drawingCanvas2.Resources[dataResource] };
-				int xz = drawingCanvas2.Children.Add(lbl);
+				drawingCanvas2.Children.Add(lbl);
 			}
 			lbl.DataContext = new KeyValuePair<string, string>(color, caption);
 
@@ -142,7 +142,7 @@ namespace MarketView
 				// New right-axis labels start hidden and become visible only once they have a
 				// valid position, so a label never shows at the canvas origin.
 				lbl = new ContentControl() { ToolTip = label, ContentTemplate = drawingCanvas2.FindResource("RightAxisValueLabel") as DataTemplate, Visibility = Visibility.Hidden };
-				int xz = drawingCanvas2.Children.Add(lbl);
+				drawingCanvas2.Children.Add(lbl);
 			}
 			lbl.DataContext = new KeyValuePair<string, string>(color, caption);
 
@@ -199,7 +199,7 @@ namespace MarketView
 				// pctOTM do not refresh an existing box's data.
 				if (viewModel.IsStrikePricesDeltaLicensed)
 					strkLbl.SetData(opts, pctOTM, left, right, viewModel.StrikePricesDeltaFormat);
-				int xz = DrawingCanvas.Children.Add(strkLbl);
+				DrawingCanvas.Children.Add(strkLbl);
 			}
 			var prev = plotGrid.TranslatePoint(new Point(0, 0), DrawingCanvas);
 			var post = plotGrid.TranslatePoint(new Point(plotGrid.ActualWidth, plotGrid.ActualHeight), DrawingCanvas);

@@ -34,58 +34,58 @@ namespace MarketView
         internal static bool IsRawStyleText(this string a) => LinqHelper.IsAny(a) ? !a.HasStyleKeyPrefix() : false;
         internal static Style ParseStyleOrDefault(this string a, Style b) => IsRawStyleText(a) ? ParseStyleText(a, b) ?? b : b;
 
-        internal static Style ParseStyleText(string a, Style b)
+        internal static Style ParseStyleText(string styleText, Style baseStyle)
         {
             try
             {
                 // The prefix string marks a keyed style reference, not markup, so there is nothing
                 // to parse.
-                if (string.IsNullOrEmpty(a) || b == null || a == StyleKeyPrefix)
+                if (string.IsNullOrEmpty(styleText) || baseStyle == null || styleText == StyleKeyPrefix)
                     return null;
 
-                XmlDocument c = new XmlDocument();
-                c.LoadXml(a);
-                var d = XamlReader.Load(new XmlNodeReader(c));
-                if (d is Style)
-                    return d as Style;
+                XmlDocument document = new XmlDocument();
+                document.LoadXml(styleText);
+                var parsed = XamlReader.Load(new XmlNodeReader(document));
+                if (parsed is Style)
+                    return parsed as Style;
 
-                // Markup may hold just a setter list; it is wrapped in a new style based on b, so
-                // b supplies every property the list leaves out.
-                if (d is SetterBaseCollection)
+                // Markup may hold just a setter list; it is wrapped in a new style based on baseStyle, so
+                // baseStyle supplies every property the list leaves out.
+                if (parsed is SetterBaseCollection)
                 {
-                    Style e = new Style(b.TargetType);
-                    e.BasedOn = b;
-                    (d as SetterBaseCollection).ForEach(e.Setters.Add);
-                    return e;
+                    Style wrapped = new Style(baseStyle.TargetType);
+                    wrapped.BasedOn = baseStyle;
+                    (parsed as SetterBaseCollection).ForEach(wrapped.Setters.Add);
+                    return wrapped;
                 }
 
                 return null;
             }
             catch (Exception e)
             {
-                LogManager.ReportHandled(e, $"NOTE: Couldn't parse {a}");
+                LogManager.ReportHandled(e, $"NOTE: Couldn't parse {styleText}");
                 return null;
             }
         }
 
-        internal static SetterBaseCollection ParseSetters(string a)
+        internal static SetterBaseCollection ParseSetters(string styleText)
         {
             try
             {
-                if (string.IsNullOrEmpty(a))
+                if (string.IsNullOrEmpty(styleText))
                     return null;
 
-                XmlDocument x = new XmlDocument();
-                x.LoadXml(a);
-                var o = XamlReader.Load(new XmlNodeReader(x));
-                if (o is Style)
-                    return (o as Style).Setters;
+                XmlDocument document = new XmlDocument();
+                document.LoadXml(styleText);
+                var parsed = XamlReader.Load(new XmlNodeReader(document));
+                if (parsed is Style)
+                    return (parsed as Style).Setters;
 
-                return o as SetterBaseCollection;
+                return parsed as SetterBaseCollection;
             }
             catch (Exception e)
             {
-                LogManager.ReportHandled(e, $"NOTE: Couldn't parse {a}");
+                LogManager.ReportHandled(e, $"NOTE: Couldn't parse {styleText}");
                 return null;
             }
         }
@@ -94,31 +94,31 @@ namespace MarketView
         #region StyleHelpers
 
         #region StyleToCode
-        internal static string SerializeStyle(object a)
+        internal static string SerializeStyle(object style)
         {
-            var x = new XmlWriterSettings();
-            x.ConformanceLevel = ConformanceLevel.Fragment;
-            x.Indent = false;
-            x.NamespaceHandling = NamespaceHandling.OmitDuplicates;
-            x.NewLineHandling = NewLineHandling.None;
-            x.OmitXmlDeclaration = false;
+            var settings = new XmlWriterSettings();
+            settings.ConformanceLevel = ConformanceLevel.Fragment;
+            settings.Indent = false;
+            settings.NamespaceHandling = NamespaceHandling.OmitDuplicates;
+            settings.NewLineHandling = NewLineHandling.None;
+            settings.OmitXmlDeclaration = false;
 
             // Only the setters are written, not the Style element, so the text reads back through
             // the SetterBaseCollection branch of ParseStyleText. A non-Style argument throws
             // NullReferenceException.
-            SetterBaseCollection o = (a as Style).Setters;
-            var b = new StringBuilder();
+            SetterBaseCollection setters = (style as Style).Setters;
+            var builder = new StringBuilder();
 
-            using (var c = XmlWriter.Create(b, x))
+            using (var writer = XmlWriter.Create(builder, settings))
             {
-                var i = new XamlDesignerSerializationManager(c);
+                var manager = new XamlDesignerSerializationManager(writer);
                 // Expression mode writes markup extensions such as DynamicResource as expressions,
                 // not their current resolved values.
-                i.XamlWriterMode = XamlWriterMode.Expression;
-                XamlWriter.Save(o, i);
-                c.Flush();
+                manager.XamlWriterMode = XamlWriterMode.Expression;
+                XamlWriter.Save(setters, manager);
+                writer.Flush();
             }
-            return b.ToString();
+            return builder.ToString();
         }
         #endregion StyleToCode
 
