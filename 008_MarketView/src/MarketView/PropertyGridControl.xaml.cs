@@ -277,15 +277,15 @@ namespace MarketView
                     newProp.PropertyChanged += (newProp_PropertyChanged);
                 }
             }
-            string var = parent.ObjectName;
-            if (!string.IsNullOrEmpty(var))
+            string objectName = parent.ObjectName;
+            if (!string.IsNullOrEmpty(objectName))
             {
                 if (!string.IsNullOrEmpty(header))
                 {
                     // For example, header "Chart" and Id "5" give the ObjectName "Chartid:5".
                     // Without a header, the bare Id is kept.
-                    var = String.Concat(header, "id:", parent.ObjectName);
-                    parent.ObjectName = var;
+                    objectName = String.Concat(header, "id:", parent.ObjectName);
+                    parent.ObjectName = objectName;
                 }
             }
             return parent;

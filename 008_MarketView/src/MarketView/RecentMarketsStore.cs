@@ -47,28 +47,28 @@ namespace MarketView
         /// Puts the chart and/or grid entry for the market at the front; a null market or a kind
         /// with neither flag leaves the list unchanged.
         /// </summary>
-        public void UpdateRecentMarkets(ViewSymbol vMkt, ViewKind defKind)
+        public void UpdateRecentMarkets(ViewSymbol symbol, ViewKind defKind)
         {
             try
             {
-                var lstToRemove = new List<RecentMarket>();
+                var newEntries = new List<RecentMarket>();
                 if (defKind.HasFlag(ViewKind.Chart))
                 {
-                    var c = RecentMarket.FromViewSymbol(vMkt, false);
-                    if (c != null)
-                        lstToRemove.Add(c);
+                    var chartEntry = RecentMarket.FromViewSymbol(symbol, false);
+                    if (chartEntry != null)
+                        newEntries.Add(chartEntry);
                 }
                 if (defKind.HasFlag(ViewKind.Grid))
                 {
-                    var g = RecentMarket.FromViewSymbol(vMkt, true);
-                    if (g != null)
-                        lstToRemove.Add(g);
+                    var gridEntry = RecentMarket.FromViewSymbol(symbol, true);
+                    if (gridEntry != null)
+                        newEntries.Add(gridEntry);
                 }
-                if (lstToRemove.IsAny())
+                if (newEntries.IsAny())
                 {
                     // New entries come first, so DistinctBy keeps them and drops older copies with
                     // the same name and view kind.
-                    var currentCollection = lstToRemove.Concat(this.RecentOpenMarkets).DistinctBy(v => v.Name + "|" + v.IsGrid.ToString()).ToArray();
+                    var currentCollection = newEntries.Concat(this.RecentOpenMarkets).DistinctBy(v => v.Name + "|" + v.IsGrid.ToString()).ToArray();
                     // Trims to the configured size, for example 12 entries kept at 10 drops the
                     // two oldest. This does not notify or save; call RaiseChanged for that.
                     this.RecentOpenMarkets = currentCollection.Take(ModelView.Properties.Settings.Default.RecentItemsToKeep).ToArray();
@@ -86,10 +86,10 @@ namespace MarketView
         /// </summary>
         public void RaiseChanged()
         {
-            var clb = OnChanged;
-            if (clb != null)
+            var handler = OnChanged;
+            if (handler != null)
             {
-                clb(this, EventArgs.Empty);
+                handler(this, EventArgs.Empty);
             }
             SaveChanges();
         }

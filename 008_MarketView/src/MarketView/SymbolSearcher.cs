@@ -49,9 +49,9 @@ namespace MarketView
             }
             // ToList forces the lazy search to run now, while SearchQueryOverride still holds the
             // trimmed query; clearing it first would make the deferred predicate see null.
-            var rt = Search(items, viewModel.SearchMethod).ToList();
+            var results = Search(items, viewModel.SearchMethod).ToList();
             viewModel.SearchQueryOverride = null;
-            return rt;
+            return results;
         }
 
         /// <summary>
