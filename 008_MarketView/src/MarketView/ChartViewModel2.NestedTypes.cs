@@ -45,8 +45,8 @@ namespace MarketView
     {
       if (this.owner.ViewBars == null)
       return (Bar1: (Shared.IBar) null, Bar2: (Shared.IBar) null);
-      Shared.IBar previousBar = (Shared.IBar) null;
-      Shared.IBar lastBar = (Shared.IBar) null;
+      Shared.IBar previousBar = null;
+      Shared.IBar lastBar = null;
       // Sorting by date lets the PageEnd and date checks below stop the loop early. OrderBy is
       // stable, so bars with equal dates keep their ViewBars order. The selector is created on
       // first use and then reused.

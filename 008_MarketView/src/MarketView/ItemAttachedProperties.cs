@@ -142,7 +142,7 @@ namespace MarketView
 	
 		public static System.Windows.Media.Brush GetNegativeBrush(DependencyObject obj)
 		{
-			return (System.Windows.Media.Brush)(System.Windows.Media.Brush)obj.GetValue(ItemAttachedProperties.NegativeBrushProperty);
+			return (System.Windows.Media.Brush)obj.GetValue(ItemAttachedProperties.NegativeBrushProperty);
 		}
 	
 		public static void SetNegativeBrush(DependencyObject obj, System.Windows.Media.Brush value)
@@ -152,7 +152,7 @@ namespace MarketView
 	
 		public static System.Windows.Media.Brush GetNeutralBrush(DependencyObject obj)
 		{
-			return (System.Windows.Media.Brush)(System.Windows.Media.Brush)obj.GetValue(ItemAttachedProperties.NeutralBrushProperty);
+			return (System.Windows.Media.Brush)obj.GetValue(ItemAttachedProperties.NeutralBrushProperty);
 		}
 	
 		public static void SetNeutralBrush(DependencyObject obj, System.Windows.Media.Brush value)
@@ -203,7 +203,7 @@ namespace MarketView
 		/// </summary>
 		public static System.Windows.Media.SolidColorBrush GetNegativeBrush2(DependencyObject obj)
 		{
-			return (System.Windows.Media.SolidColorBrush)(System.Windows.Media.SolidColorBrush)obj.GetValue(ItemAttachedProperties.NegativeBrush2Property);
+			return (System.Windows.Media.SolidColorBrush)obj.GetValue(ItemAttachedProperties.NegativeBrush2Property);
 		}
 	
 		public static void SetNegativeBrush2(DependencyObject obj, System.Windows.Media.SolidColorBrush value)
@@ -213,7 +213,7 @@ namespace MarketView
 	
 		public static System.Windows.Media.SolidColorBrush GetPositiveBrush2(DependencyObject obj)
 		{
-			return (System.Windows.Media.SolidColorBrush)(System.Windows.Media.SolidColorBrush)obj.GetValue(ItemAttachedProperties.PositiveBrush2Property);
+			return (System.Windows.Media.SolidColorBrush)obj.GetValue(ItemAttachedProperties.PositiveBrush2Property);
 		}
 	
 		public static void SetPositiveBrush2(DependencyObject obj, System.Windows.Media.SolidColorBrush value)
