@@ -36,9 +36,9 @@ namespace MarketView
             }
         }
 
-        static private void ApplyChartIndicators(DataModel.Chart chart2, List<ViewIndicator> indicators)
+        static private void ApplyChartIndicators(DataModel.Chart chart, List<ViewIndicator> indicators)
         {
-            bool isGridEntity        = chart2 is DataModel.IGridView;
+            bool isGridEntity        = chart is DataModel.IGridView;
             bool isIntellispanEntity = false;
 
             foreach (ViewIndicator vi in indicators)
@@ -46,7 +46,7 @@ namespace MarketView
                 // Only chart-attached items whose entity is a Line are kept; OfType drops any
                 // other entity type.
                 var linesToAdd = (from i in vi.IndicatorItems where i.Chart != null select i.Entity).OfType<DataModel.Line>().ToList();
-                bool isPremise = chart2.HasIndicator(vi.Indicator) || chart2.AddIndicator(vi.Indicator);
+                bool isPremise = chart.HasIndicator(vi.Indicator) || chart.AddIndicator(vi.Indicator);
 
                 // Create a Line for each indicator item and add it to the chart
                 foreach (DataModel.Line line in linesToAdd)
@@ -56,7 +56,7 @@ namespace MarketView
                     // instance rather than the indicator item's.
                     dupline.Copy(line);
 
-                    bool success = chart2.AddLine(dupline);
+                    bool success = chart.AddLine(dupline);
                 }
             }
         }
@@ -77,28 +77,27 @@ namespace MarketView
             {
                 // Resolving maps the edited tree item to the instance held by the shared indicator
                 // collection, so changes land on the stored original.
-                ModelView.Models.TreeViewIndicator tempTreeViewIndicator = ModelView.ViewModels.IndicatorCollectionViewModel.Instance.ResolveIndicator(treeViewIndicator);
+                ModelView.Models.TreeViewIndicator resolvedIndicator = ModelView.ViewModels.IndicatorCollectionViewModel.Instance.ResolveIndicator(treeViewIndicator);
 
                 // if indicator is copied/pasted and then changed, Indicator and Label are kept in sync, instead of using the original.
                 if (treeViewIndicator.IsACopy) {
                     // The pasted indicator's copy overwrites the resolved original, so later edits
                     // to the copy never alias the original instance; the label is then carried
                     // over to match.
-                    tempTreeViewIndicator.Indicator.Copy(new DataModel.Indicator(treeViewIndicator.Indicator));
-                    tempTreeViewIndicator.Label = treeViewIndicator.Label;
+                    resolvedIndicator.Indicator.Copy(new DataModel.Indicator(treeViewIndicator.Indicator));
+                    resolvedIndicator.Label = treeViewIndicator.Label;
                 }
 
                 // Highlights are reset on the resolved indicator, not the edited copy, because the
                 // resolved one is what gets applied as the new source.
-                ResetItemHighlights(tempTreeViewIndicator);
-                ApplySource(tempTreeViewIndicator, true);
+                ResetItemHighlights(resolvedIndicator);
+                ApplySource(resolvedIndicator, true);
 
                 this.OnPropertyChangedEx("ViewIndicatorClick", "SelectedIndicator", "CurrentSelectedIndicator");
             }
             else if (source is ChartViewModel2 || source is ModelView.ViewModels.GridViewModel)
             {
-                DataModel.Template pTempTemplate = (source as IChartTab)?.Template;
-                ApplySource(pTempTemplate, true);
+                ApplySource((source as IChartTab)?.Template, true);
             }
             else
             {  // unknown object

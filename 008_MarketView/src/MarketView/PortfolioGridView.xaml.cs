@@ -279,30 +279,30 @@ namespace MarketView
 
 		private static DependencyObject FindChildOfType(DependencyObject from, Type type)
 		{
-			DependencyObject ret = null;
+			DependencyObject found = null;
 			if (from != null)
 			{
-				int nChildCount = VisualTreeHelper.GetChildrenCount(from);
-				for (int i = 0; i < nChildCount; ++i)
+				int childCount = VisualTreeHelper.GetChildrenCount(from);
+				for (int i = 0; i < childCount; ++i)
 				{
-					DependencyObject ChildItem = VisualTreeHelper.GetChild(from, i);
+					DependencyObject child = VisualTreeHelper.GetChild(from, i);
 					// Matches the exact type only; subclasses of the requested type are not found.
 					// The search is depth-first and returns the first hit.
-					if (ChildItem.GetType() == type)
+					if (child.GetType() == type)
 					{
-						ret = ChildItem;
+						found = child;
 						break;
 					}
 
-					ret = FindChildOfType(ChildItem, type);
-					if (ret != null)
+					found = FindChildOfType(child, type);
+					if (found != null)
 					{
 						break;
 					}
 				}
 			}
 
-			return ret;
+			return found;
 		}
 
 		/// <summary>
@@ -317,16 +317,16 @@ namespace MarketView
 			// initialised before the column order is applied.
 			DataTemplateProvider.InitializedComplete = true;
 
-			if (portfolioList.View is GridView g1)
+			if (portfolioList.View is GridView portfolioView)
 			{
-				ApplyPortfolioColumnOrder(PortfolioOptionsModel.Instance, g1);
-				AttachPortfolioHeaderHandlers(g1);
+				ApplyPortfolioColumnOrder(PortfolioOptionsModel.Instance, portfolioView);
+				AttachPortfolioHeaderHandlers(portfolioView);
 			}
 
-			if (openViewsList.View is GridView g2)
+			if (openViewsList.View is GridView openViewsView)
 			{
-				ApplyOpenViewsColumnOrder(OpenViewsOptionsModel.Instance, g2);
-				AttachOpenViewsHeaderHandlers(g2);
+				ApplyOpenViewsColumnOrder(OpenViewsOptionsModel.Instance, openViewsView);
+				AttachOpenViewsHeaderHandlers(openViewsView);
 			}
 		}
 

@@ -252,9 +252,9 @@ namespace MarketView
                         else
                         {
 
-                            Dictionary<long, string> possibleValues1 = Utility.Helpers.Functions.GetEnumAsDictionary(origProp.PropertyType, true);
+                            Dictionary<long, string> enumValues = Utility.Helpers.Functions.GetEnumAsDictionary(origProp.PropertyType, true);
                             Type t = Utility.Helpers.Functions.GetTypeWithoutChildName(origProp.PropertyType);
-                            foreach (KeyValuePair<long, string> pair in possibleValues1)
+                            foreach (KeyValuePair<long, string> pair in enumValues)
                             {
                                 // Exclusions are keyed by property Name but compared against the
                                 // option's display text, not its numeric value.
@@ -277,15 +277,15 @@ namespace MarketView
                     newProp.PropertyChanged += (newProp_PropertyChanged);
                 }
             }
-            string var = parent.ObjectName;
-            if (!string.IsNullOrEmpty(var))
+            string objectName = parent.ObjectName;
+            if (!string.IsNullOrEmpty(objectName))
             {
                 if (!string.IsNullOrEmpty(header))
                 {
                     // For example, header "Chart" and Id "5" give the ObjectName "Chartid:5".
                     // Without a header, the bare Id is kept.
-                    var = String.Concat(header, "id:", parent.ObjectName);
-                    parent.ObjectName = var;
+                    objectName = String.Concat(header, "id:", parent.ObjectName);
+                    parent.ObjectName = objectName;
                 }
             }
             return parent;
@@ -293,12 +293,12 @@ namespace MarketView
 
         private int GetPropertyOrder(PropertyDescriptor prop)
         {
-            int res = this.OrderedProperties.IndexOf(prop.Name);
+            int order = this.OrderedProperties.IndexOf(prop.Name);
             // Properties not in OrderedProperties get a large index and sort after all listed
             // ones. OrderBy is stable, so these keep their descriptor order among themselves.
-            if (res < 0)
-                res = 0x7fff;
-            return res;
+            if (order < 0)
+                order = 0x7fff;
+            return order;
         }
 
         void newProp_PropertyChanged(object sender, PropertyChangedEventArgs e)
@@ -333,12 +333,12 @@ namespace MarketView
                                 props = TypeDescriptor.GetProperties(TypeDescriptor.GetReflectionType(main.Parent));
                             }
                         }
-                        PropertyDescriptor[] temp = new PropertyDescriptor[props.Count];
-                        props.CopyTo(temp, 0);
+                        PropertyDescriptor[] descriptors = new PropertyDescriptor[props.Count];
+                        props.CopyTo(descriptors, 0);
 
                         // The descriptor is matched by Name, not DisplayName, because Name is what
                         // the entry stored when it was created.
-                        var found = temp.Where(a => a.Name.Equals(current.Name)).FirstOrDefault();
+                        var found = descriptors.Where(a => a.Name.Equals(current.Name)).FirstOrDefault();
                         Exception ex = null;
                         var newpv = current.Value as PossibleValue;
                         if (newpv != null)
