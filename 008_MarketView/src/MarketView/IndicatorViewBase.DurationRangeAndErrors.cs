@@ -52,7 +52,7 @@ namespace MarketView
 
             AddIndicators2(newIndicators);
 
-            // The column type sequence is compared before and after the changes to spot a change
+            // The sequence of column keys is compared before and after the changes to spot a change
             // in order or kind of columns even when no indicator was added or removed.
             var columnsAfter = GetColumns();
             bool lookBackChanged = string.Join("", columnsAfter.Select(dc => dc.ItemKey)) != columnKeysBefore;
