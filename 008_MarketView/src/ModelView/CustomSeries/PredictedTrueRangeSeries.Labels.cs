@@ -17,30 +17,30 @@ namespace ModelView.CustomSeries
 		private void ArrangeLabels(double max, IEnumerable<IBar> all, AnnotatedBarSlot pMaximumHighValue, AnnotatedBarSlot pAverageHighValue, AnnotatedBarSlot pAverageLowValue, AnnotatedBarSlot pMaximumLowValue, AnnotatedBarSlot pMidPointHighValue,
 		                           AnnotatedBarSlot pMidPointLowValue)
 		{
-			var enumerables = LinqHelper.Enumerate(pMaximumHighValue, pAverageHighValue, pAverageLowValue);
-			var enumerable = LinqHelper.Enumerate(pMaximumLowValue, pMidPointHighValue, pMidPointLowValue);
+			var firstThree = LinqHelper.Enumerate(pMaximumHighValue, pAverageHighValue, pAverageLowValue);
+			var lastThree = LinqHelper.Enumerate(pMaximumLowValue, pMidPointHighValue, pMidPointLowValue);
 			// Union drops repeated references, so a slot passed twice is only moved once.
-			var distinct = enumerables.Union(enumerable);
+			var distinct = firstThree.Union(lastThree);
 			var maxWidth = distinct.Select(o => o.Placement.Width).Max();
 			// Labels are right-aligned 4 pixels past the widest one beyond max, but clamped to the
 			// viewport's right edge; e.g. max 500, widest 60 gives 564, cut to 540 if the viewport
 			// ends there.
 			double axisValue = max + maxWidth + 4;
 			Rect bounds = SeriesViewer.ViewportRect;
-			var space = Math.Min(axisValue, bounds.Right);
+			var labelRight = Math.Min(axisValue, bounds.Right);
 
 			foreach (var item in distinct)
-				SetPlacementX(item, space - item.Placement.Width);
+				SetPlacementX(item, labelRight - item.Placement.Width);
 
 			// Screen Y grows downward, so this is the pixel gap between the average-high line
 			// (below) and the maximum-high line (above); zero or negative when they touch or
 			// cross.
-			var difference = pAverageHighValue.Value.Y - pMaximumHighValue.Value.Y;
+			var highGap = pAverageHighValue.Value.Y - pMaximumHighValue.Value.Y;
 
 			// When the gap is no taller than the average-high label plus 4 pixels, that label is
 			// dropped and its neighbours are pushed apart: the maximum-high label is lifted 2
 			// pixels clear above its line, the average-low label sits 2 pixels below its own.
-			if (difference <= pAverageHighValue.Placement.Height + 4)
+			if (highGap <= pAverageHighValue.Placement.Height + 4)
 			{
 				pAverageHighValue.Element = null;
 
@@ -51,9 +51,9 @@ namespace ModelView.CustomSeries
 
 			// Same overlap rule for the mid-point pair, measured from mid-point high down to
 			// mid-point low.
-			var difference1 = pMidPointLowValue.Value.Y - pMidPointHighValue.Value.Y;
+			var midPointGap = pMidPointLowValue.Value.Y - pMidPointHighValue.Value.Y;
 
-			if (difference1 <= pMidPointHighValue.Placement.Height + 4)
+			if (midPointGap <= pMidPointHighValue.Placement.Height + 4)
 			{
 				pMidPointHighValue.Element = null;
 
@@ -84,7 +84,6 @@ namespace ModelView.CustomSeries
 				return null;
 
 			var row = new PredictionRow { Years = item.YearsAnalyzed };
-			PredictionRow result;
 			row.MonthYear = new DateTime(item.Year, item.Month, 1).ToString(ResourceStrings.Lookup(166341));
 			row.Move = item.Move.ToString();
 			row.Confidence = item.Confidence;
@@ -100,10 +99,9 @@ namespace ModelView.CustomSeries
 			row.MidPointHighValue = FormatValue(yAxis, chart, item.MiddleHighValue);
 			row.MidPointLow = string.Format(ResourceStrings.Lookup(167394), item.MiddleLow);
 			row.MidPointLowValue = FormatValue(yAxis, chart, item.MiddleLowValue);
-			result = row;
 
 			if (first == null)
-				return result;
+				return row;
 
 			// NaN means the bar has no value yet, so no tick is set.
 			if (!float.IsNaN(first.High))
@@ -111,16 +109,16 @@ namespace ModelView.CustomSeries
 				// A tick marks that the latest bar has reached the average high; the low test uses
 				// the average low the same way.
 				if (first.High >= item.AverageHighValue)
-					result.PredictedHightTest = "✓";
+					row.PredictedHightTest = "✓";
 			}
 
 			if (!float.IsNaN(first.Low))
 			{
 				if (first.Low <= item.AverageLowValue)
-					result.PredictedLowTest = "✓";
+					row.PredictedLowTest = "✓";
 			}
 
-			return result;
+			return row;
 		}
 
 		internal static int? MeasureTextLines(Rect bounds, int count, string text)

@@ -28,7 +28,7 @@ namespace ModelView.CustomSeries
 				{
 					case 0:
 					{
-						// Reset the series' range fields first, so a request with no matching
+						// Reset the series' range fields first, so a chart with no matching
 						// result leaves zeros and periodLength -1 rather than values from an
 						// earlier draw.
 						state = -1;
@@ -38,7 +38,7 @@ namespace ModelView.CustomSeries
 						series.periodLength = -1;
 						// History and future bars are joined with Union, so a bar present in both
 						// lists appears once.
-						bars = LinqHelper.WhereAssigned<IBar>(request.HistoryViewBars).Union(LinqHelper.WhereAssigned<IBar>(request.FutureViewBars)).ToList();
+						bars = LinqHelper.WhereAssigned<IBar>(chart.HistoryViewBars).Union(LinqHelper.WhereAssigned<IBar>(chart.FutureViewBars)).ToList();
 						int startIndex, length, period;
 						// No result range in the bars means nothing is drawn and the sequence is
 						// empty.
@@ -54,36 +54,36 @@ namespace ModelView.CustomSeries
 						// The right edge is the position just past the last bar, less one unit so
 						// it stays inside the range.
 						rightEdge = series.averageValue = ValueMapper.cf74c20d2d15aa6583d86c62ec355a958(SharedHolder066.c70d591113923c0909dd60fc40278639d(series), startIndex + length, xParams) - 1d;
-						entryX = ValueMapper.cf74c20d2d15aa6583d86c62ec355a958(series.yAxis, cf1ef4d5484a4d04d4cd4c2f20a11d444.cf74c20d2d15aa6583d86c62ec355a958(result), scalerParams);
-						series.maximumValue = entryX;
-						currentElement = series.CreateIndicatorMarker(request, leftEdge, rightEdge, entryX, ResourceStrings.Lookup(154976));
+						entryY = ValueMapper.cf74c20d2d15aa6583d86c62ec355a958(series.yAxis, cf1ef4d5484a4d04d4cd4c2f20a11d444.cf74c20d2d15aa6583d86c62ec355a958(result), scalerParams);
+						series.maximumValue = entryY;
+						currentElement = series.CreateIndicatorMarker(chart, leftEdge, rightEdge, entryY, ResourceStrings.Lookup(154976));
 						state = 1;
 						return true;
 					}
 					case 1:
 						state = -1;
-						exitX = ValueMapper.cf74c20d2d15aa6583d86c62ec355a958(series.yAxis, c96356852f1ef07fcfbb78c74fdbbd279.cf74c20d2d15aa6583d86c62ec355a958(result), scalerParams);
-						currentElement = series.CreateIndicatorMarker(request, leftEdge, rightEdge, exitX, ResourceStrings.Lookup(155004));
+						exitY = ValueMapper.cf74c20d2d15aa6583d86c62ec355a958(series.yAxis, c96356852f1ef07fcfbb78c74fdbbd279.cf74c20d2d15aa6583d86c62ec355a958(result), scalerParams);
+						currentElement = series.CreateIndicatorMarker(chart, leftEdge, rightEdge, exitY, ResourceStrings.Lookup(155004));
 						state = 2;
 						return true;
 					case 2:
 						state = -1;
 						// Midpoint of the two entry levels in mapped coordinates, e.g. 100 and 140
 						// give 120.
-						midX = (entryX + exitX) / 2d;
-						currentElement = series.CreateIndicatorMarker(request, leftEdge, rightEdge, midX, ResourceStrings.Lookup(155032));
+						midY = (entryY + exitY) / 2d;
+						currentElement = series.CreateIndicatorMarker(chart, leftEdge, rightEdge, midY, ResourceStrings.Lookup(155032));
 						state = 3;
 						return true;
 					case 3:
 						state = -1;
 						highY = ValueMapper.cf74c20d2d15aa6583d86c62ec355a958(series.yAxis, c9b0e5b0eb480f0900bb2b2f0746390c1.cf74c20d2d15aa6583d86c62ec355a958(result), scalerParams);
-						currentElement = series.CreateIndicatorMarker(request, leftEdge, rightEdge, highY, ResourceStrings.Lookup(155019));
+						currentElement = series.CreateIndicatorMarker(chart, leftEdge, rightEdge, highY, ResourceStrings.Lookup(155019));
 						state = 4;
 						return true;
 					case 4:
 						state = -1;
 						lowY = ValueMapper.cf74c20d2d15aa6583d86c62ec355a958(series.yAxis, SingletonHolder0934.cf74c20d2d15aa6583d86c62ec355a958(result), scalerParams);
-						currentElement = series.CreateIndicatorMarker(request, leftEdge, rightEdge, lowY, ResourceStrings.Lookup(154991));
+						currentElement = series.CreateIndicatorMarker(chart, leftEdge, rightEdge, lowY, ResourceStrings.Lookup(154991));
 						state = 5;
 						return true;
 					case 5:
@@ -91,44 +91,44 @@ namespace ModelView.CustomSeries
 						// Midpoint of the two extreme levels, computed the same way from highY and
 						// lowY.
 						closeMidY = (lowY + highY) / 2d;
-						currentElement = series.CreateIndicatorMarker(request, leftEdge, rightEdge, closeMidY, ResourceStrings.Lookup(155047));
+						currentElement = series.CreateIndicatorMarker(chart, leftEdge, rightEdge, closeMidY, ResourceStrings.Lookup(155047));
 						state = 6;
 						return true;
 					case 6:
 					{
 						state = -1;
-						// Labels and leader lines are produced only when isAscending is set;
+						// Labels and leader lines are produced only when showLabels is set;
 						// otherwise the sequence ends after the six markers.
-						if (!isAscending)
+						if (!showLabels)
 							return false;
 						// Label width is half the gap between high and exit levels less 6, clamped
 						// to 6..12; for a gap of 30 this gives (30 - 6) / 2 = 12.
-						double labelWidth = Math.Max(6d, Math.Min(12d, SharedHolder0592.c70d591113923c0909dd60fc40278639d((highY - exitX - 6d) / 2d)));
+						double labelWidth = Math.Max(6d, Math.Min(12d, SharedHolder0592.c70d591113923c0909dd60fc40278639d((highY - exitY - 6d) / 2d)));
 
-						FrameworkElement entryLabel = series.CreateLegendItem(string.Format(ResourceStrings.Lookup(216674), c5a2ee0d6389a75221a6bdc83dcdadc87.cf74c20d2d15aa6583d86c62ec355a958(result), FormatValue(series.yAxis, request, cf1ef4d5484a4d04d4cd4c2f20a11d444.cf74c20d2d15aa6583d86c62ec355a958(result))), labelWidth, true);
+						FrameworkElement entryLabel = series.CreateLegendItem(string.Format(ResourceStrings.Lookup(216674), c5a2ee0d6389a75221a6bdc83dcdadc87.cf74c20d2d15aa6583d86c62ec355a958(result), FormatValue(series.yAxis, chart, cf1ef4d5484a4d04d4cd4c2f20a11d444.cf74c20d2d15aa6583d86c62ec355a958(result))), labelWidth, true);
 						entryLabel.SetBinding(UIElement.VisibilityProperty, series.CreateItemBinding(c3e761d3e148e15527068272970d91989.cf74c20d2d15aa6583d86c62ec355a958(series.indicatorItems, ResourceStrings.Lookup(154976))));
-						AnnotatedBarSlot entrySlot = series.CreateAnnotation(entryLabel, leftEdge, rightEdge, entryX, false);
+						AnnotatedBarSlot entrySlot = series.CreateAnnotation(entryLabel, leftEdge, rightEdge, entryY, false);
 
-						FrameworkElement exitLabel = series.CreateLegendItem(string.Format(ResourceStrings.Lookup(216715), c35f2f8790d9596ca58d3d5e81b204d65.cf74c20d2d15aa6583d86c62ec355a958(result), FormatValue(series.yAxis, request, c96356852f1ef07fcfbb78c74fdbbd279.cf74c20d2d15aa6583d86c62ec355a958(result))), labelWidth, true);
+						FrameworkElement exitLabel = series.CreateLegendItem(string.Format(ResourceStrings.Lookup(216715), c35f2f8790d9596ca58d3d5e81b204d65.cf74c20d2d15aa6583d86c62ec355a958(result), FormatValue(series.yAxis, chart, c96356852f1ef07fcfbb78c74fdbbd279.cf74c20d2d15aa6583d86c62ec355a958(result))), labelWidth, true);
 						exitLabel.SetBinding(UIElement.VisibilityProperty, series.CreateItemBinding(c3e761d3e148e15527068272970d91989.cf74c20d2d15aa6583d86c62ec355a958(series.indicatorItems, ResourceStrings.Lookup(155004))));
-						AnnotatedBarSlot exitSlot = series.CreateAnnotation(exitLabel, leftEdge, rightEdge, exitX, false);
+						AnnotatedBarSlot exitSlot = series.CreateAnnotation(exitLabel, leftEdge, rightEdge, exitY, false);
 
-						FrameworkElement midLabel = series.CreateLegendItem(string.Format(ResourceStrings.Lookup(216756), ChartFormats.cf74c20d2d15aa6583d86c62ec355a958(result), FormatValue(series.yAxis, request, c3ba671f1aaaf1c30056218bbf7b07f3d.cf74c20d2d15aa6583d86c62ec355a958(result))), labelWidth, false);
+						FrameworkElement midLabel = series.CreateLegendItem(string.Format(ResourceStrings.Lookup(216756), ChartFormats.cf74c20d2d15aa6583d86c62ec355a958(result), FormatValue(series.yAxis, chart, c3ba671f1aaaf1c30056218bbf7b07f3d.cf74c20d2d15aa6583d86c62ec355a958(result))), labelWidth, false);
 						midLabel.SetBinding(UIElement.VisibilityProperty, series.CreateItemBinding(c3e761d3e148e15527068272970d91989.cf74c20d2d15aa6583d86c62ec355a958(series.indicatorItems, ResourceStrings.Lookup(155032))));
-						AnnotatedBarSlot midSlot = series.CreateAnnotation(midLabel, leftEdge, rightEdge, midX, false);
+						AnnotatedBarSlot midSlot = series.CreateAnnotation(midLabel, leftEdge, rightEdge, midY, false);
 
-						FrameworkElement highLabel = series.CreateLegendItem(string.Format(ResourceStrings.Lookup(216797), ce9fddc6eb3a34ef8687c7911bb2ca757.cf74c20d2d15aa6583d86c62ec355a958(result), FormatValue(series.yAxis, request, c9b0e5b0eb480f0900bb2b2f0746390c1.cf74c20d2d15aa6583d86c62ec355a958(result))), labelWidth, true);
+						FrameworkElement highLabel = series.CreateLegendItem(string.Format(ResourceStrings.Lookup(216797), ce9fddc6eb3a34ef8687c7911bb2ca757.cf74c20d2d15aa6583d86c62ec355a958(result), FormatValue(series.yAxis, chart, c9b0e5b0eb480f0900bb2b2f0746390c1.cf74c20d2d15aa6583d86c62ec355a958(result))), labelWidth, true);
 						highLabel.SetBinding(UIElement.VisibilityProperty, series.CreateItemBinding(c3e761d3e148e15527068272970d91989.cf74c20d2d15aa6583d86c62ec355a958(series.indicatorItems, ResourceStrings.Lookup(155019))));
 						// The extreme-level annotations pass true and the entry-level ones false
 						// as the last argument, so the two groups are treated differently by
 						// CreateAnnotation.
 						AnnotatedBarSlot highSlot = series.CreateAnnotation(highLabel, leftEdge, rightEdge, highY, true);
 
-						FrameworkElement lowLabel = series.CreateLegendItem(string.Format(ResourceStrings.Lookup(216838), InstanceHolder1213.cf74c20d2d15aa6583d86c62ec355a958(result), FormatValue(series.yAxis, request, SingletonHolder0934.cf74c20d2d15aa6583d86c62ec355a958(result))), labelWidth, true);
+						FrameworkElement lowLabel = series.CreateLegendItem(string.Format(ResourceStrings.Lookup(216838), InstanceHolder1213.cf74c20d2d15aa6583d86c62ec355a958(result), FormatValue(series.yAxis, chart, SingletonHolder0934.cf74c20d2d15aa6583d86c62ec355a958(result))), labelWidth, true);
 						lowLabel.SetBinding(UIElement.VisibilityProperty, series.CreateItemBinding(c3e761d3e148e15527068272970d91989.cf74c20d2d15aa6583d86c62ec355a958(series.indicatorItems, ResourceStrings.Lookup(154991))));
 						AnnotatedBarSlot lowSlot = series.CreateAnnotation(lowLabel, leftEdge, rightEdge, lowY, true);
 
-						FrameworkElement closeMidLabel = series.CreateLegendItem(string.Format(ResourceStrings.Lookup(216879), c876445431ae328b1af771ee58e334ac2.cf74c20d2d15aa6583d86c62ec355a958(result), FormatValue(series.yAxis, request, SharedHolder0362.cf74c20d2d15aa6583d86c62ec355a958(result))), labelWidth, false);
+						FrameworkElement closeMidLabel = series.CreateLegendItem(string.Format(ResourceStrings.Lookup(216879), c876445431ae328b1af771ee58e334ac2.cf74c20d2d15aa6583d86c62ec355a958(result), FormatValue(series.yAxis, chart, SharedHolder0362.cf74c20d2d15aa6583d86c62ec355a958(result))), labelWidth, false);
 						closeMidLabel.SetBinding(UIElement.VisibilityProperty, series.CreateItemBinding(c3e761d3e148e15527068272970d91989.cf74c20d2d15aa6583d86c62ec355a958(series.indicatorItems, ResourceStrings.Lookup(155047))));
 						AnnotatedBarSlot closeMidSlot = series.CreateAnnotation(closeMidLabel, leftEdge, rightEdge, closeMidY, true);
 
@@ -222,7 +222,7 @@ namespace ModelView.CustomSeries
 
 			void IEnumerator.Reset()
 			{
-				// The sequence rebuilds its state from the request on first call and cannot be
+				// The sequence rebuilds its state from the chart on first call and cannot be
 				// rewound.
 				throw new NotSupportedException();
 			}

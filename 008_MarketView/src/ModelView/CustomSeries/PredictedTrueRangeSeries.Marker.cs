@@ -17,7 +17,7 @@ namespace ModelView.CustomSeries
         /// Yields the bubble, then the value label, then the caption, so the label is drawn over
         /// the bubble. Nothing is yielded when no usable bar is found.
         /// </summary>
-        private IEnumerable<FrameworkElement> GetMarker(ChartViewModel2 layout)
+        private IEnumerable<FrameworkElement> GetMarker(ChartViewModel2 chartViewModel)
         {
             var formatter = new BrushLabelFormatter();
 
@@ -25,17 +25,17 @@ namespace ModelView.CustomSeries
             int barTickIndex = -1;
             // Future bars that have a close take precedence; history bars are searched only when
             // none exists.
-            var lastFutureBar = layout.FutureViewBars.LastOrDefault(DelegateCache.Instance.HasNonNullCloseFlag);
-            if (lastFutureBar != null)
+            var lastBar = chartViewModel.FutureViewBars.LastOrDefault(DelegateCache.Instance.HasNonNullCloseFlag);
+            if (lastBar != null)
             {
-                barTickIndex = layout.FutureViewBars.IndexOf(lastFutureBar);
+                barTickIndex = chartViewModel.FutureViewBars.IndexOf(lastBar);
             }
             else
             {
-                lastFutureBar = layout.HistoryViewBars.LastOrDefault(DelegateCache.Instance.IsNotNullBar);
-                if (lastFutureBar != null)
+                lastBar = chartViewModel.HistoryViewBars.LastOrDefault(DelegateCache.Instance.IsNotNullBar);
+                if (lastBar != null)
                 {
-                    barTickIndex = layout.HistoryViewBars.IndexOf(lastFutureBar);
+                    barTickIndex = chartViewModel.HistoryViewBars.IndexOf(lastBar);
                 }
             }
 
@@ -46,10 +46,10 @@ namespace ModelView.CustomSeries
             ScalerParams xScaler = new ScalerParams(SeriesViewer.WindowRect, Viewport, XAxis.IsInverted);
             ScalerParams yScaler = new ScalerParams(SeriesViewer.WindowRect, Viewport, yAxis.IsInverted);
 
-            var valueY = YAxis.GetScaledValue(lastFutureBar.Close, yScaler);
+            var valueY = YAxis.GetScaledValue(lastBar.Close, yScaler);
             // Adding 0.5 puts the bubble at the centre of the bar's category slot, not at its left
             // edge.
-            var cenX = XAxis.GetScaledValue(barTickIndex + 0.5, xScaler);
+            var centerX = XAxis.GetScaledValue(barTickIndex + 0.5, xScaler);
 
             formatter.Foreground = this.NeutralBrush;
 
@@ -61,16 +61,16 @@ namespace ModelView.CustomSeries
             formatter.AltFontSize = 16 * height / 25;
             formatter.FontSize = 14 * height / 25;
 
-            var duration = CreateTextBlock(ResourceStrings.Lookup(117358), formatter.ApplyBrushStyle);
+            var caption = CreateTextBlock(ResourceStrings.Lookup(117358), formatter.ApplyBrushStyle);
 
             var circle = CreateEllipse(height);
             circle.Fill = formatter.Foreground;
             circle.Stroke = Brushes.White;
             circle.StrokeThickness = 3;
 
-            double left = cenX;
+            double left = centerX;
             double top = valueY - height - 6;
-            var size = duration.DesiredSize;
+            var size = caption.DesiredSize;
             // The width covers the caption, a 6-pixel gap and the bubble's diameter, with the
             // bubble at the right end.
             double width = size.Width + 6 + height;
@@ -89,20 +89,20 @@ namespace ModelView.CustomSeries
             Canvas.SetLeft(circle, circleLeft);
             Canvas.SetTop(circle, top);
 
-            var trueRange = CreateTextBlock(ResourceStrings.Lookup(74042), formatter.ApplyAltStyle);
-            size = trueRange.DesiredSize;
+            var valueLabel = CreateTextBlock(ResourceStrings.Lookup(74042), formatter.ApplyAltStyle);
+            size = valueLabel.DesiredSize;
             // Centres the value label inside the bubble horizontally; the next step does the same
             // vertically.
-            Canvas.SetLeft(trueRange, circleLeft + (height - size.Width) / 2);
-            size = trueRange.DesiredSize;
-            Canvas.SetTop(trueRange, top + (height - size.Height) / 2);
+            Canvas.SetLeft(valueLabel, circleLeft + (height - size.Width) / 2);
+            size = valueLabel.DesiredSize;
+            Canvas.SetTop(valueLabel, top + (height - size.Height) / 2);
 
-            Canvas.SetLeft(duration, left);
-            Canvas.SetTop(duration, top + 2);
+            Canvas.SetLeft(caption, left);
+            Canvas.SetTop(caption, top + 2);
 
             yield return circle;
-            yield return trueRange;
-            yield return duration;
+            yield return valueLabel;
+            yield return caption;
         }
     }
 }

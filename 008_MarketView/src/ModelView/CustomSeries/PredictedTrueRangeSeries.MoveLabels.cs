@@ -21,26 +21,26 @@ namespace ModelView.CustomSeries
         /// </summary>
         private IEnumerable<UIElement> CreatePredictedTrueRangeElements(PredictedTrueRangeResult result, IEnumerable<IBar> bars, ViewIndicator indicator)
         {
-            var renderContext = new AlternatingLabelFormatter();
+            var formatter = new AlternatingLabelFormatter();
             var scaler = new ScalerParams(SeriesViewer.WindowRect, Viewport, XAxis.IsInverted);
             var background = (DataContext as ChartViewModel2).ChartBackgroundColorResolved;
             var fill = new SolidColorBrush((Color)ColorConverter.ConvertFromString(background)) { Opacity = 0.3 };
-            renderContext.Foreground = fill;
+            formatter.Foreground = fill;
             var lineBrush = Brushes.Indigo.Clone();
             lineBrush.Opacity = 0.25;
-            foreach (var e in result.Moves)
+            foreach (var move in result.Moves)
             {
                 // Either index may be -1, in which case only the label for the other end is drawn.
-                var (infoIndex, lastIndex) = GetMoveIndexRange(bars, e);
-                if (lastIndex != -1)
+                var (lowIndex, highIndex) = GetMoveIndexRange(bars, move);
+                if (highIndex != -1)
                 {
                     // ElementAt walks the sequence for non-list inputs, so each move can cost a
                     // scan of the bars.
-                    var bar = bars.ElementAt(lastIndex);
-                    var txt = CreateTextBlock(string.Format("{0:0.#####}", e.High), renderContext.ApplyFirstStyle);
+                    var bar = bars.ElementAt(highIndex);
+                    var txt = CreateTextBlock(string.Format("{0:0.#####}", move.High), formatter.ApplyFirstStyle);
                     txt.SetBinding(UIElement.VisibilityProperty, CreateIndicatorBinding(indicator));
                     // Adding 0.5 centres the label on the bar slot rather than on its left edge.
-                    var x = XAxis.GetScaledValue(lastIndex + 0.5, scaler);
+                    var x = XAxis.GetScaledValue(highIndex + 0.5, scaler);
                     // Example: x = 100 with width 30 puts the left edge at 100 - 15 + 4 = 89.
                     var left = x - txt.DesiredSize.Width / 2 + 4;
                     Canvas.SetLeft(txt, left);
@@ -66,12 +66,12 @@ namespace ModelView.CustomSeries
                     priceMarker.SetBinding(UIElement.VisibilityProperty, CreateIndicatorBinding(indicator));
                     yield return priceMarker;
                 }
-                if (infoIndex != -1)
+                if (lowIndex != -1)
                 {
-                    var bar = bars.ElementAt(infoIndex);
-                    var txt = CreateTextBlock(string.Format("{0:0.#####}", e.Low), renderContext.ApplySecondStyle);
+                    var bar = bars.ElementAt(lowIndex);
+                    var txt = CreateTextBlock(string.Format("{0:0.#####}", move.Low), formatter.ApplySecondStyle);
                     txt.SetBinding(UIElement.VisibilityProperty, CreateIndicatorBinding(indicator));
-                    var x = XAxis.GetScaledValue(infoIndex + 0.5, scaler);
+                    var x = XAxis.GetScaledValue(lowIndex + 0.5, scaler);
                     var left = x - txt.DesiredSize.Width / 2 + 4;
                     Canvas.SetLeft(txt, left);
                     // The second value of the span is taken as the bottom edge, so this label

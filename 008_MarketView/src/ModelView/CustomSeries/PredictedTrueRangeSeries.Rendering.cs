@@ -143,12 +143,12 @@ namespace ModelView.CustomSeries
             private readonly int initialThreadId;
             private FrameworkElement currentElement;
             public PredictedTrueRangeSeries Owner;
-            public ChartViewModel2 request;
+            public ChartViewModel2 chart;
             public PredictedTrueRangeResult result;
-            public bool isAscending;
+            public bool showLabels;
             private List<IBar> bars;
             private ScalerParams scalerParams;
-            private double leftEdge, rightEdge, entryX, exitX, midX, highY, lowY, closeMidY;
+            private double leftEdge, rightEdge, entryY, exitY, midY, highY, lowY, closeMidY;
             private Brush lineBrush;
             private double lineThickness;
             private AnnotatedBarSlot[] placements;
@@ -168,7 +168,7 @@ namespace ModelView.CustomSeries
                     state = 0;
                     return this;
                 }
-                return new FrameworkElementIterator(0) { Owner = Owner, request = request, result = result, isAscending = isAscending };
+                return new FrameworkElementIterator(0) { Owner = Owner, chart = chart, result = result, showLabels = showLabels };
             }
 
             IEnumerator IEnumerable.GetEnumerator() => ((IEnumerable<FrameworkElement>)this).GetEnumerator();
@@ -214,7 +214,7 @@ namespace ModelView.CustomSeries
             if (result == null)
                 yield break;
 
-            IEnumerable<FrameworkElement> levels = new FrameworkElementIterator(-2) { Owner = this, request = chart, result = result, isAscending = true };
+            IEnumerable<FrameworkElement> levels = new FrameworkElementIterator(-2) { Owner = this, chart = chart, result = result, showLabels = true };
             foreach (var element in levels)
                 yield return element;
 

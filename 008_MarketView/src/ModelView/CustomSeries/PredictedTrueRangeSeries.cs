@@ -224,9 +224,9 @@ namespace ModelView.CustomSeries
                         // month is present, only that month sets the range.
                         if (predictedTrueRangeTwoMonthsResult.CurrentMonth == null && predictedTrueRangeTwoMonthsResult.PreviousMonth == null)
                         {
-                            ValueTuple<float, float> val = ComputeExtremes(chartViewModel);
-                            min = val.Item1;
-                            max = val.Item2;
+                            ValueTuple<float, float> extremes = ComputeExtremes(chartViewModel);
+                            min = extremes.Item1;
+                            max = extremes.Item2;
                         }
                         else
                         {
@@ -241,10 +241,10 @@ namespace ModelView.CustomSeries
                             // passed into Math.Max or Math.Min.
                             if (predictedTrueRangeTwoMonthsResult.PreviousMonth != null && viewIndicator.Indicator.GetParameterValue<bool>(ResourceStrings.Lookup(130252), false))
                             {
-                                float num = predictedTrueRangeTwoMonthsResult.PreviousMonth.MaximumHighValue;
-                                max = (float.IsNaN(max) ? num : Math.Max(num, max));
-                                float num2 = predictedTrueRangeTwoMonthsResult.PreviousMonth.MaximumLowValue;
-                                min = (float.IsNaN(min) ? num2 : Math.Min(num2, min));
+                                float previousHigh = predictedTrueRangeTwoMonthsResult.PreviousMonth.MaximumHighValue;
+                                max = (float.IsNaN(max) ? previousHigh : Math.Max(previousHigh, max));
+                                float previousLow = predictedTrueRangeTwoMonthsResult.PreviousMonth.MaximumLowValue;
+                                min = (float.IsNaN(min) ? previousLow : Math.Min(previousLow, min));
                             }
                         }
                     }
@@ -253,8 +253,8 @@ namespace ModelView.CustomSeries
             // Pads the range by 5% of its span on each side so the extreme points are not drawn on
             // the chart edge. For example, min 100 and max 120 give a pad of 1, so the limits are
             // 99 and 121. If either bound is still NaN, both limits come back NaN.
-            float num3 = (max - min) * 0.05f;
-            return new ValueTuple<float, float>(min - num3, max + num3);
+            float pad = (max - min) * 0.05f;
+            return new ValueTuple<float, float>(min - pad, max + pad);
         }
 
         internal void SetIndicator(ViewIndicator viewIndicator)
@@ -267,24 +267,24 @@ namespace ModelView.CustomSeries
 
         private string GetBarLabel(ChartViewModel2 chartViewModel)
         {
-            int background = indicator.Indicator.GetParameterValue("MaxBackLookBars", 5);
+            int lookBackBars = indicator.Indicator.GetParameterValue("MaxBackLookBars", 5);
             // A blank symbol gets a label without the look-back count. Otherwise the
             // MaxBackLookBars parameter, which defaults to 5, is appended to the label.
             if (string.IsNullOrWhiteSpace(chartViewModel.Symbol.Name))
             {
                 return "Exposure";
             }
-            return String.Format("Exposure:{0}", background);
+            return String.Format("Exposure:{0}", lookBackBars);
         }
 
         private Ellipse CreateEllipse(double diameter)
         {
             // The ellipse is leased from ReusableObjectManager rather than created new, and its
             // size is reset on every lease.
-            Ellipse val = ReusableObjectManager.LeaseObject<Ellipse>();
-            val.Width = diameter;
-            val.Height = diameter;
-            return val;
+            Ellipse ellipse = ReusableObjectManager.LeaseObject<Ellipse>();
+            ellipse.Width = diameter;
+            ellipse.Height = diameter;
+            return ellipse;
         }
 
         private NumericYAxis GetYAxis()
@@ -307,11 +307,11 @@ namespace ModelView.CustomSeries
         {
             // Labels placed below have their top at y, and labels placed above have their bottom
             // at y. Either way the label sits 4 pixels to the left of x and is lifted by 2 pixels.
-            double num = placeBelow ? y : (y - element.DesiredSize.Height);
+            double top = placeBelow ? y : (y - element.DesiredSize.Height);
             return new AnnotatedBarSlot
             {
                 Element = element,
-                Placement = new Rect(x - element.DesiredSize.Width - 4.0, num - 2.0, element.DesiredSize.Width, element.DesiredSize.Height),
+                Placement = new Rect(x - element.DesiredSize.Width - 4.0, top - 2.0, element.DesiredSize.Width, element.DesiredSize.Height),
                 Value = new Point(xValue, y)
             };
         }
