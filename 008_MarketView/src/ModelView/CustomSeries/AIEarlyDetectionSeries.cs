@@ -140,12 +140,12 @@ namespace ModelView.CustomSeries
         bool GetItemValues(List<ComputedValueHolder> items, string fieldName, out float min, out float max)
         {
             min = max = 0;
-            IEnumerable<float> set1 = items.Select(x => StringHelper.To<float>(x[fieldName], 0f));
-            if (set1.IsNone())
+            IEnumerable<float> values = items.Select(x => StringHelper.To<float>(x[fieldName], 0f));
+            if (values.IsNone())
                 return false;
 
-            min = set1.Min();
-            max = set1.Max();
+            min = values.Min();
+            max = values.Max();
 
             return true;
         }
@@ -157,51 +157,43 @@ namespace ModelView.CustomSeries
         /// </summary>
         protected override IEnumerable<UIElement> CreateUIElements()
         {
-            IEnumerable<ComputedValueHolder> enumerable = ItemsSource as IEnumerable<ComputedValueHolder>;
-            if (enumerable == null)
+            IEnumerable<ComputedValueHolder> source = ItemsSource as IEnumerable<ComputedValueHolder>;
+            if (source == null)
                 yield break;
 
-            var sv = this.SeriesViewer;
-            Rect windowRect = sv.ActualWindowRect;
+            Rect windowRect = this.SeriesViewer.ActualWindowRect;
             Rect viewport = this.Viewport;
-            bool vertAxisInverted = this.XAxis.IsInverted;
-            ScalerParams sp = new ScalerParams(windowRect, viewport, vertAxisInverted);
-
-            var seriesViewer = this.SeriesViewer;
-            Rect rect = seriesViewer.ActualWindowRect;
-            Rect rect1 = this.Viewport;
-            NumericYAxis nyAxis = this.YAxis;
-            bool axisIsInverted = nyAxis.IsInverted;
-            ScalerParams sp1 = new ScalerParams(rect, rect1, axisIsInverted);
+            ScalerParams xParams = new ScalerParams(windowRect, viewport, this.XAxis.IsInverted);
+            ScalerParams yParams = new ScalerParams(windowRect, viewport, this.YAxis.IsInverted);
 
             // Sorted by TimeStamp because every segment index below is a position in this list,
             // and x = index + 0.5 is that bar's position on the category axis.
-            List<ComputedValueHolder> items = enumerable.OrderBy(x => x.TimeStamp).ToList();
-            if (GetItemValues(items, "TD1R", out float min, out float max) == false)
+            List<ComputedValueHolder> items = source.OrderBy(x => x.TimeStamp).ToList();
+            if (GetItemValues(items, "TD1R", out float td1Min, out float td1Max) == false)
                 yield break;
 
-            if (GetItemValues(items, "TD2R", out float min1, out float max1) == false)
+            if (GetItemValues(items, "TD2R", out float td2Min, out float td2Max) == false)
                 yield break;
 
             // The indicator-pane fill reaches past the data on both sides. For example, TD1R max 3
             // and TD2R max 5 give an upper bound of 10, and mins of -4 and -1 give a lower bound
             // of -8.
-            float upperBound = 2 * Math.Max(max, max1);
-            float lowerBound = 2 * Math.Min(min, min1);
+            float upperBound = 2 * Math.Max(td1Max, td2Max);
+            float lowerBound = 2 * Math.Min(td1Min, td2Min);
 
             List<(double, SignalKind)> confirmationLinesData = new List<(double, SignalKind)>();
 
             // Must run before DrawNegativeLine, because it clears and then fills
             // confirmationLinesData with the x positions that call draws.
-            List<(List<Point>, SignalKind)> value = DrawPrimitiveLines(out List<(List<Point>, SignalKind)> segments, confirmationLinesData, sp, sp1, items, upperBound, lowerBound);
+            List<(List<Point>, SignalKind)> ranges = DrawPrimitiveLines(out List<(List<Point>, SignalKind)> segments, confirmationLinesData, xParams, yParams, items, upperBound, lowerBound);
 
-            DrawNegativeLine(confirmationLinesData, sp, sp1);
+            DrawNegativeLine(confirmationLinesData, xParams, yParams);
 
-            foreach ((List<Point> points, SignalKind kind) in value)
+            foreach ((List<Point> points, SignalKind kind) in ranges)
             {
                 // Price-region polygons are already in pixels from AddScaledPolygon.
                 // Indicator-pane polygons are still in axis values and are scaled here.
-                yield return CreateLineConfirmation(ShowInPriceRegion == false ? ToLocalPoint(points, sp, sp1) : points, kind);
+                yield return CreateLineConfirmation(ShowInPriceRegion == false ? ToLocalPoint(points, xParams, yParams) : points, kind);
             }
         }
 
@@ -210,7 +202,7 @@ namespace ModelView.CustomSeries
         /// ConfirmationLines setting and when IsActive is null or true. Switching the indicator off
         /// therefore just removes them.
         /// </summary>
-        private void DrawNegativeLine(List<(double, SignalKind)> lineData, ScalerParams sp, ScalerParams sp1)
+        private void DrawNegativeLine(List<(double, SignalKind)> lineData, ScalerParams xParams, ScalerParams yParams)
         {
             foreach (RegionAxisManager region in this.RegionModel.AllRegions.Values)
             {
@@ -220,7 +212,7 @@ namespace ModelView.CustomSeries
                     if (lineData.IsAny() == true)
                     {
                         if (ViewIndicator.IsActive == null || ViewIndicator.IsActive == true)
-                            DrawNegativeLine(region, lineData, sp, sp1);
+                            DrawNegativeLine(region, lineData, xParams, yParams);
                     }
                 }
             }
@@ -239,7 +231,7 @@ namespace ModelView.CustomSeries
         /// opaque, and Up2 lines are at half opacity. Nothing is drawn while the canvas height is 0
         /// or NaN.
         /// </summary>
-        private void DrawNegativeLine(RegionAxisManager model, List<(double, SignalKind)> lines, ScalerParams sp, ScalerParams sp1)
+        private void DrawNegativeLine(RegionAxisManager model, List<(double, SignalKind)> lines, ScalerParams xParams, ScalerParams yParams)
         {
             Canvas cv = model.RegionChartControl.DrawingCanvas;
             if (!HasValue(cv.ActualHeight))
@@ -247,7 +239,7 @@ namespace ModelView.CustomSeries
 
             foreach ((double, SignalKind) line in lines)
             {
-                double x = this.XAxis.GetScaledValue(line.Item1, sp);
+                double x = this.XAxis.GetScaledValue(line.Item1, xParams);
                 Line l = new Line();
                 l.X1 = x;
                 l.Y1 = 0;
@@ -313,7 +305,7 @@ namespace ModelView.CustomSeries
         /// CheckViewIndicatorIsLBT allows them. The out "lastPrice" values hold x positions, not
         /// prices.
         /// </summary>
-        private List<(List<Point>, SignalKind)> DrawPrimitiveLines(out List<(List<Point>, SignalKind)> segments, List<(double, SignalKind)> lineData, ScalerParams sp, ScalerParams sp1, List<ComputedValueHolder> items, float upperBound, float lowerBound)
+        private List<(List<Point>, SignalKind)> DrawPrimitiveLines(out List<(List<Point>, SignalKind)> segments, List<(double, SignalKind)> lineData, ScalerParams xParams, ScalerParams yParams, List<ComputedValueHolder> items, float upperBound, float lowerBound)
         {
             segments = new List<(List<Point>, SignalKind)>();
             lineData.Clear();
@@ -340,9 +332,9 @@ namespace ModelView.CustomSeries
                         // When TD1R and TD2R cross inside the previous segment, the fill starts at
                         // the crossing and the line goes there. Otherwise it starts at the
                         // previous bar's half segment.
-                        if (!TryDrawIntersection(segments, items, i, lowerBound, upperBound, sp, sp1, out lastPrice))
+                        if (!TryDrawIntersection(segments, items, i, lowerBound, upperBound, xParams, yParams, out lastPrice))
                         {
-                            DrawLine2(segments, items, i - 1, SignalKind.Up2, lowerBound, upperBound, false, sp, sp1, out lastPrice);
+                            DrawHalfSegment(segments, items, i - 1, SignalKind.Up2, lowerBound, upperBound, false, xParams, yParams, out lastPrice);
                             if (this.CheckViewIndicatorIsLBT() == true)
                             {
                                 if (lastPrice.HasValue)
@@ -352,7 +344,7 @@ namespace ModelView.CustomSeries
                         else if (this.CheckViewIndicatorIsLBT() == true)
                             lineData.Add((lastPrice.Value, SignalKind.Up2));
 
-                        DrawLine2(segments, items, i, SignalKind.Up2, lowerBound, upperBound, true, sp, sp1, out lastPrice);
+                        DrawHalfSegment(segments, items, i, SignalKind.Up2, lowerBound, upperBound, true, xParams, yParams, out lastPrice);
                     }
                     else
                     {
@@ -360,7 +352,7 @@ namespace ModelView.CustomSeries
                         {
                             // Coming back from the second phase to a 1, the fill reaches back one
                             // more half segment so the zone joins the Down zone before it.
-                            DrawLine2(segments, items, i - 2, SignalKind.Up2, lowerBound, upperBound, false, sp, sp1, out lastPrice);
+                            DrawHalfSegment(segments, items, i - 2, SignalKind.Up2, lowerBound, upperBound, false, xParams, yParams, out lastPrice);
                             inSecondPhase = false;
                             inFirstPhase = true;
                             if (this.CheckViewIndicatorIsLBT() == true)
@@ -369,8 +361,8 @@ namespace ModelView.CustomSeries
                                     lineData.Add((lastPrice.Value, SignalKind.Up2));
                             }
                         }
-                        DrawLine2(segments, items, i - 1, SignalKind.Up2, lowerBound, upperBound, false, sp, sp1, out lastPrice);
-                        DrawLine2(segments, items, i, SignalKind.Up2, lowerBound, upperBound, true, sp, sp1, out lastPrice);
+                        DrawHalfSegment(segments, items, i - 1, SignalKind.Up2, lowerBound, upperBound, false, xParams, yParams, out lastPrice);
+                        DrawHalfSegment(segments, items, i, SignalKind.Up2, lowerBound, upperBound, true, xParams, yParams, out lastPrice);
                     }
                 }
                 else if (Math.Abs(value) == 2)
@@ -385,7 +377,7 @@ namespace ModelView.CustomSeries
                         // shades a quarter segment in front of it and takes the line if allowed.
                         if (StringHelper.To<double>(items[i - 1][key], 0d) == 0)
                         {
-                            FillSupportTwo(segments, items, i, lowerBound, upperBound, sp, sp1, out lastPrice);
+                            FillSupportTwo(segments, items, i, lowerBound, upperBound, xParams, yParams, out lastPrice);
                             if (_addLineAtTopOfTriangle == true)
                             {
                                 if (CheckViewIndicatorIsLBT() == true)
@@ -402,7 +394,7 @@ namespace ModelView.CustomSeries
 
                     inFirstPhase = false;
                     inSecondPhase = true;
-                    DrawLine2(segments, items, i - 1, SignalKind.Down, lowerBound, upperBound, false, sp, sp1, out lastPrice);
+                    DrawHalfSegment(segments, items, i - 1, SignalKind.Down, lowerBound, upperBound, false, xParams, yParams, out lastPrice);
                     if (_addLineAtTopOfTriangle == true)
                     {
                         if (CheckViewIndicatorIsLBT() == true)
@@ -412,7 +404,7 @@ namespace ModelView.CustomSeries
                         }
                     }
 
-                    DrawLine2(segments, items, i, SignalKind.Down, lowerBound, upperBound, true, sp, sp1, out lastPrice);
+                    DrawHalfSegment(segments, items, i, SignalKind.Down, lowerBound, upperBound, true, xParams, yParams, out lastPrice);
 
                     if (CheckViewIndicatorIsLBT() == true)
                     {
@@ -438,11 +430,11 @@ namespace ModelView.CustomSeries
                     // above 2 out of the partial fill.
                     if (Math.Abs(value) < 2)
                     {
-                        DrawLine2(segments, items, i - 1, SignalKind.Down, lowerBound, upperBound, false, sp, sp1, out _);
+                        DrawHalfSegment(segments, items, i - 1, SignalKind.Down, lowerBound, upperBound, false, xParams, yParams, out _);
 
                         // The fractional part sets how far into the segment the fill goes. For
                         // example, 1.25 gives 0.25.
-                        DrawPartialLine(segments, items, i, SignalKind.Down, lowerBound, upperBound, (float)Math.Abs(value) - 1f, sp, sp1, out partialPrice);
+                        DrawPartialLine(segments, items, i, SignalKind.Down, lowerBound, upperBound, (float)Math.Abs(value) - 1f, xParams, yParams, out partialPrice);
 
                         if (CheckViewIndicatorIsLBT() == true)
                         {
@@ -454,7 +446,7 @@ namespace ModelView.CustomSeries
                     }
                 }
             }
-            return CreateRanges2(segments);
+            return MergeRanges(segments);
         }
 
         /// <summary>
@@ -542,7 +534,7 @@ namespace ModelView.CustomSeries
             return result;
         }
 
-        private List<(List<Point>, SignalKind)> CreateRanges2(List<(List<Point>, SignalKind)> ranges)
+        private List<(List<Point>, SignalKind)> MergeRanges(List<(List<Point>, SignalKind)> ranges)
         {
             if (!ShowInPriceRegion)
                 return MergeIndicatorRanges(ranges);
@@ -575,29 +567,29 @@ namespace ModelView.CustomSeries
             if (points.IsNone() || points.Length < 2)
                 return;
 
-            List<Point> point1 = points.ToList();
+            List<Point> polygon = points.ToList();
 
-            Point point2 = points.First();
-            Point point3 = points.Last();
+            Point first = points.First();
+            Point last = points.Last();
 
             if (Up == true)
             {
-                point1.Add(new Point(point3.X, upperBound));
-                point1.Add(new Point(point2.X, upperBound));
+                polygon.Add(new Point(last.X, upperBound));
+                polygon.Add(new Point(first.X, upperBound));
             }
             else
             {
-                point1.Add(new Point(point3.X, lowerBound));
-                point1.Add(new Point(point2.X, lowerBound));
+                polygon.Add(new Point(last.X, lowerBound));
+                polygon.Add(new Point(first.X, lowerBound));
             }
 
-            point1.Add(point2);
+            polygon.Add(first);
 
-            result.Add((point1, color));
+            result.Add((polygon, color));
         }
 
         /// <summary>
-        /// Like DrawLine2, but it covers only the first fraction of the segment after index. It
+        /// Like DrawHalfSegment, but it covers only the first fraction of the segment after index. It
         /// does nothing on the last bar, because that bar has no next item. For example, index 3
         /// and fraction 0.25 give x from 3.5 to 3.75, and lastPrice = 3.75.
         /// </summary>
@@ -617,25 +609,25 @@ namespace ModelView.CustomSeries
             {
                 // The crossing is looked for on the whole segment, then kept only if it lies
                 // before the cut point.
-                bool flag = Math.Sign(ama2Start - ama3Start) * Math.Sign(ama2End - ama3End) < 0 && GeometryHelper.LineIntersectsLine(ama2StartPoint, ama2EndPoint, ama3StartPoint, ama3EndPoint, out point);
+                bool amaCrossing = Math.Sign(ama2Start - ama3Start) * Math.Sign(ama2End - ama3End) < 0 && GeometryHelper.LineIntersectsLine(ama2StartPoint, ama2EndPoint, ama3StartPoint, ama3EndPoint, out point);
                 double partialX = x1 + (x2 - x1) * fraction;
                 double partialAma2 = x1.MapValue(ama2Start, x2, ama2End, partialX);
                 double partialAma3 = x1.MapValue(ama3Start, x2, ama3End, partialX);
                 x2 = partialX;
                 ama2End = partialAma2;
                 ama3End = partialAma3;
-                if (flag)
-                    flag = point.Value.X < x2;
+                if (amaCrossing)
+                    amaCrossing = point.Value.X < x2;
 
                 lastPrice = x2;
                 if (Up == true)
                 {
-                    if (flag == true)
+                    if (amaCrossing == true)
                         this.AddScaledPolygon(result, kind, sx, sy, new Point(x1, Math.Max(ama2Start, ama3Start)), point.Value, new Point(x2, Math.Max(ama2End, ama3End)));
                     else
                         this.AddScaledPolygon(result, kind, sx, sy, new Point(x1, Math.Max(ama2Start, ama3Start)), new Point(x2, Math.Max(ama2End, ama3End)));
                 }
-                else if (flag == true)
+                else if (amaCrossing == true)
                     this.AddScaledPolygon(result, kind, sx, sy, new Point(x1, Math.Min(ama2Start, ama3Start)), point.Value, new Point(x2, Math.Min(ama2End, ama3End)));
                 else
                     this.AddScaledPolygon(result, kind, sx, sy, new Point(x1, Math.Min(ama2Start, ama3Start)), new Point(x2, Math.Min(ama2End, ama3End)));
@@ -666,9 +658,9 @@ namespace ModelView.CustomSeries
                 this.FillSupport(result, kind, lowerBound, upperBound, new Point(x1, Math.Min(td1Start, td2Start)), new Point(x2, Math.Min(td1End, td2End)));
         }
 
-        private List<Point> ToLocalPoint(List<Point> points, ScalerParams sp, ScalerParams sp1)
+        private List<Point> ToLocalPoint(List<Point> points, ScalerParams xParams, ScalerParams yParams)
         {
-            return points.Select(x => new Point(this.XAxis.GetScaledValue(x.X, sp), this.YAxis.GetScaledValue(x.Y, sp1))).ToList();
+            return points.Select(x => new Point(this.XAxis.GetScaledValue(x.X, xParams), this.YAxis.GetScaledValue(x.Y, yParams))).ToList();
         }
 
         /// <summary>
@@ -678,14 +670,14 @@ namespace ModelView.CustomSeries
         private UIElement CreateLineConfirmation(List<Point> points, SignalKind color)
         {
             Brush seriesFillBrush = this.Brush;
-            double num = color == SignalKind.Up2 ? Opacity / 2 : Opacity;
+            double opacity = color == SignalKind.Up2 ? Opacity / 2 : Opacity;
             Polygon polygon = new Polygon();
             polygon.Points = new PointCollection(points);
             polygon.StrokeDashArray = this.DashArray;
             polygon.Stroke = seriesFillBrush;
             polygon.StrokeThickness = 0;
             polygon.Fill = seriesFillBrush;
-            polygon.Opacity = num;
+            polygon.Opacity = opacity;
             return polygon;
         }
 
@@ -758,7 +750,7 @@ namespace ModelView.CustomSeries
         /// Adds one half segment for the current region, and sets lastPrice to the start x of that
         /// half.
         /// </summary>
-        private void DrawLine2(List<(List<Point>, SignalKind)> result, List<ComputedValueHolder> values, int index, SignalKind kind, float lowerBound, float upperBound, bool toMiddle, ScalerParams sx, ScalerParams sy, out double? lastPrice)
+        private void DrawHalfSegment(List<(List<Point>, SignalKind)> result, List<ComputedValueHolder> values, int index, SignalKind kind, float lowerBound, float upperBound, bool toMiddle, ScalerParams sx, ScalerParams sy, out double? lastPrice)
         {
             lastPrice = null;
             double x1, x2, td1Start, td2Start, td1End, td2End, ama2Start, ama3Start, ama2End, ama3End;
@@ -798,34 +790,34 @@ namespace ModelView.CustomSeries
         /// </summary>
         private void DrawPriceRegionSegment(List<(List<Point>, SignalKind)> result, SignalKind kind, double xFirstStart, double xLastEnd, double ama2Start, double ama2End, double ama3Start, double ama3End, Point ama2StartPoint, Point ama2EndPoint, Point ama3StartPoint, Point ama3EndPoint, ScalerParams sx, ScalerParams sy)
         {
-            Point? point1 = new Point?();
-            bool flag1 = Math.Sign(ama2Start - ama3Start) * Math.Sign(ama2End - ama3End) < 0 && GeometryHelper.LineIntersectsLine(ama2StartPoint, ama2EndPoint, ama3StartPoint, ama3EndPoint, out point1);
+            Point? point = new Point?();
+            bool crossing = Math.Sign(ama2Start - ama3Start) * Math.Sign(ama2End - ama3End) < 0 && GeometryHelper.LineIntersectsLine(ama2StartPoint, ama2EndPoint, ama3StartPoint, ama3EndPoint, out point);
             if (Up == true)
             {
-                if (flag1)
-                    this.AddScaledPolygon(result, kind, sx, sy, new Point(xFirstStart, Math.Max(ama2Start, ama3Start)), point1.Value, new Point(xLastEnd, Math.Max(ama2End, ama3End)));
+                if (crossing)
+                    this.AddScaledPolygon(result, kind, sx, sy, new Point(xFirstStart, Math.Max(ama2Start, ama3Start)), point.Value, new Point(xLastEnd, Math.Max(ama2End, ama3End)));
                 else
                     this.AddScaledPolygon(result, kind, sx, sy, new Point(xFirstStart, Math.Max(ama2Start, ama3Start)), new Point(xLastEnd, Math.Max(ama2End, ama3End)));
             }
-            else if (flag1)
-                this.AddScaledPolygon(result, kind, sx, sy, new Point(xFirstStart, Math.Min(ama2Start, ama3Start)), point1.Value, new Point(xLastEnd, Math.Min(ama2End, ama3End)));
+            else if (crossing)
+                this.AddScaledPolygon(result, kind, sx, sy, new Point(xFirstStart, Math.Min(ama2Start, ama3Start)), point.Value, new Point(xLastEnd, Math.Min(ama2End, ama3End)));
             else
                 this.AddScaledPolygon(result, kind, sx, sy, new Point(xFirstStart, Math.Min(ama2Start, ama3Start)), new Point(xLastEnd, Math.Min(ama2End, ama3End)));
         }
 
         private void DrawIndicatorRegionSegment(List<(List<Point>, SignalKind)> result, SignalKind kind, float lowerBound, float upperBound, double xFirstStart, double xLastEnd, double td1Start, double td2Start, double td1End, double td2End, Point td1StartPoint, Point td1EndPoint, Point td2StartPoint, Point td2EndPoint)
         {
-            Point? point1 = new Point?();
-            bool flag1 = Math.Sign(td1Start - td2Start) * Math.Sign(td1End - td2End) < 0 && GeometryHelper.LineIntersectsLine(td1StartPoint, td1EndPoint, td2StartPoint, td2EndPoint, out point1);
+            Point? point = new Point?();
+            bool crossing = Math.Sign(td1Start - td2Start) * Math.Sign(td1End - td2End) < 0 && GeometryHelper.LineIntersectsLine(td1StartPoint, td1EndPoint, td2StartPoint, td2EndPoint, out point);
             if (Up == true)
             {
-                if (flag1)
-                    this.FillSupport(result, kind, lowerBound, upperBound, new Point(xFirstStart, Math.Max(td1Start, td2Start)), point1.Value, new Point(xLastEnd, Math.Max(td1End, td2End)));
+                if (crossing)
+                    this.FillSupport(result, kind, lowerBound, upperBound, new Point(xFirstStart, Math.Max(td1Start, td2Start)), point.Value, new Point(xLastEnd, Math.Max(td1End, td2End)));
                 else
                     this.FillSupport(result, kind, lowerBound, upperBound, new Point(xFirstStart, Math.Max(td1Start, td2Start)), new Point(xLastEnd, Math.Max(td1End, td2End)));
             }
-            else if (flag1)
-                this.FillSupport(result, kind, lowerBound, upperBound, new Point(xFirstStart, Math.Min(td1Start, td2Start)), point1.Value, new Point(xLastEnd, Math.Min(td1End, td2End)));
+            else if (crossing)
+                this.FillSupport(result, kind, lowerBound, upperBound, new Point(xFirstStart, Math.Min(td1Start, td2Start)), point.Value, new Point(xLastEnd, Math.Min(td1End, td2End)));
             else
                 this.FillSupport(result, kind, lowerBound, upperBound, new Point(xFirstStart, Math.Min(td1Start, td2Start)), new Point(xLastEnd, Math.Min(td1End, td2End)));
         }
