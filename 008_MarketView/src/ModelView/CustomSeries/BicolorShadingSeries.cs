@@ -44,16 +44,16 @@ namespace ModelView.CustomSeries
 
         protected override IEnumerable<UIElement> CreateUIElements()
         {
-            var per = YAxis as NumericYAxis;
+            var numericYAxis = YAxis as NumericYAxis;
 
             // Nothing is drawn unless the items are PriceBar values and the Y axis is a
             // NumericYAxis with a ValueMargin above zero.
-            if (!(ItemsSource is IEnumerable<PriceBar> items) || per?.ValueMargin is not > 0) yield break;
+            if (!(ItemsSource is IEnumerable<PriceBar> items) || numericYAxis?.ValueMargin is not > 0) yield break;
 
             var areaPointsCollection = new List<(ColorSlot, ColorSlot, List<Point>)>();
 
             var xParams = new ScalerParams(SeriesViewer.WindowRect, Viewport, XAxis.IsInverted);
-            var yParams = new ScalerParams(SeriesViewer.WindowRect, Viewport, per.IsInverted);
+            var yParams = new ScalerParams(SeriesViewer.WindowRect, Viewport, numericYAxis.IsInverted);
 
             // Items are sorted by timestamp so that index i matches category slot i; the order of
             // ItemsSource does not matter.
@@ -64,32 +64,32 @@ namespace ModelView.CustomSeries
             // alone. The first item has no left half and the last has no right half.
             for (int i = 0; i < copied.Count; i++)
             {
-                var (item1, item2) = GetPlottingPoints(copied, i);
+                var (series1Point, series2Point) = GetPlottingPoints(copied, i);
 
-                var item1Color = GetItemColor(item1.Y, item2.Y);
-                var item1PrevColor = (ColorSlot)default;
+                var color = GetItemColor(series1Point.Y, series2Point.Y);
+                var previousColor = (ColorSlot)default;
 
                 if (i > 0)
                 {
-                    var (item1PrevPoint, item2PrevPoint) = GetPlottingPoints(copied, i - 1);
-                    item1PrevColor = GetItemColor(item1PrevPoint.Y, item2PrevPoint.Y);
+                    var (previousSeries1Point, previousSeries2Point) = GetPlottingPoints(copied, i - 1);
+                    previousColor = GetItemColor(previousSeries1Point.Y, previousSeries2Point.Y);
 
-                    var rightAreaColors = GetAreaToColor(item1PrevPoint, item1, item2PrevPoint, item2, true);
-                    AddSeriesColor(areaPointsCollection, rightAreaColors, item1Color, item1PrevColor, xParams, yParams);
+                    var rightAreaColors = GetAreaToColor(previousSeries1Point, series1Point, previousSeries2Point, series2Point, true);
+                    AddSeriesColor(areaPointsCollection, rightAreaColors, color, previousColor, xParams, yParams);
                 }
 
                 if (i < copied.Count - 1)
                 {
-                    var (item11, item21) = GetPlottingPoints(copied, i + 1);
+                    var (nextSeries1Point, nextSeries2Point) = GetPlottingPoints(copied, i + 1);
 
-                    var rightAreaColors = GetAreaToColor(item1, item11, item2, item21, false);
-                    AddSeriesColor(areaPointsCollection, rightAreaColors, item1Color, item1Color, xParams, yParams);
+                    var rightAreaColors = GetAreaToColor(series1Point, nextSeries1Point, series2Point, nextSeries2Point, false);
+                    AddSeriesColor(areaPointsCollection, rightAreaColors, color, color, xParams, yParams);
                 }
             }
 
-            foreach (var (item1Color, item2Color, points) in areaPointsCollection)
+            foreach (var (color, secondColor, points) in areaPointsCollection)
             {
-                yield return CreateColoredPathOutline(points, item1Color, item2Color);
+                yield return CreateColoredPathOutline(points, color, secondColor);
             }
         }
 
@@ -100,12 +100,12 @@ namespace ModelView.CustomSeries
         /// </summary>
         public static List<List<Point>> GetAreaToColor(Point series1Point1, Point series1Point2, Point series2Point1, Point series2Point2, bool rightPart)
         {
-            var intersectionPoint = GetMiddlePoint(series1Point1, series1Point2, rightPart);
+            var middlePoint1 = GetMiddlePoint(series1Point1, series1Point2, rightPart);
             var middlePoint2 = GetMiddlePoint(series2Point1, series2Point2, rightPart);
 
             return rightPart
-                ? GetTwoQuadrilateral(intersectionPoint, middlePoint2, series1Point2, series2Point2)
-                : GetTwoQuadrilateral(series1Point1, series2Point1, intersectionPoint, middlePoint2);
+                ? GetTwoQuadrilateral(middlePoint1, middlePoint2, series1Point2, series2Point2)
+                : GetTwoQuadrilateral(series1Point1, series2Point1, middlePoint1, middlePoint2);
         }
 
         /// <summary>
@@ -117,24 +117,22 @@ namespace ModelView.CustomSeries
         {
             Point? intersection;
 
-            var areInteresected = GeometryHelper.LineIntersectsLine(series1Start, series1End, series2Start, series2End, out intersection);
-            if (areInteresected)
+            var areIntersecting = GeometryHelper.LineIntersectsLine(series1Start, series1End, series2Start, series2End, out intersection);
+            if (areIntersecting)
             {
-                List<Point> points1 = new List<Point>();
-                points1.Add(series1Start);
-                points1.Add(intersection.Value);
-                points1.Add(series2Start);
-                var quad1 = points1;
+                List<Point> firstTriangle = new List<Point>();
+                firstTriangle.Add(series1Start);
+                firstTriangle.Add(intersection.Value);
+                firstTriangle.Add(series2Start);
 
-                List<Point> points2 = new List<Point>();
-                points2.Add(intersection.Value);
-                points2.Add(series2End);
-                points2.Add(series1End);
-                var quad2 = points2;
+                List<Point> secondTriangle = new List<Point>();
+                secondTriangle.Add(intersection.Value);
+                secondTriangle.Add(series2End);
+                secondTriangle.Add(series1End);
 
                 List<List<Point>> pointsList = new List<List<Point>>();
-                pointsList.Add(quad1);
-                pointsList.Add(quad2);
+                pointsList.Add(firstTriangle);
+                pointsList.Add(secondTriangle);
 
                 return pointsList;
             }
@@ -145,10 +143,9 @@ namespace ModelView.CustomSeries
                 points.Add(series2Start);
                 points.Add(series2End);
                 points.Add(series1End);
-                var quad1 = points;
 
                 List<List<Point>> pointsList = new List<List<Point>>();
-                pointsList.Add(quad1);
+                pointsList.Add(points);
                 return pointsList;
             }
         }
@@ -188,18 +185,18 @@ namespace ModelView.CustomSeries
         {
             if (polygons.IsAny())
             {
-                foreach (var item in polygons)
+                foreach (var polygon in polygons)
                 {
-                    var points = item.Select((t, index) => {
+                    var points = polygon.Select((point, index) => {
                         Point scaledPointCenter = new Point();
 
-                        var aa = XAxis.GetScaledValue(t.X, xParams);
+                        var scaledX = XAxis.GetScaledValue(point.X, xParams);
 
                         // The first two vertices of each polygon are moved 0.05 pixels left, so
                         // neighbouring halves overlap slightly instead of meeting edge to edge.
-                        var ofsset = index > 1 ? 0:0.05;
-                        scaledPointCenter.X = aa - ofsset;
-                        scaledPointCenter.Y = YAxis.GetScaledValue(t.Y, yParams);
+                        var offset = index > 1 ? 0:0.05;
+                        scaledPointCenter.X = scaledX - offset;
+                        scaledPointCenter.Y = YAxis.GetScaledValue(point.Y, yParams);
 
                         return scaledPointCenter;
 
@@ -214,7 +211,7 @@ namespace ModelView.CustomSeries
         {
             // With the default angle of 0 the gradient runs from left to right, going from
             // secondColor (the previous item's slot) to color (the current item's slot).
-            Brush aa = color == secondColor 
+            Brush fill = color == secondColor 
                 ? GetBrushFromItem(color)
                 : new LinearGradientBrush(GetBrushFromItem(secondColor).Color, GetBrushFromItem(color).Color, 0);
 
@@ -223,14 +220,14 @@ namespace ModelView.CustomSeries
             var path = new Path()
             {
                 Data = new RectangleGeometry(new Rect(0, 0, 8, 8)),
-                Fill = aa,
+                Fill = fill,
                 StrokeThickness = 1.5,
                 Stroke = new SolidColorBrush(Colors.Gray)
             };
 
-            var t = new Canvas();
+            var canvas = new Canvas();
 
-            var count = t.Children.Add(path);
+            canvas.Children.Add(path);
 
             Brush brush = new VisualBrush()
             {
@@ -239,22 +236,22 @@ namespace ModelView.CustomSeries
                 ViewportUnits = BrushMappingMode.Absolute,
                 Viewbox = new Rect(0, 0, 8, 8),
                 ViewboxUnits = BrushMappingMode.Absolute,
-                Visual = t
+                Visual = canvas
             };
 
             // The polygon has no stroke. Its hit-test visibility and opacity are taken from the
             // series itself.
-            var pointColl = new Polygon()
+            var polygon = new Polygon()
             {
                 Points = new PointCollection(points),
                 IsHitTestVisible = this.IsHitTestVisible,
-                Fill = aa,
+                Fill = fill,
                 StrokeThickness = 0,
                 OpacityMask = brush,
                 Opacity = this.Opacity
             };
 
-            return pointColl;
+            return polygon;
         }
 
         private SolidColorBrush GetBrushFromItem(ColorSlot item)
