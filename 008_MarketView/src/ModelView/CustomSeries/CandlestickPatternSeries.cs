@@ -226,12 +226,12 @@ namespace ModelView.CustomSeries
             // side.
             var rectangleRight = XAxis.GetScaledValue(index + 1 - 0.2, horizontalScaler) + RECTANGLE_GAP;
             var rectangleLeft = XAxis.GetScaledValue(index - candleCount + 1 + 0.2, horizontalScaler) - RECTANGLE_GAP;
-            var value1 = GetVisualizedValue(patterns, candleCount);
-            var value2 = GetVisualizedValue2(patterns, candleCount);
+            var upperValue = GetUpperValue(patterns, candleCount);
+            var lowerValue = GetLowerValue(patterns, candleCount);
             // The extra 1 pixel on top of RECTANGLE_GAP keeps the outline clear of the candle
             // wicks. The height uses Math.Abs, so it stays positive on an inverted axis.
-            var candlestickTop = YAxis.GetScaledValue(value1, verticalScaler) - RECTANGLE_GAP - 1d;
-            var candlestickBottom = YAxis.GetScaledValue(value2, verticalScaler) + RECTANGLE_GAP + 1d;
+            var candlestickTop = YAxis.GetScaledValue(upperValue, verticalScaler) - RECTANGLE_GAP - 1d;
+            var candlestickBottom = YAxis.GetScaledValue(lowerValue, verticalScaler) + RECTANGLE_GAP + 1d;
             var rectangle = new Rectangle()
             {
                 Width = rectangleRight - rectangleLeft,
@@ -281,11 +281,11 @@ namespace ModelView.CustomSeries
         /// Gets the upper value of the pattern area for the given number of candles
         /// </summary>
         /// <returns>The upper value of the pattern area</returns>
-        private float GetVisualizedValue(BarCandlestickPatterns patterns, int lowerBoundIndex)
+        private float GetUpperValue(BarCandlestickPatterns patterns, int candleCount)
         {
             // Candle counts of 2 to 5 choose the bound for that span. Any other count, including
             // 1, falls back to the single-bar value.
-            switch (lowerBoundIndex)
+            switch (candleCount)
             {
                 case 2:
                     return patterns.Highest2;
@@ -303,9 +303,9 @@ namespace ModelView.CustomSeries
         /// Gets the lower value of the pattern area for the given number of candles
         /// </summary>
         /// <returns>The lower value of the pattern area</returns>
-        private float GetVisualizedValue2(BarCandlestickPatterns patterns, int upperBoundIndex)
+        private float GetLowerValue(BarCandlestickPatterns patterns, int candleCount)
         {
-            switch (upperBoundIndex)
+            switch (candleCount)
             {
                 case 2:
                     return patterns.Lowest2;
