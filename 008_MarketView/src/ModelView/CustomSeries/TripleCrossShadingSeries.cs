@@ -166,20 +166,20 @@ namespace ModelView.CustomSeries
             // transitions are on.
             if (elements.Count == 0) yield break;
             AdjustColorTransitions(elements);
-            var i = GetColor(elements[0], elements[0]);
-            yield return CreateRegionElement(elements[0], i);
+            var brush = GetColor(elements[0], elements[0]);
+            yield return CreateRegionElement(elements[0], brush);
 
             for (var index = 1; index < elements.Count; index++)
             {
                 if (SmoothTransitions)
                 {
-                    i = GetColor(elements[index - 1], elements[index]);
+                    brush = GetColor(elements[index - 1], elements[index]);
                 }
                 else
                 {
-                    i = GetColor(elements[index], elements[index]);
+                    brush = GetColor(elements[index], elements[index]);
                 }
-                yield return CreateRegionElement(elements[index], i);
+                yield return CreateRegionElement(elements[index], brush);
             }
         }
         /// <summary>
@@ -221,20 +221,20 @@ namespace ModelView.CustomSeries
         /// <summary>
         /// The four corners of the strip, filled with no visible outline.
         /// </summary>
-        private Polygon CreateRegionElement(ShadingPoint a, Brush b)
+        private Polygon CreateRegionElement(ShadingPoint strip, Brush fill)
         {
             var polygon = new Polygon();
             // create the points of the polygon
             var points = new PointCollection();
-            points.Add(new Point(a.LeftX, a.LeftBottom));
-            points.Add(new Point(a.RightX, a.RightBottom));
-            points.Add(new Point(a.RightX, a.RightTop));
-            points.Add(new Point(a.LeftX, a.LeftTop));
+            points.Add(new Point(strip.LeftX, strip.LeftBottom));
+            points.Add(new Point(strip.RightX, strip.RightBottom));
+            points.Add(new Point(strip.RightX, strip.RightTop));
+            points.Add(new Point(strip.LeftX, strip.LeftTop));
             polygon.Points = points;
             Canvas.SetZIndex(polygon, Canvas.GetZIndex(this));
             polygon.Stroke = Brushes.Transparent;
             polygon.StrokeThickness = 0;
-            polygon.Fill = b;
+            polygon.Fill = fill;
             return polygon;
         }
 
@@ -242,13 +242,13 @@ namespace ModelView.CustomSeries
         /// Horizontal gradient from the previous strip's colour to this strip's. When both kinds
         /// match, the two stops are equal and the fill looks solid.
         /// </summary>
-        private Brush GetColor(ShadingPoint a, ShadingPoint b)
+        private Brush GetColor(ShadingPoint previous, ShadingPoint current)
         {
             // to support a smooth transition, we mix the two colors together.
-            var aC = GetColor(a.Kind);
-            var bC = GetColor(b.Kind);
+            var previousColor = GetColor(previous.Kind);
+            var currentColor = GetColor(current.Kind);
 
-            return new LinearGradientBrush(aC, bC, 0);
+            return new LinearGradientBrush(previousColor, currentColor, 0);
         }
 
         private void DrawCross(List<ShadingPoint> elements, SegmentKind aReciprocalState,
@@ -284,9 +284,9 @@ namespace ModelView.CustomSeries
                 RightTop = yLow2
             });
         }
-        private (string, SegmentKind, double, double, double) GetCross(PriceBar a)
+        private (string, SegmentKind, double, double, double) GetCross(PriceBar bar)
         {
-            return GetCross(a.AMin.NumericValue, a.PMin.NumericValue, a.AMax.NumericValue);
+            return GetCross(bar.AMin.NumericValue, bar.PMin.NumericValue, bar.AMax.NumericValue);
         }
         /// <summary>
         /// Orders the finite values among AMin, PMin and AMax and returns (order signature, kind,
@@ -301,16 +301,16 @@ namespace ModelView.CustomSeries
             var high = orderedDoubles.Count > 1 ? orderedDoubles[orderedDoubles.Count - 1] : double.NaN;
             var mid = orderedDoubles.Count > 2 ? orderedDoubles[1] : double.NaN;
             var reciprocalState = SegmentKind.None;
-            var aStringValid = "Unknown";
+            var signature = "Unknown";
             // low value exists
             if (!double.IsNaN(low))
                 // High value exists
                 if (!double.IsNaN(high))
                 {
                     reciprocalState = GetCrossState(am, amax, low, high);
-                    aStringValid = GetAStringFormatted(am, pm, amax, low, high, mid);
+                    signature = GetAStringFormatted(am, pm, amax, low, high, mid);
                 }
-            return (aStringValid, reciprocalState, low, high, mid);
+            return (signature, reciprocalState, low, high, mid);
         }
         /// <summary>
         /// Negative when AMin is the lowest and AMax the highest, Positive when AMax is lowest and
@@ -333,7 +333,7 @@ namespace ModelView.CustomSeries
         /// Names each of low, high and mid by which input it equals. For example am=1, pm=3, amax=2
         /// gives "low"+"mid"+"high". On ties the first match wins.
         /// </summary>
-        private static string GetAStringFormatted(double value1, double value2, double value3, double low, double high, double mid)
+        private static string GetAStringFormatted(double am, double pm, double amax, double low, double high, double mid)
         {
             return String.Concat(GetAStringDouble(low), GetAStringDouble(high), GetAStringDouble(mid));
 
@@ -341,11 +341,11 @@ namespace ModelView.CustomSeries
             {
                 if (!double.IsNaN(aStatusValue))
                 {
-                    if (aStatusValue == value1)
+                    if (aStatusValue == am)
                         return "low";
-                    else if (aStatusValue == value2)
+                    else if (aStatusValue == pm)
                         return "mid";
-                    else if (aStatusValue == value3)
+                    else if (aStatusValue == amax)
                         return "high";
                     else
                         return "Unknown";
