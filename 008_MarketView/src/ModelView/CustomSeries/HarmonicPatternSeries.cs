@@ -255,14 +255,14 @@ namespace ModelView.CustomSeries
                 return;
             }
 
-            var X = Canvas.GetLeft(tooltip);
+            var left = Canvas.GetLeft(tooltip);
             // This is the amount by which the right edge passes the canvas. For example, a card at
             // X 900 with width 200 on a canvas 1000 wide moves left by 100. Only overflow to the
             // right or bottom is corrected.
-            var offsetDiffX = X + tooltip.ActualWidth - RootCanvas.ActualWidth;
+            var offsetDiffX = left + tooltip.ActualWidth - RootCanvas.ActualWidth;
             if (offsetDiffX > 0)
             {
-                Canvas.SetLeft(tooltip, X - offsetDiffX);
+                Canvas.SetLeft(tooltip, left - offsetDiffX);
             }
 
             if (tooltip.ActualHeight == 0)
@@ -270,11 +270,11 @@ namespace ModelView.CustomSeries
                 return;
             }
 
-            var Y = Canvas.GetTop(tooltip);
-            var offsetDiffY = Y + tooltip.ActualHeight - RootCanvas.ActualHeight;
+            var top = Canvas.GetTop(tooltip);
+            var offsetDiffY = top + tooltip.ActualHeight - RootCanvas.ActualHeight;
             if (offsetDiffY > 0)
             {
-                Canvas.SetTop(tooltip, Y - offsetDiffY);
+                Canvas.SetTop(tooltip, top - offsetDiffY);
             }
         }
 
@@ -479,12 +479,12 @@ namespace ModelView.CustomSeries
                       : NegativeBrush;
         }
 
-        private double GetCanvasXCoordinate(int value, ScalerParams horizontalScalerParams, int indexOffset)
+        private double GetCanvasXCoordinate(int index, ScalerParams horizontalScalerParams, int indexOffset)
         {
-            var tmp = value - indexOffset;
+            var relativeIndex = index - indexOffset;
             // Adding 0.5 places the point at the centre of the index slot rather than at its left
             // edge.
-            return XAxis.GetScaledValue(tmp + 0.5, horizontalScalerParams);
+            return XAxis.GetScaledValue(relativeIndex + 0.5, horizontalScalerParams);
         }
 
         private double GetCanvasYCoordinate(float value, ScalerParams verticalScalerParams)
