@@ -57,10 +57,10 @@ namespace ModelView.CustomSeries
         private void AssigningCategoryStyleLookforwardBar(PBar bar, AssigningCategoryStyleEventArgs args)
         {
             if (bar == null) return;
-            var brown = new SolidColorBrush(ResourceLookup.GetPrimaryColor());
-            brown.Opacity = this.Opacity;
-            args.Fill = brown;
-            args.Stroke = brown;
+            var brush = new SolidColorBrush(ResourceLookup.GetPrimaryColor());
+            brush.Opacity = this.Opacity;
+            args.Fill = brush;
+            args.Stroke = brush;
         }
 
 
@@ -69,31 +69,31 @@ namespace ModelView.CustomSeries
         private void AssigningCategoryStyleRegularBar(PBar bar, AssigningCategoryStyleEventArgs args)
         {
 
-            var maxheight = Math.Max(bar.Open, bar.Close);
-            var minheigt = Math.Min(bar.Open, bar.Close);
+            var bodyTop = Math.Max(bar.Open, bar.Close);
+            var bodyBottom = Math.Min(bar.Open, bar.Close);
             // These are the body's top and bottom as fractions of the bar's range. For example,
-            // Low 10, High 20, Open 12 and Close 18 give dif1 0.8 and dif2 0.2.
-            var dif1 = (maxheight - bar.Low) / (bar.High - bar.Low);
-            var dif2 = (minheigt - bar.Low) / (bar.High - bar.Low);
+            // Low 10, High 20, Open 12 and Close 18 give 0.8 and 0.2.
+            var bodyTopOffset = (bodyTop - bar.Low) / (bar.High - bar.Low);
+            var bodyBottomOffset = (bodyBottom - bar.Low) / (bar.High - bar.Low);
 
-            var htColor = (ResourceLookup.GetHighlightBrush() as SolidColorBrush).Color;
+            var highlightColor = (ResourceLookup.GetHighlightBrush() as SolidColorBrush).Color;
             // Both brushes and the highlight brush must be SolidColorBrush. Negative shapes swap
             // which side gets the highlight.
-            var neColor = args.IsNegativeShape ? (this.NegativeBrush as SolidColorBrush).Color : (this.Brush as SolidColorBrush).Color;
+            var seriesColor = args.IsNegativeShape ? (this.NegativeBrush as SolidColorBrush).Color : (this.Brush as SolidColorBrush).Color;
 
 
-            var upColor = args.IsNegativeShape ? neColor : htColor;
-            var dnColor = args.IsNegativeShape ? htColor : neColor;
+            var upColor = args.IsNegativeShape ? seriesColor : highlightColor;
+            var dnColor = args.IsNegativeShape ? highlightColor : seriesColor;
             var stops = new GradientStopCollection();
             stops.Add(new GradientStop(upColor, 0));
-            stops.Add(new GradientStop(upColor, dif1));
-            stops.Add(new GradientStop(dnColor, dif2));
+            stops.Add(new GradientStop(upColor, bodyTopOffset));
+            stops.Add(new GradientStop(dnColor, bodyBottomOffset));
             stops.Add(new GradientStop(dnColor, 1));
             // The gradient axis runs from (2,1) to (0,0) in the bar's bounding box, so the offsets
             // are spread diagonally rather than purely vertically.
-            var b = new LinearGradientBrush(stops, new Point(2, 1), new Point(0, 0));
-            b.Opacity = this.Opacity;
-            args.Fill = b;
+            var brush = new LinearGradientBrush(stops, new Point(2, 1), new Point(0, 0));
+            brush.Opacity = this.Opacity;
+            args.Fill = brush;
             args.Stroke = args.IsNegativeShape ? this.NegativeBrush : this.Brush;
         
         }

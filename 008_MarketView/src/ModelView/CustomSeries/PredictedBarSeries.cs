@@ -47,8 +47,7 @@ namespace ModelView.CustomSeries
             stops.Add(new GradientStop(defColor, 0.4));
             stops.Add(new GradientStop(defColor, 0.6));
             stops.Add(new GradientStop(dnColor, 1.2));
-            var b = new LinearGradientBrush(stops, new Point(0, 0), new Point(0, 1));
-            args.Fill = b;
+            args.Fill = new LinearGradientBrush(stops, new Point(0, 0), new Point(0, 1));
             args.Stroke = new SolidColorBrush(defColor);
         }
     }
