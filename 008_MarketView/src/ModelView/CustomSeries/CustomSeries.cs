@@ -34,12 +34,12 @@ namespace ModelView.CustomSeries
             if (viewport.IsSizeZero() || XCanvas == null || XAxis == null || YAxis == null || SeriesViewer == null) return;
             // Elements are built before the canvas is cleared, so an exception while building
             // leaves the previous dashes on screen.
-            var ele = CreateUIElements().WhereAssigned().ToList();
+            var elements = CreateUIElements().WhereAssigned().ToList();
 
             //Clearing out the series canvas.
             XCanvas.Children.Clear();
 
-            foreach (var e in ele)
+            foreach (var e in elements)
                 XCanvas.Children.Add(e);
 
         }
@@ -67,15 +67,15 @@ namespace ModelView.CustomSeries
         {
             // A plain float array is read directly; otherwise non-null value holders supply their
             // numeric values.
-            IEnumerable<float> vals = ItemsSource as float[];
-            if (vals == null)
+            IEnumerable<float> values = ItemsSource as float[];
+            if (values == null)
             {
-                var vals2 = ItemsSource as IEnumerable<ComputedValueHolder>;
-                if (vals2 != null)
-                    vals = vals2.WhereAssigned().Select(a => a.NumericValue);
+                var holders = ItemsSource as IEnumerable<ComputedValueHolder>;
+                if (holders != null)
+                    values = holders.WhereAssigned().Select(a => a.NumericValue);
             }
 
-            if (vals == null)
+            if (values == null)
                 return  base.GetRange(axis);
 
             // Both axes take the same range from lowest to highest reading; other axes use the
@@ -85,7 +85,7 @@ namespace ModelView.CustomSeries
                 // With no readings the loop never runs and the range stays from float.MaxValue to
                 // float.MinValue; one reading gives a range of zero width.
                 float min = float.MaxValue, max = float.MinValue;
-                foreach (var v in vals)
+                foreach (var v in values)
                 {
                     min = Math.Min(min, v);
                     max = Math.Max(max, v);
@@ -107,39 +107,31 @@ namespace ModelView.CustomSeries
 
         protected override IEnumerable<UIElement> CreateUIElements()
         {
-            var value = ItemsSource as IEnumerable<ComputedValueHolder>;
-            if (value == null) yield break;
+            var items = ItemsSource as IEnumerable<ComputedValueHolder>;
+            if (items == null) yield break;
 
-            Rect wp = SeriesViewer.WindowRect;
-            Rect vp = ViewportRect;
-            bool isInverted = XAxis.IsInverted;
-            ScalerParams yScaler = new ScalerParams(wp, vp, isInverted);
-
-            wp = SeriesViewer.WindowRect;
-            vp = ViewportRect;
-            bool isInverted2 = YAxis.IsInverted;
-            ScalerParams xScaler = new ScalerParams(wp, vp, isInverted2);
+            ScalerParams xParams = new ScalerParams(SeriesViewer.WindowRect, ViewportRect, XAxis.IsInverted);
+            ScalerParams yParams = new ScalerParams(SeriesViewer.WindowRect, ViewportRect, YAxis.IsInverted);
 
             // Width of one category slot in pixels, the distance between indexes 0 and 1; it
             // becomes each dash's width.
-            var w = XAxis.GetScaledValue(1, yScaler) - XAxis.GetScaledValue(0, xScaler);
-            double prev = w;
+            var slotWidth = XAxis.GetScaledValue(1, xParams) - XAxis.GetScaledValue(0, yParams);
 
             int index = -1;
             // Readings are placed by their rank after sorting by time stamp, so the slot index
             // counts every sorted entry, including skipped ones, and gaps keep their slot.
-            foreach (var e in value.OrderBy(a => a?.TimeStamp))
+            foreach (var e in items.OrderBy(a => a?.TimeStamp))
             {
                 index++;
                 if (e == null || e.Value == null || float.IsNaN(e.NumericValue)) continue;
-                float ti = e.NumericValue;
+                float reading = e.NumericValue;
 
-                double xx = XAxis.GetScaledValue(index, yScaler);
-                double x = YAxis.GetScaledValue(ti, xScaler);
+                double x = XAxis.GetScaledValue(index, xParams);
+                double y = YAxis.GetScaledValue(reading, yParams);
                 // A reading with no finite screen position is drawn at the top edge instead of
                 // being dropped.
-                if (x.IsNaN() || x.IsInfinite() || x.IsNegativeInfinite())
-                    x = 0;
+                if (y.IsNaN() || y.IsInfinite() || y.IsNegativeInfinite())
+                    y = 0;
 
                 var rect = new System.Windows.Shapes.Rectangle();
 
@@ -151,18 +143,16 @@ namespace ModelView.CustomSeries
                 rect.Height = StrokeThickness;
                 rect.RadiusX = 0;
                 rect.RadiusY = 0;
-                rect.Width = prev;
+                rect.Width = slotWidth;
                 rect.Opacity = Opacity;
                 rect.StrokeDashArray = StrokeDashArray;
 
-                var result = rect;
-
                 // Centers the dash in its slot: the slot's left edge plus half the slot width,
                 // minus half the dash's width.
-                result.SetValue(Canvas.LeftProperty, xx + w / 2d - result.Width / 2d);
-                result.SetValue(Canvas.TopProperty, x);
+                rect.SetValue(Canvas.LeftProperty, x + slotWidth / 2d - rect.Width / 2d);
+                rect.SetValue(Canvas.TopProperty, y);
 
-                yield return result;
+                yield return rect;
             }
         }
 
