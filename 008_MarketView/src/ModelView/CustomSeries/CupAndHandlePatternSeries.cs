@@ -60,18 +60,16 @@ namespace ModelView.CustomSeries
             {
                 var pattern = dataDict[item.Date];
 
-                var ps = chart.createUIElement(pattern, item.Index, xScaler, yScaler);
+                var elements = chart.createUIElement(pattern, item.Index, xScaler, yScaler);
 
-                foreach (var p in ps)
-                    yield return p;
+                foreach (var element in elements)
+                    yield return element;
             }
 
         }
 
         IList<UIElement> createUIElement(CupAndHandle pattern, int offsetX, ScalerParams xScaler, ScalerParams yScaler)
         {
-            var viewer = this;
-
             List<UIElement> items = new List<UIElement>(30);
 
             // An empty list here draws nothing for this pattern and leaves the others unaffected.
@@ -80,42 +78,42 @@ namespace ModelView.CustomSeries
 
             // Pattern indices are relative to the keyed bar, so offsetX is added; the extra 0.5
             // puts the edge at the centre of the bar slot.
-            var y1 = viewer.XAxis.GetScaledValue(pattern.LeftPeakIndex + offsetX + 0.5, xScaler);
+            var left = XAxis.GetScaledValue(pattern.LeftPeakIndex + offsetX + 0.5, xScaler);
 
             // The rim value sets the rectangle's top, so the rectangle is drawn downward from the
             // left rim toward the bottom value.
-            var y2 = Math.Abs(viewer.YAxis.GetScaledValue(pattern.LeftPeak, yScaler));
+            var top = Math.Abs(YAxis.GetScaledValue(pattern.LeftPeak, yScaler));
 
-            var y3 = viewer.XAxis.GetScaledValue(pattern.HandlePeakIndex + 0.5 + offsetX, xScaler);
+            var rimX = XAxis.GetScaledValue(pattern.HandlePeakIndex + 0.5 + offsetX, xScaler);
 
-            var height = Math.Abs(viewer.YAxis.GetScaledValue(pattern.HandleLow, yScaler) - y2);
+            var height = Math.Abs(YAxis.GetScaledValue(pattern.HandleLow, yScaler) - top);
 
-            var yDiff = Math.Abs(y3 - y1);
+            var width = Math.Abs(rimX - left);
 
-            var r = new Rectangle();
-            r.Width = yDiff;
-            r.Height = height;
-            r.Stroke = viewer.Brush;
-            r.StrokeThickness = viewer.Thickness;
-            r.Opacity = viewer.Opacity;
-            Canvas.SetLeft(r, y1);
-            Canvas.SetTop(r, y2);
+            var rectangle = new Rectangle();
+            rectangle.Width = width;
+            rectangle.Height = height;
+            rectangle.Stroke = Brush;
+            rectangle.StrokeThickness = Thickness;
+            rectangle.Opacity = Opacity;
+            Canvas.SetLeft(rectangle, left);
+            Canvas.SetTop(rectangle, top);
 
             // The target line spans three bars past the right rim, for example from rim index 10
             // (10.5) to 13.5.
-            var y4 = viewer.XAxis.GetScaledValue(pattern.HandlePeakIndex + 0.5 + offsetX + 3, xScaler);
-            var y5 = viewer.YAxis.GetScaledValue(pattern.RightTrough, yScaler);
+            var targetEndX = XAxis.GetScaledValue(pattern.HandlePeakIndex + 0.5 + offsetX + 3, xScaler);
+            var targetY = YAxis.GetScaledValue(pattern.RightTrough, yScaler);
 
             var line = new System.Windows.Shapes.Line();
-            line.X1 = y3;
-            line.Y1 = y2;
-            line.X2 = y4;
-            line.Y2 = y5;
-            line.Stroke = viewer.Brush;
-            line.StrokeThickness = viewer.Thickness;
-            line.Opacity = viewer.Opacity;
+            line.X1 = rimX;
+            line.Y1 = top;
+            line.X2 = targetEndX;
+            line.Y2 = targetY;
+            line.Stroke = Brush;
+            line.StrokeThickness = Thickness;
+            line.Opacity = Opacity;
 
-            items.Add(r);
+            items.Add(rectangle);
             items.Add(line);
             return items;
         }
