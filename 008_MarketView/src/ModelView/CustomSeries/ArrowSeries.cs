@@ -74,8 +74,8 @@ namespace ModelView.CustomSeries
 
             // Each axis is scaled with its own inversion flag, so the two parameter sets are kept
             // separate.
-            var axisBreaksParameters = new ScalerParams(this.SeriesViewer.ActualWindowRect, this.Viewport, xAxis.IsInverted);
-            var p = new ScalerParams(this.SeriesViewer.ActualWindowRect, this.Viewport, yAxis.IsInverted);
+            var xParams = new ScalerParams(this.SeriesViewer.ActualWindowRect, this.Viewport, xAxis.IsInverted);
+            var yParams = new ScalerParams(this.SeriesViewer.ActualWindowRect, this.Viewport, yAxis.IsInverted);
 
             for (int i = 0; i < values.Count(); i++)
             {
@@ -90,8 +90,8 @@ namespace ModelView.CustomSeries
 
                 // i counts every item, including the ones skipped above, so each arrow stays in
                 // its own category slot. Adding 0.5 centres it, so item 3 is drawn at 3.5.
-                var x = xAxis.GetScaledValue(i + 0.5f, axisBreaksParameters);
-                var y = yAxis.GetScaledValue(item.NumericValue, p);
+                var x = xAxis.GetScaledValue(i + 0.5f, xParams);
+                var y = yAxis.GetScaledValue(item.NumericValue, yParams);
 
                 // Only a negative flag gives an up arrow below the point. Zero and positive flags
                 // give a down arrow above it.

@@ -162,33 +162,33 @@ namespace ModelView.CustomSeries
                     }
                 }
 
-                foreach ((ShadingLevel cs1, ShadingLevel cs2, List<Point> points) in areasToDraw)
-                    yield return CreatePolygon(points, cs1, cs2);
+                foreach ((ShadingLevel level, ShadingLevel previousLevel, List<Point> points) in areasToDraw)
+                    yield return CreatePolygon(points, level, previousLevel);
             }
         }
 
-        private UIElement CreatePolygon(List<Point> points, ShadingLevel cs1, ShadingLevel cs2)
+        private UIElement CreatePolygon(List<Point> points, ShadingLevel level, ShadingLevel previousLevel)
         {
             Brush fill;
             // Solid pieces reuse the bound brush as it is, with no copy made.
-            if (cs1 == cs2)
-                fill = GetColorFromColorSeries(cs1);
+            if (level == previousLevel)
+                fill = GetColorFromColorSeries(level);
             else
                 fill = new LinearGradientBrush(
-                    GetColorFromColorSeries(cs2).Color,
-                    GetColorFromColorSeries(cs1).Color,
+                    GetColorFromColorSeries(previousLevel).Color,
+                    GetColorFromColorSeries(level).Color,
                     0d);
 
-            var polyRed = new Polygon();
-            polyRed.Points = new PointCollection(points);
+            var polygon = new Polygon();
+            polygon.Points = new PointCollection(points);
             // Clipping to the plot area stops shading from spilling outside it when the view is
             // zoomed or panned.
-            polyRed.SetBinding(Polygon.ClipProperty, this.AreaClipBinding());
-            polyRed.Fill = fill;
-            polyRed.StrokeThickness = 0d;
-            polyRed.Stroke = fill;
-            polyRed.Opacity = Opacity;
-            return polyRed;
+            polygon.SetBinding(Polygon.ClipProperty, this.AreaClipBinding());
+            polygon.Fill = fill;
+            polygon.StrokeThickness = 0d;
+            polygon.Stroke = fill;
+            polygon.Opacity = Opacity;
+            return polygon;
         }
 
         private SolidColorBrush GetColorFromColorSeries(ShadingLevel statevalue)
@@ -205,8 +205,8 @@ namespace ModelView.CustomSeries
         private void PopulateAreasToDraw(
             List<(ShadingLevel, ShadingLevel, List<Point> points)> areasToDraw,
             List<List<Point>> currentPreviousAreaToColor,
-            ShadingLevel cs1,
-            ShadingLevel cs2,
+            ShadingLevel level,
+            ShadingLevel previousLevel,
             ScalerParams scalerParamsX,
             ScalerParams scalerParamsY)
         {
@@ -223,7 +223,7 @@ namespace ModelView.CustomSeries
                             YAxis.GetScaledValue(point.Y, scalerParamsY)))
                         .ToList();
 
-                    areasToDraw.Add((cs1, cs2, poly));
+                    areasToDraw.Add((level, previousLevel, poly));
                 }
             }
         }
