@@ -91,19 +91,10 @@ namespace ModelView.CustomSeries
 
             // Both scalers use the viewer viewport and the series viewport, each with its own axis
             // inversion flag.
-            var yAxisRect = SeriesViewer.ViewportRect;
+            var viewerRect = SeriesViewer.ViewportRect;
             var canvasRect = ViewportRect;
-            CategoryAxisBase xAxis = XAxis;
-            bool invertCoordinatesX = xAxis.IsInverted;
-            var xParams = new ScalerParams(yAxisRect, canvasRect, invertCoordinatesX);
-            ScalerParams xRoundingParams = xParams;
-
-            yAxisRect = SeriesViewer.ViewportRect;
-            canvasRect = ViewportRect;
-            NumericYAxis yAxis = YAxis;
-            bool invertCoordinatesY = yAxis.IsInverted;
-            var yParams = new ScalerParams(yAxisRect, canvasRect, invertCoordinatesY);
-            ScalerParams yRoundingParams = yParams;
+            var xParams = new ScalerParams(viewerRect, canvasRect, XAxis.IsInverted);
+            var yParams = new ScalerParams(viewerRect, canvasRect, YAxis.IsInverted);
 
             // Rows are sorted by time because the category index used for x comes from list
             // position. With fewer than two rows the loop never runs and no shapes are produced.
@@ -126,64 +117,64 @@ namespace ModelView.CustomSeries
 
                 Point? intersection = null;
 
-                var t1 = new Point(x, lastPMax);
+                var predictedStart = new Point(x, lastPMax);
 
-                var t2 = new Point();
-                t2.Y = lastAMax;
-                t2.X = x;
+                var actualStart = new Point();
+                actualStart.Y = lastAMax;
+                actualStart.X = x;
                 var nextPMax = currentDataModel.PMax.NumericValue;
                 var nextAMax = currentDataModel.AMax.NumericValue;
 
-                var t3 = new Point();
-                t3.Y = nextAMax;
-                t3.X = x + 1;
+                var actualEnd = new Point();
+                actualEnd.Y = nextAMax;
+                actualEnd.X = x + 1;
 
-                var t4 = new Point();
-                t4.Y = nextPMax;
-                t4.X = x + 1;
+                var predictedEnd = new Point();
+                predictedEnd.Y = nextPMax;
+                predictedEnd.X = x + 1;
 
-                // Tests whether the predicted line (t1 to t4) crosses the actual line (t2 to t3)
+                // Tests whether the predicted line crosses the actual line
                 // inside the interval. For example, with x = 0.5, last P = 10, A = 6 and next P =
                 // 4, A = 8, the lines meet where 10 - 6t = 6 + 2t, so t = 0.5, giving the point
                 // (1.0, 7).
-                var intersects = GeometryHelper.LineIntersectsLine(t1, t4, t2, t3, out intersection);
+                var intersects = GeometryHelper.LineIntersectsLine(predictedStart, predictedEnd, actualStart, actualEnd, out intersection);
 
                 if (intersects)
                 {
                     // At a crossing the interval is split. The left part takes the kind of the
                     // earlier row and narrows to the crossing point, and the right part widens
                     // from there with the kind of the current row.
-                    AddPolygon(polygons, lastDataModelStatus, x, intersection.Value.X, lastPMaxTranslated, lastAMaxTranslated, intersection.Value.Y, intersection.Value.Y, xRoundingParams, yRoundingParams);
-                    AddPolygon(polygons, currentDataModelStatus, intersection.Value.X, x + 1, intersection.Value.Y, intersection.Value.Y, currentPMaxTranslated, currentAMaxTranslated, xRoundingParams, yRoundingParams);
+                    AddPolygon(polygons, lastDataModelStatus, x, intersection.Value.X, lastPMaxTranslated, lastAMaxTranslated, intersection.Value.Y, intersection.Value.Y, xParams, yParams);
+                    AddPolygon(polygons, currentDataModelStatus, intersection.Value.X, x + 1, intersection.Value.Y, intersection.Value.Y, currentPMaxTranslated, currentAMaxTranslated, xParams, yParams);
                 }
                 else
                 {
                     // Without a crossing the whole interval is drawn with the current row's kind.
                     // If both values are equal at that row, the kind is None and nothing is drawn.
-                    AddPolygon(polygons, currentDataModelStatus, x, x + 1, lastPMaxTranslated, lastAMaxTranslated, currentPMaxTranslated, currentAMaxTranslated, xRoundingParams, yRoundingParams);
+                    AddPolygon(polygons, currentDataModelStatus, x, x + 1, lastPMaxTranslated, lastAMaxTranslated, currentPMaxTranslated, currentAMaxTranslated, xParams, yParams);
                 }
             }
 
             foreach (var segment in polygons) yield return CreatePolygonUiElement(segment);
         }
 
-        private Polygon CreatePolygonUiElement(ShadeSegment a)
+        private Polygon CreatePolygonUiElement(ShadeSegment segment)
         {
             var polygon = new Polygon();
             var points = new PointCollection();
             // The points go top-left, top-right, bottom-right, bottom-left so that the outline of
             // the quadrilateral never crosses itself.
-            points.Add(new Point(a.LeftX, a.LeftTopY));
-            points.Add(new Point(a.RightX, a.RightTopY));
-            points.Add(new Point(a.RightX, a.RightBottomY));
-            points.Add(new Point(a.LeftX, a.LeftBottomY));
+            points.Add(new Point(segment.LeftX, segment.LeftTopY));
+            points.Add(new Point(segment.RightX, segment.RightTopY));
+            points.Add(new Point(segment.RightX, segment.RightBottomY));
+            points.Add(new Point(segment.LeftX, segment.LeftBottomY));
             polygon.Points = points;
-            polygon.Stroke = a.Kind == ShadeKind.Predictive ? PredictiveShadeBrush : ActuaShadeBrush;
-            polygon.Fill = a.Kind == ShadeKind.Predictive ? PredictiveShadeBrush : ActuaShadeBrush;
+            polygon.Stroke = segment.Kind == ShadeKind.Predictive ? PredictiveShadeBrush : ActuaShadeBrush;
+            polygon.Fill = segment.Kind == ShadeKind.Predictive ? PredictiveShadeBrush : ActuaShadeBrush;
             polygon.StrokeThickness = 0;
             // The fill and stroke use the brush of the segment's kind. The opacity mask, picked by
             // kind, decides whether it shows, and a transparent mask hides the shape.
-            polygon.OpacityMask = GetOpacity(a.Kind);
+            polygon.OpacityMask = GetOpacity(segment.Kind);
             // The polygon takes the series' own z-index so the shading stacks with the series.
             Canvas.SetZIndex(polygon, Canvas.GetZIndex(this));
             return polygon;
