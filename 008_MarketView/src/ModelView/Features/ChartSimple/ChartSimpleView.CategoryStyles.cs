@@ -25,11 +25,11 @@ namespace ModelView.Features.ChartSimple
         /// </summary>
         private void AttachVolumeStyleHandler(RegionAxisManager manager, ViewIndicator indicator)
         {
-            ColumnSeries lastOrDefault = manager?.RegionChartControl?.Chart?.Series?.OfType<ColumnSeries>().LastOrDefault();
-            if (lastOrDefault?.GetControl<Control>()?.GetDataItemFromControl() is ViewIndicatorItem viewIndicatorItem
+            ColumnSeries lastColumnSeries = manager?.RegionChartControl?.Chart?.Series?.OfType<ColumnSeries>().LastOrDefault();
+            if (lastColumnSeries?.GetControl<Control>()?.GetDataItemFromControl() is ViewIndicatorItem viewIndicatorItem
                 && viewIndicatorItem.GetViewIndicator() == indicator)
             {
-                lastOrDefault.AssigningCategoryStyle += HandleVolumeSeriesAssigningCategoryStyle;
+                lastColumnSeries.AssigningCategoryStyle += HandleVolumeSeriesAssigningCategoryStyle;
             }
         }
         /// <summary>
@@ -49,11 +49,11 @@ namespace ModelView.Features.ChartSimple
         /// </summary>
         private void AttachSmfStyleHandler(RegionAxisManager manager, ViewIndicator indicator)
         {
-            ColumnSeries lastOrDefault = manager?.RegionChartControl?.Chart?.Series?.OfType<ColumnSeries>().LastOrDefault();
-            if (lastOrDefault?.GetControl<Control>()?.GetDataItemFromControl() is ViewIndicatorItem viewIndicatorItem
+            ColumnSeries lastColumnSeries = manager?.RegionChartControl?.Chart?.Series?.OfType<ColumnSeries>().LastOrDefault();
+            if (lastColumnSeries?.GetControl<Control>()?.GetDataItemFromControl() is ViewIndicatorItem viewIndicatorItem
                 && viewIndicatorItem.GetViewIndicator() == indicator)
             {
-                lastOrDefault.AssigningCategoryStyle += HandleSMFSeriesAssigningCategoryStyle;
+                lastColumnSeries.AssigningCategoryStyle += HandleSMFSeriesAssigningCategoryStyle;
             }
         }
         private void DetachSmfSeriesStyleHandler(Series series)
@@ -92,14 +92,14 @@ namespace ModelView.Features.ChartSimple
                 return;
             }
 
-            CalculatedValues array = dataPlot.CalculatedValuesByColumn[abbreviationHash];
-            object? item = array?.ElementAtOrDefault(args.StartIndex)?.Value;
-            if (item == null)
+            CalculatedValues values = dataPlot.CalculatedValuesByColumn[abbreviationHash];
+            object? value = values?.ElementAtOrDefault(args.StartIndex)?.Value;
+            if (value == null)
             {
                 return;
             }
             // Only negative values are restyled. Zero and positive bars keep the series fill.
-            if ((float)item < 0f)
+            if ((float)value < 0f)
             {
                 args.Fill = StyleExtensions.GetStyleBrush(series.Style, ItemAttachedProperties.NegativeBrushProperty) ?? EnsureBrush(series, ResourceLookup.GetForegroundBrush());
             }
@@ -128,21 +128,21 @@ namespace ModelView.Features.ChartSimple
             {
                 return;
             }
-            CalculatedValues array = dataPlot.CalculatedValuesByColumn[abbreviationHash];
-            object? item = array?.ElementAtOrDefault(args.StartIndex)?.Value;
+            CalculatedValues values = dataPlot.CalculatedValuesByColumn[abbreviationHash];
+            object? value = values?.ElementAtOrDefault(args.StartIndex)?.Value;
             // This reads the same column again, one bar back, to get the previous value.
-            object? item2 = dataPlot.CalculatedValuesByColumn[abbreviationHash]?.ElementAtOrDefault(args.StartIndex - 1)?.Value;
-            if (item == null || item2 == null)
+            object? previousValue = dataPlot.CalculatedValuesByColumn[abbreviationHash]?.ElementAtOrDefault(args.StartIndex - 1)?.Value;
+            if (value == null || previousValue == null)
             {
                 return;
             }
-            float num = (float)item;
+            float current = (float)value;
             // A rising value takes the second positive brush when it is at or above zero, and the
             // negative brush when it is below zero. A non-rising negative value takes the second
             // negative brush. A non-rising value at or above zero keeps the default fill.
-            if ((float)item2 < num)
+            if ((float)previousValue < current)
             {
-                if (num >= 0f)
+                if (current >= 0f)
                 {
                     args.Fill = StyleExtensions.GetStyleBrush(series.Style, ItemAttachedProperties.PositiveBrush2Property) ?? EnsureBrush(series, ResourceLookup.GetSelectionBrush());
                 }
@@ -151,7 +151,7 @@ namespace ModelView.Features.ChartSimple
                     args.Fill = StyleExtensions.GetStyleBrush(series.Style, ItemAttachedProperties.NegativeBrushProperty) ?? EnsureBrush(series, ResourceLookup.GetHoverBrush());
                 }
             }
-            else if (num < 0f)
+            else if (current < 0f)
             {
                 args.Fill = StyleExtensions.GetStyleBrush(series.Style, ItemAttachedProperties.NegativeBrush2Property) ?? EnsureBrush(series, ResourceLookup.GetAxisBrush());
             }
@@ -173,19 +173,19 @@ namespace ModelView.Features.ChartSimple
             }
             // A bar is compared with the volume of the bar before it. The first bar has no
             // predecessor, so it falls back to its own PreviousVolume.
-            float z = dataPlot.ViewBars[args.StartIndex].Volume;
-            float z2 = dataPlot.ViewBars[args.StartIndex].PreviousVolume;
+            float volume = dataPlot.ViewBars[args.StartIndex].Volume;
+            float previousVolume = dataPlot.ViewBars[args.StartIndex].PreviousVolume;
             if (args.StartIndex > 0)
             {
-                z2 = dataPlot.ViewBars[args.StartIndex - 1].Volume;
+                previousVolume = dataPlot.ViewBars[args.StartIndex - 1].Volume;
             }
             // Rising volume takes the series brush, falling volume the negative brush, and
             // unchanged volume the neutral brush.
-            if (z > z2)
+            if (volume > previousVolume)
             {
                 args.Fill = StyleExtensions.GetStyleBrush<Brush>(series.Style?.Setters, Series.BrushProperty) ?? ResourceLookup.GetAccentBrush();
             }
-            else if (z < z2)
+            else if (volume < previousVolume)
             {
                 args.Fill = StyleExtensions.GetStyleBrush<Brush>(series.Style?.Setters, ItemAttachedProperties.NegativeBrushProperty) ?? EnsureBrush(series, ResourceLookup.GetForegroundBrush());
             }
@@ -246,21 +246,21 @@ namespace ModelView.Features.ChartSimple
                 return;
             }
 
-            CalculatedValues array = dataPlot.CalculatedValuesByColumn[abbreviationHash];
-            object? item = array?.ElementAtOrDefault(args.StartIndex)?.Value;
+            CalculatedValues values = dataPlot.CalculatedValuesByColumn[abbreviationHash];
+            object? value = values?.ElementAtOrDefault(args.StartIndex)?.Value;
 
-            if (item == null)
+            if (value == null)
             {
                 return;
             }
 
-            float num = (float)item;
+            float momentum = (float)value;
 
             // Opacity grows with the magnitude of the value: 0 gives 0.2, 50 gives 0.6 and 100
             // gives 1.0. A value above 100 in magnitude pushes it past 1.0.
-            args.Opacity = 0.2 + 0.8 * Math.Abs(num) / 100.0;
+            args.Opacity = 0.2 + 0.8 * Math.Abs(momentum) / 100.0;
 
-            if (num < 0f)
+            if (momentum < 0f)
             {
                 // Momentum bars use linear brushes from the style, with negative and non-negative
                 // values split by sign.
@@ -292,14 +292,13 @@ namespace ModelView.Features.ChartSimple
                 BusyScope.SetButtonVisibility(true);
                 try
                 {
-                    Grid actualGrid = ChartGrid;
                     // The 24-pixel top margin leaves room for the title that is drawn onto the
                     // image afterwards.
                     Thickness margin = new Thickness(4.0, 24.0, 4.0, 4.0);
                     // Text colour follows the theme, so the title stays readable on the captured
                     // background.
                     SolidColorBrush textColor = ((!ThemeHelper.IsLightTheme) ? Brushes.White : Brushes.Black);
-                    RenderTargetBitmap image = actualGrid.GetImageFromVisual(margin, textColor);
+                    RenderTargetBitmap image = ChartGrid.GetImageFromVisual(margin, textColor);
                     RenderTitle(ref image);
                     RenderCopyright(ref image);
                     Clipboard.SetImage(image);
