@@ -72,7 +72,7 @@ namespace ModelView.Features.ChartSimple
                 CommandHandlers.HandlerBinding(ViewCommands.ShowProfitCalc, (s, e) => { viewModel.ToggleProfitCalc(e.Parameter as CustomLine2); }, (s, e) => { e.CanExecute = HasCustomLines(); }),
                 CommandHandlers.HandlerBinding(ViewCommands.LinkCustomLine, (s, e) => { viewModel.ApplyLineLink(e.Parameter as ChartLineLink); }, CanExecuteTemplateCommand),
                 CommandHandlers.HandlerBinding(ViewCommands.UnLinkCustomLine, (s, e) => { viewModel.ClearLineLink(e.Parameter as CustomLine2); }, (s, e) => { e.CanExecute = HasCustomLines(); }),
-                CommandHandlers.HandlerBinding(ViewCommands.SelectTrend, (s, e) => { var ret = viewModel.ApplyIndicatorSearch(e.Parameter as string); }, (s, e) => { e.CanExecute = HasViewModel(); }),
+                CommandHandlers.HandlerBinding(ViewCommands.SelectTrend, (s, e) => { viewModel.ApplyIndicatorSearch(e.Parameter as string); }, (s, e) => { e.CanExecute = HasViewModel(); }),
                 CommandHandlers.AsyncHandlerBinding(ViewCommands.SelectCustomView, 
                     async (s, e) => { await viewModel.SaveCurrentView(); await ApplyTemplateAsync((TemplateBase)e.Parameter); }, 
                     CanExecuteRegionCommand),

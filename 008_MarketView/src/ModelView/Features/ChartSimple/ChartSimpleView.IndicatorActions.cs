@@ -139,7 +139,7 @@ namespace ModelView.Features.ChartSimple
         }
 
         private void AddPerformanceGauge(RegionIndicatorMap region, DockPanel chartDockable,
-            List<(FrameworkElement element, ChartPanel margin)> fcs)
+            List<(FrameworkElement element, ChartPanel margin)> chartElements)
         {
             if (!this.viewModel.ShowRelativePerformance)
             {
@@ -158,8 +158,8 @@ namespace ModelView.Features.ChartSimple
             // FirstOrDefault on a list of value tuples returns (null, null) when nothing matches,
             // so the null check below covers both "not found" and an entry with a missing element
             // or margin.
-            var dm = fcs.FirstOrDefault(x => x.element == chartDockable);
-            var (element, margin) = dm;
+            var entry = chartElements.FirstOrDefault(x => x.element == chartDockable);
+            var (element, margin) = entry;
             if (element == null || margin == null)
             {
                 return;
@@ -167,17 +167,14 @@ namespace ModelView.Features.ChartSimple
 
             // Add column to grid.
             var grid = new Grid();
-            var cds = grid.ColumnDefinitions;
-            var c3 = new ColumnDefinition();
-            var gridLength = GridLength.Auto;
-            c3.SetValue(ColumnDefinition.WidthProperty, gridLength);
-            cds.Add(c3);
+            var columns = grid.ColumnDefinitions;
+            var autoColumn = new ColumnDefinition();
+            autoColumn.SetValue(ColumnDefinition.WidthProperty, GridLength.Auto);
+            columns.Add(autoColumn);
 
-            cds = grid.ColumnDefinitions;
-            var c2 = new ColumnDefinition();
-            var gridLength2 = new GridLength(1d, GridUnitType.Star);
-            c2.SetValue(ColumnDefinition.WidthProperty, gridLength2);
-            cds.Add(c2);
+            var starColumn = new ColumnDefinition();
+            starColumn.SetValue(ColumnDefinition.WidthProperty, new GridLength(1d, GridUnitType.Star));
+            columns.Add(starColumn);
 
             var performance = new PerformanceGauge();
             // The gauge's own backgrounds are cleared and its labels use the system text brush so
@@ -203,9 +200,10 @@ namespace ModelView.Features.ChartSimple
             Grid.SetColumn(element, 1);
             grid.Children.Add(element);
             // The same tuple value is looked up again to replace the entry in place, so the order
-            // of panes in fcs is kept and only the chart's own slot now holds the wrapping grid.
-            var i = fcs.IndexOf(dm);
-            fcs[i] = (grid, margin);
+            // of panes in chartElements is kept and only the chart's own slot now holds the
+            // wrapping grid.
+            var i = chartElements.IndexOf(entry);
+            chartElements[i] = (grid, margin);
         }
 
         /// <summary>
