@@ -40,8 +40,7 @@ namespace ModelView.Features.ChartSimple
 
         void RenderCopyright(ref RenderTargetBitmap aRenderTargetBitmap)
         {
-            string lStrippedVersionNumber = typeof(ChartSimpleView).Assembly.GetCustomAttribute<AssemblyCopyrightAttribute>()?.Copyright;
-            string lAttributionOrWatermark = lStrippedVersionNumber;
+            string lAttributionOrWatermark = typeof(ChartSimpleView).Assembly.GetCustomAttribute<AssemblyCopyrightAttribute>()?.Copyright;
             double lBorderThickness;
             double lBorderSpacing = 4;
             // More than four gauges leave less room per panel, so the note shrinks from 24 to 16.
@@ -54,10 +53,9 @@ namespace ModelView.Features.ChartSimple
             else
                 lBorderThickness = 45;
 
-            var lDrawingVisualOuter = new DrawingVisual();
+            var lDrawingVisual = new DrawingVisual();
             // The 0.6 opacity keeps the chart readable underneath the note.
-            lDrawingVisualOuter.Opacity = .6;
-            var lDrawingVisual = lDrawingVisualOuter;
+            lDrawingVisual.Opacity = .6;
             var lPixelsPerDip = VisualTreeHelper.GetDpi(lDrawingVisual).PixelsPerDip;
             var lAttributionText = new FormattedText($"{lAttributionOrWatermark}", CultureInfo.InvariantCulture, FlowDirection.LeftToRight, new Typeface("Arial"), lAttributionFontSize, Brushes.Black, lPixelsPerDip);
             // The box's top edge sits above the bottom margin. For example, a height of 600, a
@@ -99,7 +97,7 @@ namespace ModelView.Features.ChartSimple
             // The grid gets the chart's current page as both its page and its start/end range, so
             // it opens on the same window.
             UserControl lItem = ViewFactory.CreateView(new ViewContext(lChart.Contract, ViewKind.Grid, null, lChart.Duration, lChart.Range, lLookforwardNullable, lChart.PageStart, lChart.PageEnd, lStart, lEnd, null){Source = LookForwardSource.Disabled}, out string lDescription);
-            var lResult = ApplicationServices.Instance.MainView.AddControlToMarket(lItem, lDescription);
+            ApplicationServices.Instance.MainView.AddControlToMarket(lItem, lDescription);
         }
 
         /// <summary>
