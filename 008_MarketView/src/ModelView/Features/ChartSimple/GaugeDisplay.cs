@@ -10,17 +10,17 @@ namespace ModelView.Features.ChartSimple
 	{
 		public Object? Convert(Object[] values, Type targetType, Object? parameter, CultureInfo culture) {
 
-		bool hasValue1, hasValue2;
-        if (values.Length >= 2 && values[0] is bool value1 && values[1] is bool value2) {
-            hasValue1 = value1;
-            hasValue2 = value2;
+		bool hasValue, isNeutral;
+        if (values.Length >= 2 && values[0] is bool first && values[1] is bool second) {
+            hasValue = first;
+            isNeutral = second;
         } else {
             return null;
         }		
 
 		// NeutralColor wins whenever the second flag is true; otherwise the first flag chooses
 		// BearishColor over BearishNoValueColor. Missing or non-bool inputs give null.
-		string brushKey = hasValue2 ? "NeutralColor" : hasValue1 ? "BearishColor" : "BearishNoValueColor";
+		string brushKey = isNeutral ? "NeutralColor" : hasValue ? "BearishColor" : "BearishNoValueColor";
 		return (Brush)Application.Current.Resources[brushKey];
     	}
 
@@ -34,16 +34,16 @@ namespace ModelView.Features.ChartSimple
 	{
 		public Object? Convert(Object[] values, Type targetType, Object? parameter, CultureInfo culture) {
 
-		bool hasValue1, hasValue2;
-        if (values.Length >= 2 && values[0] is bool value1 && values[1] is bool value2) {
-            hasValue1 = value1;
-            hasValue2 = value2;
+		bool hasValue, isNeutral;
+        if (values.Length >= 2 && values[0] is bool first && values[1] is bool second) {
+            hasValue = first;
+            isNeutral = second;
         } else {
             return null;
         }		
 
 		// Same precedence as the bearish converter, using the bullish brush keys.
-		string brushKey = hasValue2 ? "NeutralColor" : hasValue1 ? "BullishColor" : "BullishNoValueColor";
+		string brushKey = isNeutral ? "NeutralColor" : hasValue ? "BullishColor" : "BullishNoValueColor";
 		return (Brush)Application.Current.Resources[brushKey];
     	}
 

@@ -200,22 +200,22 @@ namespace ModelView.Features.ChartSimple
             var panel = GetSubChartRegionsPanel(d);
             if (panel?.ResizableContainer != null)
             {
-                var b = (bool)e.NewValue;
+                var isCollapsed = (bool)e.NewValue;
                 var keepLastUncollapsed = panel?.KeepLastUncollapsed ?? false;
                 int totalCnt = panel.Children.Count;
                 // Runs after the new value is stored, so this count already includes the child
                 // that just changed.
-                var c = panel != null ? panel.Children.OfType<UIElement>().Count(GetIsCollapsed) : 0;
-                // Reached when the last expanded child collapses. It can also be reached with b
-                // false if the panel's children carry their own collapse flags.
-                if (c == totalCnt)
+                var collapsedCount = panel != null ? panel.Children.OfType<UIElement>().Count(GetIsCollapsed) : 0;
+                // Reached when the last expanded child collapses. It can also be reached with
+                // isCollapsed false if the panel's children carry their own collapse flags.
+                if (collapsedCount == totalCnt)
                 {
                     //all of them are collapsed
-                    if (b && keepLastUncollapsed)
+                    if (isCollapsed && keepLastUncollapsed)
                     {
                         // undo change, keep this last one to be uncollapsed
                         Utility.Wpf.Helpers.DependencyObjectHelper.FindFirstChild<ChartPanel>(d, null)
-                            .SetValue(ChartPanel.IsCollapsedProperty, !b);
+                            .SetValue(ChartPanel.IsCollapsedProperty, !isCollapsed);
                     }
                     else
                     {
@@ -227,7 +227,7 @@ namespace ModelView.Features.ChartSimple
                         panel.ResizableContainer.Height = totalCnt * panel.CollapsedHeight;
                     }
                 }
-                else if (totalCnt - c == 1)
+                else if (totalCnt - collapsedCount == 1)
                 {
                     // One expanded child means this change just expanded the first child after all
                     // were collapsed, so the remembered height is restored only once and then
@@ -252,14 +252,14 @@ namespace ModelView.Features.ChartSimple
                 return;
             }
 
-            var c = this.Children.OfType<UIElement>().Count(GetIsCollapsed);
+            var collapsedCount = this.Children.OfType<UIElement>().Count(GetIsCollapsed);
             // When every child is collapsed, the dragged height is stored for later use and the
             // container stays at the stacked collapsed height.
-            if (this.Children.Count == c)
+            if (this.Children.Count == collapsedCount)
             {
                 // all collapsed, continue like so
                 this.ResizableContainerHeightBeforeCollapse = height;
-                this.ResizableContainer.Height = c * this.CollapsedHeight;
+                this.ResizableContainer.Height = collapsedCount * this.CollapsedHeight;
             }
             else
             {
