@@ -175,7 +175,7 @@ namespace ModelView.Features.TiledCharts
         /// Tiled templates are offered only when every tiled view shares one symbol. Other
         /// templates need only a selected chart.
         /// </summary>
-        private bool GetSelectCustomViewCommandAvailability(CanExecuteRoutedEventArgs a)
+        private bool GetSelectCustomViewCommandAvailability(CanExecuteRoutedEventArgs args)
         {
             var tiledViewModel = this.ViewModel;
             var viewModel = this.SelectedViewModel;
@@ -184,7 +184,7 @@ namespace ModelView.Features.TiledCharts
                 return false;
             }
 
-            if (!(a.Parameter is TiledTemplate))
+            if (!(args.Parameter is TiledTemplate))
                 return true;
 
             var lastSymbol = tiledViewModel.Views
@@ -247,8 +247,8 @@ namespace ModelView.Features.TiledCharts
                         // Row-major index. With 3 columns, cell (1,2) maps to view 5. Missing view
                         // models leave their cell empty and are logged.
                         var index = r * viewModel.Cols + c;
-                        var tv = allViews.ElementAtOrDefault(index);
-                        if (tv == null)
+                        var chartViewModel = allViews.ElementAtOrDefault(index);
+                        if (chartViewModel == null)
                         {
                             Log.Diagnostics($"Failed to load tvm with index {r}:{c} view panel");
                             continue;
@@ -258,18 +258,18 @@ namespace ModelView.Features.TiledCharts
                         Grid.SetRow(chartSimpleView, r);
                         Grid.SetColumn(chartSimpleView, c);
                         this.chartGrid.Children.Add(chartSimpleView);
-                        chartSimpleView.BindPage(tv);
+                        chartSimpleView.BindPage(chartViewModel);
                         // Charts that are already loading are not initialized again. Only the
                         // started initializations are awaited below.
-                        if (!tv.Loading)
+                        if (!chartViewModel.Loading)
                         {
-                            chartsAddedInUniformGrid.Add(tv.InitializeAsync());
+                            chartsAddedInUniformGrid.Add(chartViewModel.InitializeAsync());
                         }
 
                         // The first built chart becomes the selection when none is set.
                         if (viewModel.Selected == null)
                         {
-                            viewModel.Selected = tv;
+                            viewModel.Selected = chartViewModel;
                         }
 
                         await Dispatcher.Yield();
@@ -344,7 +344,7 @@ namespace ModelView.Features.TiledCharts
             }
         }
 
-        private void HandleThemeChanged(ThemeChangedMessage obj)
+        private void HandleThemeChanged(ThemeChangedMessage message)
         {
             foreach (var view in this.chartGrid.Children.OfType<ChartSimpleView>())
             {
@@ -366,15 +366,15 @@ namespace ModelView.Features.TiledCharts
         /// </summary>
         private void HandlePreviewMouseDoubleClick(object sender, MouseButtonEventArgs e)
         {
-            var obj = e.OriginalSource as FrameworkElement;
+            var source = e.OriginalSource as FrameworkElement;
 
-            if (obj != null)
+            if (source != null)
             {
-                var hitTestSeries = obj.FindParent<Infragistics.Controls.Charts.Series>();
+                var hitTestSeries = source.FindParent<Infragistics.Controls.Charts.Series>();
                 if (hitTestSeries != null)
                     return;
 
-                var hitTestChart = obj.FindParent<Infragistics.Controls.Charts.XamDataChart>();
+                var hitTestChart = source.FindParent<Infragistics.Controls.Charts.XamDataChart>();
                 if (hitTestChart == null)
                     return;
 
