@@ -559,8 +559,7 @@ namespace ModelView.Models
                 // to long; unboxing straight to long would throw. Float precision also rounds the
                 // tick count, so sub-second parts are not exact. Any failure, including an
                 // out-of-range tick count, yields an empty string.
-                var t = new DateTime((long)(float)value);
-                return t.ToString();
+                return new DateTime((long)(float)value).ToString();
             } catch (Exception) {
                 return string.Empty;
             }
@@ -737,16 +736,16 @@ namespace ModelView.Models
                     //text
                     case "n7_2":
                     case "n7_5": {
-                        var t = Convert.ToInt32(value);
+                        var position = Convert.ToInt32(value);
                         var abbrev = Abbreviation;
 
                         // The two items use mirrored signs: n7_2 is Long at 1, n7_5 at -1. Any
                         // unmatched value, including 0, falls through to "Short".
-                        if ((t == 1) && (abbrev == "n7_2") 
-                            || (t == -1) && (abbrev == "n7_5"))
+                        if ((position == 1) && (abbrev == "n7_2") 
+                            || (position == -1) && (abbrev == "n7_5"))
                             return "Long";
-                        else if ((t == 2) && (abbrev == "n7_2") 
-                            || (t == -2) && (abbrev == "n7_5"))
+                        else if ((position == 2) && (abbrev == "n7_2") 
+                            || (position == -2) && (abbrev == "n7_5"))
                             return ResourceStrings.Lookup(133749);
                         else
                             return "Short";
@@ -756,20 +755,16 @@ namespace ModelView.Models
                         return TaldaDex.Code.ZigZagHarmonicPatterns.GetPatternNameCSV(new TaldaDex.Code.ZigZagHarmonicPatterns.HarmonicPatternTypes((TaldaDex.Code.ZigZagHarmonicPatterns.HarmonicPatternType)Convert.ToInt32(value)), 0, false);
 
                     case "P0_2":
-                        var xv = (TaldaDex.Code.ZigZagHarmonicPatterns.HarmonicPatternType)Convert.ToInt32(value);
-                        return TaldaDex.Code.ZigZagHarmonicPatterns.GetPatternName(new TaldaDex.Code.ZigZagHarmonicPatterns.HarmonicPatternTypes(xv), 1, false);
+                        return TaldaDex.Code.ZigZagHarmonicPatterns.GetPatternName(new TaldaDex.Code.ZigZagHarmonicPatterns.HarmonicPatternTypes((TaldaDex.Code.ZigZagHarmonicPatterns.HarmonicPatternType)Convert.ToInt32(value)), 1, false);
 
                     case "P2_4":
-                        var xu = (TaldaDex.Code.ZigZagHarmonicPatterns.HarmonicPatternType)Convert.ToInt32(value);
-                        return TaldaDex.Code.ZigZagHarmonicPatterns.GetPatternName(new TaldaDex.Code.ZigZagHarmonicPatterns.HarmonicPatternTypes(xu), -1, false);
+                        return TaldaDex.Code.ZigZagHarmonicPatterns.GetPatternName(new TaldaDex.Code.ZigZagHarmonicPatterns.HarmonicPatternTypes((TaldaDex.Code.ZigZagHarmonicPatterns.HarmonicPatternType)Convert.ToInt32(value)), -1, false);
 
                     case "P1":
-                        var cp = Convert.ToInt32(value);
-                        return GetCandlestickPatternNamesFromBitmap(cp);
+                        return GetCandlestickPatternNamesFromBitmap(Convert.ToInt32(value));
 
                     case "P3":
-                        var cps = Convert.ToInt32(value);
-                        return GetCandlestickPatternNamesFromBitmap(cps);
+                        return GetCandlestickPatternNamesFromBitmap(Convert.ToInt32(value));
 
                     //enum
                     case "t6":
