@@ -22,15 +22,15 @@ namespace ModelView.Models
             // empty holder, so callers can tell a missing id from an empty value.
             get
             {
-                ComputedValueHolder a = null;
-                if (!items.TryGetValue(id, out a))
-                    a = null;
+                ComputedValueHolder holder = null;
+                if (!items.TryGetValue(id, out holder))
+                    holder = null;
 
-                if (a == null)
+                if (holder == null)
                     if (items.ContainsKey(id))
-                        a = new ComputedValueHolder();
+                        holder = new ComputedValueHolder();
 
-                return a;
+                return holder;
             }
             set
             {
@@ -49,9 +49,9 @@ namespace ModelView.Models
         {
             get
             {
-                var a = IndicatorHelpers.GetIndicatorItem(abbreviation)?.AbbreviationHash;
-                if (a.HasValue)
-                    return this[a.Value];
+                var hash = IndicatorHelpers.GetIndicatorItem(abbreviation)?.AbbreviationHash;
+                if (hash.HasValue)
+                    return this[hash.Value];
 
                 return null;
             }
@@ -88,8 +88,8 @@ namespace ModelView.Models
         /// </summary>
         public void Remove(Int64 id)
         {
-            ComputedValueHolder a;
-            items.TryRemove(id, out a);
+            ComputedValueHolder removed;
+            items.TryRemove(id, out removed);
         }
 
         public event EventHandler ComputedValueChanged;
@@ -99,11 +99,11 @@ namespace ModelView.Models
         /// </summary>
         public void RaiseComputedValueChanged()
         {
-            var a = ComputedValueChanged;
-            if (a == null)
+            var handler = ComputedValueChanged;
+            if (handler == null)
                 return;
 
-            a.Invoke(this, EventArgs.Empty);
+            handler.Invoke(this, EventArgs.Empty);
         }
     }
 

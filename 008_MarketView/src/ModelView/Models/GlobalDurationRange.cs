@@ -23,22 +23,22 @@ namespace ModelView.Models
       barRange = BarRange.Year1;
       if (Properties.Settings.Default.GlobalBarRange != null && Enum.IsDefined(typeof (BarRange), Properties.Settings.Default.GlobalBarRange))
         barRange = (BarRange) Enum.Parse(typeof (BarRange), Properties.Settings.Default.GlobalBarRange);
-      DateTime dateTime1;
-      dateTime1 = DataModel.Entity.BaseStartDate;
-      DateTime dateTime2;
-      dateTime2 = DateTime.Today;
-      bool flag;
-      flag = false;
+      DateTime dateFrom;
+      dateFrom = DataModel.Entity.BaseStartDate;
+      DateTime dateTo;
+      dateTo = DateTime.Today;
+      bool isToNow;
+      isToNow = false;
       // Saved custom dates and the to-now flag are read only for a Custom range; any other range
       // starts at BaseStartDate and ends today.
       if (barRange == BarRange.Custom)
       {
-        dateTime1 = Properties.Settings.Default.GlobalCustomDateFrom;
-        dateTime2 = Properties.Settings.Default.GlobalCustomDateTo;
-        flag = Properties.Settings.Default.GlobalIsCustomDateToNow;
+        dateFrom = Properties.Settings.Default.GlobalCustomDateFrom;
+        dateTo = Properties.Settings.Default.GlobalCustomDateTo;
+        isToNow = Properties.Settings.Default.GlobalIsCustomDateToNow;
       }
       // LookForward always starts at zero because it is not among the saved settings.
-      GlobalDurationRange.settingsDurationRange = new DurationRange(barDuration, barRange, dateTime1, dateTime2, 0, flag);
+      GlobalDurationRange.settingsDurationRange = new DurationRange(barDuration, barRange, dateFrom, dateTo, 0, isToNow);
     }
 
     public static BarDuration Duration
