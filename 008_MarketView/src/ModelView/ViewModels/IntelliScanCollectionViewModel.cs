@@ -474,8 +474,8 @@ namespace ModelView.ViewModels
 
 		public bool CanAnythingToAddToIntelliscan(IEnumerable<ITreeNode> symbolsToAdd)
 		{
-			bool flag = LinqHelper.IsAny(symbolsToAdd) && (ActiveIntelliScan == null || !ActiveIntelliScan.IsBusy);
-			if (flag)
+			bool canAdd = LinqHelper.IsAny(symbolsToAdd) && (ActiveIntelliScan == null || !ActiveIntelliScan.IsBusy);
+			if (canAdd)
 			{
 				IEnumerable<ITreeNode> nodes = from item in symbolsToAdd
 				where item is ViewMarket || item is ViewSymbol
@@ -483,9 +483,9 @@ namespace ModelView.ViewModels
 				// Selections that hold no markets or symbols are accepted. Market or symbol
 				// selections are accepted only if at least one permissioned symbol is found under
 				// them.
-				flag = (LinqHelper.IsNone(nodes) || LinqHelper.IsAny(GetViewSymbols(nodes)));
+				canAdd = (LinqHelper.IsNone(nodes) || LinqHelper.IsAny(GetViewSymbols(nodes)));
 			}
-			return flag;
+			return canAdd;
 		}
 
 		public void AddSymbolToActiveIntelliScan(ViewSymbol symbol)
@@ -701,15 +701,15 @@ namespace ModelView.ViewModels
 					}
 					if (ValueHelper.In(dataType, UserDataTypes.FirmwideIntelliScanFile, UserDataTypes.SubscriptionIntelliScanFile))
 					{
-						IEnumerable<ValueTuple<int, string, string, DateTime, UserDataTypes>> obj = await _background.ExecuteFuncAsync(ResourceStrings.Lookup(206337), () => LinqHelper.EmptyIfNull(UploadDownloadHelpers.Instance.GetUploadedIntelliScanCollections()));
-						ValueTuple<int, string, string, DateTime, UserDataTypes> value = obj.FirstOrDefault((ValueTuple<int, string, string, DateTime, UserDataTypes> x) => x.Item5 == dataType && string.Equals(x.Item2, Name));
+						IEnumerable<ValueTuple<int, string, string, DateTime, UserDataTypes>> uploadedCollections = await _background.ExecuteFuncAsync(ResourceStrings.Lookup(206337), () => LinqHelper.EmptyIfNull(UploadDownloadHelpers.Instance.GetUploadedIntelliScanCollections()));
+						ValueTuple<int, string, string, DateTime, UserDataTypes> existing = uploadedCollections.FirstOrDefault((ValueTuple<int, string, string, DateTime, UserDataTypes> x) => x.Item5 == dataType && string.Equals(x.Item2, Name));
 						// FirstOrDefault on a value tuple returns an all-default tuple, not null.
 						// A match is detected by any field differing from its default.
-						if (value.Item1 != 0 || value.Item2 != null || value.Item3 != null || value.Item4 != default(DateTime) || value.Item5 != UserDataTypes.None)
+						if (existing.Item1 != 0 || existing.Item2 != null || existing.Item3 != null || existing.Item4 != default(DateTime) || existing.Item5 != UserDataTypes.None)
 						{
 							// The server time is treated as UTC and shown to the user in local
 							// time.
-							if (!new MessageService().ConfirmYesNo(string.Format(ResourceStrings.Lookup(206400), value.Item2, value.Item3, DateTime.SpecifyKind(value.Item4, DateTimeKind.Utc).ToLocalTime())))
+							if (!new MessageService().ConfirmYesNo(string.Format(ResourceStrings.Lookup(206400), existing.Item2, existing.Item3, DateTime.SpecifyKind(existing.Item4, DateTimeKind.Utc).ToLocalTime())))
 							{
 								return;
 							}
@@ -869,7 +869,7 @@ namespace ModelView.ViewModels
 		{
 			if (ConfirmSaveChanges())
 			{
-				bool? flag = NetworkControlDialogHelper.ShowAppDialog(new MobileIntelliScanDialog().RemoveButtons(WindowSystemButtonsConfiguration.Standard));
+				NetworkControlDialogHelper.ShowAppDialog(new MobileIntelliScanDialog().RemoveButtons(WindowSystemButtonsConfiguration.Standard));
 			}
 		}
 
@@ -951,11 +951,10 @@ namespace ModelView.ViewModels
 
 		private static bool ReportMissingSymbols(DataModel.IntelliScan intelliScan, Dictionary<long, ViewMarket> allMarkets)
 		{
-			List<IntelliScanGrid> list = intelliScan.Scans;
 			// This is the total number of unresolved server symbols across all tabs; it is used
 			// for the "more" count when the list is cut off.
-			int num = list.SelectMany((IntelliScanGrid s) => s.InvalidSymbols).Count();
-			if (num == 0)
+			int missingCount = intelliScan.Scans.SelectMany((IntelliScanGrid s) => s.InvalidSymbols).Count();
+			if (missingCount == 0)
 			{
 				return false;
 			}
@@ -971,20 +970,20 @@ namespace ModelView.ViewModels
 				if (!PrintTab(item))
 				{
 					msg.AppendLine();
-					msg.AppendLine(string.Format(ResourceStrings.Lookup(99730), num - symbolsPrinted));
+					msg.AppendLine(string.Format(ResourceStrings.Lookup(99730), missingCount - symbolsPrinted));
 					break;
 				}
 			}
 			new MessageService().ShowWarning(msg.ToString());
 			// After the warning, unresolved symbols are removed from every grid. The method then
 			// returns true, so the opened collection is marked dirty.
-			foreach (IntelliScanGrid item2 in intelliScan.Scans)
+			foreach (IntelliScanGrid grid in intelliScan.Scans)
 			{
-				foreach (Symbol symbol in item2.InvalidSymbols)
+				foreach (Symbol symbol in grid.InvalidSymbols)
 				{
-					item2.RemoveSymbol(symbol);
+					grid.RemoveSymbol(symbol);
 				}
-				item2.InvalidSymbols.Clear();
+				grid.InvalidSymbols.Clear();
 			}
 			return true;
 
@@ -1091,11 +1090,10 @@ namespace ModelView.ViewModels
 		private void IncrementDefaultName()
 		{
 			string defaultIntelliScanCollectionNameFormat = UiStrings.DefaultIntelliScanCollectionNameFormat;
-			IntelliScanCollectionViewModel obj = this;
 			// The counter grows with each new collection, giving default names 1, 2, 3 and so on.
 			// Setting Name clears _isDefaultName, so the flag is set again afterwards.
 			int count = _count + 1;
-			obj._count = count;
+			_count = count;
 			Name = string.Format(defaultIntelliScanCollectionNameFormat, count);
 			_isDefaultName = true;
 			HasBeenSaved = false;
@@ -1235,16 +1233,16 @@ namespace ModelView.ViewModels
 				return;
 			}
 			Trace.WriteLine(string.Concat(ResourceStrings.Lookup(205299), fileToOpen));
-			bool flag2 = false;
+			bool canOpen = false;
 			// A reopen discards the unsaved changes only after the user confirms, and then reloads
 			// the current file.
 			if (IsReopenParameter(fileToOpen))
 			{
 				if (CanResetChanges)
 				{
-					flag2 = new MessageService().ConfirmYesNo(string.Concat(ResourceStrings.Lookup(205334), _name, ResourceStrings.Lookup(205411)));
+					canOpen = new MessageService().ConfirmYesNo(string.Concat(ResourceStrings.Lookup(205334), _name, ResourceStrings.Lookup(205411)));
 				}
-				if (flag2)
+				if (canOpen)
 				{
 					DirtyState = false;
 					fileToOpen = _fileName;
@@ -1252,12 +1250,12 @@ namespace ModelView.ViewModels
 			}
 			else
 			{
-				bool? flag = IntelliScanCollectionFileService.CanOpenFile(fileToOpen, _fileName, _name, DirtyState);
+				bool? decision = IntelliScanCollectionFileService.CanOpenFile(fileToOpen, _fileName, _name, DirtyState);
 				// A null result from CanOpenFile means it made no decision, and the normal save
 				// prompt decides instead.
-				flag2 = (flag.HasValue ? flag.GetValueOrDefault() : ConfirmSaveChanges());
+				canOpen = (decision.HasValue ? decision.GetValueOrDefault() : ConfirmSaveChanges());
 			}
-			if (!flag2)
+			if (!canOpen)
 			{
 				return;
 			}
@@ -1320,28 +1318,28 @@ namespace ModelView.ViewModels
 
 		private bool ConfirmSaveChanges()
 		{
-			bool flag = true;
+			bool proceed = true;
 			if (_saveIfDirty && DirtyState)
 			{
 				MessageBoxResult messageBoxResult = MessageBox.Show(string.Format(UiStrings.SaveIntelliScanPrompt, Name), Name, MessageBoxButton.YesNoCancel, MessageBoxImage.Exclamation);
 				if (messageBoxResult == MessageBoxResult.Cancel)
 				{
-					flag = false;
+					proceed = false;
 				}
 				else if (messageBoxResult == MessageBoxResult.Yes)
 				{
 					Save();
 					// The answer counts as yes only if the save actually cleared the dirty state.
 					// A cancelled Save As returns false here as if the user had chosen Cancel.
-					flag = !DirtyState;
+					proceed = !DirtyState;
 				}
 			}
-			if (flag)
+			if (proceed)
 			{
 				// Answering No discards the changes by clearing the dirty flag.
 				IsDirty = false;
 			}
-			return flag;
+			return proceed;
 		}
 
 		private void SaveIntelliScanCollection()
