@@ -660,9 +660,8 @@ namespace ModelView.ViewModels
 
             foreach (var indicatorItem in indicator.IndicatorItems.Where(i => i.IsHistoryGrid || i.IsIntelliscan))
             {
-                var rvi = indicatorItem;
-                var column = rvi.ViewModelObject as Column;
-                rvi.InitActive(column == null || column.IsVisible);
+                var column = indicatorItem.ViewModelObject as Column;
+                indicatorItem.InitActive(column == null || column.IsVisible);
             }
         }
 
@@ -1592,9 +1591,9 @@ namespace ModelView.ViewModels
             // whatever is cached, which after ProcessBars starts as null.
             if (viewIndicator.BaseAbbreviation == "SSC")
             {
-                var cyc = Indicators.FirstOrDefault(i => i.BaseAbbreviation == "CYCLE");
-                if (cyc != null)
-                    ProcessIndicator(cyc, bars, complexBars, timestamps, barStartIndex);
+                var cycleIndicator = Indicators.FirstOrDefault(i => i.BaseAbbreviation == "CYCLE");
+                if (cycleIndicator != null)
+                    ProcessIndicator(cycleIndicator, bars, complexBars, timestamps, barStartIndex);
                 rvCycleData = _rvCycleData;
             }
 
@@ -2050,7 +2049,7 @@ namespace ModelView.ViewModels
 
                     foreach (var indicatorItem in indicatorItems)
                     {
-                        var vi = new ViewIndicatorItem(indicatorItem, viewIndicator);
+                        var viewIndicatorItem = new ViewIndicatorItem(indicatorItem, viewIndicator);
 
                         string fullAbbr = indicator.FullAbbreviation(indicatorItem);
                         Column column = (ActiveModel.View as DataModel.IGridView).GetColumn(fullAbbr);
@@ -2076,13 +2075,13 @@ namespace ModelView.ViewModels
                         }
                         if (column != null)
                         {
-                            vi.ViewModelObject = column;
+                            viewIndicatorItem.ViewModelObject = column;
                             // Item activity follows the stored column, so hidden columns stay
                             // hidden after reload.
-                            vi.InitActive(column.IsVisible);
+                            viewIndicatorItem.InitActive(column.IsVisible);
                         }
 
-                        viewIndicatorItems.Add(vi);
+                        viewIndicatorItems.Add(viewIndicatorItem);
                     }
 
                     viewIndicator.SetItems(viewIndicatorItems);
@@ -2266,10 +2265,10 @@ namespace ModelView.ViewModels
                        .ToList();
 
             //renumbering all columns' ordinals
-            var vn = 0;
+            var ordinal = 0;
             foreach (var column in originalColumns)
             {
-                column.Ordinal = vn++;
+                column.Ordinal = ordinal++;
             }
         }
 
@@ -2278,7 +2277,7 @@ namespace ModelView.ViewModels
             RemoveIncorrectColumns(view);
 
             var modelColumns = GetColumns().ToList();
-            var vn = 0;
+            var ordinal = 0;
             // Only columns the model still has receive its series index, sort order and a fresh
             // ordinal. The rest are left as they are.
             foreach (var modelColumn in modelColumns)
@@ -2289,7 +2288,7 @@ namespace ModelView.ViewModels
                     column.SeriesIndex = modelColumn.SeriesIndex;
                     column.SortOrder = modelColumn.SortOrder;
                     //renumbering all columns' ordinals
-                    column.Ordinal = vn++;
+                    column.Ordinal = ordinal++;
                 }
             }
         }
