@@ -165,15 +165,15 @@ namespace ModelView.ViewModels
         /// </summary>
         internal void AddIndicator(string aNewFavoriteIndicator)
         {
-            var g = IndicatorGroups.FirstOrDefault(p => p.Indicators.Any(q => q.Abbreviation == aNewFavoriteIndicator));
-            if (g == null) return;
-            var i = g.Indicators.FirstOrDefault(p => p.Abbreviation == aNewFavoriteIndicator);
-            if (i == null) return;
-            var wasAdded = g.Indicators.Remove(i);
+            var group = IndicatorGroups.FirstOrDefault(p => p.Indicators.Any(q => q.Abbreviation == aNewFavoriteIndicator));
+            if (group == null) return;
+            var indicator = group.Indicators.FirstOrDefault(p => p.Abbreviation == aNewFavoriteIndicator);
+            if (indicator == null) return;
+            group.Indicators.Remove(indicator);
             // A group emptied by the removal is dropped so no empty node is left in the tree.
-            if (g.Indicators.Count == 0)
+            if (group.Indicators.Count == 0)
             {
-                var wasRemoved = IndicatorGroups.Remove(g);
+                IndicatorGroups.Remove(group);
             }
             NotifyDisplayIndicatorsChanged();
             // Runs after the removal so the saved list reflects the groups without the moved

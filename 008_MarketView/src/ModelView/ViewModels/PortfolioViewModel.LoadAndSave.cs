@@ -71,13 +71,13 @@ namespace ModelView.ViewModels
       }
     }
 
-    private void LoadPortfolio(DataModel.Portfolio a)
+    private void LoadPortfolio(DataModel.Portfolio portfolio)
     {
       _symbols = new SortableObservableCollection<ViewSymbol>();
-      foreach (var symbol in a.GetSymbols())
+      foreach (var symbol in portfolio.GetSymbols())
       {
         // Symbols whose market is not found are skipped.
-        CompleteMarket market = GetComplexMarkets(a).FirstOrDefault(cm => cm.MarketId == symbol.MarketId);
+        CompleteMarket market = GetComplexMarkets(portfolio).FirstOrDefault(cm => cm.MarketId == symbol.MarketId);
         if (market == null)
           continue;
 
@@ -91,18 +91,18 @@ namespace ModelView.ViewModels
       OnPropertyChanged(ResourceStrings.Lookup(102251));
     }
 
-    private static IList<ModelView.Models.ViewSymbol> BuildViewSymbols(DataModel.Portfolio a)
+    private static IList<ModelView.Models.ViewSymbol> BuildViewSymbols(DataModel.Portfolio portfolio)
     {
       ConcurrentBag<ViewSymbol> list = new ConcurrentBag<ViewSymbol>();
       List<DataModel.ISingleMarketView> views = new List<DataModel.ISingleMarketView>();
 
-      views.AddRange(a.GetCharts());
-      views.AddRange(a.GetHistoryGrids());
+      views.AddRange(portfolio.GetCharts());
+      views.AddRange(portfolio.GetHistoryGrids());
 
       foreach (var view in views)
       {
         // Each market is listed once, so at most one matches the view's symbol.
-        DataModel.ComplexMarket market = GetComplexMarkets(a).Where(cm => cm.MarketId == view.Symbol.MarketId).SingleOrDefault();
+        DataModel.ComplexMarket market = GetComplexMarkets(portfolio).Where(cm => cm.MarketId == view.Symbol.MarketId).SingleOrDefault();
         if (market != null)
         {
           // Views on markets that cannot be opened are left out of the result.
@@ -118,10 +118,10 @@ namespace ModelView.ViewModels
       return list.ToList();
     }
 
-    private void AddSymbols(IEnumerable<object> a)
+    private void AddSymbols(IEnumerable<object> symbols)
     {
-      if (LinqHelper.IsNone(a)) return;
-      List<ViewSymbol> selected = a.Cast<ViewSymbol>().ToList();
+      if (LinqHelper.IsNone(symbols)) return;
+      List<ViewSymbol> selected = symbols.Cast<ViewSymbol>().ToList();
       foreach (ViewSymbol item in selected )
         AddSymbol( item );
       MarkAsDirty();

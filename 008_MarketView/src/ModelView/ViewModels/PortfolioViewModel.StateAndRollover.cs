@@ -461,14 +461,14 @@ internal sealed partial class PortfolioViewModel : ObservableViewModel
       }
     }
 
-    if (templateBase is DataModel.TiledTemplate tempLo)
+    if (templateBase is DataModel.TiledTemplate tiledTemplate)
     {
-      foreach (Guid guid in tempLo.GetChildTemplateRefIds())
+      foreach (Guid guid in tiledTemplate.GetChildTemplateRefIds())
       {
-        var temp = TemplateManager.Instance.GetTemplate(guid);
-        if (temp != null)
+        var childTemplate = TemplateManager.Instance.GetTemplate(guid);
+        if (childTemplate != null)
         {
-          CheckIfOpenViewsDirty(temp);
+          CheckIfOpenViewsDirty(childTemplate);
         }
       }
     }

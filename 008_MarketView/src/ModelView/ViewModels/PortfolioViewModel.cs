@@ -160,9 +160,9 @@ namespace ModelView.ViewModels {
                         // Item flags are merged only for optional indicators, and only for items
                         // whose name matches an available item and whose flags differ.
                         if (indicator.IsOptional) {
-                                var aIndicator = avail[indicator.Name];
+                                var availableIndicator = avail[indicator.Name];
                                 foreach (var item in indicator.GetIndicatorItems()) {
-                                    var active = aIndicator.GetIndicatorItems().FirstOrDefault(x => x.Name == item.Name);
+                                    var active = availableIndicator.GetIndicatorItems().FirstOrDefault(x => x.Name == item.Name);
                                     if (active != null) {
                                         if (item.Flags != active.Flags) {
                                             item.Flags = StyleHelper.Merge(item.Flags, 0x200, active.Flags);
@@ -194,8 +194,8 @@ namespace ModelView.ViewModels {
             // ReSharper disable once JoinNullCheckWithUsage
             if (gaugeItem == null) return;
 
-            var sts = chart.GetLines().FirstOrDefault(l => l.ItemKey == IndicatorAbbreviationsHelper.FullAbbreviation(aiCoreIndicator, gaugeItem));
-            if (sts != null) sts.IsVisible = true;
+            var line = chart.GetLines().FirstOrDefault(l => l.ItemKey == IndicatorAbbreviationsHelper.FullAbbreviation(aiCoreIndicator, gaugeItem));
+            if (line != null) line.IsVisible = true;
         }
 
     }
