@@ -20,27 +20,27 @@ namespace ModelView.ViewModels
                 // Lock-free add: combine into a new delegate and publish it only if the field
                 // still holds the value we read; if another thread swapped it meanwhile, retry
                 // with the fresh value so no subscriber is lost.
-                System.EventHandler e1 = _upgradeStarting;
-                System.EventHandler e2;
+                System.EventHandler current = _upgradeStarting;
+                System.EventHandler read;
                 do
                 {
-                    e2 = e1;
-                    System.EventHandler e3 = System.Delegate.Combine(e2, value) as System.EventHandler;
-                    e1 = Interlocked.CompareExchange(ref _upgradeStarting, e3, e2);
-                } while (e1 != e2);
+                    read = current;
+                    System.EventHandler combined = System.Delegate.Combine(read, value) as System.EventHandler;
+                    current = Interlocked.CompareExchange(ref _upgradeStarting, combined, read);
+                } while (current != read);
             }
             // Same compare-and-swap loop as add, so a concurrent add or remove is never
             // overwritten.
             remove
             {
-                System.EventHandler e1 = _upgradeStarting;
-                System.EventHandler e2;
+                System.EventHandler current = _upgradeStarting;
+                System.EventHandler read;
                 do
                 {
-                    e2 = e1;
-                    System.EventHandler e3 = System.Delegate.Remove(e2, value) as System.EventHandler;
-                    e1 = Interlocked.CompareExchange(ref _upgradeStarting, e3, e2);
-                } while (e1 != e2);
+                    read = current;
+                    System.EventHandler remaining = System.Delegate.Remove(read, value) as System.EventHandler;
+                    current = Interlocked.CompareExchange(ref _upgradeStarting, remaining, read);
+                } while (current != read);
             }
         }
 
