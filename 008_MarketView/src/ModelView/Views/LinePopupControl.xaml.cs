@@ -386,7 +386,7 @@ namespace ModelView.Views
 			// Read this before UnitsText is overwritten below. If the user had the units entry (or
 			// nothing) selected, the selection follows the new units label. Otherwise it stays on
 			// the currency.
-			bool flag = string.IsNullOrEmpty(SelectedInvestment) || (SelectedInvestment == UnitsText);
+			bool followsUnits = string.IsNullOrEmpty(SelectedInvestment) || (SelectedInvestment == UnitsText);
 			string text = UnitText;
 			if (NumberOfUnits != decimal.One
 				&& Utility.Helpers.LinqHelper.IsAny<char>(UnitText, char.IsLetter))
@@ -405,7 +405,7 @@ namespace ModelView.Views
 			// When this changes SelectedInvestment, OnSelectedInvestmentChanged calls back into
 			// UpdateUnits. The nested call sets the same value again, so no further callback is
 			// raised and the recursion stops.
-			SelectedInvestment = flag ? UnitsText : Currency.ToString();
+			SelectedInvestment = followsUnits ? UnitsText : Currency.ToString();
 		}
 		private void UpdateTotal()
 		{
@@ -413,16 +413,16 @@ namespace ModelView.Views
 			// units times the price. Both inputs are rounded to 2 decimals first, and Abs makes a
 			// falling trend show as a positive amount. For example, 200 units at 2.5% gives 5, and
 			// 200 units at 1.25 per unit gives 250.
-			double num = (SelectedInvestment == Currency.ToString())
+			double total = (SelectedInvestment == Currency.ToString())
 				? global::System.Math.Abs((double)NumberOfUnits * global::System.Math.Round(TrendPercent, 2) / 100d)
 				: global::System.Math.Abs((double)NumberOfUnits * global::System.Math.Round(PerUnit, 2));
 			// Currency.None has no symbol to show, so only the number is formatted.
 			if (Currency == Shared.Currency.None)
 			{
-				TotalText = string.Format("", num);
+				TotalText = string.Format("", total);
 				return;
 			}
-			TotalText = string.Format(" ", Currency, num)
+			TotalText = string.Format(" ", Currency, total)
 			;
 		}
 		internal void SetUnitsAndInvestment(decimal numberOfUnits, string unitText)
@@ -446,12 +446,8 @@ namespace ModelView.Views
 		/// </summary>
 		private void HandlePopupContentSizeChanged(object sender, System.Windows.SizeChangedEventArgs e)
 		{
-			System.Windows.Controls.Primitives.Thumb thumbControl = this.DragThumb;
-			Size newSize = e.NewSize;
-			thumbControl.Width = newSize.Width;
-			System.Windows.Controls.Primitives.Thumb thumbControl2 = this.DragThumb;
-			newSize = e.NewSize;
-			thumbControl2.Height = newSize.Height;
+			this.DragThumb.Width = e.NewSize.Width;
+			this.DragThumb.Height = e.NewSize.Height;
 		}
 		private void HandleThumbDragCompleted(object sender, System.Windows.Controls.Primitives.DragCompletedEventArgs e)
 		{
@@ -603,13 +599,13 @@ namespace ModelView.Views
 		{
 			if (this.ActualHeight > 0d)
 			{
-				double num = global::System.Math
+				double coerced = global::System.Math
 					.Min(global::System.Math.Max(y, DataModel.CustomLine.MARGIN), this.ActualHeight);
-				if (num + DragThumb.ActualHeight > this.ActualHeight)
+				if (coerced + DragThumb.ActualHeight > this.ActualHeight)
 				{
-					num = this.ActualHeight - DragThumb.ActualHeight - DataModel.CustomLine.MARGIN * 2d;
+					coerced = this.ActualHeight - DragThumb.ActualHeight - DataModel.CustomLine.MARGIN * 2d;
 				}
-				return num;
+				return coerced;
 			}
 			return y;
 		}
@@ -620,13 +616,13 @@ namespace ModelView.Views
 		{
 			if (this.ActualWidth > 0d)
 			{
-				double num = global::System.Math
+				double coerced = global::System.Math
 					.Min(global::System.Math.Max(x, DataModel.CustomLine.MARGIN), this.ActualWidth);
-				if (num + DragThumb.ActualWidth > this.ActualWidth)
+				if (coerced + DragThumb.ActualWidth > this.ActualWidth)
 				{
-					num = this.ActualWidth - DragThumb.ActualWidth - DataModel.CustomLine.MARGIN * 2d;
+					coerced = this.ActualWidth - DragThumb.ActualWidth - DataModel.CustomLine.MARGIN * 2d;
 				}
-				return num;
+				return coerced;
 			}
 			return x;
 		}
