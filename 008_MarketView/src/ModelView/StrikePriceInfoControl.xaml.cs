@@ -103,7 +103,6 @@ public partial class StrikePriceInfoControl
             title = string.Concat(symbol.MarketName, " ", symbol.Name);
         }
 
-        var This = this;
         var strikePriceInfoWindow = new StrikePricesInfoWindow();
         strikePriceInfoWindow.Owner = DependencyObjectHelper.FindParent<Window>(this);
         strikePriceInfoWindow.ShowInTaskbar = false;
@@ -113,7 +112,7 @@ public partial class StrikePriceInfoControl
         ThreeControlsScrollViewer.SetMouseWheelValueChangeSupported(strikePriceInfoWindow, false);
         // Set before CreateStrikePriceInfo and AdjustWindowPosition, both of which work through
         // myInfoWindow.
-        This.myInfoWindow = strikePriceInfoWindow;
+        myInfoWindow = strikePriceInfoWindow;
         var windowButtonStyle = strikePriceInfoWindow.RemoveButtons(WindowSystemButtonsConfiguration.NoMinimizeButton);
         // SetData must have run first; these fields are null until then.
         myInfoWindow.CreateStrikePriceInfo(myInfo!, myTotalDaysAfter, myInstrumentPriceFactor!, myStrikePriceFactor!, myDaysAfterFactor!);

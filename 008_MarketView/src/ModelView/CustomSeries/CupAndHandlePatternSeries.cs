@@ -30,11 +30,10 @@ namespace ModelView.CustomSeries
 
         protected override IEnumerable<UIElement> CreateUIElements()
         {
-            var chart = this;
-            var data = chart.ItemsSource as IEnumerable<ComputedValueHolder>;
+            var data = ItemsSource as IEnumerable<ComputedValueHolder>;
             if (data.IsNone()) yield break;
 
-            var yAxis = chart.YAxis;
+            var yAxis = YAxis;
             // A missing, NaN or zero y-axis maximum means the axis has no usable range yet, so
             // nothing is drawn.
             if (yAxis == null || double.IsNaN(yAxis.ActualMaximumValue) || yAxis.ActualMaximumValue == 0)
@@ -52,15 +51,15 @@ namespace ModelView.CustomSeries
             // index, so each pattern is drawn at the bar it is keyed to.
             var indexedData = data.Select ((d, index) => new { Index = index, Data = d }).Where (draw => dataDict.ContainsKey(draw.Data.TimeStamp)).OrderBy (draw => draw.Index).Select (draw => new { Index = draw.Index, Date = draw.Data.TimeStamp }).ToList();
 
-            var viewer = chart.SeriesViewer;
-            var xScaler = new ScalerParams(viewer.WindowRect, chart.Viewport, chart.XAxis.IsInverted);
-            var yScaler = new ScalerParams(viewer.WindowRect, chart.Viewport, chart.YAxis.IsInverted);
+            var viewer = SeriesViewer;
+            var xScaler = new ScalerParams(viewer.WindowRect, Viewport, XAxis.IsInverted);
+            var yScaler = new ScalerParams(viewer.WindowRect, Viewport, YAxis.IsInverted);
 
             foreach (var item in indexedData)
             {
                 var pattern = dataDict[item.Date];
 
-                var elements = chart.createUIElement(pattern, item.Index, xScaler, yScaler);
+                var elements = createUIElement(pattern, item.Index, xScaler, yScaler);
 
                 foreach (var element in elements)
                     yield return element;
