@@ -117,8 +117,7 @@ namespace ModelView.Views
 
 		private async void UploadButtonMenuItemClickAsync()
 		{
-			var pvm = ModelView.ViewModels.PortfolioViewModel.Instance;
-			await pvm.UploadPortfolioToTODS();
+			await ModelView.ViewModels.PortfolioViewModel.Instance.UploadPortfolioToTODS();
 		}
 
 		private async void OnQuoteMenuItemClick(object sender, RoutedEventArgs e)

@@ -56,7 +56,7 @@ namespace ModelView.Views
         /// </summary>
         async void OnViewKeyEvent(KeyEventArgs e)
         {
-            var dc = ModelLocator.GetModel<MainViewModel>(this);
+            var mainViewModel = ModelLocator.GetModel<MainViewModel>(this);
 
             bool leftCtrl = e.KeyboardDevice.IsKeyDown(Key.LeftCtrl);
             bool rightCtrl = e.KeyboardDevice.IsKeyDown(Key.RightCtrl);
@@ -112,7 +112,7 @@ namespace ModelView.Views
 
                 case Key.M:
                     if (shift && ctrl)
-                        ShowMarketPropertiesFor(dc.ActiveViewModel);
+                        ShowMarketPropertiesFor(mainViewModel.ActiveViewModel);
                     else if (leftCtrl)
                     {
                         ViewTree.OptionsItem.IsEnabled = true;
@@ -164,14 +164,14 @@ namespace ModelView.Views
                         // SystemKey.
                         if (e.SystemKey == Key.P)
                         {
-                            var symbols = GetViewSymbols(dc.ActiveViewModel);
+                            var symbols = GetViewSymbols(mainViewModel.ActiveViewModel);
                             PortfolioViewModel.Instance.AddToPortfolio(symbols);
                             e.Handled = true;
                             break;
                         }
                     }
 
-                    var vm = dc.ActiveViewModel;
+                    var vm = mainViewModel.ActiveViewModel;
                     var key = ModelLocator.GetKeyName(e);
                     if (key != null)
                     {

@@ -133,11 +133,11 @@ namespace ModelView.Views
             // With no view tree the result is left at its default, so the command stays disabled.
             if (ViewTree == null)
                 return;
-            var mainSymok = LinqHelper.IsAny(MarketSymbolExtensions.SelectCurrentSymbols(PortfolioViewModel.Instance.Symbols));
-            var ok = LinqHelper.IsAny(MarketSymbolExtensions.SelectCurrentSymbols(PortfolioViewModel.Instance.OpenViews.Select<IChartTab, ViewSymbol>(v => v.Symbol)));
+            var portfolioHasCurrent = LinqHelper.IsAny(MarketSymbolExtensions.SelectCurrentSymbols(PortfolioViewModel.Instance.Symbols));
+            var openViewsHaveCurrent = LinqHelper.IsAny(MarketSymbolExtensions.SelectCurrentSymbols(PortfolioViewModel.Instance.OpenViews.Select<IChartTab, ViewSymbol>(v => v.Symbol)));
             // Rollover is allowed when either the portfolio symbols or the symbols of the open
             // chart tabs include a current symbol.
-            e.CanExecute = mainSymok | ok;
+            e.CanExecute = portfolioHasCurrent | openViewsHaveCurrent;
         }
 
         private async void RolloverAllPortfolioMarketCommand_Executed(object sender, ExecutedRoutedEventArgs e)
@@ -190,8 +190,8 @@ namespace ModelView.Views
             if (closingInProgress)
                 return;
 
-            var cp = e.OriginalSource as ContentPane;
-            if (cp?.Content is IntelliScanGridView)
+            var pane = e.OriginalSource as ContentPane;
+            if (pane?.Content is IntelliScanGridView)
             {
                 // Closing one scan tab while others remain needs no save and clear; the close
                 // simply goes ahead.
@@ -210,7 +210,7 @@ namespace ModelView.Views
                 {
                     using (new WaitCursor())
                     {
-                        if (cp?.Content is FloatingPaneContent paneContent)
+                        if (pane?.Content is FloatingPaneContent paneContent)
                         {
                             // The pane list is copied first because each close changes the
                             // manager's pane collection.
@@ -260,11 +260,11 @@ namespace ModelView.Views
         private void OpenColorFinder(object sender, MouseButtonEventArgs e)
         {
             string files = "";
-            if (e.OriginalSource is FrameworkElement _fe)
+            if (e.OriginalSource is FrameworkElement element)
             {
-                files = files + Strings.NoInfo + string.Join("\n*", _fe.Resources.Keys.OfType<string>());
+                files = files + Strings.NoInfo + string.Join("\n*", element.Resources.Keys.OfType<string>());
             }
-            var xx = MessageBox.Show(files);
+            MessageBox.Show(files);
             e.Handled = true;
         }
 
@@ -282,40 +282,40 @@ namespace ModelView.Views
                     }
                 }
             }
-            catch (Exception _e)
+            catch (Exception ex)
             {
-                Logger.TraceError(_e, "Something went wrong when trying to view learning center");
+                Logger.TraceError(ex, "Something went wrong when trying to view learning center");
             }
         }
 
         private void HandleIntelliscanTabClick(object sender, MouseButtonEventArgs e)
         {
-            var fe = (FrameworkElement)sender;
-            var isvm = fe?.DataContext as IntelliScanViewModel;
-            if (isvm != null)
+            var element = (FrameworkElement)sender;
+            var scanViewModel = element?.DataContext as IntelliScanViewModel;
+            if (scanViewModel != null)
             {
                 // Matches the pane whose IntelliScan grid shows this exact view model instance; a
                 // tab with no pane is ignored and does not change the active scan.
-                var cp = DockingHelper.GetActivePanes(Tabs.DockManager, PaneNavigationOrder.ActivationOrder)
-                    .FirstOrDefault(p => p.Content is IntelliScanGridView view && ReferenceEquals(view.DataContext, isvm));
-                if (cp == null)
+                var pane = DockingHelper.GetActivePanes(Tabs.DockManager, PaneNavigationOrder.ActivationOrder)
+                    .FirstOrDefault(p => p.Content is IntelliScanGridView view && ReferenceEquals(view.DataContext, scanViewModel));
+                if (pane == null)
                     return;
 
-                cp.Activate();
-                IntelliScanCollectionViewModel.Instance.ActiveIntelliScan = isvm;
+                pane.Activate();
+                IntelliScanCollectionViewModel.Instance.ActiveIntelliScan = scanViewModel;
             }
         }
         private void HandleIntelliscanTabClose(object sender, RoutedEventArgs e)
         {
-            var fe = (FrameworkElement)sender;
-            var isvm = fe?.DataContext as IntelliScanViewModel;
-            if (isvm != null)
+            var element = (FrameworkElement)sender;
+            var scanViewModel = element?.DataContext as IntelliScanViewModel;
+            if (scanViewModel != null)
             {
-                var cp = DockingHelper.GetActivePanes(Tabs.DockManager, PaneNavigationOrder.ActivationOrder)
-                    .FirstOrDefault(p => p.Content is IntelliScanGridView view && ReferenceEquals(view.DataContext, isvm));
-                if (cp != null)
+                var pane = DockingHelper.GetActivePanes(Tabs.DockManager, PaneNavigationOrder.ActivationOrder)
+                    .FirstOrDefault(p => p.Content is IntelliScanGridView view && ReferenceEquals(view.DataContext, scanViewModel));
+                if (pane != null)
                 {
-                    cp.ExecuteCommand(ContentPaneCommands.Close);
+                    pane.ExecuteCommand(ContentPaneCommands.Close);
                 }
             }
         }

@@ -211,23 +211,22 @@ namespace ModelView.Views
 
             var from = viewModel.RangeStart;
             var to = viewModel.RangeEnd;
-            var look_forward = viewModel.LookForwardPeriods;
+            var lookForward = viewModel.LookForwardPeriods;
 
             // A grid still on the grid default look-forward gets the chart default instead. A
             // value the user changed is carried over unchanged.
-            if (look_forward == Properties.Settings.Default.GridLookForwardPeriods)
-                look_forward = Properties.Settings.Default.ChartLookForwardPeriods;
+            if (lookForward == Properties.Settings.Default.GridLookForwardPeriods)
+                lookForward = Properties.Settings.Default.ChartLookForwardPeriods;
 
             var duration = viewModel.DurationRange.Duration;
             var range = viewModel.DurationRange.Range;
             // A missing custom date is passed on as DateTime.MinValue, because the context takes
             // non-nullable dates.
-            var custom_from = viewModel.CustomDateFrom.HasValue ? viewModel.CustomDateFrom.Value : DateTime.MinValue;
-            var custom_to = viewModel.CustomDateTo.HasValue ? viewModel.CustomDateTo.Value : DateTime.MinValue;
+            var customFrom = viewModel.CustomDateFrom.HasValue ? viewModel.CustomDateFrom.Value : DateTime.MinValue;
+            var customTo = viewModel.CustomDateTo.HasValue ? viewModel.CustomDateTo.Value : DateTime.MinValue;
 
-            var context = new ViewContext(viewModel.Contract, kind, (BaseModel) null, duration, range, look_forward, from, to,
-                custom_from, custom_to, (Template) null);
-            return context;
+            return new ViewContext(viewModel.Contract, kind, (BaseModel) null, duration, range, lookForward, from, to,
+                customFrom, customTo, (Template) null);
         }
 
         private void OpenViewCommandHandler(object sender, ExecutedRoutedEventArgs e)

@@ -370,7 +370,7 @@ namespace ModelView.Views
 
             try
             {
-                var cp = DockingHelper.CreateContentPane(DockManager,
+                var pane = DockingHelper.CreateContentPane(DockManager,
                                                 view,
                                                 windowTitle,
                                                 this.tab_Closed,
@@ -385,7 +385,7 @@ namespace ModelView.Views
                 if (vm != null && vm.Model.View is TimeSeriesView)
                     PortfolioViewModel.Instance.AddViewModelToOpenViews(vm);
 
-                return cp;
+                return pane;
             }
             catch (Exception ex)
             {

@@ -416,22 +416,22 @@ namespace ModelView.Views
 
 			try
 			{
-				if (tab is ChartViewModel2 v0)
+				if (tab is ChartViewModel2 chart)
 				{
 					// A null hot key leaves the result false without calling the tab, and an
 					// unrecognised tab type also returns false.
 					if (quickKey != null)
-						result = v0.ApplyIndicatorSearch(quickKey);
+						result = chart.ApplyIndicatorSearch(quickKey);
 				}
-				else if (tab is IntelliScanViewModel v1)
+				else if (tab is IntelliScanViewModel scan)
 				{
 					if (quickKey != null)
-						result = v1.AddOrRemovePredictiveIndicatorsByHotKey(quickKey);
+						result = scan.AddOrRemovePredictiveIndicatorsByHotKey(quickKey);
 				}
-				else if (tab is GridViewModel v2)
+				else if (tab is GridViewModel grid)
 				{
 					if (quickKey != null)
-						result = v2.AddOrRemovePredictiveIndicatorsByHotKey(quickKey);
+						result = grid.AddOrRemovePredictiveIndicatorsByHotKey(quickKey);
 				}
 			}
 			catch (Exception ex)
