@@ -81,13 +81,13 @@ namespace ModelView.Views
                 // 2) mouse up on the left mouse button over the (possibly) same item
                 var item = DependencyObjectHelper.FindParent<ListBoxItem>( (DependencyObject)e.OriginalSource );
 
-                // A release over no item gives a null container, which leaves val as null and
+                // A release over no item gives a null container, which leaves selected as null and
                 // clears the selection.
-                var val = item == null ? null : ((ListBox)sender).ItemContainerGenerator.ItemFromContainer( item );
+                var selected = item == null ? null : ((ListBox)sender).ItemContainerGenerator.ItemFromContainer( item );
 
                 ((ListBox)sender).SelectedItems.Clear();
 
-                ((ListBox)sender).SelectedItem = val;
+                ((ListBox)sender).SelectedItem = selected;
             }
 
             // without this, when the user press left ctrk+click, list is then considered to be in drag mode
@@ -117,10 +117,10 @@ namespace ModelView.Views
 
                 // The payload format is the item's runtime type, which the drop handlers must
                 // match; only IndicatorItemView payloads are accepted there.
-                var ddo = new DataObject( draggedItemContent.GetType(), draggedItemContent );
+                var dataObject = new DataObject( draggedItemContent.GetType(), draggedItemContent );
 
                 // kick off the drag
-                DragDrop.DoDragDrop( item, ddo, DragDropEffects.Move );
+                DragDrop.DoDragDrop( item, dataObject, DragDropEffects.Move );
                 // DoDragDrop blocks until the drop ends; clearing startPoint afterwards stops one
                 // press from starting a second drag.
                 this.startPoint = null;
@@ -217,15 +217,15 @@ namespace ModelView.Views
         private void AddSelectionToFilterList( object sender, RoutedEventArgs e )
         {
             var items = listBoxAvailableFilter.SelectedItems.OfType<IndicatorItemView>();
-            var c = ViewModel.AddFilters( items );
-            BringItemIntoView( this.listFiltersCriteria, c );
+            var added = ViewModel.AddFilters( items );
+            BringItemIntoView( this.listFiltersCriteria, added );
         }
 
         private void AddSelectionToOrderList( object sender, RoutedEventArgs e )
         {
             var items = listBoxAvailableFilter.SelectedItems.OfType<IndicatorItemView>();
-            var c = ViewModel.AddOrders( items );
-            BringItemIntoView( this.listOrder, c );
+            var added = ViewModel.AddOrders( items );
+            BringItemIntoView( this.listOrder, added );
         }
 
         private void ClearButton_Click( object sender, RoutedEventArgs e )

@@ -144,9 +144,7 @@ namespace ModelView.Views.Controls
                 // The measured height is the smaller of resultHeight and what the content wants,
                 // so the new height can come out below resultHeight.
                 this.ResizableControl.Measure(new Size(this.ResizableControl.ActualWidth, resultHeight));
-                var ii = this.ResizableControl;
-                Size a = this.ResizableControl.DesiredSize;
-                ii.Height = a.Height;
+                this.ResizableControl.Height = this.ResizableControl.DesiredSize.Height;
 			}
         }
 
@@ -174,9 +172,7 @@ namespace ModelView.Views.Controls
                 // resultWidth.
                 this.ResizableControl.Width = double.NaN;
                 this.ResizableControl.Measure(new Size(resultWidth, this.ResizableControl.ActualHeight));
-                var ii = this.ResizableControl;
-                Size a = this.ResizableControl.DesiredSize;
-                ii.Width = a.Width;
+                this.ResizableControl.Width = this.ResizableControl.DesiredSize.Width;
 			}
         }
 
