@@ -55,7 +55,7 @@ namespace ModelView.Views.Controls
         /// <summary>
         /// The base tree resolves no level; derived trees supply the mapping.
         /// </summary>
-        internal virtual XamDataTreeNode ResolveNodeForLevel(XamDataTreeNode a, int b)
+        internal virtual XamDataTreeNode ResolveNodeForLevel(XamDataTreeNode startNode, int level)
         {
             return null;
         }
@@ -78,17 +78,17 @@ namespace ModelView.Views.Controls
         /// Level 0 resolves to the category-type node, 1 to the category node and 2 to the market
         /// node; any other level gives null.
         /// </summary>
-        internal override XamDataTreeNode ResolveNodeForLevel(XamDataTreeNode a, int b)
+        internal override XamDataTreeNode ResolveNodeForLevel(XamDataTreeNode startNode, int level)
         {
-            switch(b)
+            switch(level)
             {
                 case 0:
-                    return NodeSelector<ViewCategoryType>(a);
+                    return NodeSelector<ViewCategoryType>(startNode);
                 case 1:
-                    return NodeSelector<ViewCategory>(a);
+                    return NodeSelector<ViewCategory>(startNode);
                 case 2:
                     {
-                        var node = NodeSelector<ViewMarket>(a);
+                        var node = NodeSelector<ViewMarket>(startNode);
                         // A market level is a jump target only when it has more than one symbol;
                         // otherwise null is returned.
                         if (node?.Data is ViewMarket market && market.Symbols.Count() > 1)
@@ -99,14 +99,14 @@ namespace ModelView.Views.Controls
             }
             return null;
         }
-        private XamDataTreeNode NodeSelector<A>(XamDataTreeNode a) where A : ITreeNode
+        private XamDataTreeNode NodeSelector<A>(XamDataTreeNode startNode) where A : ITreeNode
         {
-            if (a?.Data is ITreeNode starter)
+            if (startNode?.Data is ITreeNode starter)
             {
                 // The starting node already holds data of the requested level, so it is returned
                 // unchanged.
                 if (starter is A)
-                    return a;
+                    return startNode;
                 // Walks up the data parents until one of type A is found; a null parent ends the
                 // walk with no match.
                 while(!(starter is A) && starter != null)
@@ -116,7 +116,7 @@ namespace ModelView.Views.Controls
             }
             // When no ancestor of type A exists, or the node has no ITreeNode data, the starting
             // node is returned as is.
-            return a;
+            return startNode;
         }
 
         protected override void AfterCollapse(XamDataTreeNode node)

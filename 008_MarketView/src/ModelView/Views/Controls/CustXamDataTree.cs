@@ -178,16 +178,16 @@ namespace ModelView.Views.Controls
                   if (node == null)
                         return;
 
-                  var o = Mouse.DirectlyOver as DependencyObject;
+                  var over = Mouse.DirectlyOver as DependencyObject;
 
                   // Clicks on the expand arrow leave m_MouseDownPoint null, so no drag can start
                   // from them.
-                  if (DependencyObjectHelper.HasParent<ExpansionIndicator>(o))
+                  if (DependencyObjectHelper.HasParent<ExpansionIndicator>(over))
                         return;
 
                   m_MouseDownPoint = e.GetPosition(this);
 
-                  if (o is FrameworkElement fe)
+                  if (over is FrameworkElement fe)
                   {
                         XamDataTreeNodeDataContext dc = fe.DataContext as XamDataTreeNodeDataContext;
 
@@ -211,9 +211,9 @@ namespace ModelView.Views.Controls
                   // reprocess the selection.
                   if (node.IsSelected)
                   {
-                        var p = Mouse.DirectlyOver as DependencyObject;
+                        var hit = Mouse.DirectlyOver as DependencyObject;
 
-                        Button button = p?.FindParent<Button>();
+                        Button button = hit?.FindParent<Button>();
 
                         if (button == null)
                         {
@@ -251,10 +251,10 @@ namespace ModelView.Views.Controls
                                     // receiving the click itself.
                                     var commandParameter = button.GetValue(Button.CommandParameterProperty);
                                     
-                                    var command_to_execute = button.Command;
-                                    if (command_to_execute != null)
+                                    var command = button.Command;
+                                    if (command != null)
                                     {
-                                          command_to_execute.Execute(commandParameter);
+                                          command.Execute(commandParameter);
                                     }
 
                                     button.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
@@ -342,15 +342,11 @@ namespace ModelView.Views.Controls
                   if ((p1 == null) || (p2 == null))
                         return false;
 
-                  Point p = p1.Value;
-
                   // The distances use the system drag thresholds on each axis separately.
-                  if (Math.Abs(p.X - p2.Value.X) >= SystemParameters.MinimumHorizontalDragDistance)
+                  if (Math.Abs(p1.Value.X - p2.Value.X) >= SystemParameters.MinimumHorizontalDragDistance)
                         return true;
 
-                  p = p1.Value;
-
-                  if (Math.Abs(p.Y - p2.Value.Y) >= SystemParameters.MinimumVerticalDragDistance)
+                  if (Math.Abs(p1.Value.Y - p2.Value.Y) >= SystemParameters.MinimumVerticalDragDistance)
                         return true;
 
                   return false;
@@ -391,19 +387,19 @@ namespace ModelView.Views.Controls
                   // it even if an assignment throws.
                   try
                   {
-                        var Select = SelectedItems == null && e.CurrentSelectedNodes != null;
-                        var Unselect = SelectedItems != null && e.CurrentSelectedNodes == null;
-                        var Select2 = SelectedItems != null && e.CurrentSelectedNodes != null;
+                        var select = SelectedItems == null && e.CurrentSelectedNodes != null;
+                        var unselect = SelectedItems != null && e.CurrentSelectedNodes == null;
+                        var reselect = SelectedItems != null && e.CurrentSelectedNodes != null;
 
-                        if (Select)
+                        if (select)
                         {
                               SelectedItems = e.CurrentSelectedNodes.Select(p => p.Data).ToList();
                         }
-                        else if (Unselect)
+                        else if (unselect)
                         {
                               SelectedItems = null;
                         }
-                        else if (Select2)
+                        else if (reselect)
                         {
                               // Only replace SelectedItems when the contents differ, so bindings
                               // are not notified for an equal selection.
