@@ -62,16 +62,16 @@ namespace ModelView.Views
         /// </summary>
         public void AddChild(Control child)
         {
-            var t = child.DataContext as IChartIndicator;
+            var indicator = child.DataContext as IChartIndicator;
 
-            if (t != null)
+            if (indicator != null)
             {
-                if(IndicatorHelpers.IsPrimaryBase(t.GetViewIndicator())){
+                if(IndicatorHelpers.IsPrimaryBase(indicator.GetViewIndicator())){
                     InsertAt(child, horizLines++);
                     return;
                 }
 
-                if (IndicatorHelpers.IsBaseCodeSix(t.GetViewIndicator()))
+                if (IndicatorHelpers.IsBaseCodeSix(indicator.GetViewIndicator()))
                 {
                     InsertAt(child, horizLines + minmaxLines++);
                     return;
@@ -110,12 +110,12 @@ namespace ModelView.Views
             if (ItemsPanel.Children.Contains(child))
             {
                 ItemsPanel.Children.Remove(child);
-                var t = child.DataContext as IChartIndicator;
-                if (t != null)
+                var indicator = child.DataContext as IChartIndicator;
+                if (indicator != null)
                 {
-                    if (IndicatorHelpers.IsPrimaryBase(t.GetViewIndicator()))
+                    if (IndicatorHelpers.IsPrimaryBase(indicator.GetViewIndicator()))
                         horizLines--;
-                    else if (IndicatorHelpers.IsBaseCodeSix(t.GetViewIndicator()))
+                    else if (IndicatorHelpers.IsBaseCodeSix(indicator.GetViewIndicator()))
                         minmaxLines--;
                     else
                         otherBorders--;

@@ -80,13 +80,13 @@ namespace ModelView.Views
         /// </summary>
         private IChartTab GetObjectDataProvider()
         {
-            var odp = DataContext as ObjectDataProvider;
+            var provider = DataContext as ObjectDataProvider;
 
-            if (odp == null)
+            if (provider == null)
                 return DataContext as
                     IChartTab;
 
-            return odp.Data as IChartTab;
+            return provider.Data as IChartTab;
         }
         #endregion
 

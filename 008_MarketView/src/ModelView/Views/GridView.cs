@@ -57,7 +57,7 @@ namespace ModelView.Views
             {
                 // Content is built in a later dispatcher pass rather than inside the visibility
                 // change, so the view is in the tree when the grid is added.
-                var op = this.Dispatcher.BeginInvoke(new System.Action(() =>
+                this.Dispatcher.BeginInvoke(new System.Action(() =>
                 {
                     CreateContent(false);
                 }));
@@ -356,7 +356,7 @@ namespace ModelView.Views
             e.CanExecute = this.viewModel != null;
         }
 
-        void ThemeChanged(Themes.ThemeChangedMessage obj)
+        void ThemeChanged(Themes.ThemeChangedMessage message)
         {
             this.viewModel?.UpdateAfterThemeChange();
         }

@@ -54,9 +54,9 @@ public partial class MobileIntelliScanDialog
     {
         try
         {
-            var UD = GetSelectedItems();
-            await _scanDataService.Upload(UD);
-            RestoreSelection(UD);
+            var records = GetSelectedItems();
+            await _scanDataService.Upload(records);
+            RestoreSelection(records);
         }
         catch (Exception ex)
         {
@@ -69,8 +69,8 @@ public partial class MobileIntelliScanDialog
     {
         // Only rows the grid currently holds with a failed (NG) image result are sent; the
         // selection plays no part here.
-        var UD = UserGrid.Items.OfType<DataModel.UserData>().Where(_ => _.GetImageInfo().Result == MatchResult.NG).ToArray();
-        await _scanDataService.Upload(UD);
+        var records = UserGrid.Items.OfType<DataModel.UserData>().Where(_ => _.GetImageInfo().Result == MatchResult.NG).ToArray();
+        await _scanDataService.Upload(records);
     }
 
     private async void Download_Click(object sender, RoutedEventArgs e)
@@ -79,9 +79,9 @@ public partial class MobileIntelliScanDialog
         {
             // The collection is saved and cleared before the download starts.
             ModelView.ViewModels.IntelliScanCollectionViewModel.Instance.SaveAndClear();
-            var UD = GetSelectedItems();
+            var records = GetSelectedItems();
             // Only the first selected record is downloaded; with nothing selected, null is passed.
-            await _scanDataService.Download(UD.FirstOrDefault());
+            await _scanDataService.Download(records.FirstOrDefault());
         }
         catch (Exception ex)
         {

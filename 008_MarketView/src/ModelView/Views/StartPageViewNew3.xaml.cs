@@ -105,12 +105,12 @@ namespace ModelView.Views
 				// Only the server entry whose LocalFile equals NewsFileName counts. With no match,
 				// or if the check throws (which is logged in the catch), the result is false, so
 				// the caller goes on as if the server copy were not newer.
-				var fd = (await new BusinessServer.DownloadTODS(null).CreateDownloadList(true)).FirstOrDefault(_ => _.LocalFile.Equals(StartPageViewModel.Instance.NewsFileName));
-				if (fd != null)
+				var serverFile = (await new BusinessServer.DownloadTODS(null).CreateDownloadList(true)).FirstOrDefault(_ => _.LocalFile.Equals(StartPageViewModel.Instance.NewsFileName));
+				if (serverFile != null)
 				{
 					// The server copy counts as newer only when its LastModified is later than the
 					// local file's last write time.
-					return File.GetLastWriteTime(StartPageViewModel.Instance.NewsFileName) < fd.TimeStamp;
+					return File.GetLastWriteTime(StartPageViewModel.Instance.NewsFileName) < serverFile.TimeStamp;
 				}
 			}
 			catch (Exception ex)
@@ -161,12 +161,12 @@ namespace ModelView.Views
 			DisableButton(sender as Button);
 			try
 			{
-				var sd = new BusinessServer.DownloadTODS(null);
-				var fd = (await sd.CreateDownloadList(true)).FirstOrDefault(_ => _.LocalFile.Equals(StartPageViewModel.Instance.NewsFileName));
-				if (fd != null)
+				var downloader = new BusinessServer.DownloadTODS(null);
+				var serverFile = (await downloader.CreateDownloadList(true)).FirstOrDefault(_ => _.LocalFile.Equals(StartPageViewModel.Instance.NewsFileName));
+				if (serverFile != null)
 				{
 					// The download runs on the thread pool so the UI stays responsive.
-					await Task.Run(() => sd.DownloadFileData(fd));
+					await Task.Run(() => downloader.DownloadFileData(serverFile));
 				}
 
 				// The home page is reloaded even when no matching server file was found.
@@ -225,8 +225,7 @@ namespace ModelView.Views
 			}
 			catch (Exception ex)
 			{
-				var message2 = string.Concat(StringResources.Annotation_UploadError, ex.GetBaseException().Message, StringResources.Annotation_UploadErrorCTA);
-				localMessage = message2;
+				localMessage = string.Concat(StringResources.Annotation_UploadError, ex.GetBaseException().Message, StringResources.Annotation_UploadErrorCTA);
 				ex.Manage("StringResources.Annotation_UploadError");
 			}
 			finally
@@ -266,13 +265,13 @@ namespace ModelView.Views
 
 			// Only Grid content with exactly two children is toggled: the first child is shown
 			// when idle, the second while busy. Any other content only has the strip disabled.
-			var dataControlGrid2 = (btn.Content as Grid);
-			if (dataControlGrid2 != null)
+			var buttonGrid = (btn.Content as Grid);
+			if (buttonGrid != null)
 			{
-				if (dataControlGrid2.Children.Count == 2)
+				if (buttonGrid.Children.Count == 2)
 				{
-					dataControlGrid2.Children[0].Visibility = Visibility.Collapsed;
-					dataControlGrid2.Children[1].Visibility = Visibility.Visible;
+					buttonGrid.Children[0].Visibility = Visibility.Collapsed;
+					buttonGrid.Children[1].Visibility = Visibility.Visible;
 				}
 			}
 		}
@@ -280,15 +279,15 @@ namespace ModelView.Views
 		{
 			dataControlGrid.IsEnabled = true;
 
-			var dataControlGrid2 = (btn.Content as Grid);
-			if (dataControlGrid2 != null)
+			var buttonGrid = (btn.Content as Grid);
+			if (buttonGrid != null)
 			{
-				if (dataControlGrid2.Children.Count == 2)
+				if (buttonGrid.Children.Count == 2)
 				{
-					dataControlGrid2.Children[0].Visibility = Visibility.Visible;
-					dataControlGrid2.Children[1].Visibility = Visibility.Collapsed;
+					buttonGrid.Children[0].Visibility = Visibility.Visible;
+					buttonGrid.Children[1].Visibility = Visibility.Collapsed;
 					// Stops the busy animation once its element is collapsed.
-					var storyboard = dataControlGrid2.Children[1].FindFirstChild<Storyboard>();
+					var storyboard = buttonGrid.Children[1].FindFirstChild<Storyboard>();
 					if (storyboard == null) return;
 					storyboard.Stop();
 				}

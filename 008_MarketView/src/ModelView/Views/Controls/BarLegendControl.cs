@@ -66,7 +66,7 @@ namespace ModelView.Views.Controls
         /// A null bar collapses all four grids and leaves ShowValues false. The same happens for a
         /// projected bar on an expired symbol.
         /// </summary>
-        internal void UpdateLegend(ChartViewModel2 viewModel, FinancialPriceSeries priceSeries, IBar bar, Series firstSeries, Series secondSeries, MarketOptionDataItem optionData, bool flag)
+        internal void UpdateLegend(ChartViewModel2 viewModel, FinancialPriceSeries priceSeries, IBar bar, Series firstSeries, Series secondSeries, MarketOptionDataItem optionData, bool isHeikinashi)
         {
             this.ShowValues = false;
             if (bar == null)
