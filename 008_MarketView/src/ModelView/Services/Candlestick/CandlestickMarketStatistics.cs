@@ -50,15 +50,14 @@ public class CandlestickMarketStatistics
     {
         get
         {
-            var a = _patternMarketTotalPatternsAnalyzed;
-            if (a == null)
+            var totals = _patternMarketTotalPatternsAnalyzed;
+            if (totals == null)
             {
                 return false;
             }
 
-            var x = a.Keys;
             // True once any market pattern total has been recorded.
-            return x.IsAny();
+            return totals.Keys.IsAny();
         }
     }
 
@@ -70,11 +69,11 @@ public class CandlestickMarketStatistics
 
     public string GlobalTotalYearsAnalyzedStr => FormatNumberOfYears(GlobalTotalYearsAnalyzed);
 
-    private string FormatNumberOfYears(float g)
+    private string FormatNumberOfYears(float years)
     {
         // Below 100 years one decimal is shown, e.g. 12.34 gives "12.3". From 100 upward the value
         // is truncated, e.g. 152.9 gives "152".
-        return g < 100.0f ? $"{g:N1}" : $"{(int)g:N0}";
+        return years < 100.0f ? $"{years:N1}" : $"{(int)years:N0}";
     }
 
     private float MarketTotalYearsAnalyzed
@@ -111,33 +110,33 @@ public class CandlestickMarketStatistics
             "Candlestick statistics could not be loaded.");
     }
 
-    private void UpdateAccuracyAndCount(float g, CandlestickAccuracyTestDTO k,
-        Dictionary<CandlestickPatternType, float> dictionary1, Dictionary<CandlestickPatternType, int> dictionary2,
-        Dictionary<CandlestickPatternType, int> dictionary3)
+    private void UpdateAccuracyAndCount(float yearsAnalyzed, CandlestickAccuracyTestDTO accuracyInfo,
+        Dictionary<CandlestickPatternType, float> accuracies, Dictionary<CandlestickPatternType, int> totals,
+        Dictionary<CandlestickPatternType, int> counts)
     {
-        if (k.Data.IsNone())
+        if (accuracyInfo.Data.IsNone())
         {
             return;
         }
 
-        k.Data.ForEach(a =>
+        accuracyInfo.Data.ForEach(item =>
         {
-            var b = a.TotalCount;
-            var c = a.CorrectIndicationCount;
-            var d = (CandlestickPatternType)a.PatternType;
+            var totalCount = item.TotalCount;
+            var correctCount = item.CorrectIndicationCount;
+            var patternType = (CandlestickPatternType)item.PatternType;
 
             // Count totals whether used to calculate accuracy or not.
-            dictionary2.Add(d, a.PatternTotalCount);
-            dictionary3?.Add(d, c);
+            totals.Add(patternType, item.PatternTotalCount);
+            counts?.Add(patternType, correctCount);
 
             // A pattern with a zero TotalCount gets no accuracy entry, which avoids dividing by
             // zero. The accuracy string then reports "(-1)" for that pattern.
-            if (b > 0)
+            if (totalCount > 0)
             {
                 // This is a fraction from 0 to 1, not a percentage, e.g. 30 correct of 40 gives
                 // 0.75.
-                var e = (float)c / b;
-                dictionary1.Add(d, e);
+                var accuracy = (float)correctCount / totalCount;
+                accuracies.Add(patternType, accuracy);
             }
         });
     }
@@ -156,10 +155,10 @@ public class CandlestickMarketStatistics
         return ConstructAccuracyStr(accuracy, count);
     }
 
-    private string ConstructAccuracyStr(float a, int? b)
+    private string ConstructAccuracyStr(float accuracy, int? count)
     {
         // The tuple's ToString gives "(0.75, 40)". A null count prints as "(0.75, )".
-        return ((float?)a, b).ToString();
+        return (accuracy, count).ToString();
     }
 
     public (float? Accuracy, int? Count) GetMarketAccuracyAndCountForPattern(CandlestickPatternType patternType)
@@ -255,9 +254,9 @@ public class CandlestickMarketStatistics
             if (fromDate.HasValue && toDate.HasValue)
             {
                 // Counts calendar days, e.g. 730.485 days / 365.2425 = 2.0 years.
-                var v = (float)(toDate.Value - fromDate.Value).TotalDays / DaysPerYear;
-                MarketTotalYearsAnalyzed = v;
-                UpdateAccuracyAndCount(v, _marketAccuracyInfo.Data, _patternMarketAccuracyPercentages,
+                var years = (float)(toDate.Value - fromDate.Value).TotalDays / DaysPerYear;
+                MarketTotalYearsAnalyzed = years;
+                UpdateAccuracyAndCount(years, _marketAccuracyInfo.Data, _patternMarketAccuracyPercentages,
                     _patternMarketTotalPatternsAnalyzed, _patternMarketCounts);
             }
         }
