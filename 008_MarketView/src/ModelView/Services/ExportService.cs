@@ -32,11 +32,10 @@ namespace ModelView.Services
                 ,FullNameOption = fullNameOption
                 ,AllowMultipleViews = allowMultipleViews
             };
-            var _rtn = ModelView.Views.Export.ShowExportDialog(exportSettings);
-            bool? value = _rtn;
+            bool? result = ModelView.Views.Export.ShowExportDialog(exportSettings);
             // Only an explicit true from the options dialog continues; false and null both end the
             // export before anything is written.
-            if (!(value == true && value == true)) { return; }
+            if (result != true) { return; }
             try
             {
                 List<IExportableGrid> selectedViews;
@@ -246,7 +245,7 @@ namespace ModelView.Services
                 DataTable table = dataset.Tables.Add(uniqueName);
                 XamDataPresenter dp = selectedGrid.GetDataPresenter();
                 // Visible fields are ordered by their group's column first and then their own
-                // column, so the columns of a group stay together; the cell order on line 233 has
+                // column, so the columns of a group stay together; the cell order below has
                 // to use the same key so values land under the right headers.
                 List<string> fieldNames = dp.DefaultFieldLayout.Fields.Where(f => f.Visibility == Visibility.Visible).OrderBy(f => GetGroupColumn(f)).ThenBy(f => f.ActualPosition.Column).Select(f => GetHeaderText(f)).ToList();
                 HashSet<string> usedNames = new HashSet<string>();
@@ -266,7 +265,7 @@ namespace ModelView.Services
                 foreach (Record record in dp.ViewableRecords)
                 {
                     DataRow dr = table.NewRow();
-                    List<object> data1 = new List<object>();
+                    List<object> rowValues = new List<object>();
                     // Only DataRecords carry cells; any other viewable record type, such as a
                     // group-by or summary record, is skipped.
                     DataRecord dataRecord = record as DataRecord;
@@ -278,7 +277,7 @@ namespace ModelView.Services
                         if (cell.Value is DateTime)
                         {
                             DateTime val = (DateTime)cell.Value;
-                            data1.Add(val.ToString());
+                            rowValues.Add(val.ToString());
                         }
                         else
                         {
@@ -289,16 +288,16 @@ namespace ModelView.Services
                                 // including double infinity, pass through unchanged.
                                 if (float.IsInfinity(floatValue))
                                 {
-                                    data1.Add(null);
+                                    rowValues.Add(null);
                                     continue;
                                 }
                             }
-                            data1.Add(cell.Value);
+                            rowValues.Add(cell.Value);
                         }
                     }
                     // ItemArray is filled by position, so the number and order of values must
-                    // match the columns added on line 228.
-                    dr.ItemArray = data1.ToArray();
+                    // match the columns added above.
+                    dr.ItemArray = rowValues.ToArray();
                     table.Rows.Add(dr);
                 }
             }
