@@ -462,14 +462,14 @@ namespace ModelView
             }
 
             //remove sector pane from data model PortfolioViewModel
-            var vc = sender as ContentPane;
+            var pane = sender as ContentPane;
             // Removal from the portfolio happens at once. Handler detachment and disposal are
             // deferred to Background priority, so they run after the close event has finished.
-            RemoveChartSectorPaneFromPortfolioViewModel(vc);
+            RemoveChartSectorPaneFromPortfolioViewModel(pane);
 
-            vc.Dispatcher.BeginInvoke(new Action(() =>
+            pane.Dispatcher.BeginInvoke(new Action(() =>
             {
-                RemoveContentPaneListenerForChartSector(vc);
+                RemoveContentPaneListenerForChartSector(pane);
             }), DispatcherPriority.Background);
         }
 
@@ -812,12 +812,12 @@ namespace ModelView
             var success = false;
             try
             {
-                var ssv = new UpgradeWindow(newly);
-                ssv.Owner = MainView;
-                var res = ssv.ShowDialog();
+                var upgradeWindow = new UpgradeWindow(newly);
+                upgradeWindow.Owner = MainView;
+                var result = upgradeWindow.ShowDialog();
                 // A null dialog result throws at this cast. Success stays false and the finally
                 // block still runs.
-                success = (bool)res;
+                success = (bool)result;
             }
             finally
             {
@@ -912,7 +912,7 @@ namespace ModelView
                     // Only absolute http or https URIs are opened straight through the shell. Any
                     // other search term is passed as an argument to the browser executable, when
                     // one was found.
-                    if (Uri.TryCreate(searchTerm, UriKind.Absolute, out var res) && (res.Scheme == Uri.UriSchemeHttp || res.Scheme == Uri.UriSchemeHttps))
+                    if (Uri.TryCreate(searchTerm, UriKind.Absolute, out var uri) && (uri.Scheme == Uri.UriSchemeHttp || uri.Scheme == Uri.UriSchemeHttps))
                     {
                         // A URL that already starts with the looked-up prefix is used unchanged.
                         // Otherwise the other looked-up string is put in front of it. The
@@ -974,19 +974,19 @@ namespace ModelView
                 {
                     // The lookup yields a class name under HKEY_CLASSES_ROOT, whose
                     // shell\open\command default value holds the command line of the browser.
-                    var r = key?.GetValue(ResourceStrings.Lookup(7571)) as string;
-                    if (r != null)
+                    var className = key?.GetValue(ResourceStrings.Lookup(7571)) as string;
+                    if (className != null)
                     {
-                        using (var key2 = Registry.ClassesRoot.OpenSubKey(string.Concat(r, @"\shell\open\command")))
+                        using (var commandKey = Registry.ClassesRoot.OpenSubKey(string.Concat(className, @"\shell\open\command")))
                         {
-                            if (key2 != null)
+                            if (commandKey != null)
                             {
                                 // Only the part up to and including the first "iexplore.exe" is
                                 // kept, so arguments or switches after the executable path in the
                                 // shell open command are dropped. If the name is not found at all,
                                 // IndexOf returns -1 and the substring is just the name's length
                                 // from the start, which then fails the EndsWith check below.
-                                browserPath = key2.GetValue(null).ToString().ToLower().Replace("\"", "");
+                                browserPath = commandKey.GetValue(null).ToString().ToLower().Replace("\"", "");
                                 if (!browserPath.EndsWith(defaultBrowser))
                                 {
                                     browserPath = browserPath.Substring(0, browserPath.IndexOf(defaultBrowser, StringComparison.Ordinal) + defaultBrowser.Length);

@@ -26,14 +26,14 @@ namespace ModelView.Converters
 			}
 			// Throws if the value is not a boxed int; bit 1 is never tested, so the months run
 			// from bit 2 (value 2) to bit 4096.
-			int num = (int)value;
+			int monthMask = (int)value;
 			// Months are appended in ascending bit order, so the output order is fixed regardless
 			// of how the mask was built. For example 2|8 = 10 gives the first and third labels.
-			if ((num&2)!=0)
+			if ((monthMask&2)!=0)
 			{
 				stringBuilder.Append(UiStrings.ContractMonth_1);
 			}
-			if ((num&4)!=0)
+			if ((monthMask&4)!=0)
 			{
 				// A separator goes in only once the builder holds more than one character, so a
 				// first label of a single character would be followed directly by the next label
@@ -44,7 +44,7 @@ namespace ModelView.Converters
 				}
 				stringBuilder.Append(UiStrings.ContractMonth_2);
 			}
-			if ((num&8)!=0)
+			if ((monthMask&8)!=0)
 			{
 				if (stringBuilder.Length>1)
 				{
@@ -52,7 +52,7 @@ namespace ModelView.Converters
 				}
 				stringBuilder.Append(UiStrings.ContractMonth_3);
 			}
-			if ((num&16)!=0)
+			if ((monthMask&16)!=0)
 			{
 				if (stringBuilder.Length>1)
 				{
@@ -60,7 +60,7 @@ namespace ModelView.Converters
 				}
 				stringBuilder.Append(UiStrings.ContractMonth_4);
 			}
-			if ((num&32)!=0)
+			if ((monthMask&32)!=0)
 			{
 				if (stringBuilder.Length>1)
 				{
@@ -68,7 +68,7 @@ namespace ModelView.Converters
 				}
 				stringBuilder.Append(UiStrings.ContractMonth_5);
 			}
-			if ((num&64)!=0)
+			if ((monthMask&64)!=0)
 			{
 				if (stringBuilder.Length>1)
 				{
@@ -76,7 +76,7 @@ namespace ModelView.Converters
 				}
 				stringBuilder.Append(UiStrings.ContractMonth_6);
 			}
-			if ((num&128)!=0)
+			if ((monthMask&128)!=0)
 			{
 				if (stringBuilder.Length>1)
 				{
@@ -96,7 +96,7 @@ namespace ModelView.Converters
 				}
 				stringBuilder.Append(UiStrings.ContractMonth_7);
 			}
-			if ((num&256)!=0)
+			if ((monthMask&256)!=0)
 			{
 				if (stringBuilder.Length>1)
 				{
@@ -114,7 +114,7 @@ namespace ModelView.Converters
 				}
 				stringBuilder.Append(UiStrings.ContractMonth_8);
 			}
-			if ((num&512)!=0)
+			if ((monthMask&512)!=0)
 			{
 				if (stringBuilder.Length>1)
 				{
@@ -132,7 +132,7 @@ namespace ModelView.Converters
 				}
 				stringBuilder.Append(UiStrings.ContractMonth_9);
 			}
-			if ((num&1024)!=0)
+			if ((monthMask&1024)!=0)
 			{
 				if (stringBuilder.Length>1)
 				{
@@ -150,7 +150,7 @@ namespace ModelView.Converters
 				}
 				stringBuilder.Append(UiStrings.ContractMonth_10);
 			}
-			if ((num&2048)!=0)
+			if ((monthMask&2048)!=0)
 			{
 				if (stringBuilder.Length>1)
 				{
@@ -168,7 +168,7 @@ namespace ModelView.Converters
 				}
 				stringBuilder.Append(UiStrings.ContractMonth_11);
 			}
-			if ((num&4096)!=0)
+			if ((monthMask&4096)!=0)
 			{
 				if (stringBuilder.Length>1)
 				{
