@@ -179,10 +179,10 @@ namespace ModelView.CustomSeries
                 Point otherValueLastPoint = default(Point);
                 Point otherValuePoint = default(Point);
 
-                var index1 = caculatedBaseValues.Count;
-                var index2 = calculatedOtherValues.Count;
+                var baseCount = caculatedBaseValues.Count;
+                var otherCount = calculatedOtherValues.Count;
 
-                var totalCount = Math.Max(index1, index2);
+                var totalCount = Math.Max(baseCount, otherCount);
                     
                 // Runs to the longer of the two value lists, so both lists must have at least
                 // totalCount entries; the shorter one is indexed past its end if the counts

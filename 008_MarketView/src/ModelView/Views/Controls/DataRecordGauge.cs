@@ -150,7 +150,7 @@ namespace ModelView.Views.Controls
 
                         for (int i = 0; i < numberOfItems; i++)
                         {
-                            var t = labelAndKeys[i];
+                            var labelAndKey = labelAndKeys[i];
                             ModelView.Features.ChartSimple.GaugeItemShape shape = ModelView.Features.ChartSimple.GaugeItemShape.Circle;
 
                             // The fair-trend flag applies to the whole row, so every item gets the
@@ -166,13 +166,13 @@ namespace ModelView.Views.Controls
 
                             // Items with no matching entry in the indicator are shown.
                             // SingleOrDefault throws if two entries share an abbreviation.
-                            bool include = nullableViewIndicator?.IndicatorItems.SingleOrDefault(y => y.Abbreviation == t.Abbreviation)?.Include ?? true;
+                            bool include = nullableViewIndicator?.IndicatorItems.SingleOrDefault(y => y.Abbreviation == labelAndKey.Abbreviation)?.Include ?? true;
                             (double minValue, double maxValue, double labelInterval) = IndicatorGauge.GetGaugeRange(nullableViewIndicator, numberOfItems);
 
                             if (include)
                             {
                                 var item = new GaugeItem(new GaugeItemOptions()
-                                { ToolTip = t.ToolTip, Abbreviation = t.Abbreviation, ItemColorCutoffValue = itemColorCutoffValue, ItemColorInverted = itemColorInverted, ShowGridValues = nullableViewIndicator?.ShowGridValues ?? false, MinGaugeValue = minValue, MaxGaugeValue = maxValue, LabelInterval = labelInterval }, shape);
+                                { ToolTip = labelAndKey.ToolTip, Abbreviation = labelAndKey.Abbreviation, ItemColorCutoffValue = itemColorCutoffValue, ItemColorInverted = itemColorInverted, ShowGridValues = nullableViewIndicator?.ShowGridValues ?? false, MinGaugeValue = minValue, MaxGaugeValue = maxValue, LabelInterval = labelInterval }, shape);
 
                                 // Indexes in this list keep the item's default Value instead of a
                                 // decoded one.
@@ -233,19 +233,19 @@ namespace ModelView.Views.Controls
         /// </summary>
         public static float GetItemValue(int combinedValue, int index, int numberOfItems, float itemCutoffValue)
         {
-            // b tests the item's bit in the byte above the low byte.
-            var b = (combinedValue >> 8) & (1 << (numberOfItems - 1 - index));
-            // & binds tighter than ^, so this is the low byte inverted. z is set when the item's
-            // low-byte bit is clear.
-            var z = ((combinedValue & 0xFF ^ 0xFF)) & (1 << (numberOfItems - 1 - index));
+            // upperBit tests the item's bit in the byte above the low byte.
+            var upperBit = (combinedValue >> 8) & (1 << (numberOfItems - 1 - index));
+            // & binds tighter than ^, so this is the low byte inverted. lowBitClear is set when the
+            // item's low-byte bit is clear.
+            var lowBitClear = ((combinedValue & 0xFF ^ 0xFF)) & (1 << (numberOfItems - 1 - index));
 
             // Upper bit set and low bit clear gives the cutoff value, both set gives 1, both clear
             // gives -1, and only the low bit set gives 0. Example with 3 items, index 0 (bit 2)
             // and combinedValue 0x0403: upper 0x04 has bit 2 set, low 0x03 inverted is 0xFC with
             // bit 2 set, so the result is itemCutoffValue.
-            if (b > 0)
+            if (upperBit > 0)
             {
-                if (z > 0)
+                if (lowBitClear > 0)
                 {
                     return itemCutoffValue;
                 }
@@ -254,7 +254,7 @@ namespace ModelView.Views.Controls
             }
             else
             {
-                if (z > 0)
+                if (lowBitClear > 0)
                 {
                     return -1;
                 }
@@ -269,9 +269,9 @@ namespace ModelView.Views.Controls
             return 0;
         }
 
-        private bool isValid(int a)
+        private bool isValid(int index)
         {
-            return a >= 0 && a < numberOfItems;
+            return index >= 0 && index < numberOfItems;
         }
     }
 }
