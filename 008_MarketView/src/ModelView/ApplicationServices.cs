@@ -448,7 +448,7 @@ namespace ModelView
         {
             var dlg = new AboutBoxView();
             dlg.Owner = Application.Current.MainWindow;
-            var result = NetworkControlDialogHelper.ShowAppDialog(dlg);
+            NetworkControlDialogHelper.ShowAppDialog(dlg);
         }
 
         // --------------------------------------------------------
@@ -613,7 +613,7 @@ namespace ModelView
         internal UserControl FindIntelliScanPane(IntelliScanViewModel viewmodel)
         {
             var controls = MainView.Tabs.DockManager.GetPanes(PaneNavigationOrder.ActivationOrder).Select(pane => pane.Content);
-            return controls.OfType<IntelliScanGridView>().FirstOrDefault(control => control.DataContext == (object)viewmodel);
+            return controls.OfType<IntelliScanGridView>().FirstOrDefault(control => control.DataContext == viewmodel);
         }
 
         // ------------------------------------------------------------

@@ -112,7 +112,7 @@ namespace ModelView
 
 		internal void UntrackStale(ICanStale viewModel)
 		{
-			bool result = _registeredViewModels.Remove(viewModel);
+			_registeredViewModels.Remove(viewModel);
 			// Removing the last view stops the cycle.
 			if (_registeredViewModels.Count == 0)
 			{

@@ -278,10 +278,10 @@ namespace Themes
                 var originalAddress = ThemeUri(_reportThemeName).OriginalString;
                 // Matches by the URI string that SetReportTheme used, and removes only the first
                 // match.
-                var theDict = element.Resources.MergedDictionaries.OfType<ResourceDictionary>().FirstOrDefault(x => x.Source.OriginalString == originalAddress);
-                if (theDict is not null)
+                var reportDictionary = element.Resources.MergedDictionaries.OfType<ResourceDictionary>().FirstOrDefault(x => x.Source.OriginalString == originalAddress);
+                if (reportDictionary is not null)
                 {
-                    var result = element.Resources.MergedDictionaries.Remove(theDict);
+                    element.Resources.MergedDictionaries.Remove(reportDictionary);
                 }
             }
             catch (Exception ex)

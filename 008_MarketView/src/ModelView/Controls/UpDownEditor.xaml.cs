@@ -70,7 +70,7 @@ namespace ModelView.Controls
             this.InitializeComponent();
             // WPF does not run the property-changed callback for a default value, so the initial
             // value is pushed into the text box here.
-            this.HandleValueProperty((object)InitialValue);
+            this.HandleValueProperty(InitialValue);
         }
         #endregion
 

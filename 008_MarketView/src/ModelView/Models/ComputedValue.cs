@@ -88,8 +88,7 @@ namespace ModelView.Models
         /// </summary>
         public void Remove(Int64 id)
         {
-            ComputedValueHolder removed;
-            items.TryRemove(id, out removed);
+            items.TryRemove(id, out _);
         }
 
         public event EventHandler ComputedValueChanged;

@@ -398,7 +398,7 @@ namespace ModelView.ViewModels
                 }
                 else
                 {
-                    string s = (ActiveModel?.View as DataModel.View)?.BackgroundColor;
+                    string s = ActiveModel?.View?.BackgroundColor;
                     if (string.IsNullOrEmpty(s))
                     {
                         return ((SolidColorBrush)Application.Current.FindResource("FrameworkForeground1")).Color.ToString();
@@ -410,9 +410,9 @@ namespace ModelView.ViewModels
             {
                 // The template is updated only on a real change, but the notification is always
                 // raised, so bindings re-read the value.
-                if ((ActiveModel.View as DataModel.View).BackgroundColor != value)
+                if (ActiveModel.View.BackgroundColor != value)
                 {
-                    (ActiveModel.View as DataModel.View).BackgroundColor = value;
+                    ActiveModel.View.BackgroundColor = value;
                     UpdateTemplate();
                 }
                 OnPropertyChanged(nameof(BackgroundColor));
@@ -865,7 +865,7 @@ namespace ModelView.ViewModels
 
         private void InitIndicators()
         {
-            DataModel.View view = ActiveModel.View as DataModel.View;
+            DataModel.View view = ActiveModel.View;
             var indicators = (ActiveModel.View as DataModel.IGridView).GetIndicators();
             var newIndicators = indicators.Where(x => ViewIndicator.IsIndicatorRelevant(x));
             if (!view.IsReadOnly)
@@ -912,7 +912,7 @@ namespace ModelView.ViewModels
             if (updated)
             {
                 var template = Template;
-                var view = ActiveModel.View as DataModel.View;
+                var view = ActiveModel.View;
                 // Read-only views are never overwritten by the template.
                 if (!view.IsReadOnly)
                 {
@@ -1140,7 +1140,7 @@ namespace ModelView.ViewModels
             }
             // Indicators whose GroupType is 0 cannot be hidden. For an item, its parent indicator
             // decides.
-            bool canHide = indicator != null && (int)indicator.GroupType != 0;
+            bool canHide = indicator != null && indicator.GroupType != 0;
             e.CanExecute = canHide && Indicators.Count() > 0;
         }
 

@@ -451,7 +451,7 @@ namespace ModelView.ViewModels
 				return _fileName ?? (_fileName = GetDefaultFileName());
 			}
 			private set {
-				bool y = SetProperty(ref _fileName, value, ResourceStrings.Lookup(99151));
+				SetProperty(ref _fileName, value, ResourceStrings.Lookup(99151));
 			}
 		}
 
@@ -466,7 +466,7 @@ namespace ModelView.ViewModels
 				// Any explicit rename clears the default-name flag. IncrementDefaultName sets the
 				// flag back afterwards, because it also goes through this setter.
 				_isDefaultName = false;
-				bool empty = SetPropertyWithDependents(ref _name, value, ResourceStrings.Lookup(99168), ResourceStrings.Lookup(96152), ResourceStrings.Lookup(98885), ResourceStrings.Lookup(99120));
+				SetPropertyWithDependents(ref _name, value, ResourceStrings.Lookup(99168), ResourceStrings.Lookup(96152), ResourceStrings.Lookup(98885), ResourceStrings.Lookup(99120));
 			}
 		}
 
@@ -824,7 +824,7 @@ namespace ModelView.ViewModels
 		{
 			if (!UploadDownloadHelpers.IsServiceAvailable())
 			{
-				MessageBoxResult messageBoxResult = MessageBox.Show(ResourceStrings.Lookup(204875));
+				MessageBox.Show(ResourceStrings.Lookup(204875));
 				return;
 			}
 			string content = await DownloadIntelliScan(userDataItemId);

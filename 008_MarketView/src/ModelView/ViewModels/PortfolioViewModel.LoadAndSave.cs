@@ -335,7 +335,7 @@ namespace ModelView.ViewModels
         // registered.
         if (CommandBindings == null)
           CommandBindings = new CommandBindingCollection();
-        int commandCount = CommandBindings.Add( binding );
+        CommandBindings.Add( binding );
       }
     }
 

@@ -483,7 +483,7 @@ internal sealed partial class PortfolioViewModel : ObservableViewModel
   // Added marketPropertiesView as a parameter to handle the MarketPropertiesView is created for updating the marketview.
   internal void RemoveMarketDetails(ModelView.Views.MarketPropertiesView marketPropertiesView)
   {
-    var result = _marketPropertiesViews.Remove(marketPropertiesView);
+    _marketPropertiesViews.Remove(marketPropertiesView);
     MarkAsDirty();
   }
 

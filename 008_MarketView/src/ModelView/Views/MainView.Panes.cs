@@ -225,8 +225,8 @@ namespace ModelView.Views
             var customFrom = viewModel.CustomDateFrom.HasValue ? viewModel.CustomDateFrom.Value : DateTime.MinValue;
             var customTo = viewModel.CustomDateTo.HasValue ? viewModel.CustomDateTo.Value : DateTime.MinValue;
 
-            return new ViewContext(viewModel.Contract, kind, (BaseModel) null, duration, range, lookForward, from, to,
-                customFrom, customTo, (Template) null);
+            return new ViewContext(viewModel.Contract, kind, null, duration, range, lookForward, from, to,
+                customFrom, customTo, null);
         }
 
         private void OpenViewCommandHandler(object sender, ExecutedRoutedEventArgs e)

@@ -52,7 +52,7 @@ namespace ModelView.Views
                 {
                     return new MenuItem { Command = ViewCommands.AddToPortfolio, };
                 }
-                return (MenuItem)null;
+                return null;
             });
 
             // The query is lazy, so it runs here and again in the loop below, creating new

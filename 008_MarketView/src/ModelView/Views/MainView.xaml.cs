@@ -309,7 +309,7 @@ namespace ModelView.Views
 				return;
 			}
 
-            MarketPropertiesView view = MarketPropertiesView.GetInstance(viewSymbols.First());
+            MarketPropertiesView.GetInstance(viewSymbols.First());
         }
 
 		private Boolean HandleKeyShortcut(KeyEventArgs e)

@@ -186,7 +186,7 @@ namespace ModelView.Features.ChartSimple
             var binding = new Binding(nameof(viewModel.TabDisplayName));
             binding.Source = viewModel;
 
-            var expr = dockManager.SetBinding(prop, binding);
+            dockManager.SetBinding(prop, binding);
             viewModel?.NotifyBarPropertiesChanged();
         }
 

@@ -44,7 +44,7 @@ namespace ModelView.Features.ChartSimple
             document.ReportSettings.HorizontalPaginationMode = HorizontalPaginationMode.Mosaic;
             document.ReportSettings.PageOrientation = Infragistics.Windows.Reporting.PageOrientation.Landscape;
             document.ReportSettings.RepeatType = RepeatType.PageBreak;
-            ResourceLookup.ApplyReportTemplates(document, (UserControl)this);
+            ResourceLookup.ApplyReportTemplates(document, this);
             document.DataContext = DataContext;
             var company = Attribute.GetCustomAttribute(Assembly.GetExecutingAssembly(), typeof(AssemblyCopyrightAttribute)) as AssemblyCopyrightAttribute;
             document.PageFooter = company.Copyright;

@@ -60,7 +60,7 @@ namespace ModelView.Features.ChartSimple
             // something to remove; with none, the user sees a notice and nothing else runs.
             if (LinqHelper.IsNone<Annotation>(this.ViewModel.GetAllAnnotations()))
             {
-                var i = MessageBox.Show(@"No annotations to remove", @"Annotations");
+                MessageBox.Show(@"No annotations to remove", @"Annotations");
                 return;
             }
 

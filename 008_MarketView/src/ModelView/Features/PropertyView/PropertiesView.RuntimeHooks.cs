@@ -317,7 +317,7 @@ namespace ModelView.Features.PropertyView
             }
 
             dlg.Owner = System.Windows.Application.Current.MainWindow;
-            bool? result = NetworkControlDialogHelper.ShowAppDialog(dlg);
+            NetworkControlDialogHelper.ShowAppDialog(dlg);
         }
 
         private void HandlePopupClosed(object sender, EventArgs e)

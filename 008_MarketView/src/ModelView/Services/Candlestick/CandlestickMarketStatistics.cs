@@ -150,7 +150,7 @@ public class CandlestickMarketStatistics
 
         var accuracy = _patternMarketAccuracyPercentages[patternType];
         var count = _marketAccuracyInfo.Data?.Data
-            .FirstOrDefault(it => (short)it.PatternType == (short)patternType)?.TotalCount;
+            .FirstOrDefault(it => it.PatternType == (short)patternType)?.TotalCount;
 
         return ConstructAccuracyStr(accuracy, count);
     }

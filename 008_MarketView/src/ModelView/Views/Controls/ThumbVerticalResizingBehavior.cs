@@ -181,7 +181,7 @@ namespace ModelView.Views.Controls
 			// Capturing the mouse keeps drag events coming when the pointer leaves the thumb. The
 			// matching release happens in HanldeDragCompleted. The result of the capture is not
 			// used.
-			bool captured = ((UIElement)sender).CaptureMouse();
+			((UIElement)sender).CaptureMouse();
 		}
 	}
 }
