@@ -33,8 +33,8 @@ namespace ModelView.Controls
             // Only float values reach BaseValue; other value types are ignored.
             if (value is float newValue)
             {
-                var db = DataContext as RiskSettings;
-                db.BaseValue = newValue;
+                var settings = DataContext as RiskSettings;
+                settings.BaseValue = newValue;
             }
         }
 
@@ -42,37 +42,37 @@ namespace ModelView.Controls
         {
             if (chartViewModel != null)
             {
-                var db = DataContext as RiskSettings;
-                if (db == null) return;
+                var settings = DataContext as RiskSettings;
+                if (settings == null) return;
 
                 // Assign Market
-                db.Market = chartViewModel.MarketFromSymbol(chartViewModel.Symbol);
+                settings.Market = chartViewModel.MarketFromSymbol(chartViewModel.Symbol);
 
                 // Assign MinValue and MaxValue
                 var minMax = Utility.Helpers.LinqHelper.MinMaxBy(chartViewModel.AllBars, bar => bar.Close, false);
-                int startIndex = Utility.Helpers.LinqHelper.IndexOf(chartViewModel.AllBars, (bar) => bar.StartTime == db.StartDate);
+                int startIndex = Utility.Helpers.LinqHelper.IndexOf(chartViewModel.AllBars, (bar) => bar.StartTime == settings.StartDate);
 
                 // With no bars, nothing after the Market is assigned.
                 if (!minMax.HasValue) return;
 
                 // Bounds are widened by 10% on each side. For example, a Close range of 100..200
                 // becomes 90..220.
-                db.MinValue = minMax.Value.Item1.Close * 0.9f;
-                db.MaxValue = minMax.Value.Item2.Close * 1.1f;
+                settings.MinValue = minMax.Value.Item1.Close * 0.9f;
+                settings.MaxValue = minMax.Value.Item2.Close * 1.1f;
 
                 // Assign ValueMask and DecimalPoints
-                var (valueMask, decimalPoints) = GetValueMask(db.Market.Format(db.MaxValue));
-                db.ValueMask = valueMask;
-                db.DecimalPoints = decimalPoints;
+                var (valueMask, decimalPoints) = GetValueMask(settings.Market.Format(settings.MaxValue));
+                settings.ValueMask = valueMask;
+                settings.DecimalPoints = decimalPoints;
 
                 // Assign Date limits
-                db.MinDate = chartViewModel.AllBars.First().StartTime;
+                settings.MinDate = chartViewModel.AllBars.First().StartTime;
                 // Last with a predicate throws if every bar is a look-forward bar.
-                db.HistoryMaxDate = chartViewModel.AllBars.Last(bar => !bar.IsLookForward).StartTime;
-                db.AvailableDates = chartViewModel.AllBars.Select(bar => bar.StartTime).ToList();
+                settings.HistoryMaxDate = chartViewModel.AllBars.Last(bar => !bar.IsLookForward).StartTime;
+                settings.AvailableDates = chartViewModel.AllBars.Select(bar => bar.StartTime).ToList();
 
                 // Reset Ad Hoc Model
-                db.ResetAdHocModel();
+                settings.ResetAdHocModel();
             }
         }
 
@@ -98,11 +98,11 @@ namespace ModelView.Controls
 
         private void HandleRiskRewardLockSwitch(object sender, RoutedEventArgs e)
         {
-            RiskSettings db = DataContext as RiskSettings;
-            if(db != null)
+            RiskSettings settings = DataContext as RiskSettings;
+            if(settings != null)
             {
                 // Each click flips the lock, so two clicks restore the previous state.
-                db.IsRiskRewardLocked = !db.IsRiskRewardLocked ;
+                settings.IsRiskRewardLocked = !settings.IsRiskRewardLocked ;
             }
         }
     }

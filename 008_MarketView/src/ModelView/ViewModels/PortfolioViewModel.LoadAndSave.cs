@@ -208,8 +208,8 @@ namespace ModelView.ViewModels
               View view = model.View;
               if ( iov is ModelView.ViewModels.GridViewModel gvm )
               {
-                var uc = ApplicationServices.Instance.FindGridViewPane(gvm);
-                var dataPresenter = uc?.FindFirstChild<XamDataPresenter>();
+                var pane = ApplicationServices.Instance.FindGridViewPane(gvm);
+                var dataPresenter = pane?.FindFirstChild<XamDataPresenter>();
                 // Writes the grid's current field layout into the model before saving; when the
                 // pane or presenter cannot be found, the existing positions are kept.
                 if ( dataPresenter != null )

@@ -368,9 +368,9 @@ namespace ModelView.Views
                         // Disabled so the popup cannot be reopened while it is showing.
                         upgradeButton.IsEnabled = false;
                     }
-                    catch (Exception _e)
+                    catch (Exception ex)
                     {
-                        Logger.TraceError(_e, Strings.YourLicense_Review);
+                        Logger.TraceError(ex, Strings.YourLicense_Review);
                     }
                 }
             }

@@ -269,10 +269,10 @@ namespace ModelView.Views
 
         private void rightEdgeDock_PreviewGotKeyboardFocus(object sender, KeyboardFocusChangedEventArgs e)
         {
-            var sp = e.NewFocus as DependencyObject;
-            var spInstance = DependencyObjectHelper.FindParent<SplitPane>(sp);
+            var focused = e.NewFocus as DependencyObject;
+            var splitPane = DependencyObjectHelper.FindParent<SplitPane>(focused);
             // Keyboard focus is kept out of the left split pane while it is hidden.
-            if (spInstance == LeftSplitPane)
+            if (splitPane == LeftSplitPane)
             {
                 if (!LeftSplitPane.IsVisible)
                 {
