@@ -134,27 +134,27 @@ namespace ModelView.CustomSeries
                 return;
             }
             const double GAP = 0.5;
-            var pattern_uis = new List<UIElement>();
+            var patternElements = new List<UIElement>();
             // Index + 0.5 scales to the horizontal centre of the pattern's last candle. Every
             // marker for this bar is moved there, whatever its candle count.
-            var gap = XAxis.GetScaledValue(index + GAP, horizontalScaler);
+            var centerX = XAxis.GetScaledValue(index + GAP, horizontalScaler);
             patternsFiltered.ForEach(patternEntry =>
             {
                 var element = ComputePattern(stamp, patterns, patternEntry, horizontalScaler, verticalScaler, index, bullish);
-                var pattern_ui = element.Item1;
-                var rectangle_ui = element.Item2;
-                if (pattern_ui == null)
+                var patternElement = element.Item1;
+                var rectangle = element.Item2;
+                if (patternElement == null)
                 {
                     // Only the marker is checked for null. The rectangle is added unconditionally
                     // once the marker exists.
                     return;
                 }
-                CorrectVisualElement(pattern_ui, rectangle_ui, gap, bullish);
-                pattern_uis.Add(pattern_ui);
-                elements.Add(rectangle_ui);
+                CorrectVisualElement(patternElement, rectangle, centerX, bullish);
+                patternElements.Add(patternElement);
+                elements.Add(rectangle);
             });
             // The rectangles are added before the markers, so the markers render above the boxes.
-            elements.AddRange(ResolveLabelConflicts(pattern_uis));
+            elements.AddRange(ResolveLabelConflicts(patternElements));
         }
 
         private List<UIElement> ResolveLabelConflicts(List<UIElement> input)
@@ -168,17 +168,17 @@ namespace ModelView.CustomSeries
             var conflicts = input.GroupBy(x => Canvas.GetTop(x)).Where(x => x.Count() > 1).Select(x => x.Key);
             if (conflicts.IsNone())
                 return input;
-            var StackPanelTop = conflicts.First();
+            var sharedTop = conflicts.First();
             // Only the first Canvas.Top value shared by two or more markers is stacked; markers in
             // any further collision group are left out of the result.
-            var output = input.Where(x => Canvas.GetTop(x) != StackPanelTop).ToList();
+            var output = input.Where(x => Canvas.GetTop(x) != sharedTop).ToList();
             var stackPanel = new StackPanel() { Orientation = Orientation.Vertical };
             // The stack's Left comes from the first input marker. Every marker in one call sits at
             // the same horizontal position, which is the centre of the same bar.
             Canvas.SetLeft(stackPanel, Canvas.GetLeft(input.First()));
-            Canvas.SetTop(stackPanel, StackPanelTop);
+            Canvas.SetTop(stackPanel, sharedTop);
             Transform RenderTransform = null;
-            input.Where(x => Canvas.GetTop(x) == StackPanelTop).ForEach(x =>
+            input.Where(x => Canvas.GetTop(x) == sharedTop).ForEach(x =>
             {
                 // Every stacked marker is taken out of the stack's rotation, and the last one's
                 // transform is applied to the whole StackPanel. Bullish and bearish markers come
@@ -382,7 +382,7 @@ namespace ModelView.CustomSeries
             var polygon = new Polygon { Stroke = stroke, StrokeThickness = 1, Fill = stroke, Opacity = this.Opacity, Points = points };
             // The second polygon shares the same Points collection and is drawn over the first
             // one, with a theme outline brush when that resource exists.
-            var polygon_override = new Polygon
+            var outlinePolygon = new Polygon
             {
                 Stroke = bullish
                     ? TryFindResource("BullishPatternOutlineBrush") as Brush
@@ -395,7 +395,7 @@ namespace ModelView.CustomSeries
 
             CandlestickMarker output = new CandlestickMarker();
             output.Children.Add(polygon);
-            output.Children.Add(polygon_override);
+            output.Children.Add(outlinePolygon);
 
             return output;
         }

@@ -527,7 +527,7 @@ namespace ModelView.ViewModels
                 // New columns are numbered on from the last existing column's ordinal. For
                 // example, if the last column is 7, a new indicator with two columns gets 8 and 9.
                 // With no columns, numbering starts at 1.
-                var vindex = GetColumns().LastOrDefault()?.Ordinal ?? 0;
+                var ordinal = GetColumns().LastOrDefault()?.Ordinal ?? 0;
 
                 foreach (var indicator in viewIndicators)
                 {
@@ -535,7 +535,7 @@ namespace ModelView.ViewModels
                     newIndicator.SetParent(this);
                     foreach (var item in newIndicator.IndicatorItems.Select(x => x.ViewModelObject).OfType<Column>())
                     {
-                        item.Ordinal = ++vindex;
+                        item.Ordinal = ++ordinal;
                     }
                     AddIndicatorWithItems(newIndicator);
                     UpdateIndicator(newIndicator);
