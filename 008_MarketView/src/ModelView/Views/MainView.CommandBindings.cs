@@ -85,8 +85,7 @@ public partial class MainView : Window, ISupportLayouts
             new CommandBinding(ViewCommands.MainViewArrangeTabGroup, async (_, e) =>
             {
                 // The parameter names the tiles layout (TilesLayout), as the CanExecute check reads
-                // it; ActivateView loads it. (Mended: the handler read it as a symbol record to pick
-                // from candidates that nothing provides, while the check parses a layout name.)
+                // it; ActivateView loads it.
                 await ActivateView(e.Parameter as string);
             }, MainViewArrangeTabGroup_CanExecute),
             new CommandBinding(SharedHolder0682.Get(), (_, _) => { }),
