@@ -398,7 +398,7 @@ namespace ModelView.ViewModels
                 }
                 else
                 {
-                    string s = (ActiveModel?.View as DataModel.View)?.BackgroundColor;
+                    string s = ActiveModel?.View?.BackgroundColor;
                     if (string.IsNullOrEmpty(s))
                     {
                         return ((SolidColorBrush)Application.Current.FindResource("FrameworkForeground1")).Color.ToString();
@@ -410,9 +410,9 @@ namespace ModelView.ViewModels
             {
                 // The template is updated only on a real change, but the notification is always
                 // raised, so bindings re-read the value.
-                if ((ActiveModel.View as DataModel.View).BackgroundColor != value)
+                if (ActiveModel.View.BackgroundColor != value)
                 {
-                    (ActiveModel.View as DataModel.View).BackgroundColor = value;
+                    ActiveModel.View.BackgroundColor = value;
                     UpdateTemplate();
                 }
                 OnPropertyChanged(nameof(BackgroundColor));
@@ -527,7 +527,7 @@ namespace ModelView.ViewModels
                 // New columns are numbered on from the last existing column's ordinal. For
                 // example, if the last column is 7, a new indicator with two columns gets 8 and 9.
                 // With no columns, numbering starts at 1.
-                var vindex = GetColumns().LastOrDefault()?.Ordinal ?? 0;
+                var ordinal = GetColumns().LastOrDefault()?.Ordinal ?? 0;
 
                 foreach (var indicator in viewIndicators)
                 {
@@ -535,7 +535,7 @@ namespace ModelView.ViewModels
                     newIndicator.SetParent(this);
                     foreach (var item in newIndicator.IndicatorItems.Select(x => x.ViewModelObject).OfType<Column>())
                     {
-                        item.Ordinal = ++vindex;
+                        item.Ordinal = ++ordinal;
                     }
                     AddIndicatorWithItems(newIndicator);
                     UpdateIndicator(newIndicator);
@@ -660,9 +660,8 @@ namespace ModelView.ViewModels
 
             foreach (var indicatorItem in indicator.IndicatorItems.Where(i => i.IsHistoryGrid || i.IsIntelliscan))
             {
-                var rvi = indicatorItem;
-                var column = rvi.ViewModelObject as Column;
-                rvi.InitActive(column == null || column.IsVisible);
+                var column = indicatorItem.ViewModelObject as Column;
+                indicatorItem.InitActive(column == null || column.IsVisible);
             }
         }
 
@@ -866,7 +865,7 @@ namespace ModelView.ViewModels
 
         private void InitIndicators()
         {
-            DataModel.View view = ActiveModel.View as DataModel.View;
+            DataModel.View view = ActiveModel.View;
             var indicators = (ActiveModel.View as DataModel.IGridView).GetIndicators();
             var newIndicators = indicators.Where(x => ViewIndicator.IsIndicatorRelevant(x));
             if (!view.IsReadOnly)
@@ -913,7 +912,7 @@ namespace ModelView.ViewModels
             if (updated)
             {
                 var template = Template;
-                var view = ActiveModel.View as DataModel.View;
+                var view = ActiveModel.View;
                 // Read-only views are never overwritten by the template.
                 if (!view.IsReadOnly)
                 {
@@ -1141,7 +1140,7 @@ namespace ModelView.ViewModels
             }
             // Indicators whose GroupType is 0 cannot be hidden. For an item, its parent indicator
             // decides.
-            bool canHide = indicator != null && (int)indicator.GroupType != 0;
+            bool canHide = indicator != null && indicator.GroupType != 0;
             e.CanExecute = canHide && Indicators.Count() > 0;
         }
 
@@ -1592,9 +1591,9 @@ namespace ModelView.ViewModels
             // whatever is cached, which after ProcessBars starts as null.
             if (viewIndicator.BaseAbbreviation == "SSC")
             {
-                var cyc = Indicators.FirstOrDefault(i => i.BaseAbbreviation == "CYCLE");
-                if (cyc != null)
-                    ProcessIndicator(cyc, bars, complexBars, timestamps, barStartIndex);
+                var cycleIndicator = Indicators.FirstOrDefault(i => i.BaseAbbreviation == "CYCLE");
+                if (cycleIndicator != null)
+                    ProcessIndicator(cycleIndicator, bars, complexBars, timestamps, barStartIndex);
                 rvCycleData = _rvCycleData;
             }
 
@@ -2050,7 +2049,7 @@ namespace ModelView.ViewModels
 
                     foreach (var indicatorItem in indicatorItems)
                     {
-                        var vi = new ViewIndicatorItem(indicatorItem, viewIndicator);
+                        var viewIndicatorItem = new ViewIndicatorItem(indicatorItem, viewIndicator);
 
                         string fullAbbr = indicator.FullAbbreviation(indicatorItem);
                         Column column = (ActiveModel.View as DataModel.IGridView).GetColumn(fullAbbr);
@@ -2076,13 +2075,13 @@ namespace ModelView.ViewModels
                         }
                         if (column != null)
                         {
-                            vi.ViewModelObject = column;
+                            viewIndicatorItem.ViewModelObject = column;
                             // Item activity follows the stored column, so hidden columns stay
                             // hidden after reload.
-                            vi.InitActive(column.IsVisible);
+                            viewIndicatorItem.InitActive(column.IsVisible);
                         }
 
-                        viewIndicatorItems.Add(vi);
+                        viewIndicatorItems.Add(viewIndicatorItem);
                     }
 
                     viewIndicator.SetItems(viewIndicatorItems);
@@ -2266,10 +2265,10 @@ namespace ModelView.ViewModels
                        .ToList();
 
             //renumbering all columns' ordinals
-            var vn = 0;
+            var ordinal = 0;
             foreach (var column in originalColumns)
             {
-                column.Ordinal = vn++;
+                column.Ordinal = ordinal++;
             }
         }
 
@@ -2278,7 +2277,7 @@ namespace ModelView.ViewModels
             RemoveIncorrectColumns(view);
 
             var modelColumns = GetColumns().ToList();
-            var vn = 0;
+            var ordinal = 0;
             // Only columns the model still has receive its series index, sort order and a fresh
             // ordinal. The rest are left as they are.
             foreach (var modelColumn in modelColumns)
@@ -2289,7 +2288,7 @@ namespace ModelView.ViewModels
                     column.SeriesIndex = modelColumn.SeriesIndex;
                     column.SortOrder = modelColumn.SortOrder;
                     //renumbering all columns' ordinals
-                    column.Ordinal = vn++;
+                    column.Ordinal = ordinal++;
                 }
             }
         }

@@ -461,14 +461,14 @@ internal sealed partial class PortfolioViewModel : ObservableViewModel
       }
     }
 
-    if (templateBase is DataModel.TiledTemplate tempLo)
+    if (templateBase is DataModel.TiledTemplate tiledTemplate)
     {
-      foreach (Guid guid in tempLo.GetChildTemplateRefIds())
+      foreach (Guid guid in tiledTemplate.GetChildTemplateRefIds())
       {
-        var temp = TemplateManager.Instance.GetTemplate(guid);
-        if (temp != null)
+        var childTemplate = TemplateManager.Instance.GetTemplate(guid);
+        if (childTemplate != null)
         {
-          CheckIfOpenViewsDirty(temp);
+          CheckIfOpenViewsDirty(childTemplate);
         }
       }
     }
@@ -483,7 +483,7 @@ internal sealed partial class PortfolioViewModel : ObservableViewModel
   // Added marketPropertiesView as a parameter to handle the MarketPropertiesView is created for updating the marketview.
   internal void RemoveMarketDetails(ModelView.Views.MarketPropertiesView marketPropertiesView)
   {
-    var result = _marketPropertiesViews.Remove(marketPropertiesView);
+    _marketPropertiesViews.Remove(marketPropertiesView);
     MarkAsDirty();
   }
 
