@@ -1,11 +1,13 @@
-using System;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
+using System.Windows.Input;
 using System.Windows.Media;
 using Infragistics.Controls.Charts;
 using Infragistics.DragDrop;
+using ModelView.Commands;
+using Utility.Logging;
 
 namespace MarketView
 {
@@ -17,29 +19,27 @@ namespace MarketView
         /// </summary>
         private static void AddPrimaryTrendCrossSeries(RegionAxisManager axisManager, ModelView.Models.ViewIndicatorItem baseLine, long seriesId, string key)
         {
-            SingletonHolder1304.Invoke(TextFormatter.Invoke(ResourceStrings.Lookup(155083), (object)(axisManager != null)), Array.Empty<object>());
+            Log.Trace(string.Format(ResourceStrings.Lookup(155083), axisManager != null));
             ModelView.CustomSeries.TrendCrossPointsSeries series = new ModelView.CustomSeries.TrendCrossPointsSeries();
-            SingletonMarker036.Apply(series, MessageFormatter2.Invoke(ValuePathFormat, key));
-            // seriesId is passed by ref to Holder092, so whatever it does to the value is seen
-            // only inside this method's local copy.
-            SeriesKeySetter.Apply(series, MessageFormatter2.Invoke(ValuePathFormat, Holder092.Invoke(ref seriesId)));
-            BatteryMonitor.Apply(series, true);
-            BoolFlagSetter.Apply(series, false);
-            DoubleValueSetter.Apply(series, 0.50);
+            series.Name = ValuePathFormat + key;
+            series.Title = ValuePathFormat + seriesId;
+            series.IsHighlightingEnabled = true;
+            series.IsTransitionInEnabled = false;
+            series.Thickness = 0.50;
             series.BaseLine = baseLine;
             series.IndicatorToCrossAbbreviation1 = ResourceStrings.Lookup(136845);
             series.IndicatorToCrossAbbreviation2 = ResourceStrings.Lookup(136870);
-            MarkerTypeSetter.Apply(series, MarkerType.None);
-            SingletonHolder0662.Apply(series, axisManager.XAxis);
-            Outrigger.Apply(series, axisManager.RightYAxis);
-            InstanceHolder0802.Apply(series, ResourceLookup.GetStyleByName(global::Shared.BarHelper.TrendCrossPointsStyleKey));
+            series.MarkerType = MarkerType.None;
+            series.XAxis = axisManager.XAxis;
+            series.YAxis = axisManager.RightYAxis;
+            series.Style = ResourceLookup.GetStyleByName(global::Shared.BarHelper.TrendCrossPointsStyleKey);
             ModelView.CustomSeries.TrendCrossPointsSeries crossSeries = series;
             // Raising the z-index keeps the cross markers above the indicator lines they mark.
-            Holder1103.Apply(crossSeries, Panel.ZIndexProperty, (object)MarginSize);
+            crossSeries.SetValue(Panel.ZIndexProperty, MarginSize);
             // Marker visibility follows the base line's visibility binding, so hiding that line
             // also hides its cross points.
-            System.Windows.Data.BindingExpressionBase visibilityExpression = BindingExpressionFactory.Apply(crossSeries, UIElement.VisibilityProperty, IndicatorHelpers.CreateBinding(baseLine));
-            SeriesAdder.Apply(Gimbal.Apply(axisManager.RegionChartControl.Chart), crossSeries);
+            System.Windows.Data.BindingExpressionBase visibilityExpression = crossSeries.SetBinding(UIElement.VisibilityProperty, IndicatorHelpers.CreateBinding(baseLine));
+            axisManager.RegionChartControl.Chart.Series.Add(crossSeries);
         }
 
         /// <summary>
@@ -47,24 +47,24 @@ namespace MarketView
         /// </summary>
         private static void AddSecondaryTrendCrossSeries(RegionAxisManager axisManager, ModelView.Models.ViewIndicatorItem baseLine, long seriesId, string key)
         {
-            SingletonHolder1304.Invoke(TextFormatter.Invoke(ResourceStrings.Lookup(155083), (object)(axisManager != null)), Array.Empty<object>());
+            Log.Trace(string.Format(ResourceStrings.Lookup(155083), axisManager != null));
             ModelView.CustomSeries.TrendCrossPointsSeries series = new ModelView.CustomSeries.TrendCrossPointsSeries();
-            SingletonMarker036.Apply(series, MessageFormatter2.Invoke(ValuePathFormat, key));
-            SeriesKeySetter.Apply(series, MessageFormatter2.Invoke(ValuePathFormat, Holder092.Invoke(ref seriesId)));
-            BatteryMonitor.Apply(series, true);
-            BoolFlagSetter.Apply(series, false);
-            DoubleValueSetter.Apply(series, 0.50);
+            series.Name = ValuePathFormat + key;
+            series.Title = ValuePathFormat + seriesId;
+            series.IsHighlightingEnabled = true;
+            series.IsTransitionInEnabled = false;
+            series.Thickness = 0.50;
             series.BaseLine = baseLine;
             series.IndicatorToCrossAbbreviation1 = ResourceStrings.Lookup(136822);
             series.IndicatorToCrossAbbreviation2 = ResourceStrings.Lookup(136870);
-            MarkerTypeSetter.Apply(series, MarkerType.None);
-            SingletonHolder0662.Apply(series, axisManager.XAxis);
-            Outrigger.Apply(series, axisManager.RightYAxis);
-            InstanceHolder0802.Apply(series, ResourceLookup.GetStyleByName(global::Shared.BarHelper.TrendCrossPointsStyleKey));
+            series.MarkerType = MarkerType.None;
+            series.XAxis = axisManager.XAxis;
+            series.YAxis = axisManager.RightYAxis;
+            series.Style = ResourceLookup.GetStyleByName(global::Shared.BarHelper.TrendCrossPointsStyleKey);
             ModelView.CustomSeries.TrendCrossPointsSeries crossSeries = series;
-            Holder1103.Apply(crossSeries, Panel.ZIndexProperty, (object)MarginSize);
-            System.Windows.Data.BindingExpressionBase visibilityExpression = BindingExpressionFactory.Apply(crossSeries, UIElement.VisibilityProperty, IndicatorHelpers.CreateBinding(baseLine));
-            SeriesAdder.Apply(Gimbal.Apply(axisManager.RegionChartControl.Chart), crossSeries);
+            crossSeries.SetValue(Panel.ZIndexProperty, MarginSize);
+            System.Windows.Data.BindingExpressionBase visibilityExpression = crossSeries.SetBinding(UIElement.VisibilityProperty, IndicatorHelpers.CreateBinding(baseLine));
+            axisManager.RegionChartControl.Chart.Series.Add(crossSeries);
         }
 
         /// <summary>
@@ -73,24 +73,24 @@ namespace MarketView
         /// </summary>
         private static void AddTertiaryTrendCrossSeries(RegionAxisManager axisManager, ModelView.Models.ViewIndicatorItem baseLine, long seriesId, string key)
         {
-            SingletonHolder1304.Invoke(TextFormatter.Invoke(ResourceStrings.Lookup(155083), (object)(axisManager != null)), Array.Empty<object>());
+            Log.Trace(string.Format(ResourceStrings.Lookup(155083), axisManager != null));
             ModelView.CustomSeries.TrendCrossPointsSeries series = new ModelView.CustomSeries.TrendCrossPointsSeries();
-            SingletonMarker036.Apply(series, MessageFormatter2.Invoke(ValuePathFormat, key));
-            SeriesKeySetter.Apply(series, MessageFormatter2.Invoke(ValuePathFormat, Holder092.Invoke(ref seriesId)));
-            BatteryMonitor.Apply(series, true);
-            BoolFlagSetter.Apply(series, false);
-            DoubleValueSetter.Apply(series, 0.50);
+            series.Name = ValuePathFormat + key;
+            series.Title = ValuePathFormat + seriesId;
+            series.IsHighlightingEnabled = true;
+            series.IsTransitionInEnabled = false;
+            series.Thickness = 0.50;
             series.BaseLine = baseLine;
             series.IndicatorToCrossAbbreviation1 = ResourceStrings.Lookup(136822);
             series.IndicatorToCrossAbbreviation2 = ResourceStrings.Lookup(136845);
-            MarkerTypeSetter.Apply(series, MarkerType.None);
-            SingletonHolder0662.Apply(series, axisManager.XAxis);
-            Outrigger.Apply(series, axisManager.RightYAxis);
-            InstanceHolder0802.Apply(series, ResourceLookup.GetStyleByName(global::Shared.BarHelper.TrendCrossPointsStyleKey));
+            series.MarkerType = MarkerType.None;
+            series.XAxis = axisManager.XAxis;
+            series.YAxis = axisManager.RightYAxis;
+            series.Style = ResourceLookup.GetStyleByName(global::Shared.BarHelper.TrendCrossPointsStyleKey);
             ModelView.CustomSeries.TrendCrossPointsSeries crossSeries = series;
-            Holder1103.Apply(crossSeries, Panel.ZIndexProperty, (object)MarginSize);
-            System.Windows.Data.BindingExpressionBase visibilityExpression = BindingExpressionFactory.Apply(crossSeries, UIElement.VisibilityProperty, IndicatorHelpers.CreateBinding(baseLine));
-            SeriesAdder.Apply(Gimbal.Apply(axisManager.RegionChartControl.Chart), crossSeries);
+            crossSeries.SetValue(Panel.ZIndexProperty, MarginSize);
+            System.Windows.Data.BindingExpressionBase visibilityExpression = crossSeries.SetBinding(UIElement.VisibilityProperty, IndicatorHelpers.CreateBinding(baseLine));
+            axisManager.RegionChartControl.Chart.Series.Add(crossSeries);
         }
 
         /// <summary>
@@ -100,24 +100,23 @@ namespace MarketView
         private static TSeries CreateSeries2<TSeries>(IndicatorSeriesBuilder builder, RegionAxisManager axisManager, IChartIndicator indicator, long seriesId, string title) where TSeries : Series, new()
         {
             TSeries series = new TSeries();
-            SingletonMarker036.Apply((object)series, title);
-            BatteryMonitor.Apply((object)series, true);
-            SeriesKeySetter.Apply((object)series, Holder092.Invoke(ref seriesId));
-            BoolFlagSetter.Apply((object)series, false);
-            DoubleValueSetter.Apply((object)series, 0.50);
-            SharedHolder113.Apply((object)series, ResourceLookup.GetAxisContextMenu());
+            series.Name = title;
+            series.IsHighlightingEnabled = true;
+            series.Title = seriesId.ToString();
+            series.IsTransitionInEnabled = false;
+            series.Thickness = 0.50;
+            series.ContextMenu = ResourceLookup.GetAxisContextMenu();
             TSeries created = series;
-            Tether.Apply(SeriesIndicatorGetter.Apply((object)created), indicator);
-            SharedHolder080.Apply((object)created, ResourceLookup.GetBandTemplate());
-            SingletonHolder1123.Apply((object)created, InstanceHolder0992.Invoke());
-            ContentBinder.Apply(GridColors.Apply((object)created), indicator);
-            SharedHolder113.Apply(GridColors.Apply((object)created), ResourceLookup.GetLegendContextMenu());
-            SingletonHolder1084.Apply(GridColors.Apply((object)created), VisibilityProvider.Invoke());
-            object target = created;
+            created.DataContext = indicator;
+            created.LegendItemTemplate = ResourceLookup.GetBandTemplate();
+            created.LegendItemBadgeTemplate = ResourceLookup.GetIndicatorTemplate();
+            created.LegendItem.DataContext = indicator;
+            created.LegendItem.ContextMenu = ResourceLookup.GetLegendContextMenu();
+            created.LegendItem.Cursor = Cursors.Hand;
             System.Windows.Visibility visibility;
             // Indicators whose label fails the check get a collapsed legend item; the visibility
             // binding set further down still controls the series itself.
-            if (!SingletonMarker028.Invoke(indicator.Label))
+            if (!string.IsNullOrEmpty(indicator.Label))
             {
                 visibility = System.Windows.Visibility.Visible;
             }
@@ -125,24 +124,24 @@ namespace MarketView
             {
                 visibility = System.Windows.Visibility.Collapsed;
             }
-            VisibilitySetter.Apply(target, visibility);
-            axisManager.Legend.AddChild(GridColors.Apply((object)created));
-            System.Windows.Data.Binding labelBinding = BindingFactory2.Invoke();
-            BindingModeSetter.Apply(labelBinding, BindingMode.OneWay);
-            BindingSourceSetter.Apply(labelBinding, indicator.Label);
+            created.Visibility = visibility;
+            axisManager.Legend.AddChild(created.LegendItem);
+            System.Windows.Data.Binding labelBinding = new Binding();
+            labelBinding.Mode = BindingMode.OneWay;
+            labelBinding.Source = indicator.Label;
             System.Windows.Data.Binding binding = labelBinding;
             // One OneWay binding instance is shared by title and tooltip, so both always show the
             // indicator's current label.
-            System.Windows.Data.BindingExpressionBase titleExpression = BindingExpressionFactory.Apply((object)created, Series.TitleProperty, binding);
-            System.Windows.Data.BindingExpressionBase toolTipExpression = BindingExpressionFactory.Apply((object)created, Series.ToolTipProperty, binding);
-            System.Windows.Data.BindingExpressionBase visibilityExpression = BindingExpressionFactory.Apply((object)created, UIElement.VisibilityProperty, IndicatorHelpers.CreateBinding(indicator));
+            System.Windows.Data.BindingExpressionBase titleExpression = created.SetBinding(Series.TitleProperty, binding);
+            System.Windows.Data.BindingExpressionBase toolTipExpression = created.SetBinding(Series.ToolTipProperty, binding);
+            System.Windows.Data.BindingExpressionBase visibilityExpression = created.SetBinding(UIElement.VisibilityProperty, IndicatorHelpers.CreateBinding(indicator));
             // The drag source is attached only when a full LegendMoveDragHandler could be built;
             // otherwise the legend item simply cannot be dragged.
             if (builder.EnableLegendDragDrop)
             {
                 Infragistics.DragDrop.DragSource dragSource = GetSeriesContext<TSeries>(created, indicator, axisManager)?.MoveLegendDragSource;
                 if ((object)dragSource != null)
-                    Holder1103.Apply(GridColors.Apply((object)created), DragDropManager.DragSourceProperty, dragSource);
+                    created.LegendItem.SetValue(DragDropManager.DragSourceProperty, dragSource);
             }
             return created;
         }
@@ -177,7 +176,7 @@ namespace MarketView
             // The message copies the indicator's identity, axis and the axis manager's region at
             // this moment, so later changes to the indicator are not reflected in this drag
             // handler.
-            IndicatorSelectionMessage message = new IndicatorSelectionMessage(viewModel.Id, indicator.IndicatorId, indicator.Abbreviation, IndicatorCopier.Apply(viewIndicator.Indicator), indicator.Axis, axisManager.Region);
+            IndicatorSelectionMessage message = new IndicatorSelectionMessage(viewModel.Id, indicator.IndicatorId, indicator.Abbreviation, viewIndicator.Indicator.CopyId, indicator.Axis, axisManager.Region);
             return new LegendMoveDragHandler(chart, catcher, rightCatcherBottom, rightCatcherRight, priceCatcher, viewModel, viewIndicator, message);
         }
 
@@ -196,66 +195,66 @@ namespace MarketView
             string name = viewIndicator.Abbreviation;
             // The copied indicator is fetched twice; when it is null the title stays the bare
             // abbreviation.
-            if (IndicatorCopier.Apply(viewIndicator.Indicator) != null)
+            if (viewIndicator.Indicator.CopyId != null)
             {
-                name = SingletonHolder1002.Invoke(name, ResourceStrings.Lookup(144558), BuilderTextExtractor.Apply(IndicatorCopier.Apply(viewIndicator.Indicator)));
+                name = name + ResourceStrings.Lookup(144558) + viewIndicator.Indicator.CopyId;
             }
             Infragistics.Controls.Charts.StackedColumnSeries columnSeries = CreateSeries2<Infragistics.Controls.Charts.StackedColumnSeries>(builder, axisManager, (IChartIndicator)viewIndicator, seriesId, name);
             // Visibility is rebound on the next lines, replacing the binding CreateSeries2 set
             // from the indicator, so the column series follows the view indicator's own visibility
             // path instead.
-            PaneHeaderBinder.Invoke(columnSeries, System.Windows.UIElement.VisibilityProperty);
-            System.Windows.Data.Binding visibilityBinding = BindingFactory.Invoke(ResourceStrings.Lookup(95969));
-            SingletonHolder0310.Apply(visibilityBinding, ConverterProvider.Invoke());
+            BindingOperations.ClearBinding(columnSeries, System.Windows.UIElement.VisibilityProperty);
+            System.Windows.Data.Binding visibilityBinding = new Binding(ResourceStrings.Lookup(95969));
+            visibilityBinding.Converter = new BooleanToVisibilityConverter();
             // A fallback value of false lets the converter produce a value while the bound path
             // cannot yet be resolved.
-            FormKeys.Apply(visibilityBinding, (object)false);
-            BindingModeSetter.Apply(visibilityBinding, BindingMode.OneWay);
-            BindingSourceSetter.Apply(visibilityBinding, viewIndicator);
+            visibilityBinding.FallbackValue = false;
+            visibilityBinding.Mode = BindingMode.OneWay;
+            visibilityBinding.Source = viewIndicator;
             System.Windows.Data.Binding binding = visibilityBinding;
-            System.Windows.Data.BindingExpressionBase visibilityExpression = BindingExpressionFactory.Apply(columnSeries, System.Windows.UIElement.VisibilityProperty, binding);
+            System.Windows.Data.BindingExpressionBase visibilityExpression = columnSeries.SetBinding(System.Windows.UIElement.VisibilityProperty, binding);
             System.Windows.DataTemplate footerTemplate = ResourceLookup.GetFooterTemplate();
             object legendTemplate = ResourceLookup.GetLegendDataTemplate();
-            SharedHolder080.Apply(columnSeries, ResourceLookup.GetCandleTemplate());
-            SeriesTagSetter.Apply(columnSeries, footerTemplate);
-            ContentBinder.Apply(columnSeries, legendTemplate);
+            columnSeries.LegendItemTemplate = ResourceLookup.GetCandleTemplate();
+            columnSeries.Tag = footerTemplate;
+            columnSeries.DataContext = legendTemplate;
             // The double-click command is attached to both the series and its legend item so
             // either target opens the same command with the indicator as parameter.
-            Holder1103.Apply(columnSeries, ItemAttachedProperties.MouseDoubleClickCommandProperty, SharedHolder0682.Invoke());
-            Holder1103.Apply(columnSeries, ItemAttachedProperties.MouseDoubleClickCommandParameterProperty, indicator);
-            Holder1103.Apply(GridColors.Apply(columnSeries), ItemAttachedProperties.MouseDoubleClickCommandProperty, SharedHolder0682.Invoke());
-            Holder1103.Apply(GridColors.Apply(columnSeries), ItemAttachedProperties.MouseDoubleClickCommandParameterProperty, indicator);
-            MarkerTypeSetter.Apply(columnSeries, MarkerType.None);
-            SingletonHolder079.Apply(columnSeries, axisManager.XAxis);
-            SingletonHolder0622.Apply(columnSeries, axisManager.GetOrCreateYAxis(indicator));
+            columnSeries.SetValue(ItemAttachedProperties.MouseDoubleClickCommandProperty, ViewCommands.IndicatorProperties);
+            columnSeries.SetValue(ItemAttachedProperties.MouseDoubleClickCommandParameterProperty, indicator);
+            columnSeries.LegendItem.SetValue(ItemAttachedProperties.MouseDoubleClickCommandProperty, ViewCommands.IndicatorProperties);
+            columnSeries.LegendItem.SetValue(ItemAttachedProperties.MouseDoubleClickCommandParameterProperty, indicator);
+            columnSeries.MarkerType = MarkerType.None;
+            columnSeries.XAxis = axisManager.XAxis;
+            columnSeries.YAxis = axisManager.GetOrCreateYAxis(indicator);
             // ItemsSource is bound by a path built from the series id, so each stacked series
             // reads its own data column; two series sharing an id would show the same data.
-            System.Windows.Data.BindingExpression itemsSourceExpression = ViseHolder.Apply(columnSeries, global::Infragistics.Controls.Charts.Series.ItemsSourceProperty, TextFormatter.Invoke(ResourceStrings.Lookup(155804), (object)seriesId));
+            System.Windows.Data.BindingExpression itemsSourceExpression = columnSeries.SetBinding(global::Infragistics.Controls.Charts.Series.ItemsSourceProperty, string.Format(ResourceStrings.Lookup(155804), seriesId));
             // The first fragment is added to the series collection first and so is drawn as the
-            // lower stack; swapping the two Apply calls at the end reverses the stacking order.
+            // lower stack; swapping the two Add calls at the end reverses the stacking order.
             System.ValueTuple<System.Windows.Media.SolidColorBrush, double> firstStyle = GetFragmentBrushAndOpacity(viewIndicator, ResourceStrings.Lookup(155869));
             System.Windows.Media.SolidColorBrush brush = firstStyle.Item1;
             double opacity = firstStyle.Item2;
-            Infragistics.Controls.Charts.StackedFragmentSeries firstFragment = FragmentSeriesFactory.Invoke();
-            SelfInstanceHolder020.Apply(firstFragment, ResourceStrings.Lookup(155890));
-            InstanceHolder1023.Apply(firstFragment, ResourceStrings.Lookup(155899));
-            FragmentBrushSetter.Apply(firstFragment, brush);
-            FragmentOpacitySetter.Apply(firstFragment, opacity);
+            Infragistics.Controls.Charts.StackedFragmentSeries firstFragment = new StackedFragmentSeries();
+            firstFragment.ValueMemberPath = ResourceStrings.Lookup(155890);
+            firstFragment.Title = ResourceStrings.Lookup(155899);
+            firstFragment.Brush = brush;
+            firstFragment.Opacity = opacity;
             Infragistics.Controls.Charts.StackedFragmentSeries lowerFragment = firstFragment;
             System.ValueTuple<System.Windows.Media.SolidColorBrush, double> secondStyle = GetFragmentBrushAndOpacity(viewIndicator, ResourceStrings.Lookup(155920));
             brush = secondStyle.Item1;
             opacity = secondStyle.Item2;
-            Infragistics.Controls.Charts.StackedFragmentSeries secondFragment = FragmentSeriesFactory.Invoke();
-            SelfInstanceHolder020.Apply(secondFragment, ResourceStrings.Lookup(155941));
-            InstanceHolder1023.Apply(secondFragment, ResourceStrings.Lookup(155946));
-            FragmentBrushSetter.Apply(secondFragment, brush);
-            FragmentOpacitySetter.Apply(secondFragment, opacity);
+            Infragistics.Controls.Charts.StackedFragmentSeries secondFragment = new StackedFragmentSeries();
+            secondFragment.ValueMemberPath = ResourceStrings.Lookup(155941);
+            secondFragment.Title = ResourceStrings.Lookup(155946);
+            secondFragment.Brush = brush;
+            secondFragment.Opacity = opacity;
             Infragistics.Controls.Charts.StackedFragmentSeries upperFragment = secondFragment;
             // Fragments must be added before the series joins the chart; the order of these two
             // calls decides which fragment is stacked at the bottom.
-            SingletonHolder803.Apply(SeriesCollectionGetter.Apply(columnSeries), lowerFragment);
-            SingletonHolder803.Apply(SeriesCollectionGetter.Apply(columnSeries), upperFragment);
-            SeriesAdder.Apply(Gimbal.Apply(axisManager.RegionChartControl.Chart), columnSeries);
+            columnSeries.Series.Add(lowerFragment);
+            columnSeries.Series.Add(upperFragment);
+            axisManager.RegionChartControl.Chart.Series.Add(columnSeries);
         }
 
         /// <summary>
@@ -277,10 +276,10 @@ namespace MarketView
                 {
                     // Brush colour and opacity are both read from the item's style, so a style
                     // that sets only one of them still yields a pair here.
-                    return new System.ValueTuple<System.Windows.Media.SolidColorBrush, double>(SolidBrushFactory.Invoke(StyleExtensions.GetStyleColor(style, global::Infragistics.Controls.Charts.Series.BrushProperty)), StyleExtensions.GetStyleDouble(style, System.Windows.UIElement.OpacityProperty));
+                    return new System.ValueTuple<System.Windows.Media.SolidColorBrush, double>(new SolidColorBrush(StyleExtensions.GetStyleColor(style, global::Infragistics.Controls.Charts.Series.BrushProperty)), StyleExtensions.GetStyleDouble(style, System.Windows.UIElement.OpacityProperty));
                 }
             }
-            return new System.ValueTuple<System.Windows.Media.SolidColorBrush, double>(SlotCedarEcho.GetDefaultBrush(), 1);
+            return new System.ValueTuple<System.Windows.Media.SolidColorBrush, double>(Brushes.Gray, 1);
         }
     }
 }
