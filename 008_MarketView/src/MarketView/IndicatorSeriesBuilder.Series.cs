@@ -3,6 +3,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Input;
 using Infragistics.Controls.Charts;
+using ModelView.Commands;
 using ModelView.Models;
 using ModelView.ViewModels;
 using ModelView.Views;
@@ -27,7 +28,7 @@ namespace MarketView
             where A : HorizontalAnchoredCategorySeries, new()
         {
             A series = CreateSeries2<A>(builder, region, indicator, identifier, seriesKey);
-            series.SetValue(ItemAttachedProperties.MouseDoubleClickCommandProperty, SharedHolder0682.Resolve());
+            series.SetValue(ItemAttachedProperties.MouseDoubleClickCommandProperty, ViewCommands.IndicatorProperties);
             series.SetValue(ItemAttachedProperties.MouseDoubleClickCommandParameterProperty, indicator);
             series.SetBinding(Series.ItemsSourceProperty, string.Format(ResourceStrings.Lookup(155967), identifier));
             series.XAxis = region.XAxis;
@@ -54,7 +55,7 @@ namespace MarketView
             where A : HorizontalAnchoredCategorySeries, new()
         {
             A series = CreateAnchoredSeries<A>(builder, region, indicator, identifier, seriesKey);
-            SingletonHolder1207.Invoke(series, ResourceStrings.Lookup(73114));
+            series.ValueMemberPath = ResourceStrings.Lookup(73114);
             return series;
         }
 
