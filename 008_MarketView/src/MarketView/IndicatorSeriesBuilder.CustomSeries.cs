@@ -2,9 +2,11 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using Infragistics.Controls.Charts;
+using ModelView.Commands;
 using ModelView.CustomSeries;
 using ModelView.Models;
 using ModelView.Views;
+using Utility.Helpers;
 
 namespace MarketView {
 
@@ -22,13 +24,12 @@ namespace MarketView {
             string seriesKey)
         {
             PointSeries series = CreateSeries2<PointSeries>(builder, region, indicator, identifier, seriesKey);
-            // The double-click command and its parameter are set on the series and again on the
-            // object GridColors.Apply returns, so a double-click on either passes this indicator
-            // to the same command.
-            series.SetValue(ItemAttachedProperties.MouseDoubleClickCommandProperty, SharedHolder0682.Resolve());
+            // The double-click command and its parameter are set on the series and again on its
+            // legend item, so a double-click on either passes this indicator to the same command.
+            series.SetValue(ItemAttachedProperties.MouseDoubleClickCommandProperty, ViewCommands.IndicatorProperties);
             series.SetValue(ItemAttachedProperties.MouseDoubleClickCommandParameterProperty, indicator);
-            GridColors.Apply(series).SetValue(ItemAttachedProperties.MouseDoubleClickCommandProperty, SharedHolder0682.Resolve());
-            GridColors.Apply(series).SetValue(ItemAttachedProperties.MouseDoubleClickCommandParameterProperty, indicator);
+            series.LegendItem.SetValue(ItemAttachedProperties.MouseDoubleClickCommandProperty, ViewCommands.IndicatorProperties);
+            series.LegendItem.SetValue(ItemAttachedProperties.MouseDoubleClickCommandParameterProperty, indicator);
             // ItemsSource is bound by a path formatted with the identifier, so each indicator
             // reads its own data; the same identifier on two series binds both to the same data.
             series.SetBinding(Series.ItemsSourceProperty, string.Format(ResourceStrings.Lookup(155967), identifier));
@@ -41,22 +42,22 @@ namespace MarketView {
             // styleText null.
             DataModel.Line line = (indicator as ViewIndicatorItem).ViewModelObject as DataModel.Line;
             Style itemStyle = ResourceLookup.GetItemStyle(indicator);
-            string styleText = line != null ? Holder004.Resolve(line) : null;
+            string styleText = line != null ? line.Style : null;
 
             // The custom-style flag is set from the raw text even when a later branch picks the
             // item style or the default, so it reflects the text and not the style in use.
             ItemAttachedProperties.SetIsCustomStyle(series, StyleExtensions.IsRawStyleText(styleText));
             // The style is chosen in a fixed order: a key-prefixed style text uses the resource
-            // item style as is, otherwise text accepted by SingletonMarker007 is parsed with the
+            // item style as is, otherwise text that is not blank is parsed with the
             // item style as its base, and anything that sets no style falls through to the default
             // below.
             if (StyleExtensions.HasStyleKeyPrefix(styleText)) {
                 series.Style = itemStyle;
             }
-            else if (SingletonMarker007.Resolve(styleText)) {
+            else if (styleText.HasValue()) {
                 // A parse that returns null keeps Style null, so the default below still applies
                 // instead of the series being left unstyled.
-                Style parsedStyle = StyleExtensions.ParseStyleText(Holder004.Apply(line), itemStyle);
+                Style parsedStyle = StyleExtensions.ParseStyleText(line.Style, itemStyle);
                 if (parsedStyle != null) {
                     series.Style = parsedStyle;
                 }
@@ -71,10 +72,10 @@ namespace MarketView {
             // The highlight indices are bound by AbbreviationHash rather than by identifier, so
             // indicators sharing that hash share their highlight indices.
             series.SetBinding(HighlightCategorySeriesItem.IndicesProperty, string.Format(ResourceStrings.Lookup(156306), indicator.AbbreviationHash));
-            SeriesTagSetter.Apply(series, ResourceLookup.GetCrosshairTemplate());
-            ContentBinder.Apply(series, ResourceLookup.GetPriceTemplate());
-            SingletonHolder1207.Apply(series, ResourceStrings.Lookup(73114));
-            SingletonMarker103.Apply(series, true);
+            series.Tag = ResourceLookup.GetCrosshairTemplate();
+            series.DataContext = ResourceLookup.GetPriceTemplate();
+            series.ValueMemberPath = ResourceStrings.Lookup(73114);
+            series.IsCustomCategoryStyleAllowed = true;
             return series;
         }
 
@@ -100,7 +101,7 @@ namespace MarketView {
             // Both tri-state series take BaseZIndex, so their drawing order against each other
             // follows the order they are added.
             series.SetValue(Panel.ZIndexProperty, BaseZIndex);
-            SeriesTagSetter.Apply(series, ResourceLookup.GetSplitterTemplate());
+            series.Tag = ResourceLookup.GetSplitterTemplate();
             region.RegionChartControl.Chart.Series.Add(series);
         }
 
@@ -113,7 +114,7 @@ namespace MarketView {
         {
             TriStateSeries series = CreateStateSeries<TriStateSeries>(builder, region, indicator, identifier, seriesKey);
             series.SetValue(Panel.ZIndexProperty, BaseZIndex);
-            SeriesTagSetter.Apply(series, ResourceLookup.GetSplitterTemplate());
+            series.Tag = ResourceLookup.GetSplitterTemplate();
             region.RegionChartControl.Chart.Series.Add(series);
         }
 
@@ -125,7 +126,7 @@ namespace MarketView {
             string seriesKey)
         {
             DashSeries series = CreateSeries<DashSeries>(builder, region, indicator, identifier, seriesKey);
-            SeriesTagSetter.Apply(series, ResourceLookup.GetHeaderTemplate());
+            series.Tag = ResourceLookup.GetHeaderTemplate();
             region.RegionChartControl.Chart.Series.Add(series);
         }
 
@@ -139,7 +140,7 @@ namespace MarketView {
             SwingSeries series = CreateSeries<SwingSeries>(builder, region, indicator, identifier, seriesKey);
             // These overlays get a null tag template and start collapsed, so they stay hidden
             // until something else makes them visible.
-            SeriesTagSetter.Apply(series, null);
+            series.Tag = null;
             series.Visibility = Visibility.Collapsed;
             region.RegionChartControl.Chart.Series.Add(series);
         }
@@ -152,7 +153,7 @@ namespace MarketView {
             string seriesKey)
         {
             HarmonicPatternSeries series = CreateSeries<HarmonicPatternSeries>(builder, region, indicator, identifier, seriesKey);
-            SeriesTagSetter.Apply(series, null);
+            series.Tag = null;
             series.Visibility = Visibility.Collapsed;
             // The tooltip is cleared on the pattern overlays, so hovering them shows none, and
             // BorderSize is used as their Z-index.
@@ -169,7 +170,7 @@ namespace MarketView {
             string seriesKey)
         {
             CandlestickPatternSeries series = CreateSeries<CandlestickPatternSeries>(builder, region, indicator, identifier, seriesKey);
-            SeriesTagSetter.Apply(series, null);
+            series.Tag = null;
             series.Visibility = Visibility.Collapsed;
             series.ClearValue(Series.ToolTipProperty);
             series.SetValue(Panel.ZIndexProperty, BorderSize);
@@ -184,7 +185,7 @@ namespace MarketView {
             string seriesKey)
         {
             CupAndHandlePatternSeries series = CreateSeries<CupAndHandlePatternSeries>(builder, region, indicator, identifier, seriesKey);
-            SeriesTagSetter.Apply(series, null);
+            series.Tag = null;
             series.Visibility = Visibility.Collapsed;
             series.ClearValue(Series.ToolTipProperty);
             series.SetValue(Panel.ZIndexProperty, BorderSize);
@@ -199,7 +200,7 @@ namespace MarketView {
             string seriesKey)
         {
             HeikinAshiActionSeries series = CreateSeries<HeikinAshiActionSeries>(builder, region, indicator, identifier, seriesKey);
-            SeriesTagSetter.Apply(series, null);
+            series.Tag = null;
             series.Visibility = Visibility.Collapsed;
             series.ClearValue(Series.ToolTipProperty);
             series.ViewIndicator = indicator.GetViewIndicator();
@@ -214,11 +215,11 @@ namespace MarketView {
             string seriesKey)
         {
             AIEarlyDetectionSeries series = CreateSeries<AIEarlyDetectionSeries>(builder, region, indicator, identifier, seriesKey);
-            // The context menu and the tether to the view indicator are set before the series is
+            // The context menu and the view indicator as data context are set before the series is
             // added, so both are in place when the chart first holds it.
-            SharedHolder113.Apply(series, ResourceLookup.GetToolbarContextMenu());
-            Tether.Apply(SeriesIndicatorGetter.Apply(series), indicator.GetViewIndicator());
-            SeriesTagSetter.Apply(series, null);
+            series.ContextMenu = ResourceLookup.GetToolbarContextMenu();
+            series.DataContext = indicator.GetViewIndicator();
+            series.Tag = null;
             series.Visibility = Visibility.Collapsed;
             // The series is told whether it sits in the price region, since it can be placed in
             // either kind of region.
@@ -239,7 +240,7 @@ namespace MarketView {
             // item style drive the parsed style below.
             ViewIndicator viewIndicator = indicator.GetViewIndicator();
             LighthouseShadingSeries series = CreateSeries2<LighthouseShadingSeries>(builder, region, indicator, identifier, seriesKey);
-            SeriesTagSetter.Apply(series, null);
+            series.Tag = null;
             series.Visibility = Visibility.Collapsed;
             // Both shading series bind through the same format string as each other, which differs
             // from the one used by the point series.
@@ -249,7 +250,7 @@ namespace MarketView {
             series.YAxis = region.GetOrCreateYAxis(indicator);
             // The style comes from the indicator's own text, with the item style as the fallback
             // when that text does not parse.
-            series.Style = StyleExtensions.ParseStyleOrDefault(IndicatorNameGetter.Apply(viewIndicator.Indicator), ResourceLookup.GetItemStyle(viewIndicator));
+            series.Style = StyleExtensions.ParseStyleOrDefault(viewIndicator.Indicator.Name, ResourceLookup.GetItemStyle(viewIndicator));
             region.RegionChartControl.Chart.Series.Add(series);
         }
 
@@ -262,13 +263,13 @@ namespace MarketView {
         {
             ViewIndicator viewIndicator = indicator.GetViewIndicator();
             BicolorShadingSeries series = CreateSeries2<BicolorShadingSeries>(builder, region, indicator, identifier, seriesKey);
-            SeriesTagSetter.Apply(series, null);
+            series.Tag = null;
             series.Visibility = Visibility.Collapsed;
             series.SetBinding(Series.ItemsSourceProperty, string.Format(ResourceStrings.Lookup(155804), identifier));
             series.MarkerType = MarkerType.None;
             series.XAxis = region.XAxis;
             series.YAxis = region.GetOrCreateYAxis(indicator);
-            series.Style = StyleExtensions.ParseStyleOrDefault(IndicatorNameGetter.Apply(viewIndicator.Indicator), ResourceLookup.GetItemStyle(viewIndicator));
+            series.Style = StyleExtensions.ParseStyleOrDefault(viewIndicator.Indicator.Name, ResourceLookup.GetItemStyle(viewIndicator));
             region.RegionChartControl.Chart.Series.Add(series);
         }
 
@@ -280,7 +281,7 @@ namespace MarketView {
             string seriesKey)
         {
             ArrowSeries series = CreateSeries<ArrowSeries>(builder, region, indicator, identifier, seriesKey);
-            SeriesTagSetter.Apply(series, null);
+            series.Tag = null;
             series.Visibility = Visibility.Collapsed;
             region.RegionChartControl.Chart.Series.Add(series);
         }
