@@ -6,6 +6,10 @@ using System.Windows.Media;
 using Infragistics.Controls.Charts;
 using Infragistics.DragDrop;
 using MarketView;
+using ModelView.Commands;
+using Utility.Helpers;
+using Utility.Logging;
+using Utility.Wpf;
 
 namespace MarketView
 {
@@ -22,7 +26,7 @@ namespace MarketView
             var line = indicatorItem.ViewModelObject as DataModel.Line;
             if (line != null)
             {
-                var seriesTypeKey = Holder004.Invoke(line);
+                var seriesTypeKey = line.Style;
                 if (seriesTypeKey != null)
                 {
                     // A prefixed key names a shared resource, so no per-line parsing is attempted.
@@ -30,7 +34,7 @@ namespace MarketView
                     {
                         return baseStyle;
                     }
-                    var parsedStyle = StyleExtensions.ParseStyleText(Holder004.Invoke(line), baseStyle);
+                    var parsedStyle = StyleExtensions.ParseStyleText(line.Style, baseStyle);
                     if (parsedStyle != null)
                     {
                         return parsedStyle;
@@ -46,8 +50,8 @@ namespace MarketView
         private static A CreateSeries<A>(IndicatorSeriesBuilder builder, RegionAxisManager axisManager, IChartIndicator chartIndicator, long seriesId, string title) where A : HorizontalAnchoredCategorySeries, new()
         {
             var series = CreateAnchoredSeries<A>(builder, axisManager, chartIndicator, seriesId, title);
-            ContentBinder.Invoke(series, ResourceLookup.GetPriceTemplate());
-            SingletonHolder1207.Invoke(series, ResourceStrings.Lookup(73114));
+            series.DataContext = ResourceLookup.GetPriceTemplate();
+            series.ValueMemberPath = ResourceStrings.Lookup(73114);
             return series;
         }
         
@@ -61,7 +65,7 @@ namespace MarketView
             // A missing indicator, view model or symbol yields null rather than false, and the
             // converter then decides how null is treated.
             bool? isUnexpired = chartIndicator?.ViewModel?.Symbol == null ? default(bool?) : !chartIndicator.ViewModel.Symbol.IsExpired;
-            if (NullableBoolConverter.Call(ref isUnexpired))
+            if (isUnexpired.GetValueOrDefault())
 
             {
                 ConfigurePriceSeries(builder, axisManager, chartIndicator, seriesId, title, true, false);
@@ -88,38 +92,38 @@ namespace MarketView
             {
                 priceSeries = predicted ? CreateSeries2<ModelView.CustomSeries.PredictedBarSeries>(builder, axisManager, chartIndicator, seriesId, title) : CreateSeries2<FinancialPriceSeries>(builder, axisManager, chartIndicator, seriesId, title);
             }
-            EdgeModeSetter.Call(priceSeries, EdgeMode.Aliased);
-            SlotEmberHollow.Invoke(priceSeries, ResourceStrings.Lookup(74244));
-            SingletonHolder1125.Invoke(priceSeries, ResourceStrings.Lookup(156026));
-            InstanceHolder031.Invoke(priceSeries, ResourceStrings.Lookup(145960));
-            SharedHolder043.Invoke(priceSeries, ResourceStrings.Lookup(8405));
+            RenderOptions.SetEdgeMode(priceSeries, EdgeMode.Aliased);
+            priceSeries.OpenMemberPath = ResourceStrings.Lookup(74244);
+            priceSeries.HighMemberPath = ResourceStrings.Lookup(156026);
+            priceSeries.LowMemberPath = ResourceStrings.Lookup(145960);
+            priceSeries.CloseMemberPath = ResourceStrings.Lookup(8405);
             // Each variant reads its items from its own source path, so predicted bars never mix
             // with actual prices.
             string itemsPath = heikinashi ? ResourceStrings.Lookup(156035) : predicted ? ResourceStrings.Lookup(106494) : ResourceStrings.Lookup(106463);
-            System.Windows.Data.BindingExpression itemsBinding = ViseHolder.Invoke(priceSeries, Series.ItemsSourceProperty, itemsPath);
-            System.Windows.Data.Binding displayTypeBinding = BindingFactory.Call(ResourceStrings.Lookup(156064));
-            SingletonHolder0310.Invoke(displayTypeBinding, InstanceHolder0133.Call(DelegateCache.ValueConverter ?? (DelegateCache.ValueConverter = DelegateCache.Instance.ToPriceDisplayType), null));
+            System.Windows.Data.BindingExpression itemsBinding = priceSeries.SetBinding(Series.ItemsSourceProperty, itemsPath);
+            System.Windows.Data.Binding displayTypeBinding = new Binding(ResourceStrings.Lookup(156064));
+            displayTypeBinding.Converter = new RuntimeConverter(DelegateCache.ValueConverter ?? (DelegateCache.ValueConverter = DelegateCache.Instance.ToPriceDisplayType), null);
             // Predicted bars are always drawn as candlesticks, whatever display type the user has
             // chosen for the main series.
             if (predicted) {
 
-                SharedHolder007.Invoke(priceSeries, PriceDisplayType.Candlestick);
+                priceSeries.PriceDisplayType = PriceDisplayType.Candlestick;
 
             }
             else {
-                BindingExpressionFactory.Invoke(priceSeries, FinancialPriceSeries.DisplayTypeProperty, displayTypeBinding);
+                priceSeries.SetBinding(FinancialPriceSeries.DisplayTypeProperty, displayTypeBinding);
             }
-            SharedHolder080.Invoke(priceSeries, predicted ? SharedHolder1142.Call() : heikinashi ? ResourceLookup.GetHeikinashiLegendItemTemplate(builder.hostControl) : ResourceLookup.GetFinancialPriceLegendItemTemplate(builder.hostControl));
-            SeriesTagSetter.Invoke(priceSeries, ResourceLookup.GetLegendItemFinancialBadgeTemplate(builder.hostControl));
-            ContentBinder.Invoke(priceSeries, heikinashi ? ResourceLookup.GetAxisTemplate() : ResourceLookup.GetBadgeTemplate());
-            BatteryMonitor.Invoke(priceSeries, false);
-            SeriesOptionSetter.Invoke(priceSeries, false);
-            InstanceHolder0073.Invoke(priceSeries, axisManager.XAxis);
-            Holder060.Invoke(SingletonHolder1157.Invoke(priceSeries), 1d);
-            YAxisSetter.Invoke(priceSeries, axisManager.GetOrCreateYAxis(chartIndicator));
+            priceSeries.LegendItemTemplate = predicted ? ResourceLookup.GetVolumeTemplate() : heikinashi ? ResourceLookup.GetHeikinashiLegendItemTemplate(builder.hostControl) : ResourceLookup.GetFinancialPriceLegendItemTemplate(builder.hostControl);
+            priceSeries.Tag = ResourceLookup.GetLegendItemFinancialBadgeTemplate(builder.hostControl);
+            priceSeries.DataContext = heikinashi ? ResourceLookup.GetAxisTemplate() : ResourceLookup.GetBadgeTemplate();
+            priceSeries.IsHighlightingEnabled = false;
+            priceSeries.IsTransitionInEnabled = false;
+            priceSeries.XAxis = axisManager.XAxis;
+            priceSeries.XAxis.Gap = 1d;
+            priceSeries.YAxis = axisManager.GetOrCreateYAxis(chartIndicator);
             // The price series is lifted to the MaxHeight z-index so it draws above other series
             // in the region.
-            Holder1103.Invoke(priceSeries, Panel.ZIndexProperty, MaxHeight);
+            priceSeries.SetValue(Panel.ZIndexProperty, MaxHeight);
             // The argument is either a whole indicator or one of its items. Any other
             // IChartIndicator makes the cast yield null and throws here.
             var indicator = chartIndicator is ModelView.Models.ViewIndicator ? (ModelView.Models.ViewIndicator)chartIndicator : (chartIndicator as ModelView.Models.ViewIndicatorItem).GetViewIndicator();
@@ -127,33 +131,33 @@ namespace MarketView
             // first item that passes the HasName filter, and indicatorItem is dereferenced below,
             // so that item must exist.
             var indicatorItem = heikinashi ? chartIndicator as ModelView.Models.ViewIndicatorItem : indicator.IndicatorItems.FirstOrDefault(DelegateCache.ViewItemFilter ?? (DelegateCache.ViewItemFilter = DelegateCache.Instance.HasName));
-            SeriesTextSetter.Invoke(priceSeries, heikinashi ? ResourceStrings.Lookup(156077) : ResourceStrings.Lookup(106650));
-            Holder1103.Invoke(priceSeries, ItemAttachedProperties.MouseDoubleClickCommandProperty, SharedHolder0682.Call());
-            Holder1103.Invoke(priceSeries, ItemAttachedProperties.MouseDoubleClickCommandParameterProperty, indicator);
-            // The same double-click command is also set on the object GridColors returns, so
+            priceSeries.Name = heikinashi ? ResourceStrings.Lookup(156077) : ResourceStrings.Lookup(106650);
+            priceSeries.SetValue(ItemAttachedProperties.MouseDoubleClickCommandProperty, ViewCommands.IndicatorProperties);
+            priceSeries.SetValue(ItemAttachedProperties.MouseDoubleClickCommandParameterProperty, indicator);
+            // The same double-click command is also set on the series' legend item, so
             // double-clicks reach the editor there as well.
-            Holder1103.Invoke(GridColors.Invoke(priceSeries), ItemAttachedProperties.MouseDoubleClickCommandProperty, SharedHolder0682.Call());
-            Holder1103.Invoke(GridColors.Invoke(priceSeries), ItemAttachedProperties.MouseDoubleClickCommandParameterProperty, indicator);
-            // Only non-heikinashi series clear the drag source on that object and reset the
-            // related value to null.
+            priceSeries.LegendItem.SetValue(ItemAttachedProperties.MouseDoubleClickCommandProperty, ViewCommands.IndicatorProperties);
+            priceSeries.LegendItem.SetValue(ItemAttachedProperties.MouseDoubleClickCommandParameterProperty, indicator);
+            // Only non-heikinashi series clear the drag source on the legend item and reset its
+            // drop target to null.
             if (!heikinashi)
             {
-                CoreModes.Invoke(GridColors.Invoke(priceSeries), DragDropManager.DragSourceProperty);
-                SingletonHolder1084.Invoke(GridColors.Invoke(priceSeries), null);
+                priceSeries.LegendItem.ClearValue(DragDropManager.DragSourceProperty);
+                DragDropManager.SetDropTarget(priceSeries.LegendItem, null);
             }
             var line = indicatorItem.ViewModelObject as DataModel.Line;
-            var style = GridFields.Invoke(priceSeries);
+            var style = priceSeries.Style;
             var itemStyle = ResourceLookup.GetItemStyle(indicatorItem);
             // Style precedence: a prefixed key uses the item style directly, and other recognised
             // text is parsed over the item style. Otherwise the series keeps its current value,
             // and null falls back to the indicator defaults.
-            if (StyleExtensions.HasStyleKeyPrefix(line != null ? Holder004.Call(line) : null))
+            if (StyleExtensions.HasStyleKeyPrefix(line != null ? line.Style : null))
             {
                 style = itemStyle;
             }
-            else if (SingletonMarker007.Call(line != null ? Holder004.Call(line) : null))
+            else if ((line != null ? line.Style : null).HasValue())
             {
-                style = StyleExtensions.ParseStyleText(Holder004.Invoke(line), itemStyle);
+                style = StyleExtensions.ParseStyleText(line.Style, itemStyle);
             }
             if (style == null)
             {
@@ -165,13 +169,13 @@ namespace MarketView
             {
                 style = MergeStyleSetters(style);
             }
-            InstanceHolder0802.Invoke(priceSeries, style);
-            SeriesAdder.Invoke(Gimbal.Invoke(axisManager.RegionChartControl.Chart), priceSeries);
+            priceSeries.Style = style;
+            axisManager.RegionChartControl.Chart.Series.Add(priceSeries);
         }
         /// <summary>
         /// Resolves the default style from the indicator tree entry that matches the abbreviation.
         /// Raw style text on the matching line is parsed over the item style. A null result is
-        /// reported through the message call below, and null is returned.
+        /// written to the log, and null is returned.
         /// </summary>
         private static Style ResolveDefaultStyle(IChartIndicator chartIndicator)
         {
@@ -184,16 +188,16 @@ namespace MarketView
             var treeIndicator = ModelView.ViewModels.IndicatorCollectionViewModel.Instance.GetIndicatorByAbbreviation(indicator.Abbreviation);
             var line = treeIndicator == null ? null : treeIndicator.FindLine(chartIndicator is ModelView.Models.ViewIndicatorItem ? (long?)((ModelView.Models.ViewIndicatorItem)chartIndicator).Id : null);
             var itemStyle = ResourceLookup.GetItemStyle(chartIndicator);
-            var style = StyleExtensions.IsRawStyleText(line != null ? Holder004.Call(line) : null) ? StyleExtensions.ParseStyleText(Holder004.Invoke(line), itemStyle) : itemStyle;
+            var style = StyleExtensions.IsRawStyleText(line != null ? line.Style : null) ? StyleExtensions.ParseStyleText(line.Style, itemStyle) : itemStyle;
             if (style == null)
             {
-                Holder1123.Call(SingletonHolder1002.Call(ResourceStrings.Lookup(156090), chartIndicator != null ? chartIndicator.Abbreviation : null, ResourceStrings.Lookup(4503)));
+                Log.Write(ResourceStrings.Lookup(156090) + (chartIndicator != null ? chartIndicator.Abbreviation : null) + ResourceStrings.Lookup(4503));
             }
 
             // For the indicator whose abbreviation matches this string, when it lives in a
             // different region than its tree entry, the first setter of the parsed style takes its
             // value from the item style. treeIndicator is dereferenced here without a null check.
-            if (StringCheck.Call(chartIndicator.Abbreviation, ResourceStrings.Lookup(97933)))
+            if (chartIndicator.Abbreviation == ResourceStrings.Lookup(97933))
             {
                 if (indicator.Region != treeIndicator.Region)
                 {
@@ -201,9 +205,9 @@ namespace MarketView
                     Setter styleSetter = FindFirstSetter(style);
                     if (styleSetter != null && itemSetter != null)
                     {
-                        if (Holder1323.Invoke(styleSetter) != Holder1323.Invoke(itemSetter))
+                        if (styleSetter.Value != itemSetter.Value)
                         {
-                            ChartStyles.Invoke(styleSetter, Holder1323.Invoke(itemSetter));
+                            styleSetter.Value = itemSetter.Value;
                         }
                     }
                 }
@@ -219,22 +223,22 @@ namespace MarketView
         private static Style MergeStyleSetters(Style sourceStyle)
         {
             var style = ResourceLookup.GetSeriesStyle();
-            var seriesSetter = SingletonHolder0203.Invoke(sourceStyle).OfType<Setter>().FirstOrDefault(DelegateCache.ActiveSetterFilter ?? (DelegateCache.ActiveSetterFilter = DelegateCache.Instance.IsSeriesSetter));
-            var labelSetter = SingletonHolder0203.Invoke(sourceStyle).OfType<Setter>().FirstOrDefault(DelegateCache.SetterSelector ?? (DelegateCache.SetterSelector = DelegateCache.Instance.IsLabelSetter));
+            var seriesSetter = sourceStyle.Setters.OfType<Setter>().FirstOrDefault(DelegateCache.ActiveSetterFilter ?? (DelegateCache.ActiveSetterFilter = DelegateCache.Instance.IsSeriesSetter));
+            var labelSetter = sourceStyle.Setters.OfType<Setter>().FirstOrDefault(DelegateCache.SetterSelector ?? (DelegateCache.SetterSelector = DelegateCache.Instance.IsLabelSetter));
             if (seriesSetter != null || labelSetter != null)
             {
-                sourceStyle = StyleFactory.Call(SingletonHolder110.Invoke(style), Holder0862.Invoke(style));
-                foreach (var setter in SingletonHolder0203.Invoke(style))
+                sourceStyle = new Style(style.TargetType, style.BasedOn);
+                foreach (var setter in style.Setters)
                 {
-                    InstanceHolder04.Invoke(SingletonHolder0203.Invoke(sourceStyle), setter);
+                    sourceStyle.Setters.Add(setter);
                 }
                 if (seriesSetter != null)
                 {
-                    InstanceHolder04.Invoke(SingletonHolder0203.Invoke(sourceStyle), seriesSetter);
+                    sourceStyle.Setters.Add(seriesSetter);
                 }
                 if (labelSetter != null)
                 {
-                    InstanceHolder04.Invoke(SingletonHolder0203.Invoke(sourceStyle), labelSetter);
+                    sourceStyle.Setters.Add(labelSetter);
                 }
                 style = sourceStyle;
             }
@@ -250,41 +254,41 @@ namespace MarketView
             var series = new SeriesIndicatorFilter();
             series.Indicator = chartIndicator.GetViewIndicator();
             series.SeriesUid = series.Indicator.AbbreviationHash;
-            if (Utility.Helpers.LinqHelper.IsAny<Series>(Gimbal.Invoke(axisManager.RegionChartControl.Chart), series.MatchesSeriesUid)) return;
+            if (Utility.Helpers.LinqHelper.IsAny<Series>(axisManager.RegionChartControl.Chart.Series, series.MatchesSeriesUid)) return;
             var seriesTitle = series.Indicator.Abbreviation;
             // When the indicator has a copied source, the series title is extended with text taken
             // from that copy.
-            if (IndicatorCopier.Invoke(series.Indicator.Indicator) != null)
+            if (series.Indicator.Indicator.CopyId != null)
             {
-                seriesTitle = SingletonHolder1002.Call(seriesTitle, ResourceStrings.Lookup(144558), BuilderTextExtractor.Invoke(IndicatorCopier.Invoke(series.Indicator.Indicator)));
+                seriesTitle = seriesTitle + ResourceStrings.Lookup(144558) + series.Indicator.Indicator.CopyId;
             }
             var shadingSeries = CreateSeries2<ModelView.CustomSeries.ShadingSeries>(builder, axisManager, chartIndicator, series.SeriesUid, seriesTitle);
-            Holder1103.Invoke(shadingSeries, ItemAttachedProperties.MouseDoubleClickCommandProperty, SharedHolder0682.Call());
-            Holder1103.Invoke(shadingSeries, ItemAttachedProperties.MouseDoubleClickCommandParameterProperty, chartIndicator);
-            System.Windows.Data.BindingExpression itemsBinding = ViseHolder.Invoke(shadingSeries, Series.ItemsSourceProperty, TextFormatter.Call(ResourceStrings.Lookup(155804), series.SeriesUid));
-            SeriesTemplateSetter.Invoke(shadingSeries, SingletonHolder0264.Call());
-            MarkerTypeSetter.Invoke(shadingSeries, MarkerType.None);
-            SingletonHolder0662.Invoke(shadingSeries, axisManager.XAxis);
-            Outrigger.Invoke(shadingSeries, axisManager.GetOrCreateYAxis(chartIndicator));
+            shadingSeries.SetValue(ItemAttachedProperties.MouseDoubleClickCommandProperty, ViewCommands.IndicatorProperties);
+            shadingSeries.SetValue(ItemAttachedProperties.MouseDoubleClickCommandParameterProperty, chartIndicator);
+            System.Windows.Data.BindingExpression itemsBinding = shadingSeries.SetBinding(Series.ItemsSourceProperty, string.Format(ResourceStrings.Lookup(155804), series.SeriesUid));
+            shadingSeries.LegendItemBadgeTemplate = ResourceLookup.GetEmptyTemplate();
+            shadingSeries.MarkerType = MarkerType.None;
+            shadingSeries.XAxis = axisManager.XAxis;
+            shadingSeries.YAxis = axisManager.GetOrCreateYAxis(chartIndicator);
             // Starts collapsed. The visibility binding below then takes control from the
             // indicator.
-            VisibilitySetter.Invoke(shadingSeries, Visibility.Collapsed);
-            InstanceHolder0802.Invoke(shadingSeries, CreateIndicatorStyle(series.Indicator));
+            shadingSeries.Visibility = Visibility.Collapsed;
+            shadingSeries.Style = CreateIndicatorStyle(series.Indicator);
             // Shading uses the MaxWidth z-index, a different layer from the price series.
-            Holder1103.Invoke(shadingSeries, Panel.ZIndexProperty, MaxWidth);
-            System.Windows.Data.Binding visibilityBinding = BindingFactory.Call(ResourceStrings.Lookup(134069));
-            SingletonHolder0310.Invoke(visibilityBinding, InstanceHolder0133.Call(DelegateCache.VisibilityConverter ?? (DelegateCache.VisibilityConverter = DelegateCache.Instance.ToCollapsedVisibility), null));
-            BindingSourceSetter.Invoke(visibilityBinding, series.Indicator);
-            BindingExpressionFactory.Invoke(shadingSeries, System.Windows.UIElement.VisibilityProperty, visibilityBinding);
+            shadingSeries.SetValue(Panel.ZIndexProperty, MaxWidth);
+            System.Windows.Data.Binding visibilityBinding = new Binding(ResourceStrings.Lookup(134069));
+            visibilityBinding.Converter = new RuntimeConverter(DelegateCache.VisibilityConverter ?? (DelegateCache.VisibilityConverter = DelegateCache.Instance.ToCollapsedVisibility), null);
+            visibilityBinding.Source = series.Indicator;
+            shadingSeries.SetBinding(System.Windows.UIElement.VisibilityProperty, visibilityBinding);
             // The predictive and actual shades bind the same property path on two different items.
             // If no item matches, the binding source is null.
-            System.Windows.Data.Binding predictiveBinding = BindingFactory.Call(ResourceStrings.Lookup(95969));
-            BindingSourceSetter.Invoke(predictiveBinding, series.Indicator.IndicatorItems.FirstOrDefault(series.MatchesIndicatorAbbreviation));
-            BindingExpressionFactory.Invoke(shadingSeries, ModelView.CustomSeries.ShadingSeries.IsPredictiveShadeVisibleProperty, predictiveBinding);
-            System.Windows.Data.Binding actualBinding = BindingFactory.Call(ResourceStrings.Lookup(95969));
-            BindingSourceSetter.Invoke(actualBinding, series.Indicator.IndicatorItems.FirstOrDefault(series.MatchesRelatedAbbreviation));
-            BindingExpressionFactory.Invoke(shadingSeries, ModelView.CustomSeries.ShadingSeries.IsActualShadeVisibleProperty, actualBinding);
-            SeriesAdder.Invoke(Gimbal.Invoke(axisManager.RegionChartControl.Chart), shadingSeries);
+            System.Windows.Data.Binding predictiveBinding = new Binding(ResourceStrings.Lookup(95969));
+            predictiveBinding.Source = series.Indicator.IndicatorItems.FirstOrDefault(series.MatchesIndicatorAbbreviation);
+            shadingSeries.SetBinding(ModelView.CustomSeries.ShadingSeries.IsPredictiveShadeVisibleProperty, predictiveBinding);
+            System.Windows.Data.Binding actualBinding = new Binding(ResourceStrings.Lookup(95969));
+            actualBinding.Source = series.Indicator.IndicatorItems.FirstOrDefault(series.MatchesRelatedAbbreviation);
+            shadingSeries.SetBinding(ModelView.CustomSeries.ShadingSeries.IsActualShadeVisibleProperty, actualBinding);
+            axisManager.RegionChartControl.Chart.Series.Add(shadingSeries);
         }
     }
 }
