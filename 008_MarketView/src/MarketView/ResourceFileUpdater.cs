@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Text;
 using System.Xml;
 using System.Xml.Linq;
 using Shared;
@@ -19,10 +21,10 @@ namespace MarketView
 
 		public ResourceFileUpdater(PathManager pathManager)
 		{
-			sourceDirectory = SourcePathResolver.Invoke(pathManager);
-			outputDirectory = PathLeafExtractor.Invoke(pathManager);
-			searchDirectory = SingletonHolder0510.Invoke(pathManager);
-			searchPattern = MessageFormatter2.Call(ResourceStrings.Lookup(5737), LayerCompositor.Invoke(pathManager));
+			sourceDirectory = pathManager.PublicTemplatesDirectory;
+			outputDirectory = pathManager.TemplateExtension;
+			searchDirectory = pathManager.PublicTemplatesDirectory;
+			searchPattern = ResourceStrings.Lookup(5737) + pathManager.TemplateExtension;
 		}
 
 		/// <summary>
@@ -31,137 +33,137 @@ namespace MarketView
 		public FileResult[] ProcessFiles()
 		{
 			// Called on the shared results list before the files are processed.
-			InstanceHolder051.Invoke(results);
+			results.Clear();
 			foreach (string item in FindFiles())
 			{
 				UpdateFile(item, ResourceStrings.Lookup(120641));
 				UpdateFile(item, ResourceStrings.Lookup(120656));
 				UpdateFile(item, ResourceStrings.Lookup(120669));
 			}
-			return ListToArray.Invoke(results);
+			return results.ToArray();
 		}
 
 		public List<string> FindFiles()
 		{
-			return Enumerable.ToList(DirectoryFileLister.Call(searchDirectory, searchPattern));
+			return Enumerable.ToList(Directory.GetFiles(searchDirectory, searchPattern));
 		}
 
 		private void UpdateFile(string filePath, string variant)
 		{
 			try
 			{
-				string baseName = FileReader.Call(filePath);
+				string baseName = Path.GetFileNameWithoutExtension(filePath);
 				// The document is loaded again for every variant, so edits made for one variant
 				// never carry into another.
-				XDocument document = Holder090.Call(filePath);
-				XElement markerElement = InfoTip.Invoke(AccountSession.Invoke(document), SelfInstanceHolder007.Call(ResourceStrings.Lookup(120686)));
+				XDocument document = XDocument.Load(filePath);
+				XElement markerElement = document.Root.Element(XName.Get(ResourceStrings.Lookup(120686)));
 				// Three cases: a marker with a value is rewritten only when the check on its value
 				// passes, a marker without a value is set to empty, and a missing marker is added
 				// with an empty value.
-				if (markerElement != null && Holder0772.Call(markerElement) != null)
+				if (markerElement != null && markerElement.Value != null)
 				{
-					if (SelfInstanceHolder006.Invoke(Holder0772.Invoke(markerElement), ResourceStrings.Lookup(120699)))
+					if (markerElement.Value.StartsWith(ResourceStrings.Lookup(120699)))
 					{
 						// The 4 is passed unchanged to the call that builds the new marker value.
-						ElementValueSetter.Invoke(markerElement, SingletonMarker032.Invoke(Holder0772.Invoke(markerElement), 4, ResourceStrings.Lookup(120710)));
+						markerElement.Value = markerElement.Value.Insert(4, ResourceStrings.Lookup(120710));
 					}
 				}
 				else if (markerElement != null)
 				{
-					ElementValueSetter.Invoke(markerElement, "");
+					markerElement.Value = "";
 				}
 				else
 				{
-					InstanceHolder73.Invoke(AccountSession.Invoke(document), NameCreator.Call(SelfInstanceHolder007.Call(ResourceStrings.Lookup(120686)), ""));
+					document.Root.Add(new XElement(XName.Get(ResourceStrings.Lookup(120686)), ""));
 				}
 
-				XElement idElement = InfoTip.Invoke(AccountSession.Invoke(document), SelfInstanceHolder007.Call(ResourceStrings.Lookup(120713)));
+				XElement idElement = document.Root.Element(XName.Get(ResourceStrings.Lookup(120713)));
 				// The id is replaced with a fresh value when the check on usedIds succeeds for the
 				// current id; usedIds is never cleared between files or variants, so it spans the
 				// whole run of this instance.
-				if (InstanceHolder060.Invoke(usedIds, (idElement != null) ? Holder0772.Call(idElement) : null))
+				if (usedIds.Contains((idElement != null) ? idElement.Value : null))
 				{
-					ElementValueSetter.Invoke(idElement, SharedHolder0292.Call().ToString());
+					idElement.Value = Guid.NewGuid().ToString();
 				}
 
 				// Runs after the replacement above, so it acts on the final id of this variant's
 				// copy, not the one read from the file.
-				bool isNewId = UniqueSetRemover.Invoke(usedIds, Holder0772.Invoke(idElement));
-				XElement flagElement = InfoTip.Invoke(AccountSession.Invoke(document), SelfInstanceHolder007.Call(ResourceStrings.Lookup(120724)));
+				bool isNewId = usedIds.Add(idElement.Value);
+				XElement flagElement = document.Root.Element(XName.Get(ResourceStrings.Lookup(120724)));
 				if (flagElement == null)
 				{
-					InstanceHolder73.Invoke(AccountSession.Invoke(document), NameCreator.Call(SelfInstanceHolder007.Call(ResourceStrings.Lookup(120724)), ResourceStrings.Lookup(120771)));
+					document.Root.Add(new XElement(XName.Get(ResourceStrings.Lookup(120724)), ResourceStrings.Lookup(120771)));
 				}
 				else
 				{
-					ElementValueSetter.Invoke(flagElement, ResourceStrings.Lookup(120771));
+					flagElement.Value = ResourceStrings.Lookup(120771);
 				}
 
 				// FirstOrDefault yields null when no child matches; the lookups below then receive
 				// a null container, and any resulting exception is caught and reported as a
 				// failure for this file and variant.
-				XElement container = Enumerable.FirstOrDefault(ChildElementsProvider.Invoke(AccountSession.Invoke(document)), (XElement _) => StringEqualityChecker.Call(AttributeReader.Invoke(_), SelfInstanceHolder007.Call(ResourceStrings.Lookup(211829))));
-				XElement targetNode = Enumerable.FirstOrDefault(ChildElementsProvider.Invoke(container), (XElement _) => StringEqualityChecker.Call(AttributeReader.Invoke(_), SelfInstanceHolder007.Call(ResourceStrings.Lookup(7206))));
-				XElement keyNode = Enumerable.FirstOrDefault(ChildElementsProvider.Invoke(container), (XElement _) => StringEqualityChecker.Call(AttributeReader.Invoke(_), SelfInstanceHolder007.Call(ResourceStrings.Lookup(120780))));
-				XElement valueNode = Enumerable.FirstOrDefault(ChildElementsProvider.Invoke(container), (XElement _) => StringEqualityChecker.Call(AttributeReader.Invoke(_), SelfInstanceHolder007.Call(ResourceStrings.Lookup(120803))));
+				XElement container = Enumerable.FirstOrDefault(document.Root.Elements(), (XElement _) => _.Name == XName.Get(ResourceStrings.Lookup(211829)));
+				XElement targetNode = Enumerable.FirstOrDefault(container.Elements(), (XElement _) => _.Name == XName.Get(ResourceStrings.Lookup(7206)));
+				XElement keyNode = Enumerable.FirstOrDefault(container.Elements(), (XElement _) => _.Name == XName.Get(ResourceStrings.Lookup(120780)));
+				XElement valueNode = Enumerable.FirstOrDefault(container.Elements(), (XElement _) => _.Name == XName.Get(ResourceStrings.Lookup(120803)));
 				XElement selected = null;
 				// Each variant removes the two sections it does not keep and re-adds them as new
 				// elements under the same names, so the container keeps all three names but only
 				// one still holds content.
-				if (Davit.Call(variant, ResourceStrings.Lookup(120641)))
+				if (variant == ResourceStrings.Lookup(120641))
 				{
-					Holder0842.Invoke(keyNode);
-					Holder0842.Invoke(valueNode);
-					InstanceHolder73.Invoke(container, InstanceHolder0462.Call(SelfInstanceHolder007.Call(ResourceStrings.Lookup(120780))));
-					InstanceHolder73.Invoke(container, InstanceHolder0462.Call(SelfInstanceHolder007.Call(ResourceStrings.Lookup(120803))));
-					selected = InfoTip.Invoke(targetNode, SelfInstanceHolder007.Call(ResourceStrings.Lookup(95419)));
+					keyNode.Remove();
+					valueNode.Remove();
+					container.Add(new XElement(XName.Get(ResourceStrings.Lookup(120780))));
+					container.Add(new XElement(XName.Get(ResourceStrings.Lookup(120803))));
+					selected = targetNode.Element(XName.Get(ResourceStrings.Lookup(95419)));
 				}
-				else if (Davit.Call(variant, ResourceStrings.Lookup(120656)))
+				else if (variant == ResourceStrings.Lookup(120656))
 				{
-					Holder0842.Invoke(targetNode);
-					Holder0842.Invoke(valueNode);
-					InstanceHolder73.Invoke(container, InstanceHolder0462.Call(SelfInstanceHolder007.Call(ResourceStrings.Lookup(7206))));
-					InstanceHolder73.Invoke(container, InstanceHolder0462.Call(SelfInstanceHolder007.Call(ResourceStrings.Lookup(120803))));
-					selected = InfoTip.Invoke(keyNode, SelfInstanceHolder007.Call(ResourceStrings.Lookup(95419)));
+					targetNode.Remove();
+					valueNode.Remove();
+					container.Add(new XElement(XName.Get(ResourceStrings.Lookup(7206))));
+					container.Add(new XElement(XName.Get(ResourceStrings.Lookup(120803))));
+					selected = keyNode.Element(XName.Get(ResourceStrings.Lookup(95419)));
 				}
-				else if (Davit.Call(variant, ResourceStrings.Lookup(120669)))
+				else if (variant == ResourceStrings.Lookup(120669))
 				{
-					Holder0842.Invoke(keyNode);
-					Holder0842.Invoke(targetNode);
-					InstanceHolder73.Invoke(container, InstanceHolder0462.Call(SelfInstanceHolder007.Call(ResourceStrings.Lookup(7206))));
-					InstanceHolder73.Invoke(container, InstanceHolder0462.Call(SelfInstanceHolder007.Call(ResourceStrings.Lookup(120780))));
-					selected = InfoTip.Invoke(valueNode, SelfInstanceHolder007.Call(ResourceStrings.Lookup(95419)));
+					keyNode.Remove();
+					targetNode.Remove();
+					container.Add(new XElement(XName.Get(ResourceStrings.Lookup(7206))));
+					container.Add(new XElement(XName.Get(ResourceStrings.Lookup(120780))));
+					selected = valueNode.Element(XName.Get(ResourceStrings.Lookup(95419)));
 				}
 				// selected stays null when the variant matches none of the three names or the kept
 				// section lacks the looked-up child; the setting pass is then skipped.
 				if (selected != null)
 				{
-					foreach (XElement item in ChildElementsProvider.Invoke(selected))
+					foreach (XElement item in selected.Elements())
 					{
-						XElement settingElement = InfoTip.Invoke(item, SelfInstanceHolder007.Call(ResourceStrings.Lookup(120834)));
-						if (Davit.Call(((settingElement != null) ? Holder0772.Call(settingElement) : null), ResourceStrings.Lookup(120853)))
+						XElement settingElement = item.Element(XName.Get(ResourceStrings.Lookup(120834)));
+						if (((settingElement != null) ? settingElement.Value : null) == ResourceStrings.Lookup(120853))
 						{
-							ElementValueSetter.Invoke(settingElement, ResourceStrings.Lookup(120874));
+							settingElement.Value = ResourceStrings.Lookup(120874);
 						}
 					}
 				}
 
-				string outputPath = SingletonHolder93.Call(ExtensionChanger.Call(sourceDirectory, MessageFormatter2.Call(baseName, variant)), outputDirectory);
+				string outputPath = Path.Combine(Path.Combine(sourceDirectory, baseName + variant), outputDirectory);
 				// An empty output path records the file as Secondary and writes nothing.
-				if (EmptyStringChecker.Call(outputPath))
+				if (string.IsNullOrEmpty(outputPath))
 				{
-					ResultAdder.Invoke(results, new FileResult(filePath, FileResultKind.Secondary));
+					results.Add(new FileResult(filePath, FileResultKind.Secondary));
 				}
 				else
 				{
-					XmlWriterSettings settings = WriterSettingsFactory.Call();
-					VergeHolder.Invoke(settings, InstanceHolder042.Call());
-					DataKeys.Invoke(settings, true);
-					SingletonHolder0994.Invoke(document, BackupTask.Call(ResourceStrings.Lookup(120895), null, null));
-					XmlWriter xmlWriter = XmlWriterFactory.Call(outputPath, settings);
+					XmlWriterSettings settings = new XmlWriterSettings();
+					settings.Encoding = Encoding.UTF8;
+					settings.Indent = true;
+					document.Declaration = new XDeclaration(ResourceStrings.Lookup(120895), null, null);
+					XmlWriter xmlWriter = XmlWriter.Create(outputPath, settings);
 					try
 					{
-						Holder1002.Invoke(document, xmlWriter);
+						document.Save(xmlWriter);
 					}
 					finally
 					{
@@ -169,19 +171,19 @@ namespace MarketView
 						// released the file.
 						xmlWriter?.Dispose();
 					}
-					string[] lines = SingletonMarker077.Call(outputPath);
+					string[] lines = File.ReadAllLines(outputPath);
 					// The first line of the written file is replaced after saving, so whatever
 					// declaration the writer emitted is overwritten; the file is read back in full
 					// and rewritten once per variant.
 					lines[0] = ResourceStrings.Lookup(120902);
-					LineWriter.Call(outputPath, lines);
-					ResultAdder.Invoke(results, new FileResult(filePath, FileResultKind.Primary));
+					File.WriteAllLines(outputPath, lines);
+					results.Add(new FileResult(filePath, FileResultKind.Primary));
 				}
 			}
 			catch (Exception ex)
 			{
-				ErrorLogger.Call(ex, SingletonHolder1002.Call(ResourceStrings.Lookup(120945), filePath, ResourceStrings.Lookup(120968)));
-				ResultAdder.Invoke(results, new FileResult(filePath, FileResultKind.Tertiary));
+				ErrorLogger.Call(ex, ResourceStrings.Lookup(120945) + filePath + ResourceStrings.Lookup(120968));
+				results.Add(new FileResult(filePath, FileResultKind.Tertiary));
 			}
 		}
 	}
