@@ -42,12 +42,12 @@ namespace MarketView
             internal bool IsAggregationEligible(ChartViewModel2 viewModel) => viewModel.IsEligibleForAggregation;
 
             internal bool IsAbbreviationMatchFirst(ViewIndicator indicator) =>
-                StringEquality.Invoke(indicator.Abbreviation, ResourceStrings.Lookup(195779));
+                indicator.Abbreviation == ResourceStrings.Lookup(195779);
 
-            internal DateTime GetBarTime(IBar bar) => BarTimeHelper.Get(bar);
+            internal DateTime GetBarTime(IBar bar) => bar.StartTime;
 
             internal bool IsAbbreviationMatchSecond(ViewIndicator indicator) =>
-                StringEquality.Invoke(indicator.Abbreviation, ResourceStrings.Lookup(195779));
+                indicator.Abbreviation == ResourceStrings.Lookup(195779);
 
             internal ColumnLabelPair<int, int> CreateIntPair(int first, int second) => new ColumnLabelPair<int, int>(first, second);
 
@@ -64,7 +64,7 @@ namespace MarketView
             /// matches neither predicate.
             /// </summary>
             internal bool IsAvailableOutsideRegion(ViewIndicator indicator) =>
-                !indicator.IsUnavailable && ChartViewModel2.HasRegionGauge(indicator) && !RegionHelper.Invoke(indicator.Region);
+                !indicator.IsUnavailable && ChartViewModel2.HasRegionGauge(indicator) && !indicator.Region.IsRightRegion();
 
             internal Region GetIndicatorRegion(ViewIndicator indicator) => indicator.Region;
 
@@ -72,7 +72,7 @@ namespace MarketView
             /// This is the region-positive counterpart of IsAvailableOutsideRegion.
             /// </summary>
             internal bool IsAvailableInRegion(ViewIndicator indicator) =>
-                !indicator.IsUnavailable && ChartViewModel2.HasRegionGauge(indicator) && RegionHelper.Invoke(indicator.Region);
+                !indicator.IsUnavailable && ChartViewModel2.HasRegionGauge(indicator) && indicator.Region.IsRightRegion();
 
             internal Region GetIndicatorRegionCopy(ViewIndicator indicator) => indicator.Region;
 
@@ -111,7 +111,7 @@ namespace MarketView
             internal IEnumerable<ViewIndicatorItem> GetIndicatorItems(ViewIndicator indicator) => indicator.IndicatorItems;
 
             internal bool HasBaseAbbreviationLookup(ViewIndicatorItem item) =>
-                BaseAbbreviationHelper.Invoke(item.BaseAbbreviation, ResourceStrings.Lookup(106650));
+                item.BaseAbbreviation == ResourceStrings.Lookup(106650);
 
             internal bool GetShowProfitCalc(CustomLine2 line) => line.ShowProfitCalc;
 
@@ -126,31 +126,31 @@ namespace MarketView
             internal bool IsLicensedAndRelevantData(DataModel.Indicator indicator) =>
                 ViewIndicator.IsIndicatorLicensed(indicator) && ViewIndicator.IsIndicatorRelevant(indicator);
 
-            internal DateTime GetBarDate(IBar bar) => BarTimeHelper.Get(bar);
+            internal DateTime GetBarDate(IBar bar) => bar.StartTime;
 
             internal bool HasBaseAbbreviationB(ViewIndicator indicator) =>
-                BaseAbbreviationHelper.Invoke(indicator.BaseAbbreviation, ResourceStrings.Lookup(109092));
+                indicator.BaseAbbreviation == ResourceStrings.Lookup(109092);
 
             internal bool HasBaseAbbreviationC(ViewIndicator indicator) =>
-                BaseAbbreviationHelper.Invoke(indicator.BaseAbbreviation, ResourceStrings.Lookup(97829));
+                indicator.BaseAbbreviation == ResourceStrings.Lookup(97829);
 
             /// <summary>
             /// Only contract type 5 matches: continuous futures (the data layer has no option
             /// contract type).
             /// </summary>
-            internal bool IsContractTypeFive(DataModel.Symbol symbol) => SymbolHelper.Get(symbol) == ContractType.FutureContinuous;
+            internal bool IsContractTypeFive(DataModel.Symbol symbol) => symbol.ContractType == ContractType.FutureContinuous;
 
             internal bool HasBaseAbbreviationD(ViewIndicatorItem item) =>
-                BaseAbbreviationHelper.Invoke(item.BaseAbbreviation, ResourceStrings.Lookup(106650));
+                item.BaseAbbreviation == ResourceStrings.Lookup(106650);
 
-            internal bool IsIndicatorItemFlag(DataModel.IndicatorItem item) => IndicatorItemHelper.Get(item);
+            internal bool IsIndicatorItemFlag(DataModel.IndicatorItem item) => item.IsChart;
 
             internal DataModel.Entity GetViewModelObject(ViewIndicatorItem item) => item.ViewModelObject;
 
             internal bool IsChartItem(ViewIndicatorItem item) => item.IsChart;
 
             internal bool HasParameterAbbreviation(DataModel.IndicatorParameter parameter) =>
-                StringEquality.Invoke(ParameterHelper.Get(parameter), ResourceStrings.Lookup(214525));
+                parameter.Name == ResourceStrings.Lookup(214525);
 
             internal bool IsAISentiment(ViewIndicator indicator) => indicator.IsAISentiment;
 
@@ -158,22 +158,22 @@ namespace MarketView
 
             /// <summary>
             /// The order of checks decides the result. An empty name is always excluded, and the
-            /// two specific names are tested before the general excluded-name helper. Only a name
+            /// two specific names are tested before the general excluded-name check. Only a name
             /// that passes all of those falls through to the tree lookup. The count in Item2 is
             /// never read.
             /// </summary>
             internal bool IsExcludedNameCount(ValueTuple<string, int> pair)
             {
                 string name = pair.Item1;
-                if (EmptyStringHelper.Invoke(name))
+                if (string.IsNullOrEmpty(name))
                     return true;
-                if (StringEquality.Invoke(name, ResourceStrings.Lookup(214560)))
+                if (name == ResourceStrings.Lookup(214560))
                     return false;
                 // For this name the outcome depends only on the two prefix checks, not on the name
                 // itself. It is excluded only when neither prefix helper reports a match.
-                if (StringEquality.Invoke(name, ResourceStrings.Lookup(214577)))
+                if (name == ResourceStrings.Lookup(214577))
                     return !PrefixHelper.Invoke(ResourceStrings.Lookup(214608)) && !PrefixHelper.Invoke(ResourceStrings.Lookup(214655));
-                if (ExcludedNameHelper.Invoke(name))
+                if (name != null && (name.Contains("\\") || name.Contains(";")))
                     return false;
                 // Any remaining name is excluded exactly when no tree indicator exists for it.
                 return IndicatorHelpers.GetTreeIndicator(name) == null;
@@ -186,20 +186,20 @@ namespace MarketView
             internal int GetPairCount(ValueTuple<string, int> pair) => pair.Item2;
 
             internal bool HasBaseAbbreviationE(ViewIndicatorItem item) =>
-                StringEquality.Invoke(item.BaseAbbreviation, ResourceStrings.Lookup(213766));
+                item.BaseAbbreviation == ResourceStrings.Lookup(213766);
 
             internal bool HasBaseAbbreviationF(ViewIndicatorItem item) =>
-                StringEquality.Invoke(item.BaseAbbreviation, ResourceStrings.Lookup(213737));
+                item.BaseAbbreviation == ResourceStrings.Lookup(213737);
 
-            internal float GetStrikePriceValue(DataModel.OptionStrikePrice strikePrice) => StrikePriceHelper.Get(strikePrice);
+            internal float GetStrikePriceValue(DataModel.OptionStrikePrice strikePrice) => strikePrice.Price;
 
-            internal float GetStrikePriceValueCopy(DataModel.OptionStrikePrice strikePrice) => StrikePriceHelper.Get(strikePrice);
+            internal float GetStrikePriceValueCopy(DataModel.OptionStrikePrice strikePrice) => strikePrice.Price;
 
             internal bool HasAbbreviationG(ViewIndicatorItem item) =>
-                StringEquality.Invoke(item.BaseAbbreviation, ResourceStrings.Lookup(136845));
+                item.BaseAbbreviation == ResourceStrings.Lookup(136845);
 
             internal bool HasAbbreviationH(ViewIndicatorItem item) =>
-                StringEquality.Invoke(item.BaseAbbreviation, ResourceStrings.Lookup(136870));
+                item.BaseAbbreviation == ResourceStrings.Lookup(136870);
 
             /// <summary>
             /// Both conditions must hold: the indicator sits in the primary region and its
@@ -207,10 +207,10 @@ namespace MarketView
             /// does not qualify.
             /// </summary>
             internal bool IsRegionOneAbbreviationA(ViewIndicator indicator) =>
-                indicator.Region == Region.Primary && BaseAbbreviationHelper.Invoke(indicator.Abbreviation, ResourceStrings.Lookup(136644));
+                indicator.Region == Region.Primary && indicator.Abbreviation == ResourceStrings.Lookup(136644);
 
             internal bool IsRegionOneAbbreviationB(ViewIndicator indicator) =>
-                indicator.Region == Region.Primary && BaseAbbreviationHelper.Invoke(indicator.Abbreviation, ResourceStrings.Lookup(136661));
+                indicator.Region == Region.Primary && indicator.Abbreviation == ResourceStrings.Lookup(136661);
 
             /// <summary>
             /// NaN stands in for non-numeric values, so they still occupy a slot but compare false
@@ -221,56 +221,56 @@ namespace MarketView
             internal float GetNumericOrNaNCopy(ComputedValueHolder holder) => holder.IsNumber ? holder.NumericValue : float.NaN;
 
             internal bool IsRegionOneAbbreviationC(ViewIndicator indicator) =>
-                indicator.Region == Region.Primary && BaseAbbreviationHelper.Invoke(indicator.Abbreviation, ResourceStrings.Lookup(136629));
+                indicator.Region == Region.Primary && indicator.Abbreviation == ResourceStrings.Lookup(136629);
 
             internal float GetNumericOrNaNSecond(ComputedValueHolder holder) => holder.IsNumber ? holder.NumericValue : float.NaN;
 
             internal float GetNumericOrNaNThird(ComputedValueHolder holder) => holder.IsNumber ? holder.NumericValue : float.NaN;
 
             internal bool HasAbbreviationI(ViewIndicatorItem item) =>
-                StringEquality.Invoke(item.Abbreviation, ResourceStrings.Lookup(214708));
+                item.Abbreviation == ResourceStrings.Lookup(214708);
 
             internal bool HasAbbreviationJ(ViewIndicatorItem item) =>
-                StringEquality.Invoke(item.Abbreviation, ResourceStrings.Lookup(214731));
+                item.Abbreviation == ResourceStrings.Lookup(214731);
 
             internal bool HasTripleCrossPlaceholder(ViewIndicatorItem item) =>
-                TripleCrossHelper.Invoke(item.Abbreviation, BusinessServer.CalculateIndicator.TripleCrossPlaceHolderAbbreviation);
+                item.Abbreviation.Contains(BusinessServer.CalculateIndicator.TripleCrossPlaceHolderAbbreviation);
 
             /// <summary>
             /// This counts items sharing the abbreviation in the static per-period table, which
             /// every view model instance shares.
             /// </summary>
             internal int GetTripleCrossCount(ViewIndicatorItem item) =>
-                CountByAbbreviationHelper.Get(ChartViewModel2._tripliCrossItemsByPeriods, item.Abbreviation);
+                ChartViewModel2._tripliCrossItemsByPeriods[item.Abbreviation];
 
             internal bool IsNotBaseAbbreviationK(ViewIndicatorItem item) =>
-                !AbbreviationHelper.Get(item.Abbreviation, ResourceStrings.Lookup(212401));
+                item.Abbreviation != ResourceStrings.Lookup(212401);
 
-            internal bool IsStrategyStepEnabled(StrategyStep step) => StrategyStepHelper.Invoke(StrategyStepLookup.Get(step));
+            internal bool IsStrategyStepEnabled(StrategyStep step) => step.StopLoss.IsNumber();
 
-            internal bool IsValueFlag(GaugeItem holder) => SingletonHolder10.Invoke(holder.Value);
+            internal bool IsValueFlag(GaugeItem holder) => holder.Value.IsNumber();
 
             internal bool HasAbbreviationL(ViewIndicatorItem item) =>
-                BaseAbbreviationHelper.Invoke(item.Abbreviation, ResourceStrings.Lookup(132627));
+                item.Abbreviation == ResourceStrings.Lookup(132627);
 
             internal bool HasAbbreviationM(ViewIndicatorItem item) =>
-                BaseAbbreviationHelper.Invoke(item.Abbreviation, ResourceStrings.Lookup(132517));
+                item.Abbreviation == ResourceStrings.Lookup(132517);
 
             internal bool IsNameMatchFirst(ViewIndicatorItem item) =>
-                NameHelper.Get(item.Abbreviation, ResourceStrings.Lookup(214756));
+                item.Abbreviation == ResourceStrings.Lookup(214756);
 
             internal bool IsNameMatchSecond(ViewIndicatorItem item) =>
-                NameHelper.Get(item.Abbreviation, ResourceStrings.Lookup(212401));
+                item.Abbreviation == ResourceStrings.Lookup(212401);
 
             internal bool HasAbbreviationN(ViewIndicatorItem item) =>
-                BaseAbbreviationHelper.Invoke(item.Abbreviation, ResourceStrings.Lookup(155869));
+                item.Abbreviation == ResourceStrings.Lookup(155869);
 
             internal bool HasAbbreviationO(ViewIndicatorItem item) =>
-                BaseAbbreviationHelper.Invoke(item.Abbreviation, ResourceStrings.Lookup(155920));
+                item.Abbreviation == ResourceStrings.Lookup(155920);
 
             internal bool GetIsIndexCompare(ViewIndicator indicator) => indicator.IsIndexCompare;
 
-            internal bool IsIndicatorItemFlagB(DataModel.IndicatorItem item) => IndicatorItemHelper.Get(item);
+            internal bool IsIndicatorItemFlagB(DataModel.IndicatorItem item) => item.IsChart;
 
             internal long GetIndicatorId(ViewIndicator indicator) => indicator.IndicatorId;
 
@@ -294,7 +294,7 @@ namespace MarketView
             internal bool HasRecommendedLookForward(ViewIndicator indicator)
             {
                 int? periods = indicator.RecommendedLookForwardPeriods;
-                return NullableIntHasValueHelper.Invoke(ref periods);
+                return periods.HasValue;
             }
 
             /// <summary>
@@ -304,7 +304,7 @@ namespace MarketView
             internal int GetRecommendedLookForward(ViewIndicator indicator)
             {
                 int? periods = indicator.RecommendedLookForwardPeriods;
-                return NullableIntValueHelper.Invoke(ref periods);
+                return periods.Value;
             }
 
             internal bool IsPredictedTrueRange(ViewIndicator indicator) => indicator.IsPredictedTrueRange();
@@ -318,7 +318,7 @@ namespace MarketView
             internal bool IsNotGaugeItem(ViewIndicatorItem item) => !item.IsGaugeItem;
 
             internal bool HasBaseAbbreviationG(ViewIndicator indicator) =>
-                BaseAbbreviationHelper.Invoke(indicator.BaseAbbreviation, ResourceStrings.Lookup(97829));
+                indicator.BaseAbbreviation == ResourceStrings.Lookup(97829);
 
             internal bool IsCompareItem(ViewIndicatorItem item) => ChartViewModel2.IsCompareItem(item);
 
@@ -338,8 +338,8 @@ namespace MarketView
                     return false;
                 // Items that match the first lookup are dropped, except the one abbreviation
                 // compared for exact equality, which goes on to the later checks.
-                if (IncludedItemHelper.Get(item.Abbreviation, ResourceStrings.Lookup(73103)) &&
-                    !StringEquality.Invoke(item.Abbreviation, ResourceStrings.Lookup(160613)))
+                if (item.Abbreviation.StartsWith(ResourceStrings.Lookup(73103)) &&
+                    item.Abbreviation != ResourceStrings.Lookup(160613))
                     return false;
                 // A negative SeriesIndex is accepted only for the two listed abbreviations. Any
                 // other item without a series index is rejected.
@@ -354,7 +354,7 @@ namespace MarketView
             internal MenuIndicator CreateMenuEntry(ViewIndicatorItem item) =>
                 new MenuIndicator { Name = item.IndicatorMenuLabel, Indicator = item };
 
-            internal string GetBarRangeName(BarRange range) => EnumNameHelper.Invoke(range);
+            internal string GetBarRangeName(BarRange range) => range.ToString();
 
             internal bool IsCustomLineKindZero(CustomLine2 line) => line.Kind == CustomLineKind.Horizontal;
 
@@ -368,12 +368,12 @@ namespace MarketView
             /// </summary>
             internal bool IsLineEntityCheck(DataModel.Entity entity)
             {
-                if (entity is DataModel.Line line && !LineEntityHelper.Invoke(LineHelper.Get(line)))
-                    return LineStatusHelper.HasStyleKeyPrefix(LineHelper.Get(line));
+                if (entity is DataModel.Line line && !string.IsNullOrEmpty(line.Style))
+                    return line.Style.HasStyleKeyPrefix();
                 return true;
             }
 
-            internal bool IsNotSeparatorChar(char character) => !SeparatorHelper.Invoke(character);
+            internal bool IsNotSeparatorChar(char character) => !char.IsSeparator(character);
 
             /// <summary>
             /// The result stays null when the lookup finds no source, or when the source's
@@ -383,18 +383,18 @@ namespace MarketView
             internal bool IsLineNotOutdated(DataModel.Line line)
             {
                 ValueTuple<DataModel.Indicator, DataModel.IndicatorItem>? source =
-                    LookupHelper.Get(IndicatorSourceHelper.Invoke(), LineItemHelper.Get(line));
+                    IndicatorManager.Instance.GetIndicatorByKey(line.ItemKey);
                 bool? result = null;
-                if (NullableHelper.Invoke(ref source))
+                if (source.HasValue)
                 {
-                    DataModel.IndicatorItem item = NullableTupleHelper.Invoke(ref source).Item2;
+                    DataModel.IndicatorItem item = source.Value.Item2;
                     if (item != null)
-                        result = !IndicatorItemHelper.Invoke(item);
+                        result = !item.IsChart;
                 }
-                return NullableBoolHelper.Invoke(ref result);
+                return result.GetValueOrDefault();
             }
 
-            internal DateTime GetBarDateCopy(IBar bar) => BarTimeHelper.Get(bar);
+            internal DateTime GetBarDateCopy(IBar bar) => bar.StartTime;
 
             internal bool IsNotLookForwardBarCopy(IBar bar) => !(bar is DataModel.LookForwardBar);
         }
@@ -430,7 +430,7 @@ namespace MarketView
             public string HotKey;
 
             internal bool MatchesHotKey(TreeViewIndicator indicator) =>
-                BaseAbbreviationHelper.Invoke(ViewIndicator.GetHotKey(indicator.Abbreviation, ViewKind.Chart), HotKey);
+                ViewIndicator.GetHotKey(indicator.Abbreviation, ViewKind.Chart) == HotKey;
         }
     }
 }
