@@ -3,12 +3,14 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
+using BusinessServer;
 using DataModel;
 using ModelView;
 using ModelView.Models;
 using ModelView.ViewModels;
 using Shared;
 using Utility.Helpers;
+using Utility.Logging;
 #nullable enable
  
 namespace MarketView
@@ -25,13 +27,13 @@ namespace MarketView
             var snappedDateTime = dateTime;
             if (Duration == BarDuration.Day)
             {
-                if (!InstanceHolder20.Invoke(Symbol.Market))
+                if (!Symbol.Market.EverydayTrading)
                 {
-                    // The loop runs only for daily bars on markets where InstanceHolder20 returns
+                    // The loop runs only for daily bars on markets where EverydayTrading is
                     // false; other bar sizes keep their time of day untouched.
                     while (snappedDateTime.DayOfWeek == DayOfWeek.Saturday ||
                            snappedDateTime.DayOfWeek == DayOfWeek.Sunday ||
-                           InputSettings.Invoke(exchange).Contains(snappedDateTime.Date))
+                           exchange.Holidays.Contains(snappedDateTime.Date))
                     {
                         // Stepping from Date drops the time of day after the first move, so a
                         // snapped date is always midnight, while an unmoved date keeps its
@@ -53,11 +55,11 @@ namespace MarketView
             var snappedDateTime = dateTime;
             if (Duration == BarDuration.Day)
             {
-                if (!InstanceHolder20.Invoke(Symbol.Market))
+                if (!Symbol.Market.EverydayTrading)
                 {
                     while (snappedDateTime.DayOfWeek == DayOfWeek.Saturday ||
                            snappedDateTime.DayOfWeek == DayOfWeek.Sunday ||
-                           InputSettings.Invoke(exchange).Contains(snappedDateTime.Date))
+                           exchange.Holidays.Contains(snappedDateTime.Date))
                     {
                         // Same rule as PreviousTradingDay but moving forward; a run of weekend
                         // days and holidays is skipped in one pass.
@@ -73,7 +75,7 @@ namespace MarketView
             var bars = GetBarsForDuration();
             if (LinqHelper.IsNone<IBar>(bars))
             {
-                InstanceHolder132.Invoke(TextFormatter.Invoke(ResourceStrings.Lookup(164519), Symbol));
+                Log.Write(string.Format(ResourceStrings.Lookup(164519), Symbol));
                 // An empty list is returned, not null, so callers can iterate without a null
                 // check; the data bounds keep their previous values.
                 return bars;
@@ -81,14 +83,14 @@ namespace MarketView
             // Only reached for a non-empty list, so the index is at least zero and bars[0] and
             // bars[lastBarIndex] exist.
             lastBarIndex = bars.Count - 1;
-            DataBegin = SharedHolder0702.Invoke(bars[0]);
-            DataEnd = SharedHolder0702.Invoke(bars[lastBarIndex]);
+            DataBegin = bars[0].StartTime;
+            DataEnd = bars[lastBarIndex].StartTime;
             FirstPageEnd = ResolvePageEnd(Duration, Range, DataBegin);
             // FirstPageEnd is computed before the look-forward bars are appended, while
             // LastPageEnd is read afterwards, so the last page can reach into the look-forward
             // bars but DataEnd cannot.
-            JitterBuffer.Invoke(bars, FilterPBars(bars, LookForward));
-            LastPageEnd = SharedHolder0702.Invoke(bars[bars.Count - 1]);
+            bars.AddRange(FilterPBars(bars, LookForward));
+            LastPageEnd = bars[bars.Count - 1].StartTime;
             return bars;
         }
 
@@ -106,7 +108,7 @@ namespace MarketView
                 }
                 
                 var matchingValues = indicatorData.Where(FilterItemValue);
-                scope.Threshold = ValueOffsetHelper.Invoke(indicatorData, matchingValues.FirstOrDefault());
+                scope.Threshold = indicatorData.IndexOf(matchingValues.FirstOrDefault());
                 // Highlighted indices are kept only at or above the first matching value's offset
                 // and are rebased relative to it, so they index into the filtered list rather than
                 // the full series.
@@ -135,7 +137,7 @@ namespace MarketView
             {
                 var scope = new ComputedValueScope();
                 var visibleValues = column.Value.Where(FilterColumnValue);
-                scope.Limit = ValueOffsetHelper.Invoke(column.Value, visibleValues.FirstOrDefault());
+                scope.Limit = column.Value.IndexOf(visibleValues.FirstOrDefault());
                 CalculatedValuesByColumn[column.Key] = new CalculatedValues(visibleValues)
                 {
                     HighlightedIndices = column.Value.HighlightedIndices.Where(scope.IsAtOrAboveLimit).Select(scope.DistanceFromLimit).ToArray(),
@@ -149,7 +151,7 @@ namespace MarketView
                 CalculatedValuesByIndicator[entry.Key] = new PriceBarList(visibleBars);
             }
 
-            var text = SingletonHolder0642.Invoke(Range);
+            var text = Range.ToString();
             // Scroll text and notifications are raised only after every cache is rebuilt, so
             // bindings never read a half-updated page.
             UpdateScrollBarText(PageStart, PageEnd, text);
@@ -168,7 +170,7 @@ namespace MarketView
             // case a fixed EvergreenPrice text is shown instead.
             if (!ModelView.Models.ApplicationContext.Instance.Evergreen || ModelView.Models.ApplicationContext.Instance.ShowPrices)
             {
-                return MarketFormatter.Invoke(MarketFromSymbol(Symbol), SingletonHolder0364.Invoke(indicatorItem), value);
+                return MarketFormatter.Invoke(MarketFromSymbol(Symbol), indicatorItem.Format, value);
             }
             return ModelView.Models.ApplicationContext.Instance.EvergreenPrice;
         }
@@ -195,14 +197,14 @@ namespace MarketView
                     // A custom range keeps its width when moved: the span between CustomDateFrom
                     // and CustomDateTo is applied to the given start date, so a 10-day custom
                     // range starting from a new anchor still covers 10 days.
-                    return Gorse.Invoke(ref anchor, SingletonHolder1323.Invoke(from, CustomDateTo!.Value));
+                    return anchor.Add(from - CustomDateTo!.Value);
                 }
                 // With no start date the custom range begins at CustomDateFrom; a custom range
                 // requires CustomDateFrom and CustomDateTo to be set, otherwise the null-forgiving
                 // access throws.
                 return CustomDateFrom!.Value;
             }
-            return RangeCalculator.Invoke(duration, range, finalDate, startDate);
+            return BarHelper.GetRangeStartTime(duration, range, finalDate, startDate);
         }
 
         private DateTime ResolvePageEnd(BarDuration duration, BarRange range, DateTime pageStart)
@@ -212,11 +214,11 @@ namespace MarketView
                 var to = CustomDateTo!.Value;
                 // The page end follows from the page start plus the span between the custom To and
                 // From dates, so every custom page has the same length as the chosen custom range.
-                return Gorse.Invoke(ref pageStart, SingletonHolder1323.Invoke(to, CustomDateFrom!.Value));
+                return pageStart.Add(to - CustomDateFrom!.Value);
             }
             // Non-custom ranges read the Range property rather than the range parameter, so the
             // two are expected to agree.
-            return Holder1233.Invoke(duration, Range, pageStart);
+            return BarHelper.GetRangeEndTime(duration, Range, pageStart);
         }
 
         internal Task ApplyTemplateAsync2(Template template)
@@ -262,7 +264,7 @@ namespace MarketView
         private List<IBar> GetBarsForDuration(BarDuration? duration = null)
         {
             var barsData = duration.HasValue ? GetBarsData(duration.Value) : GetBarsData(Duration);
-            var list = barsData == null ? null : BarsDataHelper.Invoke(barsData)?.ToList();
+            var list = barsData == null ? null : barsData.Bars?.ToList();
             // A missing duration or a helper that returns null both yield an empty list, never
             // null.
             return list ?? new List<IBar>();
@@ -291,14 +293,14 @@ namespace MarketView
 
         private void ReloadIndicators(bool force)
         {
-            var chartIndicators = SingletonHolder1346.Invoke(ChartModelView);
+            var chartIndicators = ChartModelView.GetIndicators();
             // When no relevant data indicator exists and the template check fails, a default
             // registration runs before the indicators are rebuilt.
             if (LinqHelper.IsNone<Indicator>(chartIndicators.Where(DelegateCache.Instance.IsRelevantDataIndicator)))
             {
-                if (!TemplateChecker.Invoke(ChartModelView))
+                if (!ChartModelView.IsNoneTemplate)
                 {
-                    ChartRegistrar.Invoke(SingletonHolder503.Invoke(), ChartModelView);
+                    DataMgr.StandardTemplate.ApplyTemplateToView(ChartModelView);
                 }
             }
             foreach (var rangeSet in regionCache.Values)
@@ -308,7 +310,7 @@ namespace MarketView
             // Region sets are reset and the model cleared before recreation, so indicators are not
             // duplicated on reload.
             ChartModel.ClearIndicatorsAndItems();
-            foreach (var item in SingletonHolder1346.Invoke(ChartModelView).Where(DelegateCache.Instance.IsLicensedAndRelevantData).ToList())
+            foreach (var item in ChartModelView.GetIndicators().Where(DelegateCache.Instance.IsLicensedAndRelevantData).ToList())
             {
                 CreateViewIndicator(item, -1);
             }
