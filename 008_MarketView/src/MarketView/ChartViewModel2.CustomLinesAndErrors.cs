@@ -29,7 +29,7 @@ namespace MarketView
         /// </summary>
         internal System.Collections.Generic.List<DataModel.Annotation> GetAnnotationsForRegion(Shared.Region region)
         {
-            var annotations = InstanceHolder68.Invoke(ChartModelView);
+            var annotations = ChartModelView.GetAnnotations();
             return System.Linq.Enumerable.ToList(System.Linq.Enumerable.Where(annotations, a => a.Region == (int)region));
         }
 
@@ -43,7 +43,7 @@ namespace MarketView
             {
                 return System.Array.Empty<DataModel.RiskManagement>();
             }
-            return RiskManagementReader.Invoke(ChartModelView);
+            return ChartModelView.GetRiskManagementTools();
         }
 
         /// <summary>
@@ -52,7 +52,7 @@ namespace MarketView
         /// </summary>
         internal System.Collections.Generic.List<DataModel.Annotation> GetAllAnnotations()
         {
-            return System.Linq.Enumerable.ToList(InstanceHolder68.Invoke(ChartModelView));
+            return System.Linq.Enumerable.ToList(ChartModelView.GetAnnotations());
         }
 
         /// <summary>
@@ -127,10 +127,10 @@ namespace MarketView
             // Iterates over a snapshot because removal changes CustomLines.
             foreach (var line in System.Linq.Enumerable.ToList(CustomLines))
             {
-                var isRemoved = CustomLineRemover.Invoke(ChartModel.CustomLines, line);
+                var isRemoved = ChartModel.CustomLines.Remove(line);
                 RaiseCustomLineDeleted(line);
             }
-            bool isRiskManagement = ChartStateProbe.Invoke(ChartModelView);
+            bool isRiskManagement = ChartModelView.ClearLines();
             // Each incoming line is initialized and attached before it is matched, so the match
             // and the copy see its attached state.
             foreach (var line2 in lines)
@@ -163,7 +163,7 @@ namespace MarketView
                         ConvertValueFunc = line2.ConvertValueFunc,
                         ConvertDateTimeFunc = line2.ConvertDateTimeFunc
                     };
-                    GridLayouts.Invoke(ChartModel.CustomLines, customLine);
+                    ChartModel.CustomLines.Add(customLine);
                 }
                 RaiseCustomLineDeleted(customLine);
             }
@@ -180,7 +180,7 @@ namespace MarketView
         internal void SetIndicatorPlacement(string id, long epoch, string value, Shared.AxisType axis, Shared.Region region)
         {
             // The call is ignored unless the id is this chart's own Id (the chart the legend was dragged in).
-            if (NameComparer.Call(id, Id))
+            if (id != Id)
             {
                 return;
             }
@@ -342,7 +342,7 @@ namespace MarketView
                     CanRetryErrorData = true;
                     if (error is Shared.BarDataMissingException)
                     {
-                        DataRetrievalError = ExceptionMessageGetter.Invoke(ExceptionMessageExtractor.Invoke(error));
+                        DataRetrievalError = error.GetBaseException().Message;
                     }
                     else
                     {
@@ -362,7 +362,7 @@ namespace MarketView
             get
             {
                 // Adding a custom line can be reset only while an add is in progress.
-                if (SharedHolder068.Call(ref addingLineKind))
+                if (addingLineKind.HasValue)
                 {
                     return canResetAdding;
                 }
@@ -375,7 +375,7 @@ namespace MarketView
             get
             {
                 // When no add is in progress, holding the left Ctrl key counts as adding a line.
-                if (!SharedHolder068.Call(ref addingLineKind))
+                if (!addingLineKind.HasValue)
                 {
                     return KeyboardModifierState.Instance.LeftCtrl;
                 }
@@ -390,9 +390,9 @@ namespace MarketView
                 // Returns true when a free line is being added. When no add is in progress it
                 // falls back to the left Ctrl state. When a different kind is being added it
                 // returns false.
-                if (!(InputTokens.Call(ref addingLineKind) == Shared.CustomLineKind.Free & SharedHolder068.Call(ref addingLineKind)))
+                if (!(addingLineKind.GetValueOrDefault() == Shared.CustomLineKind.Free & addingLineKind.HasValue))
                 {
-                    if (!SharedHolder068.Call(ref addingLineKind))
+                    if (!addingLineKind.HasValue)
                     {
                         return KeyboardModifierState.Instance.LeftCtrl;
                     }
@@ -410,7 +410,7 @@ namespace MarketView
         {
             get
             {
-                return (InputTokens.Call(ref addingLineKind) == Shared.CustomLineKind.Vertical) & SharedHolder068.Call(ref addingLineKind);
+                return (addingLineKind.GetValueOrDefault() == Shared.CustomLineKind.Vertical) & addingLineKind.HasValue;
             }
             set
             {
@@ -422,7 +422,7 @@ namespace MarketView
         {
             get
             {
-                return (InputTokens.Call(ref addingLineKind) == Shared.CustomLineKind.Horizontal) & SharedHolder068.Call(ref addingLineKind);
+                return (addingLineKind.GetValueOrDefault() == Shared.CustomLineKind.Horizontal) & addingLineKind.HasValue;
             }
             set
             {
