@@ -11,12 +11,12 @@ namespace MarketView
         #region Methods
 
         /// <summary>
-        /// Adds the indicator named by a periodic result to the chart. Names matched by
-        /// ExcludedNameHelper load saved settings instead and add nothing.
+        /// Adds the indicator named by a periodic result to the chart. Names holding a
+        /// backslash or a semicolon load saved settings instead and add nothing.
         /// </summary>
         public async Task AddIndicatorFromPeriodicResult(string indicatorName)
         {
-            if (ExcludedNameHelper.IsMatch(indicatorName))
+            if (indicatorName != null && (indicatorName.Contains("\\") || indicatorName.Contains(";")))
             {
                 await this.LoadSettingsAsync(indicatorName);
                 return;
@@ -90,9 +90,9 @@ namespace MarketView
 
             internal bool MatchesLine(DataModel.Line a)
             {
-                // Two lines match when LineItemHelper gives the same value for both, even if they
+                // Two lines match when their ItemKey is the same, even if they
                 // are different objects.
-                return LineItemHelper.Get(a) == LineItemHelper.Get(Line);
+                return a.ItemKey == Line.ItemKey;
             }
         }
 
@@ -113,9 +113,9 @@ namespace MarketView
 
             internal bool IsAnnotationInRegion(DataModel.Annotation a)
             {
-                // The annotation's stored form setting is compared with the region's integer
+                // The annotation's stored region is compared with the region's integer
                 // value, so the two must use the same numbering.
-                return FormSettings.Get(a) == (int)Region;
+                return a.Region == (int)Region;
             }
         }
 
@@ -201,11 +201,11 @@ namespace MarketView
             internal bool MatchesRiskManagement(DataModel.RiskManagement a)
             {
                 // A risk-management entry matches only when all five keys are equal.
-                return RestoreTask.Get(a) == RestoreTask.Get(RiskManagement)
-                    && SlotIndigoOrbit.Get(a) == SlotIndigoOrbit.Get(RiskManagement)
-                    && TarnHolder.Get(a) == TarnHolder.Get(RiskManagement)
-                    && SingletonHolder47.Get(a) == SingletonHolder47.Get(RiskManagement)
-                    && SingletonHolder1273.Get(a) == SingletonHolder1273.Get(RiskManagement);
+                return a.Date == RiskManagement.Date
+                    && a.Days == RiskManagement.Days
+                    && a.BaseValue == RiskManagement.BaseValue
+                    && a.HighValue == RiskManagement.HighValue
+                    && a.LowValue == RiskManagement.LowValue;
             }
         }
 
