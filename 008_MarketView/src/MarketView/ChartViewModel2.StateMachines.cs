@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
+using BusinessServer;
 using ModelView;
 using ModelView.Models;
 using ModelView.Services;
@@ -121,7 +122,7 @@ namespace MarketView
                         catch (Shared.UnknownFormulaException ex)
                         {
                             ErrorLogger.Log(ex, ResourceStrings.Lookup(215016));
-                            new MessageService().ShowError(ExceptionMessageGetter.Get(ex));
+                            new MessageService().ShowError(ex.Message);
                         }
                         catch (Exception ex)
                         {
@@ -134,7 +135,7 @@ namespace MarketView
                         // await leaves the state at 0.
                         if (currentState < 0)
                         {
-                            ViewLogger.Write();
+                            Log.Flush();
                         }
                     }
                 }
@@ -298,8 +299,8 @@ namespace MarketView
                             // A null template is allowed and produces a null name in the log
                             // message. ApplyTemplateAsync still receives the null template.
                             string templateName = template == null ? null : template.Name;
-                            InstanceHolder132.Write(MessageFormatter2.Concat(prefix, templateName));
-                            SingletonHolder92.Set(chart.ChartModelView, false);
+                            Log.Write(prefix + templateName);
+                            chart.ChartModelView.IsDirty = false;
                             // Any failure from applying the template is logged and shown to the
                             // user here, so the returned task normally completes successfully.
                             taskAwaiter = chart.ApplyTemplateAsync(template).GetAwaiter();
@@ -325,7 +326,7 @@ namespace MarketView
                     {
                         string prefix = ResourceStrings.Lookup(215255);
                         string templateName = template == null ? null : template.Name;
-                        ErrorLogger.Log(ex, SingletonHolder1002.Concat(prefix, templateName, ResourceStrings.Lookup(4503)));
+                        ErrorLogger.Log(ex, prefix + templateName + ResourceStrings.Lookup(4503));
                         new MessageService().ShowError(ResourceStrings.Lookup(215304));
                     }
                 }
@@ -366,17 +367,17 @@ namespace MarketView
                     if (currentState != 0)
                     {
                         ViewMarket market = null;
-                        long symbolId = SlotBravoDock.ToLong(symbolKey);
+                        long symbolId = Convert.ToInt64(symbolKey);
                         // A zero id is treated as unparsed or missing, so no symbol lookup is
                         // made.
                         if (symbolId != 0L)
                         {
                             // The lookup takes the first symbol whose id matches. No match leaves
                             // market null.
-                            DataModel.Symbol symbol = Jackstay.Filter(Oakum.GetSymbols(), ValueHelper.AsList(symbolId)).FirstOrDefault();
+                            DataModel.Symbol symbol = DataMgr.Instance.GetSymbols(ValueHelper.AsList(symbolId)).FirstOrDefault();
                             if (symbol != null)
                             {
-                                market = ViewMarket.Create(SymbolMarketConverter.Convert(symbol), false);
+                                market = ViewMarket.Create(symbol.MarketId, false);
                             }
                         }
                         // An unknown key ends the call silently, with no view opened and no error
