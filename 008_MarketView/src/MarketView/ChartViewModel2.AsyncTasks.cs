@@ -1,9 +1,11 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using BusinessServer;
 using ModelView.Models;
 using ModelView.ViewModels;
 using Shared;
+using Utility.Messaging;
 
 namespace MarketView
 {
@@ -43,7 +45,7 @@ namespace MarketView
                 RemoveFromChart(indicator);
             }
 
-            SlotKeplerGate.Invoke(ChartModelView);
+            ChartModelView.ClearIndicators();
             await ApplyIndicatorsAsync(ordered, IndicatorOperation.Low);
         }
 
@@ -58,7 +60,7 @@ namespace MarketView
             Contract = new ViewContract(symbol);
             // Uses the Symbol property, not the symbol argument, so it relies on setting Contract
             // first.
-            exchange = ExchangeResolver.Invoke(SingletonHolder63.Get(), DataModes.Invoke(MarketFromSymbol(Symbol)));
+            exchange = DataMgr.Instance.Exchange(MarketFromSymbol(Symbol).ExchangeId);
 
             // Copy the matching lines first, because removing from CustomLines while enumerating
             // it would throw.
@@ -69,7 +71,7 @@ namespace MarketView
 
             RaiseStateChanged();
             ClearRiskManagements();
-            FathomHolder.Invoke(chart, symbol.Symbol);
+            chart.Symbol = symbol.Symbol;
             ClearBarCache();
 
             // Reinitialize after the bar cache is cleared so data loads for the new symbol, then
@@ -82,12 +84,12 @@ namespace MarketView
 
         private async Task ReloadTemplateAsync()
         {
-            TemplateViewLoader.Invoke(SingletonMarker048.Get(), SingletonHolder503.Get(), new ViewType[1]);
-            IndicatorTreeBuilder.LoadTemplateIndicators(SingletonHolder503.Get(), new ViewType[1]);
+            TemplateViewLoader.Invoke(TemplateManager.Instance, DataMgr.StandardTemplate, new ViewType[1]);
+            IndicatorTreeBuilder.LoadTemplateIndicators(DataMgr.StandardTemplate, new ViewType[1]);
 
-            await ApplyTemplateAsync2(SingletonHolder503.Get());
+            await ApplyTemplateAsync2(DataMgr.StandardTemplate);
 
-            SharedHolder0312.Get().Send(new TemplateChangedMessage(SingletonHolder503.Get()));
+            Messenger.Default.Send(new TemplateChangedMessage(DataMgr.StandardTemplate));
         }
 
         private async Task GoOnlineAsync()
