@@ -234,7 +234,7 @@ namespace MarketView
             {
                 // The line name is the indicator plus the item name, the same key used for the
                 // chart lookup and for the new line's abbreviation.
-                var itemName = IndicatorItemNameBuilder.Execute(indicator.Indicator, viewIndicatorItem.IndicatorItem);
+                var itemName = indicator.Indicator.FullAbbreviation(viewIndicatorItem.IndicatorItem);
 
                 var foundLine = ChartModel.FindLineByName(itemName);
 

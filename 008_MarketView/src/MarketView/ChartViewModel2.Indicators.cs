@@ -3,6 +3,7 @@ namespace MarketView
     using System;
     using System.Linq;
     using System.Collections.Generic;
+    using DataModel;
     using Shared;
     using static BusinessServer.CalculateIndicator;
     using Utility.Helpers;
@@ -146,12 +147,12 @@ namespace MarketView
                     // Any other start is used as given.
                     if(adjustedStart == DateTime.MinValue)
                     {
-                        adjustedStart = BarHelper.GetLookbackDate(adjustedStart, Duration, indicator.LookbackPeriods, exchange, InstanceHolder20.Invoke(Symbol.Market));
+                        adjustedStart = BarHelper.GetLookbackDate(adjustedStart, Duration, indicator.LookbackPeriods, exchange, Symbol.Market.EverydayTrading);
                     }
 
                     var filteredBars = intradayBars.Where(o => o.StartTime >= adjustedStart).ToList();
 
-                    var result = BusinessServer.CalculateIndicator.Calculate(filteredBars, Symbol.Symbol, InstanceHolder20.Invoke(Symbol.Market), filteredBars, intradayBarsForwarded, indicator.Indicator, false, FindIndicator, candlestickPatterns);
+                    var result = BusinessServer.CalculateIndicator.Calculate(filteredBars, Symbol.Symbol, Symbol.Market.EverydayTrading, filteredBars, intradayBarsForwarded, indicator.Indicator, false, FindIndicator, candlestickPatterns);
                     values = result.Item1;
                     nativeFormat = result.Item2;
 
@@ -171,7 +172,7 @@ namespace MarketView
                 }
                 else
                 {
-                    var result = BusinessServer.CalculateIndicator.Calculate(intradayBars, Symbol.Symbol, InstanceHolder20.Invoke(Symbol.Market), intradayBars, intradayBarsForwarded, indicator.Indicator, false, FindIndicator, candlestickPatterns);
+                    var result = BusinessServer.CalculateIndicator.Calculate(intradayBars, Symbol.Symbol, Symbol.Market.EverydayTrading, intradayBars, intradayBarsForwarded, indicator.Indicator, false, FindIndicator, candlestickPatterns);
                     values = result.Item1;
                     nativeFormat = result.Item2;
                 } 
@@ -310,7 +311,7 @@ namespace MarketView
             // Only active model items become view items.
             foreach(var indicatorItem in indicatorModelObject.GetIndicatorItems().Where(o => o.Include != false))
             {
-                var existingKey = IndicatorItemNameBuilder.Execute(indicatorModelObject, indicatorItem);
+                var existingKey = indicatorModelObject.FullAbbreviation(indicatorItem);
                 var existingLine = ChartModelView.GetLine(existingKey);
 
                 var existingViewIndicatorItem = CreateViewIndicatorItem(indicatorItem, existingLine, viewIndicator);
