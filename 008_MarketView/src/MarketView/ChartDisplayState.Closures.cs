@@ -341,7 +341,7 @@ namespace MarketView
             internal void ApplyFormFilter(ModelView.ViewModels.IntelliScanViewModel a, ref FilterUpdateArgs b)
             {
                 b.Owner.BuildGridFilter(SingletonHolder773.cf74c20d2d15aa6583d86c62ec355a958(b.Owner.gridFilter), cb62ba8cc8ef887e34e8a7665a6aef2d3.c70d591113923c0909dd60fc40278639d(SelfInstanceHolder073.cf74c20d2d15aa6583d86c62ec355a958(b.Owner.gridFilter), false), SingletonHolder0582.cf74c20d2d15aa6583d86c62ec355a958(b.Owner.gridFilter));
-                a.cdf8e8ec3280b07a37dac962c14dd38a1(b.Owner.gridFilter);
+                a.ApplyTemplateFilters(b.Owner.gridFilter);
                 a.ShowFilter = b.Owner.isSynced;
                 // The labels come from the captured IntelliScanViewModel, not from the view model
                 // passed in, so every scan view receives the same label list.

@@ -135,7 +135,7 @@ namespace ModelView.ViewModels
         /// <summary>
         /// Takes a template's filters: the record filters, the form filter and its use.
         /// </summary>
-        internal void cdf8e8ec3280b07a37dac962c14dd38a1(GridFilterData data)
+        internal void ApplyTemplateFilters(GridFilterData data)
         {
             SetGridFilterData(data);
             ApplyFormFilter(recordFilter.FormFilter, recordFilter.UseFormFilter);
