@@ -56,14 +56,14 @@ namespace MarketView
             // the reads below always have values to find.
             if
             (
-                StyleExtensions.IsRawStyleText(Holder004.Invoke(indicatorLine))
+                StyleExtensions.IsRawStyleText(indicatorLine.Style)
             )
             {
                 style
                     =
                     StyleExtensions.ParseStyleText
                     (
-                        Holder004.Invoke(line),
+                        line.Style,
                         baseStyle
                     )
                     ?? baseStyle;
@@ -74,37 +74,33 @@ namespace MarketView
                     =
                     new Style
                     (
-                        SingletonHolder110.Invoke(baseStyle)
+                        baseStyle.TargetType
                     );
                 // The setters below copy colour, thickness, opacity and dash array from the base
                 // onto the new style. This way they are stored explicitly and carried into the
                 // serialized text later.
-                KilnHolder.Invoke(style, baseStyle);
+                style.BasedOn = baseStyle;
                 
-                InstanceHolder04.Invoke
+                style.Setters.Add
                 (
-                    SingletonHolder0203.Invoke(style),
                     new Setter(SwingSeries.BrushProperty, new SolidColorBrush(StyleExtensions.GetStyleColor(baseStyle, SwingSeries.BrushProperty)))
                 );
-                InstanceHolder04.Invoke
+                style.Setters.Add
                 (
-                    SingletonHolder0203.Invoke(style),
                     new Setter(SwingSeries.ThicknessProperty, StyleExtensions.GetStyleDouble(baseStyle, SwingSeries.ThicknessProperty))
                 );
-                InstanceHolder04.Invoke
+                style.Setters.Add
                 (
-                    SingletonHolder0203.Invoke(style),
                     new Setter(SwingSeries.OpacityProperty, StyleExtensions.GetStyleDouble(baseStyle, SwingSeries.OpacityProperty))
                 );
-                InstanceHolder04.Invoke(
-                    SingletonHolder0203.Invoke(style),
+                style.Setters.Add(
                     new Setter(
                         SwingSeries.DashArrayProperty,
                         StyleExtensions.GetStyleValue<DoubleCollection>
                         (
                             baseStyle,
                             SwingSeries.DashArrayProperty,
-                            Holder68.Call(typeof(SwingSeries).TypeHandle)
+                            typeof(SwingSeries)
                         )
                     )
                 );
@@ -117,7 +113,7 @@ namespace MarketView
                 =
                 StyleExtensions.GetStyleColor(style, Series.BrushProperty);
             lineType
-                    = StyleExtensions.GetLineType(StyleExtensions.GetStyleValue<DoubleCollection>(style, Series.DashArrayProperty, Holder68.Call(typeof(SwingSeries).TypeHandle)));
+                    = StyleExtensions.GetLineType(StyleExtensions.GetStyleValue<DoubleCollection>(style, Series.DashArrayProperty, typeof(SwingSeries)));
             thickness
                 = (ModelView.Models.LineSize)(int)StyleExtensions.GetStyleDouble(style, Series.ThicknessProperty);
             opacity
@@ -146,7 +142,7 @@ namespace MarketView
                 // Only 1, 2 or 3 zones are accepted. Zero and negative values throw before any
                 // state changes.
                 if (value <= 0 || value > 3)
-                    throw SingletonHolder1107.Call(ResourceStrings.Lookup(169217));
+                    throw new ArgumentException(ResourceStrings.Lookup(169217));
 
                 // Setting the same value does nothing: no rebuild, no change flag and no
                 // notification.
@@ -195,7 +191,7 @@ namespace MarketView
             }
             set
             {
-                if (ColorEquality.Call(value, brush))
+                if (value != brush)
                 {
                     brush = value;
                     ApplyStyle();
@@ -218,7 +214,7 @@ namespace MarketView
                 // The allowed range is 0 through 30 inclusive. It is checked on the integer value
                 // of the enum.
                 if ((int)value < 0 || (int)value > 30)
-                    throw SingletonHolder1107.Call(ResourceStrings.Lookup(130832));
+                    throw new ArgumentException(ResourceStrings.Lookup(130832));
 
                 if (value != thickness)
                 {
@@ -244,7 +240,7 @@ namespace MarketView
                 // Opacity must lie in 0..1 inclusive. The equality test below is exact, so a tiny
                 // floating difference still counts as a change.
                 if (value < 0 || value > 1)
-                    throw SingletonHolder1107.Call(ResourceStrings.Lookup(123998));
+                    throw new ArgumentException(ResourceStrings.Lookup(123998));
 
                 if (value != opacity)
                 {
@@ -296,37 +292,33 @@ namespace MarketView
             Style
                 previousBase
                     =
-                    Holder0862.Invoke(style);
+                    style.BasedOn;
             // A fresh style is built rather than editing the existing one, so setters from earlier
             // edits do not pile up.
-            style = StyleFactory.Call(SingletonHolder110.Invoke(style));
-            KilnHolder.Invoke(style, previousBase);
+            style = new Style(style.TargetType);
+            style.BasedOn = previousBase;
 
             Color
                 color
                     =
                     brush;
 
-            InstanceHolder04.Invoke
+            style.Setters.Add
             (
-                SingletonHolder0203.Invoke(style),
-                SetterFactory.Call(SwingSeries.BrushProperty, SolidBrushFactory.Call(color))
+                new Setter(SwingSeries.BrushProperty, new SolidColorBrush(color))
             );
-            InstanceHolder04.Invoke
+            style.Setters.Add
             (
-                SingletonHolder0203.Invoke(style),
-                SetterFactory.Call(SwingSeries.ThicknessProperty, (double)(int)thickness)
+                new Setter(SwingSeries.ThicknessProperty, (double)(int)thickness)
             );
-            InstanceHolder04.Invoke
+            style.Setters.Add
             (
-                SingletonHolder0203.Invoke(style),
-                SetterFactory.Call(SwingSeries.OpacityProperty, (double)opacity)
+                new Setter(SwingSeries.OpacityProperty, (double)opacity)
             );
 
             System.Windows.Media.DoubleCollection dashArray = StyleExtensions.CreateDashArray(lineType);
-            InstanceHolder04.Invoke(
-                    SingletonHolder0203.Invoke(style),
-                    SetterFactory.Call(
+            style.Setters.Add(
+                    new Setter(
                         SwingSeries.DashArrayProperty,
                         dashArray
                     )
@@ -334,10 +326,9 @@ namespace MarketView
             
             // Zones and point style are written on every rebuild, even when the last edit was to
             // another property. This keeps the stored style text complete.
-            InstanceHolder04.Invoke
+            style.Setters.Add
             (
-                SingletonHolder0203.Invoke(style),
-                SetterFactory.Call
+                new Setter
                 (
                     SwingSeries.NumberOfConfirmationZonesProperty,
                     numberOfConfirmationZones
@@ -345,10 +336,9 @@ namespace MarketView
             );
 
             
-            InstanceHolder04.Invoke
+            style.Setters.Add
             (
-                SingletonHolder0203.Invoke(style),
-                SetterFactory.Call
+                new Setter
                 (
                     SwingSeries.PointStyleProperty,
                     pointStyle
@@ -357,11 +347,7 @@ namespace MarketView
 
             // The text is serialized only after all setters are in place. Storing it earlier would
             // save an incomplete style with the line.
-            LineStyleStore.Invoke
-            (
-                line,
-                StyleExtensions.SerializeStyle(style)
-            );
+            line.Style = StyleExtensions.SerializeStyle(style);
 
             OnPropertyChanged(ResourceStrings.Lookup(122175));
         }
