@@ -37,7 +37,7 @@ namespace MarketView
 				pageStart = chartViewModel.PageStart;
 				pageEnd = chartViewModel.PageEnd;
 				lookForward = chartViewModel.LookForward;
-				maxRows = ChartModelIdConverter.Invoke(chartViewModel.ChartModelView);
+				maxRows = chartViewModel.ChartModelView.LookForwardPeriods;
 				layout = chartViewModel.Layout;
 				this.ApplyViewFont(chartViewModel.ChartModelView);
 			}
@@ -51,7 +51,7 @@ namespace MarketView
 					cachedIndicators = intelliScanViewModel.Indicators.Where(new Func<ViewIndicator, bool>(MatchesNamedIndicator)).ToList<ViewIndicator>();
 				}
 				this.BuildGroups<ViewIndicator>(intelliScanViewModel.Indicators.Where(new Func<ViewIndicator, bool>(MatchesUnnamedIndicator)), DelegateCache.Instance.CloneIndicatorForGrid, new Func<ViewIndicatorItem, bool>(IsIntelliscanItem), resetPropChangeHandler);
-				gridFilter = this.BuildGridFilter(SingletonHolder773.Invoke(intelliScanViewModel.RecordFilter), FormFilterFormatter.Invoke(intelliScanViewModel.FormFilter, false), intelliScanViewModel.UseFormFilter);
+				gridFilter = this.BuildGridFilter(intelliScanViewModel.RecordFilter.GridFilters, FormFilter.Serialize(intelliScanViewModel.FormFilter, false), intelliScanViewModel.UseFormFilter);
 				isSynced = intelliScanViewModel.ShowFilter;
 				IsGrid = true;
 				IsIntelliscan = true;
@@ -74,7 +74,7 @@ namespace MarketView
 				lookForward = gridViewModel.LookForwardPeriods;
 				// maxRows is only derived when the grid's view is a TimeSeriesView; otherwise it
 				// is cleared to null instead of keeping a previous value.
-				this.maxRows = ((gridViewModel.Model.View as TimeSeriesView != null) ? ChartModelIdConverter.Invoke(gridViewModel.Model.View as TimeSeriesView) : (int?)null);
+				this.maxRows = ((gridViewModel.Model.View as TimeSeriesView != null) ? (gridViewModel.Model.View as TimeSeriesView).LookForwardPeriods : (int?)null);
 				this.ApplyViewFont(gridViewModel.Model.View as DataModel.View);
 				this.ApplyGridFont(gridViewModel.Model.View as IGridView);
 			}
@@ -97,33 +97,33 @@ namespace MarketView
 				ChartViewModel2 sourceChart = this.source as ChartViewModel2;
 				if (sourceChart != null)
 				{
-					DataModel.Chart chart = (DataModel.Chart)ViewCreator.Invoke(template, ViewType.Chart);
-					templateIndicators = SingletonHolder1346.Invoke(chart).Select((DataModel.Indicator indicator) => new ViewIndicator(indicator)).ToList<ViewIndicator>();
-					this.AssignLines(templateIndicators, chart, InstanceHolder116.Invoke(template));
-					barRange = InstanceHolder0332.Invoke(chart);
-					barDuration = SingletonHolder1332.Invoke(chart);
+					DataModel.Chart chart = (DataModel.Chart)template.GetTemplateViewFor(ViewType.Chart);
+					templateIndicators = chart.GetIndicators().Select((DataModel.Indicator indicator) => new ViewIndicator(indicator)).ToList<ViewIndicator>();
+					this.AssignLines(templateIndicators, chart, template.IsSystemTemplate);
+					barRange = chart.Range;
+					barDuration = chart.Duration;
 					// Custom-range bars read their page bounds through different accessors than
 					// the other ranges, for both start and end.
 					if (barRange == BarRange.Custom)
 					{
-						pageStart = SingletonHolder35.Invoke(chart);
+						pageStart = chart.CustomDateFrom;
 					}
 					else
 					{
-						pageStart = PrismHolder.Invoke(chart);
+						pageStart = chart.DataBegin;
 					}
 					if (barRange == BarRange.Custom)
 					{
-						pageEnd = Holder1363.Invoke(chart);
+						pageEnd = chart.CustomDateTo;
 					}
 					else
 					{
-						pageEnd = InstanceHolder0412.Invoke(chart);
+						pageEnd = chart.DataEnd;
 					}
 					// A chart template with no stored look-forward value falls back to 1, whereas
 					// the history-grid branch below falls back to 0 through GetValueOrDefault.
-					this.lookForward = ChartModelIdConverter.Invoke(chart) ?? 1;
-					this.layout = SingletonHolder0794.Invoke(chart);
+					this.lookForward = chart.LookForwardPeriods ?? 1;
+					this.layout = chart.Layout;
 					this.ApplyViewFont(chart);
 				}
 				else
@@ -131,19 +131,19 @@ namespace MarketView
 					IntelliScanViewModel sourceScan = this.source as IntelliScanViewModel;
 					if (sourceScan != null)
 					{
-						IntelliScanGrid scanGrid = (IntelliScanGrid)ViewCreator.Invoke(template, ViewType.IntelliScanGrid);
+						IntelliScanGrid scanGrid = (IntelliScanGrid)template.GetTemplateViewFor(ViewType.IntelliScanGrid);
 						// Indicators hidden in the current scan view are kept in the list but
 						// marked unavailable rather than dropped.
-						templateIndicators = SingletonHolder108.Invoke(scanGrid).Select((DataModel.Indicator indicator) => new ViewIndicator(indicator)
+						templateIndicators = scanGrid.GetIndicators().Select((DataModel.Indicator indicator) => new ViewIndicator(indicator)
 						{
 							Available = !sourceScan.HiddenIndicators.Contains(indicator.Abbreviation)
 						}).ToList<ViewIndicator>();
 						this.ApplyIntelliScanColumns(templateIndicators, scanGrid);
-						List<GridFilterItem> gridFilterItems = GridColumnSource.Invoke(scanGrid).Select(DelegateCache.Instance.CreateGridFilter).WhereAssigned<GridFilterItem>().ToList<GridFilterItem>();
+						List<GridFilterItem> gridFilterItems = scanGrid.GetColumns().Select(DelegateCache.Instance.CreateGridFilter).WhereAssigned<GridFilterItem>().ToList<GridFilterItem>();
 						// The form filter is enabled exactly when the template's filter text is
-						// not empty by SingletonHolder432's test.
-						gridFilter = this.BuildGridFilter(gridFilterItems, GridFilterSource.Invoke(scanGrid), !SingletonHolder432.Invoke(GridFilterSource.Invoke(scanGrid)));
-						isSynced = SingletonHolder0723.Invoke(scanGrid);
+						// neither empty nor white space.
+						gridFilter = this.BuildGridFilter(gridFilterItems, scanGrid.FormFilter, !string.IsNullOrWhiteSpace(scanGrid.FormFilter));
+						isSynced = scanGrid.ShowFilter;
 						this.ApplyViewFont(scanGrid);
 						this.ApplyGridFont(scanGrid);
 					}
@@ -152,31 +152,31 @@ namespace MarketView
 						GridViewModel sourceGrid = this.source as GridViewModel;
 						if (sourceGrid != null)
 						{
-							HistoryGrid historyGrid = (HistoryGrid)ViewCreator.Invoke(template, ViewType.HistoryGrid);
-							templateIndicators = SingletonHolder1346.Invoke(historyGrid).Select((DataModel.Indicator indicator) => new ViewIndicator(indicator)
+							HistoryGrid historyGrid = (HistoryGrid)template.GetTemplateViewFor(ViewType.HistoryGrid);
+							templateIndicators = historyGrid.GetIndicators().Select((DataModel.Indicator indicator) => new ViewIndicator(indicator)
 							{
 								Available = !sourceGrid.HiddenIndicators.Contains(indicator.Abbreviation)
 							}).ToList<ViewIndicator>();
 							this.ApplyHistoryColumns(templateIndicators, historyGrid);
-							barRange = InstanceHolder0332.Invoke(historyGrid);
-							barDuration = SingletonHolder1332.Invoke(historyGrid);
+							barRange = historyGrid.Range;
+							barDuration = historyGrid.Duration;
 							if (barRange == BarRange.Custom)
 							{
-								pageStart = SingletonHolder35.Invoke(historyGrid);
+								pageStart = historyGrid.CustomDateFrom;
 							}
 							else
 							{
-								pageStart = PrismHolder.Invoke(historyGrid);
+								pageStart = historyGrid.DataBegin;
 							}
 							if (barRange == BarRange.Custom)
 							{
-								pageEnd = Holder1363.Invoke(historyGrid);
+								pageEnd = historyGrid.CustomDateTo;
 							}
 							else
 							{
-								pageEnd = InstanceHolder0412.Invoke(historyGrid);
+								pageEnd = historyGrid.DataEnd;
 							}
-							this.lookForward = ChartModelIdConverter.Invoke(historyGrid).GetValueOrDefault();
+							this.lookForward = historyGrid.LookForwardPeriods.GetValueOrDefault();
 							this.ApplyViewFont(historyGrid);
 							this.ApplyGridFont(historyGrid);
 						}
@@ -235,14 +235,14 @@ namespace MarketView
 		/// </summary>
 		private void ApplyGridFont(IGridView a)
 		{
-			this.fontDescriptorText = SingletonHolder962.Invoke(a);
+			this.fontDescriptorText = a.FontDescriptor;
 			// The descriptor text is read a second time for parsing rather than reusing
 			// fontDescriptorText.
-			FontDescriptor fontDescriptor = FontDescriptor.Parse(SingletonHolder962.Invoke(a), false);
+			FontDescriptor fontDescriptor = FontDescriptor.Parse(a.FontDescriptor, false);
 			fontFamilyName = fontDescriptor.Family;
 			fontSize = fontDescriptor.Size;
-			fontBoldValue = Davit.Invoke(fontDescriptor.Weight, "Bold");
-			fontItalicValue = Davit.Invoke(fontDescriptor.Style, "Italic");
+			fontBoldValue = fontDescriptor.Weight == "Bold";
+			fontItalicValue = fontDescriptor.Style == "Italic";
 			fontColor = this.ParseColor(fontDescriptor.Color);
 			OnPropertyChangedEx(new string[]
 			{
@@ -257,8 +257,8 @@ namespace MarketView
 		}
 		private void ApplyViewFont(DataModel.View a)
 		{
-			backgroundColorText = SingletonHolder313.Invoke(a);
-			bgColorValue = this.ParseColor(SingletonHolder313.Invoke(a));
+			backgroundColorText = a.BackgroundColor;
+			bgColorValue = this.ParseColor(a.BackgroundColor);
 			OnPropertyChanged("Layout");
 		}
 		/// <summary>
@@ -270,15 +270,15 @@ namespace MarketView
 			BackgroundColor = this.ParseColor(null);
 		}
 		/// <summary>
-		/// When SingletonHolder853 accepts the text, the application's AppBackBrush colour is used;
+		/// When the text is null or empty, the application's AppBackBrush colour is used;
 		/// if that resource is not a SolidColorBrush the result is null. Any other text goes to
 		/// ColorConverter, which throws on text it cannot convert.
 		/// </summary>
 		private Color? ParseColor(string a)
 		{
-			if (SingletonHolder853.Invoke(a))
+			if (string.IsNullOrEmpty(a))
 			{
-				SolidColorBrush solidColorBrush = (SharedHolder065.Invoke(InstanceHolder0572.Invoke(), "AppBackBrush") as SolidColorBrush);
+				SolidColorBrush solidColorBrush = (System.Windows.Application.Current.TryFindResource("AppBackBrush") as SolidColorBrush);
 				if (solidColorBrush == null)
 				{
 					return null;
@@ -294,17 +294,17 @@ namespace MarketView
 		{
 			GridFilterData gridFilterData = new GridFilterData();
 			IEnumerable<GridFilterItem> items = a.Select(DelegateCache.Instance.CreateGridFilterItem);
-			Shared.FormFilter formFilter = FormFilterParser.Invoke(b);
-			GridFilterBuilder.Invoke(gridFilterData, items, formFilter, c);
+			Shared.FormFilter formFilter = FormFilter.Deserialize(b);
+			GridFilterData.SetupFilter(gridFilterData, items, formFilter, c);
 			return gridFilterData;
 		}
 		/// <summary>
 		/// Takes the first descendant element named Condition anywhere in the XML in b. Returns
-		/// null when b is empty by SingletonHolder432's test or no Condition exists.
+		/// null when b is null, empty or white space, or no Condition exists.
 		/// </summary>
 		internal static GridFilterItem ParseFilterItem(string a, string b)
 		{
-			if (!SingletonHolder432.Invoke(b))
+			if (!string.IsNullOrWhiteSpace(b))
 			{
 				XElement xElement = XElement.Parse(b, LoadOptions.None).Descendants().FirstOrDefault((XElement c) => c.Name.LocalName == "Condition");
 				if (xElement == null)
@@ -325,7 +325,7 @@ namespace MarketView
 				{
 					c = (string)xElement.Attribute("BooleanValue");
 				}
-				return SingletonHolder141.Invoke(a, gridFilterOperator, c);
+				return new GridFilterItem(a, gridFilterOperator, c);
 			}
 			return null;
 		}
