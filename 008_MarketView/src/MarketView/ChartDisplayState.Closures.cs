@@ -164,11 +164,11 @@ namespace MarketView
 
             internal ModelView.Models.TreeViewIndicator CloneTreeIndicator(ModelView.Models.TreeViewIndicator a) => new ModelView.Models.TreeViewIndicator(a);
 
-            internal DataModel.GridFilterItem CreateGridFilter(DataModel.Column a) => ChartDisplayState.ParseFilterItem(ColumnNameReader.cf74c20d2d15aa6583d86c62ec355a958(a), DualHolder23.cf74c20d2d15aa6583d86c62ec355a958(a));
+            internal DataModel.GridFilterItem CreateGridFilter(DataModel.Column a) => ChartDisplayState.ParseFilterItem(a.ItemKey, a.Filter);
 
             internal ModelView.Models.ViewIndicator CloneIndicatorForForm(ModelView.Models.ViewIndicator a) => new ModelView.Models.ViewIndicator(a);
 
-            internal DataModel.GridFilterItem CreateGridFilterItem(DataModel.GridFilterItem a) => SingletonHolder141.c70d591113923c0909dd60fc40278639d(IndicatorHelpers.FormatParsedKey(c379d2cabd69c5011378eb46c2fa91800.cf74c20d2d15aa6583d86c62ec355a958(a)), ThistleHolder.cf74c20d2d15aa6583d86c62ec355a958(a), c34a5a659ca4b86177832f5e41a964134.cf74c20d2d15aa6583d86c62ec355a958(a));
+            internal DataModel.GridFilterItem CreateGridFilterItem(DataModel.GridFilterItem a) => new DataModel.GridFilterItem(IndicatorHelpers.FormatParsedKey(a.FieldName), a.Operator, a.Operand);
 
             /// <summary>
             /// Only series indexes below 6, or exactly 8, count as visible. For example 0, 5 and 8
@@ -191,9 +191,9 @@ namespace MarketView
 
             public static readonly ChartDisplayState.GroupKeyCache<T> Instance = new ChartDisplayState.GroupKeyCache<T>();
 
-            internal Shared.IndicatorGroupType GetGroupType(T a) => SingletonHolder1015.cf74c20d2d15aa6583d86c62ec355a958(a.Indicator);
+            internal Shared.IndicatorGroupType GetGroupType(T a) => a.Indicator.GroupType;
 
-            internal int GetIndicatorIndex(T a) => InstanceHolder1283.cf74c20d2d15aa6583d86c62ec355a958(a.Indicator);
+            internal int GetIndicatorIndex(T a) => a.Indicator.GroupOrdinal;
 
         }
 
@@ -259,9 +259,9 @@ namespace MarketView
             /// A font must both be renderable by the owner and pass the language check against
             /// Language. If it fails either test, it is rejected.
             /// </summary>
-            internal bool IsFontSupported(System.Windows.Media.FontFamily a) => this.Owner.CanRenderFont(a) && SharedHolder25.cf74c20d2d15aa6583d86c62ec355a958(SelfInstanceHolder039.cf74c20d2d15aa6583d86c62ec355a958(a), this.Language);
+            internal bool IsFontSupported(System.Windows.Media.FontFamily a) => this.Owner.CanRenderFont(a) && a.FamilyNames.ContainsKey(this.Language);
 
-            internal string GetFontFamilyName(System.Windows.Media.FontFamily a) => SharedHolder89.cf74c20d2d15aa6583d86c62ec355a958(SelfInstanceHolder039.cf74c20d2d15aa6583d86c62ec355a958(a), this.Language);
+            internal string GetFontFamilyName(System.Windows.Media.FontFamily a) => a.FamilyNames[this.Language];
 
         }
 
@@ -311,7 +311,7 @@ namespace MarketView
             public Func<ModelView.Models.ViewIndicatorItem, bool> ItemFilter;
             public A Indicator;
 
-            internal bool PassesFilter(ModelView.Models.ViewIndicatorItem a) => ProgressBar2.cf74c20d2d15aa6583d86c62ec355a958(this.ItemFilter, a);
+            internal bool PassesFilter(ModelView.Models.ViewIndicatorItem a) => this.ItemFilter(a);
 
             /// <summary>
             /// The entry keeps references to both the indicator and the item. Matching against it
@@ -340,7 +340,7 @@ namespace MarketView
             /// </summary>
             internal void ApplyFormFilter(ModelView.ViewModels.IntelliScanViewModel a, ref FilterUpdateArgs b)
             {
-                b.Owner.BuildGridFilter(SingletonHolder773.cf74c20d2d15aa6583d86c62ec355a958(b.Owner.gridFilter), cb62ba8cc8ef887e34e8a7665a6aef2d3.c70d591113923c0909dd60fc40278639d(SelfInstanceHolder073.cf74c20d2d15aa6583d86c62ec355a958(b.Owner.gridFilter), false), SingletonHolder0582.cf74c20d2d15aa6583d86c62ec355a958(b.Owner.gridFilter));
+                b.Owner.BuildGridFilter(b.Owner.gridFilter.GridFilters, Shared.FormFilter.Serialize(b.Owner.gridFilter.FormFilter, false), b.Owner.gridFilter.UseFormFilter);
                 a.ApplyTemplateFilters(b.Owner.gridFilter);
                 a.ShowFilter = b.Owner.isSynced;
                 // The labels come from the captured IntelliScanViewModel, not from the view model
@@ -350,7 +350,7 @@ namespace MarketView
                 // calls reuse the same instance.
                 Func<ModelView.Models.ViewIndicator, IEnumerable<string>> selector = ChartDisplayState.DelegateCache.IndicatorItemLabelsSelector ?? (ChartDisplayState.DelegateCache.IndicatorItemLabelsSelector = ChartDisplayState.DelegateCache.Instance.GetIndicatorItemLabels);
                 IEnumerable<string> labels = indicators.SelectMany(selector);
-                c98c699265866b7d9c6150f2070c8a0c5.cf74c20d2d15aa6583d86c62ec355a958(a.FormFilter, labels);
+                a.FormFilter.RemoveAbsentIndicatorItems(labels);
                 DockingHelper.RefreshIntelliScanIndicators(a);
             }
 

@@ -115,7 +115,7 @@ namespace MarketView
             // Columns built here are always flagged as history-grid columns, including those used
             // for the IntelliScan grid.
             var col = new Column() { HistoryGrid = true };
-            col.ItemKey = IndicatorItemNameBuilder.Execute(vi.Indicator, vii.IndicatorItem);
+            col.ItemKey = vi.Indicator.FullAbbreviation(vii.IndicatorItem);
             col.IsVisible = true;
             col.DataKey = string.Empty;
             return col;
@@ -124,7 +124,7 @@ namespace MarketView
         Line CreateLine(ViewIndicator vi, ViewIndicatorItem vii)
         {
             var line = new Line();
-            line.ItemKey = IndicatorItemNameBuilder.Execute(vi.Indicator, vii.IndicatorItem);
+            line.ItemKey = vi.Indicator.FullAbbreviation(vii.IndicatorItem);
             line.IsVisible = true;
             line.IsHighlighted = true;
             line.DataKey = string.Empty;

@@ -9,8 +9,8 @@ namespace MarketView {
 	internal sealed partial class ChartDisplayState : BusyTracker {
 		private sealed partial class RefreshMode {
 			internal void ApplyTemplate() {
-				TemplateApplier.Invoke(SingletonMarker048.Invoke(), SelectedTemplate);
-				SharedHolder0312.Invoke().Send<TemplateChangedMessage>(new TemplateChangedMessage(SelectedTemplate));
+				BusinessServer.TemplateManager.Instance.SaveTemplate(SelectedTemplate);
+				Utility.Messaging.Messenger.Default.Send<TemplateChangedMessage>(new TemplateChangedMessage(SelectedTemplate));
 				if (ViewKind.HasValue) {
 					IndicatorTreeBuilder.LoadTemplateIndicators(SelectedTemplate, new Shared.ViewType[] { ViewKind.Value });
 				}

@@ -115,7 +115,7 @@ namespace MarketView
         private bool IsExcludedName(string name)
         {
             // true when the name contains '\' or ";"
-            return ExcludedNameHelper.Invoke(name);
+            return name != null && (name.Contains("\\") || name.Contains(";"));
         }
         #endregion
 
