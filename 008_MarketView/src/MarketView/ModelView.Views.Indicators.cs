@@ -8,6 +8,7 @@ using ModelView.CustomSeries;
 using ModelView.Models;
 using ModelView.Views;
 using Utility.Helpers;
+using Utility.Wpf;
 
 namespace MarketView
 {
@@ -23,7 +24,7 @@ namespace MarketView
             // Builds a fresh style and copies the base setters into it, so the shade brushes added
             // below never alter the shared base style.
             var styleCopy = new Style(baseStyle.TargetType);
-            KilnHolder.Invoke(styleCopy, Holder0862.Invoke(baseStyle));
+            styleCopy.BasedOn = baseStyle.BasedOn;
 
             // Each shade brush is set only when its style exists; a missing style leaves that
             // brush to the base style's value.
@@ -52,7 +53,7 @@ namespace MarketView
         {
             var newLine = CreateSeries<LineSeries>(builder, region, item, index, bindValue);
 
-            SeriesTagSetter.Invoke(newLine, ResourceLookup.GetHeaderTemplate());
+            newLine.Tag = ResourceLookup.GetHeaderTemplate();
             newLine.UnknownValuePlotting = UnknownValuePlotting.DontPlot;
             // Predictive items get the highlight only when they are not in the excluded set.
             if (IsPredictiveOutsideSet(item))
@@ -72,7 +73,7 @@ namespace MarketView
         private static void AddAreaSeries(IndicatorSeriesBuilder builder, RegionAxisManager region, IChartIndicator item, long index, string bindValue)
         {
             var newArea = CreateSeries<AreaSeries>(builder, region, item, index, bindValue);
-            SeriesTagSetter.Invoke(newArea, ResourceLookup.GetHeaderTemplate());
+            newArea.Tag = ResourceLookup.GetHeaderTemplate();
             newArea.UnknownValuePlotting = UnknownValuePlotting.DontPlot;
             // Sets an explicit Z order so the filled area does not cover other series drawn on the
             // region.
@@ -85,9 +86,9 @@ namespace MarketView
         {
             var newLine = CreateHighlightedSeries<LineSeries>(builder, region, item, index, bindValue);
 
-            ContentBinder.Invoke(newLine, ResourceLookup.GetVolumeTemplate());
-            SingletonHolder1207.Invoke(newLine, ResourceStrings.Lookup(73114));
-            SeriesTagSetter.Invoke(newLine, ResourceLookup.GetHeaderTemplate());
+            newLine.DataContext = ResourceLookup.GetVolumeTemplate();
+            newLine.ValueMemberPath = ResourceStrings.Lookup(73114);
+            newLine.Tag = ResourceLookup.GetHeaderTemplate();
             newLine.UnknownValuePlotting = UnknownValuePlotting.DontPlot;
             // Here any predictive item is highlighted, with no excluded-set check, unlike the
             // plain and hidden lines.
@@ -103,11 +104,11 @@ namespace MarketView
         {
             var newLine = CreateHighlightedSeries<LineSeries>(builder, region, item, index, bindValue);
 
-            ContentBinder.Invoke(newLine, ResourceLookup.GetIndicatorTemplate());
-            SingletonHolder1207.Invoke(newLine, ResourceStrings.Lookup(73114));
-            SeriesTagSetter.Invoke(newLine, ResourceLookup.GetHeaderTemplate());
+            newLine.DataContext = ResourceLookup.GetIndicatorTemplate();
+            newLine.ValueMemberPath = ResourceStrings.Lookup(73114);
+            newLine.Tag = ResourceLookup.GetHeaderTemplate();
             // Clears the tag set just above, leaving the hidden line with a null tag.
-            SeriesTagSetter.Invoke(newLine, null);
+            newLine.Tag = null;
 
             // Always collapsed, but still added so its data stays bound to the chart.
             newLine.Visibility = Visibility.Collapsed;
@@ -187,7 +188,7 @@ namespace MarketView
             GetOrCreateTripleCrossSeries(builder, region, viewItem);
 
             var newLine = CreateSeries<LineSeries>(builder, region, item, index, bindValue);
-            SeriesTagSetter.Invoke(newLine, ResourceLookup.GetHeaderTemplate());
+            newLine.Tag = ResourceLookup.GetHeaderTemplate();
             newLine.UnknownValuePlotting = UnknownValuePlotting.DontPlot;
 
             region.RegionChartControl.Chart.Series.Add(newLine);
@@ -217,23 +218,23 @@ namespace MarketView
             // The alias key starts from abbreviation plus build stamp and is extended only when
             // the indicator has a copy source, so copies get a distinct key.
             var aliasKey = string.Concat(viewIndicator.Abbreviation, BuildStamp);
-            if (IndicatorCopier.Invoke(viewIndicator.Indicator) != null)
+            if (viewIndicator.Indicator.CopyId != null)
             {
                 aliasKey = string.Concat(
                     aliasKey,
                     ResourceStrings.Lookup(144558),
-                    BuilderTextExtractor.Invoke(IndicatorCopier.Invoke(viewIndicator.Indicator)));
+                    viewIndicator.Indicator.CopyId);
             }
 
             var newSeries = CreateSeries2<TripleCrossShadingSeries>(builder, region, viewItem, context.SeriesUid, aliasKey);
 
-            newSeries.SetValue(ItemAttachedProperties.MouseDoubleClickCommandProperty, SharedHolder0682.Call());
+            newSeries.SetValue(ItemAttachedProperties.MouseDoubleClickCommandProperty, ModelView.Commands.ViewCommands.IndicatorProperties);
             newSeries.SetValue(ItemAttachedProperties.MouseDoubleClickCommandParameterProperty, viewItem);
 
             newSeries.SetBinding(Series.ItemsSourceProperty,
                 string.Format(ResourceStrings.Lookup(155804), context.SeriesUid));
 
-            ShadingSeriesSetter.Invoke(newSeries, SingletonHolder0264.Call());
+            newSeries.LegendItemBadgeTemplate = ResourceLookup.GetEmptyTemplate();
             newSeries.MarkerType = MarkerType.None;
             newSeries.XAxis = region.XAxis;
             newSeries.YAxis = region.GetOrCreateYAxis(viewItem);
@@ -254,7 +255,7 @@ namespace MarketView
                 visibilityBinding.Source = viewIndicator;
                 // The converter maps the bound value onto Visibility so the band follows the
                 // indicator's own state.
-                visibilityBinding.Converter = InstanceHolder0133.Call(DelegateCache.Instance.ToHiddenVisibility, null);
+                visibilityBinding.Converter = new RuntimeConverter(DelegateCache.Instance.ToHiddenVisibility, null);
 
                 newSeries.SetBinding(UIElement.VisibilityProperty, visibilityBinding);
 
@@ -292,11 +293,11 @@ namespace MarketView
         {
             var newSeries = CreateColumnSeries(builder, region, item, index, bindValue);
 
-            SeriesTagSetter.Invoke(newSeries, ResourceLookup.GetLabelTemplate());
-            ContentBinder.Invoke(newSeries, ResourceLookup.GetGridTemplate());
+            newSeries.Tag = ResourceLookup.GetLabelTemplate();
+            newSeries.DataContext = ResourceLookup.GetGridTemplate();
 
             // Matching base abbreviations get wider columns, 0.8 against 0.6 for all others.
-            double widthFactor = Davit.Call(item.BaseAbbreviation, ResourceStrings.Lookup(156281)) ? 0.8 : 0.6;
+            double widthFactor = item.BaseAbbreviation == ResourceStrings.Lookup(156281) ? 0.8 : 0.6;
             ItemAttachedProperties.SetWidthFactor(newSeries, widthFactor);
 
             XamDataChart chart = region.RegionChartControl.Chart;
@@ -323,10 +324,10 @@ namespace MarketView
         {
             var newSeries = CreateColumnSeries(builder, region, item, index, bindValue);
 
-            ContentBinder.Invoke(newSeries, ResourceLookup.GetCalloutTemplate());
-            SharedHolder113.Invoke(newSeries, ResourceLookup.GetPlotContextMenu());
-            Tether.Invoke(SeriesIndicatorGetter.Invoke(newSeries), item.GetViewIndicator());
-            ContextMenuAttacher.Invoke(newSeries, OnSeriesContextMenu);
+            newSeries.DataContext = ResourceLookup.GetCalloutTemplate();
+            newSeries.ContextMenu = ResourceLookup.GetPlotContextMenu();
+            newSeries.DataContext = item.GetViewIndicator();
+            newSeries.ContextMenuOpening += OnSeriesContextMenu;
 
             // A factor of 1.5 makes these columns wider than their category slot, so neighbours
             // may overlap.
@@ -355,8 +356,8 @@ namespace MarketView
             string indicesPath = string.Format(ResourceStrings.Lookup(156306), item.AbbreviationHash);
             newSeries.SetBinding(HighlightCategorySeriesItem.IndicesProperty, indicesPath);
 
-            SeriesTagSetter.Invoke(newSeries, ResourceLookup.GetCrosshairTemplate());
-            ContentBinder.Invoke(newSeries, ResourceLookup.GetTrendlineTemplate());
+            newSeries.Tag = ResourceLookup.GetCrosshairTemplate();
+            newSeries.DataContext = ResourceLookup.GetTrendlineTemplate();
 
             return newSeries;
         }
