@@ -7,6 +7,8 @@ namespace MarketView
     using ModelView;
     using ModelView.Models;
     using ModelView.ViewModels;
+    using Utility.Helpers;
+    using Utility.Logging;
 
     internal abstract partial class IndicatorViewBase : ViewModelBase, IChartTab, IBarPageSelection, IDisposable, ICanStale
     {
@@ -19,26 +21,26 @@ namespace MarketView
 
             internal int GetColumnId(Column column)
             {
-                return SelfInstanceHolder088.Get(column);
+                return column.Ordinal;
             }
 
             internal string FormatColumnValue(Column column)
             {
                 // Uses the same format string and arguments as FormatColumnTitle. The second
-                // argument is the value from SelfInstanceHolder088, not SingletonHolder0503.
-                return MessageFormatter.Invoke(ResourceStrings.Lookup(209059), ColumnNameReader.Get(column), SelfInstanceHolder088.Get(column));
+                // argument is the column's Ordinal, not its Heading.
+                return string.Format(ResourceStrings.Lookup(209059), column.ItemKey, column.Ordinal);
             }
 
             internal string FormatColumnLabel(Column column)
             {
-                return MessageFormatter.Invoke(ResourceStrings.Lookup(209059), ColumnNameReader.Get(column), SingletonHolder0503.Get(column));
+                return string.Format(ResourceStrings.Lookup(209059), column.ItemKey, column.Heading);
             }
 
             internal bool IsExcludedAbbreviation(ViewIndicator indicator)
             {
-                // Returns true only when Usher does not match the base abbreviation against either
-                // of the two looked-up strings.
-                return !Usher.Invoke(indicator.BaseAbbreviation, new string[] { ResourceStrings.Lookup(97005), ResourceStrings.Lookup(96562) });
+                // Returns true only when the base abbreviation is neither of the two looked-up
+                // strings.
+                return !indicator.BaseAbbreviation.In(ResourceStrings.Lookup(97005), ResourceStrings.Lookup(96562));
             }
 
             internal bool IsIndicatorChanged(ViewIndicator indicator)
@@ -48,17 +50,17 @@ namespace MarketView
 
             internal bool MatchesBaseAbbreviation(ViewIndicator indicator)
             {
-                return Davit.Invoke(indicator.BaseAbbreviation, ResourceStrings.Lookup(134869));
+                return indicator.BaseAbbreviation == ResourceStrings.Lookup(134869);
             }
 
             internal string FormatColumnTitle(Column column)
             {
-                return MessageFormatter.Invoke(ResourceStrings.Lookup(209059), ColumnNameReader.Get(column), SelfInstanceHolder088.Get(column));
+                return string.Format(ResourceStrings.Lookup(209059), column.ItemKey, column.Ordinal);
             }
 
             internal string FormatColumnHeader(Column column)
             {
-                return MessageFormatter.Invoke(ResourceStrings.Lookup(209059), ColumnNameReader.Get(column), SingletonHolder0503.Get(column));
+                return string.Format(ResourceStrings.Lookup(209059), column.ItemKey, column.Heading);
             }
 
             internal bool HasGaugeIndicator(ViewIndicator indicator)
@@ -68,7 +70,7 @@ namespace MarketView
 
             internal DateTime GetBarDate(IBar bar)
             {
-                return SharedHolder0702.Get(bar);
+                return bar.StartTime;
             }
 
             internal int GetLookbackPeriods(ViewIndicator indicator)
@@ -78,13 +80,12 @@ namespace MarketView
 
             internal int GetRecommendedForwardPeriods(ViewIndicator indicator)
             {
-                int? periods = indicator.RecommendedLookForwardPeriods;
-                return SingletonHolder096.Invoke(ref periods);
+                return indicator.RecommendedLookForwardPeriods.GetValueOrDefault();
             }
 
             internal DateTime GetBarTimestamp(IBar bar)
             {
-                return SharedHolder0702.Get(bar);
+                return bar.StartTime;
             }
 
             internal int GetLookbackPeriodCount(ViewIndicator indicator)
@@ -101,21 +102,17 @@ namespace MarketView
 
             internal void ResetStaticState()
             {
-                ViewLogger.Invoke();
+                Log.Flush();
             }
 
             internal bool HasRecommendedForwardPeriods(ViewIndicator indicator)
             {
-                // The nullable is copied to a local and passed by ref, so the callee can change
-                // only the copy and never the indicator's property.
-                int? periods = indicator.RecommendedLookForwardPeriods;
-                return SingletonHolder252.Invoke(ref periods);
+                return indicator.RecommendedLookForwardPeriods.HasValue;
             }
 
             internal int GetRecommendedLookForward(ViewIndicator indicator)
             {
-                int? periods = indicator.RecommendedLookForwardPeriods;
-                return SlotBravoGate.Invoke(ref periods);
+                return indicator.RecommendedLookForwardPeriods.GetValueOrDefault();
             }
         }
 
@@ -128,7 +125,7 @@ namespace MarketView
 
             internal bool MatchesAbbreviation(Indicator indicator)
             {
-                return StringCheck.Invoke(IndicatorNameReader.Invoke(indicator), Abbreviation);
+                return indicator.Abbreviation == Abbreviation;
             }
         }
 
@@ -146,14 +143,14 @@ namespace MarketView
 
             internal void LoadFirstPage()
             {
-                // The fetch runs before any state on Loader changes, so if BarsLoader throws, the
+                // The fetch runs before any state on Loader changes, so if GetBarsForDates throws, the
                 // flags and the shown range stay as they were.
-                var barsResult = BarsLoader.Get(BusinessManager, Request, StartDate, EndDate);
+                var barsResult = BusinessManager.GetBarsForDates(Request.Symbol, Request.Duration, StartDate, EndDate);
                 // The first-page flag is set before SetRange and OnBarsLoaded run, so it is
                 // already in place when they are called.
                 Loader.IsFirstPage = true;
                 Loader.SetRange(StartDate, EndDate);
-                Loader.OnBarsLoaded(BarValueConverter.Get(BarTimeReader.Get(barsResult)), Holder070.Get(barsResult));
+                Loader.OnBarsLoaded(barsResult.Data.Bars, barsResult.ExceptionInfo);
             }
         }
 
@@ -175,10 +172,10 @@ namespace MarketView
             /// </summary>
             internal void LoadLastPage()
             {
-                var barsResult = BarsLoader.Get(BusinessManager, Request, StartDate, EndDate);
+                var barsResult = BusinessManager.GetBarsForDates(Request.Symbol, Request.Duration, StartDate, EndDate);
                 Loader.IsLastPage = true;
                 Loader.SetRange(StartDate, EndDate);
-                Loader.OnBarsLoaded(BarValueConverter.Get(BarTimeReader.Get(barsResult)), Holder070.Get(barsResult));
+                Loader.OnBarsLoaded(barsResult.Data.Bars, barsResult.ExceptionInfo);
             }
         }
 
@@ -196,9 +193,9 @@ namespace MarketView
             /// </summary>
             internal void LoadForwardPage()
             {
-                var barsResult = BarsLoader.Get(BusinessManager, Request, StartDate, EndDate);
+                var barsResult = BusinessManager.GetBarsForDates(Request.Symbol, Request.Duration, StartDate, EndDate);
                 Loader.SetRange(StartDate, EndDate);
-                Loader.OnBarsLoaded(BarValueConverter.Get(BarTimeReader.Get(barsResult)), Holder070.Get(barsResult));
+                Loader.OnBarsLoaded(barsResult.Data.Bars, barsResult.ExceptionInfo);
             }
         }
 
@@ -216,9 +213,9 @@ namespace MarketView
             /// </summary>
             internal void LoadBackwardPage()
             {
-                var barsResult = BarsLoader.Get(BusinessManager, Request, StartDate, EndDate);
+                var barsResult = BusinessManager.GetBarsForDates(Request.Symbol, Request.Duration, StartDate, EndDate);
                 Loader.SetRange(StartDate, EndDate);
-                Loader.OnBarsLoaded(BarValueConverter.Get(BarTimeReader.Get(barsResult)), Holder070.Get(barsResult));
+                Loader.OnBarsLoaded(barsResult.Data.Bars, barsResult.ExceptionInfo);
             }
         }
     }
