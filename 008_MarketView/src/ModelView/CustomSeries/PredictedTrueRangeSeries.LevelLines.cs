@@ -8,6 +8,7 @@ namespace ModelView.CustomSeries
 	using System.Collections.Generic;
 	using System.Linq;
 	using System.Windows;
+	using System.Windows.Controls;
 	using System.Windows.Media;
 	using System.Windows.Shapes;
 	using Utility.Helpers;
@@ -48,13 +49,13 @@ namespace ModelView.CustomSeries
 						// Two scaler sets: xParams uses one axis for the horizontal edges,
 						// scalerParams uses yAxis and is kept for every level mapped in later
 						// states.
-						ScalerParams xParams = SingletonHolder06.c70d591113923c0909dd60fc40278639d(SingletonHolder1412.cf74c20d2d15aa6583d86c62ec355a958(Holder04.c70d591113923c0909dd60fc40278639d(series)), SeriesBoundsProvider.c70d591113923c0909dd60fc40278639d(series), SingletonHolder913.cf74c20d2d15aa6583d86c62ec355a958(SharedHolder066.c70d591113923c0909dd60fc40278639d(series)));
-						scalerParams = SingletonHolder06.c70d591113923c0909dd60fc40278639d(SingletonHolder1412.cf74c20d2d15aa6583d86c62ec355a958(Holder04.c70d591113923c0909dd60fc40278639d(series)), SeriesBoundsProvider.c70d591113923c0909dd60fc40278639d(series), SingletonHolder913.cf74c20d2d15aa6583d86c62ec355a958(series.yAxis));
-						leftEdge = series.minimumValue = ValueMapper.cf74c20d2d15aa6583d86c62ec355a958(SharedHolder066.c70d591113923c0909dd60fc40278639d(series), startIndex, xParams);
+						ScalerParams xParams = new ScalerParams(series.SeriesViewer.WindowRect, series.ViewportRect, series.XAxis.IsInverted);
+						scalerParams = new ScalerParams(series.SeriesViewer.WindowRect, series.ViewportRect, series.yAxis.IsInverted);
+						leftEdge = series.minimumValue = series.XAxis.GetScaledValue(startIndex, xParams);
 						// The right edge is the position just past the last bar, less one unit so
 						// it stays inside the range.
-						rightEdge = series.averageValue = ValueMapper.cf74c20d2d15aa6583d86c62ec355a958(SharedHolder066.c70d591113923c0909dd60fc40278639d(series), startIndex + length, xParams) - 1d;
-						entryY = ValueMapper.cf74c20d2d15aa6583d86c62ec355a958(series.yAxis, cf1ef4d5484a4d04d4cd4c2f20a11d444.cf74c20d2d15aa6583d86c62ec355a958(result), scalerParams);
+						rightEdge = series.averageValue = series.XAxis.GetScaledValue(startIndex + length, xParams) - 1d;
+						entryY = series.yAxis.GetScaledValue(result.AverageHighValue, scalerParams);
 						series.maximumValue = entryY;
 						currentElement = series.CreateIndicatorMarker(chart, leftEdge, rightEdge, entryY, ResourceStrings.Lookup(154976));
 						state = 1;
@@ -62,7 +63,7 @@ namespace ModelView.CustomSeries
 					}
 					case 1:
 						state = -1;
-						exitY = ValueMapper.cf74c20d2d15aa6583d86c62ec355a958(series.yAxis, c96356852f1ef07fcfbb78c74fdbbd279.cf74c20d2d15aa6583d86c62ec355a958(result), scalerParams);
+						exitY = series.yAxis.GetScaledValue(result.AverageLowValue, scalerParams);
 						currentElement = series.CreateIndicatorMarker(chart, leftEdge, rightEdge, exitY, ResourceStrings.Lookup(155004));
 						state = 2;
 						return true;
@@ -76,13 +77,13 @@ namespace ModelView.CustomSeries
 						return true;
 					case 3:
 						state = -1;
-						highY = ValueMapper.cf74c20d2d15aa6583d86c62ec355a958(series.yAxis, c9b0e5b0eb480f0900bb2b2f0746390c1.cf74c20d2d15aa6583d86c62ec355a958(result), scalerParams);
+						highY = series.yAxis.GetScaledValue(result.MaximumHighValue, scalerParams);
 						currentElement = series.CreateIndicatorMarker(chart, leftEdge, rightEdge, highY, ResourceStrings.Lookup(155019));
 						state = 4;
 						return true;
 					case 4:
 						state = -1;
-						lowY = ValueMapper.cf74c20d2d15aa6583d86c62ec355a958(series.yAxis, SingletonHolder0934.cf74c20d2d15aa6583d86c62ec355a958(result), scalerParams);
+						lowY = series.yAxis.GetScaledValue(result.MaximumLowValue, scalerParams);
 						currentElement = series.CreateIndicatorMarker(chart, leftEdge, rightEdge, lowY, ResourceStrings.Lookup(154991));
 						state = 5;
 						return true;
@@ -103,38 +104,38 @@ namespace ModelView.CustomSeries
 							return false;
 						// Label width is half the gap between high and exit levels less 6, clamped
 						// to 6..12; for a gap of 30 this gives (30 - 6) / 2 = 12.
-						double labelWidth = Math.Max(6d, Math.Min(12d, SharedHolder0592.c70d591113923c0909dd60fc40278639d((highY - exitY - 6d) / 2d)));
+						double labelWidth = Math.Max(6d, Math.Min(12d, Math.Abs((highY - exitY - 6d) / 2d)));
 
-						FrameworkElement entryLabel = series.CreateLegendItem(string.Format(ResourceStrings.Lookup(216674), c5a2ee0d6389a75221a6bdc83dcdadc87.cf74c20d2d15aa6583d86c62ec355a958(result), FormatValue(series.yAxis, chart, cf1ef4d5484a4d04d4cd4c2f20a11d444.cf74c20d2d15aa6583d86c62ec355a958(result))), labelWidth, true);
-						entryLabel.SetBinding(UIElement.VisibilityProperty, series.CreateItemBinding(c3e761d3e148e15527068272970d91989.cf74c20d2d15aa6583d86c62ec355a958(series.indicatorItems, ResourceStrings.Lookup(154976))));
+						FrameworkElement entryLabel = series.CreateLegendItem(string.Format(ResourceStrings.Lookup(216674), result.AverageHigh, FormatValue(series.yAxis, chart, result.AverageHighValue)), labelWidth, true);
+						entryLabel.SetBinding(UIElement.VisibilityProperty, series.CreateItemBinding(series.indicatorItems[ResourceStrings.Lookup(154976)]));
 						AnnotatedBarSlot entrySlot = series.CreateAnnotation(entryLabel, leftEdge, rightEdge, entryY, false);
 
-						FrameworkElement exitLabel = series.CreateLegendItem(string.Format(ResourceStrings.Lookup(216715), c35f2f8790d9596ca58d3d5e81b204d65.cf74c20d2d15aa6583d86c62ec355a958(result), FormatValue(series.yAxis, chart, c96356852f1ef07fcfbb78c74fdbbd279.cf74c20d2d15aa6583d86c62ec355a958(result))), labelWidth, true);
-						exitLabel.SetBinding(UIElement.VisibilityProperty, series.CreateItemBinding(c3e761d3e148e15527068272970d91989.cf74c20d2d15aa6583d86c62ec355a958(series.indicatorItems, ResourceStrings.Lookup(155004))));
+						FrameworkElement exitLabel = series.CreateLegendItem(string.Format(ResourceStrings.Lookup(216715), result.AverageLow, FormatValue(series.yAxis, chart, result.AverageLowValue)), labelWidth, true);
+						exitLabel.SetBinding(UIElement.VisibilityProperty, series.CreateItemBinding(series.indicatorItems[ResourceStrings.Lookup(155004)]));
 						AnnotatedBarSlot exitSlot = series.CreateAnnotation(exitLabel, leftEdge, rightEdge, exitY, false);
 
-						FrameworkElement midLabel = series.CreateLegendItem(string.Format(ResourceStrings.Lookup(216756), ChartFormats.cf74c20d2d15aa6583d86c62ec355a958(result), FormatValue(series.yAxis, chart, c3ba671f1aaaf1c30056218bbf7b07f3d.cf74c20d2d15aa6583d86c62ec355a958(result))), labelWidth, false);
-						midLabel.SetBinding(UIElement.VisibilityProperty, series.CreateItemBinding(c3e761d3e148e15527068272970d91989.cf74c20d2d15aa6583d86c62ec355a958(series.indicatorItems, ResourceStrings.Lookup(155032))));
+						FrameworkElement midLabel = series.CreateLegendItem(string.Format(ResourceStrings.Lookup(216756), result.MiddleHigh, FormatValue(series.yAxis, chart, result.MiddleHighValue)), labelWidth, false);
+						midLabel.SetBinding(UIElement.VisibilityProperty, series.CreateItemBinding(series.indicatorItems[ResourceStrings.Lookup(155032)]));
 						AnnotatedBarSlot midSlot = series.CreateAnnotation(midLabel, leftEdge, rightEdge, midY, false);
 
-						FrameworkElement highLabel = series.CreateLegendItem(string.Format(ResourceStrings.Lookup(216797), ce9fddc6eb3a34ef8687c7911bb2ca757.cf74c20d2d15aa6583d86c62ec355a958(result), FormatValue(series.yAxis, chart, c9b0e5b0eb480f0900bb2b2f0746390c1.cf74c20d2d15aa6583d86c62ec355a958(result))), labelWidth, true);
-						highLabel.SetBinding(UIElement.VisibilityProperty, series.CreateItemBinding(c3e761d3e148e15527068272970d91989.cf74c20d2d15aa6583d86c62ec355a958(series.indicatorItems, ResourceStrings.Lookup(155019))));
+						FrameworkElement highLabel = series.CreateLegendItem(string.Format(ResourceStrings.Lookup(216797), result.MaximumHigh, FormatValue(series.yAxis, chart, result.MaximumHighValue)), labelWidth, true);
+						highLabel.SetBinding(UIElement.VisibilityProperty, series.CreateItemBinding(series.indicatorItems[ResourceStrings.Lookup(155019)]));
 						// The extreme-level annotations pass true and the entry-level ones false
 						// as the last argument, so the two groups are treated differently by
 						// CreateAnnotation.
 						AnnotatedBarSlot highSlot = series.CreateAnnotation(highLabel, leftEdge, rightEdge, highY, true);
 
-						FrameworkElement lowLabel = series.CreateLegendItem(string.Format(ResourceStrings.Lookup(216838), InstanceHolder1213.cf74c20d2d15aa6583d86c62ec355a958(result), FormatValue(series.yAxis, chart, SingletonHolder0934.cf74c20d2d15aa6583d86c62ec355a958(result))), labelWidth, true);
-						lowLabel.SetBinding(UIElement.VisibilityProperty, series.CreateItemBinding(c3e761d3e148e15527068272970d91989.cf74c20d2d15aa6583d86c62ec355a958(series.indicatorItems, ResourceStrings.Lookup(154991))));
+						FrameworkElement lowLabel = series.CreateLegendItem(string.Format(ResourceStrings.Lookup(216838), result.MaximumLow, FormatValue(series.yAxis, chart, result.MaximumLowValue)), labelWidth, true);
+						lowLabel.SetBinding(UIElement.VisibilityProperty, series.CreateItemBinding(series.indicatorItems[ResourceStrings.Lookup(154991)]));
 						AnnotatedBarSlot lowSlot = series.CreateAnnotation(lowLabel, leftEdge, rightEdge, lowY, true);
 
-						FrameworkElement closeMidLabel = series.CreateLegendItem(string.Format(ResourceStrings.Lookup(216879), c876445431ae328b1af771ee58e334ac2.cf74c20d2d15aa6583d86c62ec355a958(result), FormatValue(series.yAxis, chart, SharedHolder0362.cf74c20d2d15aa6583d86c62ec355a958(result))), labelWidth, false);
-						closeMidLabel.SetBinding(UIElement.VisibilityProperty, series.CreateItemBinding(c3e761d3e148e15527068272970d91989.cf74c20d2d15aa6583d86c62ec355a958(series.indicatorItems, ResourceStrings.Lookup(155047))));
+						FrameworkElement closeMidLabel = series.CreateLegendItem(string.Format(ResourceStrings.Lookup(216879), result.MiddleLow, FormatValue(series.yAxis, chart, result.MiddleLowValue)), labelWidth, false);
+						closeMidLabel.SetBinding(UIElement.VisibilityProperty, series.CreateItemBinding(series.indicatorItems[ResourceStrings.Lookup(155047)]));
 						AnnotatedBarSlot closeMidSlot = series.CreateAnnotation(closeMidLabel, leftEdge, rightEdge, closeMidY, true);
 
 						// One brush and thickness are kept for all leader lines yielded in state
 						// 7.
-						lineBrush = BorderStyle.c70d591113923c0909dd60fc40278639d(ResourceLookup.GetBorderBrush(), 0.25);
+						lineBrush = ResourceLookup.GetBorderBrush().WithOpacity(0.25);
 						lineThickness = 0.5;
 						// Labels must be created and bound before ArrangeLabels runs, because it
 						// lays out all six slots together; the order passed here differs from the
@@ -144,7 +145,7 @@ namespace ModelView.CustomSeries
 						// maximumValue is overwritten here from the entry slot's arranged
 						// placement, replacing the entry level stored when the first marker was
 						// made.
-						series.maximumValue = cf75d6e19278c7f0e7f196ff577a9ffe6.c70d591113923c0909dd60fc40278639d(ref entryPlacement);
+						series.maximumValue = entryPlacement.Y;
 						placements = new AnnotatedBarSlot[] { entrySlot, exitSlot, highSlot, lowSlot, midSlot, closeMidSlot };
 						placementIndex = 0;
 						break;
@@ -156,16 +157,16 @@ namespace ModelView.CustomSeries
 						// A leader line is drawn only when the label was pushed left of the
 						// range's left edge; labels that stay inside the range need no link back
 						// to their level.
-						if (SingletonHolder493.c70d591113923c0909dd60fc40278639d(ref placement) < leftEdge)
+						if (placement.Left < leftEdge)
 						{
-							Polyline leader = cc17a06cea7d59fca3ace1ce546384f4b.c70d591113923c0909dd60fc40278639d();
-							PointCollection points = SingletonHolder1395.c70d591113923c0909dd60fc40278639d();
-							c4111df98946e9142ec5dfc93df0d16f9.cf74c20d2d15aa6583d86c62ec355a958(points, new Point(SingletonHolder233.c70d591113923c0909dd60fc40278639d(ref placement), cf75d6e19278c7f0e7f196ff577a9ffe6.c70d591113923c0909dd60fc40278639d(ref placement) + SingletonMarker060.c70d591113923c0909dd60fc40278639d(ref placement)));
-							c4111df98946e9142ec5dfc93df0d16f9.cf74c20d2d15aa6583d86c62ec355a958(points, new Point(SingletonHolder233.c70d591113923c0909dd60fc40278639d(ref placement) + SlotCedarOrbit.c70d591113923c0909dd60fc40278639d(ref placement), cf75d6e19278c7f0e7f196ff577a9ffe6.c70d591113923c0909dd60fc40278639d(ref placement) + SingletonMarker060.c70d591113923c0909dd60fc40278639d(ref placement)));
+							Polyline leader = new Polyline();
+							PointCollection points = new PointCollection();
+							points.Add(new Point(placement.X, placement.Y + placement.Height));
+							points.Add(new Point(placement.X + placement.Width, placement.Y + placement.Height));
 							Point value = currentPlacement.Value;
-							c4111df98946e9142ec5dfc93df0d16f9.cf74c20d2d15aa6583d86c62ec355a958(points, new Point(FernHolder.c70d591113923c0909dd60fc40278639d(ref value), value.Y));
-							c2fd826a2eb12e8579a98b6c377abcc80.cf74c20d2d15aa6583d86c62ec355a958(leader, points);
-							FormulaBar.cf74c20d2d15aa6583d86c62ec355a958(leader, lineBrush);
+							points.Add(new Point(value.X, value.Y));
+							leader.Points = points;
+							leader.Stroke = lineBrush;
 							leader.StrokeThickness = lineThickness;
 							currentElement = leader;
 							state = 8;
@@ -199,9 +200,9 @@ namespace ModelView.CustomSeries
 						Rect placement = currentPlacement.Placement;
 						// minimumValue tracks the smallest arranged coordinate over all yielded
 						// labels, starting from the left edge set earlier.
-						series.minimumValue = Math.Min(SingletonHolder233.c70d591113923c0909dd60fc40278639d(ref placement), series.minimumValue);
-						CanvasTopSetter.c70d591113923c0909dd60fc40278639d(currentPlacement.Element, SingletonHolder233.c70d591113923c0909dd60fc40278639d(ref placement));
-						CanvasLeftSetter.c70d591113923c0909dd60fc40278639d(currentPlacement.Element, cf75d6e19278c7f0e7f196ff577a9ffe6.c70d591113923c0909dd60fc40278639d(ref placement));
+						series.minimumValue = Math.Min(placement.X, series.minimumValue);
+						Canvas.SetLeft(currentPlacement.Element, placement.X);
+						Canvas.SetTop(currentPlacement.Element, placement.Y);
 						currentElement = currentPlacement.Element;
 						state = 7;
 						return true;

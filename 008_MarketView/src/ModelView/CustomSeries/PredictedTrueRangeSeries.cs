@@ -29,12 +29,12 @@ namespace ModelView.CustomSeries
         /// <summary>
         /// This property can change the color of the downward lines.
         /// </summary>
-        public static readonly DependencyProperty DownBrushProperty = DependencyProperty.Register(nameof(DownBrush), typeof(Brush), typeof(PredictedTrueRangeSeries), new PropertyMetadata(DownBrushSource.GetDefaultBrush()));
+        public static readonly DependencyProperty DownBrushProperty = DependencyProperty.Register(nameof(DownBrush), typeof(Brush), typeof(PredictedTrueRangeSeries), new PropertyMetadata(Brushes.Red));
 
         /// <summary>
         /// This is the neutral color of the lines.
         /// </summary>
-        public static readonly DependencyProperty NeutralBrushProperty = DependencyProperty.Register(nameof(NeutralBrush), typeof(Brush), typeof(PredictedTrueRangeSeries), new PropertyMetadata(SlotCedarEcho.GetDefaultBrush()));
+        public static readonly DependencyProperty NeutralBrushProperty = DependencyProperty.Register(nameof(NeutralBrush), typeof(Brush), typeof(PredictedTrueRangeSeries), new PropertyMetadata(Brushes.Gray));
 
         /// <summary>
         /// The property which manages the maximum high style.
