@@ -5,12 +5,14 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Runtime.CompilerServices;
+using System.Windows;
 using System.Windows.Threading;
 using DataModel;
 using MarketView;
 using ModelView;
 using Shared;
 using Utility.Helpers;
+using Utility.Logging;
 
 #endregion
 
@@ -72,7 +74,7 @@ namespace ModelView.Models
         public IEnumerable<ITreeNode> GetChildren()
         {
             LoadCategories();
-            DispatcherInvoker.Invoke(Holder90.Invoke(), new Action(() => OnPropertyChanged("Categories")), DispatcherPriority.Normal);
+            Application.Current.Dispatcher.BeginInvoke(new Action(() => OnPropertyChanged("Categories")), DispatcherPriority.Normal);
 
             return Categories;
         }
@@ -125,9 +127,9 @@ namespace ModelView.Models
                 if (Group.MappedGroup == null || Sheave.Invoke())
                 {
                     if (Group.MappedGroup == null)
-                        DiagnosticLog.Invoke($"CategoryTypeSettings:{result}:offmarket");
+                        Log.Write($"CategoryTypeSettings:{result}:offmarket");
                     else
-                        DiagnosticLog.Invoke($"CategoryTypeSettings:{result}:offmarket");
+                        Log.Write($"CategoryTypeSettings:{result}:offmarket");
                     return false;
                 }
 
@@ -136,7 +138,7 @@ namespace ModelView.Models
 
                 if (!ValeHolder.Invoke(result))
                 {
-                    DiagnosticLog.Invoke($"CategoryTypeSettings:{result}:skipping");
+                    Log.Write($"CategoryTypeSettings:{result}:skipping");
                     return false;
                 }
             }
@@ -184,11 +186,11 @@ namespace ModelView.Models
         /// <summary>
         /// A symbol with no market never matches unless Name is null.
         /// </summary>
-        public virtual bool Matches(ViewSymbol symbol) => Name == (symbol?.Market == null ? null : ViewRules.Invoke(symbol.Market));
+        public virtual bool Matches(ViewSymbol symbol) => Name == (symbol?.Market == null ? null : symbol.Market.GroupName);
 
         public override string ToString()
         {
-            return string.Format("{0}:{1}", BuilderTextExtractor.Invoke(this), Group);
+            return string.Format("{0}:{1}", GetType().ToString(), Group);
         }
 
         protected virtual void LoadCategories()
@@ -209,7 +211,7 @@ namespace ModelView.Models
             // markets are shown, if a complex market under it has a licence code other than its lookup key.
             result = result.Where(cat =>
                 LinqHelper.IsAny(cat.GetChildren().OfType<ViewMarket>(),
-                    m => SingletonHolder0172.Invoke(m.ComplexMarket) == cat.Id)
+                    m => m.ComplexMarket.CategoryId == cat.Id)
                 || (!ApplicationContext.Instance.HideUnlicensedMarket &&
                     ComplexMarketQuery.Invoke(InstanceHolder115.Invoke(), cat.Id).Any(m =>
                         SingletonHolder0172.Invoke(m) == cat.Id &&
