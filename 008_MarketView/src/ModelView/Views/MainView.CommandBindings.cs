@@ -88,7 +88,7 @@ public partial class MainView : Window, ISupportLayouts
                 // it; ActivateView loads it.
                 await ActivateView(e.Parameter as string);
             }, MainViewArrangeTabGroup_CanExecute),
-            new CommandBinding(SharedHolder0682.Get(), (_, _) => { }),
+            new CommandBinding(ViewCommands.IndicatorProperties, (_, _) => { }),
             new CommandBinding(ViewCommands.NextTab, NavigateNextTab, CheckCanNavigateNext),
             new CommandBinding(ViewCommands.PreviousTab, NavigatePreviousTab, CheckCanNavigatePrevious),
             new CommandBinding(ViewCommands.MainPrint, (_, _) => ExecuteSimpleChartCommand(ViewCommands.MainPrint),
@@ -157,7 +157,7 @@ public partial class MainView : Window, ISupportLayouts
     {
         // Whether a new IntelliScan tab may be opened is decided per tab type, not by the current
         // selection.
-        e.CanExecute = SingletonHolder1224.Invoke(Tabs);
+        e.CanExecute = Tabs.IsVisible;
     }
 
     private void SelectTrendCommandHandler(object sender, ExecutedRoutedEventArgs e)

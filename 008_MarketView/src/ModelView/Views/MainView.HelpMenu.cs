@@ -9,6 +9,7 @@ using System.Windows.Input;
 using System.Windows.Shell;
 using System.Windows.Threading;
 
+using BusinessServer;
 using MarketView;
 using ModelView.Controls;
 using ModelView.Helpers;
@@ -169,7 +170,7 @@ namespace ModelView.Views
         private void LoadCustomView(string theFile)
         {
             if (theFile != null)
-                TrySelectCustomView(SingletonMarker048.Instance.LoadUserTemplate(theFile));
+                TrySelectCustomView(TemplateManager.Instance.LoadUserTemplate(theFile));
         }
 
         [System.Diagnostics.DebuggerNonUserCodeAttribute()]

@@ -15,6 +15,7 @@ using Infragistics.Windows.DockManager;
 using Infragistics.Windows.DockManager.Events;
 using System.Windows.Data;
 using Utility;
+using Utility.Logging;
 using System.Windows.Input;
 using ModelView.Properties;
 using ModelView.Services;
@@ -432,7 +433,7 @@ namespace ModelView.Views
 
         private void ReleaseResources()
         {
-            DiagnosticLog.Write(ResourceStrings.Lookup(186024));
+            Log.Write(ResourceStrings.Lookup(186024));
             // Application state is saved before the market and chart services are released.
             SaveApplicationState();
             StartupSettingsSaver.SaveSettings();
