@@ -29,6 +29,7 @@ using Shared.TODataService;
 using Slps.ProtectionAttributes;
 using Utility;
 using Utility.Helpers;
+using Utility.Logging;
 using Utility.Messaging;
 using Utility.Wpf.Helpers;
 using MessageService = ModelView.Services.MessageService;
@@ -413,7 +414,7 @@ namespace ModelView.ViewModels
 						item.RolloverSymbols(list);
 					}
 				}
-				ViewLogger.PersistUsage();
+				Log.Flush();
 			}, DispatcherPriority.Background);
 		}
 

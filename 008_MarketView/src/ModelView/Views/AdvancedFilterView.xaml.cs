@@ -32,7 +32,7 @@ namespace ModelView.Views
             InitializeComponent();
             // viewModel stays null until Loaded, so ViewModel must not be used by any handler that
             // can run before the window has loaded.
-            Loaded += ( s, e ) => Tether.Attach( this, viewModel = (IntelliScanFilterModel)DataContext );
+            Loaded += ( s, e ) => DataContext = viewModel = (IntelliScanFilterModel)DataContext;
         }
         #endregion
         #region Properties
@@ -134,7 +134,7 @@ namespace ModelView.Views
             {
                 // When the list holds a selection, the whole selection is added instead of only
                 // the dragged item, and the payload is not read.
-                if( SharedHolder106.HasItems( listBoxAvailableFilter.SelectedItems ) )
+                if( LinqHelper.IsAny( listBoxAvailableFilter.SelectedItems ) )
                 {
                     var items = listBoxAvailableFilter.SelectedItems.OfType<IndicatorItemView>();
                     filterCriteria = ViewModel.AddFilters( items );
@@ -159,7 +159,7 @@ namespace ModelView.Views
                 
                 // Same rule as HandleDrop: any selection takes precedence over the dragged
                 // payload.
-                if( SharedHolder106.HasItems( listBoxAvailableFilter.SelectedItems ) )    
+                if( LinqHelper.IsAny( listBoxAvailableFilter.SelectedItems ) )    
                 {
                     var items = listBoxAvailableFilter.SelectedItems.OfType<IndicatorItemView>();
                     queryOrder = ViewModel.AddOrders( items );
