@@ -58,7 +58,7 @@ namespace ModelView.Views.Controls
                 // The test runs on the element under the mouse, not on the event source, so a
                 // click is judged by what is visually hit; when nothing is under the mouse, the
                 // click never cancels.
-                if (Davit.Invoke(BuilderTextExtractor.Get(sourceElement), ResourceStrings.Lookup(200478)))
+                if (sourceElement.ToString() == ResourceStrings.Lookup(200478))
                     this.CancelEdit();
             }
         }
