@@ -14,9 +14,9 @@ namespace ModelView.Features.ChartSimple
         public Brush ActualOutline
         {
             // Fetched on every read and never cached, so each access reflects whatever the shared
-            // holder currently returns.
+            // border brush resource currently is.
             get =>
-                MarketView.SharedHolder086.Get();
+                MarketView.ResourceLookup.GetBorderBrush();
         }
     }
 }

@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using Utility.Logging;
 using Utility.Wpf.Helpers;
 
 namespace ModelView.Features.ChartSimple {
@@ -13,7 +14,7 @@ namespace ModelView.Features.ChartSimple {
 			// Any page date that passes IsValidDate, or a page size of zero or less, stops the
 			// update before charts or the scroll bar are touched.
 			if (IsValidDate(viewModel.PageEnd) || IsValidDate(viewModel.PageStart) || IsValidDate(viewModel.FirstPageEnd) || IsValidDate(viewModel.LastPageEnd) || viewModel.PageSize <= 0) {
-				Trap.trap(string.Format(ResourceStrings.Lookup(161195), viewModel.PageStart, viewModel.PageEnd, viewModel.FirstPageEnd, viewModel.LastPageEnd));
+				Log.Trace(string.Format(ResourceStrings.Lookup(161195), viewModel.PageStart, viewModel.PageEnd, viewModel.FirstPageEnd, viewModel.LastPageEnd));
 				return;
 			}
 

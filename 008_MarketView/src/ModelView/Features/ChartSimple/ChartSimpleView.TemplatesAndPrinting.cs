@@ -6,6 +6,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 
+using BusinessServer;
 using DataModel;
 using MarketView;
 using ModelView.Services;
@@ -55,7 +56,7 @@ namespace ModelView.Features.ChartSimple
                     new MessageService().ShowError(ResourceStrings.Lookup(182716) + path + ResourceStrings.Lookup(182751));
                     return;
                 }
-                var template = SingletonMarker048.Instance.LoadUserTemplate(path);
+                var template = TemplateManager.Instance.LoadUserTemplate(path);
                 await viewModel.ApplyTemplateAsync2(template);
             }
             catch (Exception ex)
