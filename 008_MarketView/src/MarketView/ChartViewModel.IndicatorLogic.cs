@@ -52,7 +52,7 @@ namespace MarketView
                 }
 
                 // The template id is set in both branches.
-                this.SetTemplateById(SingletonHolder57.Get(template));
+                this.SetTemplateById(template.RefID);
             }
             finally
             {

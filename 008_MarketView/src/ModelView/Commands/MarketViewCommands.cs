@@ -240,7 +240,7 @@ namespace ModelView.Commands
         /// </summary>
         public static void InitializeCommands()
         {
-            AppLogger.Invoke(Log.Level.Info, "Called");
+            Log.Info("Called");
 
             // The feature flag is read once per call. Visibility is not updated on its own if the
             // flag changes later, so call this again after any change in licensing.
