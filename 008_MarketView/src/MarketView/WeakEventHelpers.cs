@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Windows.Input;
 
 namespace MarketView
 {
@@ -19,19 +20,19 @@ namespace MarketView
       {
         // Sized to the list count before the scan. count is never more than that, because each
         // index adds at most one handler.
-        System.EventHandler[] callees = new System.EventHandler[ListCounter.Call(handlers)];
+        System.EventHandler[] callees = new System.EventHandler[handlers.Count];
         int count = 0;
         // Walks backwards so that removing entry i leaves the unvisited lower indexes in place. As
         // a result, handlers run in reverse order of registration.
-        for (int i = ListCounter.Call(handlers) - 1; i >= 0; i -= 1)
+        for (int i = handlers.Count - 1; i >= 0; i -= 1)
         {
-          System.EventHandler handler = SharedHolder0722.Call(ListItemAccessor.Call(handlers, i)) as System.EventHandler;
+          System.EventHandler handler = handlers[i].Target as System.EventHandler;
           // An entry that yields no EventHandler is dropped from the shared list during the
           // snapshot. With 5 entries of which 2 yield null, 3 handlers run and the list shrinks to
           // 3.
           if (handler == null)
           {
-            ListItemRemover.Call(handlers, i);
+            handlers.RemoveAt(i);
           }
           else
           {
@@ -41,27 +42,28 @@ namespace MarketView
         }
         for (int j = 0; j < count; j++)
         {
-          EventRaiser.Call(callees[j], null, System.EventArgs.Empty);
+          callees[j](null, System.EventArgs.Empty);
         }
       }
     }
     /// <summary>
-    /// Walks the list with its enumerator and skips entries that yield no handler without removing
+    /// Walks the list with its enumerator and adds each live handler to
+    /// CommandManager.RequerySuggested; entries that yield no handler are skipped without removing
     /// them. The list must not change while this runs, or the enumerator throws.
     /// </summary>
     internal static void InvokeAllHandlers(System.Collections.Generic.List<System.WeakReference> handlers)
     {
       if (handlers != null)
       {
-        System.Collections.Generic.List<System.WeakReference>.Enumerator enumerator = InstanceHolder055.Call(handlers);
+        System.Collections.Generic.List<System.WeakReference>.Enumerator enumerator = handlers.GetEnumerator();
         try
         {
-          while (InstanceHolder102.Invoke(ref enumerator))
+          while (enumerator.MoveNext())
           {
-            System.EventHandler handler = SharedHolder0722.Call(NumberFormat.Invoke(ref enumerator)) as System.EventHandler;
+            System.EventHandler handler = enumerator.Current.Target as System.EventHandler;
             if (handler != null)
             {
-              ExportFormat2.Invoke(handler);
+              CommandManager.RequerySuggested += handler;
             }
           }
         }
@@ -73,22 +75,22 @@ namespace MarketView
       }
     }
     /// <summary>
-    /// Same walk as InvokeAllHandlers, but each live handler goes through HandlerRelay instead of
-    /// ExportFormat2. The same rule applies that the list must not change during the walk.
+    /// Same walk as InvokeAllHandlers, but each live handler is taken off CommandManager.RequerySuggested
+    /// instead of added to it. The same rule applies that the list must not change during the walk.
     /// </summary>
     internal static void NotifyAllHandlers(System.Collections.Generic.List<System.WeakReference> handlers)
     {
       if (handlers != null)
       {
-        System.Collections.Generic.List<System.WeakReference>.Enumerator enumerator = InstanceHolder055.Call(handlers);
+        System.Collections.Generic.List<System.WeakReference>.Enumerator enumerator = handlers.GetEnumerator();
         try
         {
-          while (InstanceHolder102.Invoke(ref enumerator))
+          while (enumerator.MoveNext())
           {
-            System.EventHandler handler = SharedHolder0722.Call(NumberFormat.Invoke(ref enumerator)) as System.EventHandler;
+            System.EventHandler handler = enumerator.Current.Target as System.EventHandler;
             if (handler != null)
             {
-              HandlerRelay.Invoke(handler);
+              CommandManager.RequerySuggested -= handler;
             }
           }
         }
@@ -99,7 +101,7 @@ namespace MarketView
       }
     }
     /// <summary>
-    /// A size of -1 selects the default list factory when the list does not exist yet.
+    /// A size of -1 gives a new list the default capacity when the list does not exist yet.
     /// </summary>
     internal static void AddHandler(ref System.Collections.Generic.List<System.WeakReference> handlers, System.EventHandler handler)
     {
@@ -114,11 +116,11 @@ namespace MarketView
     {
       if (handlers == null)
       {
-        // Only a positive defaultListSize reaches SingletonHolder452. A size of zero or less falls
-        // back to EmptyListFactory.
-        handlers = defaultListSize > 0 ? SingletonHolder452.Invoke(defaultListSize) : EmptyListFactory.Invoke();
+        // Only a positive defaultListSize sets the new list's capacity. A size of zero or less
+        // gives the default capacity.
+        handlers = defaultListSize > 0 ? new List<WeakReference>(defaultListSize) : new List<WeakReference>();
       }
-      SharedHolder66.Call(handlers, StatusNotifier.Invoke(handler));
+      handlers.Add(new WeakReference(handler));
     }
     /// <summary>
     /// Removes every entry matching handler, not only the first one. It also removes any entry that
@@ -129,19 +131,19 @@ namespace MarketView
       if (handlers != null)
       {
         // Walks backwards so that removals do not shift entries that have not been checked yet.
-        for (int i = ListCounter.Call(handlers) - 1; i >= 0; i -= 1)
+        for (int i = handlers.Count - 1; i >= 0; i -= 1)
         {
-          System.EventHandler existingHandler = SharedHolder0722.Call(ListItemAccessor.Call(handlers, i)) as System.EventHandler;
+          System.EventHandler existingHandler = handlers[i].Target as System.EventHandler;
           if (existingHandler != null)
           {
             // A live entry that does not match is kept. Only matches fall through to the removal
             // below.
-            if (!DelegateMatcher.Invoke(existingHandler, handler))
+            if (existingHandler != handler)
             {
               continue;
             }
           }
-          ListItemRemover.Call(handlers, i);
+          handlers.RemoveAt(i);
         }
       }
     }
