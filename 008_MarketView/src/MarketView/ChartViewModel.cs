@@ -1,4 +1,5 @@
 using System.Linq;
+using DataModel;
 
 namespace MarketView {
     /// <summary>
@@ -16,28 +17,28 @@ namespace MarketView {
             // The first indicator item whose built name matches wins, and null is returned when
             // nothing matches or the matched object is not a DataModel.Line.
             return Indicators.SelectMany(indicator => indicator.IndicatorItems).FirstOrDefault(item =>
-                Davit.Execute(IndicatorItemNameBuilder.Execute(item.GetViewIndicator().Indicator, item.IndicatorItem), name))?.ViewModelObject as DataModel.Line;
+                item.GetViewIndicator().Indicator.FullAbbreviation(item.IndicatorItem) == name)?.ViewModelObject as DataModel.Line;
         }
         public override void UpdateView() {
             var chart = _view as DataModel.Chart; 
             // The chart's custom lines are reset before every CustomLines entry is re-added, so
             // repeated saves do not stack duplicates.
-            ChartCustomLineReset.Invoke(chart); 
+            chart.ClearCustomLines(); 
             foreach (var customLine in CustomLines) {
                 var dataLine = new DataModel.CustomLine(); 
                 customLine.SaveTo(dataLine); 
-                ChartCustomLineAdder.Invoke(chart, dataLine);
+                chart.AddCustomLine(dataLine);
             }
-            ChartStateProbe.Invoke(chart);
+            chart.ClearLines();
             // Only items flagged IsChart are written back, and each is passed to the chart through
             // GetOrCreateLine.
             foreach (var item in Indicators.SelectMany(indicator => indicator.IndicatorItems).Where(indicatorItem => indicatorItem.IsChart)) {
                 var line = ChartViewModel.GetOrCreateLine(item);
-                EddyHolder.Invoke(chart, line);
+                chart.AddLine(line);
             }
             // Annotations are re-read after the chart has been written, so GetAnnotations reflects
             // the stored state.
-            annotations = InstanceHolder68.Invoke(chart);
+            annotations = chart.GetAnnotations();
             base.UpdateView();
         }
 		private static DataModel.Line GetOrCreateLine(ModelView.Models.ViewIndicatorItem item) {
@@ -45,10 +46,10 @@ namespace MarketView {
             // Items without a saved line get a fresh one named by their full abbreviation, with
             // visibility 1 when visible and 0 otherwise, and an empty style.
             if (line is null) {
-                var newLine = LineFactory.Execute(); 
-                LineNameSetter.Invoke(newLine, item.GetFullAbbreviation());
-                LineVisibilitySetter.Invoke(newLine, (item?.IsVisible ?? false) ? 1 : 0);
-                LineStyleStore.Invoke(newLine, "");
+                var newLine = new DataModel.Line(); 
+                newLine.ItemKey = item.GetFullAbbreviation();
+                newLine.Flags = (item?.IsVisible ?? false) ? 1 : 0;
+                newLine.Style = "";
                 line = newLine;
             }
 
@@ -56,21 +57,21 @@ namespace MarketView {
         }
 
         private void LoadChart(DataModel.Chart chart) {
-            var indicators = SingletonHolder1346.Invoke(chart);
-            var lines = SingletonHolder0334.Invoke(chart);
+            var indicators = chart.GetIndicators();
+            var lines = chart.GetLines();
             // Only relevant indicators are loaded, and each one is added even when none of its
             // items found a line.
             foreach (var indicator in indicators.Where(ModelView.Models.ViewIndicator.IsIndicatorRelevant)) {
                 var viewIndicator = new ModelView.Models.ViewIndicator(indicator);
-                var viewItems = Mizzen.Execute();
-                foreach (var indicatorItem in SingletonHolder077.Invoke(indicator)) {
-                    var itemName = IndicatorItemNameBuilder.Execute(indicator, indicatorItem);
+                var viewItems = new System.Collections.Generic.List<ModelView.Models.ViewIndicatorItem>();
+                foreach (var indicatorItem in indicator.GetIndicatorItems()) {
+                    var itemName = indicator.FullAbbreviation(indicatorItem);
                     // The first saved line whose name equals the built item name is taken, and an
                     // item with no matching line is dropped from the view.
-                    var line = lines.FirstOrDefault(candidate => Davit.Execute(LineNameReader.Invoke(candidate), itemName));
+                    var line = lines.FirstOrDefault(candidate => candidate.ItemKey == itemName);
                     if (line is not null) {
                         var viewItem = new ModelView.Models.ViewIndicatorItem(indicatorItem, line, viewIndicator);
-                        SharedHolder65.Invoke(viewItems, viewItem);
+                        viewItems.Add(viewItem);
                         AddOrUpdateIndicatorItem(viewItem);
                     }
                 }
@@ -79,9 +80,9 @@ namespace MarketView {
                 AddIndicator(viewIndicator);
             }
 
-            CustomLines = Holder0582.Execute(ChartCustomLineReader.Invoke(chart).Select(customLine => new CustomLine2(customLine)));
+            CustomLines = new System.Collections.ObjectModel.ObservableCollection<CustomLine2>(chart.GetCustomLines().Select(customLine => new CustomLine2(customLine)));
             // Annotations are cached here so GetAnnotations works before the first UpdateView.
-            annotations = InstanceHolder68.Invoke(chart);
+            annotations = chart.GetAnnotations();
         }
     }
 }
