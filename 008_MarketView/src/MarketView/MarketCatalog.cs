@@ -22,11 +22,11 @@ namespace MarketView
         {
             get
             {
-                DataModel.Group basicGroup = GroupFactory.Create();
-                SingletonHolder78.Invoke(basicGroup, DefaultGroupId);
-                SingletonHolder050.Invoke(basicGroup, PrimaryGroupName);
-                Holder82.Invoke(basicGroup, SecondaryGroupName);
-                GroupTypeSetter.Invoke(basicGroup, Shared.GroupType.Generic);
+                DataModel.Group basicGroup = new DataModel.Group();
+                basicGroup.Id = DefaultGroupId;
+                basicGroup.Name = PrimaryGroupName;
+                basicGroup.Description = SecondaryGroupName;
+                basicGroup.GroupType = Shared.GroupType.Generic;
                 return basicGroup;
             }
         }
@@ -41,9 +41,9 @@ namespace MarketView
         {
             get
             {
-                DataModel.Group themeGroup = GroupFactory.Create();
-                SingletonHolder78.Invoke(themeGroup, ThemeGroupId);
-                GroupTypeSetter.Invoke(themeGroup, Shared.GroupType.Generic);
+                DataModel.Group themeGroup = new DataModel.Group();
+                themeGroup.Id = ThemeGroupId;
+                themeGroup.GroupType = Shared.GroupType.Generic;
                 return themeGroup;
             }
         }
@@ -56,7 +56,7 @@ namespace MarketView
                 // last assignment wins.
                 if (themes == null)
                 {
-                    themes = ThemeListBuilder.Invoke(SingletonHolder63.Create());
+                    themes = BusinessServer.DataMgr.Instance.NonVolatileData.GetAllThemes();
                 }
                 return themes;
             }
@@ -66,9 +66,9 @@ namespace MarketView
             EnsureMarketsLoaded();
             // A missing key yields an empty list rather than null, so callers can enumerate
             // without checking.
-            if (!MarketCacheLookup.Invoke(complexMarkets, key))
+            if (!complexMarkets.ContainsKey(key))
             {
-                return EmptyMarketListFactory.Create();
+                return new List<DataModel.ComplexMarket>();
             }
             else
             {
@@ -76,8 +76,8 @@ namespace MarketView
                 // order.
                 return Enumerable.ToList(
                     Enumerable.OrderBy(
-                    InstanceHolder952.Invoke(complexMarkets, key), new System.Func<DataModel.ComplexMarket, string>(
-                        (market) => SingletonHolder080.Invoke(market)
+                    complexMarkets[key], new System.Func<DataModel.ComplexMarket, string>(
+                        (market) => market.MarketName
                     )
                     )
                 );
@@ -88,7 +88,7 @@ namespace MarketView
             // Loaded once per process; later changes to the source are not seen until restart.
             if (complexMarkets == null)
             {
-                complexMarkets = MarketCacheBuilder.Invoke(SingletonHolder63.Create());
+                complexMarkets = BusinessServer.DataMgr.Instance.NonVolatileData.GetAllMarketsByTheme();
             }
         }
 
@@ -96,10 +96,10 @@ namespace MarketView
         {
             EnsureMarketsLoaded();
             // True if any market under any key matches groupId; false when the cache is empty.
-            return Enumerable.Any<short>(PrinterSpooler.Invoke(complexMarkets), new System.Func<short, bool>((key) => {
-                    List<DataModel.ComplexMarket> markets = InstanceHolder952.Invoke(complexMarkets, key);
+            return Enumerable.Any<short>(complexMarkets.Keys, new System.Func<short, bool>((key) => {
+                    List<DataModel.ComplexMarket> markets = complexMarkets[key];
                     return Utility.Helpers.LinqHelper.IsAny<DataModel.ComplexMarket>(markets,
-                        (market) => SingletonMarker126.Invoke(market) == groupId);
+                        (market) => market.GroupId == groupId);
                 })) ;
         }
 
@@ -112,7 +112,7 @@ namespace MarketView
         {
             // Builds a fresh BasicGroup on each call, so this compares against DefaultGroupId as
             // set there rather than a cached group.
-            return InstanceHolder0193.Invoke(BasicGroup) == id;
+            return BasicGroup.Id == id;
         }
     }
 }
