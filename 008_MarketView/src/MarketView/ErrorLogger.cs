@@ -12,7 +12,6 @@ namespace MarketView
         internal static void Error(Exception exception, string format, params object[] args) => Utility.Logging.Log.Error(exception, format, args);
         internal static void LogError(Exception exception, string message) => Utility.Logging.Log.Error(exception, message);
         internal static void Call(Exception exception, string message) => Utility.Logging.Log.Error(exception, message);
-        internal static void c70d591113923c0909dd60fc40278639d(Exception exception, string message) => Utility.Logging.Log.Error(exception, message);
         internal static void Warn(string message) => Utility.Logging.Log.Warning(message);
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Infragistics.Windows.Controls;
 using Infragistics.Windows.DataPresenter;
 namespace MarketView{
@@ -16,8 +17,8 @@ Field=field;
 var qualifiedName=ViewFieldBuilder.GetQualifiedFieldName(field);
 // The display name uses the qualified name with whitespace collapsed, while the serialization name
 // is built from the field itself, so saved filters keep working when the caption changes.
-displayName=SingletonHolder1002.c70d591113923c0909dd60fc40278639d(ViewFieldBuilder.PrefixMarker,ViewFieldBuilder.CollapseWhitespace(qualifiedName),ViewFieldBuilder.SuffixMarker);
-serializationName=SingletonHolder1002.c70d591113923c0909dd60fc40278639d(ViewFieldBuilder.PrefixMarker,Holder129.cf74c20d2d15aa6583d86c62ec355a958(Field),ViewFieldBuilder.SuffixMarker);}
+displayName=string.Concat(ViewFieldBuilder.PrefixMarker,ViewFieldBuilder.CollapseWhitespace(qualifiedName),ViewFieldBuilder.SuffixMarker);
+serializationName=string.Concat(ViewFieldBuilder.PrefixMarker,Field.Name,ViewFieldBuilder.SuffixMarker);}
 public override object Description=>this.displayName;
 public override object DisplayContent=>this.displayName;
 public override string Name=>this.displayName;
@@ -26,43 +27,43 @@ public Field Field{get=>this.boundField;private set=>this.boundField=value;}
 public object SerializationName=>this.serializationName;
 public override bool IsMatch(ComparisonOperator comparisonOperator,object value,ConditionEvaluationContext context){
 try{
-if(!(c35a6f6d760fb980aef327eb899bf9a96.cf74c20d2d15aa6583d86c62ec355a958(cb4445a032fef2dcdebb1b6f5709370ff.cf74c20d2d15aa6583d86c62ec355a958(context)) is Cell cell))
+if(!(context.CurrentValue.Context is Cell cell))
 return false;
-var fieldIndex=SingletonMarker050.cf74c20d2d15aa6583d86c62ec355a958(Holder091.cf74c20d2d15aa6583d86c62ec355a958(InstanceHolder086.cf74c20d2d15aa6583d86c62ec355a958(c587b4491f8f8f96593da20c204469b53.cf74c20d2d15aa6583d86c62ec355a958(cell))),Holder129.cf74c20d2d15aa6583d86c62ec355a958(Field));
+var fieldIndex=cell.Field.Owner.Fields.IndexOf(Field.Name);
 // The referenced column is not in this row's layout, so the row cannot be compared and is
 // excluded.
 if(fieldIndex==-1)
 return false;
-var cellValue=c95bd53402d3cd4e34492996c5207c3c1.cf74c20d2d15aa6583d86c62ec355a958(SingletonHolder1236.cf74c20d2d15aa6583d86c62ec355a958(SlotAlphaOrbit.cf74c20d2d15aa6583d86c62ec355a958(c3162ff4e58c85d5ffc079955146b95d8.cf74c20d2d15aa6583d86c62ec355a958(cell)),fieldIndex));
+var cellValue=cell.Record.Cells.ElementAt(fieldIndex).Value;
 // The result is the filter value compared with the other column's value, so LessThan matches when
 // the filter value is below that column's value.
 var result=CompareValues(value,cellValue,context);
 // A null result means the values could not be compared; it falls through and the row is excluded.
-if(SingletonHolder252.c70d591113923c0909dd60fc40278639d(ref result))
+if(result.HasValue)
 switch(comparisonOperator){
 case ComparisonOperator.LessThan:
-return SingletonHolder096.c70d591113923c0909dd60fc40278639d(ref result)<0&&SingletonHolder252.c70d591113923c0909dd60fc40278639d(ref result);
+return result.GetValueOrDefault()<0&&result.HasValue;
 case ComparisonOperator.LessThanOrEqualTo:
-return SingletonHolder096.c70d591113923c0909dd60fc40278639d(ref result)<=0&&SingletonHolder252.c70d591113923c0909dd60fc40278639d(ref result);
+return result.GetValueOrDefault()<=0&&result.HasValue;
 case ComparisonOperator.GreaterThan:
-return SingletonHolder096.c70d591113923c0909dd60fc40278639d(ref result)>0&&SingletonHolder252.c70d591113923c0909dd60fc40278639d(ref result);
+return result.GetValueOrDefault()>0&&result.HasValue;
 case ComparisonOperator.GreaterThanOrEqualTo:
-return SingletonHolder096.c70d591113923c0909dd60fc40278639d(ref result)>=0&&SingletonHolder252.c70d591113923c0909dd60fc40278639d(ref result);
+return result.GetValueOrDefault()>=0&&result.HasValue;
 case ComparisonOperator.NotEquals:
-return!(SingletonHolder096.c70d591113923c0909dd60fc40278639d(ref result)==0&&SingletonHolder252.c70d591113923c0909dd60fc40278639d(ref result));
+return!(result.GetValueOrDefault()==0&&result.HasValue);
 // StartsWith is treated as plain equality against the other column.
 case ComparisonOperator.Equals:
 case ComparisonOperator.StartsWith:
-return SingletonHolder096.c70d591113923c0909dd60fc40278639d(ref result)==0&&SingletonHolder252.c70d591113923c0909dd60fc40278639d(ref result);}
+return result.GetValueOrDefault()==0&&result.HasValue;}
 }catch(Exception ex){
-ErrorLogger.c70d591113923c0909dd60fc40278639d(ex,SharedHolder1102.c70d591113923c0909dd60fc40278639d(ResourceStrings.Lookup(195711),value,comparisonOperator,c7bd4cf403b9d4ab504ccf8bf42f85612.cf74c20d2d15aa6583d86c62ec355a958(Field)));}
+ErrorLogger.LogError(ex,string.Format(ResourceStrings.Lookup(195711),value,comparisonOperator,Field.Name));}
 return false;}
-public override bool SupportsDataType(Type type)=>SelfInstanceHolder045.c70d591113923c0909dd60fc40278639d(cec0a37f4e39bf27deb0e257914259cf8.cf74c20d2d15aa6583d86c62ec355a958(type,ResourceStrings.Lookup(195750)),null);
+public override bool SupportsDataType(Type type)=>type.GetInterface(ResourceStrings.Lookup(195750))!=null;
 public override bool SupportsOperator(ComparisonOperator comparisonOperator)=>Utility.Helpers.ValueHelper.In(comparisonOperator,supportedOperators);
 private int?CompareValues(object value,object cellValue,ConditionEvaluationContext context){
 // A comparer supplied by the context takes priority over the built-in conversion.
-if(SlotIndigoMantle.cf74c20d2d15aa6583d86c62ec355a958(context)!=null)
-return new int?(InstanceHolder25.cf74c20d2d15aa6583d86c62ec355a958(SlotIndigoMantle.cf74c20d2d15aa6583d86c62ec355a958(context),value,cellValue));
+if(context.Comparer!=null)
+return new int?(context.Comparer.Compare(value,cellValue));
 // Two missing values count as equal; one missing value gives null, so no operator matches.
 if(value==null&&cellValue==null)
 return new int?(0);
@@ -70,7 +71,7 @@ if(cellValue!=null&&value!=null)
 try{
 // The cell value is converted to the filter value's type before comparing; a failed cast yields
 // null rather than an exception.
-var convertToCompare=cf46c6e7f43525fe76697ff404f36cf82.c70d591113923c0909dd60fc40278639d(cellValue,DragSourceGetter.cf74c20d2d15aa6583d86c62ec355a958(value));
+var convertToCompare=Convert.ChangeType(cellValue,value.GetType());
 if(value is IComparable comparable)
-return new int?(SharedHolder08.cf74c20d2d15aa6583d86c62ec355a958(comparable,convertToCompare));}catch(InvalidCastException){}
+return new int?(comparable.CompareTo(convertToCompare));}catch(InvalidCastException){}
 return null;}}}
