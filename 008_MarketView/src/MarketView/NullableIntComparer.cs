@@ -6,7 +6,7 @@ namespace MarketView{
 /// </summary>
 internal sealed class NullableIntComparer:IComparer{
 public int Compare(object x,object y){
-int? first=ConfidenceTextFormatter.c039074ff54fe73a8233131b99bbc3438(x!=null?(BuilderTextExtractor.cf74c20d2d15aa6583d86c62ec355a958(x)):null);
-int? second=ConfidenceTextFormatter.c039074ff54fe73a8233131b99bbc3438(y!=null?(BuilderTextExtractor.cf74c20d2d15aa6583d86c62ec355a958(y)):null);
-return SingletonHolder252.c70d591113923c0909dd60fc40278639d(ref first)&&SingletonHolder252.c70d591113923c0909dd60fc40278639d(ref second)?SlotBravoGate.c70d591113923c0909dd60fc40278639d(ref first)-SlotBravoGate.c70d591113923c0909dd60fc40278639d(ref second):0;
+int? first=int.TryParse(x!=null?(x.ToString()):null,out int firstValue)?firstValue:(int?)null;
+int? second=int.TryParse(y!=null?(y.ToString()):null,out int secondValue)?secondValue:(int?)null;
+return first.HasValue&&second.HasValue?first.GetValueOrDefault()-second.GetValueOrDefault():0;
 }}}
