@@ -1,4 +1,5 @@
 using System.Windows;
+using System.Windows.Media;
 using Infragistics.Controls.Editors;
 
 namespace MarketView
@@ -49,24 +50,24 @@ namespace MarketView
 			// Needs at least one palette in ColorPalettes; index 0 is cleared and refilled in this
 			// fixed order.
 			editor.ColorPalettes[0].Colors.Clear();
-			editor.ColorPalettes[0].Colors.Add(SharedHolder1362.Get());
-			editor.ColorPalettes[0].Colors.Add(SingletonHolder107.Get());
-			editor.ColorPalettes[0].Colors.Add(SingletonHolder733.Get());
-			editor.ColorPalettes[0].Colors.Add(Holder0502.Get());
-			editor.ColorPalettes[0].Colors.Add(PaletteColor5.Get());
-			editor.ColorPalettes[0].Colors.Add(PositiveBrushSource.Get());
-			editor.ColorPalettes[0].Colors.Add(PaletteColor7.Get());
-			editor.ColorPalettes[0].Colors.Add(PaletteColor8.Get());
-			editor.ColorPalettes[0].Colors.Add(PaletteColor9.Get());
-			editor.ColorPalettes[0].Colors.Add(PaletteColor10.Get());
+			editor.ColorPalettes[0].Colors.Add(Colors.Black);
+			editor.ColorPalettes[0].Colors.Add(Colors.White);
+			editor.ColorPalettes[0].Colors.Add(Colors.Red);
+			editor.ColorPalettes[0].Colors.Add(Colors.Orange);
+			editor.ColorPalettes[0].Colors.Add(Colors.Yellow);
+			editor.ColorPalettes[0].Colors.Add(Colors.Green);
+			editor.ColorPalettes[0].Colors.Add(Colors.Blue);
+			editor.ColorPalettes[0].Colors.Add(Colors.Purple);
+			editor.ColorPalettes[0].Colors.Add(Colors.Gray);
+			editor.ColorPalettes[0].Colors.Add(Colors.Brown);
 			// An existing current palette is kept; only a missing one is set to the refilled
 			// palette.
 			if (editor.CurrentPalette == null)
 			{
 				editor.CurrentPalette = editor.ColorPalettes[0];
 			}
-			ColorPickerOptionSetter.Set(editor, true);
-			SingletonHolder1024.Set(editor, 3);
+			editor.ShowDerivedColorPalettes = true;
+			editor.DerivedPalettesCount = 3;
 		}
 	}
 }
