@@ -1,5 +1,7 @@
 using System;
 using System.Threading.Tasks;
+using System.Windows;
+using System.Windows.Threading;
 
 using ModelView;
 using ModelView.Models;
@@ -8,6 +10,7 @@ using ModelView.Views;
 using ModelView.Views.Helpers;
 
 using Utility.Helpers;
+using Utility.Logging;
 
 namespace MarketView
 {
@@ -21,12 +24,12 @@ namespace MarketView
         /// <param name="seasonalityEnabled">if set to <c>true</c> the seasonality preview is shown</param>
         private async Task ChartLaunchAsync(CalculatedRow item, bool openCharts, bool seasonalityEnabled)
         {
-            SharedHolder1222.Invoke(ResourceStrings.LookupText(220693), ResourceStrings.LookupText(220718));
+            Log.Trace(ResourceStrings.LookupText(220693), ResourceStrings.LookupText(220718));
             try
             {
                 try
                 {
-                    bool hasLoaded = InstanceHolder50.Invoke(SeriesIndicatorGetter.Invoke(DataPresenter));
+                    bool hasLoaded = DataPresenter.IsLoaded;
 
                     if (seasonalityEnabled && ApplicationContext.Instance.IsSeasonalityLicensed)
                         await ShowMarketPropertiesAsync(item.Symbol, hasLoaded);
@@ -36,7 +39,7 @@ namespace MarketView
                             ValueHelper.AsList<CalculatedRow>(item), instanceId, true, !hasLoaded);
 
                     MainView mainView = ApplicationServices.Instance.MainView;
-                    bool paneVisible = mainView != null && PaneVisibilityChecker.Invoke(mainView.RightContentPane);
+                    bool paneVisible = mainView != null && mainView.RightContentPane.IsVisible;
                     // The right pane is refreshed only when the data had not loaded and the pane
                     // is visible; the non-short-circuit & evaluates both sides.
                     if (!hasLoaded & paneVisible)
@@ -53,7 +56,7 @@ namespace MarketView
             {
                 // This runs even after an error, so the entry set before the try is always paired
                 // with this call.
-                Holder34.Invoke(ResourceStrings.LookupText(220693));
+                Log.Trace(ResourceStrings.LookupText(220693));
             }
         }
 
@@ -67,9 +70,9 @@ namespace MarketView
             isPrinting = true;
             try
             {
-                await SingletonHolder1023.Invoke();
-                ActiveWindowChecker.Invoke(DataPresenter);
-                await SingletonHolder1023.Invoke();
+                await Dispatcher.Yield();
+                Window.GetWindow(DataPresenter)?.Activate();
+                await Dispatcher.Yield();
             }
             finally
             {
@@ -87,16 +90,16 @@ namespace MarketView
         {
             if (isLoaded) return;
 
-            currentItem = ActiveItemGetter.Invoke(DataPresenter) as CalculatedRow;
+            currentItem = DataPresenter.ActiveDataItem as CalculatedRow;
             if (depth > 0)
             {
                 selectionCount++;
-                await TaskDelayer.Invoke(depth);
+                await Task.Delay(depth);
                 // Each call adds one to the counter before waiting and takes one away after, never
                 // going below zero. Only the last selection within the wait sees zero and goes on;
                 // earlier calls return. For example, with three rows picked inside 500 ms, the
                 // first two calls end with counts of 2 and 1.
-                selectionCount = SingletonHolder024.Invoke(0, selectionCount - 1);
+                selectionCount = Math.Max(0, selectionCount - 1);
             }
 
             // The delay check applies only when depth is positive; with zero the item opens at
@@ -115,12 +118,12 @@ namespace MarketView
         /// </summary>
         private async Task WaitForPortfolioAsync()
         {
-            if (!SingletonHolder1224.Invoke(this) || PortfolioViewModel.Instance.IsOpeningPortfolio || isPrinting) return;
+            if (!IsVisible || PortfolioViewModel.Instance.IsOpeningPortfolio || isPrinting) return;
 
-            bool? isChecked = CheckStateGetter.Invoke(autoOpenChartCheckBox);
-            bool openCharts = NullableBoolConverter.Invoke(ref isChecked);
-            isChecked = CheckStateGetter.Invoke(seasonalityPreviewCheckBox);
-            bool seasonalityEnabled = NullableBoolConverter.Invoke(ref isChecked);
+            bool? isChecked = autoOpenChartCheckBox.IsChecked;
+            bool openCharts = isChecked.GetValueOrDefault();
+            isChecked = seasonalityPreviewCheckBox.IsChecked;
+            bool seasonalityEnabled = isChecked.GetValueOrDefault();
 
             // 500 is the settle time in milliseconds passed as depth.
             if (openCharts || seasonalityEnabled)
