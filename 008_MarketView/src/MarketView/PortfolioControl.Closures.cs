@@ -9,6 +9,7 @@ using System.Threading.Tasks;
 using System.Windows.Controls;
 using System.Windows.Data;
 using Utility.Helpers;
+using Utility.Logging;
 using ViewMarket = ModelView.Models.ViewMarket;
 
 namespace MarketView
@@ -41,7 +42,7 @@ namespace MarketView
 			// argument is not inspected.
 			if (value.popup != null)
 			{
-				SingletonHolder1303.Invoke(RouteTable.Invoke(this), new Action(value.OpenPopup));
+				this.Dispatcher.BeginInvoke(new Action(value.OpenPopup));
 			}
 		}
 
@@ -54,20 +55,20 @@ namespace MarketView
 			{
 				ModelLocator.Load(this.GetSelectedTreeNodes());
 			}
-			ViewLogger.Invoke();
+			Log.Flush();
 		}
 
 		private string NormalizeSymbol(string text)
 		{
-			return this.StripEnclosingBrackets(SingletonHolder0012.Invoke(text));
+			return this.StripEnclosingBrackets(text.Trim());
 		}
 
 		private void BindMarketList()
 		{
 			// The active search item is applied to the list before the second call, which works
 			// from the list's own current state.
-			SingletonHolder272.Invoke(this.portfolioList, this.portfolioSearchNotifier.ActiveItem);
-			SingletonHolder673.Invoke(this.portfolioList, SingletonMarker109.Invoke(this.portfolioList));
+			this.portfolioList.SelectedItem = this.portfolioSearchNotifier.ActiveItem;
+			this.portfolioList.ScrollIntoView(this.portfolioList.SelectedItem);
 		}
 
 		/// <summary>
@@ -234,12 +235,12 @@ namespace MarketView
 
 			internal bool IsNotBlank(string text)
 			{
-				return !SingletonHolder432.Invoke(text);
+				return !string.IsNullOrWhiteSpace(text);
 			}
 
 			internal string GetDisplayText(AnnotatedItem item)
 			{
-				return MessageFormatter2.Invoke(item.Text, item.InfoText);
+				return string.Concat(item.Text, item.InfoText);
 			}
 
 			internal string GetIdNameText(IdName idName)
@@ -249,17 +250,17 @@ namespace MarketView
 
 			internal bool HasColumnTag(GridViewColumn column)
 			{
-				return InstanceHolder772.Invoke(column) != null;
+				return column.Header != null;
 			}
 
 			internal object GetColumnTag(GridViewColumn column)
 			{
-				return InstanceHolder772.Invoke(column);
+				return column.Header;
 			}
 
 			internal object GetColumnTagValue(GridViewColumn column)
 			{
-				return InstanceHolder772.Invoke(column);
+				return column.Header;
 			}
 
 			internal ModelView.Models.ViewSymbol GetSymbolLabel(IChartTab tab)
@@ -297,7 +298,7 @@ namespace MarketView
 			/// </summary>
 			internal bool MatchesGroupName(CollectionViewGroup group)
 			{
-				return StringCheck.Invoke((string)group.Name, this.groupName);
+				return (string)group.Name == this.groupName;
 			}
 
 			/// <summary>
@@ -306,7 +307,7 @@ namespace MarketView
 			/// </summary>
 			internal bool MatchesGroupNameText(CollectionViewGroup group)
 			{
-				return StringCheck.Invoke(group.Name as string, this.groupName);
+				return (group.Name as string) == this.groupName;
 			}
 		}
 
@@ -330,7 +331,7 @@ namespace MarketView
 
 			internal bool IsMarketCategory(IdName idName)
 			{
-				return ViewCategory.IsCategoryAvailable(ViewRules.Invoke(this.complexMarket), GroupTypeAccessor.Invoke(this.complexMarket), ZoomController.Invoke(ref idName));
+				return ViewCategory.IsCategoryAvailable(this.complexMarket.GroupName, this.complexMarket.GroupType, idName.Name);
 			}
 		}
 
@@ -350,7 +351,7 @@ namespace MarketView
 			/// </summary>
 			internal bool IsCategoryTypeMatch(XamDataTreeNode node)
 			{
-				return InstanceHolder0193.Invoke(((ViewCategoryType)node.Data).Group) == this.groupValue;
+				return ((ViewCategoryType)node.Data).Group.Id == this.groupValue;
 			}
 
 			internal bool IsCategoryMatch(XamDataTreeNode node)
@@ -365,9 +366,7 @@ namespace MarketView
 
 			internal bool IsSymbolMatch(XamDataTreeNode node)
 			{
-				// The nullable symbol value is passed by reference so it is read from this
-				// closure's field at the time each node is tested.
-				return InstanceHolder0193.Invoke(((ViewSymbol)node.Data).Symbol) == InstanceHolder0882.Invoke(ref this.symbolValue);
+				return ((ViewSymbol)node.Data).Symbol.Id == this.symbolValue.GetValueOrDefault();
 			}
 		}
 
@@ -406,7 +405,7 @@ namespace MarketView
 			/// </summary>
 			internal bool MatchesSortName(SortDescription description)
 			{
-				return Davit.Invoke(description.PropertyName, this.sortName);
+				return description.PropertyName == this.sortName;
 			}
 
 			internal bool MatchesSortOrder(KeyValuePair<string, PortfolioColumn> entry)
@@ -416,7 +415,7 @@ namespace MarketView
 
 			internal bool MatchesSortDescription(SortDescription description)
 			{
-				return Davit.Invoke(description.PropertyName, this.sortName);
+				return description.PropertyName == this.sortName;
 			}
 		}
 	}
