@@ -31,7 +31,7 @@ namespace MarketView
             var landscape = GetPrintSetting<bool>(settings, ResourceStrings.Lookup(120519), viewType, true);
             report.ReportSettings.Margin = new System.Windows.Thickness(left, top, right, bottom);
             report.ReportSettings.PageOrientation = landscape ? Infragistics.Windows.Reporting.PageOrientation.Landscape : Infragistics.Windows.Reporting.PageOrientation.Portrait;
-            SingletonHolder642.Invoke(report.ReportSettings, true);
+            report.ReportSettings.HorizontalPaginationMode = Infragistics.Windows.Reporting.HorizontalPaginationMode.Scale;
         }//ApplyPrintSettings
         /// <summary>
         /// Opens the Page Setup dialog to get user info about printing
@@ -43,12 +43,12 @@ namespace MarketView
                 var dialog = new PageSetupDialog();
                 try
                 {
-                    PageSetupOptionSetter.Invoke(dialog, false);
+                    dialog.EnableMetric = false;
                     // A fresh PageSettings each time, so the dialog reflects only the values
                     // stored for this view type, not earlier printer state.
                     dialog.PageSettings = new System.Drawing.Printing.PageSettings();
-                    SharedHolder136.Invoke(dialog, false);
-                    InstanceHolder56.Invoke(dialog, false);
+                    dialog.AllowPrinter = false;
+                    dialog.ShowNetwork = false;
                     var settings = ModelView.Properties.Settings.Default.PrintPageSettings ?? new System.Collections.Specialized.StringCollection();
                     dialog.PageSettings.Margins.Left = GetPrintSetting<int>(settings, ResourceStrings.Lookup(120479), viewType, DefaultMargin);
                     dialog.PageSettings.Margins.Top = GetPrintSetting<int>(settings, ResourceStrings.Lookup(120488), viewType, DefaultMargin);
@@ -142,7 +142,7 @@ namespace MarketView
         }//SetPrintSetting
         private static string BuildPrintSettingKey(Shared.ViewType viewType, string name)
         {
-            return string.Concat(SingletonHolder0762.Invoke(viewType.ToString()), SingletonHolder0762.Invoke(name), ResourceStrings.Lookup(120638));
+            return string.Concat(viewType.ToString().ToLowerInvariant(), name.ToLowerInvariant(), ResourceStrings.Lookup(120638));
         }//BuildPrintSettingKey
         internal static void ShowPrintPreview(Infragistics.Windows.Reporting.Report report)
         {
@@ -157,32 +157,32 @@ namespace MarketView
                 report.PrintEnded += OnPrintEnded;
                 var preview = new XamReportPreview();
                 preview.GeneratePreview(report, false, true);
-                SingletonHolder0832.Invoke(null);
+                System.Windows.Input.Mouse.OverrideCursor = null;
                 // Unsubscribed here as well as in OnPrintEnded, so the handler is removed whether
                 // or not the event fired; removing an absent handler does nothing.
                 report.PrintEnded -= OnPrintEnded;
                 // The preview window opens only when generation was not cancelled.
                 if (!printCancelled)
                 {
-                    SingletonHolder0311.Invoke(preview);
+                    preview.UpdateLayout();
                     var mainWindow = System.Windows.Application.Current.MainWindow;
                     var window = new System.Windows.Window();
                     window.Content = preview;
-                    WindowPropertySetter.Invoke(window, TasselHolder.Invoke(mainWindow));
+                    window.Icon = mainWindow.Icon;
                     // Owned by the main window, so it stays above it and is centred on it by
                     // CenterOwner.
                     window.Owner = mainWindow;
                     window.ResizeMode = System.Windows.ResizeMode.CanResizeWithGrip;
-                    WindowFlagSetter.Invoke(window, true);
-                    WindowResizableSetter.Invoke(window, false);
+                    window.ShowActivated = true;
+                    window.ShowInTaskbar = false;
                     window.Title = UiStrings.PrintPreviewWindowTitle;
                     window.WindowStartupLocation = System.Windows.WindowStartupLocation.CenterOwner;
-                    LayoutGrid.Invoke(window, DualHolder59.Invoke(mainWindow));
-                    Holder085.Invoke(window, ActualSizeReader.Invoke(mainWindow));
+                    window.Height = mainWindow.ActualHeight;
+                    window.Width = mainWindow.ActualWidth;
                     // The numbers 400 and 600 are passed as window size values.
-                    InstanceHolder38.Invoke(window, 400d);
-                    Easel.Invoke(window, 600d);
-                    SharedHolder114.Invoke(window, WindowSystemButtonsConfiguration.NoMinimizeAndMaximizeButtons).ShowDialog();
+                    window.MinHeight = 400d;
+                    window.MinWidth = 600d;
+                    window.RemoveButtons(WindowSystemButtonsConfiguration.NoMinimizeAndMaximizeButtons).ShowDialog();
                 }
             }
             finally
