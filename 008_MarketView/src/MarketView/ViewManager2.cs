@@ -33,7 +33,7 @@ namespace MarketView
 			// Subscribed before the views are opened so the layout is applied only after the
 			// helper reports that opening has finished; the handler removes itself after one use.
 			ModelView.Views.Helpers.CollectionHelper.EndOpenViews += new System.EventHandler(OnEndOpenViews);
-			System.Collections.Generic.List<Shared.BarDuration> barDurations = SingletonHolder112.Invoke(SingletonHolder63.Invoke(), BarDurationWrapper.Invoke(SingletonMarker112.Invoke()));
+			System.Collections.Generic.List<Shared.BarDuration> barDurations = BusinessServer.DataMgr.Instance.GetBarDurations(BusinessServer.GlobalSettingsManager.Instance.IsIntraDay);
 			System.Collections.Generic.List<(ModelView.ViewModels.ViewKind, ModelView.Models.ViewSymbol, ModelView.Models.BaseModel, string, string, bool)> viewsToOpen = new System.Collections.Generic.List<(ModelView.ViewModels.ViewKind, ModelView.Models.ViewSymbol, ModelView.Models.BaseModel, string, string, bool)>(openViews.Count);
 			foreach (DataModel.ISingleMarketView marketView in openViews)
 			{
@@ -42,7 +42,7 @@ namespace MarketView
 				ModelView.ViewModels.ViewKind key = ViewKinds[marketView.GetType()];
 				// Views whose symbol has no match in viewSymbols are skipped silently and do not
 				// appear in the not-opened list.
-				ModelView.Models.ViewSymbol viewSymbol = System.Linq.Enumerable.FirstOrDefault(viewSymbols, vs => InstanceHolder0193.Invoke(vs.Symbol) == InstanceHolder0193.Invoke(SingletonHolder1182.Invoke(marketView)));
+				ModelView.Models.ViewSymbol viewSymbol = System.Linq.Enumerable.FirstOrDefault(viewSymbols, vs => vs.Symbol.Id == marketView.Symbol.Id);
 				if (viewSymbol != null)
 				{
 					ModelView.Models.BaseModel model = null;
@@ -54,27 +54,27 @@ namespace MarketView
 						case ModelView.ViewModels.ViewKind.Chart:
 						{
 							DataModel.Chart chart = marketView as DataModel.Chart;
-							if (InstanceHolder103.Invoke(barDurations, SingletonHolder1332.Invoke(chart)))
+							if (barDurations.Contains(chart.Duration))
 							{
 								// The chart model is built through the dispatcher at Send
 								// priority, and model is read again below. If that delegate has
 								// not run by then, model is still null and the chart is reported
 								// as not opened.
 								DispatcherHelper.BeginInvokeOnUi(() => model = new ChartViewModel(chart), System.Windows.Threading.DispatcherPriority.Send);
-								tag = ((!ModelView.Models.ApplicationContext.Instance.IsZalveFenPlus) ? null : SingletonHolder28.Invoke(chart));
-								isTagged = ModelView.Models.ApplicationContext.Instance.IsZalveFenPlus && ViewFlagGetter.Invoke(chart);
-								subTag = ((!ModelView.Models.ApplicationContext.Instance.IsZalveFenPlus) ? null : SingletonHolder1325.Invoke(chart));
+								tag = ((!ModelView.Models.ApplicationContext.Instance.IsZalveFenPlus) ? null : chart.CompositeViewId);
+								isTagged = ModelView.Models.ApplicationContext.Instance.IsZalveFenPlus && chart.CompositeRowsFirst;
+								subTag = ((!ModelView.Models.ApplicationContext.Instance.IsZalveFenPlus) ? null : chart.CompositeTemplateRefId);
 							}
 							break;
 						}
 						case ModelView.ViewModels.ViewKind.Grid:
 						{
 							DataModel.HistoryGrid historyGrid = marketView as DataModel.HistoryGrid;
-							if (InstanceHolder103.Invoke(barDurations, SingletonHolder1332.Invoke(historyGrid)))
+							if (barDurations.Contains(historyGrid.Duration))
 							{
 								model = new GridViewModel2((DataModel.IGridView)historyGrid);
-								tag = ((!ModelView.Models.ApplicationContext.Instance.IsZalveFenPlus) ? null : SingletonHolder28.Invoke(historyGrid));
-								isTagged = ModelView.Models.ApplicationContext.Instance.IsZalveFenPlus && ViewFlagGetter.Invoke(historyGrid);
+								tag = ((!ModelView.Models.ApplicationContext.Instance.IsZalveFenPlus) ? null : historyGrid.CompositeViewId);
+								isTagged = ModelView.Models.ApplicationContext.Instance.IsZalveFenPlus && historyGrid.CompositeRowsFirst;
 							}
 							break;
 						}
