@@ -22,8 +22,8 @@ namespace MarketView
             /// </summary>
             internal bool IsPageMissing(ContentControl control)
             {
-                object content = ControlDataContextHelper.Invoke(control);
-                string pageName = content == null ? null : BuilderTextExtractor.Invoke(content);
+                object content = control.DataContext;
+                string pageName = content == null ? null : content.ToString();
                 return !this.Pages.ContainsKey(pageName);
             }
 
@@ -96,7 +96,7 @@ namespace MarketView
             /// </summary>
             internal bool MatchesContentName(ContentControl control)
             {
-                return Equals(this.ContentName, ControlDataContextHelper.Invoke(control));
+                return Equals(this.ContentName, control.DataContext);
             }
         }
 
@@ -106,7 +106,7 @@ namespace MarketView
 
             internal bool IsContentNamed(ContentControl control)
             {
-                return Equals(this.ContentName, ControlDataContextHelper.Invoke(control));
+                return Equals(this.ContentName, control.DataContext);
             }
         }
 
@@ -120,7 +120,7 @@ namespace MarketView
             /// </summary>
             internal bool MatchesStrikePrice(StrikePriceInfoControl control)
             {
-                return this.StrikePrice.Equals(ControlDataContextHelper.Invoke(control));
+                return this.StrikePrice.Equals(control.DataContext);
             }
         }
 
@@ -176,7 +176,7 @@ namespace MarketView
                         Symbol symbol = this.point?.Symbol?.Symbol;
                         // Markers apply only to continuous contracts; any other symbol yields an
                         // empty sequence.
-                        if (symbol is null || ContractTypeHelper.Invoke(symbol) != ContractType.FutureContinuous)
+                        if (symbol is null || symbol.ContractType != ContractType.FutureContinuous)
                         {
                             finished = true;
                             return false;
@@ -203,7 +203,7 @@ namespace MarketView
                         {
                             var firstDate = new ContinuousContractTransitionDateData();
                             DateTime firstBarTime = this.bars.FirstOrDefault().StartTime;
-                            firstDate.Date = HealthMonitor.Invoke(ref firstBarTime);
+                            firstDate.Date = firstBarTime.Date;
                             firstDate.SymbolId = (int)holder.TransitionSymbol.ID;
                             dates.Add(firstDate);
                         }
@@ -274,7 +274,7 @@ namespace MarketView
                             // A contract id missing from the dictionary gives a null label. When
                             // labels are hidden, the label is an empty string rather than null.
                             Symbol labelSymbol = this.symbolsByKey.ItemWithKeyOrDefault(transition.SymbolId);
-                            label = labelSymbol is null ? null : SymbolNameFormatter.Invoke(labelSymbol);
+                            label = labelSymbol is null ? null : labelSymbol.Name;
                         }
                         else
                         {
@@ -295,7 +295,7 @@ namespace MarketView
                         if (this.symbolsByKey.ContainsKey(transition.SymbolId))
                         {
                             Symbol tooltipSymbol = this.symbolsByKey[transition.SymbolId];
-                            item.Tooltip = tooltipSymbol is null ? null : SingletonHolder0084.Invoke(tooltipSymbol);
+                            item.Tooltip = tooltipSymbol is null ? null : tooltipSymbol.Description;
                         }
 
                         // Each later marker ends where this one starts, so the markers tile the
