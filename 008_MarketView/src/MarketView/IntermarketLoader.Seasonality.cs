@@ -57,9 +57,9 @@ namespace MarketView
                     // preset best buy and sell dates, packed as month*100+day.
                     if (SingletonHolder1111.Call(item) == 0 || SingletonHolder563.Call(item) == 0)
                     {
-                        if (SingletonHolder10.Invoke(SingletonHolder473.Call(item)))
+                        if (SingletonHolder473.Call(item).IsNumber())
                         {
-                            if (SingletonHolder10.Invoke(SingletonMarker025.Call(item)))
+                            if (SingletonMarker025.Call(item).IsNumber())
                             {
                                 // A packed value of 1215 gives month 12 and day 15.
                                 buyMonth = (int)(SingletonHolder473.Call(item) / 100f);
@@ -187,7 +187,7 @@ namespace MarketView
                 }
                 int confidence = 0;
                 // The first item's rank supplies the confidence used for the price-change text.
-                if (SingletonHolder10.Invoke(ItemRankReader.Call(SingletonHolder1282.Call(data)[0])))
+                if (ItemRankReader.Call(SingletonHolder1282.Call(data)[0]).IsNumber())
                 {
                     confidence = (int)BrushFactory.Invoke(ItemRankReader.Call(SingletonHolder1282.Call(data)[0]));
                 }
@@ -198,11 +198,11 @@ namespace MarketView
                     bestBuy.BestBuyAvgReturn = bestBuy.AvgReturn;
                     bestSell.BestBuyAvgReturn = bestSell.AvgReturn;
                     TrySetSeasonalPriceChange(data, bestBuy, bestSell, confidence);
-                    SeasonalityDisclaimer = MessageFormatter.Invoke(ResourceStrings.Lookup(116294), Holder0492.Call(data), SingletonHolder0223.Call(data));
+                    SeasonalityDisclaimer = string.Format(ResourceStrings.Lookup(116294), Holder0492.Call(data), SingletonHolder0223.Call(data));
                     SingletonHolder135.Call(SeasonalityBestPoints, bestBuy);
                     SingletonHolder135.Call(SeasonalityBestPoints, bestSell);
-                    SlotCedarMantle.Call(SeasonalityCalloutsBuy, new SeasonalityCallout(bestBuy, TextFormatter.Invoke(ResourceStrings.Lookup(116446), bestBuy.Date)));
-                    SlotCedarMantle.Call(SeasonalityCalloutsSell, new SeasonalityCallout(bestSell, TextFormatter.Invoke(ResourceStrings.Lookup(116446), bestSell.Date)));
+                    SlotCedarMantle.Call(SeasonalityCalloutsBuy, new SeasonalityCallout(bestBuy, string.Format(ResourceStrings.Lookup(116446), bestBuy.Date)));
+                    SlotCedarMantle.Call(SeasonalityCalloutsSell, new SeasonalityCallout(bestSell, string.Format(ResourceStrings.Lookup(116446), bestSell.Date)));
                 }
             }
             // A closing anchor a few days into the next year ends the curve on both series after
@@ -250,9 +250,9 @@ namespace MarketView
             }
             SeasonalPriceChangeConfidenceText = ConfidenceTextFormatter.Format(confidence);
             // The change is divided by 100 before formatting.
-            SeasonalPriceChangeText = TextFormatter.Invoke(ResourceStrings.Lookup(116478), (change / 100f));
-            SeasonalPriceChangeDateFromText = TextFormatter.Invoke(ResourceStrings.Lookup(116446), from.Date);
-            SeasonalPriceChangeDateToText = TextFormatter.Invoke(ResourceStrings.Lookup(116489), to.Date);
+            SeasonalPriceChangeText = string.Format(ResourceStrings.Lookup(116478), (change / 100f));
+            SeasonalPriceChangeDateFromText = string.Format(ResourceStrings.Lookup(116446), from.Date);
+            SeasonalPriceChangeDateToText = string.Format(ResourceStrings.Lookup(116489), to.Date);
             return true;
         }
         /// <summary>
@@ -287,14 +287,14 @@ namespace MarketView
         private string BuildMarketLabel()
         {
             var context = new IntermarketLoader.CategoryLabelContext();
-            context.Builder = SymbolLabelFormatter.Invoke(SingletonHolder1002.Invoke(ViewRules.Call(market2.ComplexMarket), ResourceStrings.Lookup(111736), MarketCodeReader.Call(market2.ComplexMarket)));
+            context.Builder = SymbolLabelFormatter.Invoke(string.Concat(ViewRules.Call(market2.ComplexMarket), ResourceStrings.Lookup(111736), MarketCodeReader.Call(market2.ComplexMarket)));
             if (Utility.Helpers.LinqHelper.IsAny<DataModel.IdName>(market2.ExtraCategories))
             {
                 string categoryName = market2.Symbols.FirstOrDefault()?.CategoryName;
                 if (!Holder0462.Invoke(categoryName) &&
                 !SingletonHolder593.Call(BuilderTextExtractor.Call(context.Builder), categoryName))
                 {
-                    InstanceHolder0252.Call(context.Builder, MessageFormatter2.Invoke(ResourceStrings.Lookup(94001), categoryName));
+                    InstanceHolder0252.Call(context.Builder, string.Concat(ResourceStrings.Lookup(94001), categoryName));
                 }
                 Utility.Helpers.LinqHelper.ForEach<DataModel.IdName>(market2.ExtraCategories, new Action<DataModel.IdName>(context.AppendName));
             }
