@@ -1,4 +1,5 @@
 using System.Windows.Input;
+using Utility.Messaging;
 namespace MarketView {
     // A singleton.
     internal sealed class KeyboardModifierState : ObservableViewModel{
@@ -7,17 +8,17 @@ namespace MarketView {
         /// <summary>
         /// Read live on every get, so a value only reaches views when NotifyModifiersChanged runs.
         /// </summary>
-        public bool LeftAlt => KeyboardInput.IsKeyDown(Key.LeftAlt);
-        public bool RightAlt => KeyboardInput.IsKeyDown(Key.RightAlt);
-        public bool LeftCtrl => KeyboardInput.IsKeyDown(Key.LeftCtrl);
-        public bool RightCtrl => KeyboardInput.IsKeyDown(Key.RightCtrl);
+        public bool LeftAlt => Keyboard.IsKeyDown(Key.LeftAlt);
+        public bool RightAlt => Keyboard.IsKeyDown(Key.RightAlt);
+        public bool LeftCtrl => Keyboard.IsKeyDown(Key.LeftCtrl);
+        public bool RightCtrl => Keyboard.IsKeyDown(Key.RightCtrl);
 
         public void NotifyModifiersChanged() {
             // Each Lookup number must resolve to the name of one of the four modifier properties,
             // or bound views will not refresh that state.
             Notify(new string[] { ResourceStrings.Lookup(5367), ResourceStrings.Lookup(5382), ResourceStrings.Lookup(5399), ResourceStrings.Lookup(5416) });
 
-            SharedHolder0312.GetMessenger().Send(new ChartMessage());
+            Messenger.Default.Send(new ChartMessage());
         }
     }
 }
