@@ -38,8 +38,8 @@ namespace MarketView
 
             // Colours missing from the style fall back to the resource brush and then to the
             // default source, so the grid always has a colour to show.
-            mPositiveBrush = StyleExtensions.GetStyleColor(MarkerStyle, MarkerSeries.MarkerBrushProperty, ResourceLookup.GetAccentBrush()?.Color ?? PositiveBrushSource.Invoke());
-            mNegativeBrush = StyleExtensions.GetStyleColor(MarkerStyle, ItemAttachedProperties.NegativeBrushProperty, ResourceLookup.GetForegroundBrush()?.Color ?? SingletonHolder733.Invoke());
+            mPositiveBrush = StyleExtensions.GetStyleColor(MarkerStyle, MarkerSeries.MarkerBrushProperty, ResourceLookup.GetAccentBrush()?.Color ?? Colors.Green);
+            mNegativeBrush = StyleExtensions.GetStyleColor(MarkerStyle, ItemAttachedProperties.NegativeBrushProperty, ResourceLookup.GetForegroundBrush()?.Color ?? Colors.Red);
             mOpacity = StyleExtensions.GetStyleDouble(MarkerStyle, MarkerSeries.OpacityProperty);
         }
 

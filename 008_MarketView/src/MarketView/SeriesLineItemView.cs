@@ -41,13 +41,13 @@ namespace MarketView
 
             // The strong positive colour is read from Series.BrushProperty, not the marker brush,
             // so it follows the series itself.
-            mPositiveBrush = StyleExtensions.GetStyleColor(MarkerStyle, Series.BrushProperty, ResourceLookup.GetMutedBrush()?.Color ?? PositiveBrushSource.Invoke());
-            mNegativeBrush = StyleExtensions.GetStyleColor(MarkerStyle, ItemAttachedProperties.NegativeBrushProperty, ResourceLookup.GetHoverBrush()?.Color ?? SingletonHolder733.Invoke());
+            mPositiveBrush = StyleExtensions.GetStyleColor(MarkerStyle, Series.BrushProperty, ResourceLookup.GetMutedBrush()?.Color ?? Colors.Green);
+            mNegativeBrush = StyleExtensions.GetStyleColor(MarkerStyle, ItemAttachedProperties.NegativeBrushProperty, ResourceLookup.GetHoverBrush()?.Color ?? Colors.Red);
 
             // The light colours fall back first to the resource brushes and then to their own
             // default sources, kept apart from the strong-colour defaults.
-            mPositiveBrush2 = StyleExtensions.GetStyleColor(MarkerStyle, ItemAttachedProperties.PositiveBrush2Property, ResourceLookup.GetSelectionBrush()?.Color ?? DefaultPositiveLightColor.Invoke());
-            mNegativeBrush2 = StyleExtensions.GetStyleColor(MarkerStyle, ItemAttachedProperties.NegativeBrush2Property, ResourceLookup.GetAxisBrush()?.Color ?? DefaultNegativeLightColor.Invoke());
+            mPositiveBrush2 = StyleExtensions.GetStyleColor(MarkerStyle, ItemAttachedProperties.PositiveBrush2Property, ResourceLookup.GetSelectionBrush()?.Color ?? Colors.LightGreen);
+            mNegativeBrush2 = StyleExtensions.GetStyleColor(MarkerStyle, ItemAttachedProperties.NegativeBrush2Property, ResourceLookup.GetAxisBrush()?.Color ?? Colors.LightPink);
             // Opacity is read and written through MarkerSeries.OpacityProperty here as well, so
             // both editors store it under the same key.
             mOpacity = StyleExtensions.GetStyleDouble(MarkerStyle, MarkerSeries.OpacityProperty);
