@@ -12,10 +12,10 @@ namespace MarketView {
             }
             _id = template.Id;
             // Name and original name start equal, so a freshly loaded entry counts as unrenamed.
-            _name = _originalName = SingletonHolder0012.Clean(template.Name);
+            _name = _originalName = template.Name.Trim();
             string hotKey = template.HotKey;
             // A null hot key stays null instead of being normalized.
-            _hotKey = hotKey == null ? null : SingletonHolder0012.Normalize(hotKey);
+            _hotKey = hotKey == null ? null : hotKey.Trim();
             _description = template.Description;
             IsFavorite = template.IsFavorite;
             _sourcePath = template.SourcePath;
@@ -25,7 +25,7 @@ namespace MarketView {
             PopulateFrom(manager);
             _id = source._id;
             _name = _originalName = name;
-            _hotKey = SingletonHolder0012.Clean(source.HotKey);
+            _hotKey = source.HotKey.Trim();
             _description = source.Description;
             _sourcePath = source.SourcePath;
             Refresh();
@@ -33,7 +33,7 @@ namespace MarketView {
         internal void WriteTo(Template template) {
             template.Name = Name;
             template.Description = Description;
-            template.HotKey = SingletonHolder0012.Clean(HotKey);
+            template.HotKey = HotKey.Trim();
             template.IsHidden = IsHidden;
             template.IsFavorite = IsFavorite;
         }
