@@ -44,13 +44,13 @@ namespace MarketView {
 
             // A symbol matches either by the base rule or when its market's id is among this
             // category's markets; a null symbol or a null market compares against a null id.
-            return base.Matches(viewSym.Symbol) || LinqHelper.IsAny(Markets, x => x.MarketId == (viewSym.Symbol?.Market != null ? SingletonMarker126.c70d591113923c0909dd60fc40278639d(viewSym.Symbol.Market) : default(long?)));
+            return base.Matches(viewSym.Symbol) || LinqHelper.IsAny(Markets, x => x.MarketId == (viewSym.Symbol?.Market != null ? viewSym.Symbol.Market.MarketId : default(long?)));
         }
 
 
         private List<ComplexMarket> GetCategoryMarkets() {
             // The markets are ordered by key so the list keeps a stable order.
-            return MarketProvider.cf74c20d2d15aa6583d86c62ec355a958(InstanceHolder115.c70d591113923c0909dd60fc40278639d()).Where(IsCategoryMarket).OrderBy(x => ManorHolder.cf74c20d2d15aa6583d86c62ec355a958(x)).ToList();
+            return MarketProvider.cf74c20d2d15aa6583d86c62ec355a958(InstanceHolder115.c70d591113923c0909dd60fc40278639d()).Where(IsCategoryMarket).OrderBy(x => x.MarketName).ToList();
         }
 
         private Boolean IsCategoryMarket(ComplexMarket a) {
