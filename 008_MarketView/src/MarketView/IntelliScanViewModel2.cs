@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using System;
+using Utility.Logging;
 
 namespace MarketView
 {
@@ -39,7 +40,7 @@ namespace MarketView
         if( isFeatureEnabled == null )
         {
           isFeatureEnabled = ValeHolder.IsEnabled( ResourceStrings.Lookup( 131622 ) );
-          DiagnosticLog.Write( TextFormatter.Format( ResourceStrings.Lookup( 131661 ), isFeatureEnabled ) );
+          Log.Write( string.Format( ResourceStrings.Lookup( 131661 ), isFeatureEnabled ) );
         }
         return isFeatureEnabled.Value;
       }
