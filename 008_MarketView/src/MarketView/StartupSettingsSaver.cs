@@ -15,8 +15,8 @@ namespace MarketView
       ApplicationContext context = ApplicationContext.Instance;
       // Each startup flag is true only when the startup items include a document of that file
       // type.
-      settings.StartupIntelliScan = SharedHolder0422.ContainsFileType(context.StartupItems, DocumentFileType.IntelliScan);
-      settings.StartupPortfolio = SharedHolder0422.ContainsFileType(context.StartupItems, DocumentFileType.Portfolio);
+      settings.StartupIntelliScan = context.StartupItems.Contains(DocumentFileType.IntelliScan);
+      settings.StartupPortfolio = context.StartupItems.Contains(DocumentFileType.Portfolio);
       settings.QuickAccessToolbarLocation = context.QuickAccessToolbarLocation;
       settings.QuickAccessToolbarTools = context.QuickAccessToolbarTools;
       settings.MainWindowState = context.MainWindowState;

@@ -28,7 +28,7 @@ namespace MarketView
         public TiledTabViewModel(TiledTemplate tiledTemplate, string id) : this (id)
         {
             TiledTemplate = tiledTemplate;
-            Layout = TilesLayouts.Get(tiledTemplate);
+            Layout = tiledTemplate.Layout;
         }
 
         public TiledTabViewModel(TilesLayout layout, string id): this (id)
@@ -242,7 +242,7 @@ namespace MarketView
             // count is kept.
             if (Layout.Count() != tileCount)
             {
-                Layout = TilesLayouts.Get(tileCount);
+                Layout = TilesLayoutUtils.FromCount(tileCount);
             }
         }
 
