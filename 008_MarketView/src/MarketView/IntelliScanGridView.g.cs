@@ -35,20 +35,20 @@ namespace MarketView {
         private async System.Threading.Tasks.Task ShowMarketPropertiesAsync(ModelView.Models.ViewSymbol viewSymbol, bool wasOpen) {
             if (this.propertiesView != null)
             {
-                await this.propertiesView.ca9078998ea2ec59bfa36c059a283b256(viewSymbol, BusinessServer.UserSettingsManager.MarketPropertiesTabKind.Seasonality);
+                await this.propertiesView.ShowSymbolAsync(viewSymbol, BusinessServer.UserSettingsManager.MarketPropertiesTabKind.Seasonality);
                 return;
             }
             
             if (wasOpen)
             {
-                Holder0722.cf74c20d2d15aa6583d86c62ec355a958(SeriesIndicatorGetter.cf74c20d2d15aa6583d86c62ec355a958(this.DataPresenter), false);
+                this.DataPresenter.IsEnabled = false;
             }
             
-            this.propertiesView = ModelView.Views.MarketPropertiesView.c1745a27bae4f73c6c7905faab9668924(viewSymbol, BusinessServer.UserSettingsManager.MarketPropertiesTabKind.Seasonality, null);
+            this.propertiesView = ModelView.Views.MarketPropertiesView.ShowMarketPropertiesView(viewSymbol, BusinessServer.UserSettingsManager.MarketPropertiesTabKind.Seasonality, null);
             
             this.propertiesView.Closing += new System.ComponentModel.CancelEventHandler(this.HandleCurrentMarketPropertyViewClosing);
             
-            Holder0722.cf74c20d2d15aa6583d86c62ec355a958(SeriesIndicatorGetter.cf74c20d2d15aa6583d86c62ec355a958(this.DataPresenter), true);
+            this.DataPresenter.IsEnabled = true;
         }
         
         private async System.Threading.Tasks.Task InitializeViewAsync(ModelView.ViewModels.ViewKind viewKind) {

@@ -78,12 +78,10 @@ namespace ModelView.Views
 
         public static MarketPropertiesView CreateAndOpenMarketPropertiesWindow(object item) => ShowInstance(item, null, null);
 
-        public static MarketPropertiesView c1745a27bae4f73c6c7905faab9668924(ViewSymbol symbol, UserSettingsManager.MarketPropertiesTabKind? tab, MarketDetails details) => ShowInstance(symbol, tab, details);
-
         /// <summary>
         /// Shows another symbol in this window, on the tab.
         /// </summary>
-        public Task ca9078998ea2ec59bfa36c059a283b256(ViewSymbol symbol, UserSettingsManager.MarketPropertiesTabKind? tab)
+        public Task ShowSymbolAsync(ViewSymbol symbol, UserSettingsManager.MarketPropertiesTabKind? tab)
         {
             OpenWindows.Remove(item ?? this);
             OpenWindows[symbol ?? (object)this] = this;
