@@ -19,10 +19,10 @@ var text=value as string;
 // Non-string cell values give no parts, so they never match.
 string[]parts;if(!(value is string)){
 parts=null;
-}else parts=EmojiPalette.c70d591113923c0909dd60fc40278639d(text,new char[]{','});
+}else parts=text.Split(new char[]{','});
 return parts.IsAny(MatchesCategory);}
 internal static CategoryCondition Create(object categoryName){
 return new CategoryCondition(categoryName);}
 public override string ToString()=>CategoryName;
-private bool MatchesCategory(string part)=>StringCheck.c70d591113923c0909dd60fc40278639d(part,CategoryName);
+private bool MatchesCategory(string part)=>part==CategoryName;
 }}

@@ -276,7 +276,7 @@ namespace MarketView
 
             internal bool MatchesSortName(SortDescription description)
             {
-                return Davit.Invoke(description.PropertyName, this.sortName);
+                return description.PropertyName == this.sortName;
             }
 
             internal bool MatchesColumnOrder(KeyValuePair<string, PortfolioColumn> entry)
@@ -286,7 +286,7 @@ namespace MarketView
 
             internal bool MatchesSortNameAlt(SortDescription description)
             {
-                return Davit.Invoke(description.PropertyName, this.sortName);
+                return description.PropertyName == this.sortName;
             }
         }
     }

@@ -18,7 +18,7 @@ namespace MarketView
         {
             this.config = b;
             this.indicator = a;
-            this.periods = SingletonHolder0013.Abs(b.Periods);
+            this.periods = System.Math.Abs(b.Periods);
             this.isAuto = System.Math.Sign(b.Periods) == -1;
         }
 
@@ -32,7 +32,7 @@ namespace MarketView
             {
                 // The stored sign follows IsAuto, so a negative input is stored by magnitude; a
                 // value of 5 with IsAuto set stores -5.
-                this.config.Periods = this.IsAuto ? -SingletonHolder0013.Abs(value) : SingletonHolder0013.Abs(value);
+                this.config.Periods = this.IsAuto ? -System.Math.Abs(value) : System.Math.Abs(value);
                 this.SetProperty(ref this.periods, value, ResourceStrings.Lookup(73581));
             }
         }

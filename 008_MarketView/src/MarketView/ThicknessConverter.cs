@@ -12,7 +12,7 @@ namespace MarketView
         {
             // Value must be a Thickness; null or another type throws on the cast.
             Thickness current = (Thickness)value;
-            return InstanceHolder0872.Convert(ref current);
+            return current.ToString();
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
