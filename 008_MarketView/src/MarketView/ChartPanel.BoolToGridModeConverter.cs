@@ -23,7 +23,7 @@ namespace MarketView
             /// </summary>
             public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
             {
-                throw SingletonMarker034.Create();
+                throw new NotSupportedException();
             }
         }
     }

@@ -54,9 +54,8 @@ namespace MarketView
             private void ApplyScaleToSeries(double position)
             {
                 var chart = RegionView.RegionChartControl.Chart;
-                // With a NaN position the series pass is skipped unless the check on the chart
-                // passes.
-                if (!SingletonHolder1224.Invoke(chart) && double.IsNaN(position)) return;
+                // With a NaN position the series pass is skipped unless the chart is visible.
+                if (!chart.IsVisible && double.IsNaN(position)) return;
 
                 foreach (var series in chart.Series)
                 {

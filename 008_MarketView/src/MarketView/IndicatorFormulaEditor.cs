@@ -88,7 +88,7 @@ namespace MarketView
 
             // Changes are accepted and flagged only when the rebuilt symbol differs from the
             // captured one.
-            if (!NameComparer.Equals(symbol, Core.CreateSymFutUnd(Indicator.Indicator)))
+            if (symbol != Core.CreateSymFutUnd(Indicator.Indicator))
             {
                 Indicator.AcceptChanges();
                 Indicator.IsChanged = true;

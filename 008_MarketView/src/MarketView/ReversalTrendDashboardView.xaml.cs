@@ -145,7 +145,7 @@ namespace MarketView {
         public object Convert(object[] values, System.Type targetType, object parameter, System.Globalization.CultureInfo culture) {
             // Only the first bound value is read; a missing or unparsable text leaves the brush
             // unchanged.
-            ModelView.Models.ConfidenceLevel? confidenceLevel = ConfidenceTextFormatter.ParseConfidenceLevel(values[0] as string); 
+            ModelView.Models.ConfidenceLevel? confidenceLevel = (values[0] as string).TryParseEnum<ModelView.Models.ConfidenceLevel>(); 
             if (confidenceLevel.HasValue) { 
                 var confidenceLevelNullable = confidenceLevel;
                 switch (confidenceLevelNullable.Value) { 
