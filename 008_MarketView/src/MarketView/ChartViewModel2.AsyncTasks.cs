@@ -84,7 +84,7 @@ namespace MarketView
 
         private async Task ReloadTemplateAsync()
         {
-            TemplateViewLoader.Invoke(TemplateManager.Instance, DataMgr.StandardTemplate, new ViewType[1]);
+            TemplateManager.Instance.ResetTemplate(DataMgr.StandardTemplate, new ViewType[1]);
             IndicatorTreeBuilder.LoadTemplateIndicators(DataMgr.StandardTemplate, new ViewType[1]);
 
             await ApplyTemplateAsync2(DataMgr.StandardTemplate);

@@ -226,10 +226,9 @@ namespace MarketView
 
             internal bool MatchesIdAndIndicator(ViewIndicator a)
             {
-                // The id has to match, and then the copier's name for the indicator has to match
-                // too.
+                // The id has to match, and then the indicator's copy id has to match the name too.
                 if (a.Id == IndicatorId)
-                    return MarketView.IndicatorCopier.Get(a.Indicator) == IndicatorName;
+                    return a.Indicator.CopyId == IndicatorName;
 
                 return false;
             }
