@@ -46,6 +46,16 @@ namespace Tests
         }
 
         [Fact]
+        public void Running_average_true_range_starts_from_the_first_true_ranges()
+        {
+            var bars = Enumerable.Range(0, 6).Select(i => (IBar)Bar(Start.AddDays(i), 10, 11, 9, 10)).ToList();
+
+            var atr = FastMath.RunningMovingAverageTrueRange(bars, 3);
+
+            Assert.All(atr.Skip(2), v => Assert.Equal(2f, v, 3));
+        }
+
+        [Fact]
         public void Volume_percent_of_average_with_fewer_bars_than_periods_is_NaN()
         {
             var bars = Enumerable.Range(0, 3).Select(i => (IBar)Bar(Start.AddDays(i), 10, 10, 10, 10, 100)).ToList();

@@ -647,7 +647,7 @@ namespace Shared
             if (!GetValues(bars, periods, out var values))
                 return values;
 
-            for (var index = periods; index < bars.Count; index++)
+            for (var index = 1; index < bars.Count; index++)
             {
                 var bar = bars[index];
                 var lastBar = bars[index - 1];
