@@ -940,13 +940,15 @@ namespace ModelView
             {
                 Log.Diagnostics(string.Concat("Launching ", url));
                 // Starting a URL lets the shell pick the handler. If that fails, the error is
-                // reported and the same URL is sent to the registry browser instead.
+                // reported and the same URL is sent to the registry browser instead, when one was
+                // found.
                 Process.Start(url.ToString());
             }
             catch (Exception e)
             {
                 ErrorReport.HandleError(e);
-                LaunchBrowserProcessAndArgument(processName, url);
+                if (!string.IsNullOrEmpty(processName))
+                    LaunchBrowserProcessAndArgument(processName, url);
             }
         }
 
