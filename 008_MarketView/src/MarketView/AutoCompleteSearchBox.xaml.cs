@@ -83,8 +83,6 @@ namespace MarketView
 
         string FormatSymbolList(string textToClean)
         {
-            string SUGGESTIONS_MESSAGE = "No matching securities found for the search string: \"{0}\"\n\nSearch suggestions:\n";
-
             IEnumerable<string> symbols = textToClean.Split(
                                   new char[] { ',' },
                                   StringSplitOptions.RemoveEmptyEntries)

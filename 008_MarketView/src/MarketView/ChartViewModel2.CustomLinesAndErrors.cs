@@ -34,7 +34,7 @@ namespace MarketView
         }
 
         /// <summary>
-        /// Risk management data is returned only for Shared.Region.Spain; every other region gets a
+        /// Risk management data is returned only for Shared.Region.Price; every other region gets a
         /// shared empty array rather than null.
         /// </summary>
         internal DataModel.RiskManagement[] GetRiskManagementForRegion(Shared.Region region)
@@ -130,7 +130,7 @@ namespace MarketView
                 var isRemoved = ChartModel.CustomLines.Remove(line);
                 RaiseCustomLineDeleted(line);
             }
-            bool isRiskManagement = ChartModelView.ClearLines();
+            ChartModelView.ClearLines();
             // Each incoming line is initialized and attached before it is matched, so the match
             // and the copy see its attached state.
             foreach (var line2 in lines)
