@@ -101,9 +101,9 @@ namespace FxExport
             // The description's update date is taken from the last data line, so the source file
             // is expected to be in date order; an empty file falls back to today.
             string[] values = symbolDataLines.LastOrDefault()?.Split(',');
-            // A last line whose first field does not convert to a date throws here, because Value
-            // is read from the nullable result.
-            var forexDailyDate = values ==null ? (DateTime?)null: values[0].ToDateTime().Value;
+            // A last line whose first field is not a date throws here. Dates are read in the
+            // invariant culture, like the prices, whatever the machine's regional setting.
+            var forexDailyDate = values ==null ? (DateTime?)null: DateTime.Parse(values[0], CultureInfo.InvariantCulture);
 
 
             cmd.Parameters.Add("@ID", OleDbType.Integer).Value = 1;
@@ -129,7 +129,7 @@ namespace FxExport
 
                 string[] itemParts = symbolDataLine.Split(',');
 
-                DateTime date = itemParts[0].ToDateTime().Value;
+                DateTime date = DateTime.Parse(itemParts[0], CultureInfo.InvariantCulture);
                 // The decimal date is the yyyyMMdd text read back as an integer, e.g. 2024-03-15
                 // becomes 20240315; the 0 is the fallback if that text does not parse.
                 int decimalDate = StringHelper.ToInt(string.Format("{0:yyyyMMdd}", date), 0, NumberStyles.Integer);
@@ -172,7 +172,7 @@ namespace FxExport
 
                 string[] itemParts = symbolDataLine.Split(',');
 
-                DateTime? date = itemParts[0].ToDateTime();
+                DateTime? date = DateTime.Parse(itemParts[0], CultureInfo.InvariantCulture);
                 // Casting the nullable day of week to int throws when the date field does not
                 // convert, so a bad date still stops the run rather than writing a row.
                 int dayOfWeek = (int)date?.DayOfWeek;
