@@ -326,9 +326,10 @@ namespace ModelView.CustomSeries
                 }
                 else if (Math.Abs(value) == 1)
                 {
-                    if (!inFirstPhase && !inSecondPhase)
+                    if (!inFirstPhase)
                     {
                         inFirstPhase = true;
+                        inSecondPhase = false;
                         // When TD1R and TD2R cross inside the previous segment, the fill starts at
                         // the crossing and the line goes there. Otherwise it starts at the
                         // previous bar's half segment.
@@ -350,11 +351,10 @@ namespace ModelView.CustomSeries
                     {
                         if (inSecondPhase)
                         {
-                            // Coming back from the second phase to a 1, the fill reaches back one
-                            // more half segment so the zone joins the Down zone before it.
+                            // Not reached: a 1 after the second phase starts a first phase in the
+                            // branch above, which clears inSecondPhase.
                             DrawHalfSegment(segments, items, i - 2, SignalKind.Up2, lowerBound, upperBound, false, xParams, yParams, out lastPrice);
                             inSecondPhase = false;
-                            inFirstPhase = true;
                             if (this.CheckViewIndicatorIsLBT() == true)
                             {
                                 if (lastPrice.HasValue)
