@@ -113,25 +113,7 @@ namespace ModelView.CustomSeries
             // Pixel width of one category slot, e.g. index 0 at 100 px and index 1 at 140 px gives
             // 40.
             var barWidth = this.XAxis.GetScaledValue(1.0, scalerParams) - this.XAxis.GetScaledValue(0.0, scalerParams);
-            double barHeight = 12; //default
-            var canvasWidth = this.PlotAreaCanvas.ActualWidth;
-            double canvasHeight = canvasWidth - barHeight;
-            // A Position value outside these cases keeps the Bottom values set above.
-            switch (this.Position)
-            {
-                case TriStatePositionSimple.Bottom:
-                    canvasHeight = canvasWidth - barHeight;
-                    break;
-                case TriStatePositionSimple.Top:
-                    canvasHeight = 0;
-                    break;
-                case TriStatePositionSimple.Stretch:
-                    // Stretch makes the block thickness the full plot height, starting at offset
-                    // 0.
-                    barHeight = this.ActualPlotAreaRect.Height;
-                    canvasHeight = 0;
-                    break;
-            }
+            GetStrip(out double canvasHeight, out double barHeight);
 
             // Counts every item, skipped ones included, so a skipped value leaves an empty slot
             // instead of shifting later blocks.
@@ -146,12 +128,12 @@ namespace ModelView.CustomSeries
 
                 Rectangle rect = new Rectangle();
 
-                // Block width takes the strip thickness and height takes the slot size; Top
-                // carries the axis position and Left the strip offset.
-                rect.Width = barHeight;
-                rect.Height = barWidth;
-                Canvas.SetTop(rect, this.XAxis.GetScaledValue(idx, scalerParams));
-                Canvas.SetLeft(rect, canvasHeight);
+                // Block width takes the slot size and height the strip thickness; Left carries
+                // the axis position and Top the strip offset.
+                rect.Width = barWidth;
+                rect.Height = barHeight;
+                Canvas.SetLeft(rect, this.XAxis.GetScaledValue(idx, scalerParams));
+                Canvas.SetTop(rect, canvasHeight);
 
                 var val = item.NumericValue;
                 // Exactly zero, negative zero included, falls through to NeutralBrush.
@@ -171,11 +153,34 @@ namespace ModelView.CustomSeries
             }
         }
 
+        /// <summary>
+        /// The strip the blocks sit in: canvasHeight is its top and barHeight its thickness.
+        /// </summary>
+        private void GetStrip(out double canvasHeight, out double barHeight)
+        {
+            barHeight = 12; //default
+            canvasHeight = this.PlotAreaCanvas.ActualHeight - barHeight;
+            // A Position value outside these cases keeps the Bottom values set above.
+            switch (this.Position)
+            {
+                case TriStatePositionSimple.Bottom:
+                    canvasHeight = this.PlotAreaCanvas.ActualHeight - barHeight;
+                    break;
+                case TriStatePositionSimple.Top:
+                    canvasHeight = 0;
+                    break;
+                case TriStatePositionSimple.Stretch:
+                    // Stretch makes the block thickness the full plot height, starting at offset
+                    // 0.
+                    barHeight = this.ActualPlotAreaRect.Height;
+                    canvasHeight = 0;
+                    break;
+            }
+        }
+
         public override object GetItem(System.Windows.Point worldPoint)
         {
-            // One scaler is shared by both axes, so IsInverted is set again before each axis is
-            // scaled.
-            var scalerParams = new ScalerParams(this.SeriesViewer.ActualWindowRect, this.ActualPlotAreaRect, false);
+            var scalerParams = new ScalerParams(this.SeriesViewer.ActualWindowRect, this.ActualPlotAreaRect, this.XAxis.IsInverted);
             Point viewportPoint = new Point(
                 this.SeriesViewer.ViewportRect.Width * worldPoint.X,
                 this.SeriesViewer.ViewportRect.Height * worldPoint.Y);
@@ -188,25 +193,22 @@ namespace ModelView.CustomSeries
             if (list == null)
                 return null;
 
+            var barWidth = this.XAxis.GetScaledValue(1.0, scalerParams) - this.XAxis.GetScaledValue(0.0, scalerParams);
+            GetStrip(out double canvasHeight, out double barHeight);
+
             // Like drawing, this walks TimeStamp order, and the first item whose box holds the
             // point wins.
             int idx = -1;
             foreach (var item in list.OrderBy(x => x?.TimeStamp))
             {
                 idx++;
-                if (item != null)
+                // Items without a block (null Value or NaN) are not hit.
+                if (item != null && !float.IsNaN(item.NumericValue))
                 {
-                    scalerParams.IsInverted = this.XAxis.IsInverted;
                     double itemLeftX = this.XAxis.GetScaledValue(idx, scalerParams);
 
-                    scalerParams.IsInverted = this.YAxis.IsInverted;
-                    double itemTopY = this.YAxis.GetScaledValue(item.NumericValue, scalerParams);
-
-                    // Hit box is a 25 px square centred on the item's scaled point.
-                    double height = 25;
-                    double posX = itemLeftX - height / 2;
-                    double posY = itemTopY - height / 2;
-                    bool topMark = new Rect(posX, posY, height, height).Contains(viewportPoint);
+                    // Hit box is the block as drawn: the item's slot across, the strip down.
+                    bool topMark = new Rect(itemLeftX, canvasHeight, barWidth, barHeight).Contains(viewportPoint);
 
                     if (topMark)
                         return item;
