@@ -2,7 +2,6 @@ using Infragistics.Controls.Menus;
 using Infragistics.Controls.Menus.Primitives;
 using ModelView.Models;
 using Utility.Helpers;
-using Utility.Wpf.Helpers;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
@@ -44,8 +43,6 @@ namespace ModelView.Views.Controls
                 if (tree.IsVerticallyScrolled)
                 {
                     visibleNodes.AddRange(this.VisibleNodes);
-                    var verticalScrollBar = this.VisualDescendants<ScrollBar>().FirstOrDefault();
-                    var verticalOffset = verticalScrollBar == null ? 0.0 : verticalScrollBar.Value;
                     var fixedHeaderTotal = 0.0;
 
                     var i = 0;
@@ -141,7 +138,7 @@ namespace ModelView.Views.Controls
             return null;
         }
 
-        private double ArrangeAndTelescopeChild(XamDataTreeNode child, double verticalOffset, double fixedHeaderTotal)
+        private double ArrangeAndTelescopeChild(XamDataTreeNode child, double left, double fixedHeaderTotal)
         {
             if (child.Control == null)
             {
@@ -150,7 +147,7 @@ namespace ModelView.Views.Controls
             }
 
             var childSize = child.Control.DesiredSize;
-            var rect = new Rect(verticalOffset, fixedHeaderTotal, childSize.Width, childSize.Height);
+            var rect = new Rect(left, fixedHeaderTotal, childSize.Width, childSize.Height);
             DetermineIfCanBeRecycled(child.Control, true);
             child.Control.Arrange(rect);
             // A z-index of 2 draws the pinned headers above the ordinary rows, which are set to 0.
