@@ -124,9 +124,9 @@ namespace MarketView
             // get all the symbols, then add them to the portfolio
             //
             var symbols = new List<ITreeNode>();
-            // Only the records in the visible scrolling range are taken, in their display order.
-            // Rows filtered out or outside that range are not added, nor group-by or summary rows.
-            foreach (DataRecord record in this.DataPresenter.ViewableRecords.OfType<DataRecord>())
+            // The filtered-in data records are taken, also those inside groups. Rows filtered out
+            // are not added, nor group-by or summary rows.
+            foreach (DataRecord record in this.DataPresenter.RecordManager.GetFilteredInDataRecords())
             {
                 symbols.Add( (record.DataItem as CalculatedRow).Symbol);
             }
@@ -141,10 +141,11 @@ namespace MarketView
         /// </summary>
         private void UpdateRolloverSymbols()
         {
-            // A null DataPresenter yields an empty array, so the view model's rollover is still
-            // called, just with no symbols. Records that are not CalculatedRow data items are
+            // The filtered-in data records, also those inside groups, are the ones that enable the
+            // command. A null DataPresenter yields an empty array, so the view model's rollover is
+            // still called, just with no symbols. Records that are not CalculatedRow data items are
             // skipped by OfType.
-            ViewSymbol[] symbols = this.DataPresenter?.ViewableRecords.OfType<DataRecord>().Select(x => x.DataItem).OfType<CalculatedRow>().Select(x => x.Symbol).ToArray() ?? Array.Empty<ViewSymbol>();
+            ViewSymbol[] symbols = this.DataPresenter?.RecordManager.GetFilteredInDataRecords().Select(x => x.DataItem).OfType<CalculatedRow>().Select(x => x.Symbol).ToArray() ?? Array.Empty<ViewSymbol>();
 
             viewModel.RolloverSymbols(symbols);
         }

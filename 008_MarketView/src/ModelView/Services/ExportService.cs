@@ -262,14 +262,12 @@ namespace ModelView.Services
                     fieldNames[i] = columnName;
                 }
                 table.Columns.AddRange(fieldNames.Select(n => new DataColumn(n)).ToArray());
-                foreach (Record record in dp.ViewableRecords)
+                // In a grouped grid the viewable records are group-by records, so the rows are the
+                // record manager's filtered-in data records; summary records are not among them.
+                foreach (DataRecord dataRecord in dp.RecordManager.GetFilteredInDataRecords())
                 {
                     DataRow dr = table.NewRow();
                     List<object> rowValues = new List<object>();
-                    // Only DataRecords carry cells; any other viewable record type, such as a
-                    // group-by or summary record, is skipped.
-                    DataRecord dataRecord = record as DataRecord;
-                    if (dataRecord == null) { continue; }
                     var cells = dataRecord.Cells.Where(cell => cell.Field.Visibility == Visibility.Visible).OrderBy(cell => GetGroupColumn(cell.Field)).ThenBy(cell => cell.Field.ActualPosition.Column);
                     foreach (Cell cell in cells)
                     {
