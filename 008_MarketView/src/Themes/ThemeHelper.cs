@@ -157,9 +157,9 @@ namespace Themes
         private static (Uri source, int index) CurrentThemeDictionarySourceAndIndex()
         {
             var dictionaries = Application.Current.Resources.MergedDictionaries;
-            // Finds the merged dictionary whose Source path equals _themeLocation. If none
-            // matches, index -1 makes SetTheme append instead of replace.
-            var genericTheme = dictionaries.FirstOrDefault(x => x.Source.PathAndQuery.Trim('/') == _themeLocation);
+            // Finds the merged dictionary that SetTheme loaded, whose Source is the address of one
+            // of AvailableThemes. If none matches, index -1 makes SetTheme append instead of replace.
+            var genericTheme = dictionaries.FirstOrDefault(x => AvailableThemes.Any(name => x.Source == ThemeUri(name)));
 
             return genericTheme is null
                 ? (null, -1)
