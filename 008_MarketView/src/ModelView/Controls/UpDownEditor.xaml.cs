@@ -173,22 +173,22 @@ namespace ModelView.Controls
             {
                 // This builds the text as it would look after the keystroke, with the selected
                 // span replaced by the typed characters. The keystroke is blocked if that result
-                // does not parse or exceeds the maximum.
+                // does not parse or falls outside the range.
                 string before = textBox.Text.Substring(0, textBox.CaretIndex);
                 string after = textBox.Text.Substring(textBox.CaretIndex + textBox.SelectionLength);
                 string text = before + e.Text + after;
                 if (this.DecimalPoints == 0)
                 {
                     // In whole-number mode, only integers pass, and they are checked against the
-                    // upper bound after NearestInt_ is applied to it.
-                    e.Handled = !int.TryParse(text, out int whole) || whole>(int)this.MaxValue.NearestInt_();
+                    // bounds after NearestInt_ is applied to them.
+                    e.Handled = !int.TryParse(text, out int whole) || whole<(int)this.MinValue.NearestInt_() || whole>(int)this.MaxValue.NearestInt_();
                 }
                 else
                 {
                     // This uses the same culture and number style as HandleTextChanged, so
                     // accepted input also parses there.
                     e.Handled = !decimal.TryParse(text, NumberStyles.Number, NumberHelper.Culture(), out decimal number)
-                        || number > this.MaxValue;
+                        || number < this.MinValue || number > this.MaxValue;
                 };
             }
             else
