@@ -135,6 +135,19 @@ namespace Tests
         }
 
         [Fact]
+        public void RejectedExchangeChangesBringBackItsHolidays()
+        {
+            var exchange = new Exchange { ID = 3 };
+            exchange.AddHoliday(new Holiday { Name = "New Year", Celebrated = new DateTime(2026, 1, 1) });
+            exchange.AcceptChanges();
+
+            exchange.ClearAllHolidays();
+            exchange.RejectChanges();
+
+            Assert.Equal(new[] { new DateTime(2026, 1, 1) }, exchange.Holidays);
+        }
+
+        [Fact]
         public void ExchangeHolidaysStartEmptyAndACopyKeepsItsOwn()
         {
             var exchange = new Exchange { ID = 3 };

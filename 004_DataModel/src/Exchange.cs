@@ -16,7 +16,8 @@ namespace DataModel
 {
 	/// <summary>
 	/// An exchange with its trading hours, time offset and holiday calendar. All state lives in one
-	/// MyData struct, so copy, backup and restore are each a single assignment.
+	/// MyData struct, so copy, backup and restore each assign it whole; copy and backup also take a
+	/// holiday list of their own.
 	/// </summary>
 	[Serializable]
 	public class Exchange : Entity, IExchange
@@ -114,9 +115,8 @@ namespace DataModel
 		#region IMemento<Exchange> Members
 
 		/// <summary>
-		/// Null means no backup is held. MyData holds the holiday list by reference, so a restore
-		/// brings back the earlier list reference. It does not bring back earlier contents of a
-		/// list that was edited in place.
+		/// Null means no backup is held. The backup holds its own copy of the holiday list, so a
+		/// restore also undoes holidays added, removed or cleared in place.
 		/// </summary>
 		private MyData? _backup;
 
@@ -140,7 +140,9 @@ namespace DataModel
 		protected override void DoBackupInstanceData()
 		{
 			base.DoBackupInstanceData();
-			_backup = _current;
+			var data = _current;
+			data.Holidays = new List<Holiday>(_current.Holidays);
+			_backup = data;
 		}
 
 		protected override void DoClearBackupData()
