@@ -112,7 +112,11 @@ namespace DataModel
 		protected override void DoBackupInstanceData()
 		{
 			base.DoBackupInstanceData();
-			backup = current;
+			var data = current;
+			data.Symbols = new List<Symbol>(current.Symbols);
+			data.Charts = new List<Chart>(current.Charts);
+			data.HistoryGrids = new List<HistoryGrid>(current.HistoryGrids);
+			backup = data;
 		}
 
 		protected override void DoClearBackupData()
