@@ -89,7 +89,10 @@ namespace DataModel
 		protected override void DoBackupInstanceData()
 		{
 			base.DoBackupInstanceData();
-			backup = current;
+			var data = current;
+			data.Symbols = new List<Symbol>(current.Symbols);
+			data.Indicators = new List<Indicator>(current.Indicators);
+			backup = data;
 		}
 
 		protected override void DoClearBackupData()
