@@ -9,8 +9,8 @@ using Utility.Helpers;
 namespace DataModel
 {
   /// <summary>
-  /// A market definition with its symbols; editable state lives in MyData so backup and copy are
-  /// one struct assignment.
+  /// A market definition with its symbols; editable state lives in MyData so copy is one struct
+  /// assignment, and backup one besides its own copy of the Symbols list.
   /// </summary>
   [Serializable]
   public class ComplexMarket : Entity
@@ -132,9 +132,11 @@ namespace DataModel
     protected override void DoBackupInstanceData()
     {
       base.DoBackupInstanceData();
-      // The snapshot shares the Symbols list with current, so symbol adds and removes made during
-      // the edit survive a restore; only scalar fields roll back.
-      backup = current;
+      // The snapshot holds its own copy of the Symbols list, so symbol adds and removes made
+      // during the edit are undone by a restore.
+      var data = current;
+      data.Symbols = new List<Symbol>(current.Symbols);
+      backup = data;
     }
 
     protected override void DoClearBackupData()
