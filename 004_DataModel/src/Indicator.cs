@@ -25,14 +25,14 @@ namespace DataModel
 
 		/// <summary>
 		/// Holds a snapshot of the data struct taken by DoBackupInstanceData. Because MyData is a
-		/// struct, scalar fields are copied, but the two List fields still point to the same lists
-		/// as current, so item and parameter edits made after a backup survive a restore.
+		/// struct, scalar fields are copied, and the two List fields get lists of their own, so
+		/// item and parameter edits made after a backup are undone by a restore.
 		/// </summary>
 		private MyData? backup;
 
 		/// <summary>
-		/// All persisted state lives in this struct so that backup, restore and copy can each be
-		/// done as one assignment.
+		/// All persisted state lives in this struct so that restore and copy can each be done as
+		/// one assignment, and backup as one besides its own copies of the two lists.
 		/// </summary>
 		private MyData current;
 
@@ -425,7 +425,10 @@ namespace DataModel
 		protected override void DoBackupInstanceData()
 		{
 			base.DoBackupInstanceData();
-			backup = current;
+			var data = current;
+			data.IndicatorItems = new List<IndicatorItem>(current.IndicatorItems);
+			data.IndicatorParameters = new List<IndicatorParameter>(current.IndicatorParameters);
+			backup = data;
 		}
 
 		/// <summary>
@@ -1726,7 +1729,8 @@ namespace DataModel
 
 		/// <summary>
 		/// Value type on purpose: assigning it copies every scalar field, which backup and restore
-		/// depend on. The list fields are references and are shared by any copy.
+		/// depend on. The list fields are references and are shared by a plain copy; the backup
+		/// takes lists of its own.
 		/// </summary>
 		private struct MyData
 		{
