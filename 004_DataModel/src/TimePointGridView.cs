@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Xml;
 using System.Xml.Linq;
 using Utility.Helpers;
@@ -87,7 +88,7 @@ public class TimePointGridView : MultiMarketView, IGridView
     {
         base.DoCopy(source);
         if (source is TimePointGridView view)
-            current = view.current with { Columns = new Dictionary<string, Column>(view.current.Columns) };
+            current = view.current with { Columns = view.current.Columns.ToDictionary(pair => pair.Key, pair => new Column(pair.Value)) };
     }
     #endregion completing state 
 
