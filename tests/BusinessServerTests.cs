@@ -198,6 +198,19 @@ namespace Tests
         }
 
         [Fact]
+        public void System_template_picked_to_load_stays_in_the_public_folder()
+        {
+            var standard = DataMgr.StandardTemplate;
+            var path = standard.SourcePath;
+
+            // The load dialog lists system templates too, and passes on the path of the one picked.
+            var loaded = TemplateManager.Instance.LoadUserTemplate(path);
+
+            Assert.True(File.Exists(path));
+            Assert.Same(standard, loaded);
+        }
+
+        [Fact]
         public void Portfolio_and_intelliscan_documents_are_made_saved_opened_and_listed()
         {
             var portfolios = PortfolioManager.Instance;

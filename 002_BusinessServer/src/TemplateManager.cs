@@ -241,11 +241,13 @@ namespace BusinessServer
         /// <para>
         ///     Loads a specified user template
         /// </para>
+        /// A system template already loaded from that path is returned as it is, so its public
+        /// file is not moved into the user folder.
         /// </summary>
         public Template LoadUserTemplate(string filePath)
         {
             lock (syncRoot)
-                return DoLoadUserTemplate(filePath);
+                return _templates.Values.FirstOrDefault(x => x.IsSystemTemplate && StringHelper.IsSamePath(filePath, x.SourcePath)) ?? DoLoadUserTemplate(filePath);
         }
 
         public void LoadTileTemplate(string filePath)
