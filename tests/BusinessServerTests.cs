@@ -359,7 +359,50 @@ namespace Tests
             {
                 listener.Stop();
             }
-            Assert.False(File.Exists(file));
+            Assert.Equal("<Page/>", File.ReadAllText(file));
+            Assert.False(File.Exists(file + ".part"));
+        }
+
+        [Fact]
+        public void Download_under_way_leaves_the_file_it_replaces_as_it_was()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var release = new ManualResetEventSlim();
+            // Both requests get the headers, and then nothing until the test lets the connections close.
+            Task.Run(() =>
+            {
+                var clients = new List<TcpClient>();
+                for (var i = 0; i < 2; i++)
+                {
+                    clients.Add(listener.AcceptTcpClient());
+                    var stream = clients[i].GetStream();
+                    stream.Read(new byte[4096], 0, 4096);
+                    var response = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nTransfer-Encoding: chunked\r\n\r\n");
+                    stream.Write(response, 0, response.Length);
+                }
+                release.Wait();
+                clients.ForEach(client => client.Close());
+            });
+            var file = Path.Combine(env.Dir, "News", "Ticker.xaml");
+            Directory.CreateDirectory(Path.GetDirectoryName(file));
+            File.WriteAllText(file, "<Page/>");
+            var url = $"http://127.0.0.1:{((IPEndPoint)listener.LocalEndpoint).Port}/Ticker.xaml";
+
+            var download = Task.Run(() => new DownloadTODS(null).DownloadFileData(new DownloadTODS.FileData { CloudUri = url, LocalFile = file }));
+            try
+            {
+                for (var i = 0; i < 100 && !File.Exists(file + ".part"); i++)
+                    Thread.Sleep(50);
+                // Had the program quit now, this is the file the next start would find.
+                Assert.Equal("<Page/>", File.ReadAllText(file));
+            }
+            finally
+            {
+                release.Set();
+                listener.Stop();
+            }
+            Assert.ThrowsAny<Exception>(() => download.Wait());
         }
 
         [Fact]

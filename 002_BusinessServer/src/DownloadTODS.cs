@@ -379,12 +379,15 @@ namespace BusinessServer {
         }
 
         /// <summary>
-        /// Writes over any existing file; a failure after the file was opened deletes the partial
-        /// file, so it is fetched again. Timestamps are set only after success.
+        /// Downloads into a ".part" file beside the target and moves it over the target only when
+        /// complete, so a download that breaks off or is stopped leaves the old file as it was and
+        /// it is fetched again; a failure deletes the ".part" file. Timestamps are set only after
+        /// success.
         /// </summary>
         public void DownloadFileData(FileData fileData) {
             string downloadUri = fileData.CloudUri;
             string saveFilePath = fileData.LocalFile;
+            string partFilePath = saveFilePath + ".part";
             HttpWebResponse response = null;
             Stream reader = null, writer = null;
             using WebClient client = new();
@@ -400,7 +403,7 @@ namespace BusinessServer {
                 }
                 // writer is also assigned so the finally block can close it if an exception
                 // escapes before disposal.
-                using (writer = new FileStream(saveFilePath, FileMode.Create, FileAccess.Write, FileShare.None)) {
+                using (writer = new FileStream(partFilePath, FileMode.Create, FileAccess.Write, FileShare.None)) {
                     int read = 0, count = 0;
                     byte[] bytes = new byte[2048];
                     while ((read = reader.Read(bytes, 0, bytes.Length)) > 0) {
@@ -409,10 +412,12 @@ namespace BusinessServer {
                     }
                     Log.Trace("Downloaded {0}. {1} bytes", saveFilePath, count);
                 }
+                File.Delete(saveFilePath);
+                File.Move(partFilePath, saveFilePath);
             } catch (Exception ex) {
                 writer?.Close();
                 if (writer != null) {
-                    File.Delete(saveFilePath);
+                    File.Delete(partFilePath);
                 }
                 throw new Exception(downloadUri + " => " + saveFilePath + " download failed", ex);
             } finally {
