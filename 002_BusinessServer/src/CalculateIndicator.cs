@@ -920,8 +920,8 @@ namespace BusinessServer
             if (result != null)
             {
                 int totalCount = pBars.Count + futureBars.Count;
-                // Yields -1 if no real bar falls on the start date, and the loop then starts at
-                // index -1.
+                // A bar always matches: the only caller takes the start date from a bar in the
+                // same list, through FirmanSeasonal.CalculateMonthlySeasonal.
                 int pbarsIndex = pBars.IndexOf(x => x.StartTime.Date == result.StartDate.Date);
                 int futurebarsIndex = futureBars.IndexOf(x => x.StartTime.Date > result.StartDate.Date &&
                                                               !(x.StartTime.Year == result.Year && x.StartTime.Month == result.Month));
