@@ -602,7 +602,7 @@ namespace MarketView
             item.Header = header;
             item.Command = ViewCommands.SelectCustomView;
             item.Tag = tag;
-            item.CommandParameter = command;
+            item.CommandParameter = tag;
             if (addDefaultIcon)
             {
                 var decoration = new ContentControl();
