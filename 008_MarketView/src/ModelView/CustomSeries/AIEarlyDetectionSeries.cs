@@ -349,18 +349,6 @@ namespace ModelView.CustomSeries
                     }
                     else
                     {
-                        if (inSecondPhase)
-                        {
-                            // Not reached: a 1 after the second phase starts a first phase in the
-                            // branch above, which clears inSecondPhase.
-                            DrawHalfSegment(segments, items, i - 2, SignalKind.Up2, lowerBound, upperBound, false, xParams, yParams, out lastPrice);
-                            inSecondPhase = false;
-                            if (this.CheckViewIndicatorIsLBT() == true)
-                            {
-                                if (lastPrice.HasValue)
-                                    lineData.Add((lastPrice.Value, SignalKind.Up2));
-                            }
-                        }
                         DrawHalfSegment(segments, items, i - 1, SignalKind.Up2, lowerBound, upperBound, false, xParams, yParams, out lastPrice);
                         DrawHalfSegment(segments, items, i, SignalKind.Up2, lowerBound, upperBound, true, xParams, yParams, out lastPrice);
                     }
