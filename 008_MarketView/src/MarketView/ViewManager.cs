@@ -596,7 +596,7 @@ namespace MarketView
             return custom;
         }
 
-        internal static MenuItem CreateSelectCustomViewItem(object tag, string header, string command, bool addDefaultIcon)
+        internal static MenuItem CreateSelectCustomViewItem(object tag, string header, bool addDefaultIcon)
         {
             var item = new MenuItem();
             item.Header = header;
@@ -886,13 +886,13 @@ namespace MarketView
         static MenuItem CreateTemplateMenuItem(Template template)
         {
             var header = StripViewSuffix(template.Name) ?? "";
-            return CreateSelectCustomViewItem(template, header, template.SourcePath, template.IsFavorite);
+            return CreateSelectCustomViewItem(template, header, template.IsFavorite);
         }
 
         static MenuItem CreateTiledTemplateMenuItem(TiledTemplate template)
         {
             var header = string.Concat(StripViewSuffix(template.Name), ResourceStrings.Lookup(4498), template.Layout.ToString(), ResourceStrings.Lookup(4503));
-            return CreateSelectCustomViewItem(template, header, template.SourcePath, template.IsFavorite);
+            return CreateSelectCustomViewItem(template, header, template.IsFavorite);
         }
 
         static string ToMenuItemHeader(TemplateBase template)
