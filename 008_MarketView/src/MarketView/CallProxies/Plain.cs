@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using BusinessServer;
 using DataModel;
 using Utility.Helpers;
+using Utility.Logging;
 
 namespace MarketView
 {
@@ -18,6 +19,13 @@ namespace MarketView
     internal static class SingletonMarker007
     {
         internal static bool Invoke(string s) => s.HasValue();
+    }
+
+    // Logging
+
+    internal static class DiagnosticLog
+    {
+        internal static void Invoke(string message) => Log.Write(message);
     }
 
     // Exceptions

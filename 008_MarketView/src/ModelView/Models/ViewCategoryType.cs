@@ -12,7 +12,6 @@ using MarketView;
 using ModelView;
 using Shared;
 using Utility.Helpers;
-using Utility.Logging;
 
 #endregion
 
@@ -127,9 +126,9 @@ namespace ModelView.Models
                 if (Group.MappedGroup == null || Sheave.Invoke())
                 {
                     if (Group.MappedGroup == null)
-                        Log.Write($"CategoryTypeSettings:{result}:offmarket");
+                        DiagnosticLog.Invoke($"CategoryTypeSettings:{result}:offmarket");
                     else
-                        Log.Write($"CategoryTypeSettings:{result}:offmarket");
+                        DiagnosticLog.Invoke($"CategoryTypeSettings:{result}:offmarket");
                     return false;
                 }
 
@@ -138,7 +137,7 @@ namespace ModelView.Models
 
                 if (!ValeHolder.Invoke(result))
                 {
-                    Log.Write($"CategoryTypeSettings:{result}:skipping");
+                    DiagnosticLog.Invoke($"CategoryTypeSettings:{result}:skipping");
                     return false;
                 }
             }
@@ -211,7 +210,7 @@ namespace ModelView.Models
             // markets are shown, if a complex market under it has a licence code other than its lookup key.
             result = result.Where(cat =>
                 LinqHelper.IsAny(cat.GetChildren().OfType<ViewMarket>(),
-                    m => m.ComplexMarket.CategoryId == cat.Id)
+                    m => SingletonHolder0172.Invoke(m.ComplexMarket) == cat.Id)
                 || (!ApplicationContext.Instance.HideUnlicensedMarket &&
                     ComplexMarketQuery.Invoke(InstanceHolder115.Invoke(), cat.Id).Any(m =>
                         SingletonHolder0172.Invoke(m) == cat.Id &&
