@@ -140,6 +140,14 @@ namespace Tests
         }
 
         [Fact]
+        public void DatesOnTheSameDayAreInTheSameWeek()
+        {
+            var wednesday = new DateTime(2024, 3, 13, 9, 30, 0);
+
+            Assert.True(wednesday.IsSameWeek(wednesday.AddHours(6)));
+        }
+
+        [Fact]
         public void StringHelperFallsBackOnABadValue()
         {
             Assert.Equal(5, "abc".ToInt(5));

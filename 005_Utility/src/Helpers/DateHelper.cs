@@ -134,9 +134,9 @@ namespace Utility.Helpers
             }
             date1 = date1.Date;
             date2 = date2.Date;
-            // Dates within 7 days count as the same week only if the later one has a higher
-            // DayOfWeek, with Sunday as 0. Two equal dates give false.
-            return date2 - date1 < TimeSpan.FromDays(7) && (int)date2.DayOfWeek > (int)date1.DayOfWeek;
+            // Dates within 7 days count as the same week only if the later one has the same or a
+            // higher DayOfWeek, with Sunday as 0. Two dates on the same day give true.
+            return date2 - date1 < TimeSpan.FromDays(7) && (int)date2.DayOfWeek >= (int)date1.DayOfWeek;
         }
 
         public static DateTime GetQuarterStart(this DateTime date)
