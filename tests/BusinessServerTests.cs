@@ -247,6 +247,26 @@ namespace Tests
             File.Delete(path);
         }
 
+        sealed class FileSettings : SettingsManager<FileSettings>
+        {
+            public FileSettings(string path) => _filePath = path;
+        }
+
+        [Fact]
+        public void Settings_from_an_unreadable_file_are_reset_and_reported()
+        {
+            var path = Path.Combine(env.Dir, "settings", "broken.xml");
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            File.WriteAllText(path, "<Settings><Setting");
+            var exceptions = new List<Exception>();
+            var settings = new FileSettings(path);
+
+            settings.Startup(exceptions);
+
+            Assert.Single(exceptions);
+            Assert.Equal("False", settings.GetValue("FirstUse"));
+        }
+
         [Fact]
         public void Global_settings_keep_the_password_encrypted()
         {

@@ -249,9 +249,10 @@ namespace BusinessServer
         }
         protected virtual void DoLoad()
         {
-            // A null result is replaced by an empty cache, so the cache is not null after loading.
+            // The strategy gives null for a file it cannot read; that throws and leaves the cache as
+            // it was, so Startup reports the error and re-initialises, and the cache is never null.
             // The whole cache is replaced, discarding unsaved changes.
-            cache = serializationStrategy.Deserialize(_filePath) ?? new SettingsCache();
+            cache = serializationStrategy.Deserialize(_filePath) ?? throw new InvalidDataException("Cannot read settings from [{0}]".FormatWith(_filePath));
         }
 
         protected virtual string GetName()
