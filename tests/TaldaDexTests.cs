@@ -191,6 +191,17 @@ namespace Tests
         }
 
         [Fact]
+        public void Obv_crossover_returns_the_on_balance_volume_and_its_averages()
+        {
+            var bars = new[] { 10f, 11, 10, 12 }.Select((c, i) => (IBar)Bar(Start.AddDays(i), c, c, c, c, 100 * (i + 1))).ToList();
+
+            var result = Person.OBVCrossover(bars, 2, 3);
+
+            Assert.Equal(new[] { 0f, 200, -100, 300 }, result.OBV);
+            Assert.Equal(new[] { 50f, 100 }, result.OBVSMA12.Skip(2));
+        }
+
+        [Fact]
         public void Candlestick_patterns_find_a_bullish_engulfing()
         {
             var bars = Enumerable.Range(0, 10).Select(i => (IBar)Bar(Start.AddDays(i), 101 - 2 * i, 102 - 2 * i, 99 - 2 * i, 100 - 2 * i)).ToList();
