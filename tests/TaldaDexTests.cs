@@ -202,6 +202,15 @@ namespace Tests
         }
 
         [Fact]
+        public void Sector_flow_relative_strength_chains_each_bar_on_the_last()
+        {
+            var fund = new[] { 8f, 10, 15 }.Select((c, i) => (IBar)Bar(Start.AddDays(i), c, c, c, c)).ToList();
+            var index = new[] { 100f, 200, 200 }.Select((c, i) => (IBar)Bar(Start.AddDays(i), c, c, c, c)).ToList();
+
+            Assert.Equal(new[] { 100f, 62.5f, 93.75f }, SectorFlow.SectorFlowIndicator("SectorFlowRS", 1, fund, index, 1));
+        }
+
+        [Fact]
         public void Candlestick_patterns_find_a_bullish_engulfing()
         {
             var bars = Enumerable.Range(0, 10).Select(i => (IBar)Bar(Start.AddDays(i), 101 - 2 * i, 102 - 2 * i, 99 - 2 * i, 100 - 2 * i)).ToList();

@@ -86,9 +86,9 @@ namespace Shared
 					// so the catch only covers exceptions thrown by GetValue.
 					var ratio = BarHelper.GetValue(bars[i], field) / BarHelper.GetValue(bars[i - 1], field);
 					var indexRatio = BarHelper.GetValue(indexBars[i], field) / BarHelper.GetValue(indexBars[i - 1], field);
-					// Compares the bar-to-bar change of the fund with that of the index; 100 means
-					// both moved by the same ratio.
-					rs[i] = 100 * (ratio / indexRatio);
+					// Moves the last level by the fund's bar-to-bar change against that of the index;
+					// the level stays put when both moved by the same ratio.
+					rs[i] = rs[i - 1] * (ratio / indexRatio);
 				}
 				catch
 				{
