@@ -211,6 +211,13 @@ namespace Tests
         }
 
         [Fact]
+        public void Gravestone_doji_predicts_bearish_and_dragonfly_doji_bullish()
+        {
+            Assert.Equal(CandlestickPatternPrediction.Bearish, CandlestickPatterns.GetPatternPrediction(CandlestickPatternType.GravestoneDoji));
+            Assert.Equal(CandlestickPatternPrediction.Bullish, CandlestickPatterns.GetPatternPrediction(CandlestickPatternType.DragonflyDoji));
+        }
+
+        [Fact]
         public void Candlestick_patterns_find_a_bullish_engulfing()
         {
             var bars = Enumerable.Range(0, 10).Select(i => (IBar)Bar(Start.AddDays(i), 101 - 2 * i, 102 - 2 * i, 99 - 2 * i, 100 - 2 * i)).ToList();

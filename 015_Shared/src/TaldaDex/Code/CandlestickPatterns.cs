@@ -41,7 +41,7 @@ namespace TaldaDex.Code
                 case CandlestickPatternType.Hammer:
                 case CandlestickPatternType.MorningStar:
                 case CandlestickPatternType.MarubozuWhite:
-                case CandlestickPatternType.GravestoneDoji:
+                case CandlestickPatternType.DragonflyDoji:
                 case CandlestickPatternType.LongLowerShadow:
                 case CandlestickPatternType.ThreeWhiteSoldiers:
                     return CandlestickPatternPrediction.Bullish;
@@ -54,7 +54,7 @@ namespace TaldaDex.Code
                 case CandlestickPatternType.ShootingStar:
                 case CandlestickPatternType.EveningStar:
                 case CandlestickPatternType.MarubozuBlack:
-                case CandlestickPatternType.DragonflyDoji:
+                case CandlestickPatternType.GravestoneDoji:
                 case CandlestickPatternType.LongUpperShadow:
                 case CandlestickPatternType.ThreeBlackCrows:
                     return CandlestickPatternPrediction.Bearish;
