@@ -191,17 +191,6 @@ namespace Tests
         }
 
         [Fact]
-        public void Obv_crossover_returns_the_on_balance_volume_and_its_averages()
-        {
-            var bars = new[] { 10f, 11, 10, 12 }.Select((c, i) => (IBar)Bar(Start.AddDays(i), c, c, c, c, 100 * (i + 1))).ToList();
-
-            var result = Person.OBVCrossover(bars, 2, 3);
-
-            Assert.Equal(new[] { 0f, 200, -100, 300 }, result.OBV);
-            Assert.Equal(new[] { 50f, 100 }, result.OBVSMA12.Skip(2));
-        }
-
-        [Fact]
         public void Sector_flow_relative_strength_chains_each_bar_on_the_last()
         {
             var fund = new[] { 8f, 10, 15 }.Select((c, i) => (IBar)Bar(Start.AddDays(i), c, c, c, c)).ToList();

@@ -9,8 +9,8 @@ namespace Shared
     public static class Person
     {
         /// <summary>
-        /// Returns OBV, its short and long averages, the run counter since the averages last
-        /// crossed, and the rate of change of their difference.
+        /// Tuple names do not match contents: the third slot holds the short minus long average
+        /// difference, while OBV and the averages fill the first two.
         /// </summary>
         public static ( float[] OBV, float[] OBVSMA12, float[] OBVSMA26, float[] counter, float[] ROC) OBVCrossover(IList<IBar> bars,
             int periodsShort, int periodsLong)
@@ -48,7 +48,7 @@ namespace Shared
                 previousValue = diffResult;
             }
 
-            return (obv, obvSMA12, obvSMA26, counter, roc);
+            return (obvSMA12, obvSMA26, result, counter, roc);
         }
 
         /// <summary>
