@@ -768,8 +768,8 @@ namespace BusinessServer
         }
 
         /// <summary>
-        /// Sums the signs of three indicators per bar (OBV, MFI centred on 50, and VOMO rate of
-        /// change), so each value lies in -3..3; NaN inputs contribute 0.
+        /// Sums the signs of three indicators per bar (OBV's short average, MFI centred on 50, and
+        /// VOMO rate of change), so each value lies in -3..3; NaN inputs contribute 0.
         /// </summary>
         private static float[] MoneyFlow(Symbol symbol, IList<IBar> pbars, bool everydayTrading, Func<string, Indicator> getIndicator)
         {
@@ -781,7 +781,7 @@ namespace BusinessServer
                 float[] sign = values.Select(v => v.IsNumber() ? Math.Sign(v) : 0f).ToArray();
                 return sign;
             }
-            float[] obvSign = Person.OBVCrossover(pbars, 5, 14).OBV;
+            float[] obvSign = Person.OBVCrossover(pbars, 5, 14).ShortAverage;
             float[] mfiSign = Industry.MoneyFlowIndex(pbars, 14, 180, null).mfi;
             // Centres MFI on 50 so its sign indicates which side of the midpoint it is on.
             mfiSign = mfiSign?.Select(v => v - 50).ToArray();

@@ -9,10 +9,10 @@ namespace Shared
     public static class Person
     {
         /// <summary>
-        /// Tuple names do not match contents: the third slot holds the short minus long average
-        /// difference, while OBV and the averages fill the first two.
+        /// Returns OBV's short and long averages, their difference, the run counter since the
+        /// averages last crossed, and the rate of change of the difference.
         /// </summary>
-        public static ( float[] OBV, float[] OBVSMA12, float[] OBVSMA26, float[] counter, float[] ROC) OBVCrossover(IList<IBar> bars,
+        public static ( float[] ShortAverage, float[] LongAverage, float[] Difference, float[] counter, float[] ROC) OBVCrossover(IList<IBar> bars,
             int periodsShort, int periodsLong)
         {
             var obv = Industry.OnBalanceVolume(bars);
