@@ -165,7 +165,7 @@ namespace MarketView
                     };
                     ChartModel.CustomLines.Add(customLine);
                 }
-                RaiseCustomLineDeleted(customLine);
+                NotifyCustomLinesChanged();
             }
         }
 
