@@ -376,13 +376,13 @@ namespace MarketView
 
             try
             {
-                // When the delay completes, the method returns with IsBusy still true. Only a
-                // cancellation, from a newer refresh, reaches the reset below.
+                // When the delay completes, the reset below clears IsBusy. A cancellation, from a
+                // newer refresh, returns and leaves the flag to that refresh.
                 await Task.Delay(5000, token).ConfigureAwait(false);
-                return;
             }
             catch (OperationCanceledException)
             {
+                return;
             }
 
             CandlestickPatternData.IsBusy = false;
@@ -406,16 +406,16 @@ namespace MarketView
             try
             {
                 await CandlestickPatternData.TabulateCandlestickPatternResults(this, timeFrame, true);
-                // With data, the busy flag stays set unless this load is cancelled within five
-                // seconds. Without data, it is cleared at once.
+                // With data, the busy flag is cleared five seconds later, unless a newer load
+                // cancels this one and keeps the flag. Without data, it is cleared at once.
                 if (CandlestickPatternData.HasData)
                 {
                     await Task.Delay(5000, token).ConfigureAwait(false);
-                    return;
                 }
             }
             catch (OperationCanceledException)
             {
+                return;
             }
 
             CandlestickPatternData.IsExtendedBusy = false;
