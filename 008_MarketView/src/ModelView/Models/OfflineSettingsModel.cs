@@ -331,9 +331,10 @@ namespace ModelView.Models
                     });
                 });
 
-                // Also reached when batches were skipped by the status check, so a stopped
-                // download ends as UpToDate.
-                should.Status = OfflineStatus.UpToDate;
+                // Batches skipped by the status check leave the status as it is: a disabled item
+                // stays Disabled, and one stopped by shutdown is reset on the next start.
+                if (should.Status == OfflineStatus.DownloadInProgress && !ApplicationContext.IsShuttingDown)
+                    should.Status = OfflineStatus.UpToDate;
             }
             catch (Exception ex)
             {
