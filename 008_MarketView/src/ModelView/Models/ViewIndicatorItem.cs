@@ -879,10 +879,10 @@ namespace ModelView.Models
         }
 
         /// <summary>
-        /// The test is inverted: the item counts as included only when the IncludeInActiveState bit
-        /// is clear.
+        /// The item counts for its indicator's active state when the IncludeInActiveState bit is
+        /// set.
         /// </summary>
-        public bool IsIncludedInActive => (Flags & (long)ViewVisibility.IncludeInActiveState) == 0;
+        public bool IsIncludedInActive => (Flags & (long)ViewVisibility.IncludeInActiveState) != 0;
 
         public ViewIndicator GetViewIndicator()
         {

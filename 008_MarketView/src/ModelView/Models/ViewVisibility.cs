@@ -2,7 +2,7 @@ namespace ModelView.Models
 {
     /// <summary>
     /// Bits of an indicator item's Flags beside its views (ItemView uses 1 to 16): an item with
-    /// IncludeInActiveState set does not count for its indicator's active state.
+    /// IncludeInActiveState set counts for its indicator's active state.
     /// </summary>
     [System.Flags]
     public enum ViewVisibility : long
