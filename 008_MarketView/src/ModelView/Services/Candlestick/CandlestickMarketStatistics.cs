@@ -103,6 +103,9 @@ public class CandlestickMarketStatistics
     private async Task<bool> EnsureInitializedAsync()
     {
         var invoker = new ResilientInvoker();
+        // Nothing here can ask the user whether to retry, so a failed load gives up at once and
+        // the statistics stay empty, rather than the invoker waiting forever for an answer.
+        invoker.OnFaulted += (_, _) => invoker.CompleteFaultWait(false);
         return await invoker.ExecuteActionAsync(
             string.Format("Loading candlestick statistics for market {0}", _marketId),
             Initialize,
