@@ -41,19 +41,19 @@ namespace ModelView.ViewModels
 
             // Try to generate a fully qualified path-and-filename we can download
             string url = string.Empty;
-            // When InstallerName is empty, url stays empty and the Uri constructor below throws on
-            // it.
+            // When InstallerName is empty, url stays empty, and the upgrade window reports that
+            // there is nothing to download.
             if (!string.IsNullOrEmpty(todsVersionAPIResponse.InstallerName))
             {
                 url = string.Concat(todsVersionAPIResponse.InstallerName, ResourceStrings.Lookup(105060), sm.TomorrowOrYesterday_ServerURI, ResourceStrings.Lookup(105081), sm.TomorrowOrYesterday_ServerBaseURI);
-            }
 
-            string replacement = string.Empty;
-            Uri uri = new Uri(url);
-            // Replacing uri.Query with an empty string strips the query part, including the
-            // appended settings, leaving only the absolute path; an empty Query would instead make
-            // Replace throw.
-            url = uri.AbsoluteUri.Replace(uri.Query, replacement);
+                string replacement = string.Empty;
+                Uri uri = new Uri(url);
+                // Replacing uri.Query with an empty string strips the query part, including the
+                // appended settings, leaving only the absolute path; an empty Query would instead
+                // make Replace throw.
+                url = uri.AbsoluteUri.Replace(uri.Query, replacement);
+            }
 
             ProductName = todsVersionAPIResponse.ProductName;
             ProductVersion = todsVersionAPIResponse.ProductVersion;
