@@ -154,9 +154,9 @@ namespace ModelView.Views.Controls
                 StdMidRowLabel.Visibility = VisibleIfText(StdMidValueLabel.Text);
                 // IV percentile and rank are formatted through their indicator items, and each row
                 // collapses when its formatted text is empty.
-                IvPercentileValueLabel.Text = viewModel.FormatIndicatorValue(viewModel.IvPercentileIndicatorItem, optionData.IVPercentile);
+                IvPercentileValueLabel.Text = viewModel.FormatIndicatorValue(viewModel.IvPercentileIndicatorItem, optionData?.IVPercentile);
                 IvPercentileValueLabel.Visibility = IvPercentileRowLabel.Visibility = VisibleIfText(IvPercentileValueLabel.Text);
-                IvRankValueLabel.Text = viewModel.FormatIndicatorValue(viewModel.IvRankIndicatorItem, optionData.IVRank);
+                IvRankValueLabel.Text = viewModel.FormatIndicatorValue(viewModel.IvRankIndicatorItem, optionData?.IVRank);
                 IvRankValueLabel.Visibility = IvRankRowLabel.Visibility = VisibleIfText(IvRankValueLabel.Text);
                 DateLabel.Text = String.Format("Date {0}", optionData == null ? default(DateTime?) : optionData.ExpDate);
                 // The date row is shown only when at least one IV indicator item exists on the
