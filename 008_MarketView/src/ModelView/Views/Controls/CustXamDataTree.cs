@@ -539,7 +539,8 @@ namespace ModelView.Views.Controls
             /// The offset moves by node rows, not pixels. With 20 visible nodes, a node at index 2
             /// and Value 40 gives max(Minimum, 40 - 10 - 2) = 28; a node at index 17 (above 20 - 6)
             /// gives min(Maximum, 40 + 17 - 10) = 47. Indexes 5 through count - 6 leave the offset
-            /// unchanged, and a node not visible (-1) also leaves it unchanged.
+            /// unchanged. A node not visible (-1) is centred on its row among the expanded nodes,
+            /// e.g. row 90 gives 90 - 10 = 80.
             /// </summary>
             private void ScrollIntoExpandedRegion(XamDataTreeNode node)
             {
@@ -551,7 +552,13 @@ namespace ModelView.Views.Controls
 
                   Double offset = scrollBar.Value;
 
-                  if ((selectedIndex >= 0) && (selectedIndex < 5))   // First items
+                  if (selectedIndex < 0)   // Not visible
+                  {
+                        Int32 row = Nodes.Traverse<XamDataTreeNode>(n => n.IsExpanded ? n.Nodes : Enumerable.Empty<XamDataTreeNode>()).IndexOf(node);
+                        if (row >= 0)
+                              offset = Math.Min(scrollBar.Maximum, Math.Max(scrollBar.Minimum, row - count / 2));
+                  }
+                  else if (selectedIndex < 5)   // First items
                   {
                         // count / 2 is integer division, so an odd count of 21 steps back by 10.
                         offset = Math.Max(scrollBar.Minimum, scrollBar.Value - count / 2 - selectedIndex);
