@@ -168,6 +168,7 @@ namespace MarketView
 			{
 				UpdateDisplayForDownloadFailure (string.Concat (ResourceStrings.Lookup (190320), localInstallerPath));
 				Logger.Info (string.Concat (ResourceStrings.Lookup (190320), localInstallerPath));
+				return;
 			}
 
 			if (!disablePostShutdownAttempt)
