@@ -182,11 +182,10 @@ namespace ModelView.CustomSeries
                 var baseCount = caculatedBaseValues.Count;
                 var otherCount = calculatedOtherValues.Count;
 
-                var totalCount = Math.Max(baseCount, otherCount);
+                var totalCount = Math.Min(baseCount, otherCount);
                     
-                // Runs to the longer of the two value lists, so both lists must have at least
-                // totalCount entries; the shorter one is indexed past its end if the counts
-                // differ.
+                // Runs to the shorter of the two value lists, so the longer one's extra entries
+                // are not tested.
                 for (int seriesIndex = 1; seriesIndex < totalCount; seriesIndex++)
                 {
                     var baseValue = caculatedBaseValues[seriesIndex].NumericValue;
