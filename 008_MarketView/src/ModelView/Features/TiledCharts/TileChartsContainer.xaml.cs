@@ -62,7 +62,7 @@ namespace ModelView.Features.TiledCharts
                 new CommandBinding(
                     ViewCommands.ZoomIn,
                     (s, e) => SelectedViewModel?.ChangeBarRange(ChartViewModel2.ToggleState.Off),
-                    (s, e) => e.CanExecute = !string.IsNullOrEmpty(SelectedViewModel?.ZoomOutTooltip)),
+                    (s, e) => e.CanExecute = !string.IsNullOrEmpty(SelectedViewModel?.ZoomInTooltip)),
                 new CommandBinding(
                     ViewCommands.ZoomOut,
                     (s, e) => SelectedViewModel?.ChangeBarRange(ChartViewModel2.ToggleState.On),
