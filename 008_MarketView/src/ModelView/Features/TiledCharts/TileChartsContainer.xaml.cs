@@ -218,6 +218,7 @@ namespace ModelView.Features.TiledCharts
 
             this.selectedView = view;
             tiledViewModel.Selected = chartViewModel;
+            this.toolbarControl.ViewModel = chartViewModel;
         }
 
         /// <summary>
@@ -271,6 +272,7 @@ namespace ModelView.Features.TiledCharts
                         {
                             viewModel.Selected = chartViewModel;
                         }
+                        this.toolbarControl.ViewModel = viewModel.Selected;
 
                         await Dispatcher.Yield();
                     }
@@ -425,6 +427,7 @@ namespace ModelView.Features.TiledCharts
                 {
                     this.selectedView = chartView;
                     tvm.Selected = viewModel;
+                    this.toolbarControl.ViewModel = viewModel;
                     PortfolioViewModel.Instance.TabItemSelected(viewModel, false);
                 }
             }
