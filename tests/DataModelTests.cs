@@ -175,6 +175,14 @@ namespace Tests
         }
 
         [Fact]
+        public void IndicatorSwitchesLeftOffStayOffWhenSavedAgain()
+        {
+            var read = RoundTrip(RoundTrip(NewIndicator(9, "MA")));
+
+            Assert.Equal((false, false, false), (read.AllowOverlap, read.StartInConfirmation, read.RSICriteria));
+        }
+
+        [Fact]
         public void WhereBuilderJoinsClausesAndQuotesStrings()
         {
             var where = new WhereBuilder("Name", "O'Neil", "=");

@@ -159,13 +159,13 @@ namespace DataModel
 			current.DashboardOrder = XmlHelper.GetIntValue(element, "DashboardOrder", 0);
 			current.TrendLength = EnumUtils.ParseEnum<TrendLength>(XmlHelper.GetStringValue(element, "TrendLength")).NullIfDefault();
 			current.Sensitivity = EnumUtils.ParseEnum<EarlyDetectionSensitivity>(XmlHelper.GetStringValue(element, "Sensitivity")).NullIfDefault();
-			// The fallback is true, but the getter falls back to false when the field is null; an
-			// absent element and an explicit false both end up null and read back as false.
-			current.AllowOverlap = XmlHelper.GetBoolValue(element, "AllowOverlap", true).NullIfDefault();
+			// False is stored as null and not written, so an absent element falls back to false,
+			// as the getter does (StartInConfirmation and RSICriteria too).
+			current.AllowOverlap = XmlHelper.GetBoolValue(element, "AllowOverlap", false).NullIfDefault();
 			// Read from the child element that DoWriteXml writes.
 			current.DetectionThreshold = XmlHelper.GetIntValue(element, "DetectionThreshold", 15).NullIfDefault();
-			current.StartInConfirmation = XmlHelper.GetBoolValue(element, "StartInConfirmation", true).NullIfDefault();
-			current.RSICriteria = XmlHelper.GetBoolValue(element, "RSICriteria", true).NullIfDefault();
+			current.StartInConfirmation = XmlHelper.GetBoolValue(element, "StartInConfirmation", false).NullIfDefault();
+			current.RSICriteria = XmlHelper.GetBoolValue(element, "RSICriteria", false).NullIfDefault();
 			current.RSILevel = XmlHelper.GetIntValue(element, "RSILevel", 16).NullIfDefault();
 			current.WeakConfirmCriteria = XmlHelper.GetBoolValue(element, "WeakConfirmCriteria", false).NullIfDefault();
 			current.CheckTrendDays = XmlHelper.GetIntValue(element, "CheckTrendDays", 2).NullIfDefault();
