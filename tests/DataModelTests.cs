@@ -93,6 +93,20 @@ namespace Tests
         }
 
         [Fact]
+        public void ScanGridFilterRowIsCopiedAndRejected()
+        {
+            var grid = new IntelliScanGrid();
+            grid.AcceptChanges();
+            grid.ShowFilter = false;
+            var copy = new IntelliScanGrid();
+            copy.Copy(grid);
+
+            grid.RejectChanges();
+
+            Assert.Equal((true, false), (grid.ShowFilter, copy.ShowFilter));
+        }
+
+        [Fact]
         public void RefusedLinesLeaveTheChartItsOwn()
         {
             var chart = new Chart { Name = "chart" };

@@ -19,6 +19,7 @@ public class TimePointGridView : MultiMarketView, IGridView
     private struct MyData
     {
         public string FontDescriptor;
+        public bool ShowFilter;
         public Dictionary<string, Column> Columns { get; set; }
     }
     /// <summary>
@@ -28,8 +29,8 @@ public class TimePointGridView : MultiMarketView, IGridView
     private readonly object columnsSync = new();
     public bool ShowFilter
     {
-        get { return showFilter; }
-        set { this.SetWithNotification(ref showFilter, value); }
+        get { return current.ShowFilter; }
+        set { this.SetWithNotification(ref current.ShowFilter, value); }
     }
     public string FontDescriptor
     {
@@ -61,7 +62,7 @@ public class TimePointGridView : MultiMarketView, IGridView
                     current.Columns.Add(column.ItemKey, column);
         });
 
-        // A missing ShowFilter element yields true, matching the field's initial value.
+        // A missing ShowFilter element yields true, matching the initial value.
         ShowFilter = element.GetBoolValue("ShowFilter", true);
         current.FontDescriptor = element.GetStringValue("FontDescriptor") ?? "";
     }
@@ -98,6 +99,7 @@ public class TimePointGridView : MultiMarketView, IGridView
         base.InitializeData();
         current.Columns = [];
         current.FontDescriptor = "";
+        current.ShowFilter = true;
     }
     protected override void DoBackupInstanceData()
     {
@@ -235,6 +237,5 @@ public class TimePointGridView : MultiMarketView, IGridView
     #region data 
     private MyData? backup = null;
     private MyData current;
-    private bool showFilter = true;
     #endregion data
 }

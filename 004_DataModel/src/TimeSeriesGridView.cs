@@ -19,8 +19,8 @@ public class TimeSeriesGridView : TimeSeriesView, IGridView
     #region IGridView
     public bool ShowFilter
     {
-        get { return showFilter; }
-        set { this.SetWithNotification(ref showFilter, value); }
+        get { return current.ShowFilter; }
+        set { this.SetWithNotification(ref current.ShowFilter, value); }
     }
     /// <summary>
     /// Null is stored as "" so that the template comparison and XML writing never see null.
@@ -303,14 +303,14 @@ public class TimeSeriesGridView : TimeSeriesView, IGridView
     #region data
     private MyData? backup = null;
     private MyData current;
-    /// <summary>
-    /// Starts false here, but DoReadXml sets true when the XML lacks ShowFilter.
-    /// </summary>
-    private bool showFilter;
 
     private struct MyData
     {
         public string FontDescriptor;
+        /// <summary>
+        /// Starts false here, but DoReadXml sets true when the XML lacks ShowFilter.
+        /// </summary>
+        public bool ShowFilter;
         private Dictionary<string, Column> columns;
         public Dictionary<string, Column> Columns
         {
