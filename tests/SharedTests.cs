@@ -22,6 +22,12 @@ namespace Tests
         }
 
         [Fact]
+        public void Range_start_without_an_end_counts_back_from_today()
+        {
+            Assert.Equal(DateTime.Now.Date.AddMonths(-1).AddDays(1), BarHelper.GetRangeStartTime(BarDuration.Day, BarRange.Month1));
+        }
+
+        [Fact]
         public void Aggregate_turns_daily_bars_into_weekly_bars()
         {
             var monday = new DateTime(2025, 1, 6);

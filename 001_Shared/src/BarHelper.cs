@@ -414,7 +414,7 @@ namespace Shared
             }
             else
             {
-                endTime = DateTime.Now.Date;
+                return GetRangeStartTime(duration, range, startTime, DateTime.Now.Date);
             }
             return startTime ?? DateTime.MinValue;
         }
