@@ -93,6 +93,20 @@ namespace Tests
         }
 
         [Fact]
+        public void ScanGridFilterRowIsCopiedAndRejected()
+        {
+            var grid = new IntelliScanGrid();
+            grid.AcceptChanges();
+            grid.ShowFilter = false;
+            var copy = new IntelliScanGrid();
+            copy.Copy(grid);
+
+            grid.RejectChanges();
+
+            Assert.Equal((true, false), (grid.ShowFilter, copy.ShowFilter));
+        }
+
+        [Fact]
         public void RefusedLinesLeaveTheChartItsOwn()
         {
             var chart = new Chart { Name = "chart" };
@@ -172,6 +186,14 @@ namespace Tests
             Assert.Equal("Fast", item.Abbreviation);
             Assert.True(item.IsChart && item.IsIntelliscan && !item.IsHistoryGrid);
             Assert.Equal("14", read.GetIndicatorParameters().Single().ParameterValue);
+        }
+
+        [Fact]
+        public void IndicatorSwitchesLeftOffStayOffWhenSavedAgain()
+        {
+            var read = RoundTrip(RoundTrip(NewIndicator(9, "MA")));
+
+            Assert.Equal((false, false, false), (read.AllowOverlap, read.StartInConfirmation, read.RSICriteria));
         }
 
         [Fact]
