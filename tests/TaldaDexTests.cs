@@ -64,6 +64,16 @@ namespace Tests
         }
 
         [Fact]
+        public void Knoxville_puts_an_overlapping_sell_line_on_line_1()
+        {
+            // a rise that slows, with an 8-bar wave: each new high comes with less momentum
+            var bars = Enumerable.Range(0, 200).Select(i => 100 + 10 * (float)Math.Sqrt(i) + 3 * (float)Math.Sin(i * Math.PI / 4))
+                .Select((c, i) => (IBar)Bar(Start.AddDays(i), c, c + 1, c - 1, c)).ToList();
+
+            Assert.Contains(Compute(bars, "Knoxville()")[4], v => !float.IsNaN(v));
+        }
+
+        [Fact]
         public void Compound_cross_reports_direction_age_and_value()
         {
             var (outputs, _) = FastMathPredictive.ComputeCompoundFormulaValues(new List<IBar>(), new string[0], "X", "Cross",

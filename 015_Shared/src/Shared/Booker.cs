@@ -34,11 +34,14 @@ namespace Shared
             var rsi = Industry.RelativeStrengthIndexNonP(bars, BarField.Close, rsiPeriod);
             var momentum = FastMathHelper.Momentum(bars, BarField.Close, rsiMomDiff);
 
+            // The end bars of the last lines drawn, kept from bar to bar for sell and buy lines.
+            int sellLast1 = 0, sellLast2 = 0, sellLast3 = 0, buyLast1 = 0, buyLast2 = 0, buyLast3 = 0;
+
             // The loop stops two bars before the end because each check reads bars[index + 1].
             for (int i = candlesBack + 2; i < bars.Count - 2; i++)
             {
-                RSISellCheck(bars, rsi, i, sellLines, candlesBack, momentum);
-                RSIBuyCheck(bars, rsi, i, buyLines, candlesBack, momentum);
+                RSISellCheck(bars, rsi, i, sellLines, candlesBack, momentum, ref sellLast1, ref sellLast2, ref sellLast3);
+                RSIBuyCheck(bars, rsi, i, buyLines, candlesBack, momentum, ref buyLast1, ref buyLast2, ref buyLast3);
             }
 
             values = new float[6][];
@@ -50,15 +53,12 @@ namespace Shared
             values[5] = sellLines[2];
         }
 
-        private static void RSISellCheck(IList<IBar> bars, float[] rsi, int index, float[][] sellLines, int candlesBack, float[] momentum)
+        private static void RSISellCheck(IList<IBar> bars, float[] rsi, int index, float[][] sellLines, int candlesBack, float[] momentum,
+            ref int last1, ref int last2, ref int last3)
         {
-            // These markers are local and reset on every call, so last1 to last3 are always 0
-            // here. Since i is never negative, useAlt and useAlt2 stay false and only line 0 is
-            // drawn.
-            int last1 = 0;
-            int last2 = 0;
-            int last3 = 0;
-
+            // last1 to last3 are the end bars of the last lines drawn. An anchor before last1 goes
+            // to line 1 (useAlt) and one before last2 to line 2 (useAlt2), so a new line does not
+            // overwrite the one it overlaps; one before last3 goes back to line 0.
             bool useAlt = false;
             bool useAlt2 = false;
 
@@ -136,12 +136,9 @@ namespace Shared
             }
         }
 
-        private static void RSIBuyCheck(IList<IBar> bars, float[] rsi, int index, float[][] buyLines, int candlesBack, float[] momentum)
+        private static void RSIBuyCheck(IList<IBar> bars, float[] rsi, int index, float[][] buyLines, int candlesBack, float[] momentum,
+            ref int last1, ref int last2, ref int last3)
         {
-            int last1 = 0;
-            int last2 = 0;
-            int last3 = 0;
-
             bool useAlt = false;
             bool useAlt2 = false;
 
