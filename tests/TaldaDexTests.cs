@@ -74,6 +74,13 @@ namespace Tests
         }
 
         [Fact]
+        public void Formula_second_call_may_follow_the_first_directly()
+        {
+            Assert.Equal("", FastMathHelper.ParseFormula("Close(0)(1)").funcName2);
+            Assert.Equal("Open", FastMathHelper.ParseFormula("Close(0)Open(1)").funcName2);
+        }
+
+        [Fact]
         public void Compound_cross_reports_direction_age_and_value()
         {
             var (outputs, _) = FastMathPredictive.ComputeCompoundFormulaValues(new List<IBar>(), new string[0], "X", "Cross",

@@ -96,10 +96,12 @@ namespace Shared
             else
             {
                 int secondClosedParenIdx = formula.IndexOf(')', secondParenIdx);
-                // The second name starts two characters after the first ')', so exactly one
-                // separator character is assumed between the two calls. For example, "a(1)+b(2)"
-                // gives "b".
-                var funcName2 = formula.Substring(firstClosedParenIdx + 2, secondParenIdx - (firstClosedParenIdx + 2));
+                // The second name follows the first ')', after one separator character if there is
+                // one. For example, "a(1)+b(2)" and "a(1)b(2)" give "b", and "a(1)(2)" gives "".
+                int secondNameIdx = firstClosedParenIdx + 1;
+                if (secondNameIdx < secondParenIdx && !char.IsLetter(formula[secondNameIdx]))
+                    secondNameIdx++;
+                var funcName2 = formula.Substring(secondNameIdx, secondParenIdx - secondNameIdx);
                 string[] args2 = formula.Substring(secondParenIdx + 1, secondClosedParenIdx - (secondParenIdx + 1)).Split(',');
                 return (funcName, args, funcName2, args2);
             }
