@@ -83,15 +83,15 @@ namespace MarketView
                 var taskDone = await Task.WhenAny(jobToExectueTask, Task.Delay(timeoutSeconds * 1000, cancellationTokenSource.Token));
                 if (taskDone != jobToExectueTask)
                 {
+                    // A new source is created for each slow attempt, so CompleteTimeoutWait
+                    // only answers the latest wait. It is set before raising OnTakingTooLong so
+                    // that a handler which answers at once still finds it.
+                    _cancelOnTakingTooLong = new TaskCompletionSource<bool>();
                     OnTakingTooLong?.Invoke(this, EventArgs.Empty);
                     // Only a job in the Running state offers the keep-waiting choice; a job still
                     // queued (WaitingToRun) skips straight to awaiting the job itself.
                     if (jobToExectueTask.Status == TaskStatus.Running)
                     {
-                        // A new source is created for each slow attempt, so CompleteTimeoutWait
-                        // only answers the latest wait. A call made before this point finds no
-                        // source or an old one and is lost.
-                        _cancelOnTakingTooLong = new TaskCompletionSource<bool>();
                         // Waits without limit until the job ends or CompleteTimeoutWait is called;
                         // if neither happens, this attempt never returns.
                         taskDone = await Task.WhenAny(jobToExectueTask, _cancelOnTakingTooLong.Task);
@@ -133,10 +133,10 @@ namespace MarketView
                 var taskDone = await Task.WhenAny(jobToExectueTask, Task.Delay(timeoutSeconds * 1000, cancellationTokenSource.Token));
                 if (taskDone != jobToExectueTask)
                 {
+                    _cancelOnTakingTooLong = new TaskCompletionSource<bool>();
                     OnTakingTooLong?.Invoke(this, EventArgs.Empty);
                     if (jobToExectueTask.Status == TaskStatus.Running)
                     {
-                        _cancelOnTakingTooLong = new TaskCompletionSource<bool>();
                         taskDone = await Task.WhenAny(jobToExectueTask, _cancelOnTakingTooLong.Task);
                         if (taskDone == _cancelOnTakingTooLong.Task)
                         {
