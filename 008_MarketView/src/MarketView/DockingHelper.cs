@@ -453,10 +453,7 @@ namespace MarketView
         internal static bool HasOpenDialogs()
         {
             bool hasOpenWindows = false;
-            // The result is read as soon as BeginInvokeOnUi returns, so it reflects the check only
-            // if the delegate has already run by then. If it is queued for later, false is
-            // returned whatever dialogs are open.
-            DispatcherHelper.BeginInvokeOnUi(() => {
+            DispatcherHelper.InvokeOnUi(() => {
                 if (Application.Current.MainWindow == null) {
                     return;
                 }
