@@ -209,10 +209,10 @@ namespace MarketView
         public void UpdateChartView(bool updatePortfolio)
         {
             ChartSimpleView updatedView = _view ?? (_view = this.FindParent<ChartSimpleView>());
-            if (updatePortfolio)
+            if (updatePortfolio && !_dashboardCollapsed)
             {
-                // The height is captured only when saving to the portfolio, so an expanded height
-                // gets persisted.
+                // The height is captured only when saving to the portfolio and only while
+                // expanded, so a collapsed dashboard keeps the height to restore.
                 _dashboardHeight = ContentGrid.ActualHeight;
             }
             updatedView?.ApplyBusyState(false);
