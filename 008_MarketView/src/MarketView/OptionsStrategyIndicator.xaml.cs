@@ -112,10 +112,10 @@ namespace MarketView
 
         private static Storyboard CreateScoreStoryboard(FrameworkElement element, int? score)
         {
-            // Travel range is the parent grid's height minus the element's own height, so a score
+            // Travel range is the parent canvas's height minus the element's own height, so a score
             // of 100 moves the element to the bottom edge; before layout both heights may be 0,
             // which gives no movement.
-            var parentSize = ((Grid)element.Parent).ActualHeight - element.ActualHeight;
+            var parentSize = ((Canvas)element.Parent).ActualHeight - element.ActualHeight;
             // Maps a 0..100 score to pixels, e.g. a 200 px range gives 2 px per point and a score
             // of 40 gives Top = 80.
             var pointsPerHeight = (parentSize / 100.0);
