@@ -96,10 +96,9 @@ namespace MarketView
                     string displayValue = value;
                     if (headingParts.Length > 1)
                     {
-                        // The tab-separated parts after the label are joined with no separator
-                        // between them and attached after "¶". For example, "A\tB\tC" set to "X"
-                        // gives "X¶BC".
-                        displayValue = $"{value}{"¶"}{string.Join("", headingParts.Skip(1))}";
+                        // The tab-separated parts after the label are kept after it. For example,
+                        // "A\tB\tC" set to "X" gives "X\tB\tC".
+                        displayValue = $"{value}\t{string.Join("\t", headingParts.Skip(1))}";
                     }
 
                     // The indicator keeps the marker so the getter can tell a custom heading from
