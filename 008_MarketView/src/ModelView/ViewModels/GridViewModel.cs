@@ -906,18 +906,24 @@ namespace ModelView.ViewModels
         private bool LoadFromTemplateIfNeeded(bool forceFactoryTemplate)
         {
             // A template counts as used when the factory template is forced or the view refers to
-            // a template UID. Only then is _isApplyingTemplate cleared. Otherwise it stays set,
-            // and DataLoaded stays suppressed.
+            // a template UID. _isApplyingTemplate is cleared either way, and also when applying
+            // the template throws, so later DataLoaded notifications go through.
             var updated = forceFactoryTemplate || ActiveModel.View.TemplateRefID != Guid.Empty;
-            if (updated)
+            try
             {
-                var template = Template;
-                var view = ActiveModel.View;
-                // Read-only views are never overwritten by the template.
-                if (!view.IsReadOnly)
+                if (updated)
                 {
-                    template.ApplyTemplateToView(view);
+                    var template = Template;
+                    var view = ActiveModel.View;
+                    // Read-only views are never overwritten by the template.
+                    if (!view.IsReadOnly)
+                    {
+                        template.ApplyTemplateToView(view);
+                    }
                 }
+            }
+            finally
+            {
                 _isApplyingTemplate = false;
             }
 
@@ -1909,8 +1915,8 @@ namespace ModelView.ViewModels
 
         /// <summary>
         /// While a template is being applied, DataLoaded is suppressed so the view does not refresh
-        /// on half-built columns. The flag is cleared in LoadFromTemplateIfNeeded, and only when a
-        /// template was actually used.
+        /// on half-built columns. The flag is cleared at the end of LoadFromTemplateIfNeeded,
+        /// whether or not a template was used.
         /// </summary>
         protected sealed override void RaiseDataLoaded()
         {
