@@ -1690,9 +1690,11 @@ namespace ModelView.ViewModels
                 }
 
                 // The range check above uses the item's own index. The gauge mapping below may
-                // move it to a fixed index such as 7 or 8, which the check does not cover.
+                // move it to a fixed index such as 7 or 8, which the check does not cover, so the
+                // series is read with ElementAtOrDefault: an index past the end gives null and the
+                // item is skipped like a null series.
                 int extraIndex = ModifySeriesIndexForGauges(indicator, ref seriesIndex);
-                float[] series = values[seriesIndex];
+                float[] series = values.ElementAtOrDefault(seriesIndex);
                 if (series == null)
                 {
                     continue;
@@ -1711,7 +1713,8 @@ namespace ModelView.ViewModels
                         {
                             holder[ResourceStrings.Lookup(110173)] = indicator.ShowArrows;
                             holder["Visibility"] = indicator;
-                            if (v < values[extraIndex].Length)
+                            // An extra series that is missing or null leaves the final value unset.
+                            if (v < values.ElementAtOrDefault(extraIndex)?.Length)
                             {
                                 holder[ResourceStrings.Lookup(110194)] = values[extraIndex][v];
                             }
