@@ -315,9 +315,9 @@ namespace ModelView.Models
                 exchanges.ForEach(exchange =>
                 {
                     var fromDate = minStartTimeDictionary[exchange];
-                    // Symbols are matched on market id only, so delayed and real-time symbols of
-                    // one market share the same start date.
-                    symbols.Where(s => s.Market.Id == exchange.marketId).Select(s => s.Symbol).ParallelBatchBy(count, threadName: nameof(DownloadCategoryOffline), action: batch =>
+                    // Symbols are matched on market id and delay, the key of the start dates, so
+                    // each symbol is downloaded once, from its own feed's start date.
+                    symbols.Where(s => s.Market.Id == exchange.marketId && s.Market.IsEODOnly == exchange.isDelayed).Select(s => s.Symbol).ParallelBatchBy(count, threadName: nameof(DownloadCategoryOffline), action: batch =>
                     {
                         // Checked per batch, so disabling the item or shutting down stops further
                         // batches without failing the download.
