@@ -906,18 +906,24 @@ namespace ModelView.ViewModels
         private bool LoadFromTemplateIfNeeded(bool forceFactoryTemplate)
         {
             // A template counts as used when the factory template is forced or the view refers to
-            // a template UID. Only then is _isApplyingTemplate cleared. Otherwise it stays set,
-            // and DataLoaded stays suppressed.
+            // a template UID. _isApplyingTemplate is cleared either way, and also when applying
+            // the template throws, so later DataLoaded notifications go through.
             var updated = forceFactoryTemplate || ActiveModel.View.TemplateRefID != Guid.Empty;
-            if (updated)
+            try
             {
-                var template = Template;
-                var view = ActiveModel.View;
-                // Read-only views are never overwritten by the template.
-                if (!view.IsReadOnly)
+                if (updated)
                 {
-                    template.ApplyTemplateToView(view);
+                    var template = Template;
+                    var view = ActiveModel.View;
+                    // Read-only views are never overwritten by the template.
+                    if (!view.IsReadOnly)
+                    {
+                        template.ApplyTemplateToView(view);
+                    }
                 }
+            }
+            finally
+            {
                 _isApplyingTemplate = false;
             }
 
@@ -1684,9 +1690,11 @@ namespace ModelView.ViewModels
                 }
 
                 // The range check above uses the item's own index. The gauge mapping below may
-                // move it to a fixed index such as 7 or 8, which the check does not cover.
+                // move it to a fixed index such as 7 or 8, which the check does not cover, so the
+                // series is read with ElementAtOrDefault: an index past the end gives null and the
+                // item is skipped like a null series.
                 int extraIndex = ModifySeriesIndexForGauges(indicator, ref seriesIndex);
-                float[] series = values[seriesIndex];
+                float[] series = values.ElementAtOrDefault(seriesIndex);
                 if (series == null)
                 {
                     continue;
@@ -1705,7 +1713,8 @@ namespace ModelView.ViewModels
                         {
                             holder[ResourceStrings.Lookup(110173)] = indicator.ShowArrows;
                             holder["Visibility"] = indicator;
-                            if (v < values[extraIndex].Length)
+                            // An extra series that is missing or null leaves the final value unset.
+                            if (v < values.ElementAtOrDefault(extraIndex)?.Length)
                             {
                                 holder[ResourceStrings.Lookup(110194)] = values[extraIndex][v];
                             }
@@ -1909,8 +1918,8 @@ namespace ModelView.ViewModels
 
         /// <summary>
         /// While a template is being applied, DataLoaded is suppressed so the view does not refresh
-        /// on half-built columns. The flag is cleared in LoadFromTemplateIfNeeded, and only when a
-        /// template was actually used.
+        /// on half-built columns. The flag is cleared at the end of LoadFromTemplateIfNeeded,
+        /// whether or not a template was used.
         /// </summary>
         protected sealed override void RaiseDataLoaded()
         {
