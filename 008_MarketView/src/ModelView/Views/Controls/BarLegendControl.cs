@@ -124,9 +124,9 @@ namespace ModelView.Views.Controls
                 HeikinHighRowLabel.Visibility = VisibleIfText(HeikinHighValueLabel.Text);
                 HeikinLowValueLabel.Text = Fstr(viewModel, (float)bar.Low);
                 HeikinLowRowLabel.Visibility = VisibleIfText(HeikinLowValueLabel.Text);
-                HeikinOpenValueLabel.Text = Fstr(viewModel, (float)bar.Close);
+                HeikinOpenValueLabel.Text = Fstr(viewModel, (float)bar.Open);
                 HeikinOpenRowLabel.Visibility = VisibleIfText(HeikinOpenValueLabel.Text);
-                HeikinCloseValueLabel.Text = Fstr(viewModel, (float)bar.Open);
+                HeikinCloseValueLabel.Text = Fstr(viewModel, (float)bar.Close);
                 HeikinCloseRowLabel.Visibility = VisibleIfText(HeikinCloseValueLabel.Text);
             }
         }
