@@ -61,6 +61,7 @@ namespace ModelView.Views
                 var results = MessageBox.Show(UiStrings.CloseProviderSelectionDialogBoxPrompt, Title, MessageBoxButton.YesNo, MessageBoxImage.Exclamation);
                 if (results == MessageBoxResult.Yes)
                 {
+                    this.displayClosePrompt = false;
                     Close();
 
                     closeWindow = false;
