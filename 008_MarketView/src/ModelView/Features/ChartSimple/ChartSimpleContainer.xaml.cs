@@ -46,7 +46,7 @@ namespace ModelView.Features.ChartSimple
                     // Unregisters first so that showing the pane repeatedly does not register the
                     // handlers twice.
                     Messenger.Default.Unregister(this);
-                    Messenger.Default.Register<IndicatorSelectionMessage>(this, m => viewModel?.SetIndicatorPlacement(m.SyncChannel, m.IndicatorId, m.CopyId, m.TargetAxis, m.TargetRegion));
+                    Messenger.Default.Register<IndicatorSelectionMessage>(this, m => (DataContext as ChartViewModel2)?.SetIndicatorPlacement(m.SyncChannel, m.IndicatorId, m.CopyId, m.TargetAxis, m.TargetRegion));
                     Messenger.Default.Register<MarkerKindChangedMessage>(this, onMarkerKindChanged);
                     Messenger.Default.Register<Themes.ThemeChangedMessage>(this, onThemeChanged);
                     // Computed only once, using the tab name of the view model present on the
